@@ -1,0 +1,9 @@
+namespace ECR
+{
+	public enum LogMessageType
+	{
+		ACK,
+		NAK,
+		MSG
+	}
+}

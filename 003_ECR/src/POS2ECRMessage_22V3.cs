@@ -1,0 +1,93 @@
+using System;
+using System.Text;
+
+namespace ECR
+{
+    //SPDH message Response from Terminal
+    //STX EOT STX '2''2' ‘0''0''0''0' ’(“01”+AC1+AC2+AC3+AC4+“02”+FE1+FE2+n+80+a (Error Message)) ETX LRC
+    //Field ‘n+80+a Error Message may have zero length 
+    internal class POS2ECRMessage_22V3 : POS2ECRMessageV3
+    {
+        public string identifier;
+        public string displayMessage;
+        private bool valid;
+        private char[] receivedChars;
+
+        public static POS2ECRMessage_22V3 create(char[] received)
+        {
+            POS2ECRMessage_22V3 pos2Message = new POS2ECRMessage_22V3();
+            pos2Message.fill(received);
+            pos2Message.receivedChars = received;
+            char lrc = received[received.Length - 1];
+            char[] lrcInput = new char[received.Length - 1];
+            Array.Copy(received, 1, lrcInput, 0, received.Length - 1);
+
+            char computedLrc = LRC.calculate(lrcInput);
+            pos2Message.valid = true;
+
+            return pos2Message;
+        }
+
+        private void fill(char[] received)
+        {
+            int countOfArray = 0;
+            byte[] byteReceived = new byte[received.Length];
+            foreach (char charValue in received)
+            {
+                try
+                {
+                    byteReceived[countOfArray++] = Convert.ToByte(charValue);
+                }
+                catch (OverflowException)
+                {
+
+                }
+            }
+
+            var content = Encoding.Convert(Encoding.GetEncoding(Configuration.posMessageEncoding), Encoding.UTF8, byteReceived);
+            var newStr = Encoding.UTF8.GetString(content);
+
+            identifier = received[1].ToString() + received[2].ToString();
+            displayMessage = newStr.Substring(9, received.Length - 11);
+        }
+
+        public override bool isValid()
+        {
+            return true;
+        }
+
+        public override bool isHold()
+        {
+            return false;
+        }
+
+        public override bool isError()
+        {
+            return true;
+        }
+
+        public void updateTransactionParams(ref TransParamsV3 tp)
+        {
+            tp.displayMessage = displayMessage;
+        }
+
+        public byte[] toByteArray()
+        {
+            int countOfArray = 0;
+            byte[] byteReceived = new byte[receivedChars.Length];
+            foreach (char charValue in receivedChars)
+            {
+                try
+                {
+                    byteReceived[countOfArray++] = Convert.ToByte(charValue);
+                }
+                catch (OverflowException)
+                {
+
+                }
+            }
+
+            return byteReceived;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ECR.V1
+{
+	public enum TransactionType
+	{
+		None,
+		PUR,
+		REF,
+		VOD,
+		CAS,
+		SET,
+		INS
+	}
+}

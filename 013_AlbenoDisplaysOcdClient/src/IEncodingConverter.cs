@@ -1,0 +1,7 @@
+namespace Albeno.Displays.Ocd.Client
+{
+	internal interface IEncodingConverter
+	{
+		string Convert(string input);
+	}
+}

@@ -1,0 +1,4 @@
+namespace Albeno.Displays.Ocd.Client
+{
+	internal enum MessageType { ClearDisplay, MoveCursor, FreeText };
+}

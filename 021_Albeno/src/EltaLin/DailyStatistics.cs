@@ -1,0 +1,17 @@
+namespace Albeno.EltaLin { 
+  /// <summary>
+  /// Debit and refund figures summed across all totals entries. Totals are in major units after
+  /// DailyStatisticsConverter divides by 100.
+  /// </summary>
+  internal class DailyStatistics : IDailyStatistics { 
+	private decimal debitTotal; 
+	private int debitCount; 
+	private decimal refundTotal; 
+	private int refundCount; 
+	
+	public decimal DebitTotal { get { return debitTotal; } set { debitTotal = value; } } 
+	public int DebitCount { get { return debitCount; } set { debitCount = value; } } 
+	public decimal RefundTotal { get { return refundTotal; } set { refundTotal = value; } } 
+	public int RefundCount { get { return refundCount; } set { refundCount = value; } } 
+  } 
+}

@@ -1,0 +1,12 @@
+namespace Albeno.EltaLin { 
+  internal class DailyStatisticsValidator : IDailyStatisticsValidator { 
+	/// <summary>
+	/// Returns true only when debit and refund totals and counts are all zero.
+	/// </summary>
+	public bool HasTurnover(IDailyStatistics statistics) { 
+		if (statistics.DebitTotal != 0 || statistics.DebitCount != 0) return false; 
+		if (statistics.RefundTotal != 0 || statistics.RefundCount != 0) return false; 
+		return true; 
+	} 
+  } 
+}

@@ -1,0 +1,10 @@
+namespace Albeno.HypercomAsseco
+{
+    /// <summary>
+    /// Reports whether the statistics show any turnover.
+    /// </summary>
+    interface IDailyStatisticsValidator
+    {
+        bool HasTurnover(IDailyStatistics statistics);
+    }
+}

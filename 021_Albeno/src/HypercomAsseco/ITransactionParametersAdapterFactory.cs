@@ -1,0 +1,10 @@
+namespace Albeno.HypercomAsseco
+{
+    internal interface ITransactionParametersAdapterFactory
+    {
+        /// <summary>
+        /// Each adapter takes a new sequence number from the generator.
+        /// </summary>
+        ITransactionParametersAdapter Create();
+    }
+}

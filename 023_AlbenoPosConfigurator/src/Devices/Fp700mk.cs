@@ -1,0 +1,1558 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+
+using Albeno.Pos.Configurator.Formats;
+
+namespace Albeno.Pos.Configurator.Devices
+{
+    internal class Fp700mk : IFiscal
+    {
+
+        private byte[] _Buffer = new byte[1];
+        private AutoResetEvent _EventRead = new AutoResetEvent(false);
+        private AutoResetEvent _EventWrite = new AutoResetEvent(false);
+        private byte[] _Flags = new byte[6];
+        private UInt32 _Parse;
+        private char[] _Parser = new char[198];
+        private UInt32 _Read;
+        private byte[] _Reader = new byte[215];
+        private IntPtr _Port = IntPtr.Zero;
+        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private byte _Tag = (byte)127;
+        private User _User = new User((UInt32)4, String.Empty, "0000");
+        private UInt32 _Write;
+        public byte[] _Writer = new byte[213];
+
+        public Fp700mk() : base()
+        {
+            // The overlapped structures signal these events, and Read and Write wait on them. The
+            // handles must be set before any ReadFile or WriteFile call.
+            this._OverlappedRead.hEvent = this._EventRead.Handle;
+            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+        }
+
+        /// <summary>
+        /// SetTime sends the PC clock, then reads the printer clock back to show what was stored.
+        /// Each exchange clears _Flags first, so a failed exchange cannot leave the previous
+        /// command's status behind.
+        /// </summary>
+        public Errors SetTime()
+        {
+            try
+            {
+                if (this._Port == IntPtr.Zero)
+                {
+                    return new Errors(0);
+                }
+                for (int i = 0; i < 6; i++)
+                {
+                    this._Flags[i] = 0;
+                }
+                DateTime now = DateTime.Now;
+                // The text is "dd-MM-yy HH:mm:ss". Separators come from the current culture's
+                // formatting of this pattern.
+                string str = now.ToString("dd-MM-yy HH:mm:ss");
+                if (!this.Writer(0x3d, str))
+                {
+                    return new Errors(0x19);
+                }
+                if (!this.Reader())
+                {
+                    return new Errors(0x1b);
+                }
+                if (!this.Parser())
+                {
+                    return new Errors(0x19);
+                }
+                if (this._Port == IntPtr.Zero)
+                {
+                    return new Errors(0);
+                }
+                for (int j = 0; j < 6; j++)
+                {
+                    this._Flags[j] = 0;
+                }
+                if (!this.Writer(0x3e, string.Empty))
+                {
+                    return new Errors(0x19);
+                }
+                if (!this.Reader())
+                {
+                    return new Errors(0x1b);
+                }
+                if (!this.Parser())
+                {
+                    return new Errors(0x19);
+                }
+                if (this._Parse > 0)
+                {
+                    string str2 = new string((char[])this._Parser, (int)0, (int)((int)this._Parse));
+                    // Fields are read by fixed position from "dd-MM-yy HH:mm[:ss]", with the year
+                    // taken as 2000 + yy. Seconds are read only when the reply is long enough to
+                    // hold them, and are 0 otherwise. A shorter or differently laid out reply
+                    // throws, and the catch turns that into error 0x19.
+                    now = new DateTime(0x7d0 + int.Parse(str2.Substring(6, 2)), int.Parse(str2.Substring(3, 2)), int.Parse(str2.Substring(0, 2)), int.Parse(str2.Substring(9, 2)), int.Parse(str2.Substring(12, 2)), (str2.Length > 0x10) ? int.Parse(str2.Substring(15, 2)) : 0);
+                    MessageBox.Show("DateTime on printer set: " + now.ToString());
+                }
+                return null;
+            }
+            catch
+            {
+                return new Errors(0x19);
+            }
+        }
+
+        /// <summary>
+        /// Time compares the printer clock with the PC clock to the minute. It returns null on a
+        /// match and a question text on a mismatch. An empty reply picks error 30 or 31 from bit 0
+        /// of status byte 2, the same choice used throughout.
+        /// </summary>
+        public Errors Time(ref DateTime date)
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x3e, string.Empty))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if (this._Parse > 0)
+            {
+                try
+                {
+                    string str = new string((char[])this._Parser, (int)0, (int)((int)this._Parse));
+                    date = new DateTime(0x7d0 + int.Parse(str.Substring(6, 2)), int.Parse(str.Substring(3, 2)), int.Parse(str.Substring(0, 2)), int.Parse(str.Substring(9, 2)), int.Parse(str.Substring(12, 2)), 0);
+                    DateTime now = DateTime.Now;
+                    // The PC time goes through the same text round trip, so seconds are dropped on
+                    // both sides before the comparison.
+                    string str2 = now.ToString("dd-MM-yy HH:mm");
+                    now = new DateTime(0x7d0 + int.Parse(str2.Substring(6, 2)), int.Parse(str2.Substring(3, 2)), int.Parse(str2.Substring(0, 2)), int.Parse(str2.Substring(9, 2)), int.Parse(str2.Substring(12, 2)), 0);
+                    if (date == now)
+                    {
+                        return null;
+                    }
+                    return new Errors("DateTime difference between printer and POS. Do you want to synchronize printer datetime with POS?\nPrinter: " + date.ToString() + "\nPOS: " + now.ToString());
+                }
+                catch
+                {
+                    return new Errors(0x19);
+                }
+            }
+            // With no data, bit 0 of status byte 2 chooses between the two device errors.
+            return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+        }
+
+        /// <summary>
+        /// Maps decodes printer text to Unicode. Printable ASCII passes through unchanged.
+        /// 0xC0..0xD8 and 0xE0..0xE8 shift up by 0x350 into Cyrillic, so 0xC0 becomes U+0410. The
+        /// listed bytes map to Latin and Serbian letters, and anything else becomes '?'. Null or
+        /// empty input returns an empty string.
+        /// </summary>
+        private string Maps(string buffer)
+        {
+            string str = string.Empty;
+            if ((buffer != null) && (buffer.Length > 0))
+            {
+                int num = 0;
+                foreach (char chr in buffer)
+                {
+                    num = chr;
+                    if ((num >= 0x20) && (num < 0x7f))
+                    {
+                        str = str + chr;
+                        continue;
+                    }
+                    if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xe9)))
+                    {
+                        str = str + ((char)(num + 0x350));
+                        continue;
+                    }
+                    switch (num)
+                    {
+                        case 220:
+                            {
+                                str = str + 'Ć';
+                                continue;
+                            }
+                        case 0xfc:
+                            {
+                                str = str + 'ć';
+                                continue;
+                            }
+                        case 0xda:
+                            {
+                                str = str + 'Đ';
+                                continue;
+                            }
+                        case 250:
+                            {
+                                str = str + 'đ';
+                                continue;
+                            }
+                        case 0xdd:
+                            {
+                                str = str + 'Č';
+                                continue;
+                            }
+                        case 0xfd:
+                            {
+                                str = str + 'č';
+                                continue;
+                            }
+                        case 0xde:
+                            {
+                                str = str + 'Š';
+                                continue;
+                            }
+                        case 0xfe:
+                            {
+                                str = str + 'š';
+                                continue;
+                            }
+                        case 0xdb:
+                            {
+                                str = str + 'Ž';
+                                continue;
+                            }
+                        case 0xfb:
+                            {
+                                str = str + 'ž';
+                                continue;
+                            }
+                        case 0x80:
+                            {
+                                str = str + 'Ђ';
+                                continue;
+                            }
+                        case 0xa3:
+                            {
+                                str = str + 'Ј';
+                                continue;
+                            }
+                        case 0x8a:
+                            {
+                                str = str + 'Љ';
+                                continue;
+                            }
+                        case 140:
+                            {
+                                str = str + 'Њ';
+                                continue;
+                            }
+                        case 0x8e:
+                            {
+                                str = str + 'Ћ';
+                                continue;
+                            }
+                        case 0x8f:
+                            {
+                                str = str + 'Џ';
+                                continue;
+                            }
+                        case 0x90:
+                            {
+                                str = str + 'ђ';
+                                continue;
+                            }
+                        case 0xbc:
+                            {
+                                str = str + 'ј';
+                                continue;
+                            }
+                        case 0x9a:
+                            {
+                                str = str + 'љ';
+                                continue;
+                            }
+                        case 0x9c:
+                            {
+                                str = str + 'њ';
+                                continue;
+                            }
+                        case 0x9e:
+                            {
+                                str = str + 'ћ';
+                                continue;
+                            }
+                        case 0x9f:
+                            {
+                                str = str + 'џ';
+                                continue;
+                            }
+                    }
+                    str = str + '?';
+                }
+            }
+            return str;
+        }
+
+        /// <summary>
+        /// This overload is the inverse of Maps: Unicode becomes the printer's code page, with
+        /// Cyrillic shifted down by 0x350 and unmapped characters replaced by '?'. Truncation to
+        /// length happens after mapping, and 0 or less means no limit.
+        /// </summary>
+        private string Maps(string buffer, int length, bool point)
+        {
+            string str = string.Empty;
+            if (buffer != null)
+            {
+                if (point)
+                {
+                    buffer = buffer.Replace(",", ".");
+                }
+                if (buffer.Length > 0)
+                {
+                    int num = 0;
+                    foreach (char chr in buffer)
+                    {
+                        num = chr;
+                        if ((num >= 0x20) && (num < 0x7f))
+                        {
+                            str = str + chr;
+                            continue;
+                        }
+                        if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                        {
+                            str = str + ((char)(num - 0x350));
+                            continue;
+                        }
+                        switch (num)
+                        {
+                            case 0x106:
+                                {
+                                    str = str + 'Ü';
+                                    continue;
+                                }
+                            case 0x107:
+                                {
+                                    str = str + 'ü';
+                                    continue;
+                                }
+                            case 0x10C:
+                                {
+                                    str = str + 'Ý';
+                                    continue;
+                                }
+                            case 0x10D:
+                                {
+                                    str = str + 'ý';
+                                    continue;
+                                }
+                            case 0x110:
+                                {
+                                    str = str + 'Ú';
+                                    continue;
+                                }
+                            case 0x111:
+                                {
+                                    str = str + 'ú';
+                                    continue;
+                                }
+                            case 0x160:
+                                {
+                                    str = str + 'Þ';
+                                    continue;
+                                }
+                            case 0x161:
+                                {
+                                    str = str + 'þ';
+                                    continue;
+                                }
+                            case 0x17D:
+                                {
+                                    str = str + 'Û';
+                                    continue;
+                                }
+                            case 0x17E:
+                                {
+                                    str = str + 'û';
+                                    continue;
+                                }
+                            case 0x402:
+                                {
+                                    str = str + '\x0080';
+                                    continue;
+                                }
+                            case 0x408:
+                                {
+                                    str = str + '£';
+                                    continue;
+                                }
+                            case 0x409:
+                                {
+                                    str = str + '\x008A';
+                                    continue;
+                                }
+                            case 0x40a:
+                                {
+                                    str = str + '\x008C';
+                                    continue;
+                                }
+                            case 0x40b:
+                                {
+                                    str = str + '\x008E';
+                                    continue;
+                                }
+                            case 0x40f:
+                                {
+                                    str = str + '\x008F';
+                                    continue;
+                                }
+                            case 0x452:
+                                {
+                                    str = str + '\x0090';
+                                    continue;
+                                }
+                            case 0x458:
+                                {
+                                    str = str + '¼';
+                                    continue;
+                                }
+                            case 0x459:
+                                {
+                                    str = str + '\x009A';
+                                    continue;
+                                }
+                            case 0x45a:
+                                {
+                                    str = str + '\x009C';
+                                    continue;
+                                }
+                            case 0x45b:
+                                {
+                                    str = str + '\x009E';
+                                    continue;
+                                }
+                            case 0x45f:
+                                {
+                                    str = str + '\x009F';
+                                    continue;
+                                }
+                        }
+                        str = str + '?';
+                    }
+                    if ((length > 0) && (str.Length > length))
+                    {
+                        str = str.Substring(0, length);
+                    }
+                }
+            }
+            return str;
+        }
+
+        /// <summary>
+        /// Maps2 matches the encoding overload, except that the Latin letters with diacritics fold
+        /// to plain ASCII letters instead of their code-page bytes.
+        /// </summary>
+        private string Maps2(string buffer, int length)
+        {
+            string str = string.Empty;
+            if ((buffer != null) && (buffer.Length > 0))
+            {
+                int num = 0;
+                foreach (char chr in buffer)
+                {
+                    num = chr;
+                    if ((num >= 0x20) && (num < 0x7f))
+                    {
+                        str = str + chr;
+                        continue;
+                    }
+                    if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                    {
+                        str = str + ((char)(num - 0x350));
+                        continue;
+                    }
+                    switch (num)
+                    {
+                        case 0x106:
+                        case 0x10C:
+                            {
+                                str = str + 'C';
+                                continue;
+                            }
+                        case 0x107:
+                        case 0x10D:
+                            {
+                                str = str + 'c';
+                                continue;
+                            }
+                        case 0x110:
+                            {
+                                str = str + 'D';
+                                continue;
+                            }
+                        case 0x111:
+                            {
+                                str = str + 'd';
+                                continue;
+                            }
+                        case 0x160:
+                            {
+                                str = str + 'S';
+                                continue;
+                            }
+                        case 0x161:
+                            {
+                                str = str + 's';
+                                continue;
+                            }
+                        case 0x17D:
+                            {
+                                str = str + 'Z';
+                                continue;
+                            }
+                        case 0x17E:
+                            {
+                                str = str + 'z';
+                                continue;
+                            }
+                        case 0x402:
+                            {
+                                str = str + '\x0080';
+                                continue;
+                            }
+                        case 0x408:
+                            {
+                                str = str + '£';
+                                continue;
+                            }
+                        case 0x409:
+                            {
+                                str = str + '\x008A';
+                                continue;
+                            }
+                        case 0x40a:
+                            {
+                                str = str + '\x008C';
+                                continue;
+                            }
+                        case 0x40b:
+                            {
+                                str = str + '\x008E';
+                                continue;
+                            }
+                        case 0x40f:
+                            {
+                                str = str + '\x008F';
+                                continue;
+                            }
+                        case 0x452:
+                            {
+                                str = str + '\x0090';
+                                continue;
+                            }
+                        case 0x458:
+                            {
+                                str = str + '¼';
+                                continue;
+                            }
+                        case 0x459:
+                            {
+                                str = str + '\x009A';
+                                continue;
+                            }
+                        case 0x45a:
+                            {
+                                str = str + '\x009C';
+                                continue;
+                            }
+                        case 0x45b:
+                            {
+                                str = str + '\x009E';
+                                continue;
+                            }
+                        case 0x45f:
+                            {
+                                str = str + '\x009F';
+                                continue;
+                            }
+                    }
+                    str = str + '?';
+                }
+                if ((length > 0) && (str.Length > length))
+                {
+                    str = str.Substring(0, length);
+                }
+            }
+            return str;
+        }
+
+        private bool Parser()
+        {
+            this._Parse = 0;
+            // A reply is accepted only if it starts with 1, echoes the request's tag and command
+            // in bytes 2 and 3, and ends in the pattern 4, six status bytes, 5, four checksum
+            // bytes, 3. The data sits between byte 4 and the 4 separator, so its length is _Read -
+            // 17. For example, _Read = 20 gives 3 data bytes at 4..6, the 4 at 7, status at 8..13,
+            // the 5 at 14, the checksum at 15..18 and the 3 at 19. The _Read > 16 test keeps the
+            // negative offsets inside the buffer.
+            if (((this._Read > 0x10) && (this._Reader[0] == 1)) && (((this._Reader[2] == this._Writer[2]) && (this._Reader[3] == this._Writer[3])) && (((this._Reader[this._Read - 13] == 4) && (this._Reader[this._Read - 6] == 5)) && (this._Reader[this._Read - 1] == 3))))
+            {
+                // The six status bytes land in _Flags, which every status property and every error
+                // choice below reads.
+                Array.Copy(_Reader, (this._Read - 12), _Flags, 0, 6);
+                // _Parse stays 0 on a rejected frame, so callers that test _Parse > 0 also skip
+                // stale _Parser contents.
+                this._Parse = this._Read - 0x11;
+                if (this._Parse > 0)
+                {
+                    Array.Copy(_Reader, 4, _Parser, 0, this._Parse);
+                }
+                return true;
+            }
+            return false;
+        }
+
+        private bool Read(int wait)
+        {
+            uint dword = 0;
+            if (!Serials.ReadFile(this._Port, _Buffer, 1, ref dword, ref this._OverlappedRead))
+            {
+                int lastWin32Error = Marshal.GetLastWin32Error();
+                // Error 997 means the overlapped read is still pending. If the wait runs out,
+                // GetOverlappedResult is asked not to block, dword stays 0 and the read counts as
+                // failed.
+                if (lastWin32Error == 997)
+                {
+                    this._EventRead.WaitOne(wait, false);
+                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref dword, false);
+                    // Only exactly one byte counts as success.
+                    return dword == 1;
+                }
+                return false;
+            }
+            return dword == 1;
+        }
+
+        private bool Reader()
+        {
+            byte num = 0;
+            this._Read = 0;
+            while (true)
+            {
+                // Each byte gets up to 11000 ms, so a slow printer can keep one exchange open much
+                // longer than that in total.
+                if (!this.Read(0x2af8))
+                {
+                    return false;
+                }
+                switch (_Buffer[0])
+                {
+                    // The closing 3 is stored too, because Parser checks it at _Read - 1.
+                    case 3:
+                        {
+                            _Reader[_Read++] = 3;
+                            return true;
+                        }
+                    // A 0x15 makes the whole frame go out again and discards any reply bytes
+                    // already read. The third one gives up, so a frame is sent at most three
+                    // times.
+                    case 0x15:
+                        {
+                            num++;
+                            if ((num >= 3) || !this.Write(0x2af8))
+                            {
+                                return false;
+                            }
+                            this._Read = 0;
+                            break;
+                        }
+                    // A 0x16 is not stored. The loop just keeps waiting, and each one resets the
+                    // 11000 ms wait for the next byte.
+                    case 0x16:
+                        {
+                            break;
+                        }
+                    default:
+                        {
+                            _Reader[_Read++] = _Buffer[0];
+                            // Failing once _Read passes 214 keeps the next write inside the
+                            // 215-byte _Reader.
+                            if (_Read > 214)
+                            {
+                                return false;
+                            }
+                            break;
+                        }
+                }
+            }
+        }
+
+        /// <summary>
+        /// These nine code-page characters name tax rates 1..9. Any other character gives 0. The
+        /// byte overload below is the exact inverse and returns '\0' outside 1..9.
+        /// </summary>
+        private byte Tariffs(char tariff)
+        {
+            int num = tariff;
+            switch (num)
+            {
+                case 0xc0:
+                    {
+                        return 1;
+                    }
+                case 0xc3:
+                    {
+                        return 2;
+                    }
+                case 0xc4:
+                    {
+                        return 3;
+                    }
+                case 0x80:
+                    {
+                        return 4;
+                    }
+                case 0xc5:
+                    {
+                        return 5;
+                    }
+                case 0xc6:
+                    {
+                        return 6;
+                    }
+                case 200:
+                    {
+                        return 7;
+                    }
+                case 0xa3:
+                    {
+                        return 8;
+                    }
+                case 0xca:
+                    {
+                        return 9;
+                    }
+            }
+            return 0;
+        }
+
+        private char Tariffs(byte tariff)
+        {
+            byte num = tariff;
+            switch (num)
+            {
+                case 1:
+                    {
+                        return 'À';
+                    }
+                case 2:
+                    {
+                        return 'Ã';
+                    }
+                case 3:
+                    {
+                        return 'Ä';
+                    }
+                case 4:
+                    {
+                        return '\x0080';
+                    }
+                case 5:
+                    {
+                        return 'Å';
+                    }
+                case 6:
+                    {
+                        return 'Æ';
+                    }
+                case 7:
+                    {
+                        return 'È';
+                    }
+                case 8:
+                    {
+                        return '£';
+                    }
+                case 9:
+                    {
+                        return 'Ê';
+                    }
+            }
+            return '\0';
+        }
+
+        private bool Write(int wait)
+        {
+            uint dword = 0;
+            if (!Serials.WriteFile(this._Port, _Writer, this._Write, ref dword, ref this._OverlappedWrite))
+            {
+                int lastWin32Error = Marshal.GetLastWin32Error();
+                if (lastWin32Error == 997)
+                {
+                    // A pending write is given the same bounded wait as a read. Success requires
+                    // that all _Write bytes went out.
+                    this._EventWrite.WaitOne(wait, false);
+                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref dword, false);
+                    return dword == this._Write;
+                }
+                return false;
+            }
+            return dword == this._Write;
+        }
+
+        private bool Writer(byte id, string content)
+        {
+            char[] chArray = content.ToCharArray();
+            // The frame adds 10 bytes of framing to the data: 1, length, tag, command, data, 5,
+            // four checksum bytes, 3. Empty content gives a 10-byte frame.
+            this._Write = (uint)(10 + chArray.Length);
+            // The limit keeps the frame inside the 213-byte _Writer, so content can be at most 203
+            // characters. Longer content sends nothing and returns false.
+            if (this._Write < 214)
+            {
+                // The tag runs 32..127 and wraps. It starts at 127, so the first frame carries 32.
+                // Parser rejects any reply whose tag differs from the last one sent.
+                this._Tag++;
+                if (this._Tag > 0x7f)
+                {
+                    this._Tag = (byte)32;
+                }
+                // The length byte counts from the length byte itself up to the data end, plus
+                // 0x20. An empty command gives 4 + 0x20 = 0x24.
+                byte num = (byte)(this._Write - 6 + 0x20);
+                // The checksum sums the length byte, tag, command, the 5 separator and every data
+                // byte.
+                uint num2 = (uint)(((num + this._Tag) + id) + 5);
+                this._Writer[0] = 1;
+                this._Writer[1] = num;
+                this._Writer[2] = this._Tag;
+                this._Writer[3] = id;
+                this._Writer[this._Write - 6] = 5;
+                this._Writer[this._Write - 1] = 3;
+                for (int i = 0; i < chArray.Length; i++)
+                {
+                    // Each char is cut to its low byte, so content must already be mapped into the
+                    // printer's single-byte code page by Maps.
+                    num = (byte)chArray[i];
+                    this._Writer[i + 4] = num;
+                    num2 += num;
+                }
+                // The checksum is sent as four hex digits. Subtracting 7 from 'A'..'F' turns each
+                // digit into '0' plus its nibble value. For example, a sum of 0x00AB goes out as
+                // '0','0',':',';'. Sums above 0xFFFF would print more than four digits, and only
+                // the first four are sent.
+                char[] chArray2 = num2.ToString("X4").ToCharArray();
+                int index = 0;
+                while (index < 4)
+                {
+                    char chr = chArray2[index];
+                    num = (byte)chr;
+                    if (char.IsLetter(chr))
+                    {
+                        num = (byte)(num - 7);
+                    }
+                    // The checksum always fills the four bytes between the 5 separator and the
+                    // closing 3.
+                    this._Writer[(int)((int)(this._Write - 5)) + index] = num;
+                    index++;
+                }
+                return this.Write(0x2af8);
+            }
+            return false;
+        }
+
+        public Errors SetBytes(byte[] bytes)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Detects takes the owner from the first 10 characters of one reply. A second reply gives
+        /// the version from field 1, cut to 6 characters, and the serial from field 5. Owner text
+        /// shorter than 10 characters skips the second request entirely. The version must satisfy
+        /// Fiscals.Version for 1.00 and "MK", or error 0x1c is returned.
+        /// </summary>
+        public Errors Detects(Fiscals.Detects detects)
+        {
+            if ((this._Port == IntPtr.Zero) || (detects == null))
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x63, string.Empty))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if (this._Parse > 9)
+            {
+                detects.Owner = this.Maps(new string((char[])this._Parser, (int)0, (int)10));
+                for (int j = 0; j < 6; j++)
+                {
+                    this._Flags[j] = 0;
+                }
+                if (!this.Writer(90, string.Empty))
+                {
+                    return new Errors(0x19);
+                }
+                if (!this.Reader())
+                {
+                    return new Errors(0x1b);
+                }
+                if (!this.Parser())
+                {
+                    return new Errors(0x19);
+                }
+                if (this._Parse > 0)
+                {
+                    try
+                    {
+                        string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
+                        // A field list shorter than 6, or a version field under 6 characters,
+                        // throws and ends as error 0x19.
+                        detects.Version = strArray[1].Substring(0, 6);
+                        detects.Serial = this.Maps(strArray[5]);
+                        return Fiscals.Version(detects.Version, 1.00M, "MK") ? null : new Errors(0x1c);
+                    }
+                    catch
+                    {
+                    }
+                    return new Errors(0x19);
+                }
+            }
+            return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+        }
+
+        public Errors Document()
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x27, string.Empty))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        public Errors Document(string buffer)
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x2a, (buffer != null) ? this.Maps(buffer, 0x1e, false) : string.Empty))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The printer answers with exactly four decimal digits, so "0042" gives opens.All = 42.
+        /// Any other length is an error, and this path picks 8 or 10 instead of 30 or 31.
+        /// </summary>
+        public Errors Document(Fiscals.Opens opens)
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x26, string.Empty))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if (this._Parse == 4)
+            {
+                if (opens != null)
+                {
+                    opens.All = (((((this._Parser[0] - '0') * 0x3e8) + ((this._Parser[1] - '0') * 100)) + ((this._Parser[2] - '0') * 10)) + (this._Parser[3] - '0'));
+                }
+                return null;
+            }
+            return new Errors(((this._Flags[2] & 1) == 0) ? 10 : 8);
+        }
+
+        /// <summary>
+        /// The sequence is open, then one line per entry at up to 30 mapped characters each, then
+        /// close. It stops at the first error without sending the close. An empty or null
+        /// collection sends nothing and returns error 0.
+        /// </summary>
+        public Errors Document(Fiscals.Opens opens, StringCollection buffer)
+        {
+            if ((buffer != null) && (buffer.Count != 0))
+            {
+                Errors errors;
+                if ((errors = this.Document(opens)) != null)
+                {
+                    return errors;
+                }
+                for (int i = 0; i < buffer.Count; i++)
+                {
+                    if ((errors = this.Document(buffer[i])) != null)
+                    {
+                        return errors;
+                    }
+                }
+                return this.Document();
+            }
+            return new Errors(0);
+        }
+
+        public Errors Record(int ptr)
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            // "D" followed by the number addresses one item record.
+            if (!this.Writer(0x6b, "D" + ptr.ToString()))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        public Errors Record(int start, int end)
+        {
+            return new Errors(0xde);
+        }
+
+        /// <summary>
+        /// The command text is "P" or "p" depending on names, then the tariff character, the item
+        /// number, the price in neutral culture, and a name of up to 32 characters. An unknown
+        /// tariff byte puts '\0' into the frame.
+        /// </summary>
+        public Errors Record(Fiscals.Record record, bool names)
+        {
+            if (((this._Port == IntPtr.Zero) || (record == null)) || (record.Name == null))
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x6b, (names ? "P" : "p") + this.Tariffs(record.Tariff) + record.Ptr.ToString() + "," + record.Price.ToString(Digits.Neutral) + "," + this.Maps(record.Name, 0x20, true)))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// "F" asks for the first item. A reply starting with 'F' or 'N' is treated as no item,
+        /// error 0x17. Otherwise field 1 is the number, 2 the tariff, 3 the price and 5 the name.
+        /// </summary>
+        public Errors Record(Fiscals.Record record)
+        {
+            if ((this._Port == IntPtr.Zero) || (record == null))
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x6b, "F"))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if (this._Parse > 0)
+            {
+                if (((this._Parser[0] == 'F') || (this._Parser[0] == 'N')))
+                {
+                    return new Errors(0x17);
+                }
+                try
+                {
+                    string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
+                    record.Ptr = int.Parse(strArray[1], Digits.Neutral);
+                    record.Name = this.Maps(strArray[5]);
+                    record.Price = decimal.Parse(strArray[3], Digits.Neutral);
+                    // An unknown tariff character stores 0 rather than failing.
+                    record.Tariff = this.Tariffs(strArray[2][0]);
+                    return null;
+                }
+                catch
+                {
+                }
+                return new Errors(0x19);
+            }
+            return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+        }
+
+        /// <summary>
+        /// "I" returns three counters as fields 0..2. A missing or non-numeric field throws and
+        /// ends as error 0x19.
+        /// </summary>
+        public Errors Record(Fiscals.Records records)
+        {
+            if ((this._Port == IntPtr.Zero) || (records == null))
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x6b, "I"))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if (this._Parse > 0)
+            {
+                try
+                {
+                    string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
+                    records.Name = int.Parse(strArray[0], Digits.Neutral);
+                    records.Capacity = int.Parse(strArray[1], Digits.Neutral);
+                    records.Count = int.Parse(strArray[2], Digits.Neutral);
+                    return null;
+                }
+                catch
+                {
+                }
+                return new Errors(0x19);
+            }
+            return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+        }
+
+        public Errors Record(ref List<object> records, byte id, string content)
+        {
+            return null;
+        }
+
+        public Errors Report(bool all)
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            // "1" is sent when all is set and "0" otherwise.
+            if (!this.Writer(0x6f, all ? "1" : "0"))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        public Errors ReportX(bool partial)
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            // "1" is sent for partial and "2" otherwise. ReportZ sends the same command with "1".
+            if (!this.Writer(0x45, partial ? "1" : "2"))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        public Errors ReportZ()
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x45, "1"))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Start opens COM1 up to the UI's maximum port number for reading and writing with
+        /// overlapped I/O, then sets 8 data bits, no parity and one stop bit. On any failure the
+        /// handle is closed and _Port is reset, so Started stays false. Calling Start when already
+        /// started also returns error 20 and leaves the open port untouched.
+        /// </summary>
+        public Errors Start(Serials.Port port)
+        {
+            if (!this.Started)
+            {
+                if ((port == null) || (port.Ptr < 1) || (((long)port.Ptr) > UI.Forms.PortBindableItem.comPortMaxValue))
+                {
+                    return new Errors(0);
+                }
+                this._Port = Serials.CreateFile("COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                if (this._Port.ToInt32() != -1)
+                {
+                    // Input and output buffers are 1024 bytes each, well above the largest frame.
+                    Serials.SetupComm(this._Port, 0x400, 0x400);
+                    Serials.DCB lpDCB = new Serials.DCB();
+                    lpDCB.DCBlength = (uint)Marshal.SizeOf(lpDCB);
+                    if (Serials.GetCommState(this._Port, ref lpDCB))
+                    {
+                        lpDCB.BaudRate = port.Baud;
+                        lpDCB.Parity = 0;
+                        lpDCB.ByteSize = 8;
+                        lpDCB.StopBits = 0;
+                        // The mask clears the DCB flag bits for CTS and DSR output flow control,
+                        // DTR control, DSR sensitivity and RTS control. This stops a printer that
+                        // leaves those lines low from blocking writes.
+                        lpDCB.fBitFields &= 0xffffcf83;
+                        if (Serials.SetCommState(this._Port, ref lpDCB))
+                        {
+                            Serials.COMMTIMEOUTS lpCommTimeouts = new Serials.COMMTIMEOUTS();
+                            // Reads may pause up to 100 ms between bytes and take 10 s in total.
+                            // Writes are allowed 100 ms per byte plus 10 s.
+                            lpCommTimeouts.ReadIntervalTimeout = 100;
+                            lpCommTimeouts.ReadTotalTimeoutConstant = 0x2710;
+                            lpCommTimeouts.WriteTotalTimeoutMultiplier = 100;
+                            lpCommTimeouts.WriteTotalTimeoutConstant = 0x2710;
+                            if (Serials.SetCommTimeouts(this._Port, ref lpCommTimeouts))
+                            {
+                                return null;
+                            }
+                        }
+                    }
+                    Serials.CloseHandle(this._Port);
+                }
+                this._Port = IntPtr.Zero;
+            }
+            return new Errors(20);
+        }
+
+        public Errors Status()
+        {
+            if (this._Port == IntPtr.Zero)
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x4a, string.Empty))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Stop closes the port only when started. Stopping twice does nothing.
+        /// </summary>
+        public void Stop()
+        {
+            if (this.Started)
+            {
+                Serials.CloseHandle(this._Port);
+                this._Port = IntPtr.Zero;
+            }
+        }
+
+        /// <summary>
+        /// Field 3 holds one '1' or '0' character per tax rate, and the rates start at field 4. A
+        /// rate that fails to parse, or a missing flag, leaves that slot's earlier value in place
+        /// and does not fail the call.
+        /// </summary>
+        public Errors Tariffs(Fiscals.Tariffs tariffs)
+        {
+            if ((this._Port == IntPtr.Zero) || (tariffs == null))
+            {
+                return new Errors(0);
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                this._Flags[i] = 0;
+            }
+            if (!this.Writer(0x53, string.Empty))
+            {
+                return new Errors(0x19);
+            }
+            if (!this.Reader())
+            {
+                return new Errors(0x1b);
+            }
+            if (!this.Parser())
+            {
+                return new Errors(0x19);
+            }
+            if ((this._Flags[0] & 0x20) != 0)
+            {
+                return new Errors(((this._Flags[2] & 1) == 0) ? 0x1f : 30);
+            }
+            try
+            {
+                // This runs even when _Parse is 0. Split then yields a single empty field, every
+                // slot is skipped, and null is returned.
+                string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
+                for (int j = 0; j < tariffs.Tariff.Length; j++)
+                {
+                    try
+                    {
+                        tariffs.Used[j] = strArray[3][j] == '1';
+                        tariffs.Tariff[j] = decimal.Parse(strArray[j + 4], Digits.Neutral);
+                    }
+                    catch
+                    {
+                    }
+                }
+                return null;
+            }
+            catch
+            {
+            }
+            return new Errors(0x19);
+        }
+
+        /// <summary>
+        /// All status properties read the _Flags copy from the last exchange, which each command
+        /// clears first. After a failed exchange they all read false.
+        /// </summary>
+        public bool Bit3
+        {
+            get
+            {
+                return ((this._Flags[0] & 8) != 0);
+            }
+        }
+
+        public bool Detect
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public bool Error
+        {
+            get
+            {
+                return ((this._Flags[0] & 0x20) != 0);
+            }
+        }
+
+        public bool ErrorModule
+        {
+            get
+            {
+                return ((this._Flags[4] & 0x20) != 0);
+            }
+        }
+
+        public bool Fiscalized
+        {
+            get
+            {
+                return ((this._Flags[5] & 8) != 0);
+            }
+        }
+
+        public bool HasDocument
+        {
+            get
+            {
+                return ((this._Flags[2] & 0x20) != 0);
+            }
+        }
+
+        public bool HasReceipt
+        {
+            get
+            {
+                return ((this._Flags[2] & 8) != 0);
+            }
+        }
+
+        public bool Started
+        {
+            get
+            {
+                return (this._Port != IntPtr.Zero);
+            }
+        }
+
+        public User User
+        {
+            get
+            {
+                return this._User;
+            }
+        }
+
+        public bool NoSetup
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+    }
+}

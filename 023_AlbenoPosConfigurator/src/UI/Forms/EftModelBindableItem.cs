@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+
+namespace Albeno.Pos.Configurator.UI.Forms
+{
+    internal class EftModelBindableItem
+    {
+        private readonly string name;
+        private readonly string value;
+
+        public EftModelBindableItem(string name, string value)
+        {
+            this.name = name;
+            this.value = value;
+        }
+
+        public string Name
+        {
+            get { return name; }
+        }
+
+        public string Value
+        {
+            get { return value; }
+        }
+
+        /// <summary>
+        /// Name is the text shown to the user and Value is the terminal identifier kept in the
+        /// settings. A new list is built on every call, and its order is the display order.
+        /// </summary>
+        public static IList<EftModelBindableItem> List()
+        {
+            IList<EftModelBindableItem> type = new List<EftModelBindableItem>();
+            type.Add(new EftModelBindableItem("Bull ECR API", "bull"));
+            type.Add(new EftModelBindableItem("Asseco ECR API", "asseco"));
+            type.Add(new EftModelBindableItem("BankSoft ECR API", "banksoft"));
+            type.Add(new EftModelBindableItem("Dratetia ECR API", "dratetia"));
+            return type;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace ESIR_API
+{
+    /// <summary>
+    /// General (0) is the default value, so an unset ErrorType reads as General.
+    /// </summary>
+    public enum ErrorType
+    {
+        General = 0,
+        Printing = 1,
+        Fiscalization = 2,
+        Sql = 3,
+        Drop = 4,
+        PinValidation = 5,
+        ServiceAuthentication = 6,
+        ParameterValidation = 7,
+        FiscalizationWarn = 8,
+        PFRException = 9
+    }
+}

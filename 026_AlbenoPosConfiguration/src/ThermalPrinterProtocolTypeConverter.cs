@@ -1,0 +1,38 @@
+namespace Albeno.Pos.Configuration
+{
+    /// <summary>
+    /// Reading is case-sensitive and falls back to Base for any unknown text, e.g. "ncr" reads as
+    /// Base.
+    /// </summary>
+    internal class ThermalPrinterProtocolTypeConverter : IPosConfigurationValueConverter<ProtocolType>
+    {
+        public ProtocolType From(string value)
+        {
+            switch (value)
+            {
+                case "Ncr":
+                    return ProtocolType.Ncr;
+                case "Epson":
+                    return ProtocolType.Epson;
+                default:
+                    return ProtocolType.Base;
+            }
+        }
+
+        /// <summary>
+        /// Any protocol not listed is written as "Base", which reads back as Base.
+        /// </summary>
+        public string To(ProtocolType value)
+        {
+            switch (value)
+            {
+                case ProtocolType.Ncr:
+                    return "Ncr";
+                case ProtocolType.Epson:
+                    return "Epson";
+                default:
+                    return "Base";
+            }
+        }
+    }
+}

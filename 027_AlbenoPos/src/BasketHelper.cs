@@ -1,0 +1,18 @@
+namespace Albeno.Pos
+{
+    /// <summary>
+    /// Logs the discount applied to a basket item.
+    /// </summary>
+    internal interface IBasketItemDiscountLog
+    {
+        void DiscountLog(Basket.Item item);
+    }
+
+    /// <summary>
+    /// Modifies a receipt item from a receipt record.
+    /// </summary>
+    internal interface IBasketToItems
+    {
+        void Modify(ReceiptRecord record, ReceiptItem receiptItem);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Albeno.Pos.Devices
+{
+    /// <summary>
+    /// Delegate for events that carry received bytes.
+    /// </summary>
+    public delegate void BytesReceivedEventHandler(object sender, BytesEventArguments e);
+}

@@ -1,0 +1,21 @@
+using Albeno.Pos.Configuration;
+
+namespace Albeno.Pos.Devices
+{
+    class PrinterSetupCommandsAlign58Factory
+    {
+        /// <summary>
+        /// Only 32-column paper keeps the given alignment command; other widths get one that
+        /// returns null.
+        /// </summary>
+        internal IPrinterSetupCommandsAlign58 Create(ThermalPrinterPaperWidth size, byte[] command)
+        {
+            if (size == ThermalPrinterPaperWidth._32)
+            {
+                return new PrinterSetupCommandsAlign58(command);
+            }
+
+            return new PrinterSetupCommandsAlign58();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Albeno.Pos.Devices.ThermalPrinter {
+    using Albeno.Pos.Taxes;
+
+    internal interface IAmountPerTaxRate {
+        /// <summary>
+        /// Returns the amount for a single tax rate.
+        /// </summary>
+        decimal GetAmountByTax(FiscalReceipt receipt, TaxRate rate);
+    }
+}

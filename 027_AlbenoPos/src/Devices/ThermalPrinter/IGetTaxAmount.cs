@@ -1,0 +1,10 @@
+namespace Albeno.Pos.Devices.ThermalPrinter {
+    using Albeno.Pos.Taxes;
+
+    internal interface IGetTaxAmount {
+        /// <summary>
+        /// Returns the tax amount for one rate.
+        /// </summary>
+        decimal GetTaxAmount(FiscalReceipt receipt, TaxRate rate);
+    }
+}

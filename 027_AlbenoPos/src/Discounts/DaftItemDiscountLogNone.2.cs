@@ -1,0 +1,10 @@
+namespace Albeno.Pos.Discounts
+{
+    class DaftItemDiscountLogNone : IDaftItemDiscountLog
+    {
+        public void Add()
+        {
+            //do nothing
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Albeno.Pos.Discounts {
+    using Albeno.Pos.Loyalty;
+
+    internal interface IDiscountPointItemsExtension {
+        /// <summary>
+        /// Extends the draft by the given number of points.
+        /// </summary>
+        void Extend(int points, Draft draft, CouponDiscount couponDiscount);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Albeno.Pos.Discounts;
+
+    internal interface IReceiptModifierInitializator
+    {
+        void OnReverseClear();
+    }

@@ -1,0 +1,7 @@
+namespace Albeno.Pos.Discounts
+{
+    interface IShowChoiceUI
+    {
+        bool AskForChoice(string message,string footer);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Albeno.Pos.Discounts
+{
+    interface ITradeItemConditionReceiptModifier
+    {
+        bool Allow(int originOff);
+    }
+}

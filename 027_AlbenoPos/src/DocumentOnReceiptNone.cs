@@ -1,0 +1,15 @@
+using Albeno.Pos.Hosts;
+
+namespace Albeno.Pos
+{
+    /// <summary>
+    /// Used when no web-shop orders are linked; finishing always reports no error.
+    /// </summary>
+    class DocumentOnReceiptNone : IDocumentOnReceipt
+    {
+        public Albeno.Errors DocumentFinish(decimal Total)
+        {
+            return null;
+        }
+    }
+}

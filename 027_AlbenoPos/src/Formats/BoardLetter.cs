@@ -1,0 +1,99 @@
+using System.Windows.Forms;
+
+namespace Albeno.Pos.Formats
+{
+    /// <summary>
+    /// Letter sets for the on-screen keyboard, one int array per board, where each value is a Keys
+    /// code or a Unicode code point.
+    /// </summary>
+    class BoardLetter
+    {
+        //Default boardLetter is English
+        static int[] lettersENG = { (int)Keys.A, (int)Keys.B, (int)Keys.C, (int)Keys.D, (int)Keys.E, (int)Keys.F
+                                    , (int)Keys.G, (int)Keys.H, (int)Keys.I, (int)Keys.J, (int)Keys.K, (int)Keys.L
+                                    , (int)Keys.M, (int)Keys.N, (int)Keys.O, (int)Keys.P, (int)Keys.Q, (int)Keys.R
+                                    , (int)Keys.S, (int)Keys.T, (int)Keys.U, (int)Keys.V, (int)Keys.W, (int)Keys.X
+                                    , (int)Keys.Y, (int)Keys.Z
+                                    , 268 // Č
+                                    , 262 // Ć
+                                    , 272 // Đ
+                                    , 352 // Š
+                                    , 381 // Ž
+                                    };
+
+        /// <summary>
+        /// Macedonian Cyrillic letters as code points, 31 entries, the same count as the first
+        /// board, so a key position picks a letter on either board.
+        /// </summary>
+        static int[] lettersMK = { 
+            1040 // А
+            , 1041 // Б
+            , 1062 // Ц
+            , 1044 // Д
+            , 1045 // Е
+            , 1060 // Ф
+            , 1043 // Г
+            , 1061 // Х
+            , 1048 // И
+            , 1032 // Ј
+            , 1050 // К
+            , 1051 // Л
+            , 1052 // М
+            , 1053 // Н
+            , 1054 // О
+            , 1055 // П
+            , 1033 // Љ
+            , 1056 // Р
+            , 1057 // С
+            , 1058 // Т
+            , 1059 // У
+            , 1042 // В
+            , 1034 // Њ
+            , 1039 // Џ
+            , 1047 // З
+            , 1029 // Ѕ
+            , 1063 // Ч
+            , 1036 // Ќ
+            , 1027 // Ѓ
+            , 1064 // Ш
+            , 1046 // Ж
+        };
+
+        /// <summary>
+        /// Default boards used until Initialize runs. The second board keeps a 0 entry as a
+        /// placeholder so that later positions stay aligned.
+        /// </summary>
+        static int[][] boards = { lettersENG,
+                                  new int[]{(int)1040, (int)1041, (int)1062, (int)1044, (int)1045, (int)1060
+                                    , (int)1043, (int)1061, (int)1048, (int)1032, (int)1050, (int)1051
+                                    , (int)1052, (int)1053, (int)1054, (int)1055, (int)1033, (int)1056
+                                    , (int)1057, (int)1058, (int)1059, (int)1042, (int)1034, (int)1039
+                                    , 0 // prazan placeholder
+                                    , (int)1047, (int)1063, (int)1035, (int)1026, (int)1064
+                                    , (int)1046} 
+                               };
+
+        /// <summary>
+        /// Returns the live array, which Initialize may replace, so read it after initialization
+        /// rather than caching it early.
+        /// </summary>
+        public static int[][] Boards
+        {
+            get { return BoardLetter.boards; }
+        }
+
+        /// <summary>
+        /// Only language id 11 changes anything; any other id keeps the default boards and the
+        /// board selected on the base form.
+        /// </summary>
+        public static void Initialize(int languageId)
+        {
+            if (languageId == 11) // languageId, MK
+            {
+                boards = new int[][] { lettersENG, lettersMK };
+                // Makes index 1, the Macedonian board, the active one.
+                Albeno.Pos.UI.Forms.Base.Board = 1;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Albeno.Pos.Hosts
+{
+  /// <summary>
+  /// Reference kinds for DocumentReference.
+  /// </summary>
+  internal enum DocumentReferenceType
+  {
+    UnCategorized,
+    DefineConnectionString,
+  }
+}

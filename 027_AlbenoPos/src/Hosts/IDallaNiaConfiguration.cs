@@ -1,0 +1,8 @@
+namespace Albeno.Pos.Hosts
+{
+    interface IDallaNiaConfiguration
+    {
+        string InstanceBO { get; }
+        string DestinationComputerName { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Albeno.Pos.Hosts
+{
+    interface IDepositOnLineUtility
+    {
+        IList<Deposit> PopulateDeposits();
+    }
+}

@@ -1,0 +1,5 @@
+namespace Albeno.Pos.Hosts;
+
+    internal interface IDepositOutOnLineStatus {
+        bool AllowInitialDepositWithDraw();
+    }

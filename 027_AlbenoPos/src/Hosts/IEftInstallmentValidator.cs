@@ -1,0 +1,7 @@
+namespace Albeno.Pos.Hosts
+{
+    interface IEftInstallmentValidator
+    {
+        bool Validated(decimal amount, int installments, decimal minValue, string currency);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Albeno.Pos.Hosts
+{
+    interface ILoyaltyCardClubConfiguration
+    {
+        LoyaltyCardClub GetLoyaltyCardClub();
+    }
+}

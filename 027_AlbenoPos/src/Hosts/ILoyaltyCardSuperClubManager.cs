@@ -1,0 +1,7 @@
+using System.Windows.Forms;
+
+namespace Albeno.Pos.Hosts;
+
+    internal interface ILoyaltyCardSuperClubManager {
+        LoyaltyCardClubSifraBenefitPopust GetLoyaltyCardClubSortedByPercentage();
+    }

@@ -1,0 +1,8 @@
+namespace Albeno.Pos.Hosts
+{
+    internal interface IRequestOnDemand
+    {
+        bool Request();
+        bool RequestSingle(byte id);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Albeno.Pos.Hosts
+{
+    interface ITextDialogInput
+    {
+        string GetBuffer();
+    }
+}

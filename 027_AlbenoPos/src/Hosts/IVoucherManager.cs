@@ -1,0 +1,7 @@
+namespace Albeno.Pos.Hosts
+{
+    internal interface IVoucherManager
+    {
+        Errors Execute();
+    }
+}

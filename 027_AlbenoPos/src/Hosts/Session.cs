@@ -1,0 +1,10 @@
+using System;
+
+namespace Albeno.Pos.Hosts
+  {
+  class Session
+    {
+    public Guid Id;
+    public long Ptr;
+    }
+  }

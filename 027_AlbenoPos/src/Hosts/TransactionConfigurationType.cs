@@ -1,0 +1,8 @@
+namespace Albeno.Pos.Hosts;
+
+
+
+
+    internal enum TransactionConfigurationType {
+        WithdrawCash = 505,
+    }

@@ -1,0 +1,16 @@
+using System.Windows.Forms;
+
+using Albeno.Pos.UI.Forms;
+
+using IxdaTia;
+
+namespace Albeno.Pos
+{
+    /// <summary>
+    /// Retrieves the QR data for a SuperCard.
+    /// </summary>
+    internal interface ILoyaltyCardDataRetrieve
+    {
+        TelmeTec.QRData QrDataSuperCardManage();
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Albeno.Pos
+{
+    class LoyaltyCardValidationException :
+        ApplicationException
+    {
+        public LoyaltyCardValidationException(string message)
+            : base(message)
+        {
+        }
+    }
+}

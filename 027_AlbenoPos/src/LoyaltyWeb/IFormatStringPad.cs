@@ -1,0 +1,7 @@
+namespace Albeno.Pos.LoyaltyWeb
+{
+    interface IFormatStringPad
+    {
+        string CenterString(string s, int width);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Albeno.Pos.LoyaltyWeb
+{
+    public interface ILoyaltyCardInfoResponceConfiguration
+    {
+        CouponAcquisitionModeType CouponAcquisitionMode { get; set; }
+    }
+}

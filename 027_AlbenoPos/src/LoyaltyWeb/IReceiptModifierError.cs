@@ -1,0 +1,7 @@
+namespace Albeno.Pos.LoyaltyWeb
+{
+    internal interface IReceiptModifierError
+    {
+        Errors ErrorOccurred { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Albeno.Pos.LoyaltyWeb
+{
+    using IxdaTia;
+
+    /// <summary>
+    /// Reply to cancelling a loyalty-card payment, with the line items the service returned.
+    /// </summary>
+    public class LoyaltyCardCancelPaymentResponse : LoyaltyCardInfoResponse
+    {
+        internal TelmeTec.TRANSACTION_ITEM_INPUT[] TransactionItems { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using Albeno.Pos.Hosts;
+
+namespace Albeno.Pos.ProfitApp
+{
+    /// <summary>
+    /// True when the inserted draft item belongs to ProfitApp.
+    /// </summary>
+    internal interface IDraftItemInsertProfitApp
+    {
+        bool ProfitAppItem { get; }
+    }
+}

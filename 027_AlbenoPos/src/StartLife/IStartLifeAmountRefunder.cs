@@ -1,0 +1,7 @@
+namespace Albeno.Pos.StartLife
+{
+    internal interface IStartLifeAmountRefunder
+    {
+        string OnRefundInfo(Draft draft);
+    }
+}

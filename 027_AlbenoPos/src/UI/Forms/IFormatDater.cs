@@ -1,0 +1,13 @@
+using System;
+
+namespace Albeno.Pos.UI.Forms
+{
+    /// <summary>
+    /// Checks a date; Buffer holds the accepted value.
+    /// </summary>
+    internal interface IFormatDater
+    {
+        Errors Validator(DateTime input);
+        DateTime Buffer { get; }
+    }
+}

@@ -1,0 +1,658 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Albeno.Pos.Configuration;
+using Albeno.Pos.Devices;
+using Albeno.Pos.Discounts;
+using Albeno.Pos.Hosts;
+using Albeno.Pos.LoyaltyWeb;
+using Albeno.Pos.StartLife;
+using Albeno.Pos.UI.Controls;
+
+namespace Albeno.Pos.UI.Forms
+{
+  internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
+  {
+    public void buttonForcedDiscountItems_Clicked(object sender, EventArgs e)
+    {
+      if (this.DesignMode)
+        return;
+      this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ULAZ]", (byte) 60, ILogOnPosType.MLP_FORCED_DISCOUNT_START);
+      // The buttons controller is parked at 8000,8000 while the dialogs are open. Every exit below
+      // passes the saved position to RemoveControl, which puts it back.
+      Point formPosition = this.buttonsController.FormPosition;
+      this.buttonsController.FormPosition = new Point(8000, 8000);
+      DiscountForcedConfiguration discountForcedConfiguration;
+      try
+      {
+        discountForcedConfiguration = this.discountForcedParametersCollection != null && this.discountForcedParametersCollection.Count > 0 ? this.discountForcedParametersCollection[0] : (DiscountForcedConfiguration) null;
+      }
+      catch
+      {
+        discountForcedConfiguration = (DiscountForcedConfiguration) null;
+      }
+      // A form-sized panel covers the screen. It is brought to the front again after each dialog
+      // closes and removed by RemoveControl on every exit.
+      Panel panel1 = new Panel();
+      this.Controls.Add((Control) panel1);
+      panel1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+      panel1.Location = new Point(0, 0);
+      panel1.Name = "xPane";
+      panel1.Size = this.Size;
+      panel1.TabIndex = 0;
+      panel1.TabStop = false;
+      panel1.BringToFront();
+      // The list is shown only with two or more configurations; with one, the first is used
+      // without asking. A null from the list ends the flow as cancelled.
+      if (this.discountForcedParametersCollection != null && this.discountForcedParametersCollection.Count > 1)
+      {
+        using (ForcedDiscountList forcedDiscountList = new ForcedDiscountList(this.discountForcedParametersCollection, Strings.List[689], Strings.List[690]))
+        {
+          forcedDiscountList.ShowDialog((IWin32Window) this);
+          panel1.BringToFront();
+          discountForcedConfiguration = forcedDiscountList.DiscountForcedConfiguration;
+        }
+      }
+      if (discountForcedConfiguration == null)
+      {
+        this.RemoveControl((Control) panel1, formPosition);
+        this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
+      }
+      else
+      {
+        // Authorisation is asked only when DaLiAutorizacija is set; otherwise 1 lets the flow go
+        // on. Zero or less from RightsUser ends it.
+        int num1 = !discountForcedConfiguration.DaLiAutorizacija ? 1 : this.RightsUser(26, discountForcedConfiguration.RazlogNaziv);
+        if (num1 <= 0)
+        {
+          this.RemoveControl((Control) panel1, formPosition);
+          this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
+        }
+        else
+        {
+          Decimal num4 = new Decimal(0);
+          Decimal num7 = new Decimal(0);
+          Decimal num8 = new Decimal(0);
+          int num9 = -1;
+          using (ForcedDiscount forcedDiscount = new ForcedDiscount((System.Collections.Generic.IList<ReceiptItem>) this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (BillDiscountAddition) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
+          {
+            forcedDiscount.ShowDialog((IWin32Window) this);
+            panel1.BringToFront();
+            // A negative CurrentId means cancelled; otherwise it indexes Receipt.Items.
+            num9 = forcedDiscount.CurrentId;
+          }
+          if (num9 < 0)
+          {
+            this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
+            this.RemoveControl((Control) panel1, formPosition);
+          }
+          else
+          {
+            ReceiptRecord record = this.receiptsMaster.Receipt.Items[num9].Record;
+            ReceiptItem receiptItem = this.receiptsMaster.Receipt.Items[num9];
+            Decimal originalPrice = receiptItem.Fiscal.OriginalPrice;
+            Decimal num10 = receiptItem.Fiscal.Price;
+            Decimal percent = receiptItem.Fiscal.DiscountPercent;
+            // The discount base is the original price, unless the configuration applies to the
+            // promotional price, in which case it is the current price.
+            Decimal num11 = originalPrice;
+            if (discountForcedConfiguration.VaziZaAkcijskuCenu)
+              num11 = num10;
+            try
+            {
+              // Defaults to the first configured percentage. An empty list gives 0, which cancels
+              // below.
+              num8 = discountForcedConfiguration.ProcentiPopusta[0].ProcenatPopusta;
+            }
+            catch
+            {
+              num8 = new Decimal(0);
+            }
+            // The percentage prompt appears only with two or more choices.
+            if (discountForcedConfiguration.ProcentiPopusta.Count > 1)
+            {
+              using (ForcedDiscountPercentage discountPercentage1 = new ForcedDiscountPercentage((IEnumerable<DiscountForcedPercentageConfiguration>) discountForcedConfiguration.ProcentiPopusta, Strings.List[620] + " (" + discountForcedConfiguration.RazlogNaziv + ")", receiptItem.Fiscal.NameItemScreenDisplay))
+              {
+                discountPercentage1.ShowDialog((IWin32Window) this);
+                panel1.BringToFront();
+                num8 = discountPercentage1.DiscountPercentage;
+              }
+            }
+            if (num8 <= new Decimal(0))
+            {
+              this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
+              this.RemoveControl((Control) panel1, formPosition);
+            }
+            else
+            {
+              bool flag1;
+              int num12;
+              // Repeats only when RecordForced returned 1, more than one percentage is configured,
+              // the item does not always show its quantity, and the line is not a single piece.
+              // The chosen percentage is kept; the count is read again and the quantity prompt is
+              // shown again.
+              do
+              {
+                num4 = num7 = receiptItem.Count;
+                // True for a fractional count such as 1.250. Fractional lines and lines of exactly
+                // 1 skip the quantity prompt, so the whole line is discounted.
+                flag1 = num4 != (Decimal) (int) num4;
+                if (num4 == new Decimal(0))
+                {
+                  System.Windows.Forms.MessageBox.Show(Strings.List[81]);
+                  this.RemoveControl((Control) panel1, formPosition);
+                  this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
+                  return;
+                }
+                if (!flag1 && num4 != new Decimal(1))
+                {
+                  using (ForcedDiscountQuantity discountQuantity1 = new ForcedDiscountQuantity(num4, receiptItem.Fiscal.NameItemScreenDisplay + " (" + discountForcedConfiguration.RazlogNaziv + ")"))
+                  {
+                    discountQuantity1.ShowDialog((IWin32Window) this);
+                    panel1.BringToFront();
+                    num7 = discountQuantity1.Kolicina;
+                  }
+                  if (num7 <= new Decimal(0))
+                  {
+                    this.RemoveControl((Control) panel1, formPosition);
+                    this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
+                    return;
+                  }
+                }
+                // Set only around the RecordForced call and cleared after both branches.
+                Albeno.Pos.SCO.Configuration.DisableReceiptRecoveryManualy = true;
+                // Partial quantity: count is what stays undiscounted. For example, a line of 5
+                // with 2 chosen passes num7 = 2 and count = 3. This overload gets no record or
+                // item, so nothing is restored afterwards.
+                if (num4 != num7)
+                {
+                  Decimal discount = num11;
+                  Decimal discountPercent = num8;
+                  int id = num9;
+                  Decimal count = num4 - num7;
+                  Decimal originalPrice1 = originalPrice;
+                  Decimal currentPrice = num10;
+                  Decimal num13 = percent;
+                  int? nullable = discountForcedConfiguration.Pk_Id;
+                  int DeclarationId = nullable.Value;
+                  num12 = this.RecordForced(3, record.Ean, (string) null, num7, discount, discountPercent, id, count, num13, originalPrice1, currentPrice, DeclarationId, discountForcedConfiguration);
+                  // Only result 0 is logged as applied.
+                  if (num12 == 0)
+                    this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST]", (byte) 61, ILogOnPosType.MLP_FORCED_DISCOUNT);
+                }
+                else
+                {
+                  // Snapshot taken before the whole-line overload of RecordForced, which receives
+                  // record and receiptItem and can change them. A non-zero result restores the
+                  // prices, discount percent, AcModel and count from this snapshot.
+                  Decimal originalPrice1 = receiptItem.Fiscal.OriginalPrice;
+                  Decimal price = receiptItem.Fiscal.Price;
+                  Decimal discountPercent = receiptItem.Fiscal.DiscountPercent;
+                  int acModel = receiptItem.AcModel;
+                  Decimal num13 = receiptItem.Count;
+                  Decimal discount = num11;
+                  Decimal num14 = num8;
+                  int id = num9;
+                  Decimal count = num4 - num7;
+                  Decimal originalPrice2 = originalPrice;
+                  Decimal currentPrice = num10;
+                  Decimal oldDiscountPercent = percent;
+                  int? nullable = discountForcedConfiguration.Pk_Id;
+                  int DeclarationId = nullable.Value;
+                  num12 = this.RecordForced(3, record.Ean, (string) null, num7, discount, num14, id, count, oldDiscountPercent, originalPrice2, currentPrice, DeclarationId, record, receiptItem, discountForcedConfiguration);
+                  if (num12 != 0)
+                  {
+                    // Order matters here. Record and its Fiscal and Discount parts are reset
+                    // first, and only then is receiptItem.Fiscal replaced by a copy of the
+                    // restored Record.Fiscal. That way item and record match again before the
+                    // count and screen are restored.
+                    receiptItem.Record.OriginalPrice = originalPrice1;
+                    receiptItem.Record.Fiscal.OriginalPrice = originalPrice1;
+                    receiptItem.Record.Price = price;
+                    receiptItem.Record.Fiscal.Price = price;
+                    receiptItem.Record.Discount.Price = price;
+                    receiptItem.Record.DiscountPercent = discountPercent;
+                    receiptItem.Record.Discount.Percent = discountPercent;
+                    receiptItem.Record.Fiscal.DiscountPercent = discountPercent;
+                    receiptItem.AcModel = acModel;
+                    receiptItem.Record.Discount.AcModel = acModel;
+                    receiptItem.Fiscal = receiptItem.Record.Fiscal.Copy();
+                    receiptItem.Count = num13;
+                    this.receiptsMaster.Refresh();
+                  }
+                  if (num12 == 0)
+                    this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST]", (byte) 61, ILogOnPosType.MLP_FORCED_DISCOUNT);
+                }
+                Albeno.Pos.SCO.Configuration.DisableReceiptRecoveryManualy = false;
+              }
+              while (num12 == 1 && discountForcedConfiguration.ProcentiPopusta.Count > 1 && (!receiptItem.Record.Fiscal.DisplayQuantityAlways && num4 != new Decimal(1)));
+              this.RemoveControl((Control) panel1, formPosition);
+              this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Rebuilds the preview draft, then removes and disposes the cover panel. Exceptions are
+    /// swallowed, and the finally block returns the buttons controller to its saved position in
+    /// every case.
+    /// </summary>
+    private void RemoveControl(Control control, Point point)
+    {
+      try
+      {
+        this.ReceiptDraftBuilder(BillClosingType.NormalPreview);
+        if (this.Controls.Contains(control))
+          this.Controls.Remove(control);
+        if (control.IsDisposed)
+          return;
+        control.Dispose();
+      }
+      catch
+      {
+      }
+      finally
+      {
+        this.buttonsController.FormPosition = point;
+      }
+    }
+
+    /// <summary>
+    /// Checks all returnable packaging on the receipt against the items that carry it. Returns an
+    /// empty string when every packaging line is covered, otherwise a message naming the first
+    /// packaging that exceeds its allowance.
+    /// </summary>
+    private string CoverSCO()
+    {
+      string str = string.Empty;
+      SortedList sortedList = new SortedList();
+      // First pass: the allowance per packaging Ptr is item count times Cover.Count, summed over
+      // items. For example, 3 items with Cover.Count 2 plus 1 item with Cover.Count 1 allow 7.
+      foreach (ReceiptRecord record in (IEnumerable<ReceiptRecord>) this.receiptsMaster.Receipt.Records)
+      {
+        if (record.Cover != null)
+        {
+          if (sortedList.Contains((object) record.Cover.Ptr))
+            ((Receipt.Cover) sortedList[(object) record.Cover.Ptr]).Count += record.Count * record.Cover.Count;
+          else
+            sortedList.Add((object) record.Cover.Ptr, (object) new Receipt.Cover(record.Cover.Ptr, record.Count * record.Cover.Count));
+        }
+      }
+      foreach (ReceiptRecord record in (IEnumerable<ReceiptRecord>) this.receiptsMaster.Receipt.Records)
+      {
+        // Only records with flag 1 set, flag 16 clear and a positive count are checked as
+        // packaging.
+        if ((record.Flags & 1L) == 1L && (record.Flags & 16L) == 0L && record.Count > new Decimal(0))
+        {
+          if (Logger.Log.IsDebugEnabled)
+            Logger.Log.DebugFormat("Checking packaging for record {0}", (object) record.Ptr);
+          if (sortedList.Contains((object) record.Ptr))
+          {
+            // The cover object stays in the list, so the subtraction persists and several
+            // packaging records with the same Ptr draw on one allowance. With 7 allowed, lines of
+            // 4 and 4 fail on the second.
+            Receipt.Cover cover = (Receipt.Cover) sortedList[(object) record.Ptr];
+            cover.Count -= record.Count;
+            if (cover.Count < new Decimal(0))
+            {
+              Logger.Log.Warn((object) "Packaging check failed.");
+              str = Strings.List[232] + "-" + record.Fiscal.Name;
+              break;
+            }
+          }
+          else
+          {
+            // Packaging that no item points to fails at once.
+            Logger.Log.Warn((object) "Packaging check failed.");
+            str = Strings.List[232] + "-" + record.Fiscal.Name;
+            break;
+          }
+        }
+      }
+      sortedList.Clear();
+      return str;
+    }
+
+    /// <summary>
+    /// Checks one packaging record before xCount more is added. Non-packaging records and a zero or
+    /// negative xCount return an empty string without checking.
+    /// </summary>
+    private string OnCoverCheckSCO(ReceiptRecord xReceiptRecord, decimal xCount)
+    {
+      string str = string.Empty;
+      Decimal num1 = new Decimal(0);
+      Decimal num2 = new Decimal(0);
+      if ((xReceiptRecord.Flags & 1L) == 1L && (xReceiptRecord.Flags & 16L) == 0L && xCount > new Decimal(0))
+      {
+        foreach (ReceiptRecord record in (IEnumerable<ReceiptRecord>) this.receiptsMaster.Receipt.Records)
+        {
+          if (Logger.Log.IsDebugEnabled)
+            Logger.Log.DebugFormat("Checking packaging for record {0}", (object) xReceiptRecord.Ptr);
+          if (record.Cover != null && record.Cover.Ptr == xReceiptRecord.Ptr)
+            num2 += record.Count;
+          if (record.Ptr == xReceiptRecord.Ptr)
+            num1 += record.Count;
+        }
+        // Packaging already on the receipt plus the new count must not exceed the summed count of
+        // records whose Cover points to this Ptr. For example, 3 covering items, 2 packaging
+        // present and 2 added gives 4 > 3, which fails.
+        Decimal num3 = num1 + xCount;
+        if (num3 > num2)
+          str = Strings.List[232] + "-" + xReceiptRecord.Fiscal.Name;
+      }
+      return str;
+    }
+
+    /// <summary>
+    /// Adds a scanned record after price, tariff and fiscal limit checks. Returns 0 when added;
+    /// otherwise returns the code of the first failed check. An exception is shown in a message box
+    /// and the code reached so far is returned.
+    /// </summary>
+    private int OnRecord_SCO(ReceiptRecord record, ReceiptItem receiptItem, decimal count, bool canAccumulate)
+    {
+      int num = 80;
+      try
+      {
+        if (record.Price > new Decimal(0) && Fiscals.CountFiscalsCheck(this.fiscal, record.Price, 10))
+        {
+          // Tariff is a 1-based index into tariffs.Used, so tariff 0 is rejected.
+          if ((int) record.Fiscal.Tariff > 0 && this.tariffs.Used[(int) record.Fiscal.Tariff - 1])
+          {
+            // When the point's Tariffs flag is set, OnRecordTariffs is skipped. Otherwise it must
+            // return 80 to go on, and any other result it gives is returned unchanged.
+            if (this.host.User.Point.Tariffs || (num = this.OnRecordTariffs(receiptItem)) == 80)
+            {
+              // A count of 0 means multiplying the item's count by the prompt count, rounded to 3
+              // decimals away from zero: 1.5 × 3 = 4.5 and 0.3335 × 1 = 0.334. Any other count
+              // replaces it.
+              receiptItem.Count = count == new Decimal(0) ? Decimal.Round(receiptItem.Count * this.promptMaster.Count, 3, MidpointRounding.AwayFromZero) : count;
+              if (receiptItem.Count <= new Decimal(0))
+                return 81;
+              if (Fiscals.Count(receiptItem.Count).Length >= 6 && this.posConfiguration.Split == SplitType.SplitChangeFlag)
+                return 81;
+              // The line total, price times count, must pass the fiscal check as well as the unit
+              // price above.
+              if (Fiscals.CountFiscalsCheck(this.fiscal, record.Price * receiptItem.Count, 11))
+              {
+                num = 78;
+                // A negative Ptr on record and item is made positive before the range check, which
+                // requires 0 < Ptr < fiscal.Capacity.
+                if ((int) record.Fiscal.Ptr < 0)
+                  record.Fiscal.Ptr = -record.Fiscal.Ptr;
+                if ((int) receiptItem.Fiscal.Ptr < 0)
+                  receiptItem.Fiscal.Ptr = -receiptItem.Fiscal.Ptr;
+                if ((int) record.Fiscal.Ptr > 0 && (int) record.Fiscal.Ptr < this.fiscal.Capacity)
+                {
+                  if (this.host.Kpos2 == null)
+                  {
+                    Errors errors;
+                    // Accumulation into an existing line happens only for whole counts, and only
+                    // when both the caller and the sector allow it.
+                    if (canAccumulate && this.host.User.Point.Sector.AccumulateItems && receiptItem.Count - (Decimal) (int) receiptItem.Count == new Decimal(0))
+                      errors = this.receiptsMaster.AddAccumulated(record, receiptItem, this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt), this.giftCardExceptionalItemsOnReceipt);
+                    else
+                      errors = this.receiptsMaster.Add(record, receiptItem, this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt), this.giftCardExceptionalItemsOnReceipt);
+                    if (errors != null)
+                      return 704;
+                    this.Refresh();
+                    return 0;
+                  }
+                  // A zero block type becomes -1; any other value becomes -2.
+                  record.DiscountBlockType = record.DiscountBlockType == 0 ? -1 : -2;
+                  if (this.receiptsMaster.Receipt.Kpos2 == null || this.receiptsMaster.Receipt.Kpos2.Stick == null || !this.receiptsMaster.Receipt.Kpos2.Stick.Model2)
+                  {
+                    Errors errors = this.receiptsMaster.Add(record, receiptItem, this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt), this.giftCardExceptionalItemsOnReceipt);
+                    if (errors != null)
+                      return 704;
+                    this.Refresh();
+                    return 0;
+                  }
+                  ReceiptRecord record1 = this.receiptsMaster.GetRecord(record.Ptr, record.CanChangePrice, record.Fiscal.Price);
+                  if (record1 != null && record1.CountKpos2Locked)
+                  {
+                    // The added count plus CountKpos2 must stay within the line count. With Count
+                    // 5 and CountKpos2 3, adding 2 is accepted but adding 3 is not.
+                    if (receiptItem.Count + record1.CountKpos2 <= record1.Count)
+                    {
+                      this.receiptsMaster.AddKpos2Locked(record, receiptItem);
+                      this.Refresh();
+                      return 0;
+                    }
+                    num = 368;
+                  }
+                  else
+                  {
+                    if (!this.receiptsMaster.Receipt.Kpos2.Stick.Partner)
+                    {
+                      Errors errors = this.receiptsMaster.Add(record, receiptItem, this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt), this.giftCardExceptionalItemsOnReceipt);
+                      if (errors != null)
+                        return 704;
+                      this.Refresh();
+                      return 0;
+                    }
+                    num = 372;
+                  }
+                }
+              }
+              else
+                num = 121;
+            }
+          }
+          else
+            num = 77;
+        }
+        else
+          num = 76;
+      }
+      catch (Exception ex)
+      {
+        System.Windows.Forms.MessageBox.Show(ex.Message);
+      }
+      return num;
+    }
+
+    /// <summary>
+    /// No unused barcodes always passes. Otherwise the choice is made once and kept in
+    /// unusedBarcodesChecked and unusedBarcodeChoice; later calls reuse it, and each call with a
+    /// declined choice deactivates the redeem offer again.
+    /// </summary>
+    private bool CheckUnusedBarcodesSCO(Draft draft)
+    {
+      if (draft.UnusedBarcodes.Count == 0)
+        return true;
+      if (this.unusedBarcodesChecked)
+      {
+        if (!this.unusedBarcodeChoice)
+          this.ILoyaltySuperCardRedeemOffer.Deactivate(true);
+        return this.unusedBarcodeChoice;
+      }
+      IUnusedBarcodesPolicy unusedBarcodesPolicy = (IUnusedBarcodesPolicy) new AutoApproveUnusedBarcodesPolicy();
+      this.unusedBarcodesChecked = true;
+      this.unusedBarcodeChoice = unusedBarcodesPolicy.UnusedBarcodeChoice(new List<UnusedBarcode>());
+      return this.unusedBarcodeChoice;
+    }
+
+    /// <summary>
+    /// Logs the cashier on and prepares the station. Returns an empty string on success, otherwise
+    /// the message shown or an "error ..." text. Several failure paths show the touch keypad again
+    /// so the cashier can retry.
+    /// </summary>
+    private string passwordStartSCO(string password)
+    {
+      Errors xerror = this.host.Logon(password, 0);
+      if (xerror != null)
+      {
+        // Reported to the server only for Logon error 571, and only when a server is present.
+        if (xerror.Ptr == 571 && this.host.Server != null)
+          new RequestOnDemandFactory().Create(this.host, this.agentIp).RequestSingle(RequestOnDemandType.MLP_REQUEST_BAD_LOGIN);
+        return xerror.Message;
+      }
+      if (this.posTerminal != null && this.host.User.Point.Sector.EftPayment != null)
+      {
+        if (this.host.User.EftCashier == null)
+        {
+          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[484], (string) null, this.textInputStart.Location);
+          if (Base.Touch)
+            this.holderStart.Visible = this.digitsStart.Visible = true;
+          return Strings.List[484];
+        }
+        if (this.host.User.Point.Sector.EftPayment.Tags.Find(827) == null || this.host.User.Point.Sector.EftPayment.Tags.Find(3486) == null)
+        {
+          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[487], (string) null, this.textInputStart.Location);
+          if (Base.Touch)
+            this.holderStart.Visible = this.digitsStart.Visible = true;
+          return Strings.List[487];
+        }
+        // Overrides the terminal's repeat count only when the static item is non-zero.
+        if (this.host.User.Point.StaticItems.GetInteger(StaticItemType.EftLoginRepeat) != 0)
+          this.posTerminal.LoginRepeat = Convert.ToInt32(this.host.User.Point.StaticItems.GetInteger(StaticItemType.EftLoginRepeat));
+        try
+        {
+          this.posTerminal.Login(this.host.User.EftCashier.CashierId, this.host.User.EftCashier.Password);
+        }
+        catch (PosTerminalException)
+        {
+          // A failed terminal login does not stop the logon. The terminal is disconnected and set
+          // to null, so the rest of the session runs without it.
+          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[469], Strings.List[485], this.textInputStart.Location);
+          this.posTerminal.Disconnect();
+          this.posTerminal = (IPosTerminal) null;
+        }
+      }
+      // The validator is created before the redeem offer, which takes it as an argument.
+      this.loyaltyCardValidator = new LoyaltyCardValidatorFactory((Form) this, this.host, this.posConfiguration.Printer, this.fiscal.OnLineFiscalization, (ILoyaltyCardActivater) this.shortcutsMaster).Create(this.host.User.Point.Sector.LoyaltyCard);
+      this.cardsServerResult = (ICardsServerResult) null;
+      this.receiptModifiersManager.Deactivate();
+      this.loyaltyCardValidator.DeactivateLoyaltyCardResponse();
+      this.ILoyaltySuperCardRedeemOffer = LoyaltyRedeemOfferFactory.Create(this.host.User.Point.Sector.LoyaltyCard, (Form) this, (IHost) this.host, this.loyaltyCardValidator);
+      // The next receipt number is fetched only while the local number is 1, and taken only when
+      // the server returns more than 1.
+      if (this.host.Server != null && this.host.User.Point.Receipt == 1L)
+      {
+        long num1 = 0L;
+        xerror = this.host.Server.ReceiptNext((int) this.host.User.Point.Sector.Unit.Ptr, (int) this.host.User.Point.Sector.Ptr, this.host.PosNumber, ref num1);
+        if (xerror != null)
+        {
+          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[374], xerror.Message, this.textInputStart.Location);
+          if (Base.Touch)
+            this.holderStart.Visible = this.digitsStart.Visible = true;
+          return Strings.List[374];
+        }
+        if (num1 > 1L)
+          this.host.User.Point.Receipt = num1;
+      }
+      if (this.fiscal.PaidPartner && this.host.User.Point.Sector.Partner != null)
+        this.host.User.Point.Sector.Partner.Fiscal = PaymentType.Partner;
+      if (!this.CheckCheckoutScaleSetup())
+        return "error CheckCheckoutScaleSetup";
+      this.fiscal.UseDiscount = this.host.User.Point.UseDiscountOnPrinter;
+      this.fiscal.FiscalItemDiscountDisplay = (FiscalItemDiscountDisplay) this.host.User.Point.StaticItems.GetInteger(StaticItemType.EnableModelDiscountDisplayOnItemFiscalCG);
+      this.fiscal.Display(Strings.List[116]);
+      this.secondaryDisplay.Display(Strings.List[116], string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
+      this.receiptsMaster.User = this.host.User;
+      this.groupsMaster.List = this.host.User.Groups;
+      this.buttonDrawer.Enabled = this.host.User.Rights.Contains(14) || this.host.User.Point.StaticItems.GetInteger(StaticItemType.EnableOpenDrawerAuthorization) == 2;
+      this.buttonsController.GetButton(AdditionalButtonType.Deposit).Enabled = this.host.User.Rights.Contains(13);
+      this.buttonSearchTradeItems.Enabled = !this.host.User.Point.DisableTradeItemsSearch;
+      this.buttonsController.GetButton(AdditionalButtonType.LoyaltyPromoCoupon).Visible = this.host.User.Point.UseLoyalty;
+      this.buttonsController.GetButton(AdditionalButtonType.Coupons).Visible = this.host.Wpos == null || this.host.Wpos.AllowCoupons ? this.host.User.Point.UseBarcodeCoupons : false;
+      this.buttonsController.GetButton(AdditionalButtonType.ExternalLoyalty).Visible = !string.IsNullOrEmpty(this.host.User.Point.StaticItems.GetString(StaticItemType.ExternalLoyaltyText));
+      this.ClerkAnalytics = ClerkAnalyticsFactory.Create(this.host);
+      this.specials = new PromptOnSpecialFactory().Create(new PromptOnSpecialList(this.host.User.Point.StaticItems.GetString(StaticItemType.SpecialCharactersOnPrompt)), this.digitsMaster);
+      this.promptMaster.MaximalLength = this.specials.MaximalLength;
+      this.AllowLetterLowerCase = this.specials.AllowLetterLowerCase;
+      this.VReceiptConfiguration = VReceiptConfigurationFactory.Create(this.host, this.posConfiguration, (Form) this);
+      this.packaging = (IPackaging) new PackagingNone();
+      this.logOnPos = (ILogOnPos) new LogOnPosNone();
+      this.fiscalWriterManager = new FiscalWriterManagerFactory().Create(FiscalWriterType.PrintBarCodeExitOnSco, this.fiscal, this.host, this.posConfiguration);
+      this.oldSessionCheck = (IOldSessionCheck) new OldSessionCheck(this.host);
+      Errors errors1 = this.oldSessionCheck.Validate();
+      if (errors1 != null)
+      {
+        MessageAlert.Show((IWin32Window) this, errors1.Message);
+        // When the error does not reset, the session is ended through the end-session handler if
+        // that button is enabled. Either way the logon fails.
+        if (!errors1.Reset)
+        {
+          if (Base.Touch)
+            this.holderStart.Visible = this.digitsStart.Visible = true;
+          if (this.buttonsController.GetButton(AdditionalButtonType.EndSession).Enabled)
+            this.buttonSessoff_Clicked((object) null, (EventArgs) null);
+        }
+        return "error OldSessionCheck";
+      }
+      if (!InitializeDepozitInFactory.Allow(this.host, this.fiscal, (IDisplayMessage) this))
+      {
+        if (Base.Touch)
+          this.holderStart.Visible = this.digitsStart.Visible = true;
+        return "error InitOnLineDeposit";
+      }
+      bool backVisible = false;
+      bool backSplitVisible = false;
+      // Back buttons appear only when the fiscal device allows backs. Sector Back 1 or 2 shows
+      // Back alone; 3 adds BackSplit for users with right 17; any other value hides both.
+      if (this.fiscal.FlagBacks)
+      {
+        switch (this.host.User.Point.Sector.Back)
+        {
+          case 1:
+          case 2:
+            backVisible = true;
+            backSplitVisible = false;
+            break;
+          case 3:
+            backVisible = true;
+            backSplitVisible = this.host.User.Rights.Contains(17);
+            break;
+        }
+      }
+      Push backButton = this.buttonsController.GetButton(AdditionalButtonType.Back);
+      backButton.Visible = backVisible;
+      // Tag keeps the visibility decided here alongside Visible.
+      backButton.Tag = (object) backVisible;
+      Push backSplitButton = this.buttonsController.GetButton(AdditionalButtonType.BackSplit);
+      backSplitButton.Visible = backSplitVisible;
+      backSplitButton.Tag = (object) backSplitVisible;
+      // Partner and Invoice are set only without Kpos2; with Kpos2 they keep their previous state.
+      if (this.host.Kpos2 == null)
+        this.partner = this.buttonsController.GetButton(AdditionalButtonType.Partner).Visible = this.buttonsController.GetButton(AdditionalButtonType.Invoice).Visible = this.host.User.Point.Sector.Partner != null && this.host.Server != null && this.host.User.Rights.Contains(20);
+      this.buttonsController.GetButton(AdditionalButtonType.Document).Visible = this.host.User.Point.Sector.UseGenericDocumentsImport;
+      this.buttonsController.GetButton(AdditionalButtonType.CashAccount).Visible = this.printViaServiceConfiguration.VisibleCashAccountButton(this.flagCashAccount);
+      // Only a warning; the logon continues without a service host.
+      if ((this.host.User.Point.StaticItems.GetString(StaticItemType.EnableDocumentPrintingViaWindowsService) == "1" || this.host.User.Point.StaticItems.GetString(StaticItemType.EnableDocumentPrintingViaWindowsService) == "2") && (this.posConfiguration.Winservice == null || this.posConfiguration.Winservice.Iphost == ""))
+        Message.Show((IWin32Window) this, Strings.List[0], Strings.List[2], Strings.List[582], this.textInputStart.Location);
+      // Assignment inside the condition: the Card button shows only when Carder and UserCards are
+      // set, and only then is the caller context filled.
+      if (this.buttonsController.GetButton(AdditionalButtonType.Card).Visible = this.host.Carder != null && this.host.User.Point.Sector.UserCards != null)
+      {
+        this.buttonsController.GetButton(AdditionalButtonType.Card).Enabled = true;
+        this.host.Carder.Caller.Lang = this.host.User.Point.Sector.Unit.Lang;
+        this.host.Carder.Caller.Point = this.host.PosNumber;
+        this.host.Carder.Caller.Sector = (int) this.host.User.Point.Sector.Ptr;
+        this.host.Carder.Caller.Unit = (int) this.host.User.Point.Sector.Unit.Ptr;
+        this.host.Carder.Caller.Year = this.host.User.Point.Sector.Unit.Year;
+      }
+      this.Ptr = 1;
+      this.rightDelete = this.host.User.Rights.Contains(4);
+      this.rightHolds = this.host.User.Rights.Contains(6);
+      this.pageStart.SendToBack();
+      this.ResetGlobalReceiptModifiers();
+      this.ResetReceiptModifiers();
+      this.loyaltyButtonChoiceModifier = (ILoyaltyButtonChoiceModifier) new LoyaltyButtonChoiceModifier(this.host);
+      this.buttonLoyalty.Visible = this.loyaltyButtonChoiceModifier.ButtonVisible;
+      this.buttonLoyalty.Enabled = this.loyaltyButtonChoiceModifier.ButtonVisible;
+      this.cardInfoStartLife = Albeno.Pos.StartLife.StartLifeManageFactory.Create(this.host, (Control) this.shortcutsMaster);
+      if (Base.Touch)
+        this.holderStart.Visible = this.digitsStart.Visible = true;
+      return string.Empty;
+    }
+
+    public void MESSAGE_SHOW(string xmessage){
+        Message.Show((IWin32Window) this, "HEADER SCO", xmessage, string.Empty);
+    }
+  }
+}

@@ -1,0 +1,124 @@
+using System.Windows.Forms;
+
+using Albeno.Pos;
+using Albeno.Pos.UI.Controls;
+using Albeno.Pos.Hosts;
+using Albeno.Pos.Managers.Others;
+using Albeno.Pos.Devices;
+using Albeno.Pos.Log;
+using Albeno.Pos.Exceptions;
+using Albeno.Pos.Managers.Others.PartnerInvoicePro;
+
+namespace Albeno.Pos.UI.Forms
+{
+    /// <summary>
+    /// Holds one partner selection for a sale: search result, dialog status and pro-forma invoice
+    /// number, plus free-text buyer fields that DoReset only partly clears.
+    /// </summary>
+    internal class PartnersProxy
+    {
+        private Partners.ResultStatusType resultStatus;
+        private Albeno.Pos.Search.Result result;
+        private long invoiceproFormaNo;
+
+        internal PartnersProxy()
+        {
+            DoReset();
+        }
+        internal void DoSet(Host host, Master owner, bool otherEnabled, PartnersProxyFilter partnersProxyFilter)
+        {
+            // A partner already chosen blocks reselection; only its name is shown, so DoReset must
+            // run before another pick is possible.
+            if (result != null)
+            {
+                MessageAlert.Show(owner, result.Name);
+                return;
+            }
+            Partners form = new Partners(host, owner, false, partnersProxyFilter);
+            form.ShowDialog(owner);
+            resultStatus = form.ResultStatus;
+            result = form.Result;
+            // All three values come from the same dialog run, so status, result and pro-forma
+            // number always stay consistent.
+            invoiceproFormaNo = form.InvoiceProFormaNo;
+        }
+        /// <summary>
+        /// Sets a partner without the dialog; status counts as an accepted default and no pro-forma
+        /// invoice is linked.
+        /// </summary>
+        internal void DoSet(Albeno.Pos.Search.Result results)
+        {
+            resultStatus = Partners.ResultStatusType.AcceptDefault;
+            result =results;
+            invoiceproFormaNo = 0;
+        }
+        internal void DoReset()
+        {
+            result = null;
+            resultStatus = Partners.ResultStatusType.Cancel;
+            invoiceproFormaNo = 0;
+            // BuyerId and BuyerCostCenterId are not cleared here and survive a reset.
+            Comment = string.Empty;
+        }
+
+        /// <summary>
+        /// Each read builds a new snapshot, so later DoSet or DoReset calls do not change a proxy
+        /// already handed out.
+        /// </summary>
+        public PartnersResultProxy PartnersResultProxy
+        {
+            get
+            {
+                return new PartnersResultProxy(resultStatus, result, invoiceproFormaNo);
+            }
+        }
+        public string Comment { get; set; }
+        public string BuyerCostCenterId { get; set; }
+        public string BuyerId { get; set; }
+    }
+    /// <summary>
+    /// Read-only snapshot of a partner selection; the parameterless constructor gives the
+    /// cancelled, empty state.
+    /// </summary>
+    internal class PartnersResultProxy : IPartnersResultProxy
+    {
+        private Partners.ResultStatusType resultStatus;
+        private Albeno.Pos.Search.Result result;
+
+        private long invoiceproFormaNo;
+        internal PartnersResultProxy()
+        {
+            InitReset();
+        }
+        internal PartnersResultProxy(Partners.ResultStatusType resultStatus, Albeno.Pos.Search.Result result, long invoiceproFormaNo)
+        {
+            this.resultStatus = resultStatus;
+            this.result = result;
+            this.invoiceproFormaNo = invoiceproFormaNo;
+        }
+        private void InitReset()
+        {
+            resultStatus = Partners.ResultStatusType.Cancel;
+            result = null;
+            invoiceproFormaNo = 0;
+        }
+        public Partners.ResultStatusType ResultStatus
+        {
+            get
+            {
+                return resultStatus;
+            }
+        }
+        public Albeno.Pos.Search.Result Result
+        {
+            get
+            {
+                return result;
+            }
+        }
+        public long InvoiceProFormaNo
+        {
+            get { return invoiceproFormaNo; }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace Albeno.Pos.Validation
+{
+	internal class SumCalculator : ISumCalculator
+	{
+		public int Calculate(IList<byte> input)
+		{
+			// Accumulates in int, so summing many bytes does not wrap at 255.
+			int num = 0;
+			foreach (byte b in input)
+			{
+				num += (int)b;
+			}
+			return num;
+		}
+	}
+}
