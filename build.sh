@@ -1,0 +1,33 @@
+#!/usr/bin/env bash
+# Build and test: installs what is missing from Debian's packages, builds the solution,
+# runs the xunit tests under Mono (and Xvfb) and ends with "N passed, N failed".
+set -euo pipefail
+cd "$(dirname "$0")"
+need=()
+command -v mono >/dev/null || need+=(mono-complete)
+command -v mono-service >/dev/null || need+=(mono-4.0-service)
+command -v xvfb-run >/dev/null || need+=(xvfb)
+command -v socat >/dev/null || need+=(socat)
+command -v gcc >/dev/null || need+=(gcc)
+if [ ${#need[@]} -gt 0 ]; then
+  apt-get update -qq
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
+fi
+export MONO_IOMAP=all
+dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary
+out=tests/Albeno.Tests/bin/Debug
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+set +e
+xvfb-run -a mono "$runner" "$out/Albeno.Tests.dll" -xml "$out/results.xml" -noshadow "$@"
+rc=$?
+set -e
+[ -f "$out/results.xml" ] || { echo "0 passed, 1 failed"; exit 1; }
+python3 - "$out/results.xml" <<'PY'
+import sys, xml.etree.ElementTree as ET
+r = ET.parse(sys.argv[1]).getroot()
+p = sum(int(a.get("passed", 0)) for a in r.iter("assembly"))
+f = sum(int(a.get("failed", 0)) + int(a.get("errors", 0) or 0) for a in r.iter("assembly"))
+s = sum(int(a.get("skipped", 0)) for a in r.iter("assembly"))
+print(f"{p} passed, {f} failed" + (f", {s} skipped" if s else ""))
+PY
+exit $rc
