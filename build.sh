@@ -14,7 +14,7 @@ if [ ${#need[@]} -gt 0 ]; then
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
 fi
 export MONO_IOMAP=all
-dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary
+dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary\;ErrorsOnly
 out=tests/Albeno.Tests/bin/Debug
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e

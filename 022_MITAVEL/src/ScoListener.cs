@@ -196,7 +196,7 @@ namespace MITAVEL
                 ScoUtilListenerThread.Start();
                 // Set as soon as the thread starts, before the socket is bound or a client
                 // accepted. A bind failure shows up only later, as Broken.
-                scoUtilListenerStreamStatus = ScoUtilListenerStreamStatus.Stated;
+                scoUtilListenerStreamStatus = ScoUtilListenerStreamStatus.Running;
                 return true;
             }
 

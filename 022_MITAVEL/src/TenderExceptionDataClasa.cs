@@ -15,6 +15,6 @@ namespace MITAVEL
     /// Status komunikacije preko TCP/IP konekcije
     /// </summary>
     public enum ScoUtilListenerStreamStatus
-    { Undefined,Broken, Stated, Stopped };
+    { Undefined,Broken, Running, Stopped };
 
 }

@@ -30,7 +30,6 @@ using Albeno.Pos.Transactions;
 using Albeno.Pos.Items.WeightingMachine;
 using Albeno.Pos.Hosts.Save.SaveWeightingMachine;
 using Albeno.Pos.Receipt.PromotionalDiscounts;
-using MITAVEL.UseCases.TN17;
 using Albeno.Pos.SCO;
 using System.Timers;
 using System.ServiceProcess;

@@ -6,7 +6,7 @@ namespace MITAVEL
 	/// <summary>
 	/// Summary description for FenviviaMessage.
 	/// </summary>
-public class FenviviaMessages
+public class NcrMessages
 {
 		public static string ShowXML(string x_msg)
         {
@@ -140,9 +140,9 @@ public class FenviviaMessages
             return newString;    
         }
 
-        public static FenviviaXmlMessage PosStateB2(string state)
+        public static NcrXmlMessage PosStateB2(string state)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("PosState");
             msg.StringField("State", state);
@@ -150,9 +150,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage InitializationCompleteB2(string _version, string _laneNumber, int _heartbeatTimeout)
+        public static NcrXmlMessage InitializationCompleteB2(string _version, string _laneNumber, int _heartbeatTimeout)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("InitializationComplete");
             msg.StringField("Version", _version);
@@ -162,9 +162,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage ValidateUserIdB2(FenviviaXmlParser _myXMLParser)
+        public static NcrXmlMessage ValidateUserIdB2(NcrXmlParser _myXMLParser)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("ValidateUserId");
             if (_myXMLParser.FieldEqual("UserId", "8") && _myXMLParser.FieldEqual("Password", "15"))
@@ -182,9 +182,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage SignOnOffB2(string message, string _laneNumber, string _error)
+        public static NcrXmlMessage SignOnOffB2(string message, string _laneNumber, string _error)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2(message);
             msg.StringField("LaneNumber", _laneNumber);
@@ -196,9 +196,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage ShutDownRequestedB2(string _rebootRequired)
+        public static NcrXmlMessage ShutDownRequestedB2(string _rebootRequired)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("ShutdownRequested");
             msg.IntegerField("RebootRequired", _rebootRequired);
@@ -206,17 +206,17 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage ShutdownCompleteB2()
+        public static NcrXmlMessage ShutdownCompleteB2()
         {
             // force the type to B2
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.HeaderMessageOnly("ShutdownComplete", "B2", 2);
             return msg;
         }
 
-        public static FenviviaXmlMessage StartTransactionB2(string type, string id)
+        public static NcrXmlMessage StartTransactionB2(string type, string id)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("StartTransaction");
             msg.StringField("Type", type);
@@ -225,9 +225,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage EndTransactionB2(string type, string id)
+        public static NcrXmlMessage EndTransactionB2(string type, string id)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("EndTransaction");
             msg.StringField("Id", id);
@@ -235,9 +235,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage VoidTransactionB2(string id, string message)
+        public static NcrXmlMessage VoidTransactionB2(string id, string message)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("TransactionVoided");
             msg.StringField("Id", id);
@@ -249,9 +249,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage ItemExceptionB2(string barcode, string id, string description, string recalled)
+        public static NcrXmlMessage ItemExceptionB2(string barcode, string id, string description, string recalled)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("ItemException");
             msg.StringField("UPC", barcode);
@@ -262,9 +262,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage ItemQuantityChangedB2(string _barcode, string _id, string _count, string _price, string _extendedPrice, string _error)
+        public static NcrXmlMessage ItemQuantityChangedB2(string _barcode, string _id, string _count, string _price, string _extendedPrice, string _error)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("ItemQuantityChanged");
             msg.StringField("UPC", _barcode);
@@ -280,9 +280,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage TenderExceptionB2(TenderExceptionData tenderExceptionData)
+        public static NcrXmlMessage TenderExceptionB2(TenderExceptionData tenderExceptionData)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("TenderException");
             msg.StringField("TenderType", tenderExceptionData.TenderType);
@@ -293,9 +293,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage TenderVoidedB2(TenderExceptionData tenderExceptionData)
+        public static NcrXmlMessage TenderVoidedB2(TenderExceptionData tenderExceptionData)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("TenderVoided");
             msg.StringField("TenderType", tenderExceptionData.TenderType);
@@ -307,9 +307,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage TransactionExceptionB2(string message, string exceptionId)
+        public static NcrXmlMessage TransactionExceptionB2(string message, string exceptionId)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("TransactionException");
             msg.StringField("Destination.1", "both");
@@ -320,9 +320,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage LoyaltyCardB2(string loyaltyCardNumber, string error)
+        public static NcrXmlMessage LoyaltyCardB2(string loyaltyCardNumber, string error)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("LoyaltyCard");
             msg.StringField("AccountNumber", loyaltyCardNumber);
@@ -335,9 +335,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage CouponB2(string barkod, string id, string amount, string message)
+        public static NcrXmlMessage CouponB2(string barkod, string id, string amount, string message)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("Coupon");
             msg.StringField("Id", barkod);
@@ -348,9 +348,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage CouponExceptionB2(string barkod, string id, TenderExceptionData tenderExceptionData)
+        public static NcrXmlMessage CouponExceptionB2(string barkod, string id, TenderExceptionData tenderExceptionData)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("CouponException");
             msg.StringField("UPC", barkod);
@@ -362,9 +362,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage ItemVoidedB2(string barcode, string id, string error)
+        public static NcrXmlMessage ItemVoidedB2(string barcode, string id, string error)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("ItemVoided");
             msg.StringField("UPC", barcode);
@@ -378,9 +378,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage TenderAcceptedB2(string tenderType, string amount, string description)
+        public static NcrXmlMessage TenderAcceptedB2(string tenderType, string amount, string description)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("TenderAccepted");
             msg.StringField("TenderType", tenderType);
@@ -393,9 +393,9 @@ public class FenviviaMessages
             return msg;
         }
 
-        public static FenviviaXmlMessage DataNeededB2(int type, int id, string message)
+        public static NcrXmlMessage DataNeededB2(int type, int id, string message)
         {
-            FenviviaXmlMessage msg = new FenviviaXmlMessage();
+            NcrXmlMessage msg = new NcrXmlMessage();
             msg.WithID();
             msg.BeginMessageB2("DataNeeded");
             msg.IntegerField("Type", type.ToString());        //tipovi koje koristi poruka DataNeede

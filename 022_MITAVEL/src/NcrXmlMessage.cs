@@ -7,7 +7,7 @@ namespace MITAVEL
 	/// <summary>
 	/// Summary description for XmlMessage.
 	/// </summary>
-	public class FenviviaXmlMessage
+	public class NcrXmlMessage
 	{
         public bool bIncludeID = true;
         public StringBuilder xml = new StringBuilder();

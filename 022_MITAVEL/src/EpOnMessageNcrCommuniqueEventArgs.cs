@@ -5,13 +5,13 @@ namespace MITAVEL
 	/// <summary>
 	/// Summary description for EventArgsEpFenviviaCommunique.
 	/// </summary>
-	public class EpOnMessageFenviviaCommuniqueEventArgs : EventArgs
+	public class EpOnMessageNcrCommuniqueEventArgs : EventArgs
 	{
         private ScoUtilListenerStream scoUtilListenerStream;
         private ScoUtilListenerStreamStatus scoUtilListenerStreamStatus;
 		private string messageCommunique = string.Empty;
 
-        public EpOnMessageFenviviaCommuniqueEventArgs(ScoUtilListenerStream _scoUtilListenerStream, string _messageCommunique, ScoUtilListenerStreamStatus _scoUtilListenerStreamStatus)	
+        public EpOnMessageNcrCommuniqueEventArgs(ScoUtilListenerStream _scoUtilListenerStream, string _messageCommunique, ScoUtilListenerStreamStatus _scoUtilListenerStreamStatus)	
 		{
             scoUtilListenerStream = _scoUtilListenerStream;
 			messageCommunique = _messageCommunique;

@@ -6,14 +6,14 @@ using System.Threading;
 namespace MITAVEL
 {
 	/// <summary>
-	/// Summary description for FenviviaXmlParser.
+	/// Summary description for NcrXmlParser.
 	/// </summary>
-	public class FenviviaXmlParser
+	public class NcrXmlParser
 	{
         string m_xml;
         bool m_bDebug;
 
-        public FenviviaXmlParser(string data)
+        public NcrXmlParser(string data)
         {
             m_xml = data;
         }

@@ -5,23 +5,23 @@ namespace MITAVEL
 	/// <summary>
 	/// Summary description for EventArgsEpFenvivia.
 	/// </summary>
-	public class EpOnMessageFenviviaEventArgs : EventArgs
+	public class EpOnMessageNcrEventArgs : EventArgs
 	{
 		private Errors error;
-		private FenviviaXmlMessage xmlmessage = new FenviviaXmlMessage();
+		private NcrXmlMessage xmlmessage = new NcrXmlMessage();
 		private string message = string.Empty;
 
-		public EpOnMessageFenviviaEventArgs(FenviviaXmlMessage _xmlmessage)
+		public EpOnMessageNcrEventArgs(NcrXmlMessage _xmlmessage)
 		{
 			xmlmessage = _xmlmessage;
 		}
 		
-		public EpOnMessageFenviviaEventArgs(string _message)
+		public EpOnMessageNcrEventArgs(string _message)
 		{
 			message = _message;			
 		}
 		
-		public FenviviaXmlMessage XML_MESSAGE
+		public NcrXmlMessage XML_MESSAGE
 		{
 			get { return xmlmessage;}
 		}
