@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Albeno.StartLife.Formats
 {
@@ -9,16 +10,15 @@ namespace Albeno.StartLife.Formats
         /// </summary>
         public string DateFormat(DateTime buffer)
         {
-            return buffer.ToString("dd.MM.yyyy HH:mm:ss");
+            return buffer.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
-        /// Always two decimals, e.g. 7600 gives "7600.00"; the separator follows the current
-        /// culture.
+        /// Always two decimals with a point, e.g. 7600 gives "7600.00", whatever the current culture.
         /// </summary>
         public string DecimalFormat(decimal buffer)
         {
-            return string.Format("{0:0.00}", buffer); // "7600.00";
+            return string.Format(CultureInfo.InvariantCulture, "{0:0.00}", buffer); // "7600.00";
         }
         
         public string BooleanFormat(bool buffer)

@@ -1,5 +1,6 @@
 using Albeno.StartLife.Members;
 using System;
+using System.Globalization;
 
 namespace Albeno.StartLife.Manage
 {
@@ -15,16 +16,15 @@ namespace Albeno.StartLife.Manage
                 string requestid = response.requestid ?? string.Empty;
                 int yearsInsurance = ((response.data != null) ? response.data.yearsinsurance : 0);
                 bool active = ((response.data != null) ? response.data.active : false);
-                // Decimal.Parse uses the current culture, so a different separator can throw or
-                // misread the value.
-                decimal amountMax = ((response.data != null && response.data.amountmax != null) ? Decimal.Parse(response.data.amountmax) : 0);
+                // The service sends amounts with a point, whatever the till's culture.
+                decimal amountMax = ((response.data != null && response.data.amountmax != null) ? Decimal.Parse(response.data.amountmax, CultureInfo.InvariantCulture) : 0);
                 string message = ((response.status != null && response.status.description != null) ? response.status.description : string.Empty);
                 // A missing status gives 999, which has no branch in the status managers.
                 int code = ((response.status != null) ? response.status.code : 999);
-                decimal lifeAmount = ((response.data != null && response.data.lifeamount != null) ? Decimal.Parse(response.data.lifeamount) : 0);
-                decimal warninglifeAmount = ((response.warning != null && response.warning.lifeamount != null) ? Decimal.Parse(response.warning.lifeamount) : 0);
-                decimal warningroundAmount = ((response.warning != null && response.warning.roundamount != null) ? Decimal.Parse(response.warning.roundamount) : 0);
-                decimal warningaddAmount = ((response.warning != null && response.warning.addamount != null) ? Decimal.Parse(response.warning.addamount) : 0);
+                decimal lifeAmount = ((response.data != null && response.data.lifeamount != null) ? Decimal.Parse(response.data.lifeamount, CultureInfo.InvariantCulture) : 0);
+                decimal warninglifeAmount = ((response.warning != null && response.warning.lifeamount != null) ? Decimal.Parse(response.warning.lifeamount, CultureInfo.InvariantCulture) : 0);
+                decimal warningroundAmount = ((response.warning != null && response.warning.roundamount != null) ? Decimal.Parse(response.warning.roundamount, CultureInfo.InvariantCulture) : 0);
+                decimal warningaddAmount = ((response.warning != null && response.warning.addamount != null) ? Decimal.Parse(response.warning.addamount, CultureInfo.InvariantCulture) : 0);
 
                 GetPointsResult buffer = new GetPointsResult(requestid, yearsInsurance, active, amountMax, message, code, lifeAmount, warninglifeAmount, warningroundAmount, warningaddAmount);
                 return buffer;

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Albeno.Tests.Support;
 using MITAVEL;
 using StandIns.Devices;
 using Xunit;
@@ -11,15 +12,6 @@ namespace Albeno.Tests.Mitavel
     public class ScoListenerTests
     {
         private const string ItemSold = "<message name=\"ItemSold\" msgid=\"B1\"><fields><field name=\"UPC\">8600001</field></fields></message>";
-
-        private static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         private static ScoListener StartListener(int port, out EpOnMessageNcrCommuniqueEventArgs[] received, out ManualResetEventSlim message, out ManualResetEventSlim lost)
         {
@@ -47,7 +39,7 @@ namespace Albeno.Tests.Mitavel
         [Fact]
         public void FramedMessageIsParsedAndB2ReplyReachesTheLaneAndDropIsReported()
         {
-            int port = FreePort();
+            int port = Ports.Free();
             var listener = StartListener(port, out var received, out var message, out var lost);
             using (var lane = Connect(port, false))
             {
@@ -73,7 +65,7 @@ namespace Albeno.Tests.Mitavel
         [Fact]
         public void RawXmlMessageIsParsed()
         {
-            int port = FreePort();
+            int port = Ports.Free();
             var listener = StartListener(port, out var received, out var message, out _);
             using (var lane = Connect(port, true))
             {

@@ -1,0 +1,116 @@
+// Stand-in for the LifeStart points service, not part of the product: issues API keys
+// (POST /api/Life/GetApiKeyJson), checks the "signature" header of each request
+// (POST /api/Life/ReqJson: base64 of the hex SHA-512 of the fields 019 Albeno.StartLife signs,
+// joined by "|", ending with an API key it issued) and keeps a points balance per card that
+// LYT_SETPOINTS changes by the request's totalamount. Answer codes as the client reads them:
+// 0 OK, 4 invalid data, 5 access error.
+// Run: StandIns.Services.exe LifeStart PORT USER PASSWORD
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace StandIns.Services
+{
+    public class LifeStart : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly string user, password;
+        private readonly ConcurrentDictionary<string, bool> keys = new ConcurrentDictionary<string, bool>();
+        public ConcurrentDictionary<string, decimal> Points { get; } = new ConcurrentDictionary<string, decimal>();
+
+        public LifeStart(int port, string user, string password)
+        {
+            this.user = user;
+            this.password = password;
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public static string Signature(params string[] fields)
+        {
+            using (var sha = SHA512.Create())
+            {
+                var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(string.Join("|", fields)));
+                return Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Concat(hash.Select(b => b.ToString("x2")))));
+            }
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch (Exception) { return; }
+                JObject request;
+                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                    request = JObject.Parse(reader.ReadToEnd());
+                var answer = context.Request.Url.AbsolutePath.EndsWith("/GetApiKeyJson")
+                    ? ApiKey(request)
+                    : Request(request, context.Request.Headers["signature"]);
+                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        private object ApiKey(JObject request)
+        {
+            if ((string)request["username"] != user || (string)request["password"] != password)
+                return new { requestid = (string)request["requestid"], status = new { code = 5, description = "Pogrešno korisničko ime ili lozinka" } };
+            var key = Guid.NewGuid().ToString("N");
+            keys[key] = true;
+            return new { requestid = (string)request["requestid"], status = new { code = 0, description = "OK" }, data = new { apikey = key } };
+        }
+
+        private object Request(JObject request, string signature)
+        {
+            var requestId = (string)request["requestid"];
+            var parameters = (JObject)request["parameters"];
+            var card = (string)parameters["cardno"];
+            bool set = (string)request["command"] == "LYT_SETPOINTS";
+            var signed = set
+                ? new[] { (string)request["chainid"], (string)parameters["billno"], (string)parameters["totalamount"], requestId }
+                : new[] { (string)request["chainid"], requestId };
+            if (!keys.Keys.Any(key => Signature(signed.Concat(new[] { key }).ToArray()) == signature))
+                return new { requestid = requestId, status = new { code = 5, description = "Neispravan potpis" } };
+            if (!Points.ContainsKey(card))
+                return new { requestid = requestId, status = new { code = 4, description = "Nepoznata kartica" }, data = new { errors = new[] { new { name = "cardno", message = "Kartica ne postoji" } } } };
+            if (set && !decimal.TryParse((string)parameters["totalamount"], NumberStyles.Number, CultureInfo.InvariantCulture, out _))
+                return new { requestid = requestId, status = new { code = 4, description = "Neispravan iznos" }, data = new { errors = new[] { new { name = "totalamount", message = (string)parameters["totalamount"] } } } };
+            var balance = set
+                ? Points.AddOrUpdate(card, 0, (c, old) => old + decimal.Parse((string)parameters["totalamount"], CultureInfo.InvariantCulture))
+                : Points[card];
+            return new
+            {
+                requestid = requestId,
+                status = new { code = 0, description = "OK" },
+                data = new { lifeamount = balance.ToString("0.00", CultureInfo.InvariantCulture), yearsinsurance = 1, active = true, amountmax = balance.ToString("0.00", CultureInfo.InvariantCulture) }
+            };
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+
+        public static int Run(string[] args)
+        {
+            using (new LifeStart(int.Parse(args[0]), args[1], args[2]))
+            {
+                Console.WriteLine("LifeStart service on port " + args[0] + "; Enter stops it");
+                Console.ReadLine();
+            }
+            return 0;
+        }
+    }
+}
