@@ -43,19 +43,19 @@ namespace ProfitAppAPIv2
         }
         public IProfitAppTransaction HttpClientPayment( string stringPayload,ITokenWeb tokenWeb)
         {
-            return HttpClient(stringPayload, tokenWeb, URL_PAYMENTS);
+            return HttpClient(stringPayload, tokenWeb, URL_PAYMENTS, ProfitAppStatusType.Completed);
         }
 
     public IProfitAppTransaction HttpClientCashBack(string stringPayload, ITokenWeb tokenWeb)
         {
-            return HttpClient(stringPayload, tokenWeb, URL_CASHBACK);
+            return HttpClient(stringPayload, tokenWeb, URL_CASHBACK, ProfitAppStatusType.Success);
         }
 
         /// <summary>
         /// Shared path for payment, cashback and cancel. tokenWeb must not be null, or the outer
         /// catch reports it as a server processing error.
         /// </summary>
-        private IProfitAppTransaction HttpClient(string stringPayload, ITokenWeb tokenWeb, string url) {
+        private IProfitAppTransaction HttpClient(string stringPayload, ITokenWeb tokenWeb, string url, ProfitAppStatusType success) {
             try
             {
 
@@ -81,8 +81,8 @@ namespace ProfitAppAPIv2
                         // also populate the response, with unmatched fields left null. A non-JSON
                         // body throws and ends up in the generic catch.
                         elreTroAppTransaction.ProfitAppTransactionResponse = JsonConvert.DeserializeObject<ProfitAppTransactionResponse>(content.Result);
-                        // For transactions, 401 is a hard Stop. Authorization instead maps it to
-                        // Repeat.
+                        // For transactions, 401 is a refusal like the others. Authorization instead maps it
+                        // to Repeat.
                         if (httpResponse.StatusCode == HttpStatusCode.BadRequest ||
                             httpResponse.StatusCode == HttpStatusCode.Forbidden ||
                             httpResponse.StatusCode == HttpStatusCode.InternalServerError ||
@@ -90,7 +90,7 @@ namespace ProfitAppAPIv2
                         {
                             elreTroAppTransaction.Error = GetMessage(httpResponse.StatusCode);
                             elreTroAppTransaction.ErrorService = ServerErrorInfo(content.Result);
-                            elreTroAppTransaction.ProfitAppStatus = ProfitAppStatusType.Stop;
+                            elreTroAppTransaction.ProfitAppStatus = ProfitAppStatusType.ErrorService;
                             return elreTroAppTransaction;
                         }
 
@@ -99,7 +99,7 @@ namespace ProfitAppAPIv2
                         if (httpResponse.StatusCode == HttpStatusCode.Created ||
                             httpResponse.StatusCode == HttpStatusCode.OK)
                         {
-                            elreTroAppTransaction.ProfitAppStatus = ProfitAppStatusType.Ok;
+                            elreTroAppTransaction.ProfitAppStatus = success;
                             return elreTroAppTransaction;
                         }
                         else
@@ -108,7 +108,7 @@ namespace ProfitAppAPIv2
                             // reaches transaction results.
                             elreTroAppTransaction.Error = "NEOBRAĐENA GREŠKA";
                             elreTroAppTransaction.ErrorService = "";
-                            elreTroAppTransaction.ProfitAppStatus = ProfitAppStatusType.Stop;
+                            elreTroAppTransaction.ProfitAppStatus = ProfitAppStatusType.Error;
                             return elreTroAppTransaction;
                         }
 
@@ -145,7 +145,7 @@ namespace ProfitAppAPIv2
                         IProfitAppTransaction profitAppTransactionException = new ProfitAppTransaction();
                         profitAppTransactionException.Error = "Nije stigao odgovor od strane servisa (nedefinisana greška)";
                         profitAppTransactionException.ProfitAppTransactionResponse = null;
-                        profitAppTransactionException.ProfitAppStatus = ProfitAppStatusType.ResponseException;
+                        profitAppTransactionException.ProfitAppStatus = ProfitAppStatusType.Error;
                         profitAppTransactionException.PayLoad = stringPayload;
                         profitAppTransactionException.ErrorService = ex.Message;
                         return profitAppTransactionException;
@@ -161,7 +161,7 @@ namespace ProfitAppAPIv2
                 IProfitAppTransaction profitAppTransaction = new ProfitAppTransaction();
                 profitAppTransaction.Error = "Greška prilikom obrade na serveru";
                 profitAppTransaction.ProfitAppTransactionResponse = null;
-                profitAppTransaction.ProfitAppStatus = ProfitAppStatusType.ResponseException;
+                profitAppTransaction.ProfitAppStatus = ProfitAppStatusType.Error;
                 profitAppTransaction.PayLoad = stringPayload;
                 profitAppTransaction.ErrorService = ex.Message;
                 return profitAppTransaction;
@@ -266,7 +266,7 @@ namespace ProfitAppAPIv2
                         if (httpResponse.StatusCode == HttpStatusCode.Created ||
                            httpResponse.StatusCode == HttpStatusCode.OK)
                         {
-                            profitAppAuthorization.ProfitAppStatus = ProfitAppStatusType.Ok;
+                            profitAppAuthorization.ProfitAppStatus = ProfitAppStatusType.Success;
                             return profitAppAuthorization;
                         }
                         else
@@ -334,7 +334,7 @@ namespace ProfitAppAPIv2
 
 public IProfitAppTransaction HttpClientCancel(string stringPayload, ITokenWeb tokenWeb)
         {
-            return HttpClient(stringPayload, tokenWeb, URL_CANCEL);
+            return HttpClient(stringPayload, tokenWeb, URL_CANCEL, ProfitAppStatusType.Success);
         }
 }
 

@@ -42,7 +42,7 @@ namespace ProfitAppAPIv2
                 return currentToken;
             }
               
-            if (authorize.ProfitAppStatus == ProfitAppStatusType.Ok)
+            if (authorize.ProfitAppStatus == ProfitAppStatusType.Success)
             {
                 expiresIn = authorize.ProfitAppAuthorizationResponce.expires_in;
                 // expires_in is in seconds, so 3600 gives a token valid for one hour from now.
@@ -73,7 +73,7 @@ namespace ProfitAppAPIv2
             DateTime dateValid = DateTime.MinValue;
             IProfitAppAuthorization authorize = api.Authorize();
 
-            if (authorize.ProfitAppStatus == ProfitAppStatusType.Ok)
+            if (authorize.ProfitAppStatus == ProfitAppStatusType.Success)
             {
                 expiresIn = authorize.ProfitAppAuthorizationResponce.expires_in;
                 accessToken = authorize.ProfitAppAuthorizationResponce.access_token;
