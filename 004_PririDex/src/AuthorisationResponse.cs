@@ -104,7 +104,7 @@ namespace PririDex
         public string HostLogicalId { get; set; }
 
         /// <summary>
-        /// Success only for Accepted or PartlyApproved replies; every other terminal status maps to
+        /// Success only for Approved or ApprovedPartialAmount replies; every other terminal status maps to
         /// Rejected.
         /// </summary>
         public CommandResponseStatusType ResponseStatusType { get; set; }

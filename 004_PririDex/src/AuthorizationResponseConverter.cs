@@ -156,10 +156,10 @@ namespace PririDex
                 resp.VerificationInfo = "No CMV";
             }
 
-            // PartlyApproved counts as Success; callers must compare AuthorizedAmount with
+            // ApprovedPartialAmount counts as Success; callers must compare AuthorizedAmount with
             // RequestedAmount to spot a partial approval.
-            if (response.Status == ePayTrRsp.TransactionStatus.Accepted ||
-                response.Status == ePayTrRsp.TransactionStatus.PartlyApproved)
+            if (response.Status == ePayTrRsp.TransactionStatus.Approved ||
+                response.Status == ePayTrRsp.TransactionStatus.ApprovedPartialAmount)
             {
                 resp.ResponseStatusType = CommandResponseStatusType.Success;
             }
@@ -168,7 +168,7 @@ namespace PririDex
                 resp.ResponseStatusType = CommandResponseStatusType.Rejected;
             }
 
-            // Only Sale and Anul map to a known type; every other terminal type stays Unknown.
+            // Only Sale and Void map to a known type; every other terminal type stays Unknown.
             resp.TransactionType = TransactionType.Unknown;
 
             if (response.Type == ePayTrRsp.TransactionType.Sale)
@@ -176,7 +176,7 @@ namespace PririDex
                 resp.TransactionType = TransactionType.Sale;
             }
 
-            if (response.Type == ePayTrRsp.TransactionType.Anul)
+            if (response.Type == ePayTrRsp.TransactionType.Void)
             {
                 resp.TransactionType = TransactionType.Void;
             }

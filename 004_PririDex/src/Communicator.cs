@@ -259,7 +259,7 @@ namespace PririDex
             EpLogger.Log.Info("Checking state of pos terminal in the communicator.");
 
             // The result starts as failed with code 9996. Each branch below replaces it, and only
-            // TERMINAL_ERROR_NONE clears the error. The codes are 9996 for an exception, 9997 when
+            // Idle clears the error. The codes are 9996 for an exception, 9997 when
             // there are no state details, and 9999 for any other state.
             bool hasError = true;
             int errorCode = 9996;
@@ -290,7 +290,7 @@ namespace PririDex
                 {
                     // Result received.
                     ePayCheckTerminalStateMsg._State checkStateResp = rsp.StateDetails.State;
-                    if (checkStateResp == ePayCheckTerminalStateMsg._State.TERMINAL_ERROR_NONE)
+                    if (checkStateResp == ePayCheckTerminalStateMsg._State.Idle)
                     {
                         hasError = false;
                         errorCode = 0;

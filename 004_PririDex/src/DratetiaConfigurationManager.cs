@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using PririDex.Configuration;
 
 namespace PririDex
 {

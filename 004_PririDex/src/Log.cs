@@ -27,7 +27,7 @@ namespace PririDex
         {
             // The format string goes through string.Format, so literal braces in it must be
             // doubled.
-            OnLog(l, name, string.Format(format, args), null);
+            OnLog(l, name, string.Format(format, args), (Exception)null);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace PririDex
         /// <param name="message">.</param>
         public static void OnLog(LogLevel l, string name, string message)
         {
-            OnLog(l, name, message, null);
+            OnLog(l, name, message, (Exception)null);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace PririDex
         /// <param name="e">.</param>
         public static void OnLog(LogLevel l, string name, string message, Exception e)
         {
-            // Maps ePay log levels onto log4net levels. Verbose becomes Trace, and unknown levels
+            // Maps ePay log levels onto log4net levels. Trace becomes Trace, and unknown levels
             // become Debug.
             Level level;
             switch (l)
@@ -71,16 +71,16 @@ namespace PririDex
                 case LogLevel.Info:
                     level = Level.Info;
                     break;
-                case LogLevel.Warning:
+                case LogLevel.Warn:
                     level = Level.Warn;
                     break;
                 case LogLevel.Error:
                     level = Level.Error;
                     break;
-                case LogLevel.Severe:
+                case LogLevel.Fatal:
                     level = Level.Fatal;
                     break;
-                case LogLevel.Verbose:
+                case LogLevel.Trace:
                     level = Level.Trace;
                     break;
                 default:

@@ -173,6 +173,15 @@ namespace Dratetia.ePay.Messages
             return string.Format("Error message with code {0} ({1}) and message '{2}'.", Reason, Code, Message);
         }
 
+        /// <summary>
+        /// Codes of the locally built communication failures.
+        /// </summary>
+        public static class ePayResultCode
+        {
+            public const int Comm_BeingClosed = (int)ErrorReason.CommunicationDisconnected;
+            public const int Error_Connection = (int)ErrorReason.CommunicationError;
+        }
+
         public enum ErrorReason
         {
             /// <summary>
