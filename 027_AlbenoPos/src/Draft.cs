@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using System.Linq;
 using System.Transactions;
 using Albeno.Pos.Devices;
-using ProfitAppAPIv2.CenovnikApi;
-using ProfitAppAPIv2.CenovnikApi.Model.ClientModel;
 using Albeno.IngenicoBull;
 using Albeno.Pos.Configuration.Model;
 using Albeno.Pos.Configuration.Service;

@@ -37,7 +37,6 @@ using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;
 using Albeno.Pos.Shortcut.ShortcutCommands;
 using Albeno.Pos.StartLife;
-using Apis.ProfitAppAPIv2;
 using Albeno.Pos.UtilityBillPayment;
 using Albeno.Pos.WLoyalty;
 using Formats=Albeno.Pos.Formats;

@@ -61,7 +61,6 @@ using PizzaReservation.POS.AddPizza.Pos.Extensions;
 using TelmeTec;
 using ProfitAppAv2;
 using System.Web;
-using Albeno.StartLife.Forms;
 using System.Net.Http;
 using Albeno.Devices.Printers.EPS500PregPosPrinter;
 using LoyaltyCardImplementation.LoyaltyCards.ALBENO;

@@ -70,8 +70,6 @@ using Albeno.Pos.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using TelmeTec;
-using ProfitAppAPIv2.FiscalBill;
-using ProfitAppAPIv2.FiscalBill.Precheck;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Devices.Printers;
 using Microsoft.Deployment.WindowsInstaller;
