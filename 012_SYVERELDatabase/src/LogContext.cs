@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using Albeno.Database;
 
 namespace SYVEREL.Database
 {

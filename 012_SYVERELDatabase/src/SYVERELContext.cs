@@ -1,4 +1,3 @@
-using Albeno.Database;
 using Microsoft.EntityFrameworkCore;
 
 namespace SYVEREL.Database
