@@ -14,6 +14,10 @@ if [ ${#need[@]} -gt 0 ]; then
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
 fi
 export MONO_IOMAP=all
+# Native stand-in for the Win32 DLLs (stubs/Win32); each part that calls them copies it beside its output.
+w32=stubs/Win32
+[ "$w32/bin/libAlbenoWin32.so" -nt "$w32/AlbenoWin32.c" ] ||
+  { mkdir -p "$w32/bin" && gcc -shared -fPIC -O2 -o "$w32/bin/libAlbenoWin32.so" "$w32/AlbenoWin32.c"; }
 dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary
 out=tests/Albeno.Tests/bin/Debug
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
