@@ -1,9 +1,9 @@
 namespace Albeno.Displays.Ocd.Client
 {
 	/// <summary>
-	/// Selects the display size; Vfd is the default value.
+	/// Selects the display size; Vfd is the default value, and any type but Ocd gets the Vfd size.
 	/// </summary>
-	public enum DisplayType { Vfd, Ocd }
+	public enum DisplayType { Vfd, Ocd, Serial }
 
 	public interface IDisplayConfiguration
 	{

@@ -10,7 +10,7 @@ namespace Albeno.Displays.Ocd.Client.Messages
 	{
 		public MessageElementType Type
 		{
-			get { return MessageElementType.Variable; }
+			get { return MessageElementType.DynamicSize; }
 		}
 
 		public int FixedLength

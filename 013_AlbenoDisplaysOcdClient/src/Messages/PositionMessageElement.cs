@@ -22,7 +22,7 @@ namespace Albeno.Displays.Ocd.Client.Messages
 
 		public MessageElementType Type
 		{
-			get { return MessageElementType.Fixed; }
+			get { return MessageElementType.FixedSize; }
 		}
 
 		public int FixedLength

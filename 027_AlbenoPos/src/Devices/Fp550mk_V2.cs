@@ -2,6 +2,7 @@ namespace Albeno.Pos.Devices
 {
     using Carat.BarcodeReader;
     using Albeno.Commons.Binary;
+    using Albeno.Commons.Communication;
     using Albeno.Commons.Phidget;
     using Albeno.Devices.Printers.Fiscal.Interfaces;
     using Albeno.Msgs;

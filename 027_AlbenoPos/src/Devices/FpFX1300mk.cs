@@ -13,6 +13,7 @@ using Albeno.Pos.UI.Forms;
 using CompanionPrinters.BusinessProcessor;
 using System.IO.Ports;
 using Albeno.Commons.Binary;
+using Albeno.Commons.Communication;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using Albeno.Commons.Threading;

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Text;
 using Albeno.Commons.Binary;
+using Albeno.Commons.Communication;
 
 namespace Albeno.Pos.Devices
 {

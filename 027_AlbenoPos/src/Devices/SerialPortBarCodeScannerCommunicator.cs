@@ -3,6 +3,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 using Albeno.Commons.Binary;
+using Albeno.Commons.Communication;
 
 namespace Albeno.Pos.Devices
 {
@@ -55,22 +56,16 @@ namespace Albeno.Pos.Devices
 
         public int Timeout { get => this.configuration.Timeout; set => this.configuration.Timeout = value; }
 
-        public Albeno.Pos.Errors Connect()
+        public void Connect()
         {
             try
             {
                 this.port.Open();
             }
-            catch (CommunicationException communicationException)
-            {
-                return new Albeno.Pos.Errors(communicationException.Message);
-            }
             catch (Exception exception)
             {
-                return new Albeno.Pos.Errors(exception.Message);
+                throw new CommunicationException(exception.Message, exception);
             }
-
-            return null;
         }
 
         private void MessageReceived(byte[] bytes)

@@ -1,11 +1,11 @@
-namespace Albeno.Pos.Devices {
+namespace Albeno.Commons.Communication {
     using System.IO.Ports;
 
     /// <summary>
     /// Uses the System.IO.Ports Parity and StopBits types, so the values map onto SerialPort
     /// settings.
     /// </summary>
-    internal interface ISerialPortConfiguration : ICommunicatorConfiguration {
+    public interface ISerialPortConfiguration : ICommunicatorConfiguration {
 
         string Name { get; set; }
         int BaudRate { get; set; }

@@ -1,4 +1,4 @@
-namespace Albeno.Pos.Devices
+namespace Albeno.Commons.Communication
 {
     /// <summary>
     /// Delegate for events that carry received bytes.

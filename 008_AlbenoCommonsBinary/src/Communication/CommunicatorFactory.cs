@@ -1,10 +1,10 @@
-namespace Albeno.Pos.Devices
+namespace Albeno.Commons.Communication
 {
     /// <summary>
     /// Chooses the communicator implementation from the runtime type of the configuration. Only
     /// serial port configurations are supported.
     /// </summary>
-    internal class CommunicatorFactory : ICommunicatorFactory
+    public class CommunicatorFactory : ICommunicatorFactory
     {
         #region ICommunicatorFactory Members
 

@@ -1,4 +1,4 @@
-namespace Albeno.Pos.Devices
+namespace Albeno.Commons.Communication
 {
     using System;
     using System.IO.Ports;
@@ -93,22 +93,46 @@ namespace Albeno.Pos.Devices
         #region ICommunicator Members
 
 
-        public Errors Connect()
+        public void Connect()
         {
             try
             {
                 this.port.Open();
             }
-            catch(CommunicationException ce)
-            {
-                return new Errors(ce.Message);
-            }
             catch(Exception ex)
             {
-                return new Errors(ex.Message);
+                throw new CommunicationException(ex.Message, ex);
             }
 
-            return null;
+            // Mono raises no DataReceived on Linux, so a background thread reads the port instead.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                new Thread(this.ReadWithoutEvent) { IsBackground = true }.Start();
+            }
+        }
+
+        /// <summary>
+        /// Hands each arrival to the DataReceived handler until the port is closed.
+        /// </summary>
+        private void ReadWithoutEvent()
+        {
+            try
+            {
+                while (this.port.IsOpen)
+                {
+                    if (this.port.BytesToRead > 0)
+                    {
+                        this.Receive(this, null);
+                    }
+                    else
+                    {
+                        Thread.Sleep(10);
+                    }
+                }
+            }
+            catch (Exception) when (!this.port.IsOpen)
+            {
+            }
         }
 
         private void MessageReceived(byte[] bytes)
@@ -207,7 +231,7 @@ namespace Albeno.Pos.Devices
                 if (this.received == null)
                 {
                     Logger.Log.ErrorFormat("Synchronous reading timeout has expired.");
-                    return null;
+                    throw new CommunicationTimeout(string.Format("No message has been received within {0} ms.", this.configuration.Timeout));
                 } 
                 if (Logger.Log.IsDebugEnabled)
                 {

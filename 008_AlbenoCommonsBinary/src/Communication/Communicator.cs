@@ -6,25 +6,29 @@ using System.Net.Security;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 
-using Albeno.Pos.Configuration;
-
-namespace Albeno.Pos.Devices
+namespace Albeno.Commons.Communication
 {
     /// <summary>
     /// Byte transport to a device. Send returns the reply, while SendOnly and Receive are separate.
     /// Call Connect before use and Disconnect after.
     /// </summary>
-    internal interface ICommunicator
+    public interface ICommunicator
     {
         void SendOnly(Byte[] bytes);
         byte[] Send(Byte[] bytes);
+        /// <summary>
+        /// Throws CommunicationTimeout when no whole message arrives within Timeout.
+        /// </summary>
         byte[] Receive();
         event BytesReceivedEventHandler Received;
         /// <summary>
         /// Timeout used for device exchanges, settable per communicator.
         /// </summary>
         int Timeout { get; set; }
-        Errors Connect();
+        /// <summary>
+        /// Opens the connection; throws CommunicationException when it cannot be opened.
+        /// </summary>
+        void Connect();
         void Disconnect();
         /// <summary>
         /// Exposes the underlying serial port for serial connections.
@@ -32,12 +36,12 @@ namespace Albeno.Pos.Devices
         SerialPort SerialPort { get; }
     }
 
-    internal interface ICommunicatorConfiguration
+    public interface ICommunicatorConfiguration
     {
         Int32 Timeout { get; set; }
     }
 
-    internal interface ICommunicatorFactory
+    public interface ICommunicatorFactory
     {
         /// <summary>
         /// Creates a communicator from the configuration, feeding received bytes to the message

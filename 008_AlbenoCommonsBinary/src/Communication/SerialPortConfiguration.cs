@@ -1,4 +1,4 @@
-namespace Albeno.Pos.Devices
+namespace Albeno.Commons.Communication
 {
     using System;
     using System.IO.Ports;

@@ -1,4 +1,4 @@
-namespace Albeno.Pos.Devices
+namespace Albeno.Commons.Communication
 {
     using System.Collections.Generic;
     using Albeno.Commons.Binary;
@@ -7,7 +7,7 @@ namespace Albeno.Pos.Devices
     /// Accumulates bytes from repeated Append calls and raises MessageReceived once per complete
     /// message, where a message ends just after any registered delimiter.
     /// </summary>
-    internal class BinaryMessageBuilder : IBinaryMessageBuilder
+    public class BinaryMessageBuilder : IBinaryMessageBuilder
     {
         private const int NOT_FOUND_POSITION = -1;
 
@@ -15,7 +15,7 @@ namespace Albeno.Pos.Devices
         private readonly List<byte[]> delimiters;
         private readonly SortedDictionary<int, byte[]> receivedDelimiterPositions;
 
-        internal BinaryMessageBuilder()
+        public BinaryMessageBuilder()
         {
             Logger.Log.Info("Instantiating BinaryMessageBuilder");
             this.receivedDelimiterPositions = new SortedDictionary<int, byte[]>();
