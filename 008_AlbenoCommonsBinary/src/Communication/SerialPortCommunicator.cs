@@ -112,7 +112,7 @@ namespace Albeno.Commons.Communication
         }
 
         /// <summary>
-        /// Hands each arrival to the DataReceived handler until the port is closed.
+        /// Hands each arrival to the DataReceived handler until the port is closed or fails.
         /// </summary>
         private void ReadWithoutEvent()
         {
@@ -130,8 +130,9 @@ namespace Albeno.Commons.Communication
                     }
                 }
             }
-            catch (Exception) when (!this.port.IsOpen)
+            catch (Exception e) when (e is System.IO.IOException || e is InvalidOperationException)
             {
+                Logger.Log.Warn("Reading the port has stopped.", e);
             }
         }
 
