@@ -30,7 +30,7 @@ namespace PriteRio
                 // configured port wraps to a large number.
                 Comm.resultcodes result = PosEcr.commnication.Open((uint)configuration.Port);
 
-                if (result != Comm.resultcodes.OK)
+                if (result != Comm.resultcodes.Ok)
                 {
                     Logger.Log.Error("Error (on Connect) " + PosEcr.commnication.LastError.Description);
                     throw new BankSoftException("Error (on Connect) " + PosEcr.commnication.LastError.Description);
@@ -52,7 +52,7 @@ namespace PriteRio
             {
                 
                 Comm.resultcodes result = PosEcr.commnication.Close();
-                if (result != Comm.resultcodes.OK)
+                if (result != Comm.resultcodes.Ok)
                 {
                     Logger.Log.Error("Error (on Disconnect) " + PosEcr.commnication.LastError.Description);
                     throw new BankSoftException("Error (on Disconnect) " + PosEcr.commnication.LastError.Description);
@@ -72,7 +72,7 @@ namespace PriteRio
             try
             {
                 Comm.resultcodes result = PosEcr.commnication.Send(command);
-                if (result != Comm.resultcodes.OK)
+                if (result != Comm.resultcodes.Ok)
                 {
                     Logger.Log.Error("ResultCodes not Ok, while trying to send data to the COM port: " + PosEcr.commnication.LastError.Description);
                     throw new BankSoftException("ResultCodes not Ok, while trying to send data to the COM port: " + PosEcr.commnication.LastError.Description);

@@ -1,5 +1,5 @@
 using PosEcrDll;
-using PosEcrDll.Comm;
+using static PosEcrDll.Comm;
 
 namespace PriteRio
 {

@@ -87,6 +87,9 @@ namespace PosEcrDll
 				port.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
 				port.ErrorReceived += new SerialErrorReceivedEventHandler(port_ErrorReceived);
 				port.PinChanged += new SerialPinChangedEventHandler(port_PINChanged);
+				// Mono raises no DataReceived on Linux, so a worker thread reads the port instead.
+				if (Environment.OSVersion.Platform == PlatformID.Unix)
+					new System.Threading.Thread(ReadPort) { IsBackground = true }.Start(port);
 				Log(port.PortName + " opened");
 			}
 			catch( Exception ex )
@@ -145,6 +148,25 @@ namespace PosEcrDll
             packagedata = new MemoryStream();
             ms = new MemoryStream();
             dataindex = 0;
+        }
+
+        private void ReadPort(object sender)
+        {
+            SerialPort sp = (SerialPort)sender;
+            try
+            {
+                while (sp.IsOpen)
+                {
+                    if (sp.BytesToRead > 0)
+                        port_DataReceived(sp, null);
+                    else
+                        System.Threading.Thread.Sleep(10);
+                }
+            }
+            catch (Exception ex)
+            {
+                Log(ex.Message);
+            }
         }
 
         void port_ErrorReceived(object sender, SerialErrorReceivedEventArgs e)

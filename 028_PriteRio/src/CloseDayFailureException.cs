@@ -1,0 +1,9 @@
+namespace PriteRio
+{
+    /// <summary>
+    /// The day close failed without a reply from the terminal.
+    /// </summary>
+    public class CloseDayFailureException : BankSoftException
+    {
+    }
+}
