@@ -3,6 +3,7 @@
 // then its reply frame, a bad one with NAK; a NAK from the till resends the last reply. It approves sales (types 01
 // and 20) unless the amount is the one marked to decline, voids an approved sale found by its auth code and
 // transaction number (type 06), and closes the day (type 91) with the totals of the day's sales per currency.
+// A request that is not the 56-byte frame 032 builds is answered with NAK, like one with a bad LRC.
 // Usage: StandIns.Devices.exe BankSoftTerminal LINK [DECLINE_AMOUNT]   (e.g. COM3 13.13; Enter ends it)
 using System;
 using System.Collections.Generic;
@@ -78,7 +79,7 @@ namespace StandIns.Devices
                     {
                         wantLrc = inFrame = false;
                         byte[] data = frame.ToArray();
-                        bool good = Lrc(data, 1, data.Length) == b;
+                        bool good = Lrc(data, 1, data.Length) == b && data.Length == 55;
                         Write(new[] { good ? (byte)0x06 : (byte)0x15 });
                         // answered on its own thread, so an ACK the till sends late for the last reply is read first
                         string request = Encoding.ASCII.GetString(data, 1, data.Length - 2);
