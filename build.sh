@@ -18,11 +18,14 @@ export MONO_IOMAP=all
 w32=stubs/Win32
 [ "$w32/bin/libAlbenoWin32.so" -nt "$w32/AlbenoWin32.c" ] ||
   { mkdir -p "$w32/bin" && gcc -shared -fPIC -O2 -o "$w32/bin/libAlbenoWin32.so" "$w32/AlbenoWin32.c"; }
+# Mono opens a socat pty as a serial port only with this shim preloaded (stubs/Devices/ptyioctl.c).
+[ "stubs/Devices/bin/libptyioctl.so" -nt "stubs/Devices/ptyioctl.c" ] ||
+  { mkdir -p stubs/Devices/bin && gcc -shared -fPIC -O2 -o stubs/Devices/bin/libptyioctl.so stubs/Devices/ptyioctl.c -ldl; }
 dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary\;ErrorsOnly
 out=tests/Albeno.Tests/bin/Debug
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e
-xvfb-run -a mono "$runner" "$out/Albeno.Tests.dll" -xml "$out/results.xml" -noshadow "$@"
+xvfb-run -a env LD_PRELOAD="$PWD/stubs/Devices/bin/libptyioctl.so" mono "$runner" "$out/Albeno.Tests.dll" -xml "$out/results.xml" -noshadow "$@"
 rc=$?
 set -e
 [ -f "$out/results.xml" ] || { echo "0 passed, 1 failed"; exit 1; }
