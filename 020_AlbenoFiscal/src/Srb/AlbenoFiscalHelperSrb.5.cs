@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using Albeno.Fiscal.Common.Model.Serbia;
-using Albeno.Fiscal.Common.Util.Serbia;
 using Newtonsoft.Json;
 using System.Linq;
 

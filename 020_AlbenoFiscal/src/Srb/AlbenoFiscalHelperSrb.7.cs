@@ -1,5 +1,3 @@
-using Albeno.Fiscal.Common.Implementation;
-using Albeno.Fiscal.Srb.Model;
 using Newtonsoft.Json;
 using RestSharp;
 using System;
@@ -8,7 +6,6 @@ using System.ServiceModel;
 using System.Net;
 using System.Threading;
 using Newtonsoft.Json.Linq;
-using Albeno.Fiscal.Srb.Helper;
 using Newtonsoft.Json.Serialization;
 using System.Security.Cryptography;
 

@@ -1,5 +1,3 @@
-using Albeno.Fiscal.Common.Types;
-using Albeno.Fiscal.Galromex;
 using Albeno.Fiscal.Srb;
 using Newtonsoft.Json;
 using RestSharp;
@@ -25,13 +23,6 @@ namespace Albeno.Fiscal.Srb
 
         private static Dictionary<int, InvoiceFiscalizationRequest.PaymentTypeEnum> FiscalPaymentMethodConverter;
         private static string DefaultPrinter;
-        private static int Timeout;
-        private static int TimeoutVSDC;
-        /// <summary>
-        /// Initialize switches this value only while it runs the checks. After the checks it
-        /// returns to the value it had before.
-        /// </summary>
-        public static AlbenoFiscalHelperSrb.SDCType TipServisa = AlbenoFiscalHelperSrb.SDCType.SYVEREL;
         private static int SifraPreduzeca { get; set; }
         private static int JezikId { get; set; }
         private static string SqlConnectionString { get; set; }
@@ -49,15 +40,6 @@ namespace Albeno.Fiscal.Srb
         private static string VSDCProxyPassword { get; set; }
         private static string ApiToken { get; set; }
 
-        private static string TaxCore_EnvironmentsPath = "/api/environments";
-        private static string TaxCore_ConfigurationPath = "/api/configuration";
-        private static string TaxCore_TaxRatesPath = "/api/tax-rates";
-        private static string TaxCore_EncryptionCertificateTaxCorePublicKeyPath = "/api/encryption/certificate/tax-core/public-key";
-
-        /// <summary>
-        /// This is stored by Initialize. Nothing in this file reads it.
-        /// </summary>
-        private static int ForcedTimeout = 0;
 
         private static bool IsBHESIR
         {
@@ -276,6 +258,8 @@ namespace Albeno.Fiscal.Srb
                 else
                 {
                     retVal.Add(SDCType.SYVEREL, null);
+                    // The local processor's information for the ESIR (EsirData) is read once it answers.
+                    GetLPFRInfoForESIR();
                 }
             }
 

@@ -58,7 +58,7 @@ namespace ZenmeZa
         /// </summary>
         private static Dictionary<int, PaymentMethodTypeSType> FiscalPaymentMethodConverter;
 
-        public enum OperationOrigin { Till, Hubie };
+        public enum OperationOrigin { Till, Hubie, Other };
 
         /// <summary>
         /// In seconds. It feeds both the binding's SendTimeout and the value passed to each client
