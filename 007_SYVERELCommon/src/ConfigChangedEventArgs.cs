@@ -50,7 +50,25 @@ namespace SYVEREL.Common
             ClockSynchronizationSchedule = 32,
             SynchronizeClockNow = 33,
             CancelSynchronizeClock = 34,
-            RequestNewToken = 35
+            RequestNewToken = 35,
+
+            // The same changes under the names the processor's core (011) raises and reads.
+            NewState = SDCState,
+            PromenjenSDCState = SDCState,
+            ActionInProgress = CommandInProgress,
+            PromenjenActionInProgress = CommandInProgress,
+            UBAADireknaKomandaIzAplikacije = USB,
+            KonfigurisanPeriodSlanjaMonitoringa = MonitorPeriod,
+            SetovanRestartServisaNaDefinisanuVrednsot = RestartSchedule,
+            InstanciranRestartServisaNaDefinisanuVrednsot = RestartNow,
+            UklonjenRestartServisaNaDefinisanuVrednsot = CancelRestart,
+            SetovanRestartRacunaraNaDefinisanuVrednost = RestartComputerSchedule,
+            InstanciranRestartRacunaraNaDefinisanuVrednost = RestartComputerNow,
+            UklonjenRestartRacunaraNaDefinisanuVrednost = CancelRestartComputer,
+            RequestAuthenticationTokenUrl = CheckTokenUrl,
+            SetovanSetovanMomentSinhronizacijeVremenskogServeraComputer = ClockSynchronizationSchedule,
+            InstanciranMomentSinhronizacijeVremenskogServeraComputer = SynchronizeClockNow,
+            UklonjenMomentSinhronizacijeVremenskogServeraComputer = CancelSynchronizeClock
         }
 
         public SYVERELState NewState { get; set; }

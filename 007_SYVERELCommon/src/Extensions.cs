@@ -132,7 +132,7 @@ namespace SYVEREL.Common
                 DefaultValueHandling = DefaultValueHandling.Ignore,
                 DateFormatHandling = DateFormatHandling.IsoDateFormat
             });
-            byte[] hash = CryptoConfig.CreateFromName("MD5").ComputeHash(Encoding.UTF8.GetBytes(s));
+            byte[] hash = ((HashAlgorithm)CryptoConfig.CreateFromName("MD5")).ComputeHash(Encoding.UTF8.GetBytes(s));
             string m = Convert.ToBase64String(hash);
             return m;
         }
@@ -298,7 +298,7 @@ namespace SYVEREL.Common
         public static byte[] GetMD5Hash(this byte[] req)
         {
 
-            byte[] hash = CryptoConfig.CreateFromName("MD5").ComputeHash(req);
+            byte[] hash = ((HashAlgorithm)CryptoConfig.CreateFromName("MD5")).ComputeHash(req);
 
             return hash;
         }

@@ -12,6 +12,22 @@ namespace SYVEREL.Common
         Active,
         PowerOff,
         LimitExceeded,
-        Uninstall
+        Uninstall,
+        BlockedBySignature,
+        Production,
+        VerificationMode,
+        UnsuccessfulRegistration,
+
+        // The same states under the names the processor's core (011) reads.
+        Ready = Active,
+        PINLocked = Locked,
+
+        // The same states under the names the processor's web pages (014) show.
+        online = Active,
+        initializing = Boot,
+        inactive = Inactive,
+        locked = Locked,
+        offline = PowerOff,
+        invalid = BlockedBySignature
     }
 }
