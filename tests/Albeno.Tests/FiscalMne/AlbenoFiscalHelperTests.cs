@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Net;
+using Albeno.Fiscal.Common.FiscalServiceCG;
+using Albeno.Tests.FiscalSrb;
+using StandIns.Services;
+using Xunit;
+using ZenmeZa;
+
+namespace Albeno.Tests.FiscalMne
+{
+    [CollectionDefinition("FiscalMne", DisableParallelization = true)]
+    public class FiscalMneCollection { }
+
+    // The helper writes its retry and success rows to SQL Server and, when that fails, an error
+    // file into the working directory: the tests run alone, in a directory of their own.
+    [Collection("FiscalMne")]
+    public class AlbenoFiscalHelperTests : IDisposable
+    {
+        readonly string oldDirectory = Environment.CurrentDirectory;
+
+        public AlbenoFiscalHelperTests()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "FiscalMne" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.CurrentDirectory = dir;
+        }
+
+        public void Dispose()
+        {
+            string dir = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = oldDirectory;
+            Directory.Delete(dir, true);
+        }
+
+        static void Initialize(int port)
+        {
+            AlbenoFiscalHelper.InitializeTestForm("Data Source=127.0.0.1,1;Initial Catalog=hubie_pos;Connect Timeout=1", 5, 1, 1, "http://127.0.0.1:" + port + "/IISService.svc",
+                true, "bu123bu123", "op123op123", "tc123tc123", "02000001", "sw123sw123", "mt123mt123", "Prodavnica", "0A1B", 1, DateTime.Today, 1, AlbenoFiscalHelper.OperationOrigin.Other);
+        }
+
+        static InvoiceItemType Item(string code, string name, double quantity, decimal unitPrice, decimal rate)
+        {
+            decimal total = unitPrice * (decimal)quantity, net = Math.Round(total / (1 + rate / 100), 4);
+            return new InvoiceItemType { C = code, N = name, U = "kom", Q = quantity, UPB = Math.Round(unitPrice / (1 + rate / 100), 4), UPA = unitPrice, PB = net, VR = rate, VRSpecified = true, VA = total - net, VASpecified = true, PA = total };
+        }
+
+        [Fact]
+        public void RegisterCashDepositThenTwoItemSale()
+        {
+            using (var service = new FiscalServiceMne(AlbenoFiscalHelperSrbTests.FreePort()))
+            {
+                Initialize(service.Port);
+                var deposit = AlbenoFiscalHelper.RegisterCashDeposit(Guid.NewGuid(), DateTime.Now, 100m, DateTime.Now, CashDepositOperationSType.DEP, SubseqDelivTypeSType.Item4);
+                Assert.True(deposit.IsOK, deposit.ErrorMessage);
+                Assert.Matches("^[0-9a-f-]{36}$", deposit.FCDC);
+
+                var items = new[] { Item("8600000000017", "Hleb", 2, 1.10m, 21m), Item("8600000000024", "Sok", 1, 2.40m, 21m) };
+                var taxes = new[] { new SameTaxType { NumOfItems = 2, PriceBefVAT = items[0].PB + items[1].PB, VATRate = 21m, VATRateSpecified = true, VATAmt = items[0].VA + items[1].VA, VATAmtSpecified = true } };
+                var pay = new[] { new PayMethodType { Type = PaymentMethodTypeSType.BANKNOTE, Amt = 4.60m } };
+                var invoice = AlbenoFiscalHelper.RegisterInvoice(Guid.NewGuid(), DateTime.Now, InvoiceSType.Item0, DateTime.Now, 17, null, null, taxes[0].PriceBefVAT, null, taxes[0].VATAmt, 4.60m,
+                    items, pay, taxes, true, null, false, null, null, null, null, null, null, null, null, null, null, false, InvoiceTSType.INVOICE);
+
+                Assert.True(invoice.IsOK, invoice.ErrorMessage);
+                Assert.Matches("^[0-9A-F]{32}$", invoice.IKOF);
+                Assert.Contains("iic=" + invoice.IKOF + "&tin=02000001", invoice.Url);
+                Assert.Contains("&ord=17&bu=bu123bu123&cr=tc123tc123&sw=sw123sw123&prc=4.60", invoice.Url);
+                Assert.NotNull(invoice.QR);
+            }
+        }
+
+        [Fact]
+        public void ServiceThatDoesNotAnswerGivesAnErrorResult()
+        {
+            Initialize(AlbenoFiscalHelperSrbTests.FreePort());
+            var deposit = AlbenoFiscalHelper.RegisterCashDeposit(Guid.NewGuid(), DateTime.Now, 100m, DateTime.Now, CashDepositOperationSType.DEP, null);
+            Assert.False(deposit.IsOK);
+            Assert.Equal("-1", deposit.ErrorCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, deposit.httpStatusCode);
+        }
+    }
+}
