@@ -41,5 +41,11 @@ namespace ECR_API.Message
         /// as a failure.
         /// </summary>
         TransactionAcceptedWithoutAuthorisationBatchUpload = 99,
+        /// <summary>
+        /// Names the register's authorization command uses for the accepted codes above.
+        /// </summary>
+        TransactionAccepted = TransactionAcceptedWithoutAuthorisation,
+        TransactionAcceptedByAuthorisationCode = TransactionAcceptedWithAuthorisation,
+        ForBiDi = TransactionAcceptedWithoutAuthorisationBatchUpload,
     }
 }

@@ -13,6 +13,12 @@ namespace ECR_API.Message
     AuthorizationStarted = 2,
     AuthorizationEnded = 3,
     PrintingStarted = 4,
-    PrintingEnded = 5
+    PrintingEnded = 5,
+    /// <summary>
+    /// Names the register's display texts use for the stages above.
+    /// </summary>
+    AuthorizationInProgress = AuthorizationStarted,
+    AuthorizationHasBeenCompleted = AuthorizationEnded,
+    TransactionApproved = ProcessingEnded
     }
 }

@@ -156,5 +156,14 @@ namespace ECR_API.Message
         /// Transaction reversal 
         /// </summary>
         Reversal = 90,
+        /// <summary>
+        /// Names the register's authorization command uses for the types above.
+        /// </summary>
+        Authorization = Sale,
+        Void = VoidPreviousTransaction,
+        Installment = Instalment,
+        LoyaltyAccumulation = Replenishment,
+        LoyaltyObtent = Activation,
+        PaymentWithIntercarConsultationParameter = RetrieveTransactionData,
     }
 }

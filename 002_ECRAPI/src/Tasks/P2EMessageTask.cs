@@ -1,4 +1,4 @@
-using ECR_API.Message.P2E;
+using ECR_API.Message;
 
 namespace ECR_API.Tasks
 {

@@ -1,0 +1,10 @@
+namespace ECR_API
+{
+    /// <summary>
+    /// One unit of work run by TaskExecutor on its worker thread.
+    /// </summary>
+    internal interface Task
+    {
+        void Run();
+    }
+}
