@@ -15,7 +15,8 @@ namespace ECR_API.Communication
         private readonly object writeLock = new object();
         private readonly SerialPort port;
         private volatile bool connected;
-        private Thread reader;
+        private Stream input;
+        private Stream output;
 
         public SerialCommunicationInterface(int port, int baudRate, Parity parity, int dataBits, StopBits stopBits, Handshake handshake)
         {
@@ -28,26 +29,33 @@ namespace ECR_API.Communication
         {
             try
             {
-                port.Open();
+                try
+                {
+                    port.Open();
+                    input = output = port.BaseStream;
+                }
+                catch (IOException) when (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    // Mono's SerialPort sets the DTR line on opening, which a pty (a socat COMn
+                    // link) refuses; such a port is read and written as the file it names, with
+                    // the line settings socat gave it.
+                    input = new FileStream(port.PortName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+                    output = new FileStream(port.PortName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+                }
             }
             catch (Exception e)
             {
                 throw new ECRCommunicationException("Cannot open " + port.PortName + ".", e);
             }
             connected = true;
-            reader = new Thread(Read) { IsBackground = true };
-            reader.Start();
+            new Thread(Read) { IsBackground = true }.Start();
         }
 
         protected internal override void Disconnect()
         {
             connected = false;
-            if (reader != null)
-            {
-                reader.Join();
-                reader = null;
-            }
-            port.Close();
+            input.Close();
+            output.Close();
         }
 
         protected internal override void Send(byte[] data)
@@ -56,7 +64,8 @@ namespace ECR_API.Communication
             {
                 lock (writeLock)
                 {
-                    port.Write(data, 0, data.Length);
+                    output.Write(data, 0, data.Length);
+                    output.Flush();
                 }
             }
             catch (Exception e)
@@ -73,13 +82,21 @@ namespace ECR_API.Communication
                 int count;
                 try
                 {
-                    count = port.Read(buffer, 0, buffer.Length);
+                    count = input.Read(buffer, 0, buffer.Length);
                 }
                 catch (TimeoutException)
                 {
                     continue;
                 }
                 catch (IOException)
+                {
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+                if (count <= 0 || !connected)
                 {
                     return;
                 }
