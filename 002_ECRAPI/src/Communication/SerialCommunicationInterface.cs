@@ -15,8 +15,6 @@ namespace ECR_API.Communication
         private readonly object writeLock = new object();
         private readonly SerialPort port;
         private volatile bool connected;
-        private Stream input;
-        private Stream output;
 
         public SerialCommunicationInterface(int port, int baudRate, Parity parity, int dataBits, StopBits stopBits, Handshake handshake)
         {
@@ -29,19 +27,7 @@ namespace ECR_API.Communication
         {
             try
             {
-                try
-                {
-                    port.Open();
-                    input = output = port.BaseStream;
-                }
-                catch (IOException) when (Environment.OSVersion.Platform == PlatformID.Unix)
-                {
-                    // Mono's SerialPort sets the DTR line on opening, which a pty (a socat COMn
-                    // link) refuses; such a port is read and written as the file it names, with
-                    // the line settings socat gave it.
-                    input = new FileStream(port.PortName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
-                    output = new FileStream(port.PortName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
-                }
+                port.Open();
             }
             catch (Exception e)
             {
@@ -54,8 +40,7 @@ namespace ECR_API.Communication
         protected internal override void Disconnect()
         {
             connected = false;
-            input.Close();
-            output.Close();
+            port.Close();
         }
 
         protected internal override void Send(byte[] data)
@@ -64,8 +49,7 @@ namespace ECR_API.Communication
             {
                 lock (writeLock)
                 {
-                    output.Write(data, 0, data.Length);
-                    output.Flush();
+                    port.Write(data, 0, data.Length);
                 }
             }
             catch (Exception e)
@@ -82,7 +66,7 @@ namespace ECR_API.Communication
                 int count;
                 try
                 {
-                    count = input.Read(buffer, 0, buffer.Length);
+                    count = port.Read(buffer, 0, buffer.Length);
                 }
                 catch (TimeoutException)
                 {
