@@ -1,0 +1,56 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using Albeno.Pos.Configuration;
+using Xunit;
+
+namespace Albeno.Tests.SqlServer
+{
+    public class SqlServerStandInTests : IDisposable
+    {
+        private readonly string live = Path.Combine(Path.GetTempPath(), "sqlserver-test-" + Guid.NewGuid().ToString("N") + ".json");
+        private readonly StandIns.SqlServer.SqlServer server;
+        private readonly string connectionString;
+
+        public SqlServerStandInTests()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            server = new StandIns.SqlServer.SqlServer(0, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
+            connectionString = "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=galromex_pos;User ID=posnet;Password=pos";
+        }
+
+        public void Dispose()
+        {
+            SqlConnection.ClearAllPools();
+            server.Stop();
+            File.Delete(live);
+        }
+
+        [Fact]
+        public void ConfigurationValueIsStoredInTheDatabaseAndReadBack()
+        {
+            ISystemConfigurationManager manager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Pos);
+            manager.SetString("901", "stand-in");
+            manager.SetInt32("902", 42);
+
+            ISystemConfigurationManager again = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Pos);
+            Assert.Equal("stand-in", again.GetString("901"));
+            Assert.Equal(42, again.GetInt32("902"));
+            Assert.Null(again.GetString("903"));
+            Assert.Contains("stand-in", File.ReadAllText(live));
+        }
+
+        [Fact]
+        public void ProcedureMissingFromTheMapIsAnSqlExceptionNamingIt()
+        {
+            using (var connection = new SqlConnection(connectionString))
+            {
+                var command = new SqlCommand("sp_posNotInTheMap", connection) { CommandType = CommandType.StoredProcedure };
+                connection.Open();
+                var error = Assert.Throws<SqlException>(() => command.ExecuteNonQuery());
+                Assert.Contains("sp_posNotInTheMap", error.Message);
+            }
+        }
+    }
+}
