@@ -53,6 +53,7 @@ namespace StandIns.SqlServer
     {
         public List<object> Items = new List<object>();   // ResultSet, or int (rows written)
         public int Status;
+        public bool Wrote;
     }
 
     internal sealed class Statement
@@ -103,9 +104,10 @@ namespace StandIns.SqlServer
                     string[] p = c.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     table.Columns.Add(new Column { Name = p[0], Declaration = p[1], Type = SqlType.Parse(p[1]), Identity = p.Length > 2 && p[2] == "identity" });
                 }
-                foreach (JArray row in t.Value["rows"])
+                // A row is an array in column order, or an object by column name (missing ones are NULL).
+                foreach (JToken row in t.Value["rows"])
                 {
-                    table.Rows.Add(table.Columns.Select((c, i) => c.Type.Coerce(i < row.Count ? ((JValue)row[i]).Value : null)).ToArray());
+                    table.Rows.Add(table.Columns.Select((c, i) => c.Type.Coerce((row is JArray a ? (i < a.Count ? a[i] : null) : row[c.Name]) is JValue v ? v.Value : null)).ToArray());
                 }
                 tables[t.Name] = table;
             }
@@ -132,6 +134,7 @@ namespace StandIns.SqlServer
             var s = new Statement { Verb = tokens[0].ToLowerInvariant(), Line = where };
             int i = 1;
             if (s.Verb == "status") { s.Status = tokens[1]; return s; }
+            if (s.Verb == "call") { s.Table = text.Trim().Substring(4).Trim(); return s; }
             if (!new[] { "select", "insert", "update", "delete", "upsert" }.Contains(s.Verb)) throw new FormatException(where + ": unknown verb " + tokens[0]);
             s.Table = tokens[i++];
             List<KeyValuePair<string, string>> clause = null;
@@ -156,23 +159,28 @@ namespace StandIns.SqlServer
             return s;
         }
 
-        public bool Knows(string name) => map.ContainsKey(Fold(name));
-
         /// <summary>Runs a procedure or SQL text from the map. vars holds the parameters by name
         /// (with '@'); variables set with "into" are left in it for the output parameters.</summary>
         public CallResult Execute(string name, Dictionary<string, object> vars)
         {
-            if (!map.TryGetValue(Fold(name), out var statements))
-            {
-                throw name.IndexOf(' ') < 0
-                    ? new SqlError(2812, "Could not find stored procedure '" + name + "'. (stand-in SQL Server: not in SqlServerProcedures.map)")
-                    : new SqlError(50000, "Stand-in SQL Server: this SQL text is not in SqlServerProcedures.map: " + Regex.Replace(name, @"\s+", " ").Trim());
-            }
             var result = new CallResult();
-            bool wrote = false;
+            Run(name, vars, result);
+            if (result.Wrote && snapshot == null) Save();
+            return result;
+        }
+
+        private static SqlError Missing(string name) => name.IndexOf(' ') < 0
+            ? new SqlError(2812, "Could not find stored procedure '" + name + "'. (stand-in SQL Server: not in SqlServerProcedures.map)")
+            : new SqlError(50000, "Stand-in SQL Server: this SQL text is not in SqlServerProcedures.map: " + Regex.Replace(name, @"\s+", " ").Trim());
+
+        /// <summary>Runs the statements of one map name; false when an "else" ended the call.</summary>
+        private bool Run(string name, Dictionary<string, object> vars, CallResult result)
+        {
+            if (!map.TryGetValue(Fold(name), out var statements)) throw Missing(name);
             foreach (var s in statements)
             {
                 if (s.Verb == "status") { result.Status = Convert.ToInt32(Value(s.Status, vars), CultureInfo.InvariantCulture); continue; }
+                if (s.Verb == "call") { if (!Run(s.Table, vars, result)) return false; continue; }
                 if (!tables.TryGetValue(s.Table, out var table)) throw new SqlError(208, "Invalid object name '" + s.Table + "' (" + s.Line + ").");
                 var rows = table.Rows.Where(r => s.Where.All(w => Matches(r[table.Index(w.Key)], w.Value, vars))).ToList();
                 object[] first = rows.FirstOrDefault();
@@ -203,17 +211,16 @@ namespace StandIns.SqlServer
                         result.Items.Add(1);
                         break;
                 }
-                wrote |= s.Verb != "select";
+                result.Wrote |= s.Verb != "select";
                 if (rows.Count == 0 && s.Else != null)
                 {
                     result.Status = Convert.ToInt32(Value(s.Else, vars), CultureInfo.InvariantCulture);
-                    break;
+                    return false;
                 }
                 if (first != null) foreach (var v in s.Into) vars[v.Key] = first[table.Index(v.Value)];
                 if (s.Status != null) result.Status = Convert.ToInt32(Value(s.Status, vars), CultureInfo.InvariantCulture);
             }
-            if (wrote && snapshot == null) Save();
-            return result;
+            return true;
         }
 
         private static ResultSet Select(Table table, List<object[]> rows, List<KeyValuePair<string, string>> columns)
@@ -248,7 +255,7 @@ namespace StandIns.SqlServer
         }
 
         /// <summary>A value in the map: @name (a parameter, or a variable set by "into"), 'text',
-        /// a number, null, now or newid.</summary>
+        /// a number, null, now, today or newid.</summary>
         private static object Value(string token, Dictionary<string, object> vars)
         {
             if (token.StartsWith("@")) return vars.TryGetValue(token, out var v) ? v : null;
@@ -257,6 +264,7 @@ namespace StandIns.SqlServer
             {
                 case "null": return null;
                 case "now": return DateTime.Now;
+                case "today": return DateTime.Today;
                 case "newid": return Guid.NewGuid();
             }
             return decimal.Parse(token, CultureInfo.InvariantCulture);

@@ -152,6 +152,8 @@ namespace StandIns.SqlServer
                 var vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 var outputs = new List<Tuple<string, SqlType>>();
                 var values = new List<object>();
+                // sp_executesql: @stmt and @params come first, then the statement's own parameters.
+                bool executeSql = name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase);
                 while (r.BaseStream.Position < r.BaseStream.Length)
                 {
                     byte next = Peek(r);
@@ -162,21 +164,11 @@ namespace StandIns.SqlServer
                     object value = type.ReadValue(r);
                     if (pname.Length > 0 && !pname.StartsWith("@")) pname = "@" + pname;
                     values.Add(value);
-                    if (pname.Length > 0) vars[pname] = value;
+                    if (executeSql && values.Count <= 2) continue;
+                    vars[pname] = value;
                     if ((status & 1) != 0) outputs.Add(Tuple.Create(pname, type));
                 }
-                if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-                {
-                    // @stmt, @params, then the statement's own parameters.
-                    string text = values.Count > 0 ? (string)values[0] : "";
-                    vars.Remove(vars.Keys.FirstOrDefault(k => Equals(vars[k], text)) ?? "");
-                    if (values.Count > 1) vars.Remove(vars.Keys.FirstOrDefault(k => Equals(vars[k], values[1])) ?? "");
-                    Call(text, vars, outputs, true);
-                }
-                else
-                {
-                    Call(name, vars, outputs, true);
-                }
+                Call(executeSql ? (string)values[0] : name, vars, outputs, true);
             }
         }
 
