@@ -96,7 +96,9 @@ namespace StandIns.SqlServer
 
         private void Load(string file)
         {
-            foreach (var t in JObject.Parse(File.ReadAllText(file)).Properties())
+            // Top level: tables, or groups of tables (one group per part, so parts add tables apart).
+            var root = JObject.Parse(File.ReadAllText(file)).Properties();
+            foreach (var t in root.Where(p => p.Value["columns"] != null).Concat(root.Where(p => p.Value["columns"] == null).SelectMany(g => ((JObject)g.Value).Properties())))
             {
                 var table = new Table { Name = t.Name };
                 foreach (string c in t.Value["columns"].Values<string>())
