@@ -31,8 +31,16 @@ namespace StandIns.SqlServer
 
         public void Run()
         {
-            while (ReadMessage(out byte type, out byte[] message))
+            try { Serve(); }
+            finally { EndTransaction(false); }
+        }
+
+        private void Serve()
+        {
+            while (ReadMessage(out byte type, out byte status, out byte[] message))
             {
+                // A pooled connection handed out again is reset: an open transaction ends with it.
+                if ((status & 0x08) != 0) EndTransaction(false);
                 var r = new BinaryReader(new MemoryStream(message), Encoding.Unicode);
                 switch (type)
                 {
@@ -48,16 +56,18 @@ namespace StandIns.SqlServer
             }
         }
 
-        private bool ReadMessage(out byte type, out byte[] message)
+        private bool ReadMessage(out byte type, out byte status, out byte[] message)
         {
             var ms = new MemoryStream();
             type = 0;
+            status = 0;
             message = null;
             var header = new byte[8];
             while (true)
             {
                 if (!ReadFully(header, 8)) return false;
                 type = header[0];
+                status |= header[1];
                 int length = header[2] << 8 | header[3];
                 var body = new byte[length - 8];
                 if (!ReadFully(body, body.Length)) return false;
@@ -248,11 +258,17 @@ namespace StandIns.SqlServer
             }
             else if (request == 7 || request == 8)
             {
-                lock (engine) engine.EndTransaction(request == 7);
                 EnvChangeBytes(request == 7 ? (byte)9 : (byte)10, new byte[0], transaction ?? new byte[8]);
-                transaction = null;
+                EndTransaction(request == 7);
             }
             Done(0xFD, 0, 0, 0);
+        }
+
+        private void EndTransaction(bool commit)
+        {
+            if (transaction == null) return;
+            lock (engine) engine.EndTransaction(commit);
+            transaction = null;
         }
 
         // ---- tokens ----
