@@ -68,8 +68,8 @@ namespace Albeno.Pos.Configuration
         /// </summary>
         void Clear();
         /// <summary>
-        /// Accepts a value with a type code. The registry implementation leaves it empty, so it
-        /// stores nothing.
+        /// Sets string value for a specified name under the domain code given in type (the
+        /// registry implementation keeps it under its own key).
         /// </summary>
         void SetValueCustom(string name, string value, int type);
         /// <summary>

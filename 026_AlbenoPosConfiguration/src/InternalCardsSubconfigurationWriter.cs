@@ -16,7 +16,7 @@ namespace Albeno.Pos.Configuration
             this.factory = factory;
         }
         /// <summary>
-        /// Writes only the server URL and the alternate-track flag; ValidMinutes is not written.
+        /// Writes the server URL, the valid minutes and the alternate-track flag.
         /// Nothing is written when InternalCards is null.
         /// </summary>
         public void Write(IPosConfiguration configuration, IDictionary<PosConfigurationEntryType, string> values)
@@ -24,6 +24,7 @@ namespace Albeno.Pos.Configuration
             if (configuration.InternalCards != null)
             {
                 values.Add(PosConfigurationEntryType.InternalCardsServerUrl, this.factory.Create<String>(PosConfigurationEntryType.InternalCardsServerUrl).To(configuration.InternalCards.ServerUrl));
+                values.Add(PosConfigurationEntryType.InternalCardsValidMinutes, this.factory.Create<Int32>(PosConfigurationEntryType.InternalCardsValidMinutes).To(configuration.InternalCards.ValidMinutes));
                 values.Add(PosConfigurationEntryType.InternalCardsUseAlterTrack, this.factory.Create<Boolean>(PosConfigurationEntryType.InternalCardsUseAlterTrack).To(configuration.InternalCards.UseAlterTrack));
             }
         }

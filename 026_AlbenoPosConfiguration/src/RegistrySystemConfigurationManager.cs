@@ -206,9 +206,12 @@ namespace Albeno.Pos.Configuration
             }
         }
 
+        /// <summary>
+        /// The registry key already stands for one domain, so the value is kept under it.
+        /// </summary>
         public void SetValueCustom(string name, string value, int type)
         {
-            
+            this.SetValue(name, value);
         }
     }
 }

@@ -14,6 +14,10 @@ namespace Albeno.Pos.Configuration
                     return ProtocolType.Ncr;
                 case "Epson":
                     return ProtocolType.Epson;
+                case "RawNoPrintData":
+                    return ProtocolType.RawNoPrintData;
+                case "RawNoPrintDataQrCode":
+                    return ProtocolType.RawNoPrintDataQrCode;
                 default:
                     return ProtocolType.Base;
             }
@@ -30,6 +34,10 @@ namespace Albeno.Pos.Configuration
                     return "Ncr";
                 case ProtocolType.Epson:
                     return "Epson";
+                case ProtocolType.RawNoPrintData:
+                    return "RawNoPrintData";
+                case ProtocolType.RawNoPrintDataQrCode:
+                    return "RawNoPrintDataQrCode";
                 default:
                     return "Base";
             }

@@ -12,7 +12,9 @@ namespace Albeno.Pos.Configuration
     {
         Base,
         Ncr,
-        Epson
+        Epson,
+        RawNoPrintData,
+        RawNoPrintDataQrCode
     }
 
     public enum QuantityWeightBarcodeType
