@@ -33,7 +33,6 @@ using Microsoft.Win32;
 using MITAVEL;
 using Newtonsoft.Json;
 using Albeno.Pos.CardsServer;
-using Albeno.HypercomAsseco.Api.Model.CardEntities;
 using Albeno.Pos.DocumentCapture;
 
 namespace Albeno.Pos.UI.Forms
