@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Albeno.Pos.Cashier;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.UI;
-using Albeno.Pos.Services.Lauth;
 
 namespace Albeno.Pos.Hosts
 {

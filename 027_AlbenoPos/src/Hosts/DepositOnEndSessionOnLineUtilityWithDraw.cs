@@ -1,6 +1,5 @@
 namespace Albeno.Pos.Hosts
 {
-    using Albeno.Hosts;
     using Albeno.Pos;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.Formats;

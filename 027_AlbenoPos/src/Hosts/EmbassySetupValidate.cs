@@ -1,6 +1,4 @@
-using Albeno.Pos.Helpers;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Resources;
 
 namespace Albeno.Pos.Hosts
 {

@@ -4,17 +4,12 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.Runtime.Serialization.Formatters.Binary;
-using ESIR_API.Models;
 using Albeno.Fiscal.Common;
-using Albeno.Fiscal.FathersDay;
-using Albeno.Pos.SqlHelper;
-using Albeno.Pos.Configuration.Settings;
 
 using Albeno.Pos.Devices;
 using CardType = Albeno.Pos.Transaction.Card.CardType;
 using DayOfWeek = System.DayOfWeek;
 using TransactionCardType = Albeno.Pos.Transaction.Card.CardType;
-using Albeno.Fiscal.Hubie.Devices;
 
 namespace Albeno.Pos.Hosts
 {

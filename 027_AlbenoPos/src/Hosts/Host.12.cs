@@ -7,8 +7,6 @@ using System.Linq;
 using System.Collections;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Discounts.Coupons;
-using Albeno.Pos.Discounts.MixMatch;
 using Albeno.Pos.Kpos2;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.SCO;

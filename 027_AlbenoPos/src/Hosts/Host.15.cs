@@ -6,24 +6,16 @@ using System.Runtime.InteropServices;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Xml.Serialization;
-using Albeno.Devices.Printers.RawPrinterUtility;
 using Albeno.Fiscal.Hubie;
 using Albeno.Pos;
-using Albeno.Pos.Commons.Common;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Helpers;
-using Albeno.Pos.Helpers.Printing;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Licensing;
-using Albeno.Pos.Payments.Cards.LoyaltyCard;
 using Albeno.Pos.Properties;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Ws;
-using Albeno.Pos.Ws.HubIdm;
 using log4net;
 
 namespace Albeno.Pos.Hosts

@@ -1,10 +1,9 @@
 namespace Albeno.Pos.Hosts
 {
     using Albeno.Pos.Devices;
-    using Albeno.Pos.Forms;
     using Albeno.Pos.ProfitApp;
     using Albeno.Pos.SCO;
-    using Albeno.Pos.Search;
+    using static Albeno.Pos.Search;
     using Albeno.Pos.UI.Forms;
     using System;
     using System.Collections.Generic;

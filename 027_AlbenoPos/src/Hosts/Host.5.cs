@@ -1,38 +1,16 @@
 namespace Albeno.Pos.Hosts
 {
     using Albeno;
-    using Albeno.Configuration;
-    using Albeno.Devices.Printers.RawPrinter;
-    using Albeno.Devices.Printers.RawPrinterUtility;
     using Albeno.Fiscal;
     using Albeno.Fiscal.Common;
-    using Albeno.Fiscal.Common.Live;
-    using Albeno.Fiscal.Device.Hubie;
-    using Albeno.Foundation;
-    using Albeno.Fpu;
-    using Albeno.Gen8.Tools;
-    using Albeno.Hytec;
     using Albeno.Pos;
     using Albeno.Pos.Configuration;
-    using Albeno.Pos.Coupons;
-    using Albeno.Pos.Culture;
     using Albeno.Pos.Devices;
-    using Albeno.Pos.Devices.Printers.ThermalPrinter;
     using Albeno.Pos.Devices.ThermalPrinter;
-    using Albeno.Pos.FilterMatrix;
-    using Albeno.Pos.InitTrafficManager;
-    using Albeno.Pos.ProcessEngine;
     using Albeno.Pos.ProfitApp;
     using Albeno.Pos.SCO;
-    using Albeno.Pos.ScoWarehouse.Configuration;
     using Albeno.Pos.StartLife;
-    using Albeno.Pos.UI.Attributes;
     using Albeno.Pos.UI.Forms;
-    using Albeno.Pos.UI.Printouts;
-    using Albeno.Pos.UI.Printouts.Labels;
-    using Albeno.Pos.Utilities;
-    using Albeno.Print;
-    using Albeno.Restaurant;
     using Albeno.StartLife;
     using Albeno.StartLife.Members;
     using ProfitAppAPIv2;

@@ -7,13 +7,10 @@ namespace Albeno.Pos.Hosts
 	using Albeno.Pos;
 	using Albeno.Pos.Configuration;
 	using Albeno.Pos.LoyaltyWeb;
-	using Albeno.Pos.Devices.Printers;
 	using Albeno.Pos.Devices.ThermalPrinter;
 	using Albeno.Pos.ProfitApp;
 
 	using Configuration;
-	using Forms;
-	using Templates;
 	using UI.Forms;
 
 	internal partial class Host

@@ -6,14 +6,10 @@ namespace Albeno.Pos.Hosts
 	using System.Data;
 	using System.Data.SqlClient;
 
-    using Albeno.Hypercom.Debit;
-    using Albeno.Hypercom.Debit.Messages;
     using Albeno.Pos.Configuration;
     using Albeno.Pos.Discounts;
-    using Albeno.Pos.Pkd;
     using Albeno.Pos.SCO;
 	using Albeno.Pos.UI.Forms;
-	using Albeno.Pos.UI.Forms.MoneyTransfer;
 	
     internal partial class Host
 	{

@@ -3,26 +3,17 @@ using System;
 
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices.ThermalPrinter;
-using Albeno.Pos.Devices.Display;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.SubTickets;
-using Albeno.Pos.Threads;
 using Albeno.Pos;
 
 namespace Albeno.Pos.Hosts
 {
     using System.Data;
-    using Devices.Display;
     using Albeno.Commons.Threading;
-    using Albeno.Devices.Printers.RawPrinterUtility;
     using Albeno.Fiscal.Common;
-    using Albeno.Pos.UtilityBillPayment;
     using System.Data.SqlClient;
     using System.Windows.Forms;
-    using Albeno.Pos.RemoteOrder;
 
-    using Bizerba.Cs300.Core;
-    using Albeno.Pos.Database;
 
     internal partial class Host
     {

@@ -4,10 +4,7 @@ using System.Data;
 using System.Text.RegularExpressions;
 
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Configuration.Implementations;
 using Albeno.Pos.Devices;
-using Albeno.Pos.ECR;
-using Albeno.Pos.Ifly;
 using Albeno.Pos.Kpos2;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.SCO;

@@ -6,13 +6,10 @@ namespace Albeno.Pos.Hosts {
     using System.Collections;
     using System.Collections.Generic;
     using System.Windows.Forms;
-    using Internals.Drawing;
-using Albeno.Pos.Hosts.Commands;
 using Albeno.Pos.Devices;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Server;
 
-    public partial class Host {
+    internal partial class Host {
         
         private void InsertDraftLoyaltyTotal(SqlCommand command, Draft draft, LoyaltyCardType loyaltyCard) {
             command.CommandText = "sp_posInsertRacunBod";

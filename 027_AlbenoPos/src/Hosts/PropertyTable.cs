@@ -1,4 +1,3 @@
-using Microsoft.Deployment.WindowsInstaller;
 
 namespace Albeno.Pos.Hosts
 {

@@ -5,22 +5,12 @@ using System.Data;
 using Albeno.Displays.Ocd.Client;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Devices.Printers;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.View;
 using System.Data.SqlClient;
 using Albeno.Pos.SCO;
-using Albeno.Pos.UI.Controls.ShoppingCart;
-using Albeno.Pos.UI.SCO.Extensions;
 using Albeno.Pos.Formats;
 using System.Linq;
-using Albeno.Pos.Devices.Printers.Dmp;
-using Albeno.Pos.Devices.Printers.Fiscalizacija;
-using Albeno.Pos.Settings;
-using Albeno.Pos.Devices.Printers.Fiscalizacija.PausalCacheSlicnost;
-using Albeno.Pos.Devices.Printers.Modules;
-using Albeno.Pos.Modules;
 using Albeno.Pos.ProfitApp;
 
 namespace Albeno.Pos.Hosts

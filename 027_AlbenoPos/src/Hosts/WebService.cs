@@ -5,21 +5,15 @@ using System.IO;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
-using Albeno.Pos.Banks;
-using Albeno.Pos.Banks.Hypercom;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Devices.ThermalPrinter;
-using Albeno.Pos.Devices.Printers;
 using Albeno.Pos.Formats;
-using Albeno.Pos.Props;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
-using Albeno.Pos.UI.Controllers;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.Wpos.SCO;
 using Albeno.Pos.Fiscal.Hubie;
-using Albeno.Pos.Sheme;
 using Albeno.Pos.ProfitApp;
 
 namespace Albeno.Pos.Hosts {

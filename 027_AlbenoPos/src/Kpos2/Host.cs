@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections;
 using Albeno.Pos.UI;
-using Albeno.Pos.Loyalty;
 
 namespace Albeno.Pos.Kpos2 
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Displays;
-using Albeno.Pos.Forms;
 using Albeno.Pos.Hosts; 
 using Newtonsoft.Json;
 
