@@ -141,7 +141,45 @@ namespace LoyaltyCardHelperUtil
         [EnumMember]
         Notexists,
         [EnumMember]
-        Created
+        Created,
+        [EnumMember]
+        Reserved,
+        [EnumMember]
+        Reserated,
+        [EnumMember]
+        Sold,
+        [EnumMember]
+        UsedOK,
+        [EnumMember]
+        Paid,
+        [EnumMember]
+        NOTPaid,
+        [EnumMember]
+        Disabled,
+        [EnumMember]
+        Deaktivirana,
+        [EnumMember]
+        Iskoristena,
+        [EnumMember]
+        NepoznatBarkod,
+        [EnumMember]
+        Aktivna,
+        [EnumMember]
+        NijeAktivirana,
+        [EnumMember]
+        NotIssued,
+        [EnumMember]
+        InvalidRandomPart,
+        [EnumMember]
+        UsedInUnclosedReceipt,
+        [EnumMember]
+        UsedInClosedReceipt,
+        [EnumMember]
+        Deleted,
+        [EnumMember]
+        Free,
+        [EnumMember]
+        Returned
     }
 
     [DataContract]

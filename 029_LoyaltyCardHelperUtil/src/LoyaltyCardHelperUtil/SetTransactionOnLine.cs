@@ -155,7 +155,11 @@ namespace LoyaltyCardHelperUtil
         [EnumMember]
         BarcodeTradeItem = 22,
         [EnumMember]
-        BarcodeTradeItemChoice = 30
+        BarcodeTradeItemChoice = 30,
+        [EnumMember]
+        BarcodeDiscount,
+        [EnumMember]
+        DiscountCode
     }
 
     [DataContract]

@@ -1,11 +1,9 @@
 using System;
 using System.Text;
-using LoyaltyServiceReference;
 using System.Net.Http;
 using Newtonsoft.Json;
 using System.Net;
 using System.Net.Http.Headers;
-using System.Web.UI;
 using System.Xml.Serialization;
 
 namespace IxdaTia

@@ -6,10 +6,7 @@ using System.Security.Cryptography;
 using InstantPaymentHelperUtil;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Ionic.Zip;
-using IxdaTia.VelsaRenSOAPService;
 using System.ServiceModel;
-using ImplementacijaProgramskoSucelje;
 using System.Data.SqlClient;
 
 namespace IxdaTia

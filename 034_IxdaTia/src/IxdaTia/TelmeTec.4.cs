@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 using System.Net;
 using System.Data.SqlClient;
-using ZalmedorFiskalDLL;
-using CommonEnums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -41,7 +39,6 @@ namespace IxdaTia
         /// <summary>
         /// Osnovna klasa za metode pozivane u okviru klase PAYMENT
         /// </summary>
-        [Serializable]
         public partial class PAYMENT_BASIC_DATA_INPUT
         {
             /// <summary>

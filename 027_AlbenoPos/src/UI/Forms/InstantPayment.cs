@@ -619,6 +619,9 @@ namespace Albeno.Pos.UI.Forms
                         SecondsInstantPaymentTextBoxTimeoutWaitResult);
                 }
 
+                // The service address is static item 6576 of the till's database.
+                InstantPaymentHelperUtil.InstantPaymentHelper.InitializePaths(false, this.host.ConnectionString);
+
                 // The configured value is in seconds and the helper takes milliseconds, e.g. 30
                 // becomes 30000.
                 InstantPaymentHelperUtil.InstantPaymentHelper.SetTimeout(
