@@ -10,7 +10,6 @@ namespace Albeno.Pos {
     using Albeno.Pos.Formats;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.LoyaltyWeb;
-    using Albeno.Pos.Printer;
     using Albeno.Pos.UI.Forms;
     internal class Draft {
         private int deleted;

@@ -8,15 +8,9 @@ using System.Linq;
 using System.Transactions;
 using Albeno.Pos.Devices;
 using Albeno.IngenicoBull;
-using Albeno.Pos.Configuration.Model;
-using Albeno.Pos.Configuration.Service;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.ProfitApp.Admin;
-using Albeno.Pos.ProfitApp.Infrastructure.Models;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.UI.Receipt;
-using Albeno.Pos.VracCoffee;
 
 namespace Albeno.Pos
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Albeno.Pos.Devices.Common;
 
 namespace Albeno.Pos
 {

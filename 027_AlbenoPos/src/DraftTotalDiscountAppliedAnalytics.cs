@@ -1,5 +1,4 @@
 using Albeno.Pos.Discounts;
-using Albeno.Pos.ScoBacks;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos
 {

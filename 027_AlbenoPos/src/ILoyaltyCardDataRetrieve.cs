@@ -11,6 +11,6 @@ namespace Albeno.Pos
     /// </summary>
     internal interface ILoyaltyCardDataRetrieve
     {
-        TelmeTec.QRData QrDataSuperCardManage();
+        IxdaTia.TelmeTec.QRData QrDataSuperCardManage();
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Albeno.Pos.Discounts;
-using Albeno.Fiscal.WBrowserOperator;
 
 namespace Albeno.Pos
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Albeno.Pos.Common;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Items;
-using Albeno.Printer;
 
 namespace Albeno.Pos
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
+using Albeno.Pos.Hosts;
 
 namespace Albeno.Pos
 {

@@ -12,13 +12,8 @@ namespace Albeno.Pos.Discounts {
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI.Controls;
     using Albeno.Pos.UI.Forms;
-    using Albeno.Pos.UI.Forms.ReportControler;
-    using Albeno.Pos.UI.Forms.ReportController;
-    using Albeno.Pos.UI.Forms.ScannerController;
-    using Albeno.Pos.WebServiceBonitet;
     using System.Windows.Forms;
     using global::WebServiceBonitet;
-    using Albeno.Pos.Fiscal;
     using Albeno.Fiscal.Common;
     internal class PartnerDaysManagerPartnerService : IPartnerDaysManager {
         private const string procedureExecuteOnHoldBonitet = "sp_GetDokumentPodaciParametriWebService";

@@ -7,9 +7,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using Albeno.Fiscal.Common;
 
 using Albeno.Pos.Devices;
-using CardType = Albeno.Pos.Transaction.Card.CardType;
 using DayOfWeek = System.DayOfWeek;
-using TransactionCardType = Albeno.Pos.Transaction.Card.CardType;
 
 namespace Albeno.Pos.Hosts
 {

@@ -7,7 +7,7 @@ using Albeno.Pos.Formats;
 using Albeno.Pos.Properties;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Forms;
-using Logger=Albeno.Pos.Properties.Logger;
+using Logger=Albeno.Pos.Logger;
 using Albeno.Pos.Configuration;
 
 namespace Albeno.Pos.Hosts

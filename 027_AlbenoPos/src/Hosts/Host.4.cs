@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
-using Albeno.Pos.LoyaltyCard.ControlParameters;
 using Albeno.Pos.SCO;
 using Albeno.Pos.StartLife;
 using Albeno.Pos.UI.Forms;

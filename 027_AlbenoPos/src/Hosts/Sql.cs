@@ -16,7 +16,6 @@ using System.Net.NetworkInformation;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Line_KIS = Albeno.Pos.Devices.Line_KIS;
 
 namespace Albeno.Pos.Hosts
 {

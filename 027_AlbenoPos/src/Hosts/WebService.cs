@@ -12,8 +12,6 @@ using Albeno.Pos.Formats;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Wpos.SCO;
-using Albeno.Pos.Fiscal.Hubie;
 using Albeno.Pos.ProfitApp;
 
 namespace Albeno.Pos.Hosts {

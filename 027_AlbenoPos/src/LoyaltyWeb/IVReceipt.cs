@@ -1,22 +1,15 @@
 using System.Runtime.Serialization.Json;
 using System.Windows.Forms;
 using Albeno.Pos;
-using Albeno.Pos.Settings;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
 using Albeno.Commons;
-using BankWrapperAssembly;
-using Albeno.Devices.Printers.RawPrinterUtility;
-using Microsoft.Deployment.WindowsInstaller;
 using log4net;
 using Albeno.Pos.ProfitApp;
 
-using RawPrinterHelper = Albeno.Devices.Printers.RawPrinterUtility.RawPrinterHelper;
 
-using Albeno.Pos.LoyaltyWeb.Requests;
-using NcrPeripheralsApi;
 
 namespace Albeno.Pos.LoyaltyWeb
 {

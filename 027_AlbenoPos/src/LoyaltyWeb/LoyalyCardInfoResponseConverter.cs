@@ -15,7 +15,7 @@ namespace Albeno.Pos.LoyaltyWeb
         /// The first version's clubs are assigned directly without the adapter, and no barcode
         /// offers are set.
         /// </summary>
-        internal static LoyaltyCardInfoResponse Convert(TelmeTec.ResponseAccountInfo responce)
+        internal static LoyaltyCardInfoResponse Convert(IxdaTia.TelmeTec.ResponseAccountInfo responce)
         {
             LoyaltyCardInfoResponse response = new LoyaltyCardInfoResponse();
             response.ErrorCode = responce.errorCode;
@@ -39,7 +39,7 @@ namespace Albeno.Pos.LoyaltyWeb
             return response;
         }
 
-        internal static LoyaltyCardInfoResponse ConvertV2(TelmeTec.ResponseAccountInfoV2 responce)
+        internal static LoyaltyCardInfoResponse ConvertV2(IxdaTia.TelmeTec.ResponseAccountInfoV2 responce)
         {
             LoyaltyCardInfoResponse response = new LoyaltyCardInfoResponse();
             response.ErrorCode = responce.errorCode;
@@ -64,7 +64,7 @@ namespace Albeno.Pos.LoyaltyWeb
             return response;
         }
 
-        internal static LoyaltyCardInfoResponse ConvertV3(TelmeTec.ResponseAccountInfoV3 responce)
+        internal static LoyaltyCardInfoResponse ConvertV3(IxdaTia.TelmeTec.ResponseAccountInfoV3 responce)
         {
             LoyaltyCardInfoResponse response = new LoyaltyCardInfoResponse();
             response.ErrorCode = responce.errorCode;
@@ -96,7 +96,7 @@ namespace Albeno.Pos.LoyaltyWeb
         /// Returns an empty list, never null, when the reply has no activated offers, so callers
         /// can iterate without a null check.
         /// </summary>
-        internal static IList<BarcodeDiscountLoyaltyOffer> ConverterOffers(TelmeTec.ResponseAccountInfoV3 responce)
+        internal static IList<BarcodeDiscountLoyaltyOffer> ConverterOffers(IxdaTia.TelmeTec.ResponseAccountInfoV3 responce)
         {
             IList <BarcodeDiscountLoyaltyOffer> offers = new List<BarcodeDiscountLoyaltyOffer>();
             if (responce.activatedOffers != null)

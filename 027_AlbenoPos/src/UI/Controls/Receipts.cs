@@ -8,49 +8,18 @@ using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.HttpApi;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.UI.Localization;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Extensions;
-using Albeno.Pos.UI.Attributes;
-using Albeno.Pos.UI.Logging;
-using Albeno.Pos.Common.Guid;
 using Albeno.Commons.Binary;
-using Albeno.Java;
-using Albeno.Pos.Commands;
-using Albeno.Pos.Common.Formats;
-using Albeno.Pos.Common.PayloadProcesing;
 using Albeno.Pos.UI;
-using Albeno.Pos.Common.UI.Forms;
 using System.IO;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Reservation;
-using Albeno.Pos.Notifications;
-using Albeno.Pos.Notifications.Dispatcher;
-using Albeno.Pos.Notifications.Notification;
-using Albeno.Pos.Notifications.PackageHandler;
-using Albeno.Fiscal.BiH;
-using Albeno.Pos.BosnHerzegovinaFiscalization;
-using EposUtility.RSACryptography;
 using System.Collections.Generic;
 using System.Linq;
-using Albeno.Pos.Configuration.Pos;
-using Albeno.CRO_fiscalization.Common;
 using Albeno.Pos.ProfitApp;
 using log4net;
-using Albeno.Pos.UI.Interfaces;
-using Albeno.Pos.HttpApi.SD;
-using Albeno.Pos.Common.Discounts;
-using Albeno.Pos.Configuration.Sections;
-using Albeno.Pos.DiscountSchemeNonItem;
-using Albeno.Pos.Projections;
-using Albeno.Pos.Common.Commands.CloudMonitoring;
-using Albeno.Pos.Common.Http;
 using Newtonsoft.Json;
-using Albeno.Pos.Soe;
-using Albeno.Pos.NonItems;
 
 namespace Albeno.Pos.UI.Controls
 {
@@ -477,7 +446,7 @@ namespace Albeno.Pos.UI.Controls
         }
         #endregion Clock
 
-        public void SetDraft(Draft draft, ILoyaltyCardValidator loyaltyCardValidator, Host host, decimal percent)
+        public void SetDraft(Draft draft, ILoyaltyCardValidator loyaltyCardValidator, Albeno.Pos.Hosts.Host host, decimal percent)
         {
             // A new display manager replaces the old one. Row height can change with it, so rows
             // are recomputed only when the manager asks for it.

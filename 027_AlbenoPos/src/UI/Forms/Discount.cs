@@ -2,19 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Albeno.BaseForms;
-using Albeno.BaseForms.UserControls;
-using Albeno.Devices.Printers.RawPrinterUtility;
 using Albeno.Displays.Ocd.Client;
-using Albeno.Pos.Fiscal;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Licensing;
-using Albeno.Pos.MarketingSurveyServerProtocol;
-using Albeno.Pos.MultipleForms;
-using Albeno.Pos.Products;
-using Albeno.Pos.UI.Forms.NonProductItem;
-using Albeno.Pos.UI.Forms.Supervisor;
-using Albeno.Pos.UI.ItemControl;
 
 namespace Albeno.Pos.UI.Forms
 {

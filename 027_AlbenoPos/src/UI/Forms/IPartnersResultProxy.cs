@@ -1,6 +1,5 @@
 using System;
-using Albeno.Pos.Search;
-using Albeno.Pos.Settings;
+using static Albeno.Pos.Search;
 using System.Windows.Forms;
 
 namespace Albeno.Pos.UI.Forms

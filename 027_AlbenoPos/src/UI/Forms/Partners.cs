@@ -5,7 +5,6 @@ using System.Globalization;
 
 using Albeno.Pos.Hosts;
 using Result = Albeno.Pos.Search.Result;
-using Albeno.Pos.Exceptions;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.CardsServer;
 

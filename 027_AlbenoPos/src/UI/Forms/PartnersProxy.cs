@@ -3,11 +3,7 @@ using System.Windows.Forms;
 using Albeno.Pos;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Managers.Others;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Log;
-using Albeno.Pos.Exceptions;
-using Albeno.Pos.Managers.Others.PartnerInvoicePro;
 
 namespace Albeno.Pos.UI.Forms
 {

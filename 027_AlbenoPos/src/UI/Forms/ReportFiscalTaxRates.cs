@@ -3,7 +3,7 @@ namespace Albeno.Pos.UI.Forms
     using System.Collections;
 
     using Albeno.Pos.Devices.ThermalPrinter;
-    using Albeno.Pos.Search;
+    using static Albeno.Pos.Search;
     using System;
 
 
