@@ -264,7 +264,7 @@ namespace ESIR_API
         {
             // Always returns an error. The prefix is "V" for the virtual service and "L"
             // otherwise.
-            var tipServisa = Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.TipServisa == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.SDCType.Virtual ? "V" : "L";
+            var tipServisa = Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.TipServisa == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.SDCType.VSDC ? "V" : "L";
             Logger.Log.Info(string.Format("Autentifikacija ka {0}-PFR nije uspešna.", tipServisa) + (string.IsNullOrEmpty(responce.errorMessage) ? string.Empty : responce.errorMessage));
             return new Errors(string.Format("Autentifikacija ka {0}-PFR  nije uspešna.", tipServisa), ErrorType.ServiceAuthentication);
         }
@@ -585,8 +585,7 @@ namespace ESIR_API
             {
                 // A refund that is not already a copy is signed again as Copy, with a new id and
                 // the refund's reference number and time. The copy type stops further recursion.
-                if (requestParameters.InvoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Copy &&
-                    requestParameters.InvoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.CopyFiscalizationError && invoiceResponse != null)
+                if (requestParameters.InvoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Copy && invoiceResponse != null)
                 {
                     Logger.Log.Info("printer.PrintReceipt generating copy with signature");
                     requestParameters = new InvoiceFiscalizationRequestAll(requestParameters, InvoiceFiscalizationRequest.InvoiceTypeEnum.Copy, Guid.NewGuid(), invoiceResponse.ReferenceInvoiceNumber, invoiceResponse.ReferenceDateTime);
@@ -737,7 +736,7 @@ namespace ESIR_API
         /// </summary>
         private static Errors AttentionService(AttentionResponse response, ErrorType errorType)
         {
-            var tipServisa = Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.TipServisa == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.SDCType.Virtual ? "V" : "L";
+            var tipServisa = Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.TipServisa == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.SDCType.VSDC ? "V" : "L";
             Logger.Log.Info("Servis za fiskalizaciju se ne odaziva. (echo test)" + (string.IsNullOrEmpty(response.errorMessage) ? string.Empty : response.errorMessage));
             return new Errors(string.Format("{0}-PFR NEDOSTUPAN !!!", tipServisa), errorType, true); 
         }

@@ -1,5 +1,4 @@
 using Albeno.Fiscal.Srb;
-using Albeno.Fiscal.Srb.Dto;
 using ESIR_API.Hosts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -16,7 +15,7 @@ namespace ESIR_API
 {
     /// <summary>
     /// Holds either a payment type with a null Error, or an Error with PaymentType forced to
-    /// Ostalo. Callers should check Error first, because Ostalo alone does not tell the two apart.
+    /// Other. Callers should check Error first, because Other alone does not tell the two apart.
     /// </summary>
     public class ErrorPaymentTypeEnumConvert
     {
@@ -32,7 +31,7 @@ namespace ESIR_API
 
         public ErrorPaymentTypeEnumConvert(Errors error)
         {
-            this.paymentType = PaymentTypeEnum.Ostalo;
+            this.paymentType = PaymentTypeEnum.Other;
             this.error = error;
         }
 
@@ -297,7 +296,7 @@ namespace ESIR_API
         {
             Dictionary<string, InvoiceTypeEnum> list = new Dictionary<string, InvoiceTypeEnum>();
             list.Add("Običan", InvoiceTypeEnum.Normal);
-            list.Add("Predračun", InvoiceTypeEnum.Proforma);
+            list.Add("Predračun", InvoiceTypeEnum.ProForma);
             list.Add("Kopija", InvoiceTypeEnum.Copy);
             list.Add("Obuka", InvoiceTypeEnum.Training);
             list.Add("Avans", InvoiceTypeEnum.Advance);
@@ -308,13 +307,13 @@ namespace ESIR_API
         public static Dictionary<string, PaymentTypeEnum> GetPaymentTypeList()
         {
             Dictionary<string, PaymentTypeEnum> list = new Dictionary<string, PaymentTypeEnum>();
-            list.Add("Ostala plaćanja", PaymentTypeEnum.Ostalo);
-            list.Add("Gotovina", PaymentTypeEnum.Gotovina);
-            list.Add("Kartica", PaymentTypeEnum.Kartica);
-            list.Add("Ček", PaymentTypeEnum.Cek);
-            list.Add("Prenos na račun", PaymentTypeEnum.Prenos);
-            list.Add("Vaučer", PaymentTypeEnum.Vaucer);
-            list.Add("Mobilni novac", PaymentTypeEnum.MobilniNovac);
+            list.Add("Ostala plaćanja", PaymentTypeEnum.Other);
+            list.Add("Gotovina", PaymentTypeEnum.Cash);
+            list.Add("Kartica", PaymentTypeEnum.Card);
+            list.Add("Ček", PaymentTypeEnum.Check);
+            list.Add("Prenos na račun", PaymentTypeEnum.WireTransfer);
+            list.Add("Vaučer", PaymentTypeEnum.Voucher);
+            list.Add("Mobilni novac", PaymentTypeEnum.MobileMoney);
 
             return list;
         }

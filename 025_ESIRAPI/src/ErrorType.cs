@@ -14,6 +14,13 @@ namespace ESIR_API
         ServiceAuthentication = 6,
         ParameterValidation = 7,
         FiscalizationWarn = 8,
-        PFRException = 9
+        PFRException = 9,
+        WriteDb = 10,
+        InvoiceRequest = 11,
+        InvoiceRequest_CIS_NOT_READY_YET = 12,
+        FDE = 13,
+        BadRequest = 14,
+        NoServiceResponse = 15,
+        DBInsert = 16
     }
 }

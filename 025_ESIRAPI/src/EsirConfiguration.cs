@@ -1,5 +1,5 @@
 using ESIR_API.Hosts;
-using Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb;
+using static Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb;
 
 namespace ESIR_API
 {
@@ -17,7 +17,7 @@ namespace ESIR_API
         /// <summary>
         /// Defaults to 80 mm paper. ProtocolType starts at the enum's zero value.
         /// </summary>
-        private PaperSizeEnum paperSize = PaperSizeEnum.mm80;
+        private PaperSizeEnum paperSize = PaperSizeEnum.Size42;
         private QrCodeGenerateType protocolType;
 
         public string Host

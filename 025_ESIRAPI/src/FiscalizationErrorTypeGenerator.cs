@@ -10,8 +10,8 @@ namespace ESIR_API
         /// </summary>
         public static ErrorType GeErrorType(IInvoiceFiscalizationRequestParameters invoiceRequest)
         {
-            if (invoiceRequest.TransactionType == InvoiceFiscalizationRequest.TransactionTypeEnum.REVERSAL
-                && invoiceRequest.InvoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.CREDIT)
+            if (invoiceRequest.TransactionType == InvoiceFiscalizationRequest.TransactionTypeEnum.Refund
+                && invoiceRequest.InvoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.Copy)
             {
                 return ErrorType.FiscalizationWarn;
             }

@@ -1,4 +1,3 @@
-using ESIR_API.Data.Queries;
 
 namespace ESIR_API
 {

@@ -1,6 +1,5 @@
 using System;
 using Albeno.Fiscal.Srb;
-using ESIR_API.Data.Queries;
 
 namespace ESIR_API
 {

@@ -1,5 +1,4 @@
 using Albeno.Fiscal.Srb;
-using ESIR_API.Data.Queries;
 
 namespace ESIR_API
 {

@@ -84,6 +84,8 @@ namespace ESIR_API
 		/// parameters are fixed.
 		/// </summary>
 		string Language { get; set; }
+
+		IList<string> NonFiscalText { get; }
 	}
 
 	public interface IInvoiceResponse
@@ -111,6 +113,8 @@ namespace ESIR_API
 		DateTime ReferenceDateTime { get; }
 
 		string InvoiceExtension { get; }
+
+		IList<string> NonFiscalText { get; }
 	}
 
 	public interface INotificatorHelper
@@ -168,7 +172,8 @@ namespace ESIR_API
 		None,
 		Initialized,
 		PinRequired,
-		Validated
+		Validated,
+		AuthenticationSuccess = Validated
 	}
 
 	public enum LpfrMessagesState
@@ -193,18 +198,22 @@ namespace ESIR_API
 	public enum PrinterProtocolType
 	{
 		None,
-		PrintSerialDirect
+		PrintSerialDirect,
+		Generic
 	}
 
 	/// <summary>
-	/// Implicit values 0 to 2 follow declaration order, and IEsirConfiguration.ProtocolType uses
+	/// Implicit values 0 to 5 follow declaration order, and IEsirConfiguration.ProtocolType uses
 	/// this type.
 	/// </summary>
 	public enum QrCodeGenerateType
 	{
 		Base,
 		Ncr,
-		Epson
+		Epson,
+		PrintData,
+		NoPrintData,
+		NoPrintDataWithQrCode
 	}
 
 	public enum WatcherConfigurationType

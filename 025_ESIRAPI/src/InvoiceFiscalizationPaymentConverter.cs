@@ -12,7 +12,7 @@ namespace ESIR_API
     {
         public InvoiceFiscalizationRequest.PaymentTypeEnum From(string value)
         {
-            // Names must match exactly, case included. Anything else, null included, gives None.
+            // Names must match exactly, case included. Anything else, null included, gives Other.
             switch (value)
             {
                 case "Cash":
@@ -28,13 +28,13 @@ namespace ESIR_API
                 case "MobileMoney":
                     return InvoiceFiscalizationRequest.PaymentTypeEnum.MobileMoney;
                 default:
-                    return InvoiceFiscalizationRequest.PaymentTypeEnum.None;
+                    return InvoiceFiscalizationRequest.PaymentTypeEnum.Other;
             }
         }
 
         public string To(InvoiceFiscalizationRequest.PaymentTypeEnum value)
         {
-            // None and any unlisted value give "None", which From maps back to None.
+            // Other and any unlisted value give "None", which From maps back to Other.
             switch (value)
             {
                 case InvoiceFiscalizationRequest.PaymentTypeEnum.Cash:

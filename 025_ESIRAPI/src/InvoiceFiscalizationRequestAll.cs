@@ -69,6 +69,17 @@ namespace ESIR_API
         }
 
         /// <summary>
+        /// A request with no advance amounts, as the till builds sales, refunds and journal copies.
+        /// </summary>
+        public InvoiceFiscalizationRequestAll(string buyerCostCenterId, string buyerId, DateTime? dateAndTimeOfIssue, string invoiceNumber,
+            InvoiceTypeEnum? invoiceType, TransactionTypeEnum? transactionType, string referentDocumentNumber, DateTime? referentDocumentDt,
+            Guid requestId, string cashier)
+            : this(buyerCostCenterId, buyerId, dateAndTimeOfIssue, invoiceNumber, invoiceType, transactionType, referentDocumentNumber,
+                  referentDocumentDt, requestId, cashier, null, null, null)
+        {
+        }
+
+        /// <summary>
         /// Copies all fields from the source and replaces only the invoice type, request id and
         /// reduce-tax flag.
         /// </summary>

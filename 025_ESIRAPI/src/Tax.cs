@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using ESIR_API.Data.Queries;
 
 namespace ESIR_API
 {

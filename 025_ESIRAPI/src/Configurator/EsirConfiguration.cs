@@ -18,7 +18,7 @@ namespace ESIR_API.Configurator
         /// Size80 matches the PaperWidthConverter fallback, so an unset object and unrecognised
         /// text agree.
         /// </summary>
-        private PaperSizeEnum paperSize = PaperSizeEnum.Size80;
+        private PaperSizeEnum paperSize = PaperSizeEnum.Size42;
         private QrCodeGenerateType protocolType;
 
         public string Host

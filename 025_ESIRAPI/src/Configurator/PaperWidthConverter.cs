@@ -16,9 +16,9 @@ namespace ESIR_API.Configurator
             switch (value)
             {
                 case Size57:
-                    return  PaperSizeEnum.Size57;
+                    return  PaperSizeEnum.Size32;
                 default:
-                    return  PaperSizeEnum.Size80;
+                    return  PaperSizeEnum.Size42;
             }
         }
 
@@ -29,7 +29,7 @@ namespace ESIR_API.Configurator
         {
             switch (value)
             {
-                case PaperSizeEnum.Size57:
+                case PaperSizeEnum.Size32:
                     return Size57;
                 default:
                     return Size80;

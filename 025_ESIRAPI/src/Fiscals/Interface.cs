@@ -102,6 +102,25 @@ namespace ESIR_API.Fiscals
 		ObukaProdajaB2C,
 		ObukaRefundacijaB2C,
 		AvansProdajaB2C,
-		AvansRefundacijaB2C
+		AvansRefundacijaB2C,
+		Default,
+		RegularInvoice,
+		OnImportBacks,
+		Embassies,
+		Srb,
+		Review,
+		CommonValidationForDomesticCustomerWhichNeedBuyerId,
+		ValidationForAllFiscalizationConditions,
+		ValidationForVipWhichNeedBuyerId,
+		ValidationForVipWhichNeedEmbassyBuyerIdBuyerCostCenterId,
+		ValidationForSubsidyWhichNeedEmbassyBuyerIdBuyerCostCenterId,
+		ValidationForDiplomaticWhichNeedDiplomaticBuyerIdBuyerCostCenterId,
+		ValidationForEmbassyWhichNeedBuyerIdBuyerCostCenterId,
+		ValidationForAuslGiftVoucher,
+		EmployeeDiscount,
+		Symposium,
+		DerogatingDiscount,
+		DerogatingPromotions,
+		StatTourism
 	}
 }

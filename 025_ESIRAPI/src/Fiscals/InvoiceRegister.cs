@@ -155,7 +155,7 @@ namespace ESIR_API.Fiscals
             invoiceFiscalizationRequest.invoiceNumber = invoiceRequest.InvoiceNumber;
             bool isPrintReceiptCopy = false;
 
-            if (invoiceRequest.TransactionType == InvoiceFiscalizationRequest.TransactionTypeEnum.Sale && invoiceRequest.InvoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.Proforma)
+            if (invoiceRequest.TransactionType == InvoiceFiscalizationRequest.TransactionTypeEnum.Sale && invoiceRequest.InvoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.ProForma)
                 isPrintReceiptCopy = true;
 
             if (invoiceRequest.BuyerId != null)
@@ -245,7 +245,7 @@ namespace ESIR_API.Fiscals
             Logger.Log.Info("SerializeObject done");
 
             //Insert journal for success in server
-            var errInsertJournal = (invoiceRequest.InvoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.Proforma) ? null : host.InsertJournal(response, 0, invoiceRequest.NonFiscalText);
+            var errInsertJournal = (invoiceRequest.InvoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.ProForma) ? null : host.InsertJournal(response, 0, invoiceRequest.NonFiscalText);
 
             if (errInsertJournal != null)  {
                 Logger.Log.Info("host.InsertJournal returned error:" + errInsertJournal.Message);

@@ -28,7 +28,7 @@ namespace ESIR_API.Hosts
 
 		IFiscalizationOnLineConfiguration FiscalizationOnLineConfiguration(IGetConfiguration config);
 
-		Errors InsertJournal(IInvoiceResponse invoiceResponse, short tip);
+		Errors InsertJournal(IInvoiceResponse invoiceResponse, short tip, System.Collections.Generic.IList<string> nonFiscalText);
 
 		/// <summary>
 		/// Results come back through the ref parameters, and the returned Errors reports the

@@ -1,4 +1,3 @@
-using ESIR_API.Print.Base;
 
 namespace ESIR_API.Print
 {

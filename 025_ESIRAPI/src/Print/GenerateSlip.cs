@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ESIR_API.Print.Base;
-using ESIR_API.Print.Journal;
 using Albeno.Fiscal.Srb;
 
 namespace ESIR_API.Print

@@ -76,6 +76,13 @@ namespace ESIR_API.Print
                     };
                     serialPort.Write(buffer, 0, buffer.Length);
 
+                    // Mono raises no DataReceived: the reply is read here instead.
+                    if (Type.GetType("Mono.Runtime") != null)
+                    {
+                        serialPort.ReadTimeout = timeoutCheck * 1000;
+                        try { serialPort.ReadByte(); synchronizationManager.Set(); } catch (TimeoutException) { }
+                    }
+
                     // Blocks for up to timeoutCheck seconds, 5 by default, i.e. 5000 ms.
                     synchronizationManager.Wait(timeoutCheck * 1000);
                 }

@@ -5,8 +5,9 @@ namespace ESIR_API.Print
         public IPrinter Create(IPrinterConfigurator printerConfiguration) 
         {
             Logger.Log.Info("PrinterProtocolFactory on create(): ProtocolType=" + printerConfiguration.ProtocolType);
-            // Any value other than PrintSerialDirect falls back to the no-op printer.
-            if (printerConfiguration.ProtocolType == PrinterProtocolType.PrintSerialDirect)
+            // PrintSerialDirect and Generic (the till's serial thermal printer) print on the port;
+            // any other value falls back to the no-op printer.
+            if (printerConfiguration.ProtocolType == PrinterProtocolType.PrintSerialDirect || printerConfiguration.ProtocolType == PrinterProtocolType.Generic)
                 return new PrintSerialDirect(printerConfiguration);
             else return new PrintSerialNull();
         }

@@ -30,7 +30,7 @@ namespace ESIR_API.Print
         /// </summary>
         internal IPrinterSetupCommandsAlign58 Create(Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum size, byte [] command)
         {
-            if(size == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.PrintWidth_58mm)
+            if(size == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.Size32)
                 return new PrinterSetupCommandsAlign58(command);
             else return new PrinterSetupCommandsAlign58();
         }

@@ -26,7 +26,7 @@ namespace ESIR_API.Print
         internal IPadStringMargin Create(Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum paperSize)
         {
             // Only 80 mm paper gets a four-space margin; every other size gets none.
-            if (paperSize == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.PrintWidth_80mm)
+            if (paperSize == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.Size42)
                 return new PadStringMarginCenter(4);
             else return new PadStringMarginCenter(0);
         }

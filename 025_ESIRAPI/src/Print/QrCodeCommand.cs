@@ -57,7 +57,7 @@ namespace ESIR_API.Print
     /// </summary>
     internal class QrCodeCommandBase : IQrCodeCommand
     {
-        private Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum paperSize = Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.PrintWidth_58mm;
+        private Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum paperSize = Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.Size32;
 
         internal QrCodeCommandBase(Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum paperSize)
         {
@@ -93,7 +93,7 @@ namespace ESIR_API.Print
 
             // Centring and its reset are sent only for 80 mm paper, so 58 mm codes stay left
             // aligned.
-            if(paperSize == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.PrintWidth_80mm)
+            if(paperSize == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.Size42)
             {
                 builder.Append(new byte[] { 0x1B, 0x61, 0x01 });// ESC a n, up aline center
             }
@@ -104,7 +104,7 @@ namespace ESIR_API.Print
                         0x1D, 0x28, 0x6B, 0x30, 0x81, 0x1B, 0x4A, 0xC8     //Function 81 Print QR Code
                         });
 
-            if (paperSize == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.PrintWidth_80mm)
+            if (paperSize == Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.PaperSizeEnum.Size42)
                 builder.Append(new byte[] { 0x1B, 0x61, 0x00 });// ESC a n, resetujem aline center
         }
     }
