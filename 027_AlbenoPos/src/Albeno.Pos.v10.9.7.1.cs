@@ -51,7 +51,7 @@ namespace Albeno.Pos {
 
         private readonly DraftItemCollection items = new DraftItemCollection();
         private PaymentCollection payments = new PaymentCollection();
-        private readonly IList<TradeItem> records = new List<TradeItem>();
+        private readonly IList<Albeno.Pos.Devices.TradeItem> records = new List<Albeno.Pos.Devices.TradeItem>();
         private readonly IList<StringCollection> documents = new List<StringCollection>();
         private DraftTotalDiscountAppliedAnalyticsCollection totalAppliedDiscount = new DraftTotalDiscountAppliedAnalyticsCollection();
         private Guid guidHeaderReceipt = Guid.Empty;
@@ -230,7 +230,7 @@ namespace Albeno.Pos {
             set { ptr = value; }
         }
 
-        public IList<TradeItem> Records {
+        public IList<Albeno.Pos.Devices.TradeItem> Records {
             get { return records; }
         }
 

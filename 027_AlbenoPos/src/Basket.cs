@@ -96,6 +96,15 @@ namespace Albeno.Pos
 
 		public class ItemCollection : System.Collections.CollectionBase
 		{
+			/// <summary>
+			/// The items typed, so a foreach over the collection reads them as Item.
+			/// </summary>
+			public new IEnumerator<Item> GetEnumerator()
+			{
+				foreach (Item item in InnerList)
+					yield return item;
+			}
+
 			public void Add(Item item)
 			{
 				if(item != null) 

@@ -67,6 +67,15 @@ namespace Albeno.Pos
 
 		public class ItemCollection : System.Collections.CollectionBase
 		{
+			/// <summary>
+			/// The items typed, so a foreach over the collection reads them as Item.
+			/// </summary>
+			public new System.Collections.Generic.IEnumerator<BasketWpos.Item> GetEnumerator()
+			{
+				foreach (BasketWpos.Item item in InnerList)
+					yield return item;
+			}
+
 			public void Add(BasketWpos.Item item)
 			{
 				if(item != null) 

@@ -3,37 +3,15 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Albeno.Printer;
-using Albeno.Pos.Common;
-using Albeno.Printer.Hosts;
-using Albeno.Pos.Customer;
-using Albeno.Pos.Data;
 using Albeno.Pos.Hosts;
 
-using Albeno.Pos.Items.RepOrg;
 using Albeno.Pos.Devices;
 
-using PosItem = Albeno.Pos.Items.PosItem;
-using Albeno.Pos.Data.Linq;
-using Albeno.Pos.Fiscal;
 using System.Data;
 using System.Net.NetworkInformation;
-using Albeno.Pos.Data.DAC;
-using Albeno.Pos.Hosts.Save;
-using Albeno.Pos.Receipt;
-using Albeno.Pos.Common.EJMany;
-using Albeno.Pos.Common.EJOne;
-using Albeno.Pos.Common.EJOne.Items;
-using Albeno.Pos.Common.EJOne.DataAccess;
-using SaleAndReturns = Albeno.Pos.Common.EJOne.SaleAndReturns;
-using Albeno.Pos.Transactions;
-using Albeno.Pos.Items.WeightingMachine;
-using Albeno.Pos.Hosts.Save.SaveWeightingMachine;
-using Albeno.Pos.Receipt.PromotionalDiscounts;
 using Albeno.Pos.SCO;
 using System.Timers;
 using System.ServiceProcess;
-using Microsoft.Deployment.WindowsInstaller;
 
 namespace Albeno.Pos
 {

@@ -11,6 +11,7 @@ using Albeno.IngenicoBull;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.UI.Forms;
+using Albeno.Pos.Hosts;
 
 namespace Albeno.Pos
 {
@@ -830,6 +831,15 @@ namespace Albeno.Pos
 
     internal class DraftItemCollection : CollectionBase
     {
+        /// <summary>
+        /// The items typed, so a foreach over the collection reads them as DraftItem.
+        /// </summary>
+        public new IEnumerator<DraftItem> GetEnumerator()
+        {
+            foreach (DraftItem item in InnerList)
+                yield return item;
+        }
+
         private decimal total;
 
         public decimal Total

@@ -2,9 +2,26 @@ namespace Albeno.Pos
 {
     class Errors
     {
+        // Codes the EpSignal server calls (WebService) answer with, the same numbers the SQL server
+        // calls (Sql) use: 0 the procedure's success, negative the connection (SqlException 17) or
+        // any other failure of the log-on, the rest entries of UI.Strings.List.
+        public const int SUCCESS = 0;
+        public const int CONNECTION = -1;
+        public const int LOGIN = -2;
+        public const int KASA_STATUS_ZERO = 15;
+        public const int NO_MATCH_FOUND = 70;
+        public const int POS_EP_SIGNAL = 75;
+        public const int PARAMETERS = 149;
+        public const int DS = 152;
+        public const int INTERNET_COUNT = 205;
+
         string message;
         int ptr;
         bool reset;
+
+        public Errors()
+        {
+        }
 
         public Errors(int ptr)
         {

@@ -1,3 +1,5 @@
+using Albeno.Pos.Hosts;
+
 namespace Albeno.Pos
 {
     /// <summary>

@@ -1,10 +1,7 @@
 using System;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Fiscal.Hubie;
 using Albeno.Fiscal.Common;
 using Albeno.Pos.Hosts;
-using Albeno.Fiscal.WBrowserOperator;
-using Albeno.Commons.Provider;
 
 namespace Albeno.Pos
 {

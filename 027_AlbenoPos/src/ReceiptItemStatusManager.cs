@@ -9,7 +9,7 @@ namespace Albeno.Pos
         /// </summary>
         internal static bool SkipReceiptItem(ReceiptItem item)
         {
-            if (item.ItemStatusType != ReceiptItemStatusType.Normal)
+            if (item.ItemStatusType != ReceiptItemStatusType.Item)
             {
                 return true;
             }

@@ -58,8 +58,8 @@ namespace Albeno.Pos
         bool canChangePrice;
         DiscountItemCollection discounts = new DiscountItemCollection();
         DiscountParameters discount;
-        readonly IList<DiscountParameters> loyaltyDiscounts;
-        readonly IList<DiscountParameters> loyaltyCardsDiscounts;
+        readonly List<DiscountParameters> loyaltyDiscounts;
+        readonly List<DiscountParameters> loyaltyCardsDiscounts;
         string barcode;
         bool itemAntiTheftTagSCO;
         bool item18Plus;
@@ -499,7 +499,7 @@ namespace Albeno.Pos
             }
         }
 
-        public IList<DiscountParameters> LoyaltyDiscounts
+        public List<DiscountParameters> LoyaltyDiscounts
         {
             get
             {
@@ -507,7 +507,7 @@ namespace Albeno.Pos
             }
         }
 
-        public IList<DiscountParameters> LoyaltyCardsDiscounts
+        public List<DiscountParameters> LoyaltyCardsDiscounts
         {
             get
             {

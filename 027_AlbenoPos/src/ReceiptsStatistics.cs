@@ -1,6 +1,7 @@
 using System;
 
 using ESIR_API;
+using Albeno.Pos.Devices;
 using Albeno.Fiscal.Common.FiscalServiceCG;
 
 namespace Albeno.Pos

@@ -13,7 +13,7 @@ namespace Albeno.Pos
 
         public static void Initialize(string connectionString)
         {
-            systemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Global);
+            systemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Pos);
         }
 
         public static int Get(string ptr, int recent)

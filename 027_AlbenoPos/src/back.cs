@@ -83,6 +83,14 @@ namespace Albeno.Pos {
 
     [Serializable()]
     class BackCollection : System.Collections.CollectionBase {
+        /// <summary>
+        /// The items typed, so a foreach over the collection reads them as Back.
+        /// </summary>
+        public new IEnumerator<Back> GetEnumerator() {
+            foreach (Back item in InnerList)
+                yield return item;
+        }
+
         public long Ptr;
         public decimal Total;
         public int loyaltyPointTotal;

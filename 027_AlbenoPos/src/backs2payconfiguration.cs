@@ -6,8 +6,8 @@ namespace Albeno.Pos {
     /// Choosing Backs2PayConfiguration according with payment submethods 
     /// </summary>
     class Backs2PayConfiguration : IBacks2PayConfiguration {
-        private Albeno.Pos.Hosts.PaymentSubmethod backsPaymentDefault;
-        private Albeno.Pos.Hosts.PaymentSubmethod backsPaymentReturnGoods;
+        private Albeno.Pos.PaymentSubmethod backsPaymentDefault;
+        private Albeno.Pos.PaymentSubmethod backsPaymentReturnGoods;
         private Backs2PayConfigurationType backs2PayConfigurationType = Backs2PayConfigurationType.Default;
 	    private int backsId = 6;
 
@@ -24,7 +24,7 @@ namespace Albeno.Pos {
         /// Check if payment submethod belong to special payment submethods iterating dataTable
         /// </summary>
         /// <param name="sifra">Payment submethod Id</param>
-        private Albeno.Pos.Hosts.PaymentSubmethod SetPaymentSubmethod(System.Data.DataTable dt, int sifra) {
+        private Albeno.Pos.PaymentSubmethod SetPaymentSubmethod(System.Data.DataTable dt, int sifra) {
             try {
                 // The filter is built from an int, so the expression is always a numeric equality.
                 // It needs a Sifra column to exist, or Select throws and the method returns null.
@@ -36,7 +36,7 @@ namespace Albeno.Pos {
                     string zbirnaSifra = submethodRow["ZbirnaSifra"].ToString();
                     string smer = submethodRow["Smer"].ToString();
                     if (zbirnaSifra == "1" && smer == "-") {
-                        return new Albeno.Pos.Hosts.PaymentSubmethod(id, name);
+                        return new Albeno.Pos.PaymentSubmethod(id, name);
                     }
                 }
             }
@@ -46,11 +46,11 @@ namespace Albeno.Pos {
             return null;
         }
 
-        public Albeno.Pos.Hosts.PaymentSubmethod BacksPaymentDefault {
+        public Albeno.Pos.PaymentSubmethod BacksPaymentDefault {
             get { return this.backsPaymentDefault; }
         }
 
-        public Albeno.Pos.Hosts.PaymentSubmethod BacksPaymentReturnGoods {
+        public Albeno.Pos.PaymentSubmethod BacksPaymentReturnGoods {
             get { return backsPaymentReturnGoods; }
         }
 
@@ -78,8 +78,8 @@ namespace Albeno.Pos {
     /// Default Backs2PayConfigurationType
     /// </summary>
     class Backs2PayConfigurationDefault : IBacks2PayConfiguration {
-        private Albeno.Pos.Hosts.PaymentSubmethod backsPaymentDefault;
-        private Albeno.Pos.Hosts.PaymentSubmethod backsPaymentReturnGoods;
+        private Albeno.Pos.PaymentSubmethod backsPaymentDefault;
+        private Albeno.Pos.PaymentSubmethod backsPaymentReturnGoods;
         private Backs2PayConfigurationType backs2PayConfigurationType = Backs2PayConfigurationType.Default;
         private int backsId = 6;
 
@@ -88,14 +88,14 @@ namespace Albeno.Pos {
         /// and the type is Default.
         /// </summary>
         internal Backs2PayConfigurationDefault() {
-            this.backsPaymentDefault = new Albeno.Pos.Hosts.PaymentSubmethod(backsId, string.Empty);
+            this.backsPaymentDefault = new Albeno.Pos.PaymentSubmethod(backsId, string.Empty);
         }
 
-        public Albeno.Pos.Hosts.PaymentSubmethod BacksPaymentDefault {
+        public Albeno.Pos.PaymentSubmethod BacksPaymentDefault {
             get { return this.backsPaymentDefault; }
         }
 
-        public Albeno.Pos.Hosts.PaymentSubmethod BacksPaymentReturnGoods {
+        public Albeno.Pos.PaymentSubmethod BacksPaymentReturnGoods {
             get { return this.backsPaymentReturnGoods; }
         }
 

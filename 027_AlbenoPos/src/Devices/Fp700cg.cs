@@ -1414,7 +1414,7 @@ namespace Albeno.Pos.Devices
 			// For positive sales with a discount in either NoDiscountRedemption mode, an extra
 			// free-text line from the builder follows the item. If that text is empty, nothing is
 			// sent.
-			if (tradeItem.DiscountPercent > 0m && quantity > 0m && (this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountRedemption || this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountRedemptionIfAny))
+			if (tradeItem.DiscountPercent > 0m && quantity > 0m && (this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountRedemptionIfAny || this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountRedemptionIfAny))
 			{
 				for (int i = 0; i < 6; i++)
 				{

@@ -5,33 +5,6 @@ using Albeno.Pos.Hosts;
 
 namespace Albeno.Pos.Devices
 {
-    internal class SessionBasics
-    {
-        internal string CashierName
-        {
-            get;
-            set;
-        }
-
-        internal DateTime SessionDateTime
-        {
-            get;
-            set;
-        }
-
-        internal System.Guid SessionGuid
-        {
-            get;
-            set;
-        }
-
-        internal string CashierPassword
-        {
-            get;
-            set;
-        }
-    }
-
     internal class OldSessionManager
     {
         private string buffer;

@@ -1,9 +1,8 @@
-using Albeno.DateTimeSerbia;
 using System.Windows.Forms;
 
 namespace Albeno.Pos.Devices
 {
-    class OnLineFiscalizationReceiptCounter
+    partial class OnLineFiscalizationReceiptCounter
     {
         /// <summary>
         /// -2 marks the counter as not initialised; any negative stored value disables numbering.
@@ -77,20 +76,6 @@ namespace Albeno.Pos.Devices
         {
             return Setup.Get(PosConfigurationSetupFlags.POS_CONFIGURATION_E_RECEIPT_COUNTER,
                                       POS_CONFIGURATION_E_RECEIPT_COUNTER_CHECK_VALUE);
-        }
-
-        public static RegisterReceiptResult ErrorResult(int receiptCounter)
-        {
-            return new RegisterReceiptResult()
-                {
-                    FiscalResult = RegisterReceiptResultType.FiscalizeError,
-                    IKOF = string.Empty,
-                    JIKR = string.Empty,
-                    QR = string.Empty,
-                    ERROR = string.Format("GREŠKA PRILIKOM GENERISANJA FISKALNOG BROJA RAČUNA {0} (KONTAKTIRAJTE ADMNINISTRATORA). FISKALIZACIJA NIJE MOGUĆA.", receiptCounter > 0 ? "[BROJ = " + receiptCounter + "]" : string.Empty),
-                    PrintReceiptType = PrintReceiptFiscOnLineType.PrintInfo,
-                    ExportData = string.Empty
-                };
         }
 
         public static Errors ErrorsResult(int receiptCounter)

@@ -8,8 +8,6 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Common;
-using Albeno.Printers.ThermalPrinter;
 using ZenmeZa;
 using System.Text;
 
@@ -579,59 +577,6 @@ namespace Albeno.Pos.Devices
     #endregion
 
     #region PosConfigurationSetupFlags
-    internal class PosConfigurationSetupFlags
-    {
-        internal static string C_GET_DEPOSIT = "e.deposit";
-        internal static string C_GET_RECONFIG = "e.reconfig";
-        internal static string C_GET_SDCType = "e.SDCType";
-        internal static string C_GET_RECEIPT_COUNT_RESET_YEAR = "e.receiptcountResetYear";
-        internal static string POS_CONFIGURATION_E_RECEIPT_COUNTER = "e.receiptcount";
-    }
-    internal class FiscalizationOnLineConfiguration : IFiscalizationOnLineConfiguration
-    {
-
-        internal FiscalizationOnLineConfiguration()
-        {
-            this.BusinessUnitCode = string.Empty;
-            this.OperatorCode = string.Empty;
-            this.TcrCode = string.Empty;
-            this.PaymentsPos2PU = new Dictionary<int, string>();
-        }
-        #region IFiscalizationOnLineConfiguration Members
-
-        public string BusinessUnitCode
-        {
-            get;
-            set;
-        }
-
-        public string OperatorCode
-        {
-            get;
-            set;
-        }
-
-        public string TcrCode
-        {
-            get;
-            set;
-        }
-
-        public string PutanjaServisa
-        {
-            get;
-            set;
-        }
-
-        public Dictionary<int, string> PaymentsPos2PU
-        {
-            get;
-            set;
-        }
-
-        #endregion
-    }
-
     internal class GetFiscalizationOnLineConfiguration
     {
         private IFiscalizationOnLineConfiguration getConfiguration;

@@ -1,6 +1,4 @@
 using Albeno.Pos.Hosts;
-using Albeno.Pos.UI.Controls.DraftImplementation;
-using Albeno.Pos.UI.Controls.ReceiptsImplementation;
 
 namespace Albeno.Pos.Discounts
 {
@@ -26,7 +24,7 @@ namespace Albeno.Pos.Discounts
         {
             if (Host.AllowDiscountModifiersEqualPrice)
             {
-                if (item.OriginOff == (int)DiscountType.RegularDiscount)
+                if (item.OriginOff == (int)DiscountType.LoyaltyDiscount)
                 {
                     if (item.Fiscal.Price == item.Fiscal.OriginalPrice)
                     {
@@ -45,7 +43,7 @@ namespace Albeno.Pos.Discounts
         {
             if (Host.AllowDiscountModifiersEqualPrice)
             {
-                if (item.Record.AcModel == (int)DiscountType.RegularDiscount)
+                if (item.Record.AcModel == (int)DiscountType.LoyaltyDiscount)
                 {
                     if (item.Fiscal.Price == item.Fiscal.OriginalPrice)
                     {
@@ -63,7 +61,7 @@ namespace Albeno.Pos.Discounts
         {
             if (Host.AllowDiscountModifiersEqualPrice)
             {
-                if (item.AcModel == (int)DiscountType.RegularDiscount)
+                if (item.AcModel == (int)DiscountType.LoyaltyDiscount)
                 {
                     if (item.Fiscal.Price == item.Fiscal.OriginalPrice)
                     {

@@ -133,7 +133,7 @@ namespace Albeno.Pos.Hosts
                 }
                 catch
                 {
-                    cardUser.User = new User();
+                    cardUser.User = new CardsServer.User();
                 }
                 // On a service error the error id itself is returned and Card is cleared.
                 if (Card.Error != null)
@@ -200,7 +200,7 @@ namespace Albeno.Pos.Hosts
                 }
                 catch
                 {
-                    cardUser.User = new User();
+                    cardUser.User = new CardsServer.User();
                 }
                 if (Card.Error != null)
                 {
@@ -296,7 +296,7 @@ namespace Albeno.Pos.Hosts
                 }
                 catch
                 {
-                    cardUser.User = new User();
+                    cardUser.User = new CardsServer.User();
                 }
                 try
                 {
@@ -449,7 +449,7 @@ namespace Albeno.Pos.Hosts
                 }
                 // InfoMessage counts as success. Any other state returns Message, joined with " |
                 // " to InnerMessage when present, for example "A | B".
-                if (result.ErrorState != ErrorState.None && result.ErrorState != ErrorState.InfoMessage)
+                if (result.ErrorState != CardsServer.ErrorState.None && result.ErrorState != CardsServer.ErrorState.InfoMessage)
                 {
                     var detail = string.IsNullOrEmpty(result.InnerMessage)
                         ? result.Message

@@ -486,7 +486,7 @@ namespace Albeno.Pos.Hosts
                     // The PLU is stored as its absolute value, so a negative plu in the row gives
                     // a positive PLU. When the MpcFixedPriceDiscount column is absent from the
                     // result, the fixed price discount is 0.
-                    record.Fiscal = new TradeItem(Math.Abs((int)dataRow["plu"]), dataRow["nazivArt"].ToString(), (decimal)dataRow["cena"], (decimal)dataRow["cena"], (byte)(int)dataRow["Tarifa_Fiskalna"], dataRow["nazivArt"].ToString(), Converter.Convert2Decimal(dataRow.Table.Columns.Contains("MpcFixedPriceDiscount") ? dataRow["MpcFixedPriceDiscount"] : 0), string.Empty, string.Empty, string.Empty, string.Empty);
+                    record.Fiscal = new Albeno.Pos.Devices.TradeItem(Math.Abs((int)dataRow["plu"]), dataRow["nazivArt"].ToString(), (decimal)dataRow["cena"], (decimal)dataRow["cena"], (byte)(int)dataRow["Tarifa_Fiskalna"], dataRow["nazivArt"].ToString(), Converter.Convert2Decimal(dataRow.Table.Columns.Contains("MpcFixedPriceDiscount") ? dataRow["MpcFixedPriceDiscount"] : 0), string.Empty, string.Empty, string.Empty, string.Empty);
 
                     // Only ZaVagu 1 forces the quantity to be shown; ZaVagu 2 sets flag 2 but not
                     // this.

@@ -581,7 +581,7 @@ namespace Albeno.Pos.Hosts
                 { 
                     if(draftItem.User <= 0 && 
                         draftItem.AdditionalDataOnReceiptItem != null &&
-                        draftItem.AdditionalDataOnReceiptItem.AdditionalDataOnReceiptItemType == PosAddData.PosItemAdditionalData.AdditionalDataOnReceiptItemType.EftTransactionInfo )
+                        draftItem.AdditionalDataOnReceiptItem.AdditionalDataOnReceiptItemType == AdditionalDataOnReceiptItemType.GiftCard )
                     { 
                           error = this.SetEftTransactionDataReceived(draftItem.AdditionalDataOnReceiptItem.EftTransactionData, command, draft.Ptr);
                           if (error != null && Logger.Log.IsErrorEnabled)

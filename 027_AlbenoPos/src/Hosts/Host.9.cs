@@ -333,7 +333,7 @@ namespace Albeno.Pos.Hosts
 
 			// A cash submethod is always added first, so the empty-list fallback further down
 			// cannot fire in this method.
-			user.Point.Sector.Cashs.PaymentSubethods.Add(new Albeno.Pos.Devices.PaymentSubmethod(user.Point.Sector.Cashs.Id, Albeno.Pos.UI.Strings.List[90]));
+			user.Point.Sector.Cashs.PaymentSubethods.Add(new Albeno.Pos.PaymentSubmethod(user.Point.Sector.Cashs.Id, Albeno.Pos.UI.Strings.List[90]));
             int partner_advance_id = Converter.Convert2Int(staticItems[StaticItemType.AdvancedPaymentId].Value);
 
 			// Each row is keyed by Sifra, so a later duplicate id replaces the earlier one in the
@@ -600,7 +600,7 @@ namespace Albeno.Pos.Hosts
 			if (checkPartnerWithoutProcessing)
 			{
 				i = 0;
-				foreach (Albeno.Pos.Devices.PaymentSubmethod item in user.Point.Sector.Cheques.PaymentSubethods)
+				foreach (Albeno.Pos.PaymentSubmethod item in user.Point.Sector.Cheques.PaymentSubethods)
 				{
 					if (item.Id != 121 && item.Id != user.Point.ExternalVoucherPosTransactionId && item.Id != user.Point.InternalVoucherPosTransactionId && item.Id != user.Point.ExternalOnLineVoucherPosTransactionId && item.Id != user.Point.GiftVaucerOnLinePosTransakcija && item.Id != user.Point.InstantPaymentPosTransactionId)
 					{
@@ -848,7 +848,7 @@ namespace Albeno.Pos.Hosts
                 System.Collections.Generic.IList<LoyaltyCardClub> list = new System.Collections.Generic.List<LoyaltyCardClub>();
 				foreach (DataRow dr in ds.Tables[16].Rows)
 				{
-                    LoyaltyCardClubConfiguration club_configuration = new LoyaltyCardClubConfigurationSuperKlub(dr);
+                    ILoyaltyCardClubConfiguration club_configuration = new LoyaltyCardClubConfigurationSuperKlub(dr);
                     LoyaltyCardClub item = club_configuration.GetLoyaltyCardClub();
                     list.Add(item);
 				}

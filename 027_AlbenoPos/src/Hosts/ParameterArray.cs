@@ -8,6 +8,10 @@ namespace Albeno.Pos.Hosts
         private string parametername = string.Empty;
         private object parameterValue;
 
+        public ParameterArray()
+        {
+        }
+
         public ParameterArray(string _parameterName, object _parameterValue)
         {
             this.parametername = _parameterName;

@@ -1,3 +1,4 @@
+using Microsoft.Deployment.WindowsInstaller;
 
 namespace Albeno.Pos.Hosts
 {

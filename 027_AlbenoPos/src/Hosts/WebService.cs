@@ -298,7 +298,7 @@ namespace Albeno.Pos.Hosts {
 			    DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail };
                 // @Task picks what sp_SignalUniverzalnaProcedura does with the tables. The column
                 // slots filled above must follow that task's layout.
-                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_InsertZaglavljeDokumentRazduzenjeAmbasade } };
+                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_InsertZaglavljeDokumentRazduzenjeAmbasadeStavke } };
                 // One @TabelaN per DataTable, in the same order. Adding a table to
                 // dataTableParameters needs a matching entry here.
                 List<object[]> parametersTableName = new List<object[]>()
@@ -430,7 +430,7 @@ namespace Albeno.Pos.Hosts {
                 }
 
                 DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail };
-                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_posVirmanKrajZaglavlje } };
+                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_posVirmanKrajZaglavljeStavke } };
                 List<object[]> parametersTableName = new List<object[]>()
                                                     {
                                                         new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -669,7 +669,7 @@ namespace Albeno.Pos.Hosts {
                 try {
                     // Three tables, with three matching @TabelaN entries below.
                     DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail, dataTableDetailLog };
-                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_InsertUFiskalnoZaglavljeINadvezanihTabela } };
+                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_posProfakturaZaglavljeStavkeLogAkcija } };
                     List<object[]> parametersTableName = new List<object[]>()
                                                         {
                                                             new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -808,7 +808,7 @@ namespace Albeno.Pos.Hosts {
                     DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail, dataTableDetailLog };
                     // Uses its own task, so the detail layout here (ordinal in t1_int_9) differs
                     // from the fiscal-header task.
-                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_InsertUFiskalnoInvoiceZaglavljeINadvezanihTabela } };
+                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_posProfakturaFizLiceZaglavljeStavkeLogAkcija } };
                     List<object[]> parametersTableName = new List<object[]>()
                                                         {
                                                             new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -2249,7 +2249,7 @@ namespace Albeno.Pos.Hosts {
 
                 // Header then detail, paired with @Tabela0 and @Tabela1 by position.
                 DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail };
-                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_ObradaDokumentaImportPOS } };
+                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.FiskalizujAvans } };
                 List<object[]> parametersTableName = new List<object[]>()
                                                     {
                                                         new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -2370,7 +2370,7 @@ namespace Albeno.Pos.Hosts {
                 // Two tables in this order, flags then fiscal data, matching @Tabela0 and
                 // @Tabela1.
                 DataTable[] dataTableParameters = new DataTable[] { dataTableHeader1, dataTableHeader2 };
-                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_PosDokumentFlagovanje } };
+                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.IskoristiAvans } };
                 List<object[]> parametersTableName = new List<object[]>()
                                                     {
                                                         new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -2538,7 +2538,7 @@ namespace Albeno.Pos.Hosts {
                 }
 
                 DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail };
-                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_posAdministrativnaZabranaZaglavlje } };
+                List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_posAdministrativnaZabranaZaglavljeProfakturaFizLiceStavka } };
                 List<object[]> parametersTableName = new List<object[]>()
                                                     {
                                                         new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -2685,7 +2685,7 @@ namespace Albeno.Pos.Hosts {
                     }
                                     
                     DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail };
-                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_wposInsertDokumentMpUVp } };
+                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_wposInsertDokumentMpUVp_StavkaMpUVp } };
                     List<object[]> parametersTableName = new List<object[]>()
                                                         {
                                                             new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -2781,7 +2781,7 @@ namespace Albeno.Pos.Hosts {
                     }
 
                     DataTable[] dataTableParameters = new DataTable[] { dataTableHeader, dataTableDetail };
-                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_PosInsertDokumentZaExport } };
+                    List<object[]> parametersTask = new List<object[]>() { new object[] { "@Task", (int)EpSignalAgentTaskType.sp_PosInsertDokumentZaExportProfakturaStavka } };
                     List<object[]> parametersTableName = new List<object[]>()
                                                         {
                                                             new object[] { "@Tabela0", "dbo.tabela_Replika1" },
@@ -3115,7 +3115,7 @@ namespace Albeno.Pos.Hosts {
 
         }
 
-        public Errors Ticket(Albeno.Pos.SCO.Ticket ticket, string password, int point, string localdatabaseConnection, bool unconditionalServerWorkRegistrationCheck) {
+        public Errors Ticket(Albeno.Pos.Ticket ticket, string password, int point, string localdatabaseConnection, bool unconditionalServerWorkRegistrationCheck) {
 			// Logs a cashier in. On SUCCESS it fills ticket from the first row and returns null.
 			// Otherwise it returns an Errors with the status, or with CONNECTION or LOGIN after an
 			// exception.

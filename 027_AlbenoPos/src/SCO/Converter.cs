@@ -148,6 +148,38 @@ namespace Albeno.Pos.SCO
         }
     }
 
+    /// <summary>
+    /// The Converter helpers in the form the data layer calls them, on the value itself:
+    /// row["Pk_Id"].Convert2Long().
+    /// </summary>
+    public static class ObjectExtension
+    {
+        public static decimal Convert2Decimal(this Object obj)
+        {
+            return Converter.Convert2Decimal(obj);
+        }
+
+        public static short Convert2Short(this Object obj)
+        {
+            return Converter.Convert2Short(obj);
+        }
+
+        public static int Convert2Int(this Object obj)
+        {
+            return Converter.Convert2Int(obj);
+        }
+
+        public static long Convert2Long(this Object obj)
+        {
+            return Converter.Convert2Long(obj);
+        }
+
+        public static DateTime Convert2Datum(this Object obj)
+        {
+            return Converter.Convert2Datum(obj);
+        }
+    }
+
     public static class StringExtension
     {
         /// <summary>

@@ -8,10 +8,10 @@ namespace Albeno.Pos.SCO
     /// </summary>
     internal class OnLogger
     {
-        private static OnLoggerStatus _debugStatus = OnLoggerStatus.Dirty;
-        private static OnLoggerStatus _infoStatus = OnLoggerStatus.Dirty;
-        private static OnLoggerStatus _warnStatus = OnLoggerStatus.Dirty;
-        private static OnLoggerStatus _errorStatus = OnLoggerStatus.Dirty;
+        private static OnLoggerStatus _debugStatus = OnLoggerStatus.None;
+        private static OnLoggerStatus _infoStatus = OnLoggerStatus.None;
+        private static OnLoggerStatus _warnStatus = OnLoggerStatus.None;
+        private static OnLoggerStatus _errorStatus = OnLoggerStatus.None;
 
         internal static void OnDebugLog(string message)
         {
@@ -24,7 +24,7 @@ namespace Albeno.Pos.SCO
         /// </summary>
         internal static void OnDebugLog(string message, Exception ex)
         {
-            if (_debugStatus == OnLoggerStatus.Dirty)
+            if (_debugStatus == OnLoggerStatus.None)
             { _debugStatus = Logger.Log.IsDebugEnabled ? OnLoggerStatus.On : OnLoggerStatus.Off; }
 
             if (_debugStatus == OnLoggerStatus.On)
@@ -42,7 +42,7 @@ namespace Albeno.Pos.SCO
 
         internal static void OnInfoLog(string message, Exception ex)
         {
-            if (_infoStatus == OnLoggerStatus.Dirty)
+            if (_infoStatus == OnLoggerStatus.None)
             { _infoStatus = Logger.Log.IsInfoEnabled ? OnLoggerStatus.On : OnLoggerStatus.Off; }
 
             if (_infoStatus == OnLoggerStatus.On)
@@ -59,7 +59,7 @@ namespace Albeno.Pos.SCO
 
         internal static void OnWarnLog(string message, Exception ex)
         {
-            if (_warnStatus == OnLoggerStatus.Dirty)
+            if (_warnStatus == OnLoggerStatus.None)
             { _warnStatus = Logger.Log.IsWarnEnabled ? OnLoggerStatus.On : OnLoggerStatus.Off; }
 
             if (_warnStatus == OnLoggerStatus.On)
@@ -74,7 +74,7 @@ namespace Albeno.Pos.SCO
         /// </summary>
         internal static void OnErrorLog(string message, Exception ex)
         {
-            if (_errorStatus == OnLoggerStatus.Dirty)
+            if (_errorStatus == OnLoggerStatus.None)
             { _errorStatus = Logger.Log.IsErrorEnabled ? OnLoggerStatus.On : OnLoggerStatus.Off; }
 
             if (_errorStatus == OnLoggerStatus.On)

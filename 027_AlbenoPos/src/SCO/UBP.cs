@@ -5,7 +5,6 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
-using System.Security.Cryptography;
 
 namespace Albeno.Pos.SCO
 {

@@ -15,7 +15,7 @@ namespace Albeno.Pos.UI
         string Buffer { get; }
         string BufferAlter { get; }
         IxdaTia.TelmeTec.QRData QR_DATA { get; }
-        Albeno.Pos.Devices.ICardsServerResult CardsServerResult { get; }
+        Albeno.Pos.ICardsServerResult CardsServerResult { get; }
         Errors Error { get; }
         /// <summary>
         /// True when the master prompt was reset while the prompt was open.

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Text;
+using Albeno.Pos.Devices;
 using Albeno.Pos.Formats;
 
 namespace Albeno.Pos.Fiscal.Hubie

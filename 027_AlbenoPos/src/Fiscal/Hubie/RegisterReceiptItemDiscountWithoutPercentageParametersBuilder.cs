@@ -19,14 +19,14 @@ namespace Albeno.Pos.Fiscal.Hubie
 
             linePartsString.Append(tradeItem.Ptr.ToString(CultureInfo.InvariantCulture));
             linePartsString.Append("#");
-            linePartsString.Append(Decimal.Round(tradeItem.OriginalPrice, ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero).ToString(Digits.Neutral));
+            linePartsString.Append(Decimal.Round(tradeItem.OriginalPrice, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero).ToString(Digits.Neutral));
             linePartsString.Append("*");
             linePartsString.Append(quantity.ToString(Digits.Neutral));
             linePartsString.Append(";");
             linePartsString.Append("-");
             // The discount total is rounded once for the whole line, not per unit, so the printer
             // gets the same total as (original − price) × quantity.
-            linePartsString.Append(Decimal.Round((tradeItem.OriginalPrice - tradeItem.Price) * quantity, ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero).ToString(Digits.Neutral));
+            linePartsString.Append(Decimal.Round((tradeItem.OriginalPrice - tradeItem.Price) * quantity, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero).ToString(Digits.Neutral));
 
             return linePartsString.ToString();
         }

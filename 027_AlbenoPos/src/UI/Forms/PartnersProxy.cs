@@ -11,7 +11,7 @@ namespace Albeno.Pos.UI.Forms
     /// Holds one partner selection for a sale: search result, dialog status and pro-forma invoice
     /// number, plus free-text buyer fields that DoReset only partly clears.
     /// </summary>
-    internal class PartnersProxy
+    internal partial class PartnersProxy
     {
         private Partners.ResultStatusType resultStatus;
         private Albeno.Pos.Search.Result result;
@@ -20,23 +20,6 @@ namespace Albeno.Pos.UI.Forms
         internal PartnersProxy()
         {
             DoReset();
-        }
-        internal void DoSet(Host host, Master owner, bool otherEnabled, PartnersProxyFilter partnersProxyFilter)
-        {
-            // A partner already chosen blocks reselection; only its name is shown, so DoReset must
-            // run before another pick is possible.
-            if (result != null)
-            {
-                MessageAlert.Show(owner, result.Name);
-                return;
-            }
-            Partners form = new Partners(host, owner, false, partnersProxyFilter);
-            form.ShowDialog(owner);
-            resultStatus = form.ResultStatus;
-            result = form.Result;
-            // All three values come from the same dialog run, so status, result and pro-forma
-            // number always stay consistent.
-            invoiceproFormaNo = form.InvoiceProFormaNo;
         }
         /// <summary>
         /// Sets a partner without the dialog; status counts as an accepted default and no pro-forma

@@ -1,0 +1,105 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Albeno.Pos.CardsServer
+{
+    // The data the cards server's SOAP service exchanges (see Service), in the form System.Xml
+    // generates, with the members the till reads and writes.
+
+    /// <summary>
+    /// Who asks: the company, the shop (sector), the till (point), the language and the year.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class Caller
+    {
+        public int Unit { get; set; }
+        public int Sector { get; set; }
+        public int Point { get; set; }
+        public int Lang { get; set; }
+        public int Year { get; set; }
+    }
+
+    /// <summary>
+    /// A card as the server knows it: its id (Ptr), its tracks, its holder, the loyalty discounts it
+    /// carries, or the error that stood in the way.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class Card
+    {
+        public int Ptr { get; set; }
+        public Guid Track { get; set; }
+        public string AlterTrack { get; set; }
+        public User User { get; set; }
+        public LoyaltyCardDiscount[] LoyaltyCardDiscounts { get; set; }
+        public Error Error { get; set; }
+    }
+
+    /// <summary>
+    /// The card's holder.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class User
+    {
+        public int Ptr { get; set; }
+        public string Name { get; set; }
+    }
+
+    /// <summary>
+    /// A loyalty discount the card gives: its kind and the discount's id.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class LoyaltyCardDiscount
+    {
+        public int DiscountType { get; set; }
+        public int PtrDiscount { get; set; }
+    }
+
+    /// <summary>
+    /// An amount held on a card for one transaction until it is confirmed or cancelled; it lapses
+    /// after ValidMinutes.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class Reservation
+    {
+        public int Ptr { get; set; }
+        public int CardId { get; set; }
+        public Guid TransactionId { get; set; }
+        public int ValidMinutes { get; set; }
+        public decimal Amount { get; set; }
+        public decimal PersonalAmount { get; set; }
+        public decimal Turnover { get; set; }
+        public Error Error { get; set; }
+    }
+
+    /// <summary>
+    /// The server's error: its number, its text and, for a procedure run, the SQL state.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class Error
+    {
+        public int Id { get; set; }
+        public string Message { get; set; }
+        public string InnerMessage { get; set; }
+        public ErrorState ErrorState { get; set; }
+    }
+}
