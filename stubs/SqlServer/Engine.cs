@@ -227,17 +227,28 @@ namespace StandIns.SqlServer
         private static ResultSet Select(Table table, List<object[]> rows, List<KeyValuePair<string, string>> columns)
         {
             var set = new ResultSet();
-            var aggregate = columns.Any(c => c.Key.StartsWith("max(", StringComparison.OrdinalIgnoreCase));
+            // max(C) and sum(C) aggregate the selected rows, grouped by the plain columns beside them.
+            Func<string, bool> isAggregate = k => k.StartsWith("max(", StringComparison.OrdinalIgnoreCase) || k.StartsWith("sum(", StringComparison.OrdinalIgnoreCase);
+            Func<string, string> column = k => isAggregate(k) ? k.Substring(4).TrimEnd(')') : k;
+            var aggregate = columns.Any(c => isAggregate(c.Key));
             foreach (var c in columns)
-            {
-                string col = aggregate ? c.Key.Substring(4).TrimEnd(')') : c.Key;
-                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, table.Columns[table.Index(col)].Type));
-            }
+                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, table.Columns[table.Index(column(c.Key))].Type));
             if (aggregate)
             {
-                // max(column) over the selected rows; 0 when there are none.
-                set.Rows.Add(columns.Select((c, i) =>
-                    rows.Select(r => r[table.Index(c.Key.Substring(4).TrimEnd(')'))]).Where(v => v != null).DefaultIfEmpty(set.Columns[i].Value.Coerce(0)).Max()).ToArray());
+                var keys = columns.Select((c, i) => i).Where(i => !isAggregate(columns[i].Key)).ToList();
+                var groups = rows.GroupBy(r => string.Join("\u0001", keys.Select(i => Convert.ToString(r[table.Index(columns[i].Key)], CultureInfo.InvariantCulture))))
+                    .Select(g => g.ToList()).ToList();
+                // Without group columns there is one row, with 0 for an aggregate over no rows.
+                if (keys.Count == 0 && groups.Count == 0) groups.Add(new List<object[]>());
+                foreach (var g in groups)
+                    set.Rows.Add(columns.Select((c, i) =>
+                    {
+                        if (!isAggregate(c.Key)) return g[0][table.Index(c.Key)];
+                        var values = g.Select(r => r[table.Index(column(c.Key))]).Where(v => v != null);
+                        return c.Key.StartsWith("sum(", StringComparison.OrdinalIgnoreCase)
+                            ? set.Columns[i].Value.Coerce(values.Select(v => Convert.ToDecimal(v, CultureInfo.InvariantCulture)).Sum())
+                            : values.DefaultIfEmpty(set.Columns[i].Value.Coerce(0)).Max();
+                    }).ToArray());
             }
             else
             {
@@ -259,6 +270,18 @@ namespace StandIns.SqlServer
         /// a number, null, now, today or newid.</summary>
         private static object Value(string token, Dictionary<string, object> vars)
         {
+            // a*b*...: the product of numbers (a line's value: @Kolicina*@ProdajnaCena); null if any is.
+            if (token.IndexOf('*') > 0 && !token.StartsWith("'"))
+            {
+                decimal product = 1m;
+                foreach (var factor in token.Split('*'))
+                {
+                    var f = Value(factor, vars);
+                    if (f == null) return null;
+                    product *= Convert.ToDecimal(f, CultureInfo.InvariantCulture);
+                }
+                return product;
+            }
             if (token.StartsWith("@")) return vars.TryGetValue(token, out var v) ? v : null;
             if (token.StartsWith("'")) return token.Substring(1, token.Length - 2);
             switch (token.ToLowerInvariant())

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
+using Albeno.Pos;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Hosts;
 using Xunit;
@@ -9,7 +10,7 @@ namespace Albeno.Tests.PosData
 {
     /// <summary>
     /// The SQL Server stand-in where the till looks for its local database (".", port 1433), and a
-    /// Host for till 1 as the till builds it. The tests that use it run one after another.
+    /// Host for till 1 as the till builds it and starts it (static items, then the system settings). The tests that use it run one after another.
     /// </summary>
     public sealed class PosDatabase : IDisposable
     {
@@ -29,6 +30,7 @@ namespace Albeno.Tests.PosData
             var host = new Host(configuration, null, null, null, null, null);
             // The till reads the static items before anyone logs on (Master's start).
             Assert.Null(host.GetStaticItems());
+            Setup.Initialize(host.ConnectionString);
             return host;
         }
 
