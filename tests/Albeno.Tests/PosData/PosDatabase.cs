@@ -1,6 +1,8 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
+using System.Net.Sockets;
+using System.Threading;
 using Albeno.Pos;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Hosts;
@@ -10,7 +12,8 @@ namespace Albeno.Tests.PosData
 {
     /// <summary>
     /// The SQL Server stand-in where the till looks for its local database (".", port 1433), and a
-    /// Host for till 1 as the till builds it and starts it (static items, then the system settings). The tests that use it run one after another.
+    /// Host for till 1 as the till builds it and starts it (static items, then the system settings). The tests that use it run one after another,
+    /// and apart from the other collections (the configurator's tests want port 1433 too).
     /// </summary>
     public sealed class PosDatabase : IDisposable
     {
@@ -20,7 +23,19 @@ namespace Albeno.Tests.PosData
         public PosDatabase()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            server = new StandIns.SqlServer.SqlServer(1433, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
+            // Another test run on this machine may hold the port for a while: wait for it.
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    server = new StandIns.SqlServer.SqlServer(1433, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
+                    break;
+                }
+                catch (SocketException) when (attempt < 120)
+                {
+                    Thread.Sleep(1000);
+                }
+            }
         }
 
         internal Host NewHost()
@@ -42,7 +57,7 @@ namespace Albeno.Tests.PosData
         }
     }
 
-    [CollectionDefinition("PosData")]
+    [CollectionDefinition("PosData", DisableParallelization = true)]
     public class PosDataCollection : ICollectionFixture<PosDatabase>
     {
     }
