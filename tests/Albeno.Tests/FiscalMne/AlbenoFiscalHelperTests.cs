@@ -1,3 +1,4 @@
+using Albeno.Tests.Support;
 using System;
 using System.IO;
 using System.Net;
@@ -48,7 +49,7 @@ namespace Albeno.Tests.FiscalMne
         [Fact]
         public void RegisterCashDepositThenTwoItemSale()
         {
-            using (var service = new FiscalServiceMne(AlbenoFiscalHelperSrbTests.FreePort()))
+            using (var service = new FiscalServiceMne(Ports.Free()))
             {
                 Initialize(service.Port);
                 var deposit = AlbenoFiscalHelper.RegisterCashDeposit(Guid.NewGuid(), DateTime.Now, 100m, DateTime.Now, CashDepositOperationSType.DEP, SubseqDelivTypeSType.Item4);
@@ -72,7 +73,7 @@ namespace Albeno.Tests.FiscalMne
         [Fact]
         public void ServiceThatDoesNotAnswerGivesAnErrorResult()
         {
-            Initialize(AlbenoFiscalHelperSrbTests.FreePort());
+            Initialize(Ports.Free());
             var deposit = AlbenoFiscalHelper.RegisterCashDeposit(Guid.NewGuid(), DateTime.Now, 100m, DateTime.Now, CashDepositOperationSType.DEP, null);
             Assert.False(deposit.IsOK);
             Assert.Equal("-1", deposit.ErrorCode);

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using Albeno.Fiscal.Srb;
+using Albeno.Tests.Support;
 using StandIns.Services;
 using Xunit;
 
@@ -10,19 +9,10 @@ namespace Albeno.Tests.FiscalSrb
 {
     public class AlbenoFiscalHelperSrbTests
     {
-        internal static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void InitializeVerifyPinAndSignTwoItemSale()
         {
-            using (var service = new FiscalServiceSrb(FreePort(), "4321"))
+            using (var service = new FiscalServiceSrb(Ports.Free(), "4321"))
             {
                 var init = AlbenoFiscalHelperSrb.Initialize("", 1, 1, "http://127.0.0.1:" + service.Port + "/", 1, 1,
                     new Dictionary<int, string> { { 1, "Cash" } }, AlbenoFiscalHelperSrb.PaperSizeEnum.Size42);
