@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using Albeno.Pos.Configuration;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Albeno.Tests.SqlServer
@@ -39,6 +40,31 @@ namespace Albeno.Tests.SqlServer
             Assert.Equal(42, again.GetInt32("902"));
             Assert.Null(again.GetString("903"));
             Assert.Contains("stand-in", File.ReadAllText(live));
+        }
+
+        [Fact]
+        public void RegistryValuesAreCopiedOnceIntoAnEmptyDatabaseDomain()
+        {
+            const string path = @"Software\Albeno\Pos\Agent";
+            Registry.LocalMachine.DeleteSubKeyTree(path, false);
+            try
+            {
+                using (var key = Registry.LocalMachine.CreateSubKey(path))
+                    key.SetValue("001", "2026-12-01 10:00:00");
+                var factory = new ConfigurationManagerFactory(connectionString);
+                factory.CreateInitializer(ConfigurationDomainType.Agent, connectionString).Initialize();
+
+                using (var key = Registry.LocalMachine.CreateSubKey(path))
+                    key.SetValue("001", "changed");
+                factory.CreateInitializer(ConfigurationDomainType.Agent, connectionString).Initialize();
+
+                var agent = factory.Create(ConfigurationDomainType.Agent);
+                Assert.Equal("2026-12-01 10:00:00", agent.GetString("001"));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(path, false);
+            }
         }
 
         [Fact]
