@@ -93,7 +93,7 @@ namespace LoyaltyCardHelperUtil
         static public LoyaltyCardInfo GetCardInfo(string searchCard, int fk_orgjed)
         {
             LoyaltyCardInfo retVal = new LoyaltyCardInfo();
-            TelmeTec.KlijentIIS.LoyaltyCardServiceClient client = new TelmeTec.KlijentIIS.LoyaltyCardServiceClient(myBinding, myEndpoint);
+            IxdaTia.KlijentIIS.LoyaltyCardServiceClient client = new IxdaTia.KlijentIIS.LoyaltyCardServiceClient(myBinding, myEndpoint);
 
             try
             {
@@ -130,7 +130,7 @@ namespace LoyaltyCardHelperUtil
         static public VoucherStatusInfo GetSetVoucherInfo(string voucher, VoucherStatusType? voucherStatus = null, string card = null, int? fk_oj = null, int? brojkase = null, int? fk_kasir = null, Guid? id_racuna = null, bool revertToActive = false)
         {
             VoucherStatusInfo retVal = new VoucherStatusInfo();
-            TelmeTec.KlijentIIS.LoyaltyCardServiceClient client = new TelmeTec.KlijentIIS.LoyaltyCardServiceClient(myBinding, myEndpoint);
+            IxdaTia.KlijentIIS.LoyaltyCardServiceClient client = new IxdaTia.KlijentIIS.LoyaltyCardServiceClient(myBinding, myEndpoint);
 
             try
             {
@@ -202,7 +202,7 @@ namespace LoyaltyCardHelperUtil
         static public LoyaltyCardInfo SetTransaction(SetTransactionOnLine sto)
         {
             LoyaltyCardInfo retVal = new LoyaltyCardInfo();
-            TelmeTec.KlijentIIS.LoyaltyCardServiceClient client = new TelmeTec.KlijentIIS.LoyaltyCardServiceClient(myBinding, myEndpoint);
+            IxdaTia.KlijentIIS.LoyaltyCardServiceClient client = new IxdaTia.KlijentIIS.LoyaltyCardServiceClient(myBinding, myEndpoint);
 
             try
             {

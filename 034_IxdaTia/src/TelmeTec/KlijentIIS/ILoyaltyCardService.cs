@@ -1,4 +1,4 @@
-namespace TelmeTec.KlijentIIS {
+namespace IxdaTia.KlijentIIS {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace TelmeTec.KlijentIIS {
+namespace IxdaTia.KlijentIIS {
     using LoyaltyCardHelperUtil;
     
     

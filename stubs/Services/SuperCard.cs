@@ -1,0 +1,217 @@
+// Stand-in for the SuperCard loyalty platform (JSON over HTTP, Basic credentials), not part of the
+// product: the paths 034 IxdaTia.TelmeTec.InitializePaths sets. It knows the cards it is started with,
+// each with the offer/coupon codes it may redeem, and keeps what it is sent:
+//   POST accountInfo                points from the transactions sent for the card so far
+//   POST transaction                records a sale; it earns 1 point for each whole 100 of its amount
+//   POST redeemOffer | couponRedemption          reserves the card's free codes (item status 50 = OK)
+//   PUT  redeemOffer|couponRedemption/{id}/confirm   uses the reserved items listed by id
+//   PUT  redeemOffer|couponRedemption/{request code}/cancel   frees what that request reserved
+// A wrong user or password gets 401; an unknown card gets resultCode ERROR.
+// Run: StandIns.Services.exe SuperCard PORT USER PASSWORD CARD[:CODE,CODE...] ...
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace StandIns.Services
+{
+    public class SuperCard : IDisposable
+    {
+        private class Account
+        {
+            public readonly List<decimal> Points = new List<decimal>();
+            public readonly List<decimal> Amounts = new List<decimal>();
+            public readonly Dictionary<string, string> Codes = new Dictionary<string, string>();   // code -> free, reserved or used
+        }
+
+        private class Item
+        {
+            public long Id;
+            public string Code;
+        }
+
+        private class Redemption
+        {
+            public long Id;
+            public string RequestCode, Card;
+            public List<Item> Items = new List<Item>();
+        }
+
+        private readonly HttpListener listener = new HttpListener();
+        private readonly string authorization;
+        private readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+        private readonly List<Redemption> redemptions = new List<Redemption>();
+        private long lastId;
+
+        public SuperCard(int port, string user, string password, params string[] cards)
+        {
+            authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
+            foreach (string card in cards)
+            {
+                string[] parts = card.Split(':');
+                var account = accounts[parts[0]] = new Account();
+                foreach (string code in parts.Length > 1 ? parts[1].Split(',') : new string[0]) account.Codes[code] = "free";
+            }
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch (Exception) { return; }
+                JObject request;
+                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                {
+                    string body = reader.ReadToEnd();
+                    request = body.Length == 0 ? new JObject() : JObject.Parse(body);
+                }
+                string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+                object answer;
+                lock (accounts)
+                {
+                    if (context.Request.Headers["Authorization"] != authorization)
+                    {
+                        context.Response.StatusCode = 401;
+                        answer = new { code = "401", message = "Neispravni korisnik ili lozinka" };
+                    }
+                    else answer = Answer(path, request);
+                }
+                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        private object Answer(string[] path, JObject request)
+        {
+            string last = path[path.Length - 1];
+            bool byKey = (last == "confirm" || last == "cancel") && path.Length >= 3;
+            string operation = byKey ? path[path.Length - 3] + "/" + last : last;
+            string key = byKey ? Uri.UnescapeDataString(path[path.Length - 2]) : null;
+            switch (operation)
+            {
+                case "accountInfo": return AccountInfo((string)request.SelectToken("transactionData.cardCode"));
+                case "transaction": return Transaction((JObject)request["transaction"]);
+                case "redeemOffer": return Redeem((JObject)request["redeemOfferRequest"], "redeemOffers", false);
+                case "couponRedemption": return Redeem((JObject)request["couponRedemption"], "barcodes", true);
+                case "redeemOffer/confirm": return Confirm(key, request["subjectOfferIds"]);
+                case "couponRedemption/confirm": return Confirm(key, request["couponRedemptionItemIds"]);
+                case "redeemOffer/cancel":
+                case "couponRedemption/cancel": return Cancel(key, request["redeemOffers"]);
+            }
+            return Error("UNKNOWN_OPERATION", operation);
+        }
+
+        private static object Error(string name, string description)
+        {
+            return new { resultCode = "ERROR", status = new { statusId = 0, name, description } };
+        }
+
+        private object Summary(Account account)
+        {
+            return new
+            {
+                points = new { collectedPoints = account.Points.Sum(), redeemedPoints = 0, currentPoints = account.Points.Sum() },
+                analytics = new { amountSpent = account.Amounts.Sum() }
+            };
+        }
+
+        private object AccountInfo(string card)
+        {
+            if (card == null || !accounts.TryGetValue(card, out var account)) return Error("CARD_NOT_FOUND", card);
+            return new
+            {
+                resultCode = "OK",
+                transactionId = ++lastId,
+                accountSummary = Summary(account),
+                activatedOffers = account.Codes.Where(c => c.Value == "free").Select(c => new { barcode = c.Key, promotionCode = c.Key }).ToArray()
+            };
+        }
+
+        private object Transaction(JObject transaction)
+        {
+            string card = (string)transaction.SelectToken("transactionData.cardCode");
+            if (card == null || !accounts.TryGetValue(card, out var account)) return Error("CARD_NOT_FOUND", card);
+            decimal amount = (decimal?)transaction["amount"] ?? (transaction["transactionItems"] ?? new JArray()).Sum(i => (decimal?)i["amount"] ?? 0);
+            decimal points = Math.Floor(amount / 100);
+            account.Amounts.Add(amount);
+            account.Points.Add(points);
+            return new
+            {
+                resultCode = "OK",
+                transactionId = ++lastId,
+                accountSummary = Summary(account),
+                transactionItems = new[] { new { transactionItemTypeId = 0, amount, points } }
+            };
+        }
+
+        private object Redeem(JObject input, string codesName, bool coupons)
+        {
+            string card = (string)input.SelectToken("transactionData.cardCode");
+            if (card == null || !accounts.TryGetValue(card, out var account)) return Error("CARD_NOT_FOUND", card);
+            var redemption = new Redemption { Id = ++lastId, RequestCode = (string)input["redeemRequestCode"], Card = card };
+            var items = new List<object>();
+            foreach (string code in (input[codesName] ?? new JArray()).Values<string>())
+            {
+                bool free = account.Codes.TryGetValue(code, out var state) && state == "free";
+                var item = new Item { Id = ++lastId, Code = code };
+                if (free)
+                {
+                    account.Codes[code] = "reserved";
+                    redemption.Items.Add(item);
+                }
+                var status = free ? new { statusId = 50, name = "OK", description = "" } : new { statusId = -1, name = "NOT_AVAILABLE", description = "Kupon nije raspoloziv: " + code };
+                items.Add(coupons ? (object)new { couponRedemptionItemId = item.Id, barcode = code, status } : new { subjectOfferId = item.Id, subjectOfferCode = code, status });
+            }
+            redemptions.Add(redemption);
+            if (coupons) return new { resultCode = "OK", transactionId = redemption.Id, couponRedemptionItems = items };
+            return new { resultCode = "OK", transactionId = redemption.Id, redeemOffers = items };
+        }
+
+        private object Confirm(string id, JToken itemIds)
+        {
+            var redemption = redemptions.FirstOrDefault(r => r.Id.ToString() == id);
+            var ids = (itemIds ?? new JArray()).Values<long>().ToList();
+            if (redemption == null || ids.Any(i => redemption.Items.All(item => item.Id != i))) return Error("REDEMPTION_NOT_FOUND", id);
+            foreach (var item in redemption.Items.Where(item => ids.Contains(item.Id))) accounts[redemption.Card].Codes[item.Code] = "used";
+            return new { resultCode = "OK", transactionId = redemption.Id };
+        }
+
+        private object Cancel(string requestCode, JToken codes)
+        {
+            var redemption = redemptions.FirstOrDefault(r => r.RequestCode == requestCode);
+            if (redemption == null) return Error("REDEMPTION_NOT_FOUND", requestCode);
+            var listed = (codes ?? new JArray()).Values<string>().ToList();
+            foreach (var item in redemption.Items.Where(item => listed.Count == 0 || listed.Contains(item.Code)))
+            {
+                if (accounts[redemption.Card].Codes[item.Code] == "reserved") accounts[redemption.Card].Codes[item.Code] = "free";
+            }
+            return new { resultCode = "OK", transactionId = redemption.Id };
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+
+        public static int Run(string[] args)
+        {
+            using (new SuperCard(int.Parse(args[0]), args[1], args[2], args.Skip(3).ToArray()))
+            {
+                Console.WriteLine("SuperCard service on port " + args[0] + "; Enter stops it");
+                Console.ReadLine();
+            }
+            return 0;
+        }
+    }
+}

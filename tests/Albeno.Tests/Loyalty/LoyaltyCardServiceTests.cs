@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Albeno.Tests.Support;
+using LoyaltyCardHelperUtil;
+using Newtonsoft.Json.Linq;
+using StandIns.Services;
+using Xunit;
+
+namespace Albeno.Tests.Loyalty
+{
+    [Collection("Loyalty")]
+    public class LoyaltyCardServiceTests : IDisposable
+    {
+        private readonly string live = Path.Combine(Path.GetTempPath(), "loyaltycard-" + Guid.NewGuid().ToString("N") + ".json");
+        private readonly StandIns.SqlServer.SqlServer database;
+        private readonly LoyaltyCardService service;
+
+        public LoyaltyCardServiceTests()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            database = new StandIns.SqlServer.SqlServer(0, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
+            // The helper keeps its retry queue on the local instance and the service's back end reads the
+            // appSettings SqlServer (127.0.0.1\LOYALTY): both reach the stand-in through its SQL Browser answer.
+            database.StartBrowser(1434);
+            int port = Ports.Free();
+            service = new LoyaltyCardService(port);
+            LoyaltyCardHelper.Initialize(@"Data Source=dbserver\LOYALTY;Initial Catalog=hubie_pos;User ID=sa;Password=pos", 30000, 1, 1, "http://127.0.0.1:" + port + "/LoyaltyCardService.svc");
+        }
+
+        public void Dispose()
+        {
+            service.Dispose();
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
+            database.Stop();
+            File.Delete(live);
+        }
+
+        private static SetTransactionOnLine Sale(string receipt)
+        {
+            var payments = new List<TipoviPlacanjaOnLine> { new TipoviPlacanjaOnLine { Amount = 1500, PaymentId = 1, CurrencyCode = "RSD" } };
+            var items = new List<StavkeRacuna> { new StavkeRacuna { IdArtikal = 5, Price = 1500, Quantity = 1, Bodovi = 15 } };
+            return new SetTransactionOnLine(payments, new List<UstedaPoKuponima>(), items, 15, "1000001", 1, 1, 1, 1, DateTime.Now, receipt, Guid.NewGuid()) { TransakcijaIznosUkupan = 1500 };
+        }
+
+        [Fact]
+        public void CardInfoAndVoucherStatusComeFromTheLoyaltyDatabase()
+        {
+            LoyaltyCardInfo card = LoyaltyCardHelper.GetCardInfo("1000001", 1);
+            Assert.True(card.IsOK, card.ErrorMessage);
+            Assert.Equal("Marko Markovic", card.Customer.Name);
+            Assert.Equal(120, card.Points.TotalPoints);
+            Assert.Equal(new[] { VoucherStatusType.Active, VoucherStatusType.Used }, card.Vouchers.Select(v => v.VoucherStatus).ToArray());
+
+            VoucherStatusInfo voucher = LoyaltyCardHelper.GetSetVoucherInfo("2000000000017");
+            Assert.True(voucher.IsOK, voucher.ErrorMessage);
+            Assert.Equal(VoucherStatusType.Active, voucher.VoucherStatus);
+            Assert.Equal(500m, voucher.Amount);
+        }
+
+        [Fact]
+        public void SaleIsPostedThroughTheServiceOrQueuedWhenItIsDown()
+        {
+            LoyaltyCardInfo posted = LoyaltyCardHelper.SetTransaction(Sale("R-77"));
+            Assert.True(posted.IsOK, posted.ErrorMessage);
+            Assert.Equal(15, posted.Points.PointsFromCurrentTransaction);
+            Assert.Equal(120, posted.Points.PointsBeforeCurrentTransaction);
+
+            service.Dispose();
+            LoyaltyCardInfo failed = LoyaltyCardHelper.SetTransaction(Sale("R-78"));
+            Assert.Equal(-1, failed.ResultCode);
+
+            var tables = JObject.Parse(File.ReadAllText(live));
+            Assert.Equal("R-77", (string)tables["LoyaltyTransakcija"]["rows"].Single()[2]);
+            Assert.Equal("R-78", (string)tables["LoyaltyCardTransactionForRetry"]["rows"].Single()[10]);
+        }
+    }
+}
