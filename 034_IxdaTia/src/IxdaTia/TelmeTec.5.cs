@@ -31,7 +31,8 @@ namespace IxdaTia
         /// <summary>
         /// Sets the service address, the operation paths, the database that keeps the retry queue
         /// and the interface version (static item 8890). timeout is in seconds and applies until
-        /// SetTimeout gives another. Must run before any call.
+        /// SetTimeout gives another. Must run before any call. The test and the live service take the
+        /// same paths.
         /// </summary>
         public static void InitializePaths(bool TestMode, string sqlconnection, int sifraPreduzeca, int jezikId, string putanjaServisa, int timeout)
         {

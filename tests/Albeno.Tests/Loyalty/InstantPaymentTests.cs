@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Albeno.Tests.Support;
 using InstantPaymentHelperUtil;
 using Xunit;
@@ -9,27 +8,22 @@ namespace Albeno.Tests.Loyalty
     [Collection("Loyalty")]
     public class InstantPaymentTests : IDisposable
     {
-        private readonly string live = Path.Combine(Path.GetTempPath(), "instantpayment-" + Guid.NewGuid().ToString("N") + ".json");
-        private readonly StandIns.SqlServer.SqlServer database;
+        private readonly LoyaltyDatabase database;
         private readonly StandIns.Services.InstantPayment service;
 
         public InstantPaymentTests()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
             int port = Ports.Free();
             // The service address is static item 6576 of the till's database.
-            File.WriteAllText(live, File.ReadAllText(Path.Combine(dir, "SqlServerData.json")).Replace("http://127.0.0.1:8092/", "http://127.0.0.1:" + port + "/"));
-            database = new StandIns.SqlServer.SqlServer(0, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
+            database = new LoyaltyDatabase(seed => seed.Replace("http://127.0.0.1:8092/", "http://127.0.0.1:" + port + "/"));
             service = new StandIns.Services.InstantPayment(port);
-            InstantPaymentHelper.InitializePaths(false, "Data Source=127.0.0.1," + database.Port + ";Initial Catalog=hubie_pos;User ID=sa;Password=pos");
+            InstantPaymentHelper.InitializePaths(false, database.ConnectionString);
         }
 
         public void Dispose()
         {
             service.Dispose();
-            System.Data.SqlClient.SqlConnection.ClearAllPools();
-            database.Stop();
-            File.Delete(live);
+            database.Dispose();
         }
 
         [Fact]

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Albeno.Tests.Support;
 using LoyaltyCardHelperUtil;
-using Newtonsoft.Json.Linq;
 using StandIns.Services;
 using Xunit;
 
@@ -13,17 +11,14 @@ namespace Albeno.Tests.Loyalty
     [Collection("Loyalty")]
     public class LoyaltyCardServiceTests : IDisposable
     {
-        private readonly string live = Path.Combine(Path.GetTempPath(), "loyaltycard-" + Guid.NewGuid().ToString("N") + ".json");
-        private readonly StandIns.SqlServer.SqlServer database;
+        private readonly LoyaltyDatabase database = new LoyaltyDatabase();
         private readonly LoyaltyCardService service;
 
         public LoyaltyCardServiceTests()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            database = new StandIns.SqlServer.SqlServer(0, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
             // The helper keeps its retry queue on the local instance and the service's back end reads the
             // appSettings SqlServer (127.0.0.1\LOYALTY): both reach the stand-in through its SQL Browser answer.
-            database.StartBrowser(1434);
+            database.Server.StartBrowser(1434);
             int port = Ports.Free();
             service = new LoyaltyCardService(port);
             LoyaltyCardHelper.Initialize(@"Data Source=dbserver\LOYALTY;Initial Catalog=hubie_pos;User ID=sa;Password=pos", 30000, 1, 1, "http://127.0.0.1:" + port + "/LoyaltyCardService.svc");
@@ -32,9 +27,7 @@ namespace Albeno.Tests.Loyalty
         public void Dispose()
         {
             service.Dispose();
-            System.Data.SqlClient.SqlConnection.ClearAllPools();
-            database.Stop();
-            File.Delete(live);
+            database.Dispose();
         }
 
         private static SetTransactionOnLine Sale(string receipt)
@@ -71,9 +64,8 @@ namespace Albeno.Tests.Loyalty
             LoyaltyCardInfo failed = LoyaltyCardHelper.SetTransaction(Sale("R-78"));
             Assert.Equal(-1, failed.ResultCode);
 
-            var tables = JObject.Parse(File.ReadAllText(live));
-            Assert.Equal("R-77", (string)tables["LoyaltyTransakcija"]["rows"].Single()[2]);
-            Assert.Equal("R-78", (string)tables["LoyaltyCardTransactionForRetry"]["rows"].Single()[10]);
+            Assert.Equal("R-77", (string)database.Rows("LoyaltyTransakcija").Single()[2]);
+            Assert.Equal("R-78", (string)database.Rows("LoyaltyCardTransactionForRetry").Single()[10]);
         }
     }
 }

@@ -1,10 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using Albeno.Tests.Support;
 using IxdaTia;
-using Newtonsoft.Json.Linq;
 using StandIns.Services;
 using Xunit;
 
@@ -13,27 +11,20 @@ namespace Albeno.Tests.Loyalty
     [Collection("Loyalty")]
     public class SuperCardTests : IDisposable
     {
-        private readonly string live = Path.Combine(Path.GetTempPath(), "loyalty-" + Guid.NewGuid().ToString("N") + ".json");
-        private readonly StandIns.SqlServer.SqlServer database;
+        private readonly LoyaltyDatabase database = new LoyaltyDatabase();
         private readonly SuperCard service;
-        private readonly string connectionString;
 
         public SuperCardTests()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            database = new StandIns.SqlServer.SqlServer(0, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
-            connectionString = "Data Source=127.0.0.1," + database.Port + ";Initial Catalog=hubie_pos;User ID=sa;Password=pos";
             int port = Ports.Free();
             service = new SuperCard(port, "pos", "secret", "9000001:K100,K200");
-            TelmeTec.InitializePaths(false, connectionString, 1, 1, "http://127.0.0.1:" + port + "/", 60);
+            TelmeTec.InitializePaths(false, database.ConnectionString, 1, 1, "http://127.0.0.1:" + port + "/", 60);
         }
 
         public void Dispose()
         {
             service.Dispose();
-            System.Data.SqlClient.SqlConnection.ClearAllPools();
-            database.Stop();
-            File.Delete(live);
+            database.Dispose();
         }
 
         private static TelmeTec.ResponseSetTransaction Sale(string transCode, decimal amount)
@@ -71,11 +62,11 @@ namespace Albeno.Tests.Loyalty
         [Fact]
         public void TransactionTheServiceDoesNotGetIsQueuedForRetry()
         {
-            TelmeTec.InitializePaths(false, connectionString, 1, 1, "http://127.0.0.1:" + Ports.Free() + "/", 60);
+            TelmeTec.InitializePaths(false, database.ConnectionString, 1, 1, "http://127.0.0.1:" + Ports.Free() + "/", 60);
 
             Assert.False(Sale("T7", 500m).IsOK);
 
-            var queued = JObject.Parse(File.ReadAllText(live))["LayaltyTransactionForRetry"]["rows"].Single();
+            var queued = database.Rows("LayaltyTransactionForRetry").Single();
             Assert.Equal(1, (int)queued[2]);
             Assert.Contains("\"T7\"", (string)queued[1]);
         }
