@@ -24,7 +24,7 @@ namespace StandIns.SqlServer
         private bool IsCharType => Token == 0xE7 || Token == 0xEF || Token == 0xA7 || Token == 0xAF || Token == 0x63 || Token == 0x23;
 
         /// <summary>A type as the data file declares it: int, bigint, smallint, tinyint, bit,
-        /// decimal(p,s), money, float, nvarchar, varchar, datetime, uniqueidentifier, varbinary.</summary>
+        /// decimal(p,s), money, float, nvarchar, nvarchar(max), varchar, datetime, uniqueidentifier, varbinary.</summary>
         public static SqlType Parse(string declaration)
         {
             string d = declaration.Trim().ToLowerInvariant();
@@ -41,6 +41,7 @@ namespace StandIns.SqlServer
                 case "uniqueidentifier": return new SqlType { Token = 0x24, Length = 16 };
                 case "varbinary": return new SqlType { Token = 0xA5, Length = 8000 };
                 case "nvarchar": return new SqlType { Token = 0xE7, Length = 8000, Collation = DefaultCollation };
+                case "nvarchar(max)": return new SqlType { Token = 0xE7, Length = 0xFFFF, Collation = DefaultCollation };
                 case "varchar": return new SqlType { Token = 0xA7, Length = 8000, Collation = DefaultCollation };
             }
             if (d.StartsWith("decimal") || d.StartsWith("numeric"))

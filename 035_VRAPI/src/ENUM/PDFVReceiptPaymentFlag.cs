@@ -7,6 +7,13 @@ namespace VR_API.ENUM
     {
         PaymentType = 0,
         Recap = 1,        
-        Total = 2
+        Total = 2,
+        /// <summary>
+        /// Names the till uses: None for a single payment line, Common for a recap, and
+        /// PaymentLineAfterItems for the change line that follows the payments.
+        /// </summary>
+        None = PaymentType,
+        Common = Recap,
+        PaymentLineAfterItems = 3
     }
 }

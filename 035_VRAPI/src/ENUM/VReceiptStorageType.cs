@@ -29,6 +29,19 @@ namespace VR_API.ENUM
         /// Receipt will be saved into a XML and PDF file, which are saved in a shared Backoffice Folder. 
         /// Each Store is pushing the files into the Backoffice Folder and then there is an Application Service that is collecting the files into database from the Backoffice Folder.
         /// </summary>
-        SaveAsFile = 3
+        SaveAsFile = 3,
+
+        /// <summary>
+        /// The till's names for the local and the back-office store database.
+        /// </summary>
+        SaveToLocalDB = LocalWebRequest,
+        SaveToDB = BackOfficeWebRequest,
+
+        /// <summary>
+        /// The till sends the receipt to the SuperCard service itself, with its error details
+        /// (ForResponceFormat) or without them (WhenResponceFormatEmpty).
+        /// </summary>
+        ForResponceFormat = 4,
+        WhenResponceFormatEmpty = 5
     }
 }

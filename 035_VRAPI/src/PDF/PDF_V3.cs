@@ -16,16 +16,16 @@ namespace VR_API.PDF
     /// </summary>
     public class PDF_V3
     {
-        private C1PdfDocument pdf;
-        private RectangleF rect;
+        protected C1PdfDocument pdf;
+        protected RectangleF rect;
         /// <summary>
         /// Running vertical position in points; every section starts from it and moves it down, so
         /// the measuring pass and the drawing pass must add exactly the same amounts.
         /// </summary>
-        private int pointer;
-        private PDFVReceipt receipt;
+        protected int pointer;
+        protected PDFVReceipt receipt;
         private NumberFormatInfo formatProvider;
-        private IVReceiptConfiguration vReceiptConfiguration;
+        protected IVReceiptConfiguration vReceiptConfiguration;
         private string fontFamily = "Tahoma";
 
         public PDF_V3(PDFVReceipt receipt, NumberFormatInfo formatProvider, IVReceiptConfiguration vReceiptConfiguration)
@@ -44,6 +44,13 @@ namespace VR_API.PDF
             // Height = pointer after measuring plus the value returned by the footer (its last row
             // step). FormatPdfPaperSize then resets the pointer to 5 for the drawing pass.
             this.FormatPdfPaperSize(PaperKind.A4, 350, pointer + receiptLength, -5, -5);
+        }
+
+        /// <summary>
+        /// For a subclass that lays out its own content and sizes the page itself.
+        /// </summary>
+        protected PDF_V3()
+        {
         }
 
         /// <summary>
@@ -86,7 +93,7 @@ namespace VR_API.PDF
         /// Fixed order of sections, each separated by a grey rule. Every gap added here is counted
         /// in both passes, so a change in spacing also changes the page height.
         /// </summary>
-        private int GeneratePdf(PDFVReceipt receipt, bool draw)
+        protected virtual int GeneratePdf(PDFVReceipt receipt, bool draw)
         {
             this.GeneratePdfHeaderNOLogo(receipt.Header, draw);
             this.pointer += 15;
@@ -125,7 +132,7 @@ namespace VR_API.PDF
         /// </summary>
         /// <param name="paperKind">Paper kind specified by the System.Drawing.Printing.PaperKind enumeration.</param>
         /// <param name="width"> specify width of the pdf document</param>
-        private void FormatPdfPaperSize(PaperKind paperKind, float width, float heigth, int marginX, int marginY)
+        protected void FormatPdfPaperSize(PaperKind paperKind, float width, float heigth, int marginX, int marginY)
         {
             this.pdf = new C1PdfDocument();
 
@@ -483,7 +490,7 @@ namespace VR_API.PDF
         /// <summary>
         /// Draw Line
         /// </summary>
-        private void Liner(bool draw)
+        protected void Liner(bool draw)
         {
             // Reset PAGE
             this.rect.Location = new PointF(5, this.pointer);
