@@ -3,7 +3,6 @@ using Albeno.Pos.UI.Forms;
 using VR_API.PDF;
 using System.Drawing;
 using VR_API.CLASS_OBJECT;
-using VR_API.STR;
 
 namespace Albeno.Pos
 {

@@ -12,7 +12,6 @@ using VR_API;
 using LoyaltyCardImplementation;
 using MITAVEL;
 using models;
-using VR_API.Communicate.CheckUp;
 using System.Xml.Serialization;
 using Albeno.Pos.UI.Forms.Mscan;
 using Albeno.Pos.Dragonfly;
