@@ -9,6 +9,8 @@ command -v mono-service >/dev/null || need+=(mono-4.0-service)
 command -v xvfb-run >/dev/null || need+=(xvfb)
 command -v socat >/dev/null || need+=(socat)
 command -v gcc >/dev/null || need+=(gcc)
+command -v pdftoppm >/dev/null || need+=(poppler-utils)
+[ -f /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf ] || need+=(fonts-dejavu-core)
 if [ ${#need[@]} -gt 0 ]; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
