@@ -927,7 +927,7 @@ namespace DallaNia
                 this.jalvaDexTip = jalvaDexTip;
             }
 
-            public String getJalvaDexTip()
+            public String getCedaVeljaTip()
             {
                 return jalvaDexTip;
             }

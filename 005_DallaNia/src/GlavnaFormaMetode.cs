@@ -858,7 +858,9 @@ namespace DallaNia
             String odredisniFolder = config.getFolderi().getOdredisniFolder();
 
             String epPutanja = odredisniFolder + "\\" + GlobalneStatickeKonstante.folderPaketaNaMrezi;
-            String putanja = "\"" + epPutanja + "\\" + GlobalneStatickeKonstante.imeEpInstall + "\"";
+            // Unquoted: with UseShellExecute false, FileName is the program itself (Process quotes it
+            // for the command line where it must), and Mono finds no program of a quoted name.
+            String putanja = epPutanja + "\\" + GlobalneStatickeKonstante.imeEpInstall;
 
             // Fixed installer command line. redosled carries the sequence built above. posparams
             // and sqlposparams are added only for POSSTANDARD. With sequence "2,0,1" it continues

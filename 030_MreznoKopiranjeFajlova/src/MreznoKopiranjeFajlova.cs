@@ -115,7 +115,7 @@ namespace MreznoKopiranjeFajlova
         public enum PorekloPoziva
         {
             EPINSTALL = 1,
-            STARTER = 2,
+            mrezniStarter = 2,
         }
 
         public KopiranjeNaMrezi()
@@ -125,13 +125,13 @@ namespace MreznoKopiranjeFajlova
         }
 
         /// <summary>
-        /// With STARTER the shared copy helpers are set up here from the given source path and
+        /// With mrezniStarter the shared copy helpers are set up here from the given source path and
         /// installation lists. The default constructor uses EPINSTALL with all arguments null, so
         /// nothing is set up in that case and the helpers must already exist before copying.
         /// </summary>
         public KopiranjeNaMrezi(string izvornaPutanja, ArrayList idNizInstalacije, ArrayList putanjaNizInstalacije, ArrayList vrstaNizInstalacije, PorekloPoziva porekloPoziva)
         {
-            if (porekloPoziva == PorekloPoziva.STARTER)
+            if (porekloPoziva == PorekloPoziva.mrezniStarter)
             {
                 KopiranjeZaInstalaciju.napraviInstancu(izvornaPutanja, idNizInstalacije, putanjaNizInstalacije, vrstaNizInstalacije);
                 KopiranjeFoldera.napraviInstancu();
@@ -140,7 +140,7 @@ namespace MreznoKopiranjeFajlova
 
         /// <summary>
         /// Rebuilds the list of selected computers from scratch. With EPINSTALL a position is added
-        /// for every entry marked Uradi; with STARTER only position 0 is added, no matter what
+        /// for every entry marked Uradi; with mrezniStarter only position 0 is added, no matter what
         /// instalirati holds, so instalirati may be null in that case.
         /// </summary>
         public void nadjiIndekseZaInstaliranje(ArrayList instalirati, PorekloPoziva porekloPoziva)
@@ -154,7 +154,7 @@ namespace MreznoKopiranjeFajlova
                         dodaj(Z);
                 }
             }
-            else if (porekloPoziva == PorekloPoziva.STARTER)
+            else if (porekloPoziva == PorekloPoziva.mrezniStarter)
             {
                 dodaj(0);
             }

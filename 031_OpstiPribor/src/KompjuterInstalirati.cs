@@ -7,7 +7,7 @@ namespace OpstiPribor
         public enum Instalirati
         {
             NEDEFINISANO = 0,
-            DA = 1,
+            Uradi = 1,
             NE = 2
         }
 
@@ -33,7 +33,7 @@ namespace OpstiPribor
         {
             string mapirano = "";
 
-            if (instalirati == Instalirati.DA)
+            if (instalirati == Instalirati.Uradi)
             {
                 mapirano = "+";
             }
@@ -47,7 +47,7 @@ namespace OpstiPribor
 
         public KompjuterInstalirati.Instalirati razmapirajInstaliratiString(string mapirano)
         {
-            KompjuterInstalirati.Instalirati instalirati = KompjuterInstalirati.Instalirati.DA;
+            KompjuterInstalirati.Instalirati instalirati = KompjuterInstalirati.Instalirati.Uradi;
 
             if (mapirano.CompareTo("-") == 0)
             {
@@ -62,7 +62,7 @@ namespace OpstiPribor
         {
             bool? mapirano = null;
 
-            if (instalirati == Instalirati.DA)
+            if (instalirati == Instalirati.Uradi)
             {
                 mapirano = true;
             }
@@ -80,7 +80,7 @@ namespace OpstiPribor
 
             if (mapirano == true)
             {
-                instalirati = KompjuterInstalirati.Instalirati.DA;
+                instalirati = KompjuterInstalirati.Instalirati.Uradi;
             }
             else if (mapirano == false)
             {
