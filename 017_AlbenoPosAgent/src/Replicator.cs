@@ -157,7 +157,7 @@ namespace Albeno.Pos.Agent {
                 // This replaces any manager set through the property, so the Last and LastPtr keys
                 // always come from the local connection string.
                 systemConfigurationManager = new ConfigurationManagerFactory(LocalDatabaseConnectionString).
-                    Create(ConfigurationDomainType.Both);
+                    Create(ConfigurationDomainType.Agent);
 
 				ThreadStart starter = Worker;
 				_Worker = new Thread(starter);
