@@ -52,7 +52,8 @@ namespace Albeno.Pos.Agent
                 this.posConfiguration = new Albeno.Pos.Configuration.PosConfigurationManagerFactory().Create().Get();
 
 				var document = new XmlDocument();
-                document.Load(AppDomain.CurrentDomain.BaseDirectory + "Albeno.Pos.setup");
+                // Combined, not appended: under mono-service the base directory has no trailing separator.
+                document.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Albeno.Pos.setup"));
 
 				var configuration = (XmlElement) document.DocumentElement.SelectSingleNode("server");
 

@@ -61,6 +61,7 @@ namespace StandIns.SqlServer
         public List<KeyValuePair<string, string>> Where = new List<KeyValuePair<string, string>>();
         public List<KeyValuePair<string, string>> Set = new List<KeyValuePair<string, string>>();
         public List<KeyValuePair<string, string>> Into = new List<KeyValuePair<string, string>>();
+        public List<KeyValuePair<string, string>> When = new List<KeyValuePair<string, string>>();
         public List<KeyValuePair<string, string>> Return;   // column or max(column), alias
         public string Else, Status;
     }
@@ -147,15 +148,16 @@ namespace StandIns.SqlServer
                     case "where": clause = s.Where; continue;
                     case "set": clause = s.Set; continue;
                     case "into": clause = s.Into; continue;
+                    case "when": clause = s.When; continue;
                     case "return": clause = s.Return = new List<KeyValuePair<string, string>>(); continue;
                     case "else": s.Else = tokens[++i]; continue;
                     case "status": s.Status = tokens[++i]; continue;
                 }
                 if (clause == null) throw new FormatException(where + ": '" + tk + "' outside a clause");
-                int eq = tk.IndexOf(clause == s.Return ? ':' : '=');
+                int eq = clause == s.Return ? tk.IndexOf(':') : clause == s.Where ? tk.IndexOfAny(new[] { '=', '>', '<' }) : tk.IndexOf('=');
                 if (clause == s.Return) clause.Add(new KeyValuePair<string, string>(eq < 0 ? tk : tk.Substring(0, eq), eq < 0 ? tk : tk.Substring(eq + 1)));
                 else if (eq < 0) throw new FormatException(where + ": expected NAME=VALUE, got " + tk);
-                else clause.Add(new KeyValuePair<string, string>(tk.Substring(0, eq), tk.Substring(eq + 1)));
+                else clause.Add(new KeyValuePair<string, string>(tk.Substring(0, tk[eq] == '=' ? eq : eq + 1), tk.Substring(eq + 1)));
             }
             return s;
         }
@@ -182,8 +184,9 @@ namespace StandIns.SqlServer
             {
                 if (s.Verb == "status") { result.Status = Convert.ToInt32(Value(s.Status, vars), CultureInfo.InvariantCulture); continue; }
                 if (s.Verb == "call") { if (!Run(s.Table, vars, result)) return false; continue; }
+                if (s.When.Any(w => !Matches(Value(w.Key, vars), w.Value, vars))) continue;
                 if (!tables.TryGetValue(s.Table, out var table)) throw new SqlError(208, "Invalid object name '" + s.Table + "' (" + s.Line + ").");
-                var rows = table.Rows.Where(r => s.Where.All(w => Matches(r[table.Index(w.Key)], w.Value, vars))).ToList();
+                var rows = table.Rows.Where(r => s.Where.All(w => Matches(r[table.Index(w.Key.TrimEnd('>', '<'))], w.Value, vars, "><".IndexOf(w.Key[w.Key.Length - 1]) < 0 ? '=' : w.Key[w.Key.Length - 1]))).ToList();
                 object[] first = rows.FirstOrDefault();
                 switch (s.Verb)
                 {
@@ -228,10 +231,11 @@ namespace StandIns.SqlServer
         {
             var set = new ResultSet();
             var aggregate = columns.Any(c => c.Key.StartsWith("max(", StringComparison.OrdinalIgnoreCase));
+            DateTime now = DateTime.Now;
             foreach (var c in columns)
             {
                 string col = aggregate ? c.Key.Substring(4).TrimEnd(')') : c.Key;
-                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, table.Columns[table.Index(col)].Type));
+                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, IsNow(col) ? SqlType.Parse("datetime") : table.Columns[table.Index(col)].Type));
             }
             if (aggregate)
             {
@@ -241,10 +245,12 @@ namespace StandIns.SqlServer
             }
             else
             {
-                foreach (var r in rows) set.Rows.Add(columns.Select(c => r[table.Index(c.Key)]).ToArray());
+                foreach (var r in rows) set.Rows.Add(columns.Select(c => IsNow(c.Key) ? now : r[table.Index(c.Key)]).ToArray());
             }
             return set;
         }
+
+        private static bool IsNow(string column) => column.Equals("now", StringComparison.OrdinalIgnoreCase);
 
         private static void Assign(Table table, object[] row, IEnumerable<KeyValuePair<string, string>> values, Dictionary<string, object> vars)
         {
@@ -271,15 +277,22 @@ namespace StandIns.SqlServer
             return decimal.Parse(token, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Equality as the map's "where" means it: a parameter the caller did not send,
-        /// or sent as NULL, matches every row; strings compare without regard to case.</summary>
-        private static bool Matches(object cell, string token, Dictionary<string, object> vars)
+        /// <summary>Equality (or with op '>' / '<', order) as the map's "where" means it: a parameter
+        /// the caller did not send, or sent as NULL, matches every row; strings compare without regard to case.</summary>
+        private static bool Matches(object cell, string token, Dictionary<string, object> vars, char op = '=')
         {
             object v = Value(token, vars);
             if (v == null) return token.StartsWith("@") || cell == null;
             if (cell == null) return false;
             if (cell is bool cb) cell = cb ? 1 : 0;
             if (v is bool vb) v = vb ? 1 : 0;
+            if (op != '=')
+            {
+                int order = IsNumber(cell) && IsNumber(v) ? Convert.ToDecimal(cell).CompareTo(Convert.ToDecimal(v))
+                    : cell is DateTime cd ? cd.CompareTo(Convert.ToDateTime(v, CultureInfo.InvariantCulture))
+                    : string.Compare(Convert.ToString(cell, CultureInfo.InvariantCulture), Convert.ToString(v, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
+                return op == '>' ? order > 0 : order < 0;
+            }
             if (IsNumber(cell) && IsNumber(v)) return Convert.ToDecimal(cell) == Convert.ToDecimal(v);
             return string.Equals(Convert.ToString(cell, CultureInfo.InvariantCulture), Convert.ToString(v, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
         }

@@ -107,7 +107,7 @@ namespace Albeno.Tests.Configuration
             Assert.Equal(1, printer.Port);
             Assert.Equal("http://127.0.0.1:8088/", printer.FiskalizationService);
             Assert.Equal(ServerConfigurationTypes.Sql, read.Server.ServerType);
-            Assert.Equal("127.0.0.1", read.Server.InstanceName);
+            Assert.Equal("127.0.0.1,1533", read.Server.InstanceName);
             Assert.Equal(2, read.ReaderPrimary.Port);
             Assert.Null(read.Eft);
         }
