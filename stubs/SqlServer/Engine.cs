@@ -186,7 +186,7 @@ namespace StandIns.SqlServer
                 if (s.Verb == "call") { if (!Run(s.Table, vars, result)) return false; continue; }
                 if (s.When.Any(w => !Matches(Value(w.Key, vars), w.Value, vars))) continue;
                 if (!tables.TryGetValue(s.Table, out var table)) throw new SqlError(208, "Invalid object name '" + s.Table + "' (" + s.Line + ").");
-                var rows = table.Rows.Where(r => s.Where.All(w => Matches(r[table.Index(w.Key.TrimEnd('>', '<'))], w.Value, vars, "><".IndexOf(w.Key[w.Key.Length - 1]) < 0 ? '=' : w.Key[w.Key.Length - 1]))).ToList();
+                var rows = table.Rows.Where(r => s.Where.All(w => Matches(r[table.Index(w.Key.TrimEnd('>', '<'))], w.Value, vars, w.Key[w.Key.Length - 1]))).ToList();
                 object[] first = rows.FirstOrDefault();
                 switch (s.Verb)
                 {
@@ -277,7 +277,7 @@ namespace StandIns.SqlServer
             return decimal.Parse(token, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Equality (or with op '>' / '<', order) as the map's "where" means it: a parameter
+        /// <summary>Equality (or, when op is '>' or '<', order) as the map's "where" means it: a parameter
         /// the caller did not send, or sent as NULL, matches every row; strings compare without regard to case.</summary>
         private static bool Matches(object cell, string token, Dictionary<string, object> vars, char op = '=')
         {
@@ -286,7 +286,7 @@ namespace StandIns.SqlServer
             if (cell == null) return false;
             if (cell is bool cb) cell = cb ? 1 : 0;
             if (v is bool vb) v = vb ? 1 : 0;
-            if (op != '=')
+            if (op == '>' || op == '<')
             {
                 int order = IsNumber(cell) && IsNumber(v) ? Convert.ToDecimal(cell).CompareTo(Convert.ToDecimal(v))
                     : cell is DateTime cd ? cd.CompareTo(Convert.ToDateTime(v, CultureInfo.InvariantCulture))
