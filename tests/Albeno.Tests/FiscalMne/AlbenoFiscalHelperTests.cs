@@ -1,9 +1,10 @@
 using Albeno.Tests.Support;
 using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Net;
 using Albeno.Fiscal.Common.FiscalServiceCG;
-using Albeno.Tests.FiscalSrb;
 using StandIns.Services;
 using Xunit;
 using ZenmeZa;
@@ -13,15 +14,19 @@ namespace Albeno.Tests.FiscalMne
     [CollectionDefinition("FiscalMne", DisableParallelization = true)]
     public class FiscalMneCollection { }
 
-    // The helper writes its retry and success rows to SQL Server and, when that fails, an error
-    // file into the working directory: the tests run alone, in a directory of their own.
+    // The helper reads its codes from SQL Server and writes its retry and success rows there (or, when
+    // that fails, an error file into the working directory): the tests run alone, in a directory of their own.
     [Collection("FiscalMne")]
     public class AlbenoFiscalHelperTests : IDisposable
     {
         readonly string oldDirectory = Environment.CurrentDirectory;
+        readonly string live = Path.Combine(Path.GetTempPath(), "fiscalmne-" + Guid.NewGuid().ToString("N") + ".json");
+        readonly StandIns.SqlServer.SqlServer sql;
 
         public AlbenoFiscalHelperTests()
         {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            sql = new StandIns.SqlServer.SqlServer(0, Path.Combine(bin, "SqlServerData.json"), Path.Combine(bin, "SqlServerProcedures.map"), live);
             string dir = Path.Combine(Path.GetTempPath(), "FiscalMne" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Environment.CurrentDirectory = dir;
@@ -32,12 +37,17 @@ namespace Albeno.Tests.FiscalMne
             string dir = Environment.CurrentDirectory;
             Environment.CurrentDirectory = oldDirectory;
             Directory.Delete(dir, true);
+            SqlConnection.ClearAllPools();
+            sql.Stop();
+            File.Delete(live);
         }
 
-        static void Initialize(int port)
+        // As the till's OnLineFiscalize does; the codes (TIN, software and maintainer, seller, certificate) come from the database.
+        void Initialize(int port)
         {
-            AlbenoFiscalHelper.InitializeTestForm("Data Source=127.0.0.1,1;Initial Catalog=hubie_pos;Connect Timeout=1", 5, 1, 1, "http://127.0.0.1:" + port + "/IISService.svc",
-                true, "bu123bu123", "op123op123", "tc123tc123", "02000001", "sw123sw123", "mt123mt123", "Prodavnica", "0A1B", 1, DateTime.Today, 1, AlbenoFiscalHelper.OperationOrigin.Other);
+            Assert.Null(AlbenoFiscalHelper.Initialize("Data Source=127.0.0.1," + sql.Port + ";Initial Catalog=hubie_pos;User ID=sa;Password=pos", 1, 1,
+                "http://127.0.0.1:" + port + "/IISService.svc", "bu123bu123", "op123op123", "tc123tc123", 1, DateTime.Today, 1,
+                AlbenoFiscalHelper.OperationOrigin.Other, new Dictionary<int, string> { { 1, "BANKNOTE" } }));
         }
 
         static InvoiceItemType Item(string code, string name, double quantity, decimal unitPrice, decimal rate)
@@ -67,6 +77,7 @@ namespace Albeno.Tests.FiscalMne
                 Assert.Contains("iic=" + invoice.IKOF + "&tin=02000001", invoice.Url);
                 Assert.Contains("&ord=17&bu=bu123bu123&cr=tc123tc123&sw=sw123sw123&prc=4.60", invoice.Url);
                 Assert.NotNull(invoice.QR);
+                Assert.Contains(invoice.IKOF, File.ReadAllText(live));
             }
         }
 
