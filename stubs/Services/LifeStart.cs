@@ -13,26 +13,22 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace StandIns.Services
 {
-    public class LifeStart : IDisposable
+    public class LifeStart : HttpListenerService
     {
-        private readonly HttpListener listener = new HttpListener();
         private readonly string user, password;
         private readonly ConcurrentDictionary<string, bool> keys = new ConcurrentDictionary<string, bool>();
         public ConcurrentDictionary<string, decimal> Points { get; } = new ConcurrentDictionary<string, decimal>();
 
-        public LifeStart(int port, string user, string password)
+        public LifeStart(int port, string user, string password) : base(port)
         {
             this.user = user;
             this.password = password;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            Start();
         }
 
         public static string Signature(params string[] fields)
@@ -44,23 +40,15 @@ namespace StandIns.Services
             }
         }
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                JObject request;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                    request = JObject.Parse(reader.ReadToEnd());
-                var answer = context.Request.Url.AbsolutePath.EndsWith("/GetApiKeyJson")
-                    ? ApiKey(request)
-                    : Request(request, context.Request.Headers["signature"]);
-                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            JObject request;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                request = JObject.Parse(reader.ReadToEnd());
+            var answer = context.Request.Url.AbsolutePath.EndsWith("/GetApiKeyJson")
+                ? ApiKey(request)
+                : Request(request, context.Request.Headers["signature"]);
+            Reply(context, 200, "application/json", JsonConvert.SerializeObject(answer));
         }
 
         private object ApiKey(JObject request)
@@ -98,19 +86,9 @@ namespace StandIns.Services
             };
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
         public static int Run(string[] args)
         {
-            using (new LifeStart(int.Parse(args[0]), args[1], args[2]))
-            {
-                Console.WriteLine("LifeStart service on port " + args[0] + "; Enter stops it");
-                Console.ReadLine();
-            }
-            return 0;
+            return Host(new LifeStart(int.Parse(args[0]), args[1], args[2]), "LifeStart service");
         }
     }
 }

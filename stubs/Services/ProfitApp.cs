@@ -17,9 +17,8 @@ using Newtonsoft.Json.Linq;
 
 namespace StandIns.Services
 {
-    public class ProfitApp : IDisposable
+    public class ProfitApp : HttpListenerService
     {
-        private readonly HttpListener listener = new HttpListener();
         private readonly string user, password;
         private readonly ConcurrentDictionary<string, bool> tokens = new ConcurrentDictionary<string, bool>();
         private readonly ConcurrentDictionary<long, Tuple<string, decimal>> cashbacks = new ConcurrentDictionary<long, Tuple<string, decimal>>();
@@ -28,45 +27,33 @@ namespace StandIns.Services
         /// <summary>Seconds a token lives; a test may shorten it to see a refresh.</summary>
         public int TokenSeconds { get; set; } = 3600;
 
-        public ProfitApp(int port, string user, string password)
+        public ProfitApp(int port, string user, string password) : base(port)
         {
             this.user = user;
             this.password = password;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            Start();
         }
 
         private static decimal Amount(JToken value) => decimal.Parse((string)value, CultureInfo.InvariantCulture);
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                JObject body;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                    body = JObject.Parse(reader.ReadToEnd());
-                var path = context.Request.Url.AbsolutePath.TrimEnd('/');
-                var bearer = (context.Request.Headers["Authorization"] ?? "").Replace("Bearer ", "");
-                int status;
-                object answer;
-                if (path.EndsWith("/auth/token/refresh"))
-                    answer = tokens.TryRemove(bearer, out _) ? Token(out status) : Error(401, "Token is not valid", out status);
-                else if (path.EndsWith("/auth/token"))
-                    answer = (string)body["username"] == user && (string)body["password"] == password ? Token(out status) : Error(401, "Bad credentials", out status);
-                else if (!tokens.ContainsKey(bearer))
-                    answer = Error(401, "Token is not valid", out status);
-                else
-                    lock (Balances)
-                        answer = Transaction(path.Substring(path.LastIndexOf('/') + 1), body, out status);
-                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            JObject body;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                body = JObject.Parse(reader.ReadToEnd());
+            var path = context.Request.Url.AbsolutePath.TrimEnd('/');
+            var bearer = (context.Request.Headers["Authorization"] ?? "").Replace("Bearer ", "");
+            int status;
+            object answer;
+            if (path.EndsWith("/auth/token/refresh"))
+                answer = tokens.TryRemove(bearer, out _) ? Token(out status) : Error(401, "Token is not valid", out status);
+            else if (path.EndsWith("/auth/token"))
+                answer = (string)body["username"] == user && (string)body["password"] == password ? Token(out status) : Error(401, "Bad credentials", out status);
+            else if (!tokens.ContainsKey(bearer))
+                answer = Error(401, "Token is not valid", out status);
+            else
+                answer = Transaction(path.Substring(path.LastIndexOf('/') + 1), body, out status);
+            Reply(context, status, "application/json", JsonConvert.SerializeObject(answer));
         }
 
         private object Token(out int status)
@@ -122,19 +109,9 @@ namespace StandIns.Services
             };
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
         public static int Run(string[] args)
         {
-            using (new ProfitApp(int.Parse(args[0]), args[1], args[2]))
-            {
-                Console.WriteLine("ProfitApp service on port " + args[0] + "; Enter stops it");
-                Console.ReadLine();
-            }
-            return 0;
+            return Host(new ProfitApp(int.Parse(args[0]), args[1], args[2]), "ProfitApp service");
         }
     }
 }
