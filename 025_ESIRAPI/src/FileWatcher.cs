@@ -129,6 +129,9 @@ namespace ESIR_API
             // Only Renamed is handled. A file written in place under its final name, with no
             // rename, is never picked up.
             watcher.Renamed += new RenamedEventHandler(this.watcher_Renamed);
+            // Mono on Linux reports a file renamed into the folder as Created, never as Renamed.
+            if (Type.GetType("Mono.Runtime") != null)
+                watcher.Created += (sender, e) => this.watcher_Renamed(sender, new RenamedEventArgs(e.ChangeType, watcher.Path, e.Name, e.Name));
             watcher.EnableRaisingEvents = true;
         }
 

@@ -63,8 +63,8 @@ namespace ESIR_API.Hosts
         }
 
         /// <summary>
-        /// JIKR is the number the service signed the invoice under (ReferenceInvoiceNumber); the
-        /// till's own receipt number and the total are read from the request (payload).
+        /// JIKR is the number the service signed the invoice under (ReferenceInvoiceNumber),
+        /// InvoiceNumber the till's own receipt number; the total is read from the request (payload).
         /// </summary>
         public Errors InsertJournal(IInvoiceResponse invoiceResponse, short tip, IList<string> nonFiscalText)
         {
@@ -75,7 +75,7 @@ namespace ESIR_API.Hosts
                 command.Parameters.Add("@Tip", SqlDbType.SmallInt).Value = tip;
                 command.Parameters.Add("@IKOF", SqlDbType.UniqueIdentifier).Value = invoiceResponse.RequestId;
                 command.Parameters.Add("@JIKR", SqlDbType.NVarChar, 100).Value = Value(invoiceResponse.ReferenceInvoiceNumber);
-                command.Parameters.Add("@BrojRacuna", SqlDbType.NVarChar, 100).Value = Value(request == null ? null : request.invoiceNumber);
+                command.Parameters.Add("@BrojRacuna", SqlDbType.NVarChar, 100).Value = Value(invoiceResponse.InvoiceNumber);
                 command.Parameters.Add("@Ukupno", SqlDbType.Decimal).Value = request == null || request.payment == null ? 0m : request.payment.Sum(p => p.amount ?? 0m);
                 command.Parameters.Add("@Journal", SqlDbType.NVarChar, -1).Value = Value(invoiceResponse.Journal);
                 command.Parameters.Add("@Payload", SqlDbType.NVarChar, -1).Value = Value(invoiceResponse.PayLoadJSon);

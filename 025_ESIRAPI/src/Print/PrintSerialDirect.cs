@@ -57,7 +57,9 @@ namespace ESIR_API.Print
                     serialPort.DtrEnable = true;
                     // Raises DataReceived for every single byte, so any reply at all releases the
                     // wait below.
-                    serialPort.ReceivedBytesThreshold = 1;
+                    // Mono implements neither this nor DataReceived; the reply is read below instead.
+                    bool mono = Type.GetType("Mono.Runtime") != null;
+                    if (!mono) serialPort.ReceivedBytesThreshold = 1;
                     // The handler must be attached before the request is written, or a fast reply
                     // could arrive with no one to signal the wait.
                     serialPort.DataReceived += _printer_DataReceived;
@@ -76,8 +78,7 @@ namespace ESIR_API.Print
                     };
                     serialPort.Write(buffer, 0, buffer.Length);
 
-                    // Mono raises no DataReceived: the reply is read here instead.
-                    if (Type.GetType("Mono.Runtime") != null)
+                    if (mono)
                     {
                         serialPort.ReadTimeout = timeoutCheck * 1000;
                         try { serialPort.ReadByte(); synchronizationManager.Set(); } catch (TimeoutException) { }
