@@ -87,7 +87,9 @@ namespace Albeno.Tests.Esir
         }
     }
 
-    [Collection("AlbenoFiscalHelperSrb")]
+    // AlbenoFiscalHelperSrb is static (service path, PIN state): these tests join the default
+    // collection of the FiscalSrb tests so the two never run at the same time.
+    [Collection("Test collection for Albeno.Tests.FiscalSrb.AlbenoFiscalHelperSrbTests")]
     public class EsirTests : IClassFixture<EsirFixture>
     {
         readonly EsirFixture fx;
