@@ -48,7 +48,7 @@ namespace ESIR_API.Hosts
         public IFiscalizationOnLineConfiguration FiscalizationOnLineConfiguration(IGetConfiguration config)
         {
             IFiscalizationOnLineConfiguration ret = new FiscalizationOnLineConfiguration(config.TaxFreeLabel);
-            Errors error = Execute("sp_ESIR_GetNaciniPlacanja", command =>
+            Execute("sp_ESIR_GetNaciniPlacanja", command =>
             {
                 command.Parameters.Add("@FkOrgJedinica", SqlDbType.Int).Value = config.FkOrgJedinica;
                 Dictionary<int, string> paysPos2PU = new Dictionary<int, string>();
