@@ -78,18 +78,24 @@ namespace Albeno.Tests.Esir
             return list;
         }
 
-        /// <summary>How many times the printer has been sent the paper cut (GS V 0), waiting up to 5 s for count.</summary>
+        /// <summary>
+        /// How many times the printer has been sent the paper cut (GS V 0): at least count, waiting
+        /// up to 5 s for it, and once nothing more has come for 0.3 s.
+        /// </summary>
         public int Cuts(int count)
         {
-            int cuts = 0;
-            for (int i = 0; i < 100 && (cuts = Printer.Text.Split(new[] { "\u001dV0" }, StringSplitOptions.None).Length - 1) < count; i++) Thread.Sleep(50);
+            int cuts = -1, last;
+            for (int i = 0; i < 100; i++)
+            {
+                last = cuts;
+                cuts = Printer.Text.Split(new[] { "\u001dV0" }, StringSplitOptions.None).Length - 1;
+                if (cuts >= count && cuts == last) break;
+                Thread.Sleep(cuts >= count ? 300 : 50);
+            }
             return cuts;
         }
     }
 
-    // AlbenoFiscalHelperSrb is static (service path, PIN state): these tests join the default
-    // collection of the FiscalSrb tests so the two never run at the same time.
-    [Collection("Test collection for Albeno.Tests.FiscalSrb.AlbenoFiscalHelperSrbTests")]
     public class EsirTests : IClassFixture<EsirFixture>
     {
         readonly EsirFixture fx;
@@ -129,8 +135,8 @@ namespace Albeno.Tests.Esir
         [Fact]
         public void RefundIsFollowedByItsSignedCopy()
         {
-            ErrorInvoiceResponse sale = fx.Fiscalize("[1-20]", InvoiceFiscalizationRequest.TransactionTypeEnum.Sale, null, null);
             int cuts = fx.Cuts(0);
+            ErrorInvoiceResponse sale = fx.Fiscalize("[1-20]", InvoiceFiscalizationRequest.TransactionTypeEnum.Sale, null, null);
             ErrorInvoiceResponse refund = fx.Fiscalize("[1-21]", InvoiceFiscalizationRequest.TransactionTypeEnum.Refund,
                 sale.InvoiceResponse.ReferenceInvoiceNumber, sale.InvoiceResponse.ReferenceDateTime);
 
@@ -140,7 +146,7 @@ namespace Albeno.Tests.Esir
             Assert.Equal(2, rows.Count);
             // The refund's own response is the one handed back, not its copy's.
             Assert.Equal(refund.InvoiceResponse.ReferenceInvoiceNumber, rows[0].JournalNumber);
-            Assert.Equal(cuts + 2, fx.Cuts(cuts + 2));
+            Assert.Equal(cuts + 3, fx.Cuts(cuts + 3));
         }
 
         [Fact]
