@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Serials = Albeno.Devices.Printers.RawPrinterUtility.RawPrinterHelper;
 
 namespace Albeno.Pos.Configurator.Devices
 {

@@ -7,7 +7,6 @@ using System.ServiceProcess;
 using System.Threading;
 
 using Albeno.Pos.Configurator.Formats;
-using Albeno.Pos.Configurator.Properties;
 using Albeno.Pos.Configurator.UI.Forms;
 
 namespace Albeno.Pos.Configurator.Devices

@@ -1,5 +1,4 @@
 using Albeno.Pos.Configurator.UI.Forms;
-using Albeno.Pos.Configurator.UI.Printer;
 using System;
 using System.Collections.Specialized;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Albeno.Pos.Configurator.Formats;
-using Albeno.Pos.Configurator.Properties;
 
 namespace Albeno.Pos.Configurator.Devices
 {

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using Albeno.Pos.Configurator.UI.Forms;
 using Albeno.Pos.Configurator.Formats;
-using Albeno.Pos.Configuration.Utilities;
-using Albeno.Pos.Configurator.Utilities;
 using System.Threading;
 using System.Windows.Forms;
 

@@ -342,7 +342,7 @@ namespace Albeno.Pos.Configurator.Devices
                         string[] data = (new string(_Parser, 0, (int)_Parse)).Split(',');
                         detects.Version = data[0].Substring(0, 4);
                         detects.Serial = Maps(data[4]);
-                        return (Albeno.Pos.Configurator.Fiscals.Version(detects.Version, 2.0M, string.Empty) ? null : new Errors(28));
+                        return (Fiscals.Version(detects.Version, 2.0M, string.Empty) ? null : new Errors(28));
                     }
                     catch { return new Errors(25); }
                 }

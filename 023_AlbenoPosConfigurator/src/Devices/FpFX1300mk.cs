@@ -1,4 +1,3 @@
-using Albeno.Pos.Configuration.Enumerations;
 using Albeno.Pos.Configurator.Formats;
 using Albeno.Pos.Configurator.UI.Forms;
 using System;

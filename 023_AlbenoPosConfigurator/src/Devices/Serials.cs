@@ -26,6 +26,9 @@ namespace Albeno.Pos.Configurator.Devices {
         /// </summary>
         public const Int32 INVALID_HANDLE_VALUE = -1;
         public const UInt32 OPEN_EXISTING = 3;
+        public const UInt32 NO_SHARE = 0;
+        public const Byte NOPARITY = 0;
+        public const Byte ONESTOPBIT = 0;
 
 
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]

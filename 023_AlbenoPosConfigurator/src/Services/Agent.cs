@@ -12,6 +12,12 @@ namespace Albeno.Pos.Configurator.Services
 		private string agentIp;
 
 		public static string Service = "Albeno Pos Agent";
+		// The agent's answer to a request that ran.
+		public static class Errors
+		{
+			public const int NONE = 0;
+		}
+
 		public static string[] Requests = new string[] { "Not Connected", "OK", "Request Error", "Invalid Request Number", "Request Number Busy", "Executing Error" };
 
 		/// <summary>

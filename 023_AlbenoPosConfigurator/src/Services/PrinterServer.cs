@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.IO;
-using Albeno.Pos.Configuration.Printers;
 using System.Net.Sockets;
 using System.Net;
 

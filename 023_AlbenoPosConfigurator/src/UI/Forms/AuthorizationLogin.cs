@@ -139,7 +139,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
         {
             switch (type)
             {
-                case AuthorizationLoginType.VpfrConfigurator:
+                case AuthorizationLoginType.VpfrConfiguration:
                     return " - Vpfr configuration";
                 default:
                     return String.Empty;
@@ -183,7 +183,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
             switch (type)
             {
-                case AuthorizationLoginType.VpfrConfigurator:
+                case AuthorizationLoginType.VpfrConfiguration:
                     authorizationLoginManager = new AuthorizationLoginVpfr();
                     break;
                 // Every type other than the Vpfr configurator is checked by

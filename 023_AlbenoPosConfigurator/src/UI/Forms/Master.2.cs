@@ -5,11 +5,8 @@ using System.Resources;
 using System.Windows.Forms;
 
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Configuration.Domains;
 
-using Albeno.Pos.Devices.Printers;
 
-using Albeno.Pos.Configurator.Forms;
 
 using System.ServiceProcess;
 using Albeno.Pos.Configurator.Configurations;
@@ -182,8 +179,8 @@ namespace Albeno.Pos.Configurator.UI.Forms
                         {
                             string connectionString = GetConnectionString();
 
-                            posSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.System);
-                            agentSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.AgentSystem);
+                            posSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Pos);
+                            agentSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Agent);
                         }
                         catch (ConfigurationException exception)
                         {
@@ -227,7 +224,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
                         
                         // The additional-configuration button starts in the colour for a failed
                         // login until the user authenticates.
-                        btnAdditionalConfiguration.BackColor = additionalConfigManager.OnBackColor(AuthorizationLoginType.IncorrectLogin);
+                        btnAdditionalConfiguration.BackColor = additionalConfigManager.OnBackColor(AuthorizationLoginType.None);
 
                         return true;
                     }
@@ -299,7 +296,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
             SetExpressChecked(posConfiguration.LocalDatabaseExpress);
 
-            checkQuantityWeightBarcode.Checked = posConfiguration.QuantityWeightBarcodes == QuantityWeightBarcodeType.Weight;
+            checkQuantityWeightBarcode.Checked = posConfiguration.QuantityWeightBarcodes == QuantityWeightBarcodeType.Quantity;
 
             checkReprint.DataBindings.Add("Checked", posConfiguration, "ReprintDisplay");
             cbSecondaryDisplay.DataBindings.Add("Checked", posConfiguration, "SecondaryDisplay");
@@ -444,8 +441,8 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
                 string connectionString = choice.Selected.ConnectionString;
 
-                posSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.System);
-                agentSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.AgentSystem);
+                posSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Pos);
+                agentSystemConfigurationManager = new ConfigurationManagerFactory(connectionString).Create(ConfigurationDomainType.Agent);
 
                 posConfiguration.LocalDatabaseExpress = choice.Selected.ConnectionType == DatabaseConnectionType.Express;
 
@@ -782,7 +779,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
             // Any model other than DiosS2K leaves the scales box unchecked. OnStart ignores the
             // false result.
-            if (posConfiguration.Scale.Model != ScaleModelType.DiosS2K)
+            if (posConfiguration.Scale.Model != ScaleModelType.DigiDs980)
             {
                 return false;
             }
@@ -820,7 +817,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
             }
 
             // The agent panel is removed when the Replicator agent service is not installed.
-            if (Albeno.Pos.Configurator.Services.Scm.Get(Albeno.Pos.Configurator.Services.Agent.Service) == Albeno.Pos.Configurator.Services.Scm.Gets.UNAVAILABLE)
+            if (Albeno.Pos.Configurator.Services.Scm.Get(Albeno.Pos.Configurator.Services.Agent.Service) == Albeno.Pos.Configurator.Services.Scm.Gets.Failed)
             {
                 tabpServerAgent.Controls.Remove(panelServerAgent);
             }
@@ -939,11 +936,11 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
                 if (checkQuantityWeightBarcode.Checked == true)
                 {
-                    posConfiguration.QuantityWeightBarcodes = QuantityWeightBarcodeType.Weight;
+                    posConfiguration.QuantityWeightBarcodes = QuantityWeightBarcodeType.Quantity;
                 }
                 else
                 {
-                    posConfiguration.QuantityWeightBarcodes = QuantityWeightBarcodeType.Quantity;
+                    posConfiguration.QuantityWeightBarcodes = QuantityWeightBarcodeType.Amount;
                 }
 
                 //ADDED FOR EPSIGNAL
@@ -993,8 +990,8 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
                 // Each initializer gets the connection string from the Express check box at save
                 // time, not the one chosen at startup.
-                new ConfigurationManagerFactory(GetConnectionString()).CreateInitializer(ConfigurationDomainType.System, GetConnectionString()).Initialize();
-                new ConfigurationManagerFactory(GetConnectionString()).CreateInitializer(ConfigurationDomainType.AgentSystem, GetConnectionString()).Initialize();
+                new ConfigurationManagerFactory(GetConnectionString()).CreateInitializer(ConfigurationDomainType.Pos, GetConnectionString()).Initialize();
+                new ConfigurationManagerFactory(GetConnectionString()).CreateInitializer(ConfigurationDomainType.Agent, GetConnectionString()).Initialize();
 
                 //ADDED FOR SCO
                 CheckScoOnSave();

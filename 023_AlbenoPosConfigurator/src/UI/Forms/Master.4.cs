@@ -4,7 +4,7 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Configurator.Devices.Fiscals;
+using static Albeno.Pos.Configurator.Devices.Fiscals;
 using Albeno.Pos.Configurator.Devices;
 
 namespace Albeno.Pos.Configurator.UI.Forms

@@ -119,8 +119,8 @@ namespace Albeno.Pos.Configurator.UI.Forms
             try
             {
 
-                posSystemConfigurationManager = new ConfigurationManagerFactory(GetConnectionString()).Create(ConfigurationDomainType.PosSystem);
-                agentSystemConfigurationManager = new ConfigurationManagerFactory(GetConnectionString()).Create(ConfigurationDomainType.AgentSystem);
+                posSystemConfigurationManager = new ConfigurationManagerFactory(GetConnectionString()).Create(ConfigurationDomainType.Pos);
+                agentSystemConfigurationManager = new ConfigurationManagerFactory(GetConnectionString()).Create(ConfigurationDomainType.Agent);
             }
             catch (ConfigurationException)
             {
@@ -712,8 +712,8 @@ namespace Albeno.Pos.Configurator.UI.Forms
         {
             if (DesignMode) return;
 
-            additionalConfigManager.Configure(AuthorizationLoginType.Srb, this);
-            btnAdditionalConfiguration.BackColor = additionalConfigManager.OnBackColor(AuthorizationLoginType.Srb);
+            additionalConfigManager.Configure(AuthorizationLoginType.VpfrConfiguration, this);
+            btnAdditionalConfiguration.BackColor = additionalConfigManager.OnBackColor(AuthorizationLoginType.VpfrConfiguration);
         }
     }
 }

@@ -4,7 +4,6 @@ namespace Albeno.Pos.Configurator.UI.Forms
     using System.IO;
     using System.Windows.Forms;
 
-    using logService;
 
     partial class Master : Form
     {

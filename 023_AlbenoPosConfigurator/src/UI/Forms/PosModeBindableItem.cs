@@ -39,7 +39,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
         {
             IList<PosModeBindableItem> portsBindableItem = new List<PosModeBindableItem>();
             portsBindableItem.Add(new PosModeBindableItem("Touch Screen", PosModeType.TouchScreen));
-            portsBindableItem.Add(new PosModeBindableItem("Keyboard", PosModeType.KeyBoard));
+            portsBindableItem.Add(new PosModeBindableItem("Keyboard", PosModeType.Keyboard));
             return portsBindableItem;
         }
     }

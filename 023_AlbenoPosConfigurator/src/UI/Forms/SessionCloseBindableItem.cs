@@ -38,7 +38,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
             list.Add(new SessionCloseBindableItem("None", SessionCloseType.None));
             list.Add(new SessionCloseBindableItem("Open Drawer", SessionCloseType.OpenDrawer));
-            list.Add(new SessionCloseBindableItem("Open Drawer, Print Document", SessionCloseType.OpenDrawerPrintDocument));
+            list.Add(new SessionCloseBindableItem("Open Drawer, Print Document", SessionCloseType.OpenDrawerAndPrintDocument));
 
             return list;
         }

@@ -37,8 +37,8 @@ namespace Albeno.Pos.Configurator.UI.Forms
             IList<ShutdownBindableItem> list = new List<ShutdownBindableItem>();
 
             list.Add(new ShutdownBindableItem("None", ShutdownType.None));
-            list.Add(new ShutdownBindableItem("Ask Shutdown", ShutdownType.AskShutdown));
-            list.Add(new ShutdownBindableItem("Force Shutdown", ShutdownType.ForceShutdown));
+            list.Add(new ShutdownBindableItem("Ask Shutdown", ShutdownType.Ask));
+            list.Add(new ShutdownBindableItem("Force Shutdown", ShutdownType.Force));
 
             return list;
         }

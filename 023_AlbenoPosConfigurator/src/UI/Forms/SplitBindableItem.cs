@@ -37,7 +37,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
             IList<SplitBindableItem> list = new List<SplitBindableItem>();
 
             list.Add(new SplitBindableItem("None", SplitType.None));
-            list.Add(new SplitBindableItem("Split >10kg on Scales Barcode", SplitType.SplitPiecesOver10KgOnScalesBarcode));
+            list.Add(new SplitBindableItem("Split >10kg on Scales Barcode", SplitType.Split));
 
             return list;
         }

@@ -98,6 +98,18 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// Opens the popup without blocking and returns it. The caller updates it and must close
         /// it.
         /// </summary>
+        // Text only: no bar.
+        public static Wait Show(String header, String footer)
+        {
+            return Show(header, footer, 0);
+        }
+
+        // Text only: the bar stays as it is.
+        public void Update(String header, String footer)
+        {
+            this.Update(header, footer, -1);
+        }
+
         public static Wait Show(String header, String footer, Int32 rate)
         {
             Wait popup = new Wait(header, footer, rate);

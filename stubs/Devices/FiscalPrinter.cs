@@ -1,0 +1,190 @@
+// Stand-in, not part of the product: a fiscal printer of the framed protocol the Fp* drivers speak (023, 027), on a
+// socat pty. A request is 01, LEN, SEQ, CMD, data, 05, BCC (4 digits 0x30+nibble of the sum LEN..05), 03, with LEN =
+// 0x20 + the bytes from LEN through 05. The answer is 01, LEN, SEQ, CMD, data, 04, six status bytes, 05, BCC, 03; a
+// request with a bad BCC gets NAK (0x15). Status bytes keep bit 7 set; byte 0 bit 5 is the general error (an unknown
+// command), byte 2 bit 3/bit 5 an open receipt/document, byte 5 bit 3 "fiscalized".
+// Commands: 0x4A status; 0x53 tax rates ("1,<used flags>,<rate 1>,...,<rate 9>"); 0x63 owner (header line); 0x5A
+// diagnostic info (DiagnosticInfo: version, checksum, switches, country, serial); 0x3D set / 0x3E read the clock
+// (dd-MM-yy HH:mm:ss); 0x45 reports ("0..." Z: the day's report number goes up; "1"/"2" X); 0x6B PLU records
+// (I info "name length,capacity,count"; P/p program "<tariff><ptr>,<price>,<name>"; D<ptr> or DA delete; F/N first/next
+// found "P,ptr,tariff,price,0,name" or "F"); 0x6F PLU report; 0x26/0x2A/0x27 open/print/close a non-fiscal document.
+// Printed lists what the printer printed (reports and document lines).
+// Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL]   (e.g. COM1 DT000001; Enter ends it)
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+
+namespace StandIns.Devices
+{
+    public class FiscalPrinter : IDisposable
+    {
+        const byte SOH = 1, ETX = 3, EOT = 4, ENQ = 5, NAK = 0x15;
+        static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
+
+        readonly object sync = new object();
+        readonly SortedDictionary<int, string> records = new SortedDictionary<int, string>();
+        readonly Process socat;
+        TimeSpan clock = TimeSpan.Zero;
+        int zReports, documents, next;
+        bool documentOpen;
+
+        public string Owner = "DEMO PREDUZECE D.O.O.";
+        public string Serial;
+        public string DiagnosticInfo;
+        public decimal[] Rates = { 20m, 10m, 0m, 0m, 0m, 0m, 0m, 0m, 0m };
+        public bool[] Used = { true, true, true, false, false, false, false, false, false };
+        public int Capacity = 1000;
+        public readonly List<string> Printed = new List<string>();
+
+        public static int Run(string[] args)
+        {
+            using (var printer = new FiscalPrinter(args.Length > 0 ? args[0] : "COM1", args.Length > 1 ? args[1] : "DT000001"))
+            {
+                Console.WriteLine("Fiscal printer " + printer.Serial + " on " + (args.Length > 0 ? args[0] : "COM1") + "; Enter ends it.");
+                Console.ReadLine();
+            }
+            return 0;
+        }
+
+        public FiscalPrinter(string link, string serial)
+        {
+            Serial = serial;
+            DiagnosticInfo = "1.50SR 01Jan26 1200,FFFF,00000000,SR," + serial;
+            File.Delete(link);
+            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
+            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            new Thread(() => Serve(socat.StandardOutput.BaseStream, socat.StandardInput.BaseStream)) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            socat.StandardInput.Close();
+            if (!socat.WaitForExit(3000)) socat.Kill();
+        }
+
+        void Serve(Stream input, Stream output)
+        {
+            try
+            {
+                var frame = new List<byte>();
+                int b;
+                while ((b = input.ReadByte()) != -1)
+                {
+                    if (frame.Count == 0 && b != SOH) continue;
+                    frame.Add((byte)b);
+                    if (b != ETX) continue;
+                    byte[] request = frame.ToArray();
+                    frame.Clear();
+                    byte[] reply = request.Length >= 10 && request[request.Length - 6] == ENQ && Bcc(request, 1, request.Length - 6).SequenceEqual(request.Skip(request.Length - 5).Take(4))
+                        ? Answer(request[2], request[3], Latin1.GetString(request, 4, request.Length - 10))
+                        : new[] { NAK };
+                    output.Write(reply, 0, reply.Length);
+                    output.Flush();
+                }
+            }
+            catch (Exception)
+            {
+                // The line was closed.
+            }
+        }
+
+        /// <summary>The four BCC digits: the sum of bytes [from, to] as 0x30 + each nibble.</summary>
+        static byte[] Bcc(byte[] bytes, int from, int to)
+        {
+            int sum = 0;
+            for (int i = from; i <= to; i++) sum += bytes[i];
+            return new[] { (byte)(0x30 + (sum >> 12 & 15)), (byte)(0x30 + (sum >> 8 & 15)), (byte)(0x30 + (sum >> 4 & 15)), (byte)(0x30 + (sum & 15)) };
+        }
+
+        byte[] Answer(byte seq, byte cmd, string data)
+        {
+            string answer;
+            bool error = false;
+            lock (sync)
+            {
+                answer = Execute(cmd, data);
+                if (answer == null) { error = true; answer = string.Empty; }
+            }
+            var body = new List<byte> { 0, seq, cmd };
+            body.AddRange(Latin1.GetBytes(answer));
+            body.Add(EOT);
+            body.AddRange(new byte[] { (byte)(0x80 | (error ? 0x20 : 0)), 0x80, (byte)(0x80 | (documentOpen ? 0x20 : 0)), 0x80, 0x80, 0x80 | 0x08 });
+            body.Add(ENQ);
+            body[0] = (byte)(0x20 + body.Count);
+            var frame = new List<byte> { SOH };
+            frame.AddRange(body);
+            byte[] bytes = frame.ToArray();
+            frame.AddRange(Bcc(bytes, 1, bytes.Length - 1));
+            frame.Add(ETX);
+            return frame.ToArray();
+        }
+
+        /// <summary>The data of the answer, or null for a command the printer does not know.</summary>
+        string Execute(byte cmd, string data)
+        {
+            switch (cmd)
+            {
+                case 0x4A: return string.Empty;
+                case 0x53: return "1," + string.Concat(Used.Select(u => u ? "1" : "0")) + "," + string.Join(",", Rates.Select(r => r.ToString("0.00", CultureInfo.InvariantCulture)));
+                case 0x63: return Owner.PadRight(10);
+                case 0x5A: return DiagnosticInfo;
+                case 0x3E: return (DateTime.Now + clock).ToString("dd-MM-yy HH:mm:ss", CultureInfo.InvariantCulture);
+                case 0x3D:
+                    clock = DateTime.ParseExact(data.Trim(), "dd-MM-yy HH:mm:ss", CultureInfo.InvariantCulture) - DateTime.Now;
+                    return string.Empty;
+                case 0x45:
+                    bool z = data.StartsWith("0");
+                    if (z) zReports++;
+                    Printed.Add(z ? "Z report " + zReports : "X report");
+                    return zReports.ToString("0000") + ",0.00,0.00,0.00,0.00,0.00";
+                case 0x6F:
+                    Printed.Add("PLU report");
+                    return string.Empty;
+                case 0x26:
+                    documentOpen = true;
+                    return (++documents % 10000).ToString("0000");
+                case 0x2A:
+                    Printed.Add(data);
+                    return string.Empty;
+                case 0x27:
+                    documentOpen = false;
+                    return string.Empty;
+                case 0x6B: return Plu(data);
+                default: return null;
+            }
+        }
+
+        string Plu(string data)
+        {
+            if (data.Length == 0) return null;
+            switch (data[0])
+            {
+                case 'I': return "32," + Capacity + "," + records.Count;
+                case 'P':
+                case 'p':
+                    string[] fields = data.Substring(2).Split(new[] { ',' }, 3);
+                    int ptr = int.Parse(fields[0], CultureInfo.InvariantCulture);
+                    if (ptr < 1 || ptr > Capacity || fields.Length < 3) return null;
+                    records[ptr] = data[1] + "," + fields[1] + ",0," + fields[2];
+                    return string.Empty;
+                case 'D':
+                    if (data == "DA") records.Clear();
+                    else records.Remove(int.Parse(data.Substring(1), CultureInfo.InvariantCulture));
+                    return string.Empty;
+                case 'F':
+                case 'N':
+                    var found = records.Where(r => data[0] == 'F' || r.Key > next).Take(1).ToList();
+                    if (found.Count == 0) return "F";
+                    next = found[0].Key;
+                    return "P," + next + "," + found[0].Value;
+                default: return null;
+            }
+        }
+    }
+}
