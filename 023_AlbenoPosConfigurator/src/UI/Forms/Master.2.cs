@@ -1019,8 +1019,10 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
                 Wait wait = Wait.Show("Please wait...", "Checking Replicator Agent service...");
 
-                // The agent service is started before a client connects to it at agentIp.
+                // The agent service is started before a client connects to it at the setup's agent IP.
                 Albeno.Pos.Configurator.Services.Scm.Start(Albeno.Pos.Configurator.Services.Agent.Service);
+
+                agentIp = posConfiguration.Server.AgentIp;
 
                 Albeno.Pos.Configurator.Services.Agent agent = new Services.Agent(agentIp);
 

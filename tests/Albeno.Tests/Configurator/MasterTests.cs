@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Albeno.Tests.Support;
+using Xunit;
+
+namespace Albeno.Tests.Configurator
+{
+    [CollectionDefinition("Configurator", DisableParallelization = true)]
+    public class ConfiguratorCollection { }
+
+    /// <summary>
+    /// 023's setup program through its own form: Master is created, started beside the setup file of the test
+    /// folder with the SQL Server stand-in on 127.0.0.1:1433 (the configurator's fixed "(local)" database), and its
+    /// handlers are called. A timer answers each modal box it shows (Yes/OK; Cancel for the database choice) and
+    /// records it as "Type|caption|text".
+    /// </summary>
+    [Collection("Configurator")]
+    public class MasterTests : IDisposable
+    {
+        private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        private static readonly string SetupFile = Path.Combine(Dir, "Albeno.Pos.setup");
+        private readonly string live = Path.Combine(Path.GetTempPath(), "sqlserver-023-" + Guid.NewGuid().ToString("N") + ".json");
+        private readonly string sample = File.ReadAllText(SetupFile);
+        private readonly StandIns.SqlServer.SqlServer sql;
+        private readonly List<string> shown = new List<string>();
+        private readonly System.Windows.Forms.Timer answering = new System.Windows.Forms.Timer { Interval = 100 };
+        private Form master;
+
+        public MasterTests()
+        {
+            Directory.SetCurrentDirectory(Dir);
+            sql = new StandIns.SqlServer.SqlServer(1433, Path.Combine(Dir, "SqlServerData.json"), Path.Combine(Dir, "SqlServerProcedures.map"), live);
+            answering.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                {
+                    string text = string.Join(" ", form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(form)));
+                    shown.Add(form.GetType().Name + "|" + form.Text + "|" + text);
+                    form.DialogResult = form.GetType().Name == "DatabaseChoice" ? DialogResult.Cancel : DialogResult.Yes;
+                }
+            };
+            answering.Start();
+        }
+
+        public void Dispose()
+        {
+            answering.Stop();
+            if (master != null) master.Dispose();
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
+            sql.Stop();
+            File.Delete(live);
+            File.WriteAllText(SetupFile, sample);
+        }
+
+        private bool Start()
+        {
+            var type = typeof(Albeno.Pos.Configurator.UI.Forms.Wait).Assembly.GetType("Albeno.Pos.Configurator.UI.Forms.Master");
+            master = (Form)Activator.CreateInstance(type);
+            return (bool)type.GetMethod("Start").Invoke(master, new object[] { true });
+        }
+
+        private T Control<T>(string name)
+        {
+            return (T)master.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(master);
+        }
+
+        private void Click(string handler)
+        {
+            master.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(master, new object[] { null, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void ChangedSectionIsSavedToTheSetupOnClose()
+        {
+            Assert.True(Start());
+            Assert.Equal(1m, Control<NumericUpDown>("numericPtr").Value);
+            Control<NumericUpDown>("numericPtr").Value = 7;
+            master.Show();
+            master.Close();
+
+            Assert.Contains(shown, s => s.Contains("Save Setup?"));
+            var root = XDocument.Load(SetupFile).Root;
+            Assert.Equal("7", root.Attribute("ptr").Value);
+            Assert.Equal("TMSRB", root.Element("fiscal").Attribute("ptr").Value);
+        }
+
+        [Fact]
+        public void FiscalPrinterIsDetectedAndPrintsAnXReport()
+        {
+            using (var printer = new StandIns.Devices.FiscalPrinter(Path.Combine(Dir, "COM7"), "DT000007"))
+            {
+                Assert.True(Start());
+                Control<ComboBox>("comboPrinterModel").SelectedValue = "fp150";
+                var port = Control<ComboBox>("comboPrinterPort");
+                port.SelectedValue = 7;
+                port.DataBindings[0].WriteValue();
+
+                Click("buttonPrinter_Click");
+                Assert.DoesNotContain(shown, s => s.Contains("Failed"));
+                Assert.Equal("DT000007", Control<TextBox>("textPrinterDetected").Text);
+                Assert.Contains("Fiscalized", Control<ListBox>("listPrinterFlags").Items.Cast<string>());
+                Assert.Equal(new[] { "[1] = 20", "[2] = 10", "[3] = 0" }, Control<ListBox>("listPrinterTariffs").Items.Cast<string>().Select(t => t.Substring(0, t.IndexOfAny(new[] { '.', ',' }))));
+
+                Click("buttonPrinterReportX_Click");
+                Assert.Contains(shown, s => s.Contains("Create Report X?"));
+                Assert.Equal(new[] { "X report" }, printer.Printed);
+            }
+        }
+
+        [Fact]
+        public void SqlLoginIsTestedAgainstTheServerNamed()
+        {
+            Assert.True(Start());
+            var server = Control<TextBox>("textServerInstanceName");
+
+            server.Text = "127.0.0.1," + sql.Port;
+            Click("buttonServerPoint_Click");
+            server.Text = "127.0.0.1," + Ports.Free();
+            Click("buttonServerPoint_Click");
+
+            Assert.Equal(new[] { "Server Connection Ok", "Server Connection Failed" }, shown.Select(s => s.Split('|')[1]));
+        }
+
+        [Fact]
+        public void AgentRequestGoesToTheSetupsAgentIpAndIsRefusedWithoutTheAgent()
+        {
+            Assert.True(Start());
+            var agent = new TcpListener(IPAddress.Loopback, 5151);
+            agent.Start();
+            var request = new byte[2];
+            var answered = new Thread(() =>
+            {
+                using (var client = agent.AcceptTcpClient())
+                {
+                    client.GetStream().Read(request, 0, 2);
+                    client.GetStream().Write(new byte[] { request[0], 0 }, 0, 2);
+                }
+            });
+            answered.Start();
+            Click("buttonAgent3_Click");
+            answered.Join(5000);
+            agent.Stop();
+            Assert.Equal(new byte[] { 3, 1 }, request);
+            Assert.DoesNotContain(shown, s => s.Contains("Request Task Message"));
+
+            Click("buttonAgent3_Click");
+            Assert.Contains(shown, s => s.Contains("Request Task Message") && s.Contains("Not Connected"));
+        }
+
+        [Fact]
+        public void StartWithoutSetupReachesNoSetupAndTheDatabaseChoice()
+        {
+            File.Delete(SetupFile);
+
+            Assert.False(Start());
+
+            Assert.StartsWith("MessageBoxForm|Warning|", shown[0]);
+            Assert.Contains("No Setup", shown[0]);
+            Assert.StartsWith("DatabaseChoice|", shown[1]);
+        }
+    }
+}
