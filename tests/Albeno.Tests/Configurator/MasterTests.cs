@@ -27,6 +27,8 @@ namespace Albeno.Tests.Configurator
     {
         private static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string SetupFile = Path.Combine(Dir, "Albeno.Pos.setup");
+        // Master checks for the file at BaseDirectory + name; the runner's BaseDirectory has no closing separator.
+        private static readonly string Probe = Dir + "Albeno.Pos.setup";
         private readonly string live = Path.Combine(Path.GetTempPath(), "sqlserver-023-" + Guid.NewGuid().ToString("N") + ".json");
         private readonly string sample = File.ReadAllText(SetupFile);
         private readonly StandIns.SqlServer.SqlServer sql;
@@ -37,6 +39,10 @@ namespace Albeno.Tests.Configurator
         public MasterTests()
         {
             Directory.SetCurrentDirectory(Dir);
+            // Master reads its caption version from the entry assembly, which the runner's test domain lacks:
+            // running an exe in this domain (the device stand-ins' host, which just prints its usage) gives it one.
+            if (Assembly.GetEntryAssembly() == null)
+                AppDomain.CurrentDomain.ExecuteAssembly(typeof(StandIns.Devices.FiscalPrinter).Assembly.Location);
             sql = new StandIns.SqlServer.SqlServer(1433, Path.Combine(Dir, "SqlServerData.json"), Path.Combine(Dir, "SqlServerProcedures.map"), live);
             answering.Tick += delegate
             {
@@ -49,6 +55,7 @@ namespace Albeno.Tests.Configurator
                 }
             };
             answering.Start();
+            if (Probe != SetupFile) File.Copy(SetupFile, Probe, true);
         }
 
         public void Dispose()
@@ -59,13 +66,17 @@ namespace Albeno.Tests.Configurator
             sql.Stop();
             File.Delete(live);
             File.WriteAllText(SetupFile, sample);
+            if (Probe != SetupFile) File.Delete(Probe);
         }
 
-        private bool Start()
+        private bool Start(bool started = true)
         {
             var type = typeof(Albeno.Pos.Configurator.UI.Forms.Wait).Assembly.GetType("Albeno.Pos.Configurator.UI.Forms.Master");
             master = (Form)Activator.CreateInstance(type);
-            return (bool)type.GetMethod("Start").Invoke(master, new object[] { true });
+            bool result = (bool)type.GetMethod("Start").Invoke(master, new object[] { true });
+            Assert.True(started == result, string.Join("\n", shown));
+            if (result) master.Show();
+            return result;
         }
 
         private T Control<T>(string name)
@@ -81,13 +92,12 @@ namespace Albeno.Tests.Configurator
         [Fact]
         public void ChangedSectionIsSavedToTheSetupOnClose()
         {
-            Assert.True(Start());
+            Start();
             Assert.Equal(1m, Control<NumericUpDown>("numericPtr").Value);
             Control<NumericUpDown>("numericPtr").Value = 7;
-            master.Show();
             master.Close();
 
-            Assert.Contains(shown, s => s.Contains("Save Setup?"));
+            Assert.True(shown.Count == 1 && shown[0].Contains("Save Setup?"), string.Join("\n", shown));
             var root = XDocument.Load(SetupFile).Root;
             Assert.Equal("7", root.Attribute("ptr").Value);
             Assert.Equal("TMSRB", root.Element("fiscal").Attribute("ptr").Value);
@@ -98,14 +108,14 @@ namespace Albeno.Tests.Configurator
         {
             using (var printer = new StandIns.Devices.FiscalPrinter(Path.Combine(Dir, "COM7"), "DT000007"))
             {
-                Assert.True(Start());
+                Start();
                 Control<ComboBox>("comboPrinterModel").SelectedValue = "fp150";
                 var port = Control<ComboBox>("comboPrinterPort");
                 port.SelectedValue = 7;
                 port.DataBindings[0].WriteValue();
 
                 Click("buttonPrinter_Click");
-                Assert.DoesNotContain(shown, s => s.Contains("Failed"));
+                Assert.True(shown.Count == 0, string.Join("\n", shown));
                 Assert.Equal("DT000007", Control<TextBox>("textPrinterDetected").Text);
                 Assert.Contains("Fiscalized", Control<ListBox>("listPrinterFlags").Items.Cast<string>());
                 Assert.Equal(new[] { "[1] = 20", "[2] = 10", "[3] = 0" }, Control<ListBox>("listPrinterTariffs").Items.Cast<string>().Select(t => t.Substring(0, t.IndexOfAny(new[] { '.', ',' }))));
@@ -119,7 +129,7 @@ namespace Albeno.Tests.Configurator
         [Fact]
         public void SqlLoginIsTestedAgainstTheServerNamed()
         {
-            Assert.True(Start());
+            Start();
             var server = Control<TextBox>("textServerInstanceName");
 
             server.Text = "127.0.0.1," + sql.Port;
@@ -133,7 +143,7 @@ namespace Albeno.Tests.Configurator
         [Fact]
         public void AgentRequestGoesToTheSetupsAgentIpAndIsRefusedWithoutTheAgent()
         {
-            Assert.True(Start());
+            Start();
             var agent = new TcpListener(IPAddress.Loopback, 5151);
             agent.Start();
             var request = new byte[2];
@@ -160,8 +170,9 @@ namespace Albeno.Tests.Configurator
         public void StartWithoutSetupReachesNoSetupAndTheDatabaseChoice()
         {
             File.Delete(SetupFile);
+            File.Delete(Probe);
 
-            Assert.False(Start());
+            Start(false);
 
             Assert.StartsWith("MessageBoxForm|Warning|", shown[0]);
             Assert.Contains("No Setup", shown[0]);
