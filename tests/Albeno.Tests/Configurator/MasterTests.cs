@@ -106,17 +106,15 @@ namespace Albeno.Tests.Configurator
         [Fact]
         public void FiscalPrinterIsDetectedAndPrintsAnXReport()
         {
-            using (var printer = new StandIns.Devices.FiscalPrinter(Path.Combine(Dir, "COM7"), "DT000007"))
+            using (var printer = new StandIns.Devices.FiscalPrinter(Path.Combine(Dir, "COM1"), "DT000007"))
             {
                 Start();
+                // A model picked in the list gets a new printer setting on port 1 (COM1).
                 Control<ComboBox>("comboPrinterModel").SelectedValue = "fp150";
-                var port = Control<ComboBox>("comboPrinterPort");
-                port.SelectedValue = 7;
-                port.DataBindings[0].WriteValue();
 
                 Click("buttonPrinter_Click");
                 Assert.True(shown.Count == 0, string.Join("\n", shown));
-                Assert.Equal("DT000007", Control<TextBox>("textPrinterDetected").Text);
+                Assert.Equal("DT000007", Control<Label>("textPrinterDetected").Text);
                 Assert.Contains("Fiscalized", Control<ListBox>("listPrinterFlags").Items.Cast<string>());
                 Assert.Equal(new[] { "[1] = 20", "[2] = 10", "[3] = 0" }, Control<ListBox>("listPrinterTariffs").Items.Cast<string>().Select(t => t.Substring(0, t.IndexOfAny(new[] { '.', ',' }))));
 
