@@ -170,7 +170,7 @@ namespace StandIns.Devices
                 case 'p':
                     string[] fields = data.Substring(2).Split(new[] { ',' }, 3);
                     int ptr = int.Parse(fields[0], CultureInfo.InvariantCulture);
-                    if (ptr < 1 || ptr > Capacity || fields.Length < 3) return null;
+                    if (ptr < 1 || fields.Length < 3) return null;
                     records[ptr] = data[1] + "," + fields[1] + ",0," + fields[2];
                     return string.Empty;
                 case 'D':

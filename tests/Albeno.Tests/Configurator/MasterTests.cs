@@ -121,6 +121,13 @@ namespace Albeno.Tests.Configurator
                 Click("buttonPrinterReportX_Click");
                 Assert.Contains(shown, s => s.Contains("Create Report X?"));
                 Assert.Equal(new[] { "X report" }, printer.Printed);
+
+                // Full setup: Z report, the printer's PLU records deleted, the setup printout, then the local PLU reset.
+                Click("buttonPrinterSetup_Click");
+                Assert.Equal(new[] { "X report", "Z report 1", "PLU report" }, printer.Printed.Take(3));
+                Assert.Contains("serial: DT000007", printer.Printed);
+                Assert.Contains(shown, s => s.Contains("Local Database PLU Reset"));
+                Assert.DoesNotContain(shown, s => s.Contains("Failed"));
             }
         }
 

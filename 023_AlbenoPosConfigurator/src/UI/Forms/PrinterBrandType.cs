@@ -1,11 +1,11 @@
 namespace Albeno.Pos.Configuration
 {
     /// <summary>
-    /// The printer model list's places that Master checks. The drawer-only printer is not in the
-    /// configurator's list, so it stands at -1, the place of no selection.
+    /// Places in the configurator's printer model list that Master checks by number: OpenDrawer is
+    /// place 9, the model that comboPrinterModel_SelectedIndexChanged shows without a port.
     /// </summary>
     internal enum PrinterBrandType
     {
-        OpenDrawer = -1
+        OpenDrawer = 9
     }
 }
