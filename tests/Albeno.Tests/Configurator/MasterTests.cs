@@ -104,7 +104,7 @@ namespace Albeno.Tests.Configurator
         }
 
         [Fact]
-        public void FiscalPrinterIsDetectedAndPrintsAnXReport()
+        public void FiscalPrinterIsDetectedReportsXAndIsSetUp()
         {
             using (var printer = new StandIns.Devices.FiscalPrinter(Path.Combine(Dir, "COM1"), "DT000007"))
             {
