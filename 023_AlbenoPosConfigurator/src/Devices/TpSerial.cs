@@ -124,11 +124,20 @@ namespace Albeno.Pos.Configurator.Devices {
                     _printer.DtrEnable = true;
                     // With a threshold of 1 the handler runs for every byte, and replies can
                     // arrive split across several events.
-                    _printer.ReceivedBytesThreshold = 1;
+                    try {
+                        _printer.ReceivedBytesThreshold = 1;
+                    } catch (NotImplementedException) {
+                        // Mono has no threshold; its reader below takes every arrival.
+                    }
                     _printer.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
 
                     if (!_printer.IsOpen) {
                         _printer.Open();
+
+                        // Mono raises no DataReceived on Linux, so a background thread reads the port instead.
+                        if (Type.GetType("Mono.Runtime") != null) {
+                            new System.Threading.Thread(ReadWithoutEvent) { IsBackground = true }.Start();
+                        }
                     }
 
                     // The model is reset before the query so a reply from an earlier session is
@@ -154,6 +163,20 @@ namespace Albeno.Pos.Configurator.Devices {
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Hands each arrival to the DataReceived handler until the port is closed or fails.
+        /// </summary>
+        private void ReadWithoutEvent() {
+            try {
+                while (_printer.IsOpen) {
+                    if (_printer.BytesToRead > 0) SerialPort_DataReceived(_printer, null);
+                    else System.Threading.Thread.Sleep(10);
+                }
+            } catch (Exception e) when (e is System.IO.IOException || e is InvalidOperationException) {
+                Logger.Log.Warn("Reading the port has stopped.", e);
+            }
         }
 
         //Receive data from the printer

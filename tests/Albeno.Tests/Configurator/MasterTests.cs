@@ -132,6 +132,22 @@ namespace Albeno.Tests.Configurator
         }
 
         [Fact]
+        public void SamplesSerialThermalPrinterIsAskedForItsModel()
+        {
+            using (var printer = new StandIns.Devices.EscPosPrinter(Path.Combine(Dir, "COM1")))
+            {
+                printer.Start();
+                Start();
+
+                Click("buttonPrinter_Click");
+
+                Assert.True(shown.Count == 0, string.Join("\n", shown));
+                Assert.Equal("BirchCPQ3", Control<Label>("lbThermalPrinterID").Text);
+                Assert.Equal(new byte[] { 29, 73, 1 }, printer.Received);
+            }
+        }
+
+        [Fact]
         public void SqlLoginIsTestedAgainstTheServerNamed()
         {
             Start();
