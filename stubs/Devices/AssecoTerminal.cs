@@ -9,7 +9,6 @@
 // Usage: StandIns.Devices.exe AssecoTerminal LINK PORT [DECLINE_AMOUNT]   (e.g. COM6 7790 13.13; Enter ends it)
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -32,7 +31,7 @@ namespace StandIns.Devices
         readonly object sync = new object();
         readonly List<Sale> batch = new List<Sale>();
         int lastNumber, batchNumber = 1;
-        Process socat;
+        SocatPty pty;
         TcpListener listener;
 
         /// <summary>Sale amount (in the till's currency, e.g. 13.13) that the terminal declines.</summary>
@@ -55,12 +54,8 @@ namespace StandIns.Devices
 
         public void StartSerial(string link)
         {
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
-            var process = socat;
-            new Thread(() => Serve(process.StandardOutput.BaseStream, process.StandardInput.BaseStream)) { IsBackground = true }.Start();
+            pty = new SocatPty(link);
+            new Thread(() => Serve(pty.Input, pty.Output)) { IsBackground = true }.Start();
         }
 
         public void StartTcp(int port)
@@ -74,10 +69,7 @@ namespace StandIns.Devices
         public void Dispose()
         {
             if (listener != null) listener.Stop();
-            if (socat == null) return;
-            socat.StandardInput.Close();
-            if (!socat.WaitForExit(3000)) socat.Kill();
-            socat = null;
+            pty?.Dispose();
         }
 
         void Accept()

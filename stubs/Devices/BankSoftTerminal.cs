@@ -7,7 +7,6 @@
 // Usage: StandIns.Devices.exe BankSoftTerminal LINK [DECLINE_AMOUNT]   (e.g. COM3 13.13; Enter ends it)
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -23,7 +22,7 @@ namespace StandIns.Devices
         readonly string link;
         readonly List<Sale> sales = new List<Sale>();
         readonly object writeLock = new object();
-        Process socat;
+        SocatPty pty;
         byte[] pending;
         int counter, batch = 1;
 
@@ -48,30 +47,22 @@ namespace StandIns.Devices
 
         public void Start()
         {
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            pty = new SocatPty(link);
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
-            if (socat == null) return;
-            socat.StandardInput.Close();
-            if (!socat.WaitForExit(3000)) socat.Kill();
-            socat = null;
-            File.Delete(link);
+            pty?.Dispose();
         }
 
         void Listen()
         {
-            var input = socat.StandardOutput.BaseStream;
             var frame = new MemoryStream();
             bool inFrame = false, wantLrc = false;
             var buffer = new byte[1024];
             int n;
-            while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
+            while ((n = pty.Input.Read(buffer, 0, buffer.Length)) > 0)
                 for (int i = 0; i < n; i++)
                 {
                     byte b = buffer[i];
@@ -170,11 +161,7 @@ namespace StandIns.Devices
 
         void Write(byte[] bytes)
         {
-            lock (writeLock)
-            {
-                socat.StandardInput.BaseStream.Write(bytes, 0, bytes.Length);
-                socat.StandardInput.BaseStream.Flush();
-            }
+            lock (writeLock) pty.Write(bytes);
         }
     }
 }

@@ -1,17 +1,14 @@
 // Stand-in, not part of the product: the Ingenico/Bull PIN pad that 015 Albeno.IngenicoBull talks
-// to over a serial line through 002 ECR_API. socat makes the serial port (pty,link=COMn) and joins
-// it to this class's TCP listener. Frames are STX, message, ETX, XOR checksum; every whole frame is
-// answered with ACK. It answers login, logout, authorisation (sale, installments, cash back), void
-// of an approved transaction, last transaction data and close day with the card totals it has
-// kept, and sends PIN entry and processing status events during an authorisation.
+// to over a serial line through 002 ECR_API, on a socat pty (link COMn). Frames are STX, message,
+// ETX, XOR checksum; every whole frame is answered with ACK. It answers login, logout, authorisation
+// (sale, installments, cash back), void of an approved transaction, last transaction data and close
+// day with the card totals it has kept, and sends PIN entry and processing status events during an
+// authorisation.
 // Usage: StandIns.Devices.exe BullPinPad COM3 [declined amount in hundredths]
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
@@ -24,10 +21,7 @@ namespace StandIns.Devices
         private static readonly Encoding Latin2 = Encoding.GetEncoding("iso-8859-2");
 
         private readonly string link;
-        private readonly TcpListener listener;
-        private readonly Process socat;
-        private readonly TcpClient client;
-        private readonly NetworkStream stream;
+        private readonly SocatPty pty;
 
         private class Transaction
         {
@@ -61,18 +55,7 @@ namespace StandIns.Devices
             Acknowledges = true;
             Answers = true;
             Logins = new List<string>();
-            listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            socat = Process.Start(new ProcessStartInfo("socat", string.Format("-lf /dev/null pty,link={0},raw,echo=0 tcp:127.0.0.1:{1}",
-                this.link, ((IPEndPoint)listener.LocalEndpoint).Port)) { UseShellExecute = false });
-            if (!listener.Server.Poll(5000000, SelectMode.SelectRead))
-            {
-                Dispose();
-                throw new IOException("socat did not connect");
-            }
-            client = listener.AcceptTcpClient();
-            stream = client.GetStream();
-            while (!File.Exists(this.link)) Thread.Sleep(10);
+            pty = new SocatPty(this.link);
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
@@ -89,10 +72,7 @@ namespace StandIns.Devices
 
         public void Dispose()
         {
-            if (client != null) client.Close();
-            listener.Stop();
-            if (socat != null && !socat.WaitForExit(2000)) socat.Kill();
-            File.Delete(link);
+            pty.Dispose();
         }
 
         private void Serve()
@@ -103,7 +83,7 @@ namespace StandIns.Devices
             try
             {
                 int count;
-                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                while ((count = pty.Input.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     foreach (byte b in buffer.Take(count))
                     {
@@ -115,7 +95,7 @@ namespace StandIns.Devices
                         frame.Clear();
                         inFrame = false;
                         if (!valid || !Acknowledges) continue;
-                        stream.Write(new[] { ACK }, 0, 1);
+                        pty.Write(new[] { ACK });
                         if (Answers) Handle(Latin2.GetString(message));
                     }
                 }
@@ -129,7 +109,7 @@ namespace StandIns.Devices
             byte[] message = Latin2.GetBytes(id + header + body).Concat(new[] { ETX }).ToArray();
             byte lrc = message.Aggregate((byte)0, (x, y) => (byte)(x ^ y));
             byte[] frame = new[] { STX }.Concat(message).Concat(new[] { lrc }).ToArray();
-            stream.Write(frame, 0, frame.Length);
+            pty.Write(frame);
         }
 
         private void Handle(string message)

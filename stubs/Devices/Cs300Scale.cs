@@ -10,7 +10,6 @@
 // left L times. The weight in kg is what a test sets (Weight) or a person types.
 // Usage: StandIns.Devices.exe Cs300Scale LINK [CHECKSUM_HEX]   (e.g. COM5; type a weight such as 1.25, an empty line ends it)
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -25,7 +24,7 @@ namespace StandIns.Devices
         readonly string link;
         readonly ushort checksum;
         readonly Random random = new Random();
-        Process socat;
+        SocatPty pty;
         int left, right;
         long unitPrice;
         string error = "00";
@@ -55,40 +54,26 @@ namespace StandIns.Devices
 
         public void Start()
         {
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            pty = new SocatPty(link);
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
-            if (socat == null) return;
-            socat.StandardInput.Close();
-            if (!socat.WaitForExit(3000)) socat.Kill();
-            socat = null;
-            File.Delete(link);
+            pty?.Dispose();
         }
 
         void Listen()
         {
-            var input = socat.StandardOutput.BaseStream;
             var request = new MemoryStream();
             int b;
-            while ((b = input.ReadByte()) >= 0)
+            while ((b = pty.Input.ReadByte()) >= 0)
             {
                 if (b == EOT) request.SetLength(0);
                 request.WriteByte((byte)b);
                 if (b == ETX || (b == ENQ && request.Length == 2))
-                    Write(Answer(request.ToArray()));
+                    pty.Write(Answer(request.ToArray()));
             }
-        }
-
-        void Write(byte[] reply)
-        {
-            socat.StandardInput.BaseStream.Write(reply, 0, reply.Length);
-            socat.StandardInput.BaseStream.Flush();
         }
 
         byte[] Answer(byte[] request)

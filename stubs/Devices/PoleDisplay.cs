@@ -5,8 +5,6 @@
 // Usage: StandIns.Devices.exe PoleDisplay LINK   (e.g. COM4; Enter ends it)
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Threading;
 
 namespace StandIns.Devices
@@ -19,7 +17,7 @@ namespace StandIns.Devices
         readonly char[][] screen = new char[Rows][];
         readonly List<byte> move = new List<byte>();
         int x, y;
-        Process socat;
+        SocatPty pty;
 
         public PoleDisplay(string link)
         {
@@ -45,28 +43,20 @@ namespace StandIns.Devices
 
         public void Start()
         {
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            pty = new SocatPty(link);
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
-            if (socat == null) return;
-            socat.StandardInput.Close();
-            if (!socat.WaitForExit(3000)) socat.Kill();
-            socat = null;
-            File.Delete(link);
+            pty?.Dispose();
         }
 
         void Listen()
         {
-            var input = socat.StandardOutput.BaseStream;
             var buffer = new byte[256];
             int n;
-            while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
+            while ((n = pty.Input.Read(buffer, 0, buffer.Length)) > 0)
             {
                 lock (screen)
                     for (int i = 0; i < n; i++) Take(buffer[i]);

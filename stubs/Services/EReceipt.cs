@@ -16,56 +16,43 @@ using Newtonsoft.Json.Linq;
 
 namespace StandIns.Services
 {
-    public class EReceipt : IDisposable
+    public class EReceipt : HttpListenerService
     {
-        private readonly HttpListener listener = new HttpListener();
         private readonly string token;
         private int lastTransaction;
 
         /// <summary>The PDFs accepted so far, by document_id.</summary>
         public ConcurrentDictionary<string, byte[]> Documents { get; } = new ConcurrentDictionary<string, byte[]>();
 
-        public EReceipt(int port, string token)
+        public EReceipt(int port, string token) : base(port)
         {
             this.token = token;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            Start();
         }
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
+            if (!string.IsNullOrEmpty(token) && context.Request.Headers["Authorization"] != "Bearer " + token)
             {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                var response = context.Response;
-                if (!string.IsNullOrEmpty(token) && context.Request.Headers["Authorization"] != "Bearer " + token)
-                {
-                    response.StatusCode = 401;
-                    response.Close();
-                    continue;
-                }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                    body = reader.ReadToEnd();
-                object answer;
-                try
-                {
-                    var transactions = new List<object>();
-                    foreach (JObject document in JArray.Parse(body))
-                        transactions.Add(Take(document));
-                    answer = new { status = "OK", transactions };
-                }
-                catch (JsonException ex)
-                {
-                    answer = new { status = "Request is not a JSON array of documents: " + ex.Message, transactions = new object[0] };
-                }
-                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
-                response.ContentType = "application/json";
-                response.OutputStream.Write(bytes, 0, bytes.Length);
-                response.Close();
+                Reply(context, 401, "text/plain", "");
+                return;
             }
+            string body;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                body = reader.ReadToEnd();
+            object answer;
+            try
+            {
+                var transactions = new List<object>();
+                foreach (JObject document in JArray.Parse(body))
+                    transactions.Add(Take(document));
+                answer = new { status = "OK", transactions };
+            }
+            catch (JsonException ex)
+            {
+                answer = new { status = "Request is not a JSON array of documents: " + ex.Message, transactions = new object[0] };
+            }
+            Reply(context, 200, "application/json", JsonConvert.SerializeObject(answer));
         }
 
         private object Take(JObject document)
@@ -87,19 +74,9 @@ namespace StandIns.Services
             return new { document_id = id, transaction_id = Interlocked.Increment(ref lastTransaction).ToString(), transaction_flag = 0 };
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
         public static int Run(string[] args)
         {
-            using (new EReceipt(int.Parse(args[0]), args.Length > 1 ? args[1] : null))
-            {
-                Console.WriteLine("EReceipt listening on 127.0.0.1:" + args[0] + "; Enter stops it.");
-                Console.ReadLine();
-            }
-            return 0;
+            return Host(new EReceipt(int.Parse(args[0]), args.Length > 1 ? args[1] : null), "EReceipt");
         }
     }
 }

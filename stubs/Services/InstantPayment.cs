@@ -7,18 +7,15 @@
 //                        reversed, 03 when there is none
 // A payment is known by terminal, merchant, register, date and transaction id, as the requests name it.
 // Run: StandIns.Services.exe InstantPayment PORT
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
-using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace StandIns.Services
 {
-    public class InstantPayment : IDisposable
+    public class InstantPayment : HttpListenerService
     {
         private class Payment
         {
@@ -26,31 +23,18 @@ namespace StandIns.Services
             public bool Reversed;
         }
 
-        private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<string, Payment> payments = new Dictionary<string, Payment>();
         private int lastId;
 
-        public InstantPayment(int port)
+        public InstantPayment(int port) : base(port)
         {
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            Start();
         }
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                XElement request = XDocument.Load(context.Request.InputStream).Root;
-                XElement answer;
-                lock (payments) answer = Answer(request);
-                var bytes = Encoding.UTF8.GetBytes(new XDeclaration("1.0", "UTF-8", null) + answer.ToString());
-                context.Response.ContentType = "application/xml";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            XElement answer = Answer(XDocument.Load(context.Request.InputStream).Root);
+            Reply(context, 200, "application/xml", new XDeclaration("1.0", "UTF-8", null) + answer.ToString());
         }
 
         private XElement Answer(XElement request)
@@ -80,19 +64,9 @@ namespace StandIns.Services
             return answer;
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
         public static int Run(string[] args)
         {
-            using (new InstantPayment(int.Parse(args[0])))
-            {
-                Console.WriteLine("Instant payment service on port " + args[0] + "; Enter stops it");
-                Console.ReadLine();
-            }
-            return 0;
+            return Host(new InstantPayment(int.Parse(args[0])), "Instant payment service");
         }
     }
 }

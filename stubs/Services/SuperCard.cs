@@ -14,13 +14,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace StandIns.Services
 {
-    public class SuperCard : IDisposable
+    public class SuperCard : HttpListenerService
     {
         private class Account
         {
@@ -42,13 +41,12 @@ namespace StandIns.Services
             public List<Item> Items = new List<Item>();
         }
 
-        private readonly HttpListener listener = new HttpListener();
         private readonly string authorization;
         private readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
         private readonly List<Redemption> redemptions = new List<Redemption>();
         private long lastId;
 
-        public SuperCard(int port, string user, string password, params string[] cards)
+        public SuperCard(int port, string user, string password, params string[] cards) : base(port)
         {
             authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
             foreach (string card in cards)
@@ -57,39 +55,24 @@ namespace StandIns.Services
                 var account = accounts[parts[0]] = new Account();
                 foreach (string code in parts.Length > 1 ? parts[1].Split(',') : new string[0]) account.Codes[code] = "free";
             }
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            Start();
         }
 
-        private void Serve()
+        protected override void Answer(HttpListenerContext context)
         {
-            while (listener.IsListening)
+            JObject request;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
             {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch (Exception) { return; }
-                JObject request;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                {
-                    string body = reader.ReadToEnd();
-                    request = body.Length == 0 ? new JObject() : JObject.Parse(body);
-                }
-                string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-                object answer;
-                lock (accounts)
-                {
-                    if (context.Request.Headers["Authorization"] != authorization)
-                    {
-                        context.Response.StatusCode = 401;
-                        answer = new { code = "401", message = "Neispravni korisnik ili lozinka" };
-                    }
-                    else answer = Answer(path, request);
-                }
-                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                string body = reader.ReadToEnd();
+                request = body.Length == 0 ? new JObject() : JObject.Parse(body);
             }
+            if (context.Request.Headers["Authorization"] != authorization)
+            {
+                Reply(context, 401, "application/json", JsonConvert.SerializeObject(new { code = "401", message = "Neispravni korisnik ili lozinka" }));
+                return;
+            }
+            string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+            Reply(context, 200, "application/json", JsonConvert.SerializeObject(Answer(path, request)));
         }
 
         private object Answer(string[] path, JObject request)
@@ -199,19 +182,9 @@ namespace StandIns.Services
             return new { resultCode = "OK", transactionId = redemption.Id };
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
         public static int Run(string[] args)
         {
-            using (new SuperCard(int.Parse(args[0]), args[1], args[2], args.Skip(3).ToArray()))
-            {
-                Console.WriteLine("SuperCard service on port " + args[0] + "; Enter stops it");
-                Console.ReadLine();
-            }
-            return 0;
+            return Host(new SuperCard(int.Parse(args[0]), args[1], args[2], args.Skip(3).ToArray()), "SuperCard service");
         }
     }
 }
