@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Devices.FiscalModels;
 using Albeno.Pos.Devices.ThermalPrinter;
-using Albeno.Pos.Entities;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
 

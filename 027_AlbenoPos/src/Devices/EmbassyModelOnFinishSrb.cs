@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Devices.FiscalModels;
-using Albeno.Pos.Entities;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
 

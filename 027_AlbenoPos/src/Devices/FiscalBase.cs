@@ -1,5 +1,4 @@
 using Albeno.Pos;
-using Albeno.Pos.CashDrawer;
 
 namespace Albeno.Pos.Devices
 {

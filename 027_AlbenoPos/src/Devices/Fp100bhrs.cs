@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Albeno.Commons.Binary;
 using Albeno.Pos.Formats;
-using Albeno.Pos.Persistence;
 using Albeno.Pos.UI.Forms;
 
 namespace Albeno.Pos.Devices

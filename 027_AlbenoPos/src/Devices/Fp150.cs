@@ -3,7 +3,6 @@ namespace Albeno.Pos.Devices
     using Albeno.Devices.Printers.RawPrinterUtility;
     using Albeno.Pos;
     using Albeno.Pos.Configuration;
-    using Albeno.Serial;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -1,11 +1,9 @@
 namespace Albeno.Pos.Devices
 {
     using Albeno.Pos;
-    using Albeno.Pos.Devices.Printers.FiscalWriters.Helpers;
     using Albeno.Pos.Formats;
     using Albeno.Pos.SCO;
     using Albeno.Pos.UI;
-    using Albeno.Pos.UI.Database;
     using Albeno.Pos.UI.Forms;
     using System;
     using System.Collections;

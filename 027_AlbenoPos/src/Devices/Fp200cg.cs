@@ -4,11 +4,7 @@ using System.Collections.Specialized;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Devices.Zapcat;
-using Albeno.Pos.Resources;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Util.Printer;
-using Albeno.Pos.Xml.Fiscal;
 
 
 namespace Albeno.Pos.Devices
@@ -18,12 +14,9 @@ namespace Albeno.Pos.Devices
     using System.Linq;
 
     using Albeno.Commons.Binary;
-    using Albeno.Commons.Exceptions;
-    using Albeno.Pos.Commons;
     using Albeno.Pos.Configuration;
     using Albeno.Pos.Fiscal;
     using Albeno.Pos.Formats;
-    using Albeno.Pos.Services;
 
     /// <summary>
     /// Driver for the fiscal printer on a serial port. Every command follows one sequence: clear

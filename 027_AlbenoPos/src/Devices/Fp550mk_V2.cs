@@ -1,21 +1,9 @@
 namespace Albeno.Pos.Devices
 {
-    using Carat.BarcodeReader;
     using Albeno.Commons.Binary;
     using Albeno.Commons.Communication;
-    using Albeno.Commons.Phidget;
-    using Albeno.Devices.Printers.Fiscal.Interfaces;
-    using Albeno.Msgs;
-    using Albeno.Licensing.SCO;
-    using Albeno.Msgs.UI.CnV.FiscalData;
     using Albeno.Pos;
-    using Albeno.Pos.Acquiring;
     using Albeno.Pos.Configuration;
-    using Albeno.Pos.Info;
-    using Albeno.Pos.Loyalty;
-    using Albeno.Pos.Loyalty.Parameters;
-    using Albeno.Pos.Loyalty.Responses;
-    using Albeno.Pos.ModelConverters;
     using Albeno.Pos.SCO;
     using Albeno.Pos.UI;
     using Albeno.Pos.UI.Forms;

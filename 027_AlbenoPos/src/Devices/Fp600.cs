@@ -11,8 +11,6 @@ using Albeno.Pos.UI.Forms;
 using Albeno.Pos.Devices;
 using Albeno.Pos.SCO;
 using Albeno.Pos.Formats;
-using Albeno.Device;
-using Albeno.Pos.UI.Resources;
 
 namespace Albeno.Pos.Devices
 {

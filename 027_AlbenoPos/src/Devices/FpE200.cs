@@ -8,8 +8,7 @@ using System.Runtime.InteropServices;
 using Albeno.Commons.Binary;
 using Albeno.Pos;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Data;
-using Serials = Albeno.Pos.Serials;
+using Serials = Albeno.Pos.Devices.Serials;
 using Albeno.Pos.UI.Forms;
 
 namespace Albeno.Pos.Devices

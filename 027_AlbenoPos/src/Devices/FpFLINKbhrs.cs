@@ -8,7 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.Specialized;
-using Albeno.Pos.Serials;
+using static Albeno.Pos.Devices.Serials;
 using Albeno.Pos.Formats;
 
 

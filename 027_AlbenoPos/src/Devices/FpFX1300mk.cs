@@ -4,20 +4,16 @@ using System.Collections.Generic;
 using System.Threading;
 using Albeno.Pos.Formats;
 using Albeno.Pos.UI;
-using Albeno.Pos.Devices.Printers;
-using Serials = Albeno.Pos.Origin.Serial;
+using Serials = Albeno.Pos.Devices.Serials;
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.PosPostersConfiguration;
 using Albeno.Pos.UI.Forms;
-using CompanionPrinters.BusinessProcessor;
 using System.IO.Ports;
 using Albeno.Commons.Binary;
 using Albeno.Commons.Communication;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using Albeno.Commons.Threading;
-using Albeno.Ncr;
 using Albeno.Ixnenor.Cs300.Core;
 
 namespace Albeno.Pos.Devices

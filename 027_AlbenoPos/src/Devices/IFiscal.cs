@@ -103,7 +103,7 @@ namespace Albeno.Pos.Devices {
         /// The serial port is supplied by the caller. Stop below takes no port and reports no
         /// result.
         /// </summary>
-        Errors Start(Albeno.Pos.Serials.Port port);
+        Errors Start(Serials.Port port);
         Errors Status();
         void Stop();
         Errors Tariffs(Tariffs tariffs);

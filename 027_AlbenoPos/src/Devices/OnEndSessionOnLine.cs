@@ -1,5 +1,3 @@
-using Albeno.DateTimeSerbia;
-using Albeno.Pos.Forms.HelperForms;
 using System;
 using System.Windows.Forms;
 

@@ -1,4 +1,3 @@
-using Albeno.DateTimeSerbia;
 using System.Windows.Forms;
 
 namespace Albeno.Pos.Devices

@@ -8,8 +8,6 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Common;
-using Albeno.Printers.ThermalPrinter;
 using ZenmeZa;
 using System.Text;
 

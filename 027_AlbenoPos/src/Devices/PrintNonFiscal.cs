@@ -1,6 +1,5 @@
 using System.Collections.Specialized;
 using System.Windows.Forms;
-using Albeno.Commons.Data;
 
 namespace Albeno.Pos.Devices
 {

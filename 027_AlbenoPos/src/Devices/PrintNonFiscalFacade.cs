@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices.ThermalPrinter;
-using Albeno.Pos.Configuration.Assist;
 using ESIR_API;
 
 namespace Albeno.Pos.Devices

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.Text;
 using System.Windows.Forms;
-using Albeno.Pos.Configuration.Assist;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.ProfitApp;

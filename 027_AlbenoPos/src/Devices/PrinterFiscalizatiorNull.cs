@@ -1,6 +1,5 @@
 using ESIR_API.Hosts;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Objects;
 
 namespace Albeno.Pos.Devices
 {

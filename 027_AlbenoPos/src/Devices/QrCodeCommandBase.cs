@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Albeno.Commons.Data;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices.ThermalPrinter;
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows.Forms;
-using Albeno.Commons.Data;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices.ThermalPrinter;
 

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
-using Albeno.Commons.Data;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices.ThermalPrinter;
-using Albeno.Pos.Ncr;
 
 
 namespace Albeno.Pos.Devices

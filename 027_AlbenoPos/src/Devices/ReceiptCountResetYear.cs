@@ -1,4 +1,3 @@
-using Albeno.DateTimeSerbia;
 using System;
 using System.Windows.Forms;
 

@@ -1,10 +1,8 @@
 using System;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Entities;
 using Albeno.Pos.UI.Forms;
 using System.Windows.Forms;
-using Albeno.Pos.Handlers.QueryElements;
 using Albeno.Commons.Binary;
 
 namespace Albeno.Pos.Devices

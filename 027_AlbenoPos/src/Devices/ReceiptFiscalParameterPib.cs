@@ -3,8 +3,6 @@ using Albeno.Pos.UI.Forms;
 using Albeno.Pos.Hosts;
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Handlers.QueryElements;
-using Albeno.Pos.Entities;
 
 namespace Albeno.Pos.Devices
 {

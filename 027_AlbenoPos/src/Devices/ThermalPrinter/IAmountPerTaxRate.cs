@@ -1,5 +1,4 @@
 namespace Albeno.Pos.Devices.ThermalPrinter {
-    using Albeno.Pos.Taxes;
 
     internal interface IAmountPerTaxRate {
         /// <summary>

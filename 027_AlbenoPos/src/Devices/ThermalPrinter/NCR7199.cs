@@ -10,14 +10,12 @@ namespace Albeno.Pos.Devices.ThermalPrinter
 	using System.Threading;
 	using Albeno.Displays.Ocd.Client;
 	using Albeno.Pos.Configuration;
-	using Albeno.Pos.Configuration.Printer;
 	using Albeno.Pos.Devices;
 	using Albeno.Pos.Hosts;
 	using Albeno.Pos.SCO;
-	using Albeno.Pos.Serials;
+	using static Albeno.Pos.Devices.Serials;
 	using Albeno.Pos.UI;
 	using Albeno.Pos.UI.Forms;
-	using Albeno.Pos.VatResolver;
 	using global::Hubert.Devices;
 
 	/// <summary>
