@@ -43,12 +43,12 @@ namespace Albeno.Pos.Devices
             ThermalPrinterPaperWidth paperWidth = thermalPrinterSerialConfiguration.PaperWidth;
             this.trainingMode = thermalPrinterSerialConfiguration.TrainingMode != 0;
             // Barcodes are centered only for the NCR protocol on NCR_8 paper.
-            this.barCodeGateAlignCenter = ((protocolType == ProtocolType.NCR) && (paperWidth == ThermalPrinterPaperWidth.NCR_8));
+            this.barCodeGateAlignCenter = ((protocolType == ProtocolType.Ncr) && (paperWidth == ThermalPrinterPaperWidth.Size80));
 
             // A display is made only when a display entry with a port above zero is configured.
             if ((thermalPrinterSerialConfiguration.Display != null) && (thermalPrinterSerialConfiguration.Display.Port > 0))
             {
-                 if (protocolType == ProtocolType.NCR)
+                 if (protocolType == ProtocolType.Ncr)
                  {
                     this.display = new DisplaySeriesNcr(thermalPrinterSerialConfiguration.Display.Port);
                 }

@@ -9,7 +9,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         internal IPadStringMargin Create(ThermalPrinterPaperWidth paperSize)
         {
-            if (paperSize == ThermalPrinterPaperWidth._42)
+            if (paperSize == ThermalPrinterPaperWidth.Size80)
             {
                 int pad = 4;
                 return new PadStringMarginCenter(pad);

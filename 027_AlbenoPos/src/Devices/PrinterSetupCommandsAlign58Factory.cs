@@ -10,7 +10,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         internal IPrinterSetupCommandsAlign58 Create(ThermalPrinterPaperWidth size, byte[] command)
         {
-            if (size == ThermalPrinterPaperWidth._32)
+            if (size == ThermalPrinterPaperWidth.Size57)
             {
                 return new PrinterSetupCommandsAlign58(command);
             }

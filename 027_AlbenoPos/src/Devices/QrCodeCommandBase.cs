@@ -6,7 +6,7 @@ namespace Albeno.Pos.Devices
 {
     class QrCodeCommandBase : IQrCodeCommand
     {
-        ThermalPrinterPaperWidth paperSize = ThermalPrinterPaperWidth._32;
+        ThermalPrinterPaperWidth paperSize = ThermalPrinterPaperWidth.Size57;
 
         internal QrCodeCommandBase(ThermalPrinterPaperWidth paperSize)
         {
@@ -39,7 +39,7 @@ namespace Albeno.Pos.Devices
 
             // On 42-column paper centering is switched on around the symbol and switched off
             // afterwards, so later lines are not centred.
-            if (paperSize == ThermalPrinterPaperWidth._42)
+            if (paperSize == ThermalPrinterPaperWidth.Size80)
             {
                 builder.Append(new byte[]
                                { 0x1B, 0x61, 0x01 });
@@ -48,7 +48,7 @@ namespace Albeno.Pos.Devices
             builder.Append(buffer);
             builder.Append(new byte[] { 0x1D, 0x28, 0x6B, 0x30, 0x81, 0x1B, 0x4A, 0xC8 });
 
-            if (paperSize == ThermalPrinterPaperWidth._42)
+            if (paperSize == ThermalPrinterPaperWidth.Size80)
             {
                 builder.Append(new byte[]
                                 { 0x1B, 0x61, 0x00 });

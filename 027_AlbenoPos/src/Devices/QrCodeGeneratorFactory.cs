@@ -13,14 +13,14 @@ namespace Albeno.Pos.Devices
         {
             OnLogger.OnInfoLog(string.Format(
                 "Generating IQrCodeGenerator interface via QrCodeGeneratorFactory.Create method. qrCodeType = {0}", qrCodeType));
-            if (qrCodeType == ProtocolType.NCR7167)
+            if (qrCodeType == ProtocolType.Ncr)
             {
                 // true makes the NCR command wrap the symbol in center and reset alignment
                 // commands.
                 return new QrCodeNcr(new QrCodeCommandNcr(true, qrCodeSize));
             }
 
-            if (qrCodeType == ProtocolType.NCR7199)
+            if (qrCodeType == ProtocolType.Epson)
             {
                 return new QrCodeEpson(new QrCodeCommandNcr(true, qrCodeSize), paperSize, qrCodeType);
             }

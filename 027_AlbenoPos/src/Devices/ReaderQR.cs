@@ -88,7 +88,11 @@ namespace Albeno.Pos.Devices
 
                     // A failed Connect clears the communicator so that Started stays false and
                     // Start can be tried again.
-                    if (this.communicator.Connect() != null)
+                    try
+                    {
+                        this.communicator.Connect();
+                    }
+                    catch (CommunicationException)
                     {
                         this.communicator.Disconnect();
                         this.communicator = null;

@@ -66,6 +66,37 @@ namespace Albeno.Pos.Devices
             {
                 throw new CommunicationException(exception.Message, exception);
             }
+
+            // Mono raises no DataReceived on Linux, so a background thread reads the port instead.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                new Thread(this.ReadWithoutEvent) { IsBackground = true }.Start();
+            }
+        }
+
+        /// <summary>
+        /// Hands each arrival to the DataReceived handler until the port is closed or fails.
+        /// </summary>
+        private void ReadWithoutEvent()
+        {
+            try
+            {
+                while (this.port.IsOpen)
+                {
+                    if (this.port.BytesToRead > 0)
+                    {
+                        this.Receive(this, null);
+                    }
+                    else
+                    {
+                        Thread.Sleep(10);
+                    }
+                }
+            }
+            catch (Exception e) when (e is System.IO.IOException || e is InvalidOperationException)
+            {
+                Logger.Log.Warn("Reading the port has stopped.", e);
+            }
         }
 
         private void MessageReceived(byte[] bytes)

@@ -70,6 +70,8 @@ namespace Albeno.Pos.Devices
 
 		public const int INVALID_HANDLE_VALUE = -1;
 
+		public const uint NO_SHARE = 0u;
+
 		public const uint OPEN_EXISTING = 3u;
 
 		public const uint PURGE_RXABORT = 2u;

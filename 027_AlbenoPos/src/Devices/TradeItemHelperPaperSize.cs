@@ -12,7 +12,7 @@ namespace Albeno.Pos.Devices
         internal TradeItemHelperPaperSize(ThermalPrinterPaperWidth paperWidth)
         {
             // Only the 42-column paper widens names to 36 characters. Every other width keeps 28.
-            if (paperWidth == ThermalPrinterPaperWidth.Columns42)
+            if (paperWidth == ThermalPrinterPaperWidth.Size80)
             {
                 _itemNameLength = 36;
             }

@@ -39,7 +39,7 @@ namespace Albeno.Pos.Devices.Scales
         /// </summary>
         public static Scale Get(IScaleConfiguration configuration)
         {
-            if (configuration.Model == ScaleModelType.Digi980)
+            if (configuration.Model == ScaleModelType.DigiDs980)
             {
                 return new Digi980(configuration);
             }
