@@ -11,23 +11,23 @@ namespace Albeno.Pos.Devices
     internal class AssecodministrativeResponseTotalManager : IAdministrativeResponseTotalManager
     {
         private IList<AdministrativeResponseTotal> dataBaseTotals;
-        private readonly IList<Pos.SCO.TotalV3> listTotalV3;
+        private readonly IList<TotalV3> listTotalV3;
 
-        internal AssecodministrativeResponseTotalManager(IList<AdministrativeResponseTotal> dataBaseTotals, IList<Pos.SCO.TotalV3> listTotalV3)
+        internal AssecodministrativeResponseTotalManager(IList<AdministrativeResponseTotal> dataBaseTotals, IList<TotalV3> listTotalV3)
         {
             this.dataBaseTotals = dataBaseTotals;
             this.listTotalV3 = listTotalV3;
         }
 
-        public IList<Albeno.Pos.SCO.TotalV3> Manage()
+        public IList<TotalV3> Manage()
         {
-            IList<Pos.SCO.TotalV3> listTotalV3ToShow = new List<Pos.SCO.TotalV3>();
+            IList<TotalV3> listTotalV3ToShow = new List<TotalV3>();
 
             if (listTotalV3 != null)
             {
-                foreach (Pos.SCO.TotalV3 tv3 in listTotalV3)
+                foreach (TotalV3 tv3 in listTotalV3)
                 {
-                    Pos.SCO.TotalV3 tv3ToShow = new Pos.SCO.TotalV3();
+                    TotalV3 tv3ToShow = new TotalV3();
 
                     decimal amount = 0;
                     decimal amountRefund = 0;

@@ -19,9 +19,9 @@ namespace Albeno.Pos.Devices
             this.response = response;
         }
             
-        public IList<Albeno.Pos.SCO.TotalV3> Manage()
+        public IList<TotalV3> Manage()
         {
-            IList<Pos.SCO.TotalV3> listTotalV3ToShow = new List<Pos.SCO.TotalV3>();
+            IList<TotalV3> listTotalV3ToShow = new List<TotalV3>();
 
             // response and response.CardTotal must not be null. An empty inner list yields no
             // rows.
@@ -29,7 +29,7 @@ namespace Albeno.Pos.Devices
             {
                 foreach (CardTotal cardTotal in response.CardTotal.CardTotal)
                 {
-                    Pos.SCO.TotalV3 tv3 = new Pos.SCO.TotalV3();
+                    TotalV3 tv3 = new TotalV3();
                     tv3.AcquirerName = cardTotal.CardName;
 
                     decimal amount = 0;

@@ -101,7 +101,7 @@ namespace Albeno.Pos.Devices
             ret.ECRProtocolType = ECRProtocolType.Bull;
             // Only a Good status maps to "00"; every other status maps to "04", the same flag
             // Empty() uses.
-            ret.TransactionFlag = response.ResponseStatusType == IngenicoBull.CommandResponseStatusType.Good ? "00" : "04";
+            ret.TransactionFlag = response.ResponseStatusType == IngenicoBull.CommandResponseStatusType.Success ? "00" : "04";
             ret.CardReaderInfo = response.CardReaderInfo;
             ret.PinEntryStatus = response.PinEntryStatus;
             ret.RemainingValue = response.ResponseSubscriptionData.RemainingValue;

@@ -133,8 +133,8 @@ namespace Albeno.Pos.Devices
                         // terminal totals by the Bull manager.
                         host.EftTransactionTotal(administrativeResponseTotals, EftTransactionType.PurchaseWithCashBack);
 
-                        IAdministrativeResponseTotalManager administrativeResponseTotalManager = new BullAdministrativeResponseTotalManager(administrativeResponseTotals);
-                        IList<TotalV3> totals = administrativeResponseTotalManager.Manage(administrativeResponse);
+                        IAdministrativeResponseTotalManager administrativeResponseTotalManager = new BullAdministrativeResponseTotalManager(administrativeResponseTotals, administrativeResponse);
+                        IList<TotalV3> totals = administrativeResponseTotalManager.Manage();
                         foreach (TotalV3 item in totals)
                         {
                             var totalItem = new TotalV3();

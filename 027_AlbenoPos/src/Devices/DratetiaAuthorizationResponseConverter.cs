@@ -100,11 +100,11 @@ namespace Albeno.Pos.Devices
 
             if (response.TransactionType == PririDex.TransactionType.Void)
                 ret.TransactionName = "STORNO";
-            else if (response.TransactionType == PririDex.TransactionType.Sale_CashBack)
+            else if (response.TransactionType == PririDex.TransactionType.SaleWithCashback)
             {
                 ret.TransactionName = "PRODAJA - CASHBACK";
             }
-            else if (response.TransactionType == PririDex.TransactionType.Refund_PartialReversal)
+            else if (response.TransactionType == PririDex.TransactionType.Refund)
             {
                 ret.TransactionName = "REFUNDACIJA";
             }

@@ -54,7 +54,7 @@ namespace Albeno.Pos.Devices
                 }
                  else
                  {
-                    IDisplayConfiguration displayConfiguration = new Albeno.Displays.Ocd.Client.DisplayConfiguration();
+                    Albeno.Displays.Ocd.Client.IDisplayConfiguration displayConfiguration = new Albeno.Displays.Ocd.Client.DisplayConfiguration();
                     displayConfiguration.DisplayType = DisplayType.Serial;
                     displayConfiguration.PortName = String.Format("COM{0}", thermalPrinterSerialConfiguration.Display.Port);
                     displayConfiguration.BaudRate = 9600;

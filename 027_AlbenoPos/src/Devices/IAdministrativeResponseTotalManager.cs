@@ -9,6 +9,6 @@ namespace Albeno.Pos.Devices
     /// </summary>
     internal interface IAdministrativeResponseTotalManager
     {
-        IList<TotalV3> Manage(IAdministrativeResponse response);
+        IList<TotalV3> Manage();
     }
 }
