@@ -57,12 +57,12 @@ namespace Albeno.Pos.Devices
     /// <summary>
     /// The value of s v_ overlapped read.
     /// </summary>
-    private Albeno.Pos.Serials.OVERLAPPED _OverlappedRead = new Albeno.Pos.Serials.OVERLAPPED();
+    private Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedRead = new Albeno.Pos.Devices.Serials.OVERLAPPED();
 
     /// <summary>
     /// The value of s v_ overlapped write.
     /// </summary>
-    private Albeno.Pos.Serials.OVERLAPPED _OverlappedWrite = new Albeno.Pos.Serials.OVERLAPPED();
+    private Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedWrite = new Albeno.Pos.Devices.Serials.OVERLAPPED();
 
     /// <summary>
     /// The value of s v_ parser.
@@ -87,7 +87,7 @@ namespace Albeno.Pos.Devices
     /// <summary>
     /// The value of s v_ user.
     /// </summary>
-    private Albeno.Pos.User _User = new Albeno.Pos.User(4, String.Empty, "0000");
+    private Albeno.Pos.Devices.User _User = new Albeno.Pos.Devices.User(4, String.Empty, "0000");
 
     /// <summary>
     /// The value of s v_ writer.
@@ -287,7 +287,7 @@ namespace Albeno.Pos.Devices
     ///  Return null if no error occurs.
     ///  Otherwise return Albeno.Pos.Errors object.
     /// </returns>
-    public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+    public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
     {
       if (this._Port == IntPtr.Zero || deposit == null)
         return new Albeno.Pos.Errors(0);
@@ -330,7 +330,7 @@ namespace Albeno.Pos.Devices
     ///  Return null if no error occurs.
     ///  Otherwise return Albeno.Pos.Errors object.
     /// </returns>
-    public Errors Detects(Albeno.Pos.Detects detects)
+    public Errors Detects(Albeno.Pos.Devices.Detects detects)
     {
       if (this._Port == IntPtr.Zero || detects == null)
         return new Albeno.Pos.Errors(0);
@@ -700,10 +700,10 @@ namespace Albeno.Pos.Devices
     /// Opens fiscal receipt.
     /// </summary>
     /// <param name="statistics">The Albeno.Pos.ReceiptsStatistics reference to retrieve the receipts statistics.</param>
-    /// <param name="user">The Albeno.Pos.User reference to processes user name.</param>
+    /// <param name="user">The Albeno.Pos.Devices.User reference to processes user name.</param>
     /// <param name="ptr">The user reference number.</param>
     /// <returns>Return null if no error occurs. Otherwise return Albeno.Pos.Errors object.</returns>
-    public Albeno.Pos.Errors OpenFiscalReceipt(Albeno.Pos.ReceiptsStatistics statistics, Albeno.Pos.User user, int ptr)
+    public Albeno.Pos.Errors OpenFiscalReceipt(Albeno.Pos.ReceiptsStatistics statistics, Albeno.Pos.Devices.User user, int ptr)
     {
       if (this._Port == IntPtr.Zero || statistics == null || user == null || user.Password == null)
         return new Albeno.Pos.Errors(0);
@@ -931,10 +931,10 @@ namespace Albeno.Pos.Devices
     /// <summary>
     /// Retrieves trade item.
     /// </summary>
-    /// <param name="tradeItem">The Albeno.Pos.TradeItem reference to retrieve trade item.</param>
+    /// <param name="tradeItem">The Albeno.Pos.Devices.TradeItem reference to retrieve trade item.</param>
     /// <param name="ptr">The trade item reference number.</param> 
     /// <returns>Return null if no error occurs. Otherwise return Albeno.Pos.Errors object.</returns>
-    public Errors GetTradeItem(Albeno.Pos.TradeItem tradeItem, int ptr)
+    public Errors GetTradeItem(Albeno.Pos.Devices.TradeItem tradeItem, int ptr)
     {
       if (this._Port == IntPtr.Zero || tradeItem == null)
         return new Errors(0);
@@ -990,7 +990,7 @@ namespace Albeno.Pos.Devices
     /// <summary>
     /// Sets trade item.
     /// </summary>
-    /// <param name="tradeItem">The Albeno.Pos.TradeItem reference to processes trade item.</param>
+    /// <param name="tradeItem">The Albeno.Pos.Devices.TradeItem reference to processes trade item.</param>
     /// <param name="names">
     /// If equals true the name of the trade item is not changed.
     /// </param>
@@ -1031,7 +1031,7 @@ namespace Albeno.Pos.Devices
     /// <summary>
     /// Updates price of the trade item.
     /// </summary>
-    /// <param name="tradeItem">The Albeno.Pos.TradeItem reference to processes trade item.</param>
+    /// <param name="tradeItem">The Albeno.Pos.Devices.TradeItem reference to processes trade item.</param>
     /// <param name="price">The price of the updated item.</param>
     /// <returns>Return null if no error occurs. Otherwise return Albeno.Pos.Errors object.</returns>
     public Errors UpdateTradeItem(TradeItem tradeItem, decimal price)
@@ -1056,7 +1056,7 @@ namespace Albeno.Pos.Devices
     /// <summary>
     /// Check and update trade item.
     /// </summary>
-    /// <param name="tradeItem">The Albeno.Pos.TradeItem reference to check.</param>
+    /// <param name="tradeItem">The Albeno.Pos.Devices.TradeItem reference to check.</param>
     /// <param name="names">If true it update item with the same ptr.</param>
     /// <param name="tariff">The scanned trade item tariff.</param>
     /// <returns>
@@ -1275,10 +1275,10 @@ namespace Albeno.Pos.Devices
         {
           // The driver queues are 1024 bytes in each direction, well above the 215-byte reply
           // limit.
-          Albeno.Pos.Serials.SetupComm(this._Port, 1024, 1024);
-          Albeno.Pos.Serials.DCB dcb = new Albeno.Pos.Serials.DCB();
+          Albeno.Pos.Devices.Serials.SetupComm(this._Port, 1024, 1024);
+          Albeno.Pos.Devices.Serials.DCB dcb = new Albeno.Pos.Devices.Serials.DCB();
           dcb.DCBlength = (uint)System.Runtime.InteropServices.Marshal.SizeOf(dcb);
-          if (Albeno.Pos.Serials.GetCommState(this._Port, ref dcb))
+          if (Albeno.Pos.Devices.Serials.GetCommState(this._Port, ref dcb))
           {
             // The line runs at 8 data bits, no parity and one stop bit. Only the baud rate comes
             // from the port settings.
@@ -1288,22 +1288,22 @@ namespace Albeno.Pos.Devices
             dcb.StopBits = 0; // 0,1,2 = 1, 1.5, 2
             /* clears fOutxCtsFlow, fOutxDsrFlow, fDtrControl, fDsrSensitivity and fRtsControl */
             dcb.fBitFields &= 0xFFFFCF83;
-            if (Albeno.Pos.Serials.SetCommState(this._Port, ref dcb))
+            if (Albeno.Pos.Devices.Serials.SetCommState(this._Port, ref dcb))
             {
-              Albeno.Pos.Serials.COMMTIMEOUTS commout = new Albeno.Pos.Serials.COMMTIMEOUTS();
+              Albeno.Pos.Devices.Serials.COMMTIMEOUTS commout = new Albeno.Pos.Devices.Serials.COMMTIMEOUTS();
               // A driver read ends when bytes arrive more than 100 ms apart or after 10 s in
               // total. A write may take 10 s plus 100 ms per byte.
               commout.ReadIntervalTimeout = 100;
               commout.ReadTotalTimeoutConstant = 10000;
               commout.WriteTotalTimeoutMultiplier = 100;
               commout.WriteTotalTimeoutConstant = 10000;
-              if (Albeno.Pos.Serials.SetCommTimeouts(this._Port, ref commout))
+              if (Albeno.Pos.Devices.Serials.SetCommTimeouts(this._Port, ref commout))
                 return null;
             }
           }
           // If any setup step fails, the handle is closed and _Port is reset. Started then stays
           // false and the call returns 20.
-          Albeno.Pos.Serials.CloseHandle(this._Port);
+          Albeno.Pos.Devices.Serials.CloseHandle(this._Port);
         }
         this._Port = IntPtr.Zero;
       }
@@ -1342,7 +1342,7 @@ namespace Albeno.Pos.Devices
       if (this.Started)
       {
         // _Port is reset, so every command returns error 0 until Start is called again.
-        Albeno.Pos.Serials.CloseHandle(this._Port);
+        Albeno.Pos.Devices.Serials.CloseHandle(this._Port);
         this._Port = IntPtr.Zero;
       }
     }
@@ -1691,7 +1691,7 @@ namespace Albeno.Pos.Devices
     /// <remarks>
     /// Change the user name.
     /// </remarks>
-    public Albeno.Pos.User User
+    public Albeno.Pos.Devices.User User
     {
       get
       {

@@ -1017,7 +1017,7 @@ namespace Albeno.Pos.Devices
             return false;
         }
 
-        public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+        public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
         {
             if ((this._Port == IntPtr.Zero) || (deposit == null))
             {

@@ -1281,7 +1281,7 @@ namespace Albeno.Pos.Devices
             return null;
         }
 
-        public Errors RegisterPayment(Albeno.Pos.UI.Database.Payment payment, decimal amount)
+        public Errors RegisterPayment(Albeno.Pos.Payment payment, decimal amount)
         {
             if ((this._Port == IntPtr.Zero) || (amount <= 0M))
             {

@@ -920,7 +920,7 @@ namespace Albeno.Pos.Devices
         /// read back. The reply fields 1 to 3 hold the drawer total, total in and total out, in
         /// hundredths.
         /// </summary>
-        public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+        public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
         {
             if (!Started || deposit == null) return new Errors(iErrors.ConnectionNotSetupOrDisconnected);
             /*

@@ -1967,7 +1967,7 @@ namespace Albeno.Pos.Devices
         /// one stop bit. Returns null on success. A missing or out-of-range port gives None. Any
         /// other failure, or a port already open, gives DeviceBusy.
         /// </summary>
-        public Errors Start(Albeno.Pos.Serials.Port port)
+        public Errors Start(Albeno.Pos.Devices.Serials.Port port)
         {
             if (!Started)
             {
@@ -2713,8 +2713,8 @@ namespace Albeno.Pos.Devices
         AutoResetEvent _EventWrite = new AutoResetEvent(false);
 
         byte[] _Flags = new byte[6];
-        Albeno.Pos.Serials.OVERLAPPED _OverlappedRead = new Albeno.Pos.Serials.OVERLAPPED();
-        Albeno.Pos.Serials.OVERLAPPED _OverlappedWrite = new Albeno.Pos.Serials.OVERLAPPED();
+        Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedRead = new Albeno.Pos.Devices.Serials.OVERLAPPED();
+        Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedWrite = new Albeno.Pos.Devices.Serials.OVERLAPPED();
 
         /// <summary>
         /// 198 is the longest reply Reader accepts (215) less the 17 framing bytes.

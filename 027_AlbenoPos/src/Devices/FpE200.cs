@@ -263,14 +263,14 @@ namespace Albeno.Pos.Devices
 		private bool Read(int wait)
 		{
 			uint _NumberCharactersRead = 0;
-			if (Albeno.Pos.Serials.ReadFile(_Port, _Buffer, 1, ref _NumberCharactersRead, ref _OverlappedRead))
+			if (Albeno.Pos.Devices.Serials.ReadFile(_Port, _Buffer, 1, ref _NumberCharactersRead, ref _OverlappedRead))
 			{
 				return _NumberCharactersRead == 1;
 			}
 			if (Marshal.GetLastWin32Error() == 997)
 			{
 				_EventRead.WaitOne(wait, false);
-				Albeno.Pos.Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref _NumberCharactersRead, false);
+				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref _NumberCharactersRead, false);
 				return _NumberCharactersRead == 1;
 			}
 			return false;
@@ -367,14 +367,14 @@ namespace Albeno.Pos.Devices
 		private bool Write(int wait)
 		{
 			uint _NumberCharactersWrite = 0;
-			if (Albeno.Pos.Serials.WriteFile(_Port, _Writer, _Write, ref _NumberCharactersWrite, ref _OverlappedWrite))
+			if (Albeno.Pos.Devices.Serials.WriteFile(_Port, _Writer, _Write, ref _NumberCharactersWrite, ref _OverlappedWrite))
 			{
 				return _NumberCharactersWrite == _Write;
 			}
 			if (Marshal.GetLastWin32Error() == 997)
 			{
 				_EventWrite.WaitOne(wait, false);
-				Albeno.Pos.Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref _NumberCharactersWrite, false);
+				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref _NumberCharactersWrite, false);
 				return _NumberCharactersWrite == _Write;
 			}
 			return false;

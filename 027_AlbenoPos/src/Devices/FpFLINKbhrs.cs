@@ -564,11 +564,11 @@ namespace Albeno.Pos.Devices
 		{
 			return new Errors(222);
 		}
-		public Errors Detects(Albeno.Pos.Detects detects)
+		public Errors Detects(Albeno.Pos.Devices.Detects detects)
 		{
 			return null;
 		}
-		public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+		public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
 		{
 			if(Writer("V", "F"+amount.ToString(Digits.Neutral)))
 			{

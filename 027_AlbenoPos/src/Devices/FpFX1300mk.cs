@@ -773,7 +773,7 @@ namespace Albeno.Pos.Devices
       return new Errors(222);
     }
 
-    public Errors Detects(Albeno.Pos.Detects detects)
+    public Errors Detects(Albeno.Pos.Devices.Detects detects)
     {
       if (!Started || detects == null)
       {
@@ -833,7 +833,7 @@ namespace Albeno.Pos.Devices
       return ErrorOnCommand();
     }
 
-    public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+    public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
     {
       if (!Started || deposit == null)
       {

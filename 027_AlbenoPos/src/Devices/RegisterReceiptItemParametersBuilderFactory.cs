@@ -1,3 +1,5 @@
+using Albeno.Pos.Fiscal.Hubie;
+
 namespace Albeno.Pos.Devices
 {
     /// <summary>

@@ -29,7 +29,7 @@ namespace Albeno.Pos.Devices
         private readonly IEncodingConverter converter;
         private InvoiceFiscalizationRequestBase.InvoiceTypeEnum? training;
         private readonly Displays.Ocd.Client.IDisplay display;
-        private IDictionary<int, TaxRate> taxRates;
+        private IDictionary<int, ThermalPrinter.TaxRate> taxRates;
         private readonly byte[] regularMode;
         private readonly byte[] titleMode;
         private readonly IReceiptFormatter receiptFormatter;
@@ -92,11 +92,11 @@ namespace Albeno.Pos.Devices
         /// Names are converted before storing because RegisterReceiptItem sends the name as the tax
         /// label. A duplicate tax code makes Add throw and stops Start.
         /// </summary>
-        private void InitializeTaxRates(IEnumerable<TaxRate> rates)
+        private void InitializeTaxRates(IEnumerable<ThermalPrinter.TaxRate> rates)
         {
-            taxRates = new Dictionary<int, TaxRate>();
+            taxRates = new Dictionary<int, ThermalPrinter.TaxRate>();
 
-            foreach (TaxRate taxRate in rates)
+            foreach (ThermalPrinter.TaxRate taxRate in rates)
             {
                 taxRate.Name = Convert(taxRate.Name);
                 taxRates.Add(taxRate.Code, taxRate);

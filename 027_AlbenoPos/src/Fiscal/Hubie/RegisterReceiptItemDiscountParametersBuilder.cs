@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Text;
 using Albeno.Pos.Formats;
+using Albeno.Pos.Devices;
 
 namespace Albeno.Pos.Fiscal.Hubie
 {
