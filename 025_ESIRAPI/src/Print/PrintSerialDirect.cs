@@ -57,7 +57,9 @@ namespace ESIR_API.Print
                     serialPort.DtrEnable = true;
                     // Raises DataReceived for every single byte, so any reply at all releases the
                     // wait below.
-                    serialPort.ReceivedBytesThreshold = 1;
+                    // Mono implements neither this nor DataReceived; the reply is read below instead.
+                    bool mono = Type.GetType("Mono.Runtime") != null;
+                    if (!mono) serialPort.ReceivedBytesThreshold = 1;
                     // The handler must be attached before the request is written, or a fast reply
                     // could arrive with no one to signal the wait.
                     serialPort.DataReceived += _printer_DataReceived;
@@ -75,6 +77,12 @@ namespace ESIR_API.Print
                         '\u0002'
                     };
                     serialPort.Write(buffer, 0, buffer.Length);
+
+                    if (mono)
+                    {
+                        serialPort.ReadTimeout = timeoutCheck * 1000;
+                        try { serialPort.ReadByte(); synchronizationManager.Set(); } catch (TimeoutException) { }
+                    }
 
                     // Blocks for up to timeoutCheck seconds, 5 by default, i.e. 5000 ms.
                     synchronizationManager.Wait(timeoutCheck * 1000);
