@@ -129,7 +129,7 @@ namespace Albeno.Pos.Devices
             {
                 IAuthorisationResponse response = manager.ConfirmTransaction(confirmParameters.InvoiceNo);
                 // Anything other than Ok counts as rejected.
-                result.Status = response.ResponseStatusType == CommandResponseStatusType.Success ? ConfirmStatus.Approved : ConfirmStatus.Rejected;
+                result.Status = response.ResponseStatusType == CommandResponseStatusType.Success ? ConfirmStatus.Success : ConfirmStatus.Decline;
 
                 Albeno.Pos.SCO.OnLogger.OnInfoLog(string.Format("ConfirmTransaction command for [InvoiceNo = {0}] has returned [status = {1}]", confirmParameters.InvoiceNo, response.ResponseStatusType));
                 return result;

@@ -1,7 +1,7 @@
 namespace Albeno.Pos.Devices.ThermalPrinter
 {
     /// <summary>
-    /// Up to ten shop header lines. Lines 0 to 5 always print centred and must not be null. Lines 6
+    /// Up to thirteen shop header lines. Lines 0 to 5 always print centred and must not be null. Lines 6
     /// to 9 print only when not null or empty.
     /// </summary>
     public class Headers
@@ -16,6 +16,9 @@ namespace Albeno.Pos.Devices.ThermalPrinter
         private string line7;
         private string line8;
         private string line9;
+        private string line10;
+        private string line11;
+        private string line12;
 
         public string Line0
         {
@@ -75,6 +78,24 @@ namespace Albeno.Pos.Devices.ThermalPrinter
         {
             get { return this.line9; }
             set { this.line9 = value; }
+        }
+
+        public string Line10
+        {
+            get { return this.line10; }
+            set { this.line10 = value; }
+        }
+
+        public string Line11
+        {
+            get { return this.line11; }
+            set { this.line11 = value; }
+        }
+
+        public string Line12
+        {
+            get { return this.line12; }
+            set { this.line12 = value; }
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Albeno.Pos.Devices.ThermalPrinter
             get 
             { 
               // Only payment rows with Ptr 1 to 3 get fixed labels; all other rows use their name.
-              if (this.type == ItemHelperType.Payment)
+              if (this.type == ItemHelperType.PaymentsByGroupId)
               {
                 if(this.ptr==1)
                 {
