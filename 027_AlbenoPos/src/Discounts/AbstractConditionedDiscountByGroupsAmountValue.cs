@@ -64,11 +64,11 @@ namespace Albeno.Pos.Discounts
 
         }
 
-        public void ModifyReceipt(BillClosingType billClosing, Albeno.Pos.LoyaltyWeb.Receipt receipt)
+        public void ModifyReceipt(BillClosingType billClosing, Albeno.Pos.Receipt receipt)
         {
         }
 
-        public void ReverseReceipt(Albeno.Pos.LoyaltyWeb.Receipt receipt)
+        public void ReverseReceipt(Albeno.Pos.Receipt receipt)
         {
         }
 

@@ -12,10 +12,6 @@ namespace Albeno.Pos.Discounts {
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI.Controls;
     using Albeno.Pos.UI.Forms;
-    using Albeno.Pos.UI.Forms.ReportControler;
-    using Albeno.Pos.UI.Forms.ReportController;
-    using Albeno.Pos.UI.Forms.ScannerController;
-    using Albeno.Pos.WebServiceBonitet;
     using System.Windows.Forms;
     using global::WebServiceBonitet;
     using Albeno.Pos.Fiscal;
@@ -109,7 +105,7 @@ namespace Albeno.Pos.Discounts {
         /// Sends a Hold to the credit service for the document on the basket. Empty query results,
         /// or a null basket, end quietly without any call; the DataSet is always disposed.
         /// </summary>
-        public void ExecuteOnHoldBonitet(Basket basket) {
+        public void ExecuteOnHoldBonitet(Albeno.Pos.Basket basket) {
 
             if (basket == null) {
                 Logger.Log.Warn("PartnerDaysManagerPartnerService (ExecuteOnHoldBonitet) basket is null.");

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using Albeno.Commons;
 using Albeno.Pos.Devices.ThermalPrinter;
-using Albeno.Pos.Extensions;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Albeno.Pos.Exceptions;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.UI;
-using Albeno.Pos.Woods;
-using Logger = Albeno.Pos.Loggers.Logger;
+using Logger = Albeno.Pos.Logger;
 
 namespace Albeno.Pos.Discounts
 {

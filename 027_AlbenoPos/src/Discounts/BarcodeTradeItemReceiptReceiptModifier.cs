@@ -1,7 +1,5 @@
-using Albeno.Pos.Exceptions;
 using Albeno.Pos.Formats;
 using Albeno.Pos.UI;
-using Albeno.Pos.Woods;
 using System.Collections.Specialized;
 
 namespace Albeno.Pos.Discounts

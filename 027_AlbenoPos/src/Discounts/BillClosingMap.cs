@@ -1,4 +1,3 @@
-using Albeno.Pos.Loggers;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Albeno.Pos.Exceptions;
 
 namespace Albeno.Pos.Discounts
 {

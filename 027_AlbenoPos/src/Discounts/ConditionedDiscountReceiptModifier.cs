@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Rounders;
 
 namespace Albeno.Pos.Discounts
 {

@@ -1,6 +1,5 @@
 using System.Collections.Specialized;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Logging;
 using Albeno.Pos.SCO;
 
 namespace Albeno.Pos.Discounts

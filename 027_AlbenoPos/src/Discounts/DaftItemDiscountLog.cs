@@ -1,4 +1,3 @@
-using Albeno.Pos.UI.Controls.DraftImplementation;
 
 namespace Albeno.Pos.Discounts
 {

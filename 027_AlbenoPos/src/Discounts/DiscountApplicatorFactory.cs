@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Albeno.Pos;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.UI.Controls.DraftImplementation;
-using Albeno.Pos.UI.Controls.ReceiptsImplementation;
 
 namespace Albeno.Pos.Discounts
 {

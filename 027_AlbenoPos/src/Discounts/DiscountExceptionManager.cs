@@ -1,6 +1,4 @@
 using Albeno.Pos.Hosts;
-using Albeno.Pos.UI.Controls.DraftImplementation;
-using Albeno.Pos.UI.Controls.ReceiptsImplementation;
 
 namespace Albeno.Pos.Discounts
 {

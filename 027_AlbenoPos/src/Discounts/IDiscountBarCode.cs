@@ -1,5 +1,4 @@
 namespace Albeno.Pos.Discounts {
-    using PPI.POS.DiscountServiceReference;
     using System;
     using System.Collections.Generic;
 

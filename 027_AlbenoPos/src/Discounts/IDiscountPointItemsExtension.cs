@@ -1,5 +1,4 @@
 namespace Albeno.Pos.Discounts {
-    using Albeno.Pos.Loyalty;
 
     internal interface IDiscountPointItemsExtension {
         /// <summary>

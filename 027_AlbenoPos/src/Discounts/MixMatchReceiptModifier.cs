@@ -1,6 +1,5 @@
 using System;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Helpers;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
 

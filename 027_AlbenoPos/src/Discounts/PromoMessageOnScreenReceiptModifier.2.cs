@@ -3,7 +3,6 @@ namespace Albeno.Pos.Discounts
     using Albeno.Pos.Hosts;
 
 
-    using Albeno.Pos.Logging;
 
     /// <summary>
     /// Ovaj se modifier koristi za promo poruke na ekranu.

@@ -1,4 +1,3 @@
-using Albeno.Pos.Commons;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Formats;
