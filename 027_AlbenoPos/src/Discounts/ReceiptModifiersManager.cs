@@ -128,9 +128,9 @@ namespace Albeno.Pos.Discounts
             }
         }
 
-        public void EnableDisabled(DiscountType discountType, BillClosingType billClosing, bool enable)
+        public void EnableDisabled(DiscountType discountType, BillClosingType billClosing, bool active)
         {
-            map.EnableDisabled(billClosing, discountType, enable);
+            map.EnableDisabled(billClosing, discountType, active);
         }
 
         public void ReverseReceipt(Receipt receipt)
