@@ -2,30 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Albeno.Pos.SCO;
-using Albeno.Hypercom;
 using Albeno.Pos.Configuration;
-using Albeno.BuchwaldInformatics.Scales;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
 using System.Collections;
 using System.Drawing;
-using IngenicoBank;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Network.VelsaRenOnline;
 using Albeno.Pos.ProfitApp;
-using Albeno.FinallwareGaleniki.Scales;
 using System.Data.SqlClient;
 using Albeno.Fiscal.Common;
 using Albeno.Displays.Ocd.Client;
 using System.Net.NetworkInformation;
-using Albeno.Pos.Network.YettelMoney;
-using Albeno.Allmatic;
-using Albeno.WincorNixdorfBetriebstechnik;
 using System.IO;
-using Albeno.DM;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Line_KIS = Albeno.Pos.Devices.Line_KIS;
 
 namespace Albeno.Pos.Hosts
 {
