@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using FraudManagementHelperUtil;
-using Albeno.Commons.WFS106.v70.ItemManagerAPI;
 using _FH = FraudManagementHelperUtil.FraudManagementHelper;
-using Albeno.Pos.Resources.Hubie;
 
 namespace Albeno.Pos.LoyaltyWeb {
     /// <summary>

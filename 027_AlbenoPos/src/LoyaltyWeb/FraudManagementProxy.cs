@@ -1,6 +1,3 @@
-using Albeno.Commons.WFS106.v70.ItemDataResponse;
-using Albeno.Commons.WFS106.v70.ItemManagerAPI;
-using Albeno.Pos.Resources.Hubie;
 using Albeno.Pos.UI.Forms;
 using FraudManagementHelperUtil;
 using System;
@@ -170,7 +167,7 @@ namespace Albeno.Pos.LoyaltyWeb {
                     result = dialog.Result;
                 }
                 // Any dialog result other than OK on a partial request escalates to a full rescan.
-                if (result == ThreeStateResultType.OK) {
+                if (result == ThreeStateResultType.Ok) {
                     return FraudRescanType.PartialRescan;
                 } else {
                     //treba isforsirati full
@@ -184,7 +181,7 @@ namespace Albeno.Pos.LoyaltyWeb {
                 }
                 // Here the logic is reversed: OK on a skip turns into a full rescan, and every
                 // other result keeps the skip.
-                if (result == ThreeStateResultType.OK) {
+                if (result == ThreeStateResultType.Ok) {
                     this.rescanCount = 0;
                     return FraudRescanType.FullRescan;
                 }

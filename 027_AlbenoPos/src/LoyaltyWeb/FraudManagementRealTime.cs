@@ -36,7 +36,7 @@ namespace Albeno.Pos.LoyaltyWeb {
             _rescanProductCount = res.rescanProductCount;
             // Any positive count asks for a count rescan, but 100 percent always overrides it with
             // a full rescan, whatever the count.
-            _fraudRescanType = (_rescanProductCount > 0) ? FraudRescanType.CountRescan : FraudRescanType.NoRescan;
+            _fraudRescanType = (_rescanProductCount > 0) ? FraudRescanType.PartialRescan : FraudRescanType.SkipRescan;
 
             if (res.rescanPercentage==100) {
                 _fraudRescanType = FraudRescanType.FullRescan;

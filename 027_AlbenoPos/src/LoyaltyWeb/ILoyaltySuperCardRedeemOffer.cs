@@ -4,7 +4,6 @@ using System.Web.Services;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Devices.Printers;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;

@@ -1,9 +1,6 @@
-using Albeno.Devices.Printers.RawPrinterUtility;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Payments;
-using Albeno.Pos.Printers;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;

@@ -502,7 +502,7 @@ namespace Albeno.Pos.LoyaltyWeb
                 statusid = 50;
             }
 
-            return new UnusedBarcodeRedeemOffer(barcode,description, (statusid == 50 ? RedeemOfferStatusIdType.OK : RedeemOfferStatusIdType.NotOK));
+            return new UnusedBarcodeRedeemOffer(barcode,description, (statusid == 50 ? RedeemOfferStatusIdType.OK : RedeemOfferStatusIdType.Error));
         }
 
         /// <summary>

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Albeno.Commons.WFS106.v70.ItemManagerAPI;
 using FraudManagementHelperUtil;
 
 using _FH = FraudManagementHelperUtil.FraudManagementHelper;
-using WS = Albeno.Pos.Resources.Hubie.Repository.Helper.WS;
 
 namespace Albeno.Pos.LoyaltyWeb {
 

@@ -5,8 +5,8 @@ using Albeno.Pos.Hosts;
 namespace Albeno.Pos.LoyaltyWeb
 {
     /// <summary>
-    /// Passes print jobs to PrinterServer using the configured host, user and port, and returns its
-    /// error flag, so true means failure.
+    /// Passes print jobs to PrinterServer using the configured host, user and port, and returns
+    /// true when the service took the job.
     /// </summary>
     class PrintViaService: IPrintViaService
     {

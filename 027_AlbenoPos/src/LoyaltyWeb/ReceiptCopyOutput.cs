@@ -160,8 +160,8 @@ namespace Albeno.Pos.LoyaltyWeb
                 return;
             }
             // Online fiscalization applies only to the fiscalization-service output; every other
-            // type becomes offline.
-            this.flagCashAccount = this.type == ReceiptCopyOutputType.FiscalizationService ? FlagCashAccountType.OnLineFiscalization : FlagCashAccountType.OffLineFiscalization; 
+            // type is printed on the printer.
+            this.flagCashAccount = this.type == ReceiptCopyOutputType.FiscalizationService ? FlagCashAccountType.OnLineFiscalization : FlagCashAccountType.PrintToPrinter; 
         }
 
         private IReceiptFiscalStringHelper OnReceiptFiscalStringHelper(Master owner, Host host)

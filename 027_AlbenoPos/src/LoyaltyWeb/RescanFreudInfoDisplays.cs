@@ -1,8 +1,6 @@
 using System.Windows.Forms;
-using Albeno.Pos.UI.Extensions;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.Utilities;
 using System.Drawing;
 using System.Collections.Generic;
 

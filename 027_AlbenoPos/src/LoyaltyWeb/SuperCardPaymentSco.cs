@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.Hypercom;
 using Albeno.Pos.Formats;
 using Albeno.Pos.SCO;
 

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Base.ToSearch;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Hosts.Translate;
 
 using Albeno.Pos.Discounts;
 
-using Albeno.Pos.RedemptionPrices;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Formats;
 

@@ -1,23 +1,11 @@
 using System;
 using System.Windows.Forms;
-using Albeno.Pos.ClassicSales;
-using Albeno.Pos.Commons;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.DataAccess;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Hosts.Translate;
-using Albeno.Pos.LoyaltyCard;
-using Albeno.Pos.LoyaltyWeb.SuperCardWebService.SuperCardPayment;
-using Albeno.Pos.RedemptionPrices;
 using Albeno.Pos.SCO;
-using Albeno.Pos.UI.Hrv;
 using log4net;
-using Albeno.Pos.Extensions;
-using Albeno.Pos.Gui.Action;
-using Albeno.Pos.Gui;
-using Albeno.Pos.LoyaltyWeb.UI;
 
 namespace Albeno.Pos.LoyaltyWeb
 {

@@ -1,6 +1,4 @@
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Hosts.Printer.CustomPrintLex;
-using Albeno.Pos.Hosts.Printer.Paper;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;
 using System;
@@ -182,7 +180,7 @@ namespace Albeno.Pos.ProfitApp
 
                     var trdMessage = PermitDialogOnRepeat(owner, message, footer);
 
-                    if (trdMessage == ThreeStateResultType.False)
+                    if (trdMessage == ThreeStateResultType.Cancel)
                     {
                         Logger.Log.InfoFormat("Generating ProfitApps in Paids.SetCashBacks....aborted after => " + flag);
                         flag = 0;
@@ -276,7 +274,7 @@ namespace Albeno.Pos.ProfitApp
 
                     var rto = PermitDialogOnRepeat(owner, "Predviđeno vreme za komunikaciju sa servisom je isteklo.", "Ponoviti pokušaj transakcije?");
 
-                    if (rto == ThreeStateResultType.False)
+                    if (rto == ThreeStateResultType.Cancel)
                     {
                         Logger.Log.InfoFormat("On timeout exception...ProfitApp revert-cashBack....cancelled");
                         _flag = 0;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Albeno.Pos.Displays;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;

@@ -1,4 +1,3 @@
-using Albeno.Pos.Implementation;
 using Albeno.Pos.UI;
 
 namespace Albeno.Pos.ProfitApp

@@ -1,10 +1,8 @@
 using Albeno.Pos.Hosts;
-using Albeno.Pos.SCO.Services.TokenWeb;
 using Albeno.Pos.UI.Forms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Albeno.Pos.SCO.Services.TokenWeb.Database;
 using Albeno.Pos.SCO;
 
 namespace Albeno.Pos.ProfitApp

@@ -1,4 +1,3 @@
-using Albeno.Pos.Logging;
 using System;
 
 namespace Albeno.Pos.ProfitApp

@@ -1,6 +1,5 @@
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Implementation;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.UI.Forms;
 

@@ -5,7 +5,6 @@ using Albeno.Pos;
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.DAL.ProxyLib.Interfaces;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;
 

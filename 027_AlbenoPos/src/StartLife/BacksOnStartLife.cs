@@ -4,7 +4,6 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.Devices;
 using Albeno.StartLife;
 using Albeno.StartLife.Manage;
-using Albeno.StartLife.Provider;
 using Albeno.Pos.ApiComponent;
 
 namespace Albeno.Pos.StartLife

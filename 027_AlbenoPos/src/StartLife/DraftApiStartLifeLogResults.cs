@@ -1,7 +1,6 @@
 namespace Albeno.Pos.StartLife
 {
     using Albeno.Pos.ApiComponent;
-    using Albeno.Pos.ApiComponent.Members.Response;
     using Albeno.Pos.Hosts;
     using Albeno.StartLife;
     using Albeno.StartLife.Formats;

@@ -1,5 +1,4 @@
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Settings;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.Hosts;
 using Albeno.Commons;

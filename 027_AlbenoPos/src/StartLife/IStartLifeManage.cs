@@ -8,16 +8,11 @@ using Albeno.Displays.Ocd.Client;
 using Albeno.StartLife;
 
 using Albeno.Pos;
-using Albeno.Pos.Printing;
-using Albeno.Pos.Settings;
-using Albeno.Pos.Search;
 using Albeno.Pos.Devices;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Applications;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Log;
 
 namespace Albeno.Pos.StartLife
 {

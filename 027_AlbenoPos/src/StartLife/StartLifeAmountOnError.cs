@@ -1,5 +1,4 @@
 using System;
-using Albeno.Devices.Printers.RawPrinterUtility;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Formats;
 
