@@ -10,6 +10,8 @@ using Albeno.Pos.UI.Graphics;
 using Albeno.Pos.UI;
 
 using ProfitAppAPIv2;
+using Deposit = Albeno.Pos.Devices.Deposit;
+using Point = System.Drawing.Point;
 
 namespace Albeno.Pos.ProfitApp
 {
