@@ -1,4 +1,3 @@
-using Albeno.Pos.Pdv;
 
 namespace Albeno.Pos.SCO
 {

@@ -2,26 +2,14 @@ using System.Linq;
 using System;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using Albeno.Pos.Devices.Dallas;
-using Dallas;
 using Albeno.Pos.Devices.ThermalPrinter;
-using Albeno.Pos.Pdv;
 using Albeno.Pos.UI.Forms;
 using log4net;
 using VR_API;
-using LoyaltyCardImplementation;
 using MITAVEL;
-using models;
 using System.Xml.Serialization;
-using Albeno.Pos.UI.Forms.Mscan;
-using Albeno.Pos.Dragonfly;
-using Albeno.Pos.Dragonfly.Dragonfly;
-using Albeno.Pos.SelfScan;
-using Albeno.Pos.Printer.EscPos;
 using System.Net.Sockets;
 using System.Drawing.Imaging;
-using Albeno.Pos.UI.Forms.Settings;
-using IdeaPoints;
 using Newtonsoft.Json.Linq;
 using ESIR_API;
 using Microsoft.Win32;
@@ -30,8 +18,6 @@ using System.Net.NetworkInformation;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using ProfitAppAPIv2;
-using Albeno.Pos.Dragonfly.SmartShelf;
-using Albeno.Pos.UI.Forms.Mscan.Panel;
 
 namespace Albeno.Pos.SCO
 { 

@@ -1,6 +1,5 @@
 namespace Albeno.Pos.SCO
 {
-    using CashChangers;
     using System;
     using System.Net.Sockets;
     using System.Text;

@@ -4,15 +4,8 @@ using System.Collections.Generic;
 
 using System.Linq;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.UI.Forms.Mscan;
 using Albeno.Pos.Discounts;
-using models;
-using Albeno.Pos.Dragonfly;
-using LoyaltyCardImplementation;
 using VR_API;
-using Albeno.Pos.Dragonfly.Dragonfly;
-using Albeno.Pos.SelfScan;
-using Albeno.Pos.Printer.EscPos;
 using System.Net.Sockets;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -21,7 +14,6 @@ using ESIR_API;
 using Albeno.Pos.Devices.ThermalPrinter;
 using System.Xml.Linq;
 using ProfitAppAPIv2;
-using Albeno.Pos.UI.Forms.Mscan.Panel;
 
 
 namespace Albeno.Pos.SCO

@@ -1,13 +1,9 @@
 using Albeno.Fiscal.Common;
-using Albeno.Pos.Activity;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.DataAccess;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.REMOTE;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Input;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,4 @@
 using Albeno.Pos;
-using Albeno.Pos.Data.Linq;
-using Albeno.Printer.Base;
 using System.Collections.Generic;
 
 

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Collections;
 using System.Xml.Linq;
-using Albeno.Pos.UtilityBillPayment;
 using System.ComponentModel;
 using System.Security.Cryptography;
 

@@ -1,5 +1,4 @@
 using Albeno.Pos.Devices;
-using Albeno.Pos.Fiscal.Managed.ESIR;
 using ESIR_API;
 
 namespace Albeno.Pos.UI.Controls

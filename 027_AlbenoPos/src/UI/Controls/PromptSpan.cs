@@ -1,6 +1,5 @@
 using System;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Data;
 
 namespace Albeno.Pos.UI.Controls
 {

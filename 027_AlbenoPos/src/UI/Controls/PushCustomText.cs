@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
-using Albeno.Pos.Defaults;
 using Albeno.Pos.UI.Graphics;
 using Brushes = Albeno.Pos.UI.Graphics.Brushes;
 using Pens = Albeno.Pos.UI.Graphics.Pens;

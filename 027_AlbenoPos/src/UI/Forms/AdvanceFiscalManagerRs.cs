@@ -1,7 +1,6 @@
 using System;
 using Albeno.Pos.Hosts;
 using System.Windows.Forms;
-using Albeno.Pos.Resources;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Search;
 using ESIR_API;

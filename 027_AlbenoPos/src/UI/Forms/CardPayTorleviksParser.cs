@@ -1,6 +1,4 @@
 using System;
-using Albeno.Barcode;
-using Albeno.Pos.Configuration.Properties;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -242,7 +242,7 @@
         // nothing here
       }
 
-      protected override bool ProcessCmdKey(ref Message message, Keys keys)
+      protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
       {
         // Only key-down messages (0x100, WM_KEYDOWN) are handled here, so each key fires once and
         // not again on key-up.

@@ -127,7 +127,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 		}
 
-		protected override bool ProcessCmdKey(ref Message message, Keys keys)
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
 			// Escape on key-down keeps the session, just like a tap.
 			if (message.Msg == 0x100 && keys == Keys.Escape)

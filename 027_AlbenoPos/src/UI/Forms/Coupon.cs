@@ -6,7 +6,6 @@ namespace Albeno.Pos.UI.Forms
 	using System.Windows.Forms;
 	using Albeno.Pos.UI.Controls;
 	using Albeno.Pos.UI.Graphics;
-	using Albeno.Pos.UI.Keys;
 
 	internal class Coupon : Form
 	{
@@ -162,7 +161,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 		}
 		
-		protected override bool ProcessCmdKey(ref Message message, Keys keys)
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
 			if (message.Msg == 0x100)
 			{

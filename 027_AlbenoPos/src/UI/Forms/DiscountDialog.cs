@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Resources;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -3,7 +3,6 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Pos.Devices;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI.Controls;
-    using Albeno.Pos.Output;
     using log4net;
 
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Commands;
 using System.Windows.Forms;
-using Albeno.Pos.Resources;
 using Albeno.Pos.Devices;
 
 namespace Albeno.Pos.UI.Forms

@@ -5,7 +5,6 @@ namespace Albeno.Pos.UI.Forms
     using System.Drawing;
     using System.Windows.Forms;
     using Albeno.Pos;
-    using Albeno.Pos.Data;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI;
     using Albeno.Pos.UI.Controls;

@@ -14,7 +14,6 @@ using Button = Albeno.Pos.UI.Controls.Button;
 namespace Albeno.Pos.UI.Forms
 {
     using Albeno.Pos;
-    using Data;
     using UI;
 
     /// <summary>

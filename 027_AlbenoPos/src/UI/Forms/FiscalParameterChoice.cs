@@ -3,7 +3,6 @@ using System.Collections.Generic;
 namespace Albeno.Pos.UI.Forms
 {
     using Albeno.Pos;
-    using Albeno.Pos.Data;
     using System;
     using System.Collections;
     using System.ComponentModel;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using ESIR_API.Fiscals;
 using Albeno.Fiscal.Srb;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Fiscalizations.Srbija;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.ProfitApp;
 

@@ -9,11 +9,8 @@ using Albeno.Pos.Search;
 using Albeno.Pos.UI.Forms;
 using ESIR_API;
 using Albeno.Fiscal.Srb;
-using Albeno.Pos.IdLauncherButton;
 using ESIR_API.Fiscals;
 
-using Albeno.Pos.PositiveOffice.WebApi.Client.LoyaltyProgram;
-using Albeno.Pos.PositiveOffice.WebApi.Client.LoyaltyProgram.Invoices;
 
 
 namespace Albeno.Pos.UI.Forms

@@ -2,15 +2,11 @@ using System;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Windows.Forms.Integration;
 using Albeno.Pos.Devices;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
-using Albeno.Licensing;
-using Albeno.Pos.SecureUserAuthntication;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.Hosts.Reservations;
 using Albeno.Pos.SCO;
 
 namespace Albeno.Pos.UI.Forms
@@ -291,7 +287,7 @@ namespace Albeno.Pos.UI.Forms
 		#endregion
 
 		#region input overrides
-		protected override bool ProcessCmdKey(ref Message message, Keys keys)
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
 			// 0x100 is WM_KEYDOWN. Returning true swallows every key-down, including keys not
 			// handled in the switch, so no key press reaches the buttons. Other messages go to the

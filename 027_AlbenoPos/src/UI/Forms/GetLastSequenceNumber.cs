@@ -1,4 +1,3 @@
-using Albeno.Pos.Interfaces;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -15,7 +15,6 @@ using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 using Albeno.Pos.SCO;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Data;
 using Albeno.Pos.UI.Forms;
 using Albeno.Commons.Binary;
 #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using Albeno.Pos.UtilityBillPayment;
 using Albeno.Pos.SCO;
 using Albeno.Pos.Hosts;
 

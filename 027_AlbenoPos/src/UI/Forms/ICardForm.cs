@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Settings;
 
 namespace Albeno.Pos.UI.Forms
 {

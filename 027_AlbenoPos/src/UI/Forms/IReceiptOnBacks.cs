@@ -1,6 +1,4 @@
 using ESIR_API.Fiscals;
-using ESIR_API.Generic;
-using Albeno.Pos.Settings;
 using Albeno.Fiscal.Common;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Albeno.Pos.Exceptions;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;

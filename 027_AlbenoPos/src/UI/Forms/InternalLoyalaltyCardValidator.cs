@@ -9,8 +9,6 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.Replicator;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.Splash;
-using Albeno.Pos.Licensing;
 
 namespace Albeno.Pos.UI.Forms
 {

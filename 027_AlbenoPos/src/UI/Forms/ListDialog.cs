@@ -3,12 +3,8 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.Data;
 using Albeno.Pos.Search;
-using Albeno.Pos.Controls.Grids;
 using System.Collections.Generic;
-using Albeno.Pos.Sql;
-using Albeno.Pos.Windows;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -207,7 +203,7 @@ namespace Albeno.Pos.UI.Forms
 			Close();
 		}
 
-        protected override bool ProcessCmdKey(ref Message message, Keys keys)
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
         {
             // While the form handles key-down messages, every key-down is reported as handled,
             // including keys with no case here. Only other messages reach the base class.

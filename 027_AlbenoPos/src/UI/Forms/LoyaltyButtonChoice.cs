@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 
-using Albeno.Pos.Db;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Controls;
 

@@ -136,7 +136,7 @@ namespace Albeno.Pos.UI.Forms {
 
         #region ProcessCmdKey metoda
 
-        protected override bool ProcessCmdKey(ref Message message, Keys keys) {
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys) {
             // 0x100 is WM_KEYDOWN. Returning true for every key-down swallows all keys, so with no
             // border the form closes only through the button, Escape or F11.
             if (message.Msg == 0x100) {

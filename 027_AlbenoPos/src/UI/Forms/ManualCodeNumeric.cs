@@ -3,7 +3,6 @@ namespace Albeno.Pos.UI.Forms
 	using Albeno.Pos;
 	using Albeno.Pos.UI.Controls;
 	using Albeno.Pos.UI.Graphics;
-	using Albeno.Pos.UI.Util;
 	using System;
 	using System.ComponentModel;
 	using System.Drawing;

@@ -4,7 +4,6 @@ namespace Albeno.Pos.UI.Forms
 	using Albeno.Pos.Discounts;
 	using Albeno.Pos.UI.Controls;
 	using Albeno.Pos.UI.Graphics;
-	using Albeno.Pos.UI.Util;
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;

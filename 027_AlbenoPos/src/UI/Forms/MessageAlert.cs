@@ -202,7 +202,7 @@ namespace Albeno.Pos.UI.Forms
 		/// <summary>
 		/// 	In case you want to close the form on your terms
 		/// </summary>
-		protected override bool ProcessCmdKey(ref Message message, Keys keys)
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
 			if (message.Msg == 256 && keys == Keys.Escape)
 			{

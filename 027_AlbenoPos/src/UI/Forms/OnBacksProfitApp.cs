@@ -2,7 +2,6 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Optional;
 using Albeno.Pos.ProfitApp;
 using System;
 

@@ -1,5 +1,4 @@
 using System;
-using Albeno.Pos.Exceptions;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
 

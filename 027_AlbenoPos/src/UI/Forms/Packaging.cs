@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Formats;
-using Albeno.Pos.Providers;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 

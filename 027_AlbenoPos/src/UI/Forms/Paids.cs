@@ -4,16 +4,13 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Pos;
     using Albeno.Pos.Configuration;
     using Albeno.Pos.Devices;
-    using Albeno.Pos.Devices.Printers.RawPrinterUtility;
     using Albeno.Pos.Formats;
     using Albeno.Pos.Hosts;
-    using Albeno.Pos.LoyaltyVoucher;
     using Albeno.Pos.ProfitApp;
     using Albeno.Pos.SCO;
     using Albeno.Pos.UI;
     using Albeno.Pos.UI.Controls;
     using Albeno.Pos.UI.Graphics;
-    using Albeno.Pos.UtilityBillPayment;
     using ProfitAppAPIv2;
     using System;
     using System.Collections;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Albeno.Pos.Exceptions;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Controls;
 

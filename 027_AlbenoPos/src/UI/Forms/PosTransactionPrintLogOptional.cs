@@ -2,7 +2,6 @@ using Albeno.Pos.Devices;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Search;
-using Albeno.Pos.Search.Providers;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 using System;

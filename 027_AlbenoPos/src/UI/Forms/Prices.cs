@@ -5,7 +5,6 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.SCO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Albeno.Pos.Devices.LoyaltyCards;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.UI.Controls;

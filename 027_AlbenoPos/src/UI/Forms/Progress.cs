@@ -115,7 +115,7 @@ namespace Albeno.Pos.UI.Forms
         {
         }
 
-        protected override bool ProcessCmdKey(ref Message message, Keys keys)
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
         {
             // WM_KEYDOWN
             if (message.Msg == 0x100)

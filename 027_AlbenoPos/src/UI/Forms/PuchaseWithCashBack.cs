@@ -9,10 +9,7 @@ namespace Albeno.Pos.UI.Forms {
 	using Albeno.Pos.Hosts;
 	using Albeno.Pos.Search;
 	using Albeno.Pos.SCO;
-	using Albeno.Pos.Threads;
 	using Albeno.Pos.UI.Controls;
-	using Albeno.Pos.IDCards;
-	using Albeno.Pos.Helper;
 
 	using Deposit = Albeno.Pos.Devices.Deposit;
 	using Digits = Albeno.Pos.Formats.Digits;

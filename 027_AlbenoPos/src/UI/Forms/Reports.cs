@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Data;
 using System.Diagnostics;
-using Albeno.Commons.Log;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Controls;

@@ -9,7 +9,6 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Pos.Configuration;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.Search;
-    using Albeno.Pos.Search.Target;
     using Albeno.Pos.SCO;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Albeno.Pos.Extensions;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Controls;
 

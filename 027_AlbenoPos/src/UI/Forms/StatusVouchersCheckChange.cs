@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Albeno.Pos;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Fiscalization;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;

@@ -7,23 +7,14 @@ using System.Text;
 using System.Windows.Forms;
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Data;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Formats;
-using Albeno.Pos.Globalization;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.LsoWebService.Pos.KarticaCardApi;
-using Albeno.Pos.ManualRecordNumber;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.ProxyWs;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Touch;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Globalization;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Tender;
-using Albeno.Pos.skkartica.api.model.request;
 
 
 
@@ -211,7 +202,7 @@ namespace Albeno.Pos.UI.Forms
             painter.Paints(e.Graphics, Width, Height);
         }
 
-        protected override bool ProcessCmdKey(ref Message message, Keys keys)
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
         {
             // 0x0100 is WM_KEYDOWN. Every key-down is consumed, including keys with no case below,
             // and only other messages reach the base class.

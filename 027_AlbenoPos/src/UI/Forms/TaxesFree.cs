@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Ef;
 using System.Data;
 using Albeno.Pos.UI.Forms;
 

@@ -2,22 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Albeno.Pos.Colations;
-using Albeno.Pos.Colations.Params;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Configuration.Common;
-using Albeno.Pos.Configuration.Modules;
-using Albeno.Pos.Language;
-using Albeno.Pos.Language.CroatianFiskalCom;
-using Albeno.Pos.Logger.BL;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.Fonts;
-using Albeno.Pos.Hosts.UIHosts;
 using System.Collections.Generic;
 using System.Drawing;
-using LoyaltyCard.DL.Dals;
-using LoyaltyCard.COMMON.Models;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -2,11 +2,9 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using Albeno.Pos.Common;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Forms.Classes;
 using Albeno.Pos.UI.Graphics;
 
 namespace Albeno.Pos.UI.Forms

@@ -1,5 +1,4 @@
 using Albeno.Pos.Hosts;
-using Albeno.Pos.UI.Configurations;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 using System;

@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Albeno.Pos.Closes;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Fiscalization;
-using Albeno.Pos.Settings.Initialization;
 
 
 namespace Albeno.Pos.UI.Forms {

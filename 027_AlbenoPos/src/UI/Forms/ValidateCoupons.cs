@@ -5,8 +5,6 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Pos.LoyaltyWeb;
     using Albeno.Pos.UI.Controls;
     using Albeno.Pos.UI.Graphics;
-    using Albeno.Pos.UI.Keyboard;
-    using Albeno.Pos.UI.Printing;
     using LoyaltyCardHelperUtil;
     using System;
     using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Albeno.Pos.Exceptions;
 using Albeno.Pos.Hosts;
 
 namespace Albeno.Pos.UI.Forms

@@ -1,8 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Albeno.Pos.Devices.Printers;
-using Albeno.Pos.Fiscalization;
-using Albeno.Pos.RsFiskalizacija;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Forms;
 

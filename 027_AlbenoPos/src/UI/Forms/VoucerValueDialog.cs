@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.RsFiskalizacija;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.Formats;
 

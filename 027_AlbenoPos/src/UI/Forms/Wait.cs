@@ -98,7 +98,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 		}
 
-		protected override bool ProcessCmdKey(ref Message message, Keys keys)
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
 			// Win32 WM_KEYDOWN messages are reported as handled, so key presses never reach this
 			// form or the window behind it while it is up.

@@ -296,7 +296,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 		}
 
-		protected override bool ProcessCmdKey(ref Message message, Keys keys)
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
 			// As in Wait, WM_KEYDOWN messages are reported as handled, so no key press gets past
 			// the form.
