@@ -242,7 +242,7 @@ namespace Albeno.Pos.LoyaltyWeb
                 }
                 // The buyer ID is written as "code:number", with the enum value of the pensioner
                 // card as the code.
-                var bw = string.Format("{0}:{1}", (int)CashAccountBuyersId.PenzionerskaKartica, help);
+                var bw = string.Format("{0}:{1}", (int)PredefinedListBuyerIdType.BROJ_PENZIONERSKE_KARTICE, help);
                 stringHelper = new ReceiptFiscalParameterClean(bw);
             } else {
                 stringHelper = CashAccountBuyersIdFactory.CreateStringHelper(owner, host);
