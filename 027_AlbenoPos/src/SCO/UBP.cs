@@ -6,6 +6,7 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
 using System.Security.Cryptography;
+using Albeno.Pos.UtilityBillPayment;
 
 namespace Albeno.Pos.SCO
 {

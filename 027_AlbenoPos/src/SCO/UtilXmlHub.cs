@@ -146,21 +146,21 @@ namespace Albeno.Pos.SCO
         }
 
         /// <summary>
-        /// Among the listed types only XmlExecute is sent as UTF-8. The check, both reversal types
+        /// Among the listed types only IzvrsenjeSesije is sent as UTF-8. The check, both reversal types
         /// and echo use windows-1250, and any other type falls back to UTF-8. The result is the
         /// Description text, for example "windows-1250".
         /// </summary>
-        internal static string XmlEncoding(XDocumentType documentType)
+        internal static string XmlEncoding(UtilityBillPayment.XDocumentType documentType)
         {
-            if (documentType == XDocumentType.XmlProvjera)
+            if (documentType == UtilityBillPayment.XDocumentType.ProveraNaloga)
                 return StructureXmlHub.XmlEncoding.windows1250.ToDescription();
-            if (documentType == XDocumentType.XmlExecute)
+            if (documentType == UtilityBillPayment.XDocumentType.IzvrsenjeSesije)
                 return StructureXmlHub.XmlEncoding.utf8.ToDescription();
-            if (documentType == XDocumentType.XmlStornoSesije)
+            if (documentType == UtilityBillPayment.XDocumentType.StornoSesije)
                 return StructureXmlHub.XmlEncoding.windows1250.ToDescription();
-            if (documentType == XDocumentType.XmlStornoNaloga)
+            if (documentType == UtilityBillPayment.XDocumentType.StornoNalogaSesije)
                 return StructureXmlHub.XmlEncoding.windows1250.ToDescription();
-            if (documentType == XDocumentType.XmlEchoTest)
+            if (documentType == UtilityBillPayment.XDocumentType.EchoTest)
                 return StructureXmlHub.XmlEncoding.windows1250.ToDescription();
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Xml.Linq;
 using Albeno.Pos.SCO;
 using Albeno.Pos.Hosts;
+using XDocumentType = Albeno.Pos.UtilityBillPayment.XDocumentType;
 
 namespace Albeno.Pos.UI.Forms
 {
