@@ -121,7 +121,7 @@ namespace Albeno.Pos.SCO
                         {
                             // The back-office flag is read only after the procedure returns. A
                             // successful call is still refused when the flag is false.
-                            if (!Albeno.Pos.Configuration.BackOfficeExists)
+                            if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                             {
                                 MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                                 return false;
@@ -195,7 +195,7 @@ namespace Albeno.Pos.SCO
                 {
                     if (setInfo.ErrorMessage.Length == 0)
                     {
-                        if (!Albeno.Pos.Configuration.BackOfficeExists)
+                        if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                         {
                             MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                             return false;
@@ -253,7 +253,7 @@ namespace Albeno.Pos.SCO
                     {
                         if (setInfo.ErrorMessage.Length == 0)
                         {
-                            if (!Albeno.Pos.Configuration.BackOfficeExists)
+                            if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                             {
                                 MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                                 return PartialRescanOptions.Cancel;
@@ -307,7 +307,7 @@ namespace Albeno.Pos.SCO
             {
                 if (setInfo1.ErrorMessage.Length == 0)
                 {
-                    if (!Albeno.Pos.Configuration.BackOfficeExists)
+                    if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                     {
                         MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                         return;
@@ -345,7 +345,7 @@ namespace Albeno.Pos.SCO
             {
                 if (setInfo.ErrorMessage.Length == 0)
                 {
-                    if (!Albeno.Pos.Configuration.BackOfficeExists)
+                    if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                     {
                         MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                         return false;
