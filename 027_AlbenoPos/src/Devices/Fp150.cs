@@ -3,7 +3,6 @@ namespace Albeno.Pos.Devices
     using Albeno.Devices.Printers.RawPrinterUtility;
     using Albeno.Pos;
     using Albeno.Pos.Configuration;
-    using Albeno.Serial;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -1018,7 +1017,7 @@ namespace Albeno.Pos.Devices
             return false;
         }
 
-        public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+        public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
         {
             if ((this._Port == IntPtr.Zero) || (deposit == null))
             {

@@ -1,2 +1,2 @@
-// The data layer's tests (tests/Albeno.Tests/PosData) drive the till's internal classes.
+// The device and data-layer tests (tests/Albeno.Tests/PosDevices, PosData) drive the till's internal classes as the till does.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Albeno.Tests")]
