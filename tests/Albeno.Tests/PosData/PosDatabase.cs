@@ -38,6 +38,12 @@ namespace Albeno.Tests.PosData
             }
         }
 
+        /// <summary>The stand-in's tables as it last wrote them.</summary>
+        internal string Tables()
+        {
+            return File.ReadAllText(live);
+        }
+
         internal Host NewHost()
         {
             IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Create();
