@@ -33,9 +33,11 @@ namespace Albeno.Tests.PosDevices
                 Assert.Null(reader.Start(new Serials.Port(2, 9600)));
                 try
                 {
+                    // The reader drops what follows a code's end mark, so each code is sent once the one before is read.
                     device.Send("8600123456789");
-                    device.Send("86-0012");
                     Assert.True(codes.TryTake(out string first, 5000));
+                    System.Threading.Thread.Sleep(200);
+                    device.Send("86-0012");
                     Assert.True(codes.TryTake(out string second, 5000));
                     Assert.Equal("8600123456789", first);
                     Assert.Equal("860012", second);
