@@ -16,7 +16,6 @@ namespace Albeno.Pos.Devices.ThermalPrinter
 	using static Albeno.Pos.Devices.Serials;
 	using Albeno.Pos.UI;
 	using Albeno.Pos.UI.Forms;
-	using global::Hubert.Devices;
 
 	/// <summary>
 	/// Thermal-printer driver for online fiscalization. The receipt is built as raw bytes in the
@@ -713,13 +712,13 @@ namespace Albeno.Pos.Devices.ThermalPrinter
             if (amount != 0 && deposit.IsInitialDeposit != OnLineDepositType.SendDepositWithoutSlip)
             {
                 DepositPersentHelper depositPercentHelper = new DepositPersentHelper(host);
-                Albeno.Pos.Devices.Deposit depositToPrint = new Albeno.Pos.Devices.Deposit(amount, cashBalance + amount, depositPercentHelper.LX_DEPOSIT_IN, depositPercentHelper.LX_DEPOSIT_STATUS, DateTime.Now);
+                Deposit depositToPrint = new Deposit(amount, cashBalance + amount, depositPercentHelper.LX_DEPOSIT_IN, depositPercentHelper.LX_DEPOSIT_STATUS, DateTime.Now);
 
                 // A withdrawal (negative amount) prints its amount as a positive figure under the
                 // "out" label. The balance is still cashBalance + amount.
                 if (amount < 0)
                 {
-                    depositToPrint = new Albeno.Pos.Devices.Deposit(-amount, cashBalance + amount, depositPercentHelper.LX_DEPOSIT_OUT, depositPercentHelper.LX_DEPOSIT_STATUS, DateTime.Now);
+                    depositToPrint = new Deposit(-amount, cashBalance + amount, depositPercentHelper.LX_DEPOSIT_OUT, depositPercentHelper.LX_DEPOSIT_STATUS, DateTime.Now);
                 }
                 builder = new ByteArrayBuilder();
                 builder.Append(receiptFormatter.FormatHeadersHeader(headers));
