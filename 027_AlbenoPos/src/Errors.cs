@@ -2,14 +2,6 @@ namespace Albeno.Pos
 {
     class Errors
     {
-        /// <summary>
-        /// Entries of UI.Strings.List that the device drivers name.
-        /// </summary>
-        internal static class Error
-        {
-            public const int ERROR_CANT_OPEN_SERIAL_PORT = 20;
-        }
-
         string message;
         int ptr;
         bool reset;
@@ -78,6 +70,14 @@ namespace Albeno.Pos
             {
                 reset = value;
             }
+        }
+
+        /// <summary>
+        /// Entries of UI.Strings.List that the device drivers name.
+        /// </summary>
+        internal static class Error
+        {
+            public const int ERROR_CANT_OPEN_SERIAL_PORT = 20;
         }
     }
 }

@@ -1,2 +1,2 @@
-// The device tests (tests/Albeno.Tests/PosDevices) drive the till's internal drivers as the till does.
+// The data layer's tests (tests/Albeno.Tests/PosData) drive the till's internal classes.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Albeno.Tests")]
