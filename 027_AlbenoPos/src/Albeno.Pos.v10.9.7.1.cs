@@ -10,7 +10,6 @@ namespace Albeno.Pos {
     using Albeno.Pos.Formats;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.LoyaltyWeb;
-    using Albeno.Pos.Printer;
     using Albeno.Pos.UI.Forms;
     internal class Draft {
         private int deleted;
@@ -52,7 +51,7 @@ namespace Albeno.Pos {
 
         private readonly DraftItemCollection items = new DraftItemCollection();
         private PaymentCollection payments = new PaymentCollection();
-        private readonly IList<TradeItem> records = new List<TradeItem>();
+        private readonly IList<Albeno.Pos.Devices.TradeItem> records = new List<Albeno.Pos.Devices.TradeItem>();
         private readonly IList<StringCollection> documents = new List<StringCollection>();
         private DraftTotalDiscountAppliedAnalyticsCollection totalAppliedDiscount = new DraftTotalDiscountAppliedAnalyticsCollection();
         private Guid guidHeaderReceipt = Guid.Empty;
@@ -231,7 +230,7 @@ namespace Albeno.Pos {
             set { ptr = value; }
         }
 
-        public IList<TradeItem> Records {
+        public IList<Albeno.Pos.Devices.TradeItem> Records {
             get { return records; }
         }
 

@@ -24,7 +24,7 @@ namespace Albeno.Pos.Discounts
         {
             if (Host.AllowDiscountModifiersEqualPrice)
             {
-                if (item.OriginOff == (int)DiscountType.RegularDiscount)
+                if (item.OriginOff == (int)DiscountType.LoyaltyDiscount)
                 {
                     if (item.Fiscal.Price == item.Fiscal.OriginalPrice)
                     {
@@ -43,7 +43,7 @@ namespace Albeno.Pos.Discounts
         {
             if (Host.AllowDiscountModifiersEqualPrice)
             {
-                if (item.Record.AcModel == (int)DiscountType.RegularDiscount)
+                if (item.Record.AcModel == (int)DiscountType.LoyaltyDiscount)
                 {
                     if (item.Fiscal.Price == item.Fiscal.OriginalPrice)
                     {
@@ -61,7 +61,7 @@ namespace Albeno.Pos.Discounts
         {
             if (Host.AllowDiscountModifiersEqualPrice)
             {
-                if (item.AcModel == (int)DiscountType.RegularDiscount)
+                if (item.AcModel == (int)DiscountType.LoyaltyDiscount)
                 {
                     if (item.Fiscal.Price == item.Fiscal.OriginalPrice)
                     {

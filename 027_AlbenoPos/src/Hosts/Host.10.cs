@@ -4,58 +4,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Displays.Ocd;
 using Albeno.Pos.Formats;
-using Albeno.Pos.PcDevices.Fiscal;
-using Albeno.Pos.Rest;
-using Albeno.Pos.Rest.Models;
-using Albeno.Pos.Rest.Models.Card;
-using Albeno.Pos.Rest.Models.Catalog;
-using Albeno.Pos.Rest.Models.PriceCheck;
-using Albeno.Pos.Rest.Models.Programs;
-using Albeno.Pos.Rest.ModelsFilter;
-using Albeno.Pos.Shops.Fiscal.Hyb;
-using Albeno.Pos.Shops.Fiscal.Hyb.Bons.Interfaces;
 using Albeno.Pos.UI.Forms;
-using Albeno.VelsaRen;
 using Albeno.Pos.SCO;
 using log4net;
-using Albeno.Tools.Print;
-using Albeno.Fiscal.Cis;
 using Albeno.Fiscal.Common;
-using Albeno.Globalisation;
-using Albeno.Pos.UI.Forms.Keyboard;
-using Albeno.Pos.Commons.Compression;
 using Albeno.Pos;
-using Albeno.Pos.Components;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Displays;
-using Albeno.Pos.Commons.Exceptions;
-using Albeno.Pos.CustomerCalling;
-using Albeno.Pos.Enums;
-using Albeno.Pos.Generics.Components;
-using Albeno.Pos.Keyboards.InvokeForms;
-using Albeno.Pos.Rest.Dispatchers;
-using Albeno.Pos.Validators;
-using Albeno.Setup;
 using Newtonsoft.Json;
-using Albeno.Pos.Loyalty.Card;
-using Albeno.Fiscal.Ites.XmlPackets.Request;
-using Albeno.Fiscal.Ites.XmlPackets;
-using Albeno.Fiscal.Ites;
-using Albeno.Fiscal.Common.Logging;
-using Albeno.Fiscal.Ites.XmlPackets.Models;
-using RetailApi.Entities.Responses;
-using Albeno.Pos.Discounts.Coupons;
-using Albeno.Pos.Cashier;
-using Australia.POSCore.POSFramework;
-using Albeno.Pos.ApplicationParameters;
-using Albeno.Pos.Discounts.Loyalty;
-using Albeno.Pos.Rest.Services;
-using Australia.POSCore.POSFramework.Components;
-using Albeno.Pos.ApplicationParameters.Holders;
-using Albeno.Pos.Discounts.Responses;
-using Albeno.Fiscal.Eis;
 
 namespace Albeno.Pos.Hosts
 {
@@ -530,7 +486,7 @@ namespace Albeno.Pos.Hosts
                     // The PLU is stored as its absolute value, so a negative plu in the row gives
                     // a positive PLU. When the MpcFixedPriceDiscount column is absent from the
                     // result, the fixed price discount is 0.
-                    record.Fiscal = new TradeItem(Math.Abs((int)dataRow["plu"]), dataRow["nazivArt"].ToString(), (decimal)dataRow["cena"], (decimal)dataRow["cena"], (byte)(int)dataRow["Tarifa_Fiskalna"], dataRow["nazivArt"].ToString(), Converter.Convert2Decimal(dataRow.Table.Columns.Contains("MpcFixedPriceDiscount") ? dataRow["MpcFixedPriceDiscount"] : 0), string.Empty, string.Empty, string.Empty, string.Empty);
+                    record.Fiscal = new Albeno.Pos.Devices.TradeItem(Math.Abs((int)dataRow["plu"]), dataRow["nazivArt"].ToString(), (decimal)dataRow["cena"], (decimal)dataRow["cena"], (byte)(int)dataRow["Tarifa_Fiskalna"], dataRow["nazivArt"].ToString(), Converter.Convert2Decimal(dataRow.Table.Columns.Contains("MpcFixedPriceDiscount") ? dataRow["MpcFixedPriceDiscount"] : 0), string.Empty, string.Empty, string.Empty, string.Empty);
 
                     // Only ZaVagu 1 forces the quantity to be shown; ZaVagu 2 sets flag 2 but not
                     // this.

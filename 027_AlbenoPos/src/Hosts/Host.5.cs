@@ -1,38 +1,16 @@
 namespace Albeno.Pos.Hosts
 {
     using Albeno;
-    using Albeno.Configuration;
-    using Albeno.Devices.Printers.RawPrinter;
-    using Albeno.Devices.Printers.RawPrinterUtility;
     using Albeno.Fiscal;
     using Albeno.Fiscal.Common;
-    using Albeno.Fiscal.Common.Live;
-    using Albeno.Fiscal.Device.Hubie;
-    using Albeno.Foundation;
-    using Albeno.Fpu;
-    using Albeno.Gen8.Tools;
-    using Albeno.Hytec;
     using Albeno.Pos;
     using Albeno.Pos.Configuration;
-    using Albeno.Pos.Coupons;
-    using Albeno.Pos.Culture;
     using Albeno.Pos.Devices;
-    using Albeno.Pos.Devices.Printers.ThermalPrinter;
     using Albeno.Pos.Devices.ThermalPrinter;
-    using Albeno.Pos.FilterMatrix;
-    using Albeno.Pos.InitTrafficManager;
-    using Albeno.Pos.ProcessEngine;
     using Albeno.Pos.ProfitApp;
     using Albeno.Pos.SCO;
-    using Albeno.Pos.ScoWarehouse.Configuration;
     using Albeno.Pos.StartLife;
-    using Albeno.Pos.UI.Attributes;
     using Albeno.Pos.UI.Forms;
-    using Albeno.Pos.UI.Printouts;
-    using Albeno.Pos.UI.Printouts.Labels;
-    using Albeno.Pos.Utilities;
-    using Albeno.Print;
-    using Albeno.Restaurant;
     using Albeno.StartLife;
     using Albeno.StartLife.Members;
     using ProfitAppAPIv2;
@@ -297,44 +275,6 @@ namespace Albeno.Pos.Hosts
             return null;
         }
 
-        /// <summary>
-        /// Insert data about ProfitApp payment from other forms while payment type is type is Profit chosen on.
-        /// </summary>
-        /// <param name="cashBacks"></param>
-        /// <param name="profitAppPaysCancel"></param>
-        /// <returns></returns>
-        public Errors InsertRacunZaglavljeProfitApp(PaymentsCashBack cashBacks, long transactionIdReference, decimal profitAppPaysCancel)
-        {
-            //Get guidReceivt
-            FiscalReceipt lastBill = new FiscalReceipt();
-            int count;
-            long total;
-            // If the last bill cannot be read, its GUID is still used, as the log message says,
-            // and the insert goes ahead.
-            Errors error = GetLastBill(lastBill, out count, out total);
-            if (error != null)
-            {
-                Logger.Log.Error("ERROR on getLastBill GUID: EmptyGuid will be used as parameter. " + error.Message);
-            }
-
-            if (connection == null)
-            {
-                connection = new SqlConnection(connectionString);
-            }
-
-            if (connection.State != ConnectionState.Open)
-            {
-                connection.Open();
-            }
-
-            // This command runs outside any receipt transaction, so its rows stand on their own.
-            SqlCommand command = new SqlCommand("sp_posInsertRacunZaglavljeProfitApp", connection);
-            command.CommandType = CommandType.StoredProcedure;
-            command.CommandTimeout = 60;
-
-            return InsertRacunZaglavljeProfitApp(command, cashBacks, lastBill.GuidReceipt,
-                                                 transactionIdReference, profitAppPaysCancel);
-        }
 
 
         //EOS-404
