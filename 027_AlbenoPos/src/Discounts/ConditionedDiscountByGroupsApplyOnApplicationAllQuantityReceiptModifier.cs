@@ -43,7 +43,7 @@ namespace Albeno.Pos.Discounts
 
                     // The applicator's return is per unit, so it is multiplied by the item count;
                     // a 12.50 cut on 3 units adds 37.50.
-                    appliedDiscount += applicator.Apply(applicationItem.DraftItem, (int)this.Discount, this.discount.Id, applicationGroup.DiscountValue, isPoslovnice: false) * applicationItem.DraftItem.Count;
+                    appliedDiscount += applicator.Apply(applicationItem.DraftItem, (int)this.Discount, this.discount.Id, applicationGroup.DiscountValue, allowDiscountOnRegularDiscount: false) * applicationItem.DraftItem.Count;
                     if (currectOriginalPrice > 0)
                     {
                         try

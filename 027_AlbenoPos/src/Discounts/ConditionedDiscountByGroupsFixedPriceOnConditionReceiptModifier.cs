@@ -58,7 +58,7 @@ namespace Albeno.Pos.Discounts
 
                             // The per unit amount times the units is rounded to the configured
                             // decimals, midpoint away from zero, before being summed.
-                            appliedDiscount += decimal.Round(this.applicator.Apply(partialDraftItem, (int)this.Discount, this.discount.Id, this.discount.Percent, isPoslovnice: false) * quantitySum, RoundDecimalsConfiguration.NumberOfDecimals, System.MidpointRounding.AwayFromZero);
+                            appliedDiscount += decimal.Round(this.applicator.Apply(partialDraftItem, (int)this.Discount, this.discount.Id, this.discount.Percent, allowDiscountOnRegularDiscount: false) * quantitySum, RoundDecimalsConfiguration.NumberOfDecimals, System.MidpointRounding.AwayFromZero);
 
                             if (currectOriginalPrice > 0)
                             {
@@ -88,7 +88,7 @@ namespace Albeno.Pos.Discounts
                                 currectOriginalPrice = item.Price;
                             }
 
-                            appliedDiscount += decimal.Round(this.applicator.Apply(item, (int)this.Discount, this.discount.Id, this.discount.Percent, isPoslovnice: false) * item.Count, RoundDecimalsConfiguration.NumberOfDecimals, System.MidpointRounding.AwayFromZero);
+                            appliedDiscount += decimal.Round(this.applicator.Apply(item, (int)this.Discount, this.discount.Id, this.discount.Percent, allowDiscountOnRegularDiscount: false) * item.Count, RoundDecimalsConfiguration.NumberOfDecimals, System.MidpointRounding.AwayFromZero);
 
                             if (currectOriginalPrice > 0)
                             {
