@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.Hosts;
+using Albeno.Pos.Devices;
 
 namespace Albeno.Pos.LoyaltyWeb
 {

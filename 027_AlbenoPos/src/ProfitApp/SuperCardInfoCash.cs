@@ -1,6 +1,7 @@
 using System;
 
 using Albeno.Pos.SCO;
+using Albeno.Pos.LoyaltyWeb;
 
 namespace Albeno.Pos.ProfitApp
 {
