@@ -3,6 +3,7 @@ using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;
 using System;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Windows.Forms;
 
 namespace Albeno.Pos.ProfitApp

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Windows.Forms;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
