@@ -1,2 +1,2 @@
-// The device tests (tests/Albeno.Tests/PosDevices) drive the till's internal drivers as the till does.
+// The tests (tests/Albeno.Tests: PosDevices, PosData, ...) drive the till's internal classes as the till does.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Albeno.Tests")]
