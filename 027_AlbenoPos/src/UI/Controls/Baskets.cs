@@ -100,17 +100,17 @@ namespace Albeno.Pos.UI.Controls {
           item = this._Basket.Items[n];
           y = 42 + this._Height * i;
           e.Graphics.FillRectangle(Brushes.White, 1, y, w, h);
-          e.Graphics.DrawString(item.Fiscal.NameItemScreenDisplay, Fonts.Bold8, Brushes.Black, new RectangleF(5, y + 5, w - 250, h - 10), Formats.LeftEllipsisWrap);
-          e.Graphics.DrawString(item.Count.ToString("N3", Albeno.Pos.Formats.Digits.Local), Fonts.Bold8, Brushes.Black, new RectangleF(w - 250, y + 5, 68, h - 10), Formats.Right);
+          e.Graphics.DrawString(item.Fiscal.NameItemScreenDisplay, Fonts.Bold8, Brushes.Black, new RectangleF(5, y + 5, w - 250, h - 10), Graphics.Formats.LeftEllipsisWrap);
+          e.Graphics.DrawString(item.Count.ToString("N3", Albeno.Pos.Formats.Digits.Local), Fonts.Bold8, Brushes.Black, new RectangleF(w - 250, y + 5, 68, h - 10), Graphics.Formats.Right);
           if (item.Off != 0) {
-            e.Graphics.DrawString(item.Off.ToString("N2", Albeno.Pos.Formats.Digits.Local) + "%", Fonts.Regular8, Brushes.Red, new RectangleF(w - 180, y + 5, 40, h - 10), Formats.Right);
+            e.Graphics.DrawString(item.Off.ToString("N2", Albeno.Pos.Formats.Digits.Local) + "%", Fonts.Regular8, Brushes.Red, new RectangleF(w - 180, y + 5, 40, h - 10), Graphics.Formats.Right);
           }
-          e.Graphics.DrawString(item.Fiscal.Price.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Black, new RectangleF(w - 138, y + 5, 68, h - 10), Formats.Right);
-          e.Graphics.DrawString(item.Total.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Red, new RectangleF(w - 68, y + 5, 68, h - 10), Formats.Right);
+          e.Graphics.DrawString(item.Fiscal.Price.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Black, new RectangleF(w - 138, y + 5, 68, h - 10), Graphics.Formats.Right);
+          e.Graphics.DrawString(item.Total.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Red, new RectangleF(w - 68, y + 5, 68, h - 10), Graphics.Formats.Right);
         }
         // Dark green here means more items follow this page.
         e.Graphics.FillRectangle(this._Leader + this._Rows < this._Basket.Items.Count ? Brushes.Green : Brushes.GreenLight, 1, this.Height - 41, w, 40);
-        e.Graphics.DrawString(this._Basket.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(10, this.Height - 36, w - 20, 34), Formats.Center);
+        e.Graphics.DrawString(this._Basket.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(10, this.Height - 36, w - 20, 34), Graphics.Formats.Center);
       }
       e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, this.Width - 1, this.Height - 1);
     }

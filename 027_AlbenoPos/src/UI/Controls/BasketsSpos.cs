@@ -90,18 +90,18 @@ namespace Albeno.Pos.UI.Controls {
           i = _Basket.Items[item];
           y = 42 + _Height*ii;
           e.Graphics.FillRectangle(Brushes.White, 1, y, width, itemHeight);
-          e.Graphics.DrawString(i.Fiscal.Name, Fonts.Bold8, Brushes.Black, new RectangleF(5, y + 5, width - 350, itemHeight - 10), Formats.LeftEllipsisWrap);
-          e.Graphics.DrawString(i.Count.ToString("N3", Albeno.Pos.Formats.Digits.Local), Fonts.Bold8, Brushes.Black, new RectangleF(width - 350, y + 5, 68, itemHeight - 10), Formats.Right);
+          e.Graphics.DrawString(i.Fiscal.Name, Fonts.Bold8, Brushes.Black, new RectangleF(5, y + 5, width - 350, itemHeight - 10), Graphics.Formats.LeftEllipsisWrap);
+          e.Graphics.DrawString(i.Count.ToString("N3", Albeno.Pos.Formats.Digits.Local), Fonts.Bold8, Brushes.Black, new RectangleF(width - 350, y + 5, 68, itemHeight - 10), Graphics.Formats.Right);
           if (i.Off != 0) {
-            e.Graphics.DrawString(i.Off.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull) + "%", Fonts.Regular8, Brushes.Red, new RectangleF(width - 280, y + 5, 40, itemHeight - 10), Formats.Right);
+            e.Graphics.DrawString(i.Off.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull) + "%", Fonts.Regular8, Brushes.Red, new RectangleF(width - 280, y + 5, 40, itemHeight - 10), Graphics.Formats.Right);
           }
-          e.Graphics.DrawString(i.Fiscal.Price.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Black, new RectangleF(width - 238, y + 5, 68, itemHeight - 10), Formats.Right);
+          e.Graphics.DrawString(i.Fiscal.Price.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Black, new RectangleF(width - 238, y + 5, 68, itemHeight - 10), Graphics.Formats.Right);
           // The total column runs 168 pixels wide, out to the right edge.
-          e.Graphics.DrawString(i.Total.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Red, new RectangleF(width - 168, y + 5, 168, itemHeight - 10), Formats.Right);
+          e.Graphics.DrawString(i.Total.ToString(Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold8, Brushes.Red, new RectangleF(width - 168, y + 5, 168, itemHeight - 10), Graphics.Formats.Right);
         }
         // Dark green marks that more items follow.
         e.Graphics.FillRectangle(_Leader + _Rows < _Basket.Items.Count ? Brushes.Green : Brushes.GreenLight, 1, Height - 41, width, 40);
-        e.Graphics.DrawString(_Basket.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(10, Height - 36, width - 20, 34), Formats.Center);
+        e.Graphics.DrawString(_Basket.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(10, Height - 36, width - 20, 34), Graphics.Formats.Center);
       }
       e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, Width - 1, Height - 1);
     }

@@ -36,7 +36,7 @@ namespace Albeno.Pos.UI.Controls
 			e.Graphics.Clear(Colors.Red);
 			// A null Buffer falls back to Strings.List at Ptr, so Ptr must be a valid index then;
 			// an empty Buffer draws nothing. The 3-pixel inset keeps text off the border.
-			e.Graphics.DrawString(_Buffer == null ? Strings.List[_Ptr] : _Buffer, _Large ? Fonts.Bold18 : Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(3F, 3F, Width - 6F, Height - 6F), Formats.Center);
+			e.Graphics.DrawString(_Buffer == null ? Strings.List[_Ptr] : _Buffer, _Large ? Fonts.Bold18 : Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(3F, 3F, Width - 6F, Height - 6F), Graphics.Formats.Center);
 			if(_Border)
 			{
 				// Width - 1 and Height - 1 keep the right and bottom edges of the outline inside

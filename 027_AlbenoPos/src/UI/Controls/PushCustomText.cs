@@ -30,7 +30,7 @@ namespace Albeno.Pos.UI.Controls
                 e.Graphics.Clear(PushStatus ? Colors.Orange : BackColor);
                 // The text keeps a one-pixel margin so it stays inside the border drawn below.
                 e.Graphics.DrawString(textcustom, fonttextcustom, (Enabled ? Brushes.Black : Brushes.GrayDark),
-                    new RectangleF(1.0f, 1.0f, (Width - 2.0f), (Height - 2.0f)), Formats.CenterEllipsisWrap);
+                    new RectangleF(1.0f, 1.0f, (Width - 2.0f), (Height - 2.0f)), Graphics.Formats.CenterEllipsisWrap);
                 // The shared GrayDark pen has its colour changed to BorderColor, so later users of
                 // that pen get this colour too.
                 Pen pen = Pens.GrayDark;

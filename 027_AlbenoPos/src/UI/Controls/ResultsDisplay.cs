@@ -94,14 +94,14 @@ namespace Albeno.Pos.UI.Controls
                                 navigator.SelectedIndex == index ? Fonts.Bold8 : Fonts.Regular8,
                                 navigator.SelectedIndex == index ? textBrush : Brushes.GrayDark,
                                 new RectangleF(25, top + 5, 80, height - 10),
-                                Formats.LeftEllipsisWrap);
+                                Graphics.Formats.LeftEllipsisWrap);
 
                             e.Graphics.DrawString(
                                 result.Name,
                                 navigator.SelectedIndex == index ? Fonts.Bold24 : Fonts.Regular18,
                                 navigator.SelectedIndex == index ? textBrush : Brushes.GrayDark,
                                 new RectangleF(w / 2 - 20 + (navigator.SelectedIndex == index ? 0 : 20), top + 5, w - 200, height - 10),
-                                Formats.LeftEllipsisWrap);
+                                Graphics.Formats.LeftEllipsisWrap);
 
                             if (result.Tag != null)
                             {
@@ -110,7 +110,7 @@ namespace Albeno.Pos.UI.Controls
                                     Fonts.Regular8,
                                     Brushes.GrayDark,
                                     new RectangleF(w - 190, top, 110, height - 10),
-                                    Formats.Right);
+                                    Graphics.Formats.Right);
                             }
 
                             // Only the first tag is shown, and only when its text is not empty.
@@ -121,7 +121,7 @@ namespace Albeno.Pos.UI.Controls
                                     navigator.SelectedIndex == index ? Fonts.Bold10 : Fonts.Regular8,
                                     Brushes.Black,
                                     new RectangleF(w - 190, top + 15, 110, height - 10),
-                                    Formats.Right);
+                                    Graphics.Formats.Right);
                             }
                         }
 
@@ -169,14 +169,14 @@ namespace Albeno.Pos.UI.Controls
                                 Fonts.Bold8,
                                 iSLast ? textBrush : Brushes.GrayDark,
                                 new RectangleF(15, top + 5, 55, height - 10),
-                                Formats.LeftEllipsisWrap);
+                                Graphics.Formats.LeftEllipsisWrap);
 
                             e.Graphics.DrawString(
                                 result.Name,
                                 Fonts.Bold14,
                                 iSLast ? textBrush : Brushes.GrayDark,
                                 new RectangleF(w / 2 - 20, top + 5, w - 100, height - 10),
-                                Formats.LeftEllipsisWrap);
+                                Graphics.Formats.LeftEllipsisWrap);
                         }
 
                         // Same scroll-down indicator rule as the voucher list layout.

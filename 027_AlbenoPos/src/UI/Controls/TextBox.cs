@@ -120,7 +120,7 @@ namespace Albeno.Pos.UI.Controls
 			e.Graphics.Clear(Colors.White);
 			// An empty Buffer is not null, so it shows nothing rather than the Ptr string. Text is
 			// inset 3 pixels on each side to stay clear of the border.
-			e.Graphics.DrawString(_Buffer ?? Strings.List[_Ptr], _Large ? ((Font)Fonts.Bold18) : ((Font)Fonts.Bold8), (Brush)Graphics.Brushes.Black, new RectangleF(3f, 3f, (float)(Width - 6), (float)(Height - 6)), Formats.Center);
+			e.Graphics.DrawString(_Buffer ?? Strings.List[_Ptr], _Large ? ((Font)Fonts.Bold18) : ((Font)Fonts.Bold8), (Brush)Graphics.Brushes.Black, new RectangleF(3f, 3f, (float)(Width - 6), (float)(Height - 6)), Graphics.Formats.Center);
 			if (_Border)
 			{
 				// Width - 1 and Height - 1 keep the 1-pixel outline inside the client area.

@@ -96,7 +96,7 @@ namespace Albeno.Pos.UI.Forms
                 // entries simply disables the higher shortcuts.
                 if (index > -1 && index < BoardLetter.Boards[Board].Length)
                 {
-                    char letter = char.ToUpper(BoardLetter.Boards[Board][index]);
+                    char letter = char.ToUpper((char)BoardLetter.Boards[Board][index]);
                     if (char.IsLetter(letter))
                     {
                         e.Handled = OnLetter(letter);

@@ -151,8 +151,8 @@ namespace Albeno.Pos.UI.Forms
     {
       e.Graphics.Clear(Colors.GrayLight);
       e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.Red, 0, 0, Width, 22);
-      e.Graphics.DrawString(Strings.List[5], Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(1, 1, Width - 2, 20), Formats.Center);
-      e.Graphics.DrawString(Strings.List[160], Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, Width - 2, 58), Formats.CenterEllipsisWrap);
+      e.Graphics.DrawString(Strings.List[5], Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(1, 1, Width - 2, 20), Graphics.Formats.Center);
+      e.Graphics.DrawString(Strings.List[160], Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, Width - 2, 58), Graphics.Formats.CenterEllipsisWrap);
 
       // 56 + 181 + 1 = 238, so on the 320-pixel form the white band starts at y = 82, just below
       // the text area that ends at 23 + 58 = 81.

@@ -226,9 +226,9 @@
         e.Graphics.Clear(Colors.GrayLight);
 
         e.Graphics.FillRectangle(Brushes.Red, 0, 0, this.Width, 22);
-        e.Graphics.DrawString(Strings.List[5], Fonts.Bold8, Brushes.White, new RectangleF(1, 1, this.Width - 2, 20), Formats.Center);
+        e.Graphics.DrawString(Strings.List[5], Fonts.Bold8, Brushes.White, new RectangleF(1, 1, this.Width - 2, 20), Graphics.Formats.Center);
 
-        e.Graphics.DrawString(Strings.List[160], Fonts.Bold8, Brushes.Black, new RectangleF(1, 23, this.Width - 2, 58), Formats.CenterEllipsisWrap);
+        e.Graphics.DrawString(Strings.List[160], Fonts.Bold8, Brushes.Black, new RectangleF(1, 23, this.Width - 2, 58), Graphics.Formats.CenterEllipsisWrap);
 
         e.Graphics.FillRectangle(Brushes.White, 0, this.Height - 238, this.Width, 238);
 

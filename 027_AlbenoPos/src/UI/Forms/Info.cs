@@ -128,10 +128,10 @@ namespace Albeno.Pos.UI.Forms
             // The header text fits the 22-pixel red bar. The message below gets Height - 82, e.g.
             // 58 pixels at the 140-pixel design height, ending at y=81, just above the white
             // button box at Height - 58 = 82.
-            e.Graphics.DrawString(this.header, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(1, 1, this.Width - 2, 20), Formats.Center);
+            e.Graphics.DrawString(this.header, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(1, 1, this.Width - 2, 20), Graphics.Formats.Center);
 
             // Writes message.
-            e.Graphics.DrawString(this.message, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, this.Width - 2, this.Height - 82), Formats.CenterEllipsisWrap);
+            e.Graphics.DrawString(this.message, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, this.Width - 2, this.Height - 82), Graphics.Formats.CenterEllipsisWrap);
 
             //Draw buttonbox
             e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.White, 0, this.Height - 58, this.Width, 58);

@@ -127,18 +127,18 @@ namespace Albeno.Pos.UI.Forms
         {
             e.Graphics.Clear(Albeno.Pos.UI.Graphics.Colors.GrayLight);
             e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.Red, 0, 0, this.Width, 22);
-            e.Graphics.DrawString(this._Header, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(1, 1, this.Width - 2, 20), Formats.Center);
+            e.Graphics.DrawString(this._Header, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(1, 1, this.Width - 2, 20), Graphics.Formats.Center);
 
 
             if (this._Footer != null)
             {
-                e.Graphics.DrawString(this._Message, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, this.Width - 2, this.Height - 82), Formats.CenterEllipsisWrap);
+                e.Graphics.DrawString(this._Message, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, this.Width - 2, this.Height - 82), Graphics.Formats.CenterEllipsisWrap);
                 e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.White, 0, this.Height - 58, this.Width, 58);
-                e.Graphics.DrawString(this._Footer, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Red, new RectangleF(1, this.Height - 56, this.Width - 2, 56), Formats.CenterEllipsisWrap);
+                e.Graphics.DrawString(this._Footer, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Red, new RectangleF(1, this.Height - 56, this.Width - 2, 56), Graphics.Formats.CenterEllipsisWrap);
             }
             else
             {
-                e.Graphics.DrawString(this._Message, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, this.Width - 2, this.Height - 24), Formats.CenterEllipsisWrap);
+                e.Graphics.DrawString(this._Message, Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(1, 23, this.Width - 2, this.Height - 24), Graphics.Formats.CenterEllipsisWrap);
             }
             e.Graphics.DrawRectangle(Albeno.Pos.UI.Graphics.Pens.GrayDark, 0, 0, this.Width - 1, this.Height - 1);
         }

@@ -139,20 +139,20 @@ namespace Albeno.Pos.UI.Forms
 		{
             e.Graphics.Clear(Colors.GrayLight);
             e.Graphics.FillRectangle(Brushes.Red, 0, 0, Width, 22);
-			e.Graphics.DrawString(Strings.List[3], Fonts.Bold8, Brushes.White, new System.Drawing.RectangleF(1, 1, Width - 2, 20), Formats.Center);
+			e.Graphics.DrawString(Strings.List[3], Fonts.Bold8, Brushes.White, new System.Drawing.RectangleF(1, 1, Width - 2, 20), Graphics.Formats.Center);
 
 			// With a footer, the message area ends at Height - 59, just above a 58 px white band
 			// that holds the footer. Without one, the message uses everything below the 22 px
 			// header.
 			if(footer!=null)
 			{
-                e.Graphics.DrawString(message, Fonts.Bold8, Brushes.Black, new System.Drawing.RectangleF(1, 23, Width - 2, Height - 82), LineMessageLeft ? Formats.LeftEllipsisWrap : Formats.CenterEllipsisWrap);
+                e.Graphics.DrawString(message, Fonts.Bold8, Brushes.Black, new System.Drawing.RectangleF(1, 23, Width - 2, Height - 82), LineMessageLeft ? Graphics.Formats.LeftEllipsisWrap : Graphics.Formats.CenterEllipsisWrap);
                 e.Graphics.FillRectangle(Brushes.White, 0, Height - 58, Width, 58);
-                e.Graphics.DrawString(footer, Fonts.Bold8, Brushes.Red, new System.Drawing.RectangleF(1, Height - 56, Width - 2, 56), Formats.CenterEllipsisWrap);
+                e.Graphics.DrawString(footer, Fonts.Bold8, Brushes.Red, new System.Drawing.RectangleF(1, Height - 56, Width - 2, 56), Graphics.Formats.CenterEllipsisWrap);
             }
             else
             {
-                e.Graphics.DrawString(message, Fonts.Bold8, Brushes.Black, new System.Drawing.RectangleF(1, 23, Width - 2, Height - 24), LineMessageLeft ? Formats.LeftEllipsisWrap : Formats.CenterEllipsisWrap);
+                e.Graphics.DrawString(message, Fonts.Bold8, Brushes.Black, new System.Drawing.RectangleF(1, 23, Width - 2, Height - 24), LineMessageLeft ? Graphics.Formats.LeftEllipsisWrap : Graphics.Formats.CenterEllipsisWrap);
 			}
 
             e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, Width - 1, Height - 1);
@@ -468,7 +468,7 @@ namespace Albeno.Pos.UI.Forms
         {
             e.Graphics.Clear(Colors.GrayLight);
             e.Graphics.FillRectangle(Brushes.Red, 0, 0, Width, 22);
-            e.Graphics.DrawString(Strings.List[3], Fonts.Bold8, Brushes.White, new System.Drawing.RectangleF(1, 1, Width - 2, 20), Formats.Center);
+            e.Graphics.DrawString(Strings.List[3], Fonts.Bold8, Brushes.White, new System.Drawing.RectangleF(1, 1, Width - 2, 20), Graphics.Formats.Center);
 
             System.Drawing.SizeF size = GetSize(e.Graphics);
             // The three lines are centered as a block. The vertical midpoint of the area above the
@@ -476,27 +476,27 @@ namespace Albeno.Pos.UI.Forms
             // example, with Height 180 and a 20 px font: 72 - 10 - 20 = 42.
             System.Drawing.RectangleF content = new System.Drawing.RectangleF((Width - size.Width) / 2, 23 + (Height - 82f) / 2 - Fonts.Bold14.Height / 2 - Fonts.Bold14.Height, size.Width, size.Height);
 
-            e.Graphics.DrawString(Strings.List[412], Fonts.Bold14, Brushes.Black, content, Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(Strings.List[412], Fonts.Bold14, Brushes.Black, content, Graphics.Formats.LeftEllipsisWrap);
             // The label is drawn left-aligned and the value right-aligned in the same rectangle,
             // which gives two columns. The format always shows three decimals and at least one
             // integer digit: 1.5 becomes "1.500" and -0.125 becomes "-0.125".
-            e.Graphics.DrawString(_original.ToString("###0.000"), Fonts.Bold14, Brushes.Black, content, Formats.RightEllipsisWrap);
+            e.Graphics.DrawString(_original.ToString("###0.000"), Fonts.Bold14, Brushes.Black, content, Graphics.Formats.RightEllipsisWrap);
 
             content.Offset(0, Fonts.Bold14.Height);
 
-            e.Graphics.DrawString(Strings.List[413], Fonts.Bold14, Brushes.Black, content, Formats.LeftEllipsisWrap);
-            e.Graphics.DrawString(_actual.ToString("###0.000"), Fonts.Bold14, Brushes.Black, content, Formats.RightEllipsisWrap);
+            e.Graphics.DrawString(Strings.List[413], Fonts.Bold14, Brushes.Black, content, Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(_actual.ToString("###0.000"), Fonts.Bold14, Brushes.Black, content, Graphics.Formats.RightEllipsisWrap);
 
             content.Offset(0, Fonts.Bold14.Height);
 
-            e.Graphics.DrawString(Strings.List[414], Fonts.Bold14, Brushes.Black, content, Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(Strings.List[414], Fonts.Bold14, Brushes.Black, content, Graphics.Formats.LeftEllipsisWrap);
             // A negative difference is drawn in red; zero and positive differences in green.
             System.Drawing.Brush B = _difference < 0 ? Brushes.Red : Brushes.GreenReal;
-            e.Graphics.DrawString(_difference.ToString("###0.000"), Fonts.Bold14, B, content, Formats.RightEllipsisWrap);
+            e.Graphics.DrawString(_difference.ToString("###0.000"), Fonts.Bold14, B, content, Graphics.Formats.RightEllipsisWrap);
 
 
             e.Graphics.FillRectangle(Brushes.White, 0, Height - 58, Width, 58);
-            e.Graphics.DrawString(_Footer, Fonts.Bold8, Brushes.Red, new System.Drawing.RectangleF(1, Height - 56, Width - 2, 56), Formats.CenterEllipsisWrap);
+            e.Graphics.DrawString(_Footer, Fonts.Bold8, Brushes.Red, new System.Drawing.RectangleF(1, Height - 56, Width - 2, 56), Graphics.Formats.CenterEllipsisWrap);
 
             e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, Width - 1, Height - 1);
         }

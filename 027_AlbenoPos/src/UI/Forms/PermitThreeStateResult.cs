@@ -118,10 +118,10 @@ namespace Albeno.Pos.UI.Forms
         {
             e.Graphics.Clear(Colors.GrayLight);
             e.Graphics.FillRectangle(Brushes.Red, 0, 0, Width, 22);
-            e.Graphics.DrawString(Strings.List[3], Fonts.Bold8, Brushes.White, new System.Drawing.RectangleF(1, 1, Width - 2, 20), Formats.Center);
+            e.Graphics.DrawString(Strings.List[3], Fonts.Bold8, Brushes.White, new System.Drawing.RectangleF(1, 1, Width - 2, 20), Graphics.Formats.Center);
 
             // The message is centered between the header and the white 58 px band at the bottom.
-            e.Graphics.DrawString(_Message, Fonts.Bold8, Brushes.Black, new System.Drawing.RectangleF(1, 23, Width - 2, Height - 82), Formats.CenterEllipsisWrap);
+            e.Graphics.DrawString(_Message, Fonts.Bold8, Brushes.Black, new System.Drawing.RectangleF(1, 23, Width - 2, Height - 82), Graphics.Formats.CenterEllipsisWrap);
             e.Graphics.FillRectangle(Brushes.White, 0, Height - 58, Width, 58);
 
             e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, Width - 1, Height - 1);

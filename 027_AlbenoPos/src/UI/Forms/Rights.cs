@@ -37,6 +37,7 @@ namespace Albeno.Pos.UI.Forms
 		public const int RightOnSearchItemConditionedBy8747 = 31;
 		public const int RightOnPrintJournalcopy = 32;
 		public const int RightOnPrintPosTransactionAndCloseDayCopy = 33;
+		public const int CardsInsert_ShowInfo = 34;
 
 		private readonly Host host;
 		private int result;

@@ -146,13 +146,13 @@ namespace Albeno.Pos.UI.Forms
             // The header offset differs per prompt so each title sits near the middle of the
             // 37-pixel red bar; any other IdHeader leaves the bar without text.
             if (IdHeader == 586)
-                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 60, 7, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 60, 7, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
             else if (IdHeader == 587)
-                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 35, 7, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 35, 7, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
             else if (IdHeader == 588)
-                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 35, 7, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 35, 7, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
             else if (IdHeader == 589)
-                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 20, 7, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[IdHeader], Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.White, new RectangleF(this.Width / 2f - 20, 7, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
 
             // Accepted entries are stacked under the input as 35-pixel rows, a 34-pixel fill with
             // a 1-pixel gap. A row is drawn only for a non-empty entry, and since entries are
@@ -161,16 +161,16 @@ namespace Albeno.Pos.UI.Forms
             if (imePrezime.Length > 0)
             {
                 e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.Orange, 1, y, this.Width - 1, 34);
-                e.Graphics.DrawString(Strings.List[586] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
-                e.Graphics.DrawString(imePrezime, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[586] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(imePrezime, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
                 e.Graphics.DrawRectangle(Albeno.Pos.UI.Graphics.Pens.GrayDark, 1, y, this.Width - 1, 33);
             }
             if (adresa.Length > 0)
             {
                 y = y + 35;
                 e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.Orange, 1, y, this.Width - 1, 34);
-                e.Graphics.DrawString(Strings.List[587] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
-                e.Graphics.DrawString(adresa, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[587] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(adresa, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
                 e.Graphics.DrawRectangle(Albeno.Pos.UI.Graphics.Pens.GrayDark, 1, y, this.Width - 1, 33);
             }
             if (grad.Length > 0)
@@ -178,8 +178,8 @@ namespace Albeno.Pos.UI.Forms
 
                 y = y + 35;
                 e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.Orange, 1, y, this.Width - 1, 34);
-                e.Graphics.DrawString(Strings.List[588] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
-                e.Graphics.DrawString(grad, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 2, 35), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[588] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(grad, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 2, 35), Graphics.Formats.TopLeftEllipsisWrap);
                 e.Graphics.DrawRectangle(Albeno.Pos.UI.Graphics.Pens.GrayDark, 1, y, this.Width - 1, 33);
             }
 
@@ -189,8 +189,8 @@ namespace Albeno.Pos.UI.Forms
                 e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.Orange, 1, y, this.Width - 1, 34);
                 // The comment text gets a 220-pixel tall box so a long comment can wrap below its
                 // orange row.
-                e.Graphics.DrawString(Strings.List[589] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 100, 220), Formats.TopLeftEllipsisWrap);
-                e.Graphics.DrawString(komentar, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 100, 220), Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(Strings.List[589] + ":", Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(100, y + 6, this.Width - 100, 220), Graphics.Formats.TopLeftEllipsisWrap);
+                e.Graphics.DrawString(komentar, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.Black, new RectangleF(300, y + 6, this.Width - 100, 220), Graphics.Formats.TopLeftEllipsisWrap);
                 e.Graphics.DrawRectangle(Albeno.Pos.UI.Graphics.Pens.GrayDark, 1, y, this.Width - 1, 33);
             }
         }
