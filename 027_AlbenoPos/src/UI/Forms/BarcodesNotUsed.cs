@@ -10,7 +10,7 @@ namespace Albeno.Pos.UI.Forms
     {
         public BarcodesNotUsed(IList<UnusedBarcode> unusedBarcodes)
         {
-            this.header.Ptr = 544;
+            this.header.Ptr = 547;
             for (int i = 0; i < unusedBarcodes.Count; i++)
             {
                 AddChoice(i.ToString(), string.Format("{0}  {1}", unusedBarcodes[i].Barcode, unusedBarcodes[i].Reason));
