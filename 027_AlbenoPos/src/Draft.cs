@@ -8,15 +8,10 @@ using System.Linq;
 using System.Transactions;
 using Albeno.Pos.Devices;
 using Albeno.IngenicoBull;
-using Albeno.Pos.Configuration.Model;
-using Albeno.Pos.Configuration.Service;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.ProfitApp.Admin;
-using Albeno.Pos.ProfitApp.Infrastructure.Models;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.UI.Receipt;
-using Albeno.Pos.VracCoffee;
+using Albeno.Pos.Hosts;
 
 namespace Albeno.Pos
 {
@@ -836,6 +831,15 @@ namespace Albeno.Pos
 
     internal class DraftItemCollection : CollectionBase
     {
+        /// <summary>
+        /// The items typed, so a foreach over the collection reads them as DraftItem.
+        /// </summary>
+        public new IEnumerator<DraftItem> GetEnumerator()
+        {
+            foreach (DraftItem item in InnerList)
+                yield return item;
+        }
+
         private decimal total;
 
         public decimal Total

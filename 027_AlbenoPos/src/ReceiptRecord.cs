@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Albeno.Pos.Common;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Items;
-using Albeno.Printer;
 
 namespace Albeno.Pos
 {
@@ -61,8 +58,8 @@ namespace Albeno.Pos
         bool canChangePrice;
         DiscountItemCollection discounts = new DiscountItemCollection();
         DiscountParameters discount;
-        readonly IList<DiscountParameters> loyaltyDiscounts;
-        readonly IList<DiscountParameters> loyaltyCardsDiscounts;
+        readonly List<DiscountParameters> loyaltyDiscounts;
+        readonly List<DiscountParameters> loyaltyCardsDiscounts;
         string barcode;
         bool itemAntiTheftTagSCO;
         bool item18Plus;
@@ -502,7 +499,7 @@ namespace Albeno.Pos
             }
         }
 
-        public IList<DiscountParameters> LoyaltyDiscounts
+        public List<DiscountParameters> LoyaltyDiscounts
         {
             get
             {
@@ -510,7 +507,7 @@ namespace Albeno.Pos
             }
         }
 
-        public IList<DiscountParameters> LoyaltyCardsDiscounts
+        public List<DiscountParameters> LoyaltyCardsDiscounts
         {
             get
             {

@@ -1,11 +1,9 @@
 namespace Albeno.Pos.Devices
 {
     using Albeno.Pos;
-    using Albeno.Pos.Devices.Printers.FiscalWriters.Helpers;
     using Albeno.Pos.Formats;
     using Albeno.Pos.SCO;
     using Albeno.Pos.UI;
-    using Albeno.Pos.UI.Database;
     using Albeno.Pos.UI.Forms;
     using System;
     using System.Collections;
@@ -1283,7 +1281,7 @@ namespace Albeno.Pos.Devices
             return null;
         }
 
-        public Errors RegisterPayment(Albeno.Pos.UI.Database.Payment payment, decimal amount)
+        public Errors RegisterPayment(Albeno.Pos.Payment payment, decimal amount)
         {
             if ((this._Port == IntPtr.Zero) || (amount <= 0M))
             {

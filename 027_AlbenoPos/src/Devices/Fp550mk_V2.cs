@@ -1,21 +1,9 @@
 namespace Albeno.Pos.Devices
 {
-    using Carat.BarcodeReader;
     using Albeno.Commons.Binary;
     using Albeno.Commons.Communication;
-    using Albeno.Commons.Phidget;
-    using Albeno.Devices.Printers.Fiscal.Interfaces;
-    using Albeno.Msgs;
-    using Albeno.Licensing.SCO;
-    using Albeno.Msgs.UI.CnV.FiscalData;
     using Albeno.Pos;
-    using Albeno.Pos.Acquiring;
     using Albeno.Pos.Configuration;
-    using Albeno.Pos.Info;
-    using Albeno.Pos.Loyalty;
-    using Albeno.Pos.Loyalty.Parameters;
-    using Albeno.Pos.Loyalty.Responses;
-    using Albeno.Pos.ModelConverters;
     using Albeno.Pos.SCO;
     using Albeno.Pos.UI;
     using Albeno.Pos.UI.Forms;
@@ -932,7 +920,7 @@ namespace Albeno.Pos.Devices
         /// read back. The reply fields 1 to 3 hold the drawer total, total in and total out, in
         /// hundredths.
         /// </summary>
-        public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+        public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
         {
             if (!Started || deposit == null) return new Errors(iErrors.ConnectionNotSetupOrDisconnected);
             /*

@@ -8,7 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.Specialized;
-using Albeno.Pos.Serials;
+using static Albeno.Pos.Devices.Serials;
 using Albeno.Pos.Formats;
 
 
@@ -564,11 +564,11 @@ namespace Albeno.Pos.Devices
 		{
 			return new Errors(222);
 		}
-		public Errors Detects(Albeno.Pos.Detects detects)
+		public Errors Detects(Albeno.Pos.Devices.Detects detects)
 		{
 			return null;
 		}
-		public Errors Deposit(Albeno.Pos.Deposit deposit, decimal amount)
+		public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
 		{
 			if(Writer("V", "F"+amount.ToString(Digits.Neutral)))
 			{

@@ -2,21 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using Albeno.Commons.Core;
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Customers;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Implementation;
-using Albeno.Pos.Init;
-using Albeno.Pos.Init.Sql;
-using Albeno.Pos.LoyaltyCard.ControlParameters;
-using Albeno.Pos.ReceiptsTransactions;
 using Albeno.Pos.SCO;
 using Albeno.Pos.StartLife;
-using Albeno.Pos.StartLife.SpecificPointsInvoicing;
-using Albeno.Pos.Stocks;
-using Albeno.Pos.Types;
 using Albeno.Pos.UI.Forms;
 using Albeno.StartLife.Members;
 
@@ -591,7 +581,7 @@ namespace Albeno.Pos.Hosts
                 { 
                     if(draftItem.User <= 0 && 
                         draftItem.AdditionalDataOnReceiptItem != null &&
-                        draftItem.AdditionalDataOnReceiptItem.AdditionalDataOnReceiptItemType == PosAddData.PosItemAdditionalData.AdditionalDataOnReceiptItemType.EftTransactionInfo )
+                        draftItem.AdditionalDataOnReceiptItem.AdditionalDataOnReceiptItemType == AdditionalDataOnReceiptItemType.GiftCard )
                     { 
                           error = this.SetEftTransactionDataReceived(draftItem.AdditionalDataOnReceiptItem.EftTransactionData, command, draft.Ptr);
                           if (error != null && Logger.Log.IsErrorEnabled)

@@ -160,8 +160,8 @@ namespace Albeno.Pos.LoyaltyWeb
                 return;
             }
             // Online fiscalization applies only to the fiscalization-service output; every other
-            // type becomes offline.
-            this.flagCashAccount = this.type == ReceiptCopyOutputType.FiscalizationService ? FlagCashAccountType.OnLineFiscalization : FlagCashAccountType.OffLineFiscalization; 
+            // type is printed on the printer.
+            this.flagCashAccount = this.type == ReceiptCopyOutputType.FiscalizationService ? FlagCashAccountType.OnLineFiscalization : FlagCashAccountType.PrintToPrinter; 
         }
 
         private IReceiptFiscalStringHelper OnReceiptFiscalStringHelper(Master owner, Host host)
@@ -242,7 +242,7 @@ namespace Albeno.Pos.LoyaltyWeb
                 }
                 // The buyer ID is written as "code:number", with the enum value of the pensioner
                 // card as the code.
-                var bw = string.Format("{0}:{1}", (int)CashAccountBuyersId.PenzionerskaKartica, help);
+                var bw = string.Format("{0}:{1}", (int)PredefinedListBuyerIdType.BROJ_PENZIONERSKE_KARTICE, help);
                 stringHelper = new ReceiptFiscalParameterClean(bw);
             } else {
                 stringHelper = CashAccountBuyersIdFactory.CreateStringHelper(owner, host);

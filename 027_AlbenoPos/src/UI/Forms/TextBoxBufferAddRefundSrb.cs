@@ -10,7 +10,7 @@ namespace Albeno.Pos.UI.Forms
         /// </summary>
         public string WrapText(string buffer)
         {
-            var status = Fiscal.Srb.AlbenoFiscalHelperSrb.GetStatus();
+            var status = Albeno.Fiscal.Srb.AlbenoFiscalHelperSrb.GetStatus();
 
             if(!status.IsOK)
             {

@@ -1,0 +1,64 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using Albeno.Pos;
+using Albeno.Pos.Configuration;
+using Albeno.Pos.Hosts;
+using Xunit;
+
+namespace Albeno.Tests.PosData
+{
+    /// <summary>
+    /// The SQL Server stand-in where the till looks for its local database (".", port 1433), and a
+    /// Host for till 1 as the till builds it and starts it (static items, then the system settings). The tests that use it run one after another,
+    /// and apart from the other collections (the configurator's tests want port 1433 too).
+    /// </summary>
+    public sealed class PosDatabase : IDisposable
+    {
+        private readonly string live = Path.Combine(Path.GetTempPath(), "posdata-" + Guid.NewGuid().ToString("N") + ".json");
+        private readonly StandIns.SqlServer.SqlServer server;
+
+        public PosDatabase()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            // Another test run on this machine may hold the port for a while: wait for it.
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    server = new StandIns.SqlServer.SqlServer(1433, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
+                    break;
+                }
+                catch (SocketException) when (attempt < 120)
+                {
+                    Thread.Sleep(1000);
+                }
+            }
+        }
+
+        internal Host NewHost()
+        {
+            IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Create();
+            configuration.PosNumber = 1;
+            var host = new Host(configuration, null, null, null, null, null);
+            // The till reads the static items before anyone logs on (Master's start).
+            Assert.Null(host.GetStaticItems());
+            Setup.Initialize(host.ConnectionString);
+            return host;
+        }
+
+        public void Dispose()
+        {
+            SqlConnection.ClearAllPools();
+            server.Stop();
+            File.Delete(live);
+        }
+    }
+
+    [CollectionDefinition("PosData", DisableParallelization = true)]
+    public class PosDataCollection : ICollectionFixture<PosDatabase>
+    {
+    }
+}
