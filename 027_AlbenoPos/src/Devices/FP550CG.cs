@@ -829,7 +829,7 @@ namespace Albeno.Pos.Devices
       // receipt when this runs, so an error here does not remove it.
       if (tradeItem.DiscountPercent > 0 && quantity > 0)
       {
-        if (this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountNote ||
+        if (this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountRedemptionIfAny ||
             this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountRedemptionIfAny)
         {
           for (int i = 0; i < 6; i++)

@@ -16,7 +16,7 @@ namespace Albeno.Pos.Devices
 
 		private readonly IItemAmountCalculator amountCalculator = new AppliedPriceItemAmountCalculator();
 		private bool useDiscount = false;
-		private FiscalItemDiscountDisplay fiscalItemDiscountDisplay = null;
+		private FiscalItemDiscountDisplay fiscalItemDiscountDisplay;
 		private IList<string> additionalInfoNonFiscalTextList = new List<string>();
 		private CancelEventHandler loopEventHandler;
 		private CancelEventHandler waitChangedHandler;

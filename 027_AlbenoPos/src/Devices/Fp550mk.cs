@@ -38,7 +38,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private uint _Write;
         private bool useDiscount = false;
-        private FiscalItemDiscountDisplay fiscalItemDiscountDisplay = null;
+        private FiscalItemDiscountDisplay fiscalItemDiscountDisplay;
 
         private readonly IItemAmountCalculator amountCalculator = new AppliedPriceItemAmountCalculator();
 

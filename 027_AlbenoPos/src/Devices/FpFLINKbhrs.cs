@@ -31,7 +31,7 @@ namespace Albeno.Pos.Devices
         private int _Write = 0; // F-Link file ID
         private User _User  = new User(1, String.Empty, "0000");
         private bool useDiscount = false;
-		FiscalItemDiscountDisplay fiscalItemDiscountDisplay = FiscalItemDiscountDisplay.OnBeforePrice;
+		FiscalItemDiscountDisplay fiscalItemDiscountDisplay = FiscalItemDiscountDisplay.Default;
 
         private IList<string> additionalInfoNonFiscalTextList = new List<string>();
 

@@ -822,7 +822,7 @@ namespace Albeno.Pos.Devices
             string[] list = buffer.Split(new char[] { ',' });
             detects.Version = list[0].Substring(4, 6);
             detects.Serial = Maps(list[5]);
-            return Albeno.Pos.Fiscals.Version(detects.Version, new decimal(1.01), "MK") ? null : new Errors(28);
+            return Albeno.Pos.Devices.Fiscals.Version(detects.Version, new decimal(1.01), "MK") ? null : new Errors(28);
           }
           catch
           {

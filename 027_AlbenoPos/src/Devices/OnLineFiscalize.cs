@@ -256,7 +256,7 @@ namespace Albeno.Pos.Devices
             SubseqDelivTypeSType subseqDelivTypeSType = SubseqDelivTypeSType.Item4;
             if (deposit < 0)//izlaz
             {
-                cashDepositOperationType = Albeno.Fiscal.Common.FiscalServiceCG.CashDepositOperationSType.Izlaz;
+                cashDepositOperationType = Albeno.Fiscal.Common.FiscalServiceCG.CashDepositOperationSType.WIT;
                 DateTime dateDepositMethod = Setup.Get<DateTime>(PosConfigurationSetupFlags.C_GET_DEPOSIT, new DateTime(1900, 1, 1));
                 // A withdrawal is dated on the day of the last stored deposit, keeping the current
                 // time of day; the 1900 default fails the year check, so with nothing stored
@@ -268,13 +268,13 @@ namespace Albeno.Pos.Devices
             }
             else
             {
-                cashDepositOperationType = Albeno.Fiscal.Common.FiscalServiceCG.CashDepositOperationSType.Ulaz;
+                cashDepositOperationType = Albeno.Fiscal.Common.FiscalServiceCG.CashDepositOperationSType.DEP;
             }
 
             Wait wait = Wait.Show(MSG_WTW_SLANJE_DEPOZITA);
             wait.Show();
             // The service is given the absolute amount; the direction travels only in the
-            // operation type, so -500 goes out as 500 with Izlaz.
+            // operation type, so -500 goes out as 500 with WIT.
             OperationResultRegisterDeposit result = AlbenoFiscalHelper.RegisterCashDeposit(host.User.Session.Id, DateTime.Now, Math.Abs(deposit), dateDeposit, cashDepositOperationType, subseqDelivTypeSType);
             wait.Hide();
             wait.Close();

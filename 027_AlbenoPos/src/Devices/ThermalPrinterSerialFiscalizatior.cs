@@ -64,7 +64,7 @@ namespace Albeno.Pos.Devices
             ESIR_API.IEsirConfiguration esirConfiguration = new ESIR_API.EsirConfiguration();
             esirConfiguration.Host = "(local)";
             esirConfiguration.ServicePath = ((IThermalPrinterSerialConfiguration)posConfiguration.Printer).FiskalizationService;
-            esirConfiguration.PaperSize = paperWidth == ThermalPrinterPaperWidth.Size57 ? AlbenoFiscalHelperSrb.PaperSizeEnum.Small : AlbenoFiscalHelperSrb.PaperSizeEnum.Standard;
+            esirConfiguration.PaperSize = paperWidth == ThermalPrinterPaperWidth.Size57 ? AlbenoFiscalHelperSrb.PaperSizeEnum.Size32 : AlbenoFiscalHelperSrb.PaperSizeEnum.Size42;
             // Handlers are added on every call and never removed, so calling this more than once
             // will prompt and alert once per subscription.
             ESIR_API.Configuration.OnPinRequiredEvent += new ESIR_API.PinRequiredDelegate(this.ConfigurationEsir_OnOnPinRequiredEvent);

@@ -18,11 +18,11 @@ namespace Albeno.Pos.Devices.ThermalPrinter
         {
             this.formatter = formatter;
             this.culture = culture;
-            // Only DEFAULT selects the default layout; every other section type falls through to
+            // Only Thermal selects the default layout; every other section type falls through to
             // the regional layout.
             switch (receiptFormatSectionType)
             {
-                case ReceiptFormatSectionType.DEFAULT:
+                case ReceiptFormatSectionType.Thermal:
                     receiptFormatSection = new ReceiptFormatSectionDefault(formatter, culture);
                     break;
                 default:
