@@ -8,7 +8,12 @@
 // (dd-MM-yy HH:mm:ss); 0x45 reports ("0..." Z: the day's report number goes up; "1"/"2" X); 0x6B PLU records
 // (I info "name length,capacity,count"; P/p program "<tariff><ptr>,<price>,<name>"; D<ptr> or DA delete; F/N first/next
 // found "P,ptr,tariff,price,0,name" or "F"); 0x6F PLU report; 0x26/0x2A/0x27 open/print/close a non-fiscal document.
-// Printed lists what the printer printed (reports and document lines).
+// Fiscal receipts: 0x30 opens one (answer "<all receipts>,<fiscal receipts>"), 0x34 sells a programmed PLU
+// ("S[-]<ptr>[*qty][#price]"), 0x35 takes a payment ("<type><amount>", answer D<still due> or R<change>), 0x38 closes it
+// once paid (its items go to the day's totals per tax group), 0x4C "T" tells the open receipt ("<open>,<items>,<total
+// cents>,<paid cents>"), 0x6B "R<ptr>" reads one PLU. X and Z reports answer and print the day's totals of tax groups
+// 1 to 5 (Groups: the group letters, as the printer prints them); a Z clears them.
+// Printed lists what the printer printed (receipts, reports and document lines).
 // Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL]   (e.g. COM1 DT000001; Enter ends it)
 using System;
 using System.Collections.Generic;
@@ -31,7 +36,11 @@ namespace StandIns.Devices
         readonly Process socat;
         TimeSpan clock = TimeSpan.Zero;
         int zReports, documents, next;
-        bool documentOpen;
+        bool documentOpen, receiptOpen;
+        int receipts, fiscalReceipts;
+        decimal paid;
+        readonly List<KeyValuePair<char, decimal>> sold = new List<KeyValuePair<char, decimal>>();
+        readonly Dictionary<char, decimal> day = new Dictionary<char, decimal>();
 
         public string Owner = "DEMO PREDUZECE D.O.O.";
         public string Serial;
@@ -39,6 +48,7 @@ namespace StandIns.Devices
         public decimal[] Rates = { 20m, 10m, 0m, 0m, 0m, 0m, 0m, 0m, 0m };
         public bool[] Used = { true, true, true, false, false, false, false, false, false };
         public int Capacity = 1000;
+        public string Groups = "\u00C0\u00C3\u00C4\u0080\u00C5\u00C6\u00C8\u00A3\u00CA";
         public readonly List<string> Printed = new List<string>();
 
         public static int Run(string[] args)
@@ -114,7 +124,7 @@ namespace StandIns.Devices
             var body = new List<byte> { 0, seq, cmd };
             body.AddRange(Latin1.GetBytes(answer));
             body.Add(EOT);
-            body.AddRange(new byte[] { (byte)(0x80 | (error ? 0x20 : 0)), 0x80, (byte)(0x80 | (documentOpen ? 0x20 : 0)), 0x80, 0x80, 0x80 | 0x08 });
+            body.AddRange(new byte[] { (byte)(0x80 | (error ? 0x20 : 0)), 0x80, (byte)(0x80 | (documentOpen ? 0x20 : 0) | (receiptOpen ? 0x08 : 0)), 0x80, 0x80, 0x80 | 0x08 });
             body.Add(ENQ);
             body[0] = (byte)(0x20 + body.Count);
             var frame = new List<byte> { SOH };
@@ -141,8 +151,33 @@ namespace StandIns.Devices
                 case 0x45:
                     bool z = data.StartsWith("0");
                     if (z) zReports++;
-                    Printed.Add(z ? "Z report " + zReports : "X report");
-                    return zReports.ToString("0000") + ",0.00,0.00,0.00,0.00,0.00";
+                    string totals = string.Join(",", Groups.Take(5).Select(g => (day.TryGetValue(g, out decimal t) ? t : 0m).ToString("0.00", CultureInfo.InvariantCulture)));
+                    Printed.Add((z ? "Z report " + zReports : "X report") + " " + totals);
+                    if (z) day.Clear();
+                    return zReports.ToString("0000") + "," + totals;
+                case 0x30:
+                    if (receiptOpen || documentOpen) return null;
+                    receiptOpen = true;
+                    sold.Clear();
+                    paid = 0;
+                    return Counters();
+                case 0x34: return Sale(data);
+                case 0x35:
+                    decimal amount;
+                    if (!receiptOpen || sold.Count == 0 || data.Length < 2 || !decimal.TryParse(data.Substring(1), NumberStyles.Number, CultureInfo.InvariantCulture, out amount)) return null;
+                    paid += amount;
+                    decimal due = Total() - paid;
+                    return due > 0 ? "D" + due.ToString("0.00", CultureInfo.InvariantCulture) : "R" + (-due).ToString("0.00", CultureInfo.InvariantCulture);
+                case 0x38:
+                    if (!receiptOpen || paid < Total()) return null;
+                    foreach (var item in sold) day[item.Key] = (day.TryGetValue(item.Key, out decimal sum) ? sum : 0m) + item.Value;
+                    receipts++;
+                    fiscalReceipts++;
+                    receiptOpen = false;
+                    Printed.Add("Receipt " + fiscalReceipts + " " + Total().ToString("0.00", CultureInfo.InvariantCulture));
+                    return Counters();
+                case 0x4C:
+                    return (receiptOpen ? "1," : "0,") + sold.Count + "," + (long)(Total() * 100) + "," + (long)(paid * 100);
                 case 0x6F:
                     Printed.Add("PLU report");
                     return string.Empty;
@@ -160,12 +195,41 @@ namespace StandIns.Devices
             }
         }
 
+        string Counters()
+        {
+            return (receipts % 10000).ToString("0000") + "," + (fiscalReceipts % 10000).ToString("0000");
+        }
+
+        decimal Total()
+        {
+            return sold.Sum(item => item.Value);
+        }
+
+        string Sale(string data)
+        {
+            if (!receiptOpen || !data.StartsWith("S")) return null;
+            bool back = data.StartsWith("S-");
+            string[] parts = data.Substring(back ? 2 : 1).Split('#');
+            string[] ptrQuantity = parts[0].Split('*');
+            string record;
+            if (!records.TryGetValue(int.Parse(ptrQuantity[0], CultureInfo.InvariantCulture), out record)) return null;
+            string[] fields = record.Split(',');
+            decimal price = decimal.Parse(parts.Length > 1 ? parts[1] : fields[1], CultureInfo.InvariantCulture);
+            decimal quantity = ptrQuantity.Length > 1 ? decimal.Parse(ptrQuantity[1], CultureInfo.InvariantCulture) : 1m;
+            decimal amount = Math.Round(price * quantity, 2, MidpointRounding.AwayFromZero) * (back ? -1 : 1);
+            sold.Add(new KeyValuePair<char, decimal>(fields[0][0], amount));
+            return "P," + amount.ToString("0.00", CultureInfo.InvariantCulture);
+        }
+
         string Plu(string data)
         {
             if (data.Length == 0) return null;
             switch (data[0])
             {
                 case 'I': return "32," + Capacity + "," + records.Count;
+                case 'R':
+                    string record;
+                    return records.TryGetValue(int.Parse(data.Substring(1), CultureInfo.InvariantCulture), out record) ? "P," + data.Substring(1) + "," + record : "F";
                 case 'P':
                 case 'p':
                     string[] fields = data.Substring(2).Split(new[] { ',' }, 3);

@@ -1,0 +1,48 @@
+using System.IO;
+using Albeno.Pos;
+using Albeno.Pos.Devices;
+using StandIns.Devices;
+using Xunit;
+
+namespace Albeno.Tests.PosDevices
+{
+    /// <summary>
+    /// The till's fiscal printer drivers (027 IFiscal) on the framed-protocol stand-in, linked as COM5 in the working directory.
+    /// </summary>
+    public class FiscalPrinterTests
+    {
+        [Fact]
+        public void Fp600PrintsATwoItemCashReceiptAndAnXReportWithItsTotals()
+        {
+            using (var printer = new FiscalPrinter(Path.Combine(Directory.GetCurrentDirectory(), "COM5"), "DT000001"))
+            {
+                IFiscal fiscal = new Fp600(new PrinterErrorFlagNull());
+                Assert.Null(fiscal.Start(new Serials.Port(5, 9600)));
+                try
+                {
+                    var bread = new TradeItem(1, "HLEB", 100m, 100m, 1, "HLEB", 0m, "", "1", "kom", "");
+                    var milk = new TradeItem(2, "MLEKO", 50m, 50m, 2, "MLEKO", 0m, "", "2", "kom", "");
+                    Assert.Null(fiscal.SetTradeItem(bread, true));
+                    Assert.Null(fiscal.SetTradeItem(milk, true));
+
+                    var statistics = new ReceiptsStatistics();
+                    Assert.Null(fiscal.OpenFiscalReceipt(statistics, new Albeno.Pos.Devices.User(1, "KASIR", "0000"), 1));
+                    Assert.Null(fiscal.RegisterReceiptItem(bread, 2m, bread.Price, 0m));
+                    Assert.Null(fiscal.RegisterReceiptItem(milk, 1m, milk.Price, 0m));
+                    // Unpaid, the printer refuses to close the receipt.
+                    Assert.NotNull(fiscal.CloseFiscalReceipt(statistics));
+                    Assert.Null(fiscal.RegisterPayment(new Payment(1, 300m, PaymentType.Cash), 300m));
+                    Assert.Null(fiscal.CloseFiscalReceipt(statistics));
+                    Assert.Equal(1, statistics.Receipt);
+
+                    Assert.Null(fiscal.PrintXReport(false));
+                    Assert.Equal(new[] { "Receipt 1 250.00", "X report 200.00,50.00,0.00,0.00,0.00" }, printer.Printed);
+                }
+                finally
+                {
+                    fiscal.Stop();
+                }
+            }
+        }
+    }
+}
