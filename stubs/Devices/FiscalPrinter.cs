@@ -9,7 +9,7 @@
 // (I info "name length,capacity,count"; P/p program "<tariff><ptr>,<price>,<name>"; D<ptr> or DA delete; F/N first/next
 // found "P,ptr,tariff,price,0,name" or "F"); 0x6F PLU report; 0x26/0x2A/0x27 open/print/close a non-fiscal document.
 // Fiscal receipts: 0x30 opens one (answer "<all receipts>,<fiscal receipts>"), 0x34 sells a programmed PLU
-// ("S[-]<ptr>[*qty][#price]"), 0x35 takes a payment ("<type><amount>", answer D<still due> or R<change>), 0x38 closes it
+// ("S[-]<ptr>[*qty][#price]") or an item it does not keep ("<code> <name> TAB <group><+|-><price>[*qty]"), 0x35 takes a payment ("<type><amount>", answer D<still due> or R<change>), 0x38 closes it
 // once paid (its items go to the day's totals per tax group), 0x4C "T" tells the open receipt ("<open>,<items>,<total
 // cents>,<paid cents>"), 0x6B "R<ptr>" reads one PLU. X and Z reports answer and print the day's totals of tax groups
 // 1 to 5 (Groups: the group letters, as the printer prints them); a Z clears them.
@@ -164,6 +164,8 @@ namespace StandIns.Devices
                 case 0x34: return Sale(data);
                 case 0x35:
                     decimal amount;
+                    // Text lines may come before the payment, the last one after a TAB.
+                    data = data.Substring(data.LastIndexOf('\t') + 1);
                     if (!receiptOpen || sold.Count == 0 || data.Length < 2 || !decimal.TryParse(data.Substring(1), NumberStyles.Number, CultureInfo.InvariantCulture, out amount)) return null;
                     paid += amount;
                     decimal due = Total() - paid;
@@ -207,7 +209,8 @@ namespace StandIns.Devices
 
         string Sale(string data)
         {
-            if (!receiptOpen || !data.StartsWith("S")) return null;
+            if (!receiptOpen) return null;
+            if (!data.StartsWith("S")) return FreeSale(data);
             bool back = data.StartsWith("S-");
             string[] parts = data.Substring(back ? 2 : 1).Split('#');
             string[] ptrQuantity = parts[0].Split('*');
@@ -218,6 +221,19 @@ namespace StandIns.Devices
             decimal quantity = ptrQuantity.Length > 1 ? decimal.Parse(ptrQuantity[1], CultureInfo.InvariantCulture) : 1m;
             decimal amount = Math.Round(price * quantity, 2, MidpointRounding.AwayFromZero) * (back ? -1 : 1);
             sold.Add(new KeyValuePair<char, decimal>(fields[0][0], amount));
+            return "P," + amount.ToString("0.00", CultureInfo.InvariantCulture);
+        }
+
+        // A sale of an item the printer does not keep: "<code> <name> TAB <group><+|-><price>[*qty]".
+        string FreeSale(string data)
+        {
+            int tab = data.LastIndexOf('\t');
+            if (tab < 0 || data.Length < tab + 4) return null;
+            string[] priceQuantity = data.Substring(tab + 3).Split('*');
+            decimal price = decimal.Parse(priceQuantity[0], CultureInfo.InvariantCulture);
+            decimal quantity = priceQuantity.Length > 1 ? decimal.Parse(priceQuantity[1], CultureInfo.InvariantCulture) : 1m;
+            decimal amount = Math.Round(price * quantity, 2, MidpointRounding.AwayFromZero) * (data[tab + 2] == '-' ? -1 : 1);
+            sold.Add(new KeyValuePair<char, decimal>(data[tab + 1], amount));
             return "P," + amount.ToString("0.00", CultureInfo.InvariantCulture);
         }
 

@@ -681,7 +681,14 @@ namespace Albeno.Pos.Devices
             bool retry = false;
             do
             {
-                _Reader = communicator.Send(_Writer);
+                try
+                {
+                    _Reader = communicator.Send(_Writer);
+                }
+                catch (CommunicationTimeout)
+                {
+                    _Reader = null;
+                }
 
                 if (_Reader == null)
                     retry = true;
@@ -1669,7 +1676,11 @@ namespace Albeno.Pos.Devices
                 communicator = new CommunicatorFactory().Create(configuration, messageBuilder);
 
                 // A non-null result from Connect means failure.
-                if (communicator.Connect() != null)
+                try
+                {
+                    communicator.Connect();
+                }
+                catch (CommunicationException)
                 {
                     communicator.Disconnect();
                     communicator = null;

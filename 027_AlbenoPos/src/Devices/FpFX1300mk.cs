@@ -613,11 +613,18 @@ namespace Albeno.Pos.Devices
     {
       _Reader = new byte[215];
       bool repeat;
-      // Send is retried without limit for as long as it returns null, so a printer that never
+      // Send is retried without limit for as long as it times out, so a printer that never
       // replies blocks here.
       do
       {
-        _Reader = communicator.Send(this._Writer);
+        try
+        {
+          _Reader = communicator.Send(this._Writer);
+        }
+        catch (CommunicationTimeout)
+        {
+          _Reader = null;
+        }
         if (_Reader == null)
         {
           repeat = true;
@@ -1728,7 +1735,7 @@ namespace Albeno.Pos.Devices
 		{
 		    if (!Started)
 		    {
-		        if ((port == null) || ((port.PortNumber < 1) || (port.PortNumber > Albeno.Pos.Configuration.SerialPortCommunicatorUtil.ComPortMaxValue)))
+		        if ((port == null) || ((port.PortNumber < 1) || (port.PortNumber > SerialPortCommunicatorUtil.ComPortMaxValue)))
 		        {
 		            return new Errors(0);
 		        }
@@ -1746,9 +1753,12 @@ namespace Albeno.Pos.Devices
 		        binaryMessageBuilder.AddDelimiter(delimiterBytes);
 
 		        communicator = new CommunicatorFactory().Create(serialPortConfiguration, binaryMessageBuilder);
-		        // A non-null result from Connect means failure. The communicator is dropped so
-		        // that Started stays false.
-		        if (communicator.Connect() != null)
+		        // A failed Connect throws; the communicator is dropped so that Started stays false.
+		        try
+		        {
+		            communicator.Connect();
+		        }
+		        catch (CommunicationException)
 		        {
 		            communicator.Disconnect();
 		            communicator = null;

@@ -44,5 +44,32 @@ namespace Albeno.Tests.PosDevices
                 }
             }
         }
+
+        [Fact]
+        public void FpFX1300mkPrintsATwoItemCashReceiptAndAnXReportWithItsTotals()
+        {
+            using (var printer = new FiscalPrinter(Path.Combine(Directory.GetCurrentDirectory(), "COM7"), "MK000001") { Groups = "ABCDE" })
+            {
+                IFiscal fiscal = new FpFX1300mk();
+                Assert.Null(fiscal.Start(new Serials.Port(7, 9600)));
+                try
+                {
+                    var statistics = new ReceiptsStatistics();
+                    Assert.Null(fiscal.OpenFiscalReceipt(statistics, new Albeno.Pos.Devices.User(1, "KASIR", "0000"), 1));
+                    Assert.Null(fiscal.RegisterReceiptItem(new TradeItem(1, "HLEB", 100m, 100m, 1, "HLEB", 0m, "", "1", "kom", ""), 100m, 0m));
+                    Assert.Null(fiscal.RegisterReceiptItem(new TradeItem(2, "MLEKO", 25m, 25m, 2, "MLEKO", 0m, "", "2", "kom", ""), 2m, 25m, 0m));
+                    Assert.Null(fiscal.RegisterPayment(new Payment(1, 150m, PaymentType.Cash), 150m));
+                    Assert.Null(fiscal.CloseFiscalReceipt(statistics));
+                    Assert.Equal(1, statistics.Receipt);
+
+                    Assert.Null(fiscal.PrintXReport(false));
+                    Assert.Equal(new[] { "Receipt 1 150.00", "X report 100.00,50.00,0.00,0.00,0.00" }, printer.Printed);
+                }
+                finally
+                {
+                    fiscal.Stop();
+                }
+            }
+        }
     }
 }
