@@ -1,13 +1,9 @@
 using Albeno.Fiscal.Common;
-using Albeno.Pos.Activity;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.DataAccess;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.REMOTE;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Input;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -125,7 +121,7 @@ namespace Albeno.Pos.SCO
                         {
                             // The back-office flag is read only after the procedure returns. A
                             // successful call is still refused when the flag is false.
-                            if (!Albeno.Pos.Configuration.BackOfficeExists)
+                            if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                             {
                                 MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                                 return false;
@@ -199,7 +195,7 @@ namespace Albeno.Pos.SCO
                 {
                     if (setInfo.ErrorMessage.Length == 0)
                     {
-                        if (!Albeno.Pos.Configuration.BackOfficeExists)
+                        if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                         {
                             MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                             return false;
@@ -257,7 +253,7 @@ namespace Albeno.Pos.SCO
                     {
                         if (setInfo.ErrorMessage.Length == 0)
                         {
-                            if (!Albeno.Pos.Configuration.BackOfficeExists)
+                            if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                             {
                                 MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                                 return PartialRescanOptions.Cancel;
@@ -311,7 +307,7 @@ namespace Albeno.Pos.SCO
             {
                 if (setInfo1.ErrorMessage.Length == 0)
                 {
-                    if (!Albeno.Pos.Configuration.BackOfficeExists)
+                    if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                     {
                         MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                         return;
@@ -349,7 +345,7 @@ namespace Albeno.Pos.SCO
             {
                 if (setInfo.ErrorMessage.Length == 0)
                 {
-                    if (!Albeno.Pos.Configuration.BackOfficeExists)
+                    if (!Albeno.Pos.SCO.Configuration.BackOfficeExists)
                     {
                         MessageAlert.Show(owner, "Back-office server nije dostupan", Colors.Black, Colors.GrayDark, Colors.GrayLight, Colors.Yellow);
                         return false;

@@ -6,7 +6,6 @@ namespace Albeno.Pos.UI.Forms
 	using System.Windows.Forms;
 	using Albeno.Pos.UI.Controls;
 	using Albeno.Pos.UI.Graphics;
-	using Albeno.Pos.UI.Keys;
 
 	internal class Coupon : Form
 	{
@@ -145,7 +144,7 @@ namespace Albeno.Pos.UI.Forms
 		private void PaintHeader(Graphics graphics, int yPosition, string text)
 		{
 			graphics.FillRectangle(Pos.UI.Graphics.Brushes.Red, 0, yPosition, this.Width, 43);
-			graphics.DrawString(text, Pos.UI.Graphics.Fonts.Bold8, Pos.UI.Graphics.Brushes.White, new RectangleF(1, yPosition + 1, this.Width - 2, 42), Formats.Center);
+			graphics.DrawString(text, Pos.UI.Graphics.Fonts.Bold8, Pos.UI.Graphics.Brushes.White, new RectangleF(1, yPosition + 1, this.Width - 2, 42), Graphics.Formats.Center);
 		}
 
 		private void PaintItem(Graphics graphics, int yPosition, CouponsDisplayItem item)
@@ -162,7 +161,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 		}
 		
-		protected override bool ProcessCmdKey(ref Message message, Keys keys)
+		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
 			if (message.Msg == 0x100)
 			{

@@ -1,8 +1,8 @@
 using System;
 using System.Xml.Linq;
-using Albeno.Pos.UtilityBillPayment;
 using Albeno.Pos.SCO;
 using Albeno.Pos.Hosts;
+using XDocumentType = Albeno.Pos.UtilityBillPayment.XDocumentType;
 
 namespace Albeno.Pos.UI.Forms
 {
