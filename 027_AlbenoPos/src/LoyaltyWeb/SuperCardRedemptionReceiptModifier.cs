@@ -4,6 +4,7 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
+using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.SCO;
 using log4net;
 

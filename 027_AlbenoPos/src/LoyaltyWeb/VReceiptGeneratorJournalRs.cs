@@ -82,7 +82,7 @@ namespace Albeno.Pos.LoyaltyWeb
                         invoiceFiscalizationRequest.buyerId,
                         invoiceFiscalizationRequest.dateAndTimeOfIssue,
                         receiptJournal.InvoiceNo,
-                        Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.Sale,
+                        Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal,
                         invoiceFiscalizationRequest.transactionType,
                         receiptJournal.JikrDokumentReference,
                         receiptJournal.DateTimeReference,

@@ -79,8 +79,8 @@ namespace Albeno.Pos.StartLife
             // reference document and date tie the refund to the original sale.
             receiptsStatistics.InvoiceRequestParameters = new ESIR_API.InvoiceFiscalizationRequestAll(
                     null, string.Format("{0}:{1}", 20, receiptNo), null, string.Format("[{0}-{1}]", host.PosNumber, host.User.Point.Receipt),
-                    Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.SALE,
-                    Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.TransactionTypeEnum.REFUND,
+                    Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal,
+                    Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.TransactionTypeEnum.Refund,
                     this.referenceDocumentFiscal, this.referenceDocumentDateFiscal, _backs.GuidReceiptBacksNew, host.User.Name, null, null, null
                     );
             err = fiscal.CloseFiscalReceipt(receiptsStatistics);
