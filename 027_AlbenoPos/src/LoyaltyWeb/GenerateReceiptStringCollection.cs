@@ -178,7 +178,7 @@ namespace Albeno.Pos.LoyaltyWeb
             Payment.Name = string.Format("{0}:", receiptCaption.FOOTER_ZA_UPLATU);
             Payment.Amount = TaxTotal.ToString("N2", Formats.Digits.LocalFull);
             Receipt.Total = Payment;
-            foreach (var p in draft.Payments)
+            foreach (Payment p in draft.Payments)
             {
                 Payment = new PDFVReceiptPayment();
                 Payment.PdfVReceiptPaymentFlag = VR_API.ENUM.PDFVReceiptPaymentFlag.None;
