@@ -2,13 +2,6 @@ namespace Albeno.Pos
 {
     class Errors
     {
-        /// <summary>
-        /// Entries of UI.Strings.List that the device drivers name.
-        /// </summary>
-        internal static class Error
-        {
-            public const int ERROR_CANT_OPEN_SERIAL_PORT = 20;
-        }
         // Codes the EpSignal server calls (WebService) answer with, the same numbers the SQL server
         // calls (Sql) use: 0 the procedure's success, negative the connection (SqlException 17) or
         // any other failure of the log-on, the rest entries of UI.Strings.List.
@@ -21,6 +14,14 @@ namespace Albeno.Pos
         public const int PARAMETERS = 149;
         public const int DS = 152;
         public const int INTERNET_COUNT = 205;
+
+        /// <summary>
+        /// Entries of UI.Strings.List that the device drivers name.
+        /// </summary>
+        internal static class Error
+        {
+            public const int ERROR_CANT_OPEN_SERIAL_PORT = 20;
+        }
 
         string message;
         int ptr;
