@@ -4,6 +4,7 @@ using Albeno.Pos.Configuration;
 namespace Albeno.Pos.Hosts;
 
     using Albeno.Pos.UI.Forms;
+    using Search = Albeno.Pos.Search;
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;

@@ -1,5 +1,5 @@
 using System;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Controls
 {

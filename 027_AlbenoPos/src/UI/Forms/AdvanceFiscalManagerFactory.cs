@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
 using ESIR_API.Hosts;
+using Host = Albeno.Pos.Hosts.Host;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -2,9 +2,11 @@ using System;
 using Albeno.Pos.Hosts;
 using System.Windows.Forms;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using ESIR_API;
 using ESIR_API.Hosts;
+using Host = Albeno.Pos.Hosts.Host;
+using IServer = ESIR_API.Hosts.IServer;
 using Albeno.Fiscal.Srb;
 
 namespace Albeno.Pos.UI.Forms

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.SCO;
 using Albeno.Pos.Formats;
 using Albeno.Pos.UI.Controls;
@@ -12,6 +12,8 @@ using Albeno.Pos.UI.Graphics;
 using ESIR_API;
 using ESIR_API.Fiscals;
 using ESIR_API.Hosts;
+using Host = Albeno.Pos.Hosts.Host;
+using IServer = ESIR_API.Hosts.IServer;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -19,7 +21,7 @@ namespace Albeno.Pos.UI.Forms
     /// Modal list of one partner's advance invoices, registered or voided one at a time; the
     /// running total covers every row whose Tags[1] flag is set.
     /// </summary>
-    internal class AdvanceFiscals : Albeno.Pos.UI.Base
+    internal class AdvanceFiscals : Albeno.Pos.UI.Forms.Base
     {
         private Host host;
         private IInvoiceRegister invoiceRegister;

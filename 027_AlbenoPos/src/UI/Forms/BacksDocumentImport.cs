@@ -24,8 +24,8 @@ namespace Albeno.Pos.UI.Forms
         Results resultsSearchPays;
         Results resultsSearch;
         
-        Search.ResultCollection results = new Search.ResultCollection();
-        Search.ResultCollection resultsPays = new Search.ResultCollection();
+        Albeno.Pos.Search.ResultCollection results = new Albeno.Pos.Search.ResultCollection();
+        Albeno.Pos.Search.ResultCollection resultsPays = new Albeno.Pos.Search.ResultCollection();
         readonly string receiptNumber;
         readonly string pointOfSaleNumber;
         readonly string pointOfSaleName;
@@ -69,13 +69,13 @@ namespace Albeno.Pos.UI.Forms
             foreach (Back back in backs)
             {
                 // Positions are numbered from 1 in enumeration order. The first argument of
-                // Search.Result is always 0 on this screen.
+                // Albeno.Pos.Search.Result is always 0 on this screen.
                 position++;
                 // Each line amount is rounded to 2 decimals only for display. For example, 3 x
                 // 1.335 = 4.005 is shown as "4.00" under banker's rounding, while the full value
                 // is used in the running total.
                 total += back.Count * back.PriceOff;
-                results.Add(new Search.Result(
+                results.Add(new Albeno.Pos.Search.Result(
                     0,
                     position,
                     back.Name,
@@ -95,7 +95,7 @@ namespace Albeno.Pos.UI.Forms
             foreach (PaymentInfo paymentLine in payment)
             {
                 paymentPosition++;
-                resultsPays.Add(new Search.Result
+                resultsPays.Add(new Albeno.Pos.Search.Result
                     (
                         0,
                         paymentPosition,

@@ -29,8 +29,8 @@ namespace Albeno.Pos.UI.Forms
 
         System.ComponentModel.Container components;
 
-        Search.ResultCollection results = new Search.ResultCollection();
-        Search.ResultCollection resultsPays = new Search.ResultCollection();
+        Albeno.Pos.Search.ResultCollection results = new Albeno.Pos.Search.ResultCollection();
+        Albeno.Pos.Search.ResultCollection resultsPays = new Albeno.Pos.Search.ResultCollection();
 
         public BacksImport()
         {
@@ -58,7 +58,7 @@ namespace Albeno.Pos.UI.Forms
                 // so the rows may not add up to the footer.
                 total += back.Count * back.PriceOff;
                 // Positions are numbered from 1 in the order backs yields its items.
-                results.Add(new Search.Result(
+                results.Add(new Albeno.Pos.Search.Result(
                     0,
                     position,
                     back.Name,
@@ -81,7 +81,7 @@ namespace Albeno.Pos.UI.Forms
             foreach (PaymentInfo paymentLine in payment)
             {
                 paymentPosition++;
-                resultsPays.Add(new Search.Result
+                resultsPays.Add(new Albeno.Pos.Search.Result
                     (
                         0,
                         paymentPosition,

@@ -1,5 +1,5 @@
 using Albeno.Pos;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 using System.ComponentModel;
 using System.Drawing;

@@ -1,4 +1,4 @@
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 using System.ComponentModel;
 using System.Drawing;

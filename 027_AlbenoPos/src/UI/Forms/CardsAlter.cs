@@ -301,7 +301,7 @@
         return alter;
       }
 
-      public static CardsAlter Show(IWin32Window owner, Point point, Host host, bool touch)
+      public static CardsAlter Show(IWin32Window owner, System.Drawing.Point point, Host host, bool touch)
       {
         CardsAlter alter = new CardsAlter(host, touch);
 

@@ -2,7 +2,7 @@ namespace Albeno.Pos.UI.Forms
 {
     using System;
     using System.Windows.Forms;
-    using Albeno.Pos.Search;
+    using static Albeno.Pos.Search;
     using Albeno.Pos.UI.Controls;
     using Albeno.Pos.Hosts;
     using System.Drawing;

@@ -5,7 +5,7 @@ namespace Albeno.Pos.UI.Forms
     using System.Drawing;
     using System.Windows.Forms;
     using Albeno.Pos.Hosts;
-    using Albeno.Pos.Search;
+    using static Albeno.Pos.Search;
     using Albeno.Pos.UI.Controls;
 
     /// <summary>

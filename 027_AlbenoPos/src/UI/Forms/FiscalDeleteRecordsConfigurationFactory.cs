@@ -5,7 +5,7 @@ namespace Albeno.Pos.UI.Forms
     using Devices;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.SCO;
-    using Albeno.Pos.Search;
+    using static Albeno.Pos.Search;
     using Albeno.Pos.Configuration;
 
     /// <summary>

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Albeno.Fiscal;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Forms;
 using ESIR_API;
 using Albeno.Fiscal.Srb;

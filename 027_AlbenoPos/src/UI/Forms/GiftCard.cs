@@ -10,7 +10,7 @@ using Digits = Albeno.Pos.Formats.Digits;
 
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 using Albeno.Pos.SCO;

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Formats;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.LoyaltyWeb;
 
 namespace Albeno.Pos.UI.Forms

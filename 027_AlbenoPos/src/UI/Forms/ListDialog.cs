@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using System.Collections.Generic;
 
 namespace Albeno.Pos.UI.Forms

@@ -76,7 +76,7 @@ namespace Albeno.Pos.UI.Forms
         /// <summary>
         /// The results status
         /// </summary>
-        private Search.ResultCollection resultsStatus = new Search.ResultCollection();
+        private Albeno.Pos.Search.ResultCollection resultsStatus = new Albeno.Pos.Search.ResultCollection();
 
         /// <summary>
         /// LPFR INFO TYPE
@@ -431,30 +431,30 @@ namespace Albeno.Pos.UI.Forms
             // One collection is reused for every tab, so each fill clears it first and then
             // reassigns it to the list.
             this.resultsStatus.Clear();
-            this.resultsStatus.Add(new Search.Result(0, 0, "Podaci o uređaju".ToUpper(), string.Empty, new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Podaci o uređaju".ToUpper(), string.Empty, new object[1]));
             // The current time is taken when the tab is filled and does not update while it stays
             // open.
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Tekući datum i vreme:", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Tekući datum i vreme:", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), new object[1]));
 
             var status = this.lpfrInfoHelper.LPFRStatus();
             // The bool flag takes the place of the empty object array used on plain rows, so these
             // rows carry pass or fail.
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Status:", status.Info, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Status:", status.Info, status.Status));
 
             status = this.lpfrInfoHelper.CardReaderName();
-            this.resultsStatus.Add(new Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
 
             status = this.lpfrInfoHelper.SEPresent();
-            this.resultsStatus.Add(new Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
 
             status = this.lpfrInfoHelper.LPFRInitialized();
-            this.resultsStatus.Add(new Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
 
             status = this.lpfrInfoHelper.PinEntered();
-            this.resultsStatus.Add(new Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
 
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Broj neposlatih računa:", this.lpfrInfoHelper.NumberOfUnsentDocuments(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Bezbednosni element ističe:", this.lpfrInfoHelper.SeExpireDate(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Broj neposlatih računa:", this.lpfrInfoHelper.NumberOfUnsentDocuments(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Bezbednosni element ističe:", this.lpfrInfoHelper.SeExpireDate(), new object[1]));
 
             this.resultsSearch.List = this.resultsStatus;
         }
@@ -465,18 +465,18 @@ namespace Albeno.Pos.UI.Forms
         private void FillBe()
         {
             this.resultsStatus.Clear();
-            this.resultsStatus.Add(new Search.Result(0, 0, "Korisnik:", this.lpfrInfoHelper.BusinessName(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "JID:", this.lpfrInfoHelper.Uid(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "Prodajno mesto:", this.lpfrInfoHelper.LocationName(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "PIB:", this.lpfrInfoHelper.Tin(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "Adresa:", this.lpfrInfoHelper.Address(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "Opština:", this.lpfrInfoHelper.District(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "Trenutni limit:", this.lpfrInfoHelper.CurrentLimit(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "Ukupan limit:", this.lpfrInfoHelper.TotalLimit(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Korisnik:", this.lpfrInfoHelper.BusinessName(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "JID:", this.lpfrInfoHelper.Uid(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Prodajno mesto:", this.lpfrInfoHelper.LocationName(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "PIB:", this.lpfrInfoHelper.Tin(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Adresa:", this.lpfrInfoHelper.Address(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Opština:", this.lpfrInfoHelper.District(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Trenutni limit:", this.lpfrInfoHelper.CurrentLimit(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Ukupan limit:", this.lpfrInfoHelper.TotalLimit(), new object[1]));
 
-            this.resultsStatus.Add(new Search.Result(0, 0, "Poslednji fiskalizovani dokument", this.lpfrInfoHelper.LastInvoiceNumber(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "TaxCore okruženje", this.lpfrInfoHelper.TaxCoreEnvironment(), new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "Korisničko ime (user device name)", this.lpfrInfoHelper.UserDeviceName().Info, new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Poslednji fiskalizovani dokument", this.lpfrInfoHelper.LastInvoiceNumber(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "TaxCore okruženje", this.lpfrInfoHelper.TaxCoreEnvironment(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Korisničko ime (user device name)", this.lpfrInfoHelper.UserDeviceName().Info, new object[1]));
             this.resultsSearch.List = this.resultsStatus;
         }
 
@@ -486,32 +486,32 @@ namespace Albeno.Pos.UI.Forms
         private void FillConfig()
         {
             this.resultsStatus.Clear();
-            this.resultsStatus.Add(new Search.Result(0, 0, "Pristupne adrese LPFR-a:".ToUpper(), string.Empty, new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Pristupne adrese LPFR-a:".ToUpper(), string.Empty, new object[1]));
 
             var ipList = this.lpfrInfoHelper.WebSiteAddresses();
             foreach (var ip in ipList)
             {
                 // Each address gets its own indented row; an empty list leaves only the heading
                 // before the licence row.
-                this.resultsStatus.Add(new Search.Result(0, 0, "    " + ip, " ", new object[1]));
+                this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + ip, " ", new object[1]));
             }
 
             var licence = this.lpfrInfoHelper.LicenceActivated();
-            this.resultsStatus.Add(new Search.Result(0, 0, "    " + licence.Info, " ", licence.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + licence.Info, " ", licence.Status));
 
-            this.resultsStatus.Add(new Search.Result(0, 0, "Podaci o L-PFR".ToUpper(), string.Empty, new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Verzija softvera:", this.lpfrInfoHelper.SoftwareVersion(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Podaci o L-PFR".ToUpper(), string.Empty, new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Verzija softvera:", this.lpfrInfoHelper.SoftwareVersion(), new object[1]));
             // The hardware version row always shows a single space.
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Verzija hardvera:", " ", new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Serijski broj:", this.lpfrInfoHelper.SerialNumber(), new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Verzija hardvera:", " ", new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Serijski broj:", this.lpfrInfoHelper.SerialNumber(), new object[1]));
 
-            this.resultsStatus.Add(new Search.Result(0, 0, "Podaci o proizvođaču".ToUpper(), string.Empty, new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Podaci o proizvođaču".ToUpper(), string.Empty, new object[1]));
             // Vendor contact rows are fixed text, not read from the processor.
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Ime:", "Vendor A.D.", new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Adresa:", "Primer ulica 1, Grad", new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "    PIB:", "100000000", new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Matični broj:", "00000000", new object[1]));
-            this.resultsStatus.Add(new Search.Result(0, 0, "    Prijava problema:", "helpdesk@vendor.example", new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Ime:", "Vendor A.D.", new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Adresa:", "Primer ulica 1, Grad", new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    PIB:", "100000000", new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Matični broj:", "00000000", new object[1]));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Prijava problema:", "helpdesk@vendor.example", new object[1]));
 
             this.resultsSearch.List = this.resultsStatus;
         }

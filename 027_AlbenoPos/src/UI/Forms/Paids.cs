@@ -151,7 +151,7 @@ namespace Albeno.Pos.UI.Forms
         }
 
 
-        public Paids(Host host, IPosTerminal posTerminal, Albeno.Pos.Devices.IFiscal printer, decimal total, Deposit deposit, bool border, int header, bool registeredLoyalty,
+        public Paids(Host host, IPosTerminal posTerminal, Albeno.Pos.Devices.IFiscal printer, decimal total, Albeno.Pos.Devices.Deposit deposit, bool border, int header, bool registeredLoyalty,
                      System.Collections.Generic.List<PaymentTypeSCO> paymentTypeSCO)
         {
             this.InitializeComponent();

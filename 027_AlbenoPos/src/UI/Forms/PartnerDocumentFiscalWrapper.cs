@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Forms;
 using ESIR_API.Hosts;
+using Host = Albeno.Pos.Hosts.Host;
+using IServer = ESIR_API.Hosts.IServer;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
 

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 using Albeno.Pos.Devices;
 using System;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 
 namespace Albeno.Pos.UI.Forms

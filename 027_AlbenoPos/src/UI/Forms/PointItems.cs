@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Formats;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 
 namespace Albeno.Pos.UI.Forms

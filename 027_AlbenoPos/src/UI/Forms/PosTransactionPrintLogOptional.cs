@@ -1,7 +1,7 @@
 using Albeno.Pos.Devices;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 using System;

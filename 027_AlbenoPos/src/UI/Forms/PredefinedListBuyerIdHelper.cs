@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {

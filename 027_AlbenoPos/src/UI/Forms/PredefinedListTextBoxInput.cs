@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.Formats;
 
 using ESIR_API;

@@ -7,7 +7,7 @@ namespace Albeno.Pos.UI.Forms {
 	using Albeno.Pos.Devices;
 	using Albeno.Pos.Formats;
 	using Albeno.Pos.Hosts;
-	using Albeno.Pos.Search;
+	using static Albeno.Pos.Search;
 	using Albeno.Pos.SCO;
 	using Albeno.Pos.UI.Controls;
 

@@ -8,7 +8,7 @@ namespace Albeno.Pos.UI.Forms
     using Devices;
     using Albeno.Pos.Configuration;
     using Albeno.Pos.Hosts;
-    using Albeno.Pos.Search;
+    using static Albeno.Pos.Search;
     using Albeno.Pos.SCO;
 
     /// <summary>
@@ -522,7 +522,7 @@ namespace Albeno.Pos.UI.Forms
         private void RefreshRestrictedItems()
         {
             // Rebuilds the list from the unvoided items only, numbering cells from 1.
-            Search.ResultCollection results = new Search.ResultCollection();
+            Albeno.Pos.Search.ResultCollection results = new Albeno.Pos.Search.ResultCollection();
 
             int cellNo = 1;
 

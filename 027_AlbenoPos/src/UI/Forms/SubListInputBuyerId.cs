@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Fiscal;
 using ESIR_API.Fiscals;
 

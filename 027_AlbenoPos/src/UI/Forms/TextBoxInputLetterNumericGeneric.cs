@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using System.Collections.Generic;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.Formats;
 
 

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.Devices;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
 
 namespace Albeno.Pos.UI.Forms
