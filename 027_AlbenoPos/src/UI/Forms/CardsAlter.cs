@@ -6,6 +6,7 @@
   using Albeno.Pos.UI.Graphics;
   using Brushes = Albeno.Pos.UI.Graphics.Brushes;
   using Pens = Albeno.Pos.UI.Graphics.Pens;
+  using Point = System.Drawing.Point;
 
   namespace Albeno.Pos.UI.Forms
   {
@@ -29,7 +30,7 @@
 
         _Host = host;
 
-        this.buttonManual.Enabled = _Host.User.Rights.Contains((int)Ptr.Modules.UseManualCardData);
+        this.buttonManual.Enabled = _Host.User.Rights.Contains(Rights.RightCardsManual);
         // The button shows only for touch use and only when it is enabled.
         this.buttonManual.Visible = !this.buttonManual.Enabled ? false : touch;
       }
@@ -119,7 +120,7 @@
 
       private void OnManual()
       {
-        if (RightsUser((int)Ptr.Modules.UseManualCardData, Strings.List[320]) > 0)
+        if (RightsUser(Rights.RightCardsManual, Strings.List[320]) > 0)
         {
           // Clearing first means a cancelled manual entry also throws away any swiped characters.
           _Buffer = string.Empty;
@@ -301,7 +302,7 @@
         return alter;
       }
 
-      public static CardsAlter Show(IWin32Window owner, System.Drawing.Point point, Host host, bool touch)
+      public static CardsAlter Show(IWin32Window owner, Point point, Host host, bool touch)
       {
         CardsAlter alter = new CardsAlter(host, touch);
 

@@ -144,7 +144,7 @@ namespace Albeno.Pos.UI.Forms
 		private void PaintHeader(Graphics graphics, int yPosition, string text)
 		{
 			graphics.FillRectangle(Pos.UI.Graphics.Brushes.Red, 0, yPosition, this.Width, 43);
-			graphics.DrawString(text, Pos.UI.Graphics.Fonts.Bold8, Pos.UI.Graphics.Brushes.White, new RectangleF(1, yPosition + 1, this.Width - 2, 42), Graphics.Formats.Center);
+			graphics.DrawString(text, Pos.UI.Graphics.Fonts.Bold8, Pos.UI.Graphics.Brushes.White, new RectangleF(1, yPosition + 1, this.Width - 2, 42), UI.Graphics.Formats.Center);
 		}
 
 		private void PaintItem(Graphics graphics, int yPosition, CouponsDisplayItem item)

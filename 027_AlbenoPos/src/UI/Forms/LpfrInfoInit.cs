@@ -7,12 +7,12 @@ using Colors = Albeno.Pos.UI.Graphics.Colors;
 using Brushes = Albeno.Pos.UI.Graphics.Brushes;
 using Pens = Albeno.Pos.UI.Graphics.Pens;
 using Fonts = Albeno.Pos.UI.Graphics.Fonts;
-using Formats = Albeno.Pos.UI.Graphics.Formats;
 using Albeno.Pos.Configuration;
 using ESIR_API;
 using Albeno.Pos.Devices;
 
 namespace Albeno.Pos.UI.Forms {
+    using Formats = Albeno.Pos.UI.Graphics.Formats;
     /// <summary>
     /// Prikaz informacija za LPFR pre ulaska u program
     /// </summary>

@@ -218,7 +218,7 @@ namespace Albeno.Pos.UI.Forms
 		/// </summary>
 		public static void Show(IWin32Window owner, string message)
 		{
-			if (Configuration.JE_SCO) return;
+			if (SCO.Configuration.JE_SCO) return;
 			MessageAlert form = new MessageAlert(message, Color.Black, SystemColors.Control, Color.FromArgb(195, 194, 184), Color.FromArgb(107, 28, 28));
 			// Center the Alert on the screen
 			form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
@@ -228,7 +228,7 @@ namespace Albeno.Pos.UI.Forms
 
         public static void Show(IWin32Window owner, string message, Color bojaBackDefault, Color bojaStatic, Color bojaFadeIn, Color bojaFadeOut)
         {
-            if (Configuration.JE_SCO) return;
+            if (SCO.Configuration.JE_SCO) return;
             MessageAlert form = new MessageAlert(message, bojaBackDefault, bojaStatic, bojaFadeIn, bojaFadeOut);
             // Center the Alert on the screen
             form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
@@ -238,7 +238,7 @@ namespace Albeno.Pos.UI.Forms
 
         public static void Show(IWin32Window owner, string message, Color bojaBackDefault, Color bojaStatic, Color bojaFadeIn, Color bojaFadeOut, Font font)
         {
-            if (Configuration.JE_SCO) return;
+            if (SCO.Configuration.JE_SCO) return;
             MessageAlert form = new MessageAlert(message, bojaBackDefault, bojaStatic, bojaFadeIn, bojaFadeOut, font);
             // Center the Alert on the screen
             form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
@@ -248,7 +248,7 @@ namespace Albeno.Pos.UI.Forms
 
         public static void Show(IWin32Window owner, string message, Color bojaBackDefault, Color bojaStatic, Color bojaFadeIn, Color bojaFadeOut, Font font, Size messageSize, ContentAlignment contentAlignment)
         {
-            if (Configuration.JE_SCO) return;
+            if (SCO.Configuration.JE_SCO) return;
             MessageAlert form = new MessageAlert(message, bojaBackDefault, bojaStatic, bojaFadeIn, bojaFadeOut, font, messageSize, contentAlignment);
             // Center the Alert on the screen
             form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
@@ -258,7 +258,7 @@ namespace Albeno.Pos.UI.Forms
 
         public static void Show(IWin32Window owner, string message, Color bojaBackDefault, Color bojaStatic, Color bojaFadeIn, Color bojaFadeOut, Font font, Size messageSize, ContentAlignment contentAlignment, int frameWidth)
         {
-            if (Configuration.JE_SCO) return;
+            if (SCO.Configuration.JE_SCO) return;
             MessageAlert form = new MessageAlert(message, bojaBackDefault, bojaStatic, bojaFadeIn, bojaFadeOut, font, messageSize, contentAlignment, frameWidth);
             // Center the Alert on the screen
             form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
@@ -268,13 +268,13 @@ namespace Albeno.Pos.UI.Forms
 
         public static void Show(IWin32Window owner, string message, Color bojaBackDefault, Color bojaStatic, Color bojaFadeIn, Color bojaFadeOut, Font font, Size messageSize, ContentAlignment contentAlignment, bool TopMost)
         {
-            if (Configuration.JE_SCO) return;
+            if (SCO.Configuration.JE_SCO) return;
             MessageAlert form = new MessageAlert(message, bojaBackDefault, bojaStatic, bojaFadeIn, bojaFadeOut, font, messageSize, contentAlignment);
             // Center the Alert on the screen
             form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
             form.TopLevel = TopMost;
             form.TopMost = TopMost;
-            Configuration.CloseWaitWindowsIfAny();
+            SCO.Configuration.CloseWaitWindowsIfAny();
             // Show form
             form.ShowDialog(owner);
         }

@@ -183,15 +183,15 @@ namespace Albeno.Pos.UI.Forms
         {
             e.Graphics.Clear(Colors.GrayLight);
             e.Graphics.FillRectangle(Brushes.Red, 0f, 0f, 480f, 22f);
-            e.Graphics.DrawString(Strings.List[0x8e], Fonts.Bold8, Brushes.White, new RectangleF(1f, 1f, 478f, 20f), Graphics.Formats.Center);
+            e.Graphics.DrawString(Strings.List[0x8e], Fonts.Bold8, Brushes.White, new RectangleF(1f, 1f, 478f, 20f), UI.Graphics.Formats.Center);
             e.Graphics.FillRectangle(Brushes.White, 140f, 37f, 200f, 30f);
             if (this._Buffer.Length > 0)
             {
-                e.Graphics.DrawString(this._Buffer, Fonts.Bold8, Brushes.Red, new RectangleF(142f, 40f, 196f, 24f), Graphics.Formats.Center);
+                e.Graphics.DrawString(this._Buffer, Fonts.Bold8, Brushes.Red, new RectangleF(142f, 40f, 196f, 24f), UI.Graphics.Formats.Center);
             }
             e.Graphics.DrawRectangle(Pens.GrayDark, 140f, 37f, 199f, 29f);
             e.Graphics.FillRectangle(Brushes.White, 0f, 82f, 480f, 58f);
-            e.Graphics.DrawString(this._Message, Fonts.Bold8, Brushes.Red, new RectangleF(20f, 88f, 440f, 22f), Graphics.Formats.Center);
+            e.Graphics.DrawString(this._Message, Fonts.Bold8, Brushes.Red, new RectangleF(20f, 88f, 440f, 22f), UI.Graphics.Formats.Center);
             e.Graphics.DrawRectangle(Pens.GrayDark, 0f, 0f, 479f, 139f);
         }
 

@@ -304,7 +304,7 @@ namespace Albeno.Pos.UI.Forms
             Point Position = new Point((primaryScreen.Width - whatSearch.Width) / 2-100, whatSearch.Location.Y);
 
             float top = 45;
-            e.Graphics.DrawString(String.Format(Strings.List[788],vouchersForIssueCounter.ToString("N0",Albeno.Pos.Formats.Digits.LocalFull)), Albeno.Pos.UI.Graphics.Fonts.Bold12, blackBrush,  new RectangleF(Position.X-30, Position.Y - top, Bounds.Width, 45), Graphics.Formats.CenterEllipsisWrap);
+            e.Graphics.DrawString(String.Format(Strings.List[788],vouchersForIssueCounter.ToString("N0",Albeno.Pos.Formats.Digits.LocalFull)), Albeno.Pos.UI.Graphics.Fonts.Bold12, blackBrush,  new RectangleF(Position.X-30, Position.Y - top, Bounds.Width, 45), UI.Graphics.Formats.CenterEllipsisWrap);
             
             top = 42;
             // The header is split into three columns of equal width with a small margin. For
@@ -343,24 +343,24 @@ namespace Albeno.Pos.UI.Forms
             // Each value is drawn just after its label. fontLeft is the label's measured width
             // plus 5, and the value starts 2 pixels past that.
             float fontLeft=GetWidthMeasurestring(client_point_unsed + " ",Albeno.Pos.UI.Graphics.Fonts.Regular8);
-            e.Graphics.DrawString(client_point_unsed + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(2 + 2, 45, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
-            e.Graphics.DrawString(client_point_unsed_value, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF( 2+fontLeft+2, 45, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(client_point_unsed + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(2 + 2, 45, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(client_point_unsed_value, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF( 2+fontLeft+2, 45, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
 
             fontLeft = GetWidthMeasurestring(client_point_used + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8);
-            e.Graphics.DrawString(client_point_used + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(2 + 2, 70, width - 4, 20),  Graphics.Formats.LeftEllipsisWrap);
-            e.Graphics.DrawString(client_point_used_value, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF( 2+fontLeft+2, 70, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(client_point_used + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(2 + 2, 70, width - 4, 20),  UI.Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(client_point_used_value, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF( 2+fontLeft+2, 70, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
 
             fontLeft = GetWidthMeasurestring(client_point_total + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8);
-            e.Graphics.DrawString(client_point_total + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(2 + 2, 95, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
-            e.Graphics.DrawString(client_point_total_value, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF( 2+fontLeft+2, 95, width - 4, 20),  Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(client_point_total + " ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(2 + 2, 95, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(client_point_total_value, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF( 2+fontLeft+2, 95, width - 4, 20),  UI.Graphics.Formats.LeftEllipsisWrap);
 
             
             //KUPAC INFO 2.LINIJA
             int x = width + 5;
             e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.OrangeLight, x, top, width, 80);
 
-            e.Graphics.DrawString(Strings.List[807] , Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x + 2, 25, width - 4, 50), Graphics.Formats.Center);
-            e.Graphics.DrawString(client_id, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x + 2, 53, width - 4, 50), Graphics.Formats.Center);
+            e.Graphics.DrawString(Strings.List[807] , Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x + 2, 25, width - 4, 50), UI.Graphics.Formats.Center);
+            e.Graphics.DrawString(client_id, Albeno.Pos.UI.Graphics.Fonts.Bold14, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x + 2, 53, width - 4, 50), UI.Graphics.Formats.Center);
             
             
             string line = client_name;
@@ -370,7 +370,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 if (client_phone.Length != 0)
                     line = line + "  " + "[" + client_phone + "]";
-                e.Graphics.DrawString(line, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x + 2, 72, width - 4, 72), Graphics.Formats.Center);
+                e.Graphics.DrawString(line, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x + 2, 72, width - 4, 72), UI.Graphics.Formats.Center);
 
             }
             catch
@@ -385,16 +385,16 @@ namespace Albeno.Pos.UI.Forms
             e.Graphics.FillRectangle(Albeno.Pos.UI.Graphics.Brushes.White, x2, top, width, 80);
 
             fontLeft = GetWidthMeasurestring(Strings.List[812] + "  ["+Strings.List[lex_vaucheri].ToLower()+"] ", Albeno.Pos.UI.Graphics.Fonts.Regular8);
-            e.Graphics.DrawString(Strings.List[812] + "  [" + Strings.List[lex_vaucheri].ToLower() + "] ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + 2, 45, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
-            e.Graphics.DrawString(vaucher_available, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + fontLeft+2,45, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(Strings.List[812] + "  [" + Strings.List[lex_vaucheri].ToLower() + "] ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + 2, 45, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(vaucher_available, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + fontLeft+2,45, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
 
             fontLeft = GetWidthMeasurestring(Strings.List[813] + "  ["+Strings.List[lex_vaucheri].ToLower()+"]   ", Albeno.Pos.UI.Graphics.Fonts.Regular8);
-            e.Graphics.DrawString(Strings.List[813] + "  [" + Strings.List[lex_vaucheri].ToLower() + "]   ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + 2, 70, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
-            e.Graphics.DrawString(vaucher_issued, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2+fontLeft+2,70, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(Strings.List[813] + "  [" + Strings.List[lex_vaucheri].ToLower() + "]   ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + 2, 70, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(vaucher_issued, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2+fontLeft+2,70, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
 
             fontLeft = GetWidthMeasurestring(Strings.List[814] + "  [" + Strings.List[lex_vaucheri].ToLower() + "]    ", Albeno.Pos.UI.Graphics.Fonts.Regular8);
-            e.Graphics.DrawString(Strings.List[814] + "  [" + Strings.List[lex_vaucheri].ToLower() + "]    ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + 2, 95, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
-            e.Graphics.DrawString(vaucher_used, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2+fontLeft+2, 95, width - 4, 20), Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(Strings.List[814] + "  [" + Strings.List[lex_vaucheri].ToLower() + "]    ", Albeno.Pos.UI.Graphics.Fonts.Regular8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2 + 2, 95, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
+            e.Graphics.DrawString(vaucher_used, Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Brushes.GrayDarker, new RectangleF(x2+fontLeft+2, 95, width - 4, 20), UI.Graphics.Formats.LeftEllipsisWrap);
 
             
         }
