@@ -15,6 +15,14 @@ namespace Albeno.Pos
         public const int DS = 152;
         public const int INTERNET_COUNT = 205;
 
+        /// <summary>
+        /// Entries of UI.Strings.List that the device drivers name.
+        /// </summary>
+        internal static class Error
+        {
+            public const int ERROR_CANT_OPEN_SERIAL_PORT = 20;
+        }
+
         string message;
         int ptr;
         bool reset;

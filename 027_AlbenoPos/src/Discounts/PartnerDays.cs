@@ -108,7 +108,7 @@ namespace Albeno.Pos.Discounts {
         /// Sends a Hold to the credit service for the document on the basket. Empty query results,
         /// or a null basket, end quietly without any call; the DataSet is always disposed.
         /// </summary>
-        public void ExecuteOnHoldBonitet(Basket basket) {
+        public void ExecuteOnHoldBonitet(Albeno.Pos.Basket basket) {
 
             if (basket == null) {
                 Logger.Log.Warn("PartnerDaysManagerPartnerService (ExecuteOnHoldBonitet) basket is null.");

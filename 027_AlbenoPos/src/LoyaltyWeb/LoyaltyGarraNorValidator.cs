@@ -1,9 +1,6 @@
-using Albeno.Devices.Printers.RawPrinterUtility;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Payments;
-using Albeno.Pos.Printers;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;
@@ -14,6 +11,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Net;
 using System.Windows.Forms;
 

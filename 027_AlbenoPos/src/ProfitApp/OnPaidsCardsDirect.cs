@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Windows.Forms;
-using Albeno.Pos.Displays;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;
