@@ -4,6 +4,7 @@ using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.Formats;
+using Digits = Albeno.Pos.Formats.Digits;
 namespace Albeno.Pos.Discounts
 {
     /// <summary>
