@@ -35,6 +35,7 @@ namespace Albeno.Pos.UI.Forms
     internal partial class Master : Albeno.Pos.UI.Forms.Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
         #region Interface: IDocumentOnReceipt
+#if DUPLICATE // buttonDocument_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonDocument_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -85,6 +86,8 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
+#if DUPLICATE // WebShop is built from Master.10.cs
         private void WebShop(string documentCode)
         {
             IList<long> billOnLines = new List<long>();
@@ -208,6 +211,8 @@ namespace Albeno.Pos.UI.Forms
             idToShow.Close();
             ReceiptDraftBuilder(Albeno.Pos.Discounts.BillClosingType.NormalPreview);
         }
+#endif
+#if DUPLICATE // ImportGenericDocument is built from Master.10.cs
         /// <summary>
         /// Imports a generic document.
         /// </summary>
@@ -272,8 +277,10 @@ namespace Albeno.Pos.UI.Forms
                     }
             }
         }
+#endif
         #endregion
         #region Interface: IPartnersPerformer IDiscountItemExtension
+#if DUPLICATE // buttonCard_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonCard_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -362,6 +369,7 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
         #endregion
         #region Checking Unused Barcodes
 
@@ -384,6 +392,7 @@ namespace Albeno.Pos.UI.Forms
             return unusedBarcodeChoice;
         }
 
+#if DUPLICATE // RedeemOfferCheck is built from Master.10.cs
         private void RedeemOfferCheck()
         {
             // The redeem check runs at most twice. It stops early on no response, on a failed
@@ -416,9 +425,11 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
     
         #endregion
 
+#if DUPLICATE // AddPackages is built from Master.10.cs
         private void AddPackages()
         {
             IList<Albeno.Pos.UI.Forms.CoverItems> covers = packaging.GetCovers(receiptsMaster.Receipt.Items);
@@ -438,7 +449,9 @@ namespace Albeno.Pos.UI.Forms
                 receiptsMaster.SetAllowReceiptRecoverLog(true);
             }
         }
+#endif
 
+#if DUPLICATE // RemovePackages is built from Master.10.cs
         private void RemovePackages()
         {
             // Automatic deposit removal applies only when packaging is the dialog kind. Otherwise
@@ -461,7 +474,9 @@ namespace Albeno.Pos.UI.Forms
                 logOnPos.ActionLog("[INFO] [AUTO_KAUCIJA_BRISANJE]: " + receiptItem.Fiscal.Name + receiptItem.Count.ToString(), 28, ILogOnPosType.MLP_ITEM_AUTO_COVER_DELETE);
             }
         }
+#endif
 #region Interface: ICashInsert
+#if DUPLICATE // buttonCash_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonCash_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -639,7 +654,9 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
         #endregion
+#if DUPLICATE // OnDeactivateCoupon is built from Master.10.cs
         /// <summary>
         /// OnDeactivateCoupon
         /// </summary>
@@ -656,6 +673,8 @@ namespace Albeno.Pos.UI.Forms
                 receiptsMaster.Invalidate();
             }
         }
+#endif
+#if DUPLICATE // RefreshLogCoupon is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.RefreshLogCoupon
         /// </summary>
@@ -669,6 +688,8 @@ namespace Albeno.Pos.UI.Forms
                     Albeno.Pos.Hosts.Host.ReceiptRecover(0L, string.Empty, receiptItem.Fiscal.BarKod, string.Empty, 0.0m, 13, host.ConnectionString, -1);
             }
         }
+#endif
+#if DUPLICATE // buttonDelete_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonDelete_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -746,8 +767,10 @@ namespace Albeno.Pos.UI.Forms
             }
             ReceiptDraftBuilder(Albeno.Pos.Discounts.BillClosingType.NormalPreview);
         }
+#endif
 
 
+#if DUPLICATE // buttonDeposit_Clicked is built from Master.10.cs
         public void buttonDeposit_Clicked(object sender, EventArgs e)
         {
             Albeno.Pos.Devices.IOnLineDepositUpdate onLine = Albeno.Pos.Devices.OnLineDepositUpdateFactory.Create(host, fiscal, this);
@@ -776,5 +799,6 @@ namespace Albeno.Pos.UI.Forms
                     Message.Show(this, Albeno.Pos.UI.Strings.List[2], Albeno.Pos.UI.Strings.List[0], errorsResults.Message);
             }
         }
+#endif
     }
 }

@@ -455,6 +455,7 @@ namespace Albeno.Pos.UI.Forms
       return num;
     }
 
+#if DUPLICATE // CheckUnusedBarcodesSCO is built from Master.18.2.cs
     /// <summary>
     /// No unused barcodes always passes. Otherwise the choice is made once and kept in
     /// unusedBarcodesChecked and unusedBarcodeChoice; later calls reuse it, and each call with a
@@ -475,6 +476,7 @@ namespace Albeno.Pos.UI.Forms
       this.unusedBarcodeChoice = unusedBarcodesPolicy.UnusedBarcodeChoice(new List<UnusedBarcode>());
       return this.unusedBarcodeChoice;
     }
+#endif
 
     /// <summary>
     /// Logs the cashier on and prepares the station. Returns an empty string on success, otherwise

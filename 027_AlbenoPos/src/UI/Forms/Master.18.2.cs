@@ -34,6 +34,7 @@ namespace Albeno.Pos.UI.Forms
     ///
     partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
+#if DUPLICATE // buttonForcedDiscountItems_Clicked is built from Master.17.cs
         /// <summary>
         /// Forsirani popust
         /// </summary>
@@ -267,7 +268,9 @@ namespace Albeno.Pos.UI.Forms
             RemoveControl(xPane, buttonFormPositon);
             logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
         }
+#endif
 
+#if DUPLICATE // RemoveControl is built from Master.17.cs
         /// <summary>
         /// Socvaranja vracanje bufera i ostalih dizajnerskih expressions
         /// </summary>
@@ -300,6 +303,8 @@ namespace Albeno.Pos.UI.Forms
             }
 
         }
+#endif
+#if DUPLICATE // CoverSCO is built from Master.17.cs
         /// <summary>
         /// Checks the whole receipt at once. Returns an empty string when packaging covers every
         /// packaged record, otherwise the "not enough packaging" text with the first failing item's
@@ -362,7 +367,9 @@ namespace Albeno.Pos.UI.Forms
 
             return coverMessage;
         }
+#endif
 
+#if DUPLICATE // OnCoverCheckSCO is built from Master.17.cs
         /// <summary>
         /// Checks one record before xCount more units are added. Returns empty, or the "not enough
         /// packaging" text, using the same flag test as CoverSCO.
@@ -398,6 +405,8 @@ namespace Albeno.Pos.UI.Forms
             }
             return coverMessage;
         }
+#endif
+#if DUPLICATE // OnRecord_SCO is built from Master.17.cs
         private int OnRecord_SCO(ReceiptRecord record, ReceiptItem receiptItem, decimal count, bool canAccumulate)
         {
             // Result codes: 0 means added, 704 means receiptsMaster rejected it, and
@@ -552,6 +561,7 @@ namespace Albeno.Pos.UI.Forms
 
             return result;
         }
+#endif
 
 
         private bool CheckUnusedBarcodesSCO(Draft draft)
@@ -580,6 +590,7 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 
+#if DUPLICATE // passwordStartSCO is built from Master.17.cs
         private string passwordStartSCO(string password)
         {
             Errors errors = host.Logon(password, 0);
@@ -824,7 +835,10 @@ namespace Albeno.Pos.UI.Forms
             // user.
             return string.Empty;
         }
+#endif
 
+#if DUPLICATE // MESSAGE_SHOW is built from Master.17.cs
         public void MESSAGE_SHOW(string xmessage) { Message.Show(this, "HEADER SCO", xmessage, string.Empty); }
+#endif
     }
 }

@@ -32,6 +32,7 @@ namespace Albeno.Pos.UI.Forms
 	{
         #region SCO
 
+#if DUPLICATE // AddItemSCO is built from Master.18.cs
         private string AddItemSCO(string barkod, decimal countAdd, out Albeno.Pos.SCO.ItemDetails addItem, out Albeno.Pos.SCO.getItemsDetailsResponceData getItemsDetailsResponceData, out ReceiptRecord record, out ReceiptItem receiptItem)
         {
             int sifra = (int)Albeno.Pos.Devices.Fiscals.BarCode.EAN_13_PLU;
@@ -162,7 +163,9 @@ namespace Albeno.Pos.UI.Forms
                 return "Prodaja artikla nije moguca." + getCleanStringNonDiacritics(error.Message);
             }
         }
+#endif
 
+#if DUPLICATE // InsertItemSCO is built from Master.18.cs
         private string InsertItemSCO(decimal countAdd, ReceiptRecord record, ReceiptItem receiptItem, short pair)
         {
             getItemsDetailsResponceData = new Albeno.Pos.SCO.getItemsDetailsResponceData();
@@ -204,7 +207,9 @@ namespace Albeno.Pos.UI.Forms
 
             return string.Empty;
         }
+#endif
 
+#if DUPLICATE // VoidItemSCO is built from Master.18.cs
         public string VoidItemSCO(string barkod, string amount)
         {
             string greska = string.Empty;
@@ -323,6 +328,7 @@ namespace Albeno.Pos.UI.Forms
 
             return greska;
         }
+#endif
 
         public string VoidItemRecover(string barkod, string amount, ReceiptRecord record, ReceiptItem receiptitem)
         {
@@ -401,6 +407,7 @@ namespace Albeno.Pos.UI.Forms
             return greska;
         }
 
+#if DUPLICATE // AddItemCountSCO is built from Master.18.cs
         private string AddItemCountSCO(string barkod, decimal count, out Albeno.Pos.SCO.getItemsDetailsResponceData getItemsDetailsResponceData)
         {
             int ptr = 0;
@@ -425,7 +432,9 @@ namespace Albeno.Pos.UI.Forms
                 return Strings.List[74] + "\n" + error1.Message;
             }
         }
+#endif
 
+#if DUPLICATE // SessionOffSCO is built from Master.18.cs
         public string SessionOffSCO()
         {
             string error = string.Empty;
@@ -539,14 +548,18 @@ namespace Albeno.Pos.UI.Forms
 
             return error;
         }
+#endif
 
+#if DUPLICATE // ValidateFiscalCommandsSCO is built from Master.18.cs
         public string ValidateFiscalCommandsSCO(string credentials)
         {
             string error = string.Empty;
             error = Albeno.Pos.UI.Forms.Rights.ValidateRightsSCO(host, Right.Reports, Strings.List[53], credentials);
             return error;
         }
+#endif
 
+#if DUPLICATE // ValidateFiscalSCO is built from Master.18.cs
         public string ValidateFiscalSCO(string credentials, string commandFiscal, string dateFrom, string dateTo)
         {
             string greska = string.Empty;
@@ -600,7 +613,9 @@ namespace Albeno.Pos.UI.Forms
 
             return greska;
         }
+#endif
 
+#if DUPLICATE // LogonSCO is built from Master.18.cs
         public string LogonSCO(string password)
         {
             string retval = string.Empty;
@@ -619,7 +634,9 @@ namespace Albeno.Pos.UI.Forms
 
             return retval;
         }
+#endif
 
+#if DUPLICATE // OnGetItemsSCO is built from Master.18.cs
         private string OnGetItemsSCO(decimal Storno, string barkod, out Albeno.Pos.SCO.ItemEntry[] itementry, out decimal totalOriginal, out Albeno.Pos.SCO.TextEntry[] textentry)
         {
 
@@ -828,7 +845,9 @@ namespace Albeno.Pos.UI.Forms
 
             return greska;
         }
+#endif
 
+#if DUPLICATE // GetItemsSCO is built from Master.18.cs
         private string GetItemsSCO(decimal Storno, string barkod, out Albeno.Pos.SCO.ItemEntry[] itementry, out decimal totalOriginal, out Albeno.Pos.SCO.TextEntry[] textentry)
         {
             var retVal = OnGetItemsSCO(Storno, barkod, out itementry, out totalOriginal, out textentry);
@@ -846,7 +865,9 @@ namespace Albeno.Pos.UI.Forms
             
             return retVal;
         }
+#endif
 
+#if DUPLICATE // CashPaySCO_AAA is built from Master.18.cs
         private void CashPaySCO_AAA(string sss)
         {
             try
@@ -899,7 +920,9 @@ namespace Albeno.Pos.UI.Forms
             {
             }
         }
+#endif
 
+#if DUPLICATE // VoidBillSCO_AAA is built from Master.18.cs
         private void VoidBillSCO_AAA()
         {
             try
@@ -916,7 +939,9 @@ namespace Albeno.Pos.UI.Forms
             {
             }
         }
+#endif
 
+#if DUPLICATE // RegisterLoyaltyCardId is built from Master.18.cs
         public void RegisterLoyaltyCardId(string idCard, int buttonId)
         {
             RemoveLoyaltyCardValidatorCoupons();
@@ -926,7 +951,9 @@ namespace Albeno.Pos.UI.Forms
             // override the color
             buttonLoyalty.Ptr = buttonId;
         }
+#endif
 
+#if DUPLICATE // SetBottomRightTags is built from Master.18.cs
         public void SetBottomRightTags(IReceiptFiscalStringHelper receiptStringHelper, string tagString)
         {
             if(receiptStringHelper is ReceiptFiscalParameterPibManual)
@@ -943,20 +970,26 @@ namespace Albeno.Pos.UI.Forms
 
             shortcutsMaster.SetBottomRightTag(new SetBottomRightTagHelper(this.flagCashAccount, tagString));
         }
+#endif
 
+#if DUPLICATE // ResetBottomRightTags is built from Master.18.cs
         public void ResetBottomRightTags()
         {
             this.flagCashAccount.ResetFlagCashAccount();
             shortcutsMaster.ResetBottomRightTag();
         }
+#endif
 
+#if DUPLICATE // loyaltySCO_1 is built from Master.18.cs
         public void loyaltySCO_1()
         {
 
             this.DeactivateLoyalty();
             buttonLoyalty.Ptr = loyaltyButtonChoiceModifier.ButtonPtr;
         }
+#endif
 
+#if DUPLICATE // loyaltySCO_2 is built from Master.18.cs
         public void loyaltySCO_2(string idCard)
         {
             receiptsMaster.LoyaltyCustomerIdentifier = idCard;
@@ -965,7 +998,9 @@ namespace Albeno.Pos.UI.Forms
             // override the color
             buttonLoyalty.Ptr = 427;
         }
+#endif
 
+#if DUPLICATE // loyaltySCO is built from Master.18.cs
         public string loyaltySCO(IScanInputOnPromptSpecial idCard)
         {
             string greska = string.Empty;
@@ -999,6 +1034,7 @@ namespace Albeno.Pos.UI.Forms
 
             return greska;
         }
+#endif
 
         #endregion
     }

@@ -56,7 +56,9 @@ namespace Albeno.Pos.UI.Forms
     public Albeno.Pos.UI.Forms.Base Buffer { get; set; }
 
     Albeno.Pos.Devices.IFiscal fiscal;
+#if DUPLICATE // Fiscal is built from Master.16.cs
     public Albeno.Pos.Devices.IFiscal Fiscal {get { return fiscal; }}
+#endif
 
     private readonly Albeno.Pos.Hosts.Host host;
     private Albeno.Pos.Devices.IPosTerminal posTerminal;

@@ -61,22 +61,36 @@ namespace Albeno.Pos.UI.Forms
 {
     partial class Master
     {
+#if DUPLICATE // buffer is built from Master.2.cs
         Albeno.Pos.UI.Forms.Base buffer = null;
+#endif
+#if DUPLICATE // fiscal is built from Master.2.cs
         Albeno.Pos.Devices.IFiscal fiscal;
+#endif
+#if DUPLICATE // host is built from Master.2.cs
         readonly Host host;
+#endif
+#if DUPLICATE // receiptModifiersManager is built from Master.2.cs
         readonly Albeno.Pos.Discounts.ReceiptModifiersManager receiptModifiersManager;
+#endif
+#if DUPLICATE // loyaltyCardValidator is built from Master.2.cs
         ILoyaltyCardValidator loyaltyCardValidator;
+#endif
+#if DUPLICATE // secondaryDisplay is built from Master.2.cs
         ISecondaryDisplay secondaryDisplay;
+#endif
         /*************************************************************************** BEG NCR SCO SERIALPORT *************************************/
         int ncrDepth = 0;
         int PORT_MAIN = Statup.PortMain;
         int PORT_CANCEL = Statup.PortCancel;
         NetworkStream[] nwStream = null;
         System.Net.Sockets.TcpClient TcpClientListenerPOSEVENTS;
+#if DUPLICATE // Fiscal is built from Master.16.cs
         public Albeno.Pos.Devices.IFiscal Fiscal
         {
             get { return fiscal; }
         }
+#endif
 
         Albeno.Pos.SCO.TransactionCollectionSCO transactionCollectionSCO;
         /*************************************************************************** END NCR SCO SERIALPORT *************************************/
@@ -415,6 +429,7 @@ namespace Albeno.Pos.UI.Forms
             ncrScoItemCollection.Clear();
         }
 
+#if DUPLICATE // processNCR is built from Master.25.cs
         /// <summary>
         /// ncrDepth counts calls still on the stack. A value above 1 means a message arrived before
         /// an earlier one finished; this is logged with the stack trace. The finally block restores
@@ -436,6 +451,7 @@ namespace Albeno.Pos.UI.Forms
                 ncrDepth--;
             }
         }
+#endif
 
     }
 }

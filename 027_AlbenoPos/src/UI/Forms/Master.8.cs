@@ -51,10 +51,12 @@ namespace Albeno.Pos.UI.Forms
 
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
+#if DUPLICATE // Fiscal is built from Master.16.cs
         /// <summary>
         /// Fiscal.
         /// </summary>
         public IFiscal Fiscal { get { return fiscal; } }
+#endif
 
         /// <summary>
         /// Start.

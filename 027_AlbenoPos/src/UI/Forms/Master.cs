@@ -37,11 +37,13 @@ namespace Albeno.Pos.UI.Forms {
 
         private readonly IPosConfiguration posConfiguration;
         private readonly Tariffs tariffs = new Tariffs();
+#if DUPLICATE // buffer is built from Master.2.cs
         /// <summary>
         /// This receives input. It points at the payment dialog's buffer while that dialog is open,
         /// and at this form otherwise.
         /// </summary>
         private Base buffer;
+#endif
         private IDiscountReportAssistant isReportShown = new DiscountReportAssistant();
         private IList<CouponDiscount> pointItemsCouponDiscount = new List<CouponDiscount>();  
         private ReceiptCopyOutput flagCashAccount = new ReceiptCopyOutput();
@@ -50,9 +52,13 @@ namespace Albeno.Pos.UI.Forms {
         private IVReceiptConfiguration VReceiptConfiguration = new VReceiptConfiguration();
         private IPrintViaServiceConfiguration printViaServiceConfiguration = new PrintViaServiceConfigurationNone();
         private ILogOnPos logOnPos = new LogOnPosNone();
+#if DUPLICATE // backsReturnedGoods is built from Master.2.cs
         private SetBacksReturnedGoods backsReturnedGoods = new SetBacksReturnedGoods();
+#endif
         private IOnLineFiscalizeConfiguration onLineFiscalizeConfiguration = new OnLineFiscalizeConfigurationNone();
+#if DUPLICATE // partnerProxy is built from Master.2.cs
         private PartnersProxy partnerProxy = new PartnersProxy();
+#endif
         private IServer serverEsir = new HostDummy();
         private ILoyaltyButtonChoiceModifier loyaltyButtonChoiceModifier = new LoyaltyButtonChoiceModifier();
         private IStartLifeManage cardInfoStartLife = new StartLifeManageNull();
@@ -60,24 +66,36 @@ namespace Albeno.Pos.UI.Forms {
         private IExternalAppConfigurator externalAppSetup = new NonExternalAppConfigurator();
         private PromptMasterBufferValidator promptMasterBufferValidator = new PromptMasterBufferValidator();
         private IButtonLayoutHelper buttonLayoutHelper = new ButtonLayoutHelperInit();
+#if DUPLICATE // rejectedOnlineCoupons is built from Master.21.cs
         private readonly HashSet<string> rejectedOnlineCoupons = new HashSet<string>();
+#endif
         private IPromptOnSpecial specials = new MasterPromptOnDefault();
         
+#if DUPLICATE // host is built from Master.2.cs
         private readonly Host host;
+#endif
         private bool partner;
         private Reader readerPrimary, readerSecondary;
         private ReaderQR readerQR;
         private bool rightDelete;
         private bool rightHolds;
         private bool rightForcedDiscountItems;
+#if DUPLICATE // fiscal is built from Master.2.cs
         private IFiscal fiscal;
+#endif
+#if DUPLICATE // posTerminal is built from Master.2.cs
         private IPosTerminal posTerminal;
+#endif
         private Albeno.Pos.Devices.Scales.Scale scale;
+#if DUPLICATE // receiptModifiersManager is built from Master.2.cs
         private readonly ReceiptModifiersManager receiptModifiersManager;
+#endif
         private Albeno.Ixnenor.Cs300.Core.BizerbaCs300 checkoutScale;
         private bool shutdownAfterPayment;
         private string agentIp;
+#if DUPLICATE // loyaltyCardValidator is built from Master.2.cs
         private ILoyaltyCardValidator loyaltyCardValidator;      
+#endif
         private readonly ILoyaltyCardValidator externalLoyaltyCardValidator;
         private readonly AdditionalButtonsController buttonsController;
         private IList<PointItem> pointItems;
@@ -86,9 +104,13 @@ namespace Albeno.Pos.UI.Forms {
         private LabelAlertFrame labDisplayChange;
         private EmbassiesNonFiscalModelConfiguration embassiesNonFiscalModel;
         private IExceptionalItemsOnReceipt giftCardExceptionalItemsOnReceipt;
+#if DUPLICATE // ILoyaltySuperCardRedeemOffer is built from Master.2.cs
         private LoyaltyWeb.ILoyaltySuperCardRedeemOffer ILoyaltySuperCardRedeemOffer;
+#endif
         private ICardForm cardFormInfo;
+#if DUPLICATE // secondaryDisplay is built from Master.2.cs
         private ISecondaryDisplay secondaryDisplay;
+#endif
         private IClerkAnalytics ClerkAnalytics;
         private IPackaging packaging;               
         private IOldSessionCheck oldSessionCheck;
@@ -102,14 +124,20 @@ namespace Albeno.Pos.UI.Forms {
 
         private ManualChoiceParameters billDiscountChoice;
         private GetBufferParameters getStringBufferParameters;
+#if DUPLICATE // getCountDiscountParameters is built from Master.2.cs
         private GetCountDiscountParameters getCountDiscountParameters;
+#endif
         private LabelAlertFrame labDisplayInfo;
         private ProfitAppRequestType profitAppHelper;
         private bool onFirstEnd = false;
         private CompanyData company;
+#if DUPLICATE // unusedBarcodesChecked is built from Master.2.cs
         private bool unusedBarcodesChecked;
+#endif
         private bool unusedBarcodeChoice;
+#if DUPLICATE // cardsServerResult is built from Master.2.cs
         private ICardsServerResult cardsServerResult;
+#endif
         private LogOnPosShortCutInput logShortCutInput;
         private System.Windows.Forms.Panel maxPanel;
         private UbpPayerHelper ubpPayerHelper;
@@ -130,28 +158,42 @@ namespace Albeno.Pos.UI.Forms {
 		private bool IS_VOID_TRANSACTION;
         private bool isPreparePaymentSCO = false;
 		private ResponceSendFiskalAuthdata ResponceaddItemData = new ResponceSendFiskalAuthdata();
+#if DUPLICATE // ncrDepth is built from Master.21.cs
         private int ncrDepth;
+#endif
         private byte[] lastTotalsMessageBytes;
         private bool resendTotalsAfterTenderException;
+#if DUPLICATE // ncrScoItemCollection is built from Master.21.cs
         private NcrScoItemCollection ncrScoItemCollection = new NcrScoItemCollection();
+#endif
         private MITAVEL.ScoListener ScoListener;
         private bool ncrFramingLogged = false;
+#if DUPLICATE // lastTotalsExpectedCardAmounts is built from Master.21.cs
         private List<int> lastTotalsExpectedCardAmounts = new List<int>();        
+#endif
 		private NcrPeriodicalReport NcrPeriodicalReport = new NcrPeriodicalReport();
         private string IP_ADDRESS = string.Empty;
         private string PASSWORD_SCO = string.Empty;
+#if DUPLICATE // PORT_MAIN is built from Master.21.cs
         private int PORT_MAIN;
+#endif
+#if DUPLICATE // PORT_CANCEL is built from Master.21.cs
         private int PORT_CANCEL;
+#endif
         private int PORT_POSEVENTS;
         private int PORT_CANCELPOSEVENTS;
         System.Net.IPEndPoint[] ipPoints;
+#if DUPLICATE // nwStream is built from Master.21.cs
         System.Net.Sockets.NetworkStream[] nwStream;
+#endif
         System.Net.Sockets.TcpListener TcpServerListenerMAIN = null;
         System.Net.Sockets.TcpListener TcpServerListenerCANCEL = null;        
 		System.Net.Sockets.TcpListener TcpServerListenerPOSEVENTS = null;
         System.Net.Sockets.TcpClient TcpClientListenerMAIN = null;
         System.Net.Sockets.TcpClient TcpClientListenerCANCEL = null;        
+#if DUPLICATE // TcpClientListenerPOSEVENTS is built from Master.21.cs
 		System.Net.Sockets.TcpClient TcpClientListenerPOSEVENTS = null;
+#endif
         System.Net.IPEndPoint ipPointMain;
         System.Net.IPEndPoint ipPointCancel;      
 		System.Net.IPEndPoint ipPointPosEvents;
@@ -186,7 +228,9 @@ namespace Albeno.Pos.UI.Forms {
         private TextEntry _TextEntryCoupon = new TextEntry();
         private MessageJSON messageCoupon = new MessageJSON();
         private System.Threading.SynchronizationContext syncContext = null;
+#if DUPLICATE // transactionCollectionSCO is built from Master.21.cs
         private TransactionCollectionSCO transactionCollectionSCO;
+#endif
 
         private System.Windows.Forms.Panel panelRight;
         private System.Windows.Forms.Panel panelLeft;
@@ -198,9 +242,13 @@ namespace Albeno.Pos.UI.Forms {
         private Albeno.Pos.UI.Controls.TextInput textInputStart;
         private Albeno.Pos.UI.Controls.Digits digitsStart;
         private Albeno.Pos.UI.Controls.Groups groupsMaster;
+#if DUPLICATE // shortcutsMaster is built from Master.2.cs
         private Albeno.Pos.UI.Controls.Shortcuts shortcutsMaster;
+#endif
         private System.Windows.Forms.Panel holderMaster;
+#if DUPLICATE // receiptsMaster is built from Master.2.cs
         private Albeno.Pos.UI.Controls.Receipts receiptsMaster;
+#endif
         private Albeno.Pos.UI.Controls.Prompt promptMaster;
         private Albeno.Pos.UI.Controls.Digits digitsMaster;
         private Albeno.Pos.UI.Controls.Button buttonVoid;
