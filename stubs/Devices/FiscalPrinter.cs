@@ -11,8 +11,8 @@
 // Fiscal receipts: 0x30 opens one (answer "<all receipts>,<fiscal receipts>"), 0x34 sells a programmed PLU
 // ("S[-]<ptr>[*qty][#price]") or an item it does not keep ("<code> <name> TAB <group><+|-><price>[*qty]"), 0x35 takes a payment ("<type><amount>", answer D<still due> or R<change>), 0x38 closes it
 // once paid (its items go to the day's totals per tax group), 0x4C "T" tells the open receipt ("<open>,<items>,<total
-// cents>,<paid cents>"), 0x6B "R<ptr>" reads one PLU. X and Z reports answer and print the day's totals of tax groups
-// 1 to 5 (Groups: the group letters, as the printer prints them); a Z clears them.
+// cents>,<paid cents>"), 0x6B "R<ptr>" reads one PLU. X and Z reports answer with the day's totals of tax groups
+// 1 to 5 (ReportTotals; Groups: the group letters, as the printer prints them); a Z clears them.
 // Printed lists what the printer printed (receipts, reports and document lines).
 // Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL]   (e.g. COM1 DT000001; Enter ends it)
 using System;
@@ -50,6 +50,7 @@ namespace StandIns.Devices
         public int Capacity = 1000;
         public string Groups = "\u00C0\u00C3\u00C4\u0080\u00C5\u00C6\u00C8\u00A3\u00CA";
         public readonly List<string> Printed = new List<string>();
+        public string ReportTotals { get; private set; }
 
         public static int Run(string[] args)
         {
@@ -152,7 +153,8 @@ namespace StandIns.Devices
                     bool z = data.StartsWith("0");
                     if (z) zReports++;
                     string totals = string.Join(",", Groups.Take(5).Select(g => (day.TryGetValue(g, out decimal t) ? t : 0m).ToString("0.00", CultureInfo.InvariantCulture)));
-                    Printed.Add((z ? "Z report " + zReports : "X report") + " " + totals);
+                    Printed.Add(z ? "Z report " + zReports : "X report");
+                    ReportTotals = totals;
                     if (z) day.Clear();
                     return zReports.ToString("0000") + "," + totals;
                 case 0x30:

@@ -36,7 +36,8 @@ namespace Albeno.Tests.PosDevices
                     Assert.Equal(1, statistics.Receipt);
 
                     Assert.Null(fiscal.PrintXReport(false));
-                    Assert.Equal(new[] { "Receipt 1 250.00", "X report 200.00,50.00,0.00,0.00,0.00" }, printer.Printed);
+                    Assert.Equal(new[] { "Receipt 1 250.00", "X report" }, printer.Printed);
+                    Assert.Equal("200.00,50.00,0.00,0.00,0.00", printer.ReportTotals);
                 }
                 finally
                 {
@@ -63,7 +64,8 @@ namespace Albeno.Tests.PosDevices
                     Assert.Equal(1, statistics.Receipt);
 
                     Assert.Null(fiscal.PrintXReport(false));
-                    Assert.Equal(new[] { "Receipt 1 150.00", "X report 100.00,50.00,0.00,0.00,0.00" }, printer.Printed);
+                    Assert.Equal(new[] { "Receipt 1 150.00", "X report" }, printer.Printed);
+                    Assert.Equal("100.00,50.00,0.00,0.00,0.00", printer.ReportTotals);
                 }
                 finally
                 {
