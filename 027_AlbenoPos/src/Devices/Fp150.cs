@@ -1,6 +1,5 @@
 namespace Albeno.Pos.Devices
 {
-    using Albeno.Devices.Printers.RawPrinterUtility;
     using Albeno.Pos;
     using Albeno.Pos.Configuration;
     using System;

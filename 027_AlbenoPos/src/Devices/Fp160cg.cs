@@ -759,7 +759,7 @@ namespace Albeno.Pos.Devices
             return null;
         }
 
-        public Errors Deposit(Albeno.Pos.UI.Database.Deposit deposit, decimal amount)
+        public Errors Deposit(Albeno.Pos.Devices.Deposit deposit, decimal amount)
         {
             if ((this._Port == IntPtr.Zero) || (deposit == null))
             {
@@ -1375,7 +1375,7 @@ namespace Albeno.Pos.Devices
             // The extra discount line is added only for a positive quantity with a discount while
             // the display mode is AsPositiveReceiptLine; it does not depend on UseDiscount. If it
             // fails, the item line is already registered and only the error is returned.
-            if (((tradeItem.DiscountPercent > 0M) && (quantity > 0M)) && (this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.AsPositiveReceiptLine))
+            if (((tradeItem.DiscountPercent > 0M) && (quantity > 0M)) && (this.fiscalItemDiscountDisplay == FiscalItemDiscountDisplay.NoDiscountRedemptionIfAny))
             {
                 for (int j = 0; j < 6; j++)
                 {

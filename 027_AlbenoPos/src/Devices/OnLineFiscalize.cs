@@ -257,7 +257,7 @@ namespace Albeno.Pos.Devices
             if (deposit < 0)//izlaz
             {
                 cashDepositOperationType = Albeno.Fiscal.Common.FiscalServiceCG.CashDepositOperationSType.WIT;
-                DateTime dateDepositMethod = Setup.Get<DateTime>(PosConfigurationSetupFlags.C_GET_DEPOSIT, new DateTime(1900, 1, 1));
+                DateTime dateDepositMethod = Setup.Get(PosConfigurationSetupFlags.C_GET_DEPOSIT, new DateTime(1900, 1, 1));
                 // A withdrawal is dated on the day of the last stored deposit, keeping the current
                 // time of day; the 1900 default fails the year check, so with nothing stored
                 // today's date is used.
@@ -793,7 +793,7 @@ namespace Albeno.Pos.Devices
             if (nonError != null && nonError.Reset == true) return new Errors(nonError.Message);
             // Reads the stored date again here, since SendDeposit does not store the date for a
             // withdrawal.
-            DateTime date = Setup.Get<DateTime>(PosConfigurationSetupFlags.C_GET_DEPOSIT, new DateTime(1900, 1, 1));
+            DateTime date = Setup.Get(PosConfigurationSetupFlags.C_GET_DEPOSIT, new DateTime(1900, 1, 1));
             SetTimeDepositOut(date);
             return null;
         }
@@ -809,7 +809,7 @@ namespace Albeno.Pos.Devices
         private bool ProveraDaLiMozeDepozitIzlazRucno()
         {
             TimeSpan timeSpanMax = TimeSpan.Parse("23:59:59");
-            DateTime date = Setup.Get<DateTime>(PosConfigurationSetupFlags.C_GET_DEPOSIT, new DateTime(1900, 1, 1));
+            DateTime date = Setup.Get(PosConfigurationSetupFlags.C_GET_DEPOSIT, new DateTime(1900, 1, 1));
             DateTime dateCheck = DateTime.Now;
             // No forced withdrawal when the last deposit is dated today or later, or when its day
             // already carries the 23:59:59 mark.
@@ -838,7 +838,7 @@ namespace Albeno.Pos.Devices
 
         public bool DepositInOK()
         {
-            DateTime dateSetup = Setup.Get<DateTime>(PosConfigurationSetupFlags.C_GET_DEPOSIT, dateMin);
+            DateTime dateSetup = Setup.Get(PosConfigurationSetupFlags.C_GET_DEPOSIT, dateMin);
             // The cash balance is checked only when no deposit is recorded for today; the 1900
             // default always counts as an earlier day.
             if (Converter.Convert2DatumShort(dateSetup) < Converter.Convert2DatumShort(DateTime.Now))

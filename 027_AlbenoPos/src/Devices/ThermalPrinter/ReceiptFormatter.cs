@@ -240,7 +240,7 @@ namespace Albeno.Pos.Devices.ThermalPrinter
             builder.Append(formatter.AlignCenter("VRSTE PLACANJA"));
             builder.Append(formatter.EmptyLines(1));
             builder.Append(formatter.FormatFullLine('-'));
-            foreach (var item in report.PaymentItems)
+            foreach (PaymentItemHelper item in report.PaymentItems)
             {
                 builder.Append(formatter.AlignLeftLeftColumn(string.Format("{0}:", item.Tag)));
                 builder.Append(string.Format("{0}\n", formatter.AlignRightRightColumn(string.Format(culture, "{0:#,##0.00}", item.Amount))));
