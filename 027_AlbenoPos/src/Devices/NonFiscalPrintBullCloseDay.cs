@@ -58,7 +58,7 @@ namespace Albeno.Pos.Devices
                 closeDayLast = string.Format("od: {0}", Converter.Convert2Datum(closeDay).ToString("dd.MM.yyyy HH:mm:ss"));
                 // Stores this close's date so the next close slip starts its period here; copies
                 // leave it unchanged so that reprinting does not move the period.
-                Setup.SetValueCustom(closeDayTag, response.TransactionDate);
+                Setup.SetValueCustom(closeDayTag, response.TransactionDate, 1);
             }
         }
 

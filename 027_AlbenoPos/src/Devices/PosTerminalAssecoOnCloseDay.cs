@@ -47,7 +47,7 @@ namespace Albeno.Pos.Devices
 
             INonFiscalPrintManager printNonFiscalCloseDay = new NonFiscalPrintAssecoCloseDay(
                     host, responseClose, response.TotalV3);
-            printManager.Print(printNonFiscalCloseDay);
+            printManager.Print(printNonFiscalCloseDay, 1);
         }
 
         private void SkipDocument()
