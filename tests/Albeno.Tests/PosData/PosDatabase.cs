@@ -22,6 +22,9 @@ namespace Albeno.Tests.PosData
 
         public PosDatabase()
         {
+            // Mono reads the test run's appSettings wrongly once SqlClient has sent an nvarchar(max)
+            // parameter before anything read them (the loyalty tests' back end reads them later): read them first.
+            System.Configuration.ConfigurationManager.AppSettings.Get("SqlServer");
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             // Another test run on this machine may hold the port for a while: wait for it.
             for (int attempt = 0; ; attempt++)

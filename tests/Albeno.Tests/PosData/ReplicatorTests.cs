@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using Albeno.Pos;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Replicator;
@@ -37,7 +39,13 @@ namespace Albeno.Tests.PosData
             }
             Assert.DoesNotContain(draft.GuidHeaderReceipt.ToString(), database.Tables());
 
-            manager.Execute(draft);
+            using (var taken = new Socket(AddressFamily.InterNetwork, SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp))
+            {
+                // Bound and not listening: the replicator is down.
+                taken.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                var down = new ReplicatorManager(host, new ReplicatorConfiguration("http://127.0.0.1:" + ((IPEndPoint)taken.LocalEndPoint).Port, 5000, "api/racun", "demo-key"));
+                down.Execute(draft);
+            }
             Assert.Contains(draft.GuidHeaderReceipt.ToString(), database.Tables());
         }
     }
