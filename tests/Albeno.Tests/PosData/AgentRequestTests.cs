@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Albeno.Tests.PosData
 {
+    [Collection("PosData")]
     public class AgentRequestTests
     {
         [Fact]

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Albeno.Tests.PosData
 {
+    [Collection("PosData")]
     public class BonitetTests
     {
         [Fact]

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Albeno.Tests.PosData
 {
+    [Collection("PosData")]
     public class CarderTests
     {
         [Fact]

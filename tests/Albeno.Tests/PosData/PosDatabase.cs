@@ -13,7 +13,9 @@ namespace Albeno.Tests.PosData
     /// <summary>
     /// The SQL Server stand-in where the till looks for its local database (".", port 1433), and a
     /// Host for till 1 as the till builds it and starts it (static items, then the system settings). The tests that use it run one after another,
-    /// and apart from the other collections (the configurator's tests want port 1433 too).
+    /// and apart from the other collections (the configurator's tests want port 1433 too); the data layer's
+    /// tests of web services run in the collection as well, since Mono's first reads of the configuration
+    /// race with the loyalty tests' back end when they run beside them.
     /// </summary>
     public sealed class PosDatabase : IDisposable
     {
