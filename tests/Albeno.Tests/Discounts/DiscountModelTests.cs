@@ -2,6 +2,7 @@ using System;
 using Albeno.Pos;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
+using Albeno.Pos.LoyaltyWeb;
 using Albeno.Tests.PosData;
 using Xunit;
 using FiscalItem = Albeno.Pos.Devices.TradeItem;
@@ -102,6 +103,37 @@ namespace Albeno.Tests.Discounts
             var large = NewDraft((1002, 10, 139.99m));
             modifier.ModifyDraft(BillClosingType.Normal, large);
             Assert.Equal(1259.90m, large.Items.Total);
+        }
+        private sealed class Reports : IDiscountReporter
+        {
+            public void Report(int ptr, string message) { }
+        }
+
+        [Fact]
+        public void CouponBarcodeIsTakenOnceABillAndAgainOnTheNextBill()
+        {
+            var discount = new BarcodeBillDiscountDiscount(3, "000003", 0m, false, false, "RSD", new BillDiscountAdditionalSlip(false, 0m, string.Empty, false),
+                new BarCodeDiscountOnLine(), false, "Kupon 5%", null);
+            // The assistant the till makes (one coupon a bill, the stand-in holds no 8887 setting).
+            var modifier = new BarcodeBillDiscountReceiptModifier(discount, new LoyaltySeriesComparatorFactory().Create(host.User.Point.Sector.LoyaltyCard), host,
+                new BarcodeBillDiscountAcceptorAssistantFactory().Create(host), new Reports(), configuration);
+            // 9, serial, not unique, 5 %, discount 000003, valid today, no minimal amount, control digit.
+            string coupon = "9" + "0000001" + "0" + "05" + "000003" + DateTime.Today.ToString("ddMMyy") + "0000" + "7";
+
+            Assert.Throws<NotAcceptableException>(() => modifier.Accept("9" + coupon.Substring(1, 10) + "000009" + coupon.Substring(17), null));
+            modifier.Accept(coupon, null);
+            Assert.Equal(438, Assert.Throws<IdentifierRejectedException>(() => modifier.Accept(coupon, null)).ErrorPtr);
+
+            var draft = NewDraft((1002, 2, 100m));
+            modifier.ModifyDraft(BillClosingType.Normal, draft);
+            Assert.Equal(190m, draft.Items.Total);
+
+            // The till clears its modifiers when a bill is closed or abandoned (Master.ResetControls).
+            modifier.OnReverseClear();
+            var next = NewDraft((1002, 2, 100m));
+            modifier.ModifyDraft(BillClosingType.Normal, next);
+            Assert.Equal(200m, next.Items.Total);
+            modifier.Accept(coupon, null);
         }
     }
 }
