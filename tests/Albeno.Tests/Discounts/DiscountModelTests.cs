@@ -104,6 +104,29 @@ namespace Albeno.Tests.Discounts
             modifier.ModifyDraft(BillClosingType.Normal, large);
             Assert.Equal(1259.90m, large.Items.Total);
         }
+        [Fact]
+        public void ConditionedGroupDiscountGoesToTheRewardOnceTheConditionGroupIsFull()
+        {
+            // Two of item 1002 (condition group 1) give half off one of item 1001 (reward group 1).
+            var discount = new ConditionedDiscountByGroups { Id = 4, Application = ConditionedDiscountByGroupsApplicationType.ApplyOnApplication };
+            var condition = new ConditionedDiscountGroup { Id = 1, Quantity = 2 };
+            condition.TradeItems.Add(new ConditionedDiscountTradeItem { Id = 1002 });
+            discount.Conditions.Add(condition);
+            var reward = new ConditionedDiscountApplicationGroup { Id = 1, Quantity = 1, ValueApplication = ValueApplicationType.Percent, DiscountValue = 50m };
+            reward.TradeItems.Add(new ConditionedDiscountTradeItem { Id = 1001 });
+            discount.Applications.Add(reward);
+            var modifier = new ConditionedDiscountByGroupsApplyOnApplicationReceiptModifier(discount, new LoyaltySeriesComparatorFactory().Create(host.User.Point.Sector.LoyaltyCard),
+                host, false, "RSD", configuration);
+
+            var one = NewDraft((1002, 1, 139.99m), (1001, 1, 65m));
+            modifier.ModifyDraft(BillClosingType.Normal, one);
+            Assert.Equal(204.99m, one.Items.Total);
+
+            var two = NewDraft((1002, 2, 139.99m), (1001, 1, 65m));
+            modifier.ModifyDraft(BillClosingType.Normal, two);
+            Assert.Equal(344.98m - 32.5m, two.Items.Total);
+        }
+
         private sealed class Reports : IDiscountReporter
         {
             public void Report(int ptr, string message) { }
