@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Albeno.Pos;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
@@ -125,6 +126,21 @@ namespace Albeno.Tests.Discounts
             var two = NewDraft((1002, 2, 139.99m), (1001, 1, 65m));
             modifier.ModifyDraft(BillClosingType.Normal, two);
             Assert.Equal(344.98m - 32.5m, two.Items.Total);
+        }
+
+        [Fact]
+        public void GratisNoticeTellsTheListenerTheTillNumber()
+        {
+            host.User.Point.Sector.GratisHost = "127.0.0.1";
+            // Nobody listens yet: the failure message.
+            Assert.Equal(210, new GratisService(host, true).GratisShow());
+            using (var listener = new StandIns.Services.GratisNotice(5156))
+            {
+                Assert.Equal(209, new GratisService(host, true).GratisShow());
+                Assert.True(listener.Frames.TryTake(out byte[] frame, 5000));
+                Assert.Equal(new byte[] { 3, 1, 0, 0, 0, 1 }, frame.Take(6));
+                Assert.Equal(5, frame[15]);
+            }
         }
 
         private sealed class Reports : IDiscountReporter
