@@ -6,5 +6,6 @@ namespace Albeno.Pos.LoyaltyWeb
         BarcodeBill = 21,
         BarcodeTradeItem = 22,
         BarcodeTradeItemChoice = 30,
+        BarcodeDiscount,
     }
 }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using Albeno.Pos.UI.Graphics;
+using Formats = Albeno.Pos.UI.Graphics.Formats;
 
 namespace Albeno.Pos.ProfitApp
 {
