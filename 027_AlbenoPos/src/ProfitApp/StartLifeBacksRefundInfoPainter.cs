@@ -1,9 +1,10 @@
 using System.Drawing;
 using Albeno.Pos.UI.Graphics;
-using Formats = Albeno.Pos.UI.Graphics.Formats;
 
 namespace Albeno.Pos.ProfitApp
 {
+    using Formats = Albeno.Pos.UI.Graphics.Formats;
+
     /// <summary>
     /// Draws a red header over the message, with a white band across the lower part of the form.
     /// </summary>
