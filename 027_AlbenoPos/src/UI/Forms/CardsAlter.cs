@@ -30,7 +30,7 @@
 
         _Host = host;
 
-        this.buttonManual.Enabled = _Host.User.Rights.Contains(Rights.RightCardsManual);
+        this.buttonManual.Enabled = _Host.User.Rights.Contains(Albeno.Pos.UI.Forms.Rights.RightCardsManual);
         // The button shows only for touch use and only when it is enabled.
         this.buttonManual.Visible = !this.buttonManual.Enabled ? false : touch;
       }
@@ -120,7 +120,7 @@
 
       private void OnManual()
       {
-        if (RightsUser(Rights.RightCardsManual, Strings.List[320]) > 0)
+        if (RightsUser(Albeno.Pos.UI.Forms.Rights.RightCardsManual, Strings.List[320]) > 0)
         {
           // Clearing first means a cancelled manual entry also throws away any swiped characters.
           _Buffer = string.Empty;

@@ -283,7 +283,7 @@ namespace Albeno.Pos.UI.Forms
         {
             string pin = this.textAmount.Buffer;
             IPinValidator pinValidator = new PinValidatorPfr(pin);
-            Errors error = pinValidator.Validate();
+            ESIR_API.Errors error = pinValidator.Validate();
             if (error != null)
             {
                 // On a validation error the entered digits are cleared and the dialog stays open

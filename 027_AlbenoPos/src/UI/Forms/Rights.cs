@@ -99,7 +99,7 @@ namespace Albeno.Pos.UI.Forms
 			int result = 0;
 			string validResult = string.Empty;
 
-			Errors error = host.Rights(right, buffer, out result);
+			Errors error = host.Rights(right, buffer, ref result);
 
 			if (error != null)
 			{
@@ -205,7 +205,7 @@ namespace Albeno.Pos.UI.Forms
 			// The wait popup is closed before the error check so the error message never sits
 			// under it.
 			Wait wait = Wait.Show(Strings.List[33], this.textInputRights.Location);
-			Errors error = host.Rights(right, this.textInputRights.Buffer, out result);
+			Errors error = host.Rights(right, this.textInputRights.Buffer, ref result);
 			wait.Close();
 			if (error != null)
 			{
