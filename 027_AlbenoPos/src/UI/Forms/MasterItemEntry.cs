@@ -1,0 +1,228 @@
+using System;
+using System.Text.RegularExpressions;
+using Albeno.Pos.Devices;
+using Albeno.Pos.Discounts;
+using Albeno.Pos.Hosts;
+using Albeno.Pos.UI.Controls;
+
+namespace Albeno.Pos.UI.Forms
+{
+    /// <summary>
+    /// The main window's handlers that MasterUI.cs, Master.8.cs (readers) and AdditionalButtonsController wire: item
+    /// entry from the prompt, the bar-code readers and the shortcuts, and the receipt list's events.
+    /// </summary>
+    internal partial class Master
+    {
+        /// <summary>
+        /// A code entered at the prompt (typed, or a reader's packet through OnBuffer): a weighed-item bar code of
+        /// the scales (Hosts.Scales), the 19-digit bar code of an almost expired item, or an item code taken with the
+        /// prompt's count or the scale's weight.
+        /// </summary>
+        private void promptMaster_EditsEnter(object sender, EventArgs e)
+        {
+            string code = promptMaster.Buffer;
+            if (Regex.IsMatch(code, host.Scales.Regular))
+            {
+                RecordScales(code);
+            }
+            else if (Regex.IsMatch(code, host.Scales.RegularKpos))
+            {
+                RecordScalesKpos(code);
+            }
+            else if (Regex.IsMatch(code, host.Scales.RegularSpecial))
+            {
+                RecordScalesSpecial(code);
+            }
+            else if (Regex.IsMatch(code, @"^8[0-9]{18}$"))
+            {
+                RecordAlmostExpiredDiscount(code);
+            }
+            else if (promptMaster.WeightMultiplyUsed)
+            {
+                RecordWeightMultiplyUsed(2, 0, code);
+            }
+            else
+            {
+                Record(2, 0, code);
+                ReceiptDraftBuilder(BillClosingType.NormalPreview);
+            }
+            digitsMaster.OnReset();
+        }
+
+        /// <summary>
+        /// Multiply with nothing typed: the count is the weight on the scale.
+        /// </summary>
+        private void promptMaster_WeightRequest(object sender, EventArgs e)
+        {
+            decimal weight = scale == null ? 0 : scale.Weight();
+            if (!digitsMaster.OnMultiplyWeight(weight))
+            {
+                Message.Show(this, Strings.List[0], Strings.List[74], Strings.List[81]);
+            }
+        }
+
+        /// <summary>
+        /// A reader's packet goes, on the window's thread, to the form that takes input now (buffer: this window, a
+        /// dialog it opened, or none while input is held).
+        /// </summary>
+        private void Reader_ReadBuffer(object sender, ReaderEventArgs e)
+        {
+            BeginInvoke(new Action<string>(OnReaderBuffer), e.Buffer);
+        }
+
+        /// <summary>
+        /// The QR reader ends its packets with the delimiter it was started with, which is cut off.
+        /// </summary>
+        private void Reader_ReadBufferQR(object sender, ReaderEventArgs e)
+        {
+            BeginInvoke(new Action<string>(OnReaderBuffer), e.BufferTrim);
+        }
+
+        private void OnReaderBuffer(string packet)
+        {
+            if (buffer != null)
+            {
+                buffer.OnBuffer(packet);
+            }
+        }
+
+        /// <summary>
+        /// A packet for this window is entered through the keypad's owner (the prompt, or the cash entry).
+        /// </summary>
+        public override void OnBuffer(string packet)
+        {
+            digitsMaster.OnPacket(packet);
+        }
+
+        /// <summary>
+        /// A shortcut takes its item as a search result does: with the scale's weight when one was taken.
+        /// </summary>
+        private void shortcutsMaster_CurrentChanged(object sender, EventArgs e)
+        {
+            Shortcut shortcut = shortcutsMaster.List[shortcutsMaster.Current];
+            if (shortcut == null)
+            {
+                return;
+            }
+            logShortCutInput = new LogOnPosShortCutInput { Name = shortcut.Name, Ptr = shortcut.Ptr, Quick = shortcut.Quick, Service = shortcut.Service };
+            if (promptMaster.WeightMultiplyUsed)
+            {
+                RecordWeightMultiplyUsed(1, shortcut.Ptr, null);
+            }
+            else
+            {
+                Record(1, shortcut.Ptr, (string)null);
+                ReceiptDraftBuilder(BillClosingType.NormalPreview);
+            }
+            digitsMaster.OnReset();
+        }
+
+        /// <summary>
+        /// A touch on the shortcuts makes them the master list, which they show themselves; the groups' touch lets
+        /// them go (groupsMaster_Mastered). Nothing else in the window follows it.
+        /// </summary>
+        private void shortcutsMaster_Mastered(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// The list button lets the cashier pick receipt lines (to void one) in the receipt list.
+        /// </summary>
+        private void pushReceipt_PushChanged(object sender, EventArgs e)
+        {
+            receiptsMaster.Enabled = pushReceiptList.Pushed;
+        }
+
+        /// <summary>
+        /// The receipt's buttons work once it has a line; void works on the selected line.
+        /// </summary>
+        private void receiptsMaster_CurrentChanged(object sender, EventArgs e)
+        {
+            bool lines = receiptsMaster.AddsLive > 0;
+            buttonPayments.Enabled = buttonCash.Enabled = pushReceiptList.Enabled = lines;
+            buttonVoid.Enabled = lines && receiptsMaster.Enabled && receiptsMaster.Current != -1;
+        }
+
+        private void receiptsMaster_EnabledChanged(object sender, EventArgs e)
+        {
+            receiptsMaster_CurrentChanged(sender, e);
+        }
+
+        /// <summary>
+        /// The fiscal printer takes no more lines on this receipt.
+        /// </summary>
+        private void receiptsMaster_LimitCount(object sender, EventArgs e)
+        {
+            Message.Show(this, Strings.List[2], Strings.List[74], Strings.List[139]);
+        }
+
+        /// <summary>
+        /// The receipt's amount would pass what the fiscal printer takes.
+        /// </summary>
+        private void receiptsMaster_LimitTotal(object sender, EventArgs e)
+        {
+            Message.Show(this, Strings.List[2], Strings.List[74], Strings.List[140]);
+        }
+
+        /// <summary>
+        /// A line added to the receipt is shown on the printer's display and on the customer display.
+        /// </summary>
+        private void receiptsMaster_DisplayEvent(object sender, DisplayEventArgs e)
+        {
+            fiscal.Display(e.Buffer);
+            secondaryDisplay.Display(e.NameItem, e.Price, e.Count, e.Total, string.Empty, receiptsMaster.Receipt.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), string.Empty);
+        }
+
+        private void buttonAdditional_Clicked(object sender, EventArgs e)
+        {
+            buttonsController.Show();
+        }
+
+        public void buttonPaperCut_Clicked(object sender, EventArgs e)
+        {
+            Errors errors = fiscal.CutPaper();
+            if (errors != null)
+            {
+                Message.Show(this, Strings.List[0], Strings.List[516], errors.Message);
+            }
+        }
+
+        /// <summary>
+        /// The card of the external loyalty scheme is read for this receipt.
+        /// </summary>
+        public void buttonExternalLoyalty_Clicked(object sender, EventArgs e)
+        {
+            externalLoyaltyCardValidator.Identify();
+        }
+
+        public void ActivateLoyaltyCard_Clicked(object sender, EventArgs e)
+        {
+            loyaltyCardValidator.ActivateCard();
+        }
+
+        public void buttonOnLineVoucherStatusChange_Clicked(object sender, EventArgs e)
+        {
+            using (StatusVouchersCheckChange form = new StatusVouchersCheckChange(host, host.User.Ptr))
+            {
+                form.ShowDialog(this);
+            }
+        }
+
+        /// <summary>
+        /// A gift card is sold (VoucherManager: code, payment, slips).
+        /// </summary>
+        public void buttonGiftVoucher_Clicked(object sender, EventArgs e)
+        {
+            Errors errors = new VoucherManagerFactory().Create(this, host, posTerminal, fiscal, receiptModifiersManager.IsActive).Execute();
+            if (errors != null)
+            {
+                Message.Show(this, Strings.List[0], Strings.List[949], errors.Message);
+            }
+        }
+
+        public void PosTerminalArchive_Clicked(object sender, EventArgs e)
+        {
+            new PosTerminalArchiveManager(host, fiscal).Manager(this);
+        }
+    }
+}
