@@ -7,27 +7,17 @@ using System.Text;
 using System.Web.Services;
 using System.Windows;
 using System.Windows.Forms;
-using Albeno.Commons.Data;
 using Albeno.Commons.Threading;
 using Albeno.Displays.Ocd.Client;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Exceptions;
-using Albeno.Pos.Exports.Dbf;
 using Albeno.Pos.Formats;
-using Albeno.Pos.GeneralConfiguration;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Kpos;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.Search;
 using Albeno.Pos.StartLife;
-using Albeno.Pos.UI.Properties;
-using Albeno.Pos.Users;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.SCO;
-using Albeno.Pos.StockEntry;
-using Albeno.Pos.Printers;
 using Albeno.Pos.Configuration;
 
 namespace Albeno.Pos.UI.Forms

@@ -9,21 +9,13 @@ using Albeno.Displays;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.CreditCards;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Kpos2;
-using Albeno.Pos.Scales;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.UpdateLog;
 using Albeno.StartLife;
-using Albeno.Pos.VelsaRen.APIHelper;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Discounts.InfoPoint;
-using Albeno.Pos.Discounts.InfoPoint.IssuedPI;
-using Albeno.Pos.Discounts.InfoPoint.PrintOffers;
-using Albeno.Pos.Discounts.OrderItemDiscounts;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -9,7 +9,7 @@ using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Controls;
 
-using LogSource = Albeno.Pos.UI.Forms.ILogOnPosType;
+using LogSource = Albeno.Pos.ILogOnPosType;
 
 namespace Albeno.Pos.UI.Forms
 {

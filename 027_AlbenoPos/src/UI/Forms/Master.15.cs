@@ -11,40 +11,16 @@ namespace Albeno.Pos.UI.Forms
 	using System.Windows.Forms;
 
 	using Devices;
-	using Devices.Printers;
-	using Albeno.Devices.GiftCards;
-	using Albeno.EsirPos.Model.Entity.PosPayments;
-	using Albeno.EsirPos.Process.Controllers;
-	using Albeno.Operations.Client;
-	using Albeno.Pos.AppServices.Fiscalization.PosPayments;
-	using Albeno.Pos.AppServices.PosPayments;
-	using Albeno.Pos.AppServices.PosPayments.LSService;
-	using Albeno.Pos.AppServices.PreviousReceipt.PreviousReceiptWebService;
 	using Albeno.Pos.Configuration;
-	using Albeno.Pos.DataTransfer;
 	using Albeno.Pos.Discounts;
-	using Albeno.Pos.Entity.Model;
-	using Albeno.Pos.Entity.Model.PosInit;
-	using Albeno.Pos.ExportAndImportData;
 	using Albeno.Pos.Hosts;
 	using Albeno.Pos.LoyaltyWeb;
-	using Albeno.Pos.Model;
-	using Albeno.Pos.Process.Controllers;
-	using Albeno.Pos.Process.Dal.UBPGetBill;
-	using Albeno.Pos.Process.PosInit.ResolveReceiptDocuments.Committers;
 	using Albeno.Pos.SCO;
 	using Albeno.Pos.StartLife;
-	using Albeno.Pos.UBPBill;
 	using Albeno.Pos.UI.Controls;
-	using Albeno.Pos.UI.Print;
-	using Process.Controllers;
-	using AppServices.PreviousReceipt;
-	using Discounts.CampaignProcessor;
 	using System.Net.NetworkInformation;
 
 	using Albeno.Licensing.Provider;
-	using Albeno.Operations.Common.Protocol;
-	using Albeno.Pos.Operations;
 
 	using EsirErrors = ESIR_API.Errors;
 	using Image = System.Drawing.Image;

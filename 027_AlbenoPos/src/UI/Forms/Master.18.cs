@@ -18,32 +18,18 @@ using System.Windows.Forms;
 using System.Linq;
 using Albeno.Commons.Threading;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Database;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Devices.Accessors.Grame;
-using Albeno.Pos.Devices.BarcodeScanners;
-using Albeno.Pos.Devices.Fiscals;
-using Albeno.Pos.Devices.Printers.RawPrinter;
-using Albeno.Pos.Devices.Printers.ScjCore.PrintCommand;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Fiscal;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.InformationScreen;
-using Albeno.Pos.Kds;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.Pizza;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.Woo;
-using Albeno.SeniorCard;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Media;
 using Albeno.Ixnenor.Cs300.Core;
-using Albeno.Ixnenor.Cs300.Core.Printers;
-using ExpressVendorReceipts;
-using Hypercom;
 
 namespace Albeno.Pos.UI.Forms
 {

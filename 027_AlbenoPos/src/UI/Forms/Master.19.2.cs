@@ -12,19 +12,15 @@ using Albeno.Pos.Discounts;
 #if EP
 using Albeno.Pos.Protocol;
 #else
-using Albeno.Pos.Net;
 #endif
 using Albeno.Pos.Devices;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.Protocol;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Objects;
 using Albeno.Pos.Configuration;
 using Button=Albeno.Pos.UI.Controls.Button;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.WalletCard;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -21,33 +21,20 @@ using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
 using Albeno.Ixnenor.Cs300.Core;
 using Albeno.Fiscal.Hubie;
-using Albeno.Generic;
 using Albeno.Licensing.Provider;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.Kpos2;
-using Albeno.Pos.Printers;
-using Albeno.Pos.Shortcut;
-using Albeno.Pos.Tickets;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.AgeActivatedAdmittance;
-using Albeno.Pos.CodedCoupons;
-using Albeno.Pos.CreditSales;
-using Albeno.Pos.Discounts.BillDiscounts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Shortcut.ShortcutCommands;
 using Albeno.Pos.StartLife;
 using Albeno.Pos.UtilityBillPayment;
-using Albeno.Pos.WLoyalty;
 using Formats=Albeno.Pos.Formats;
 using Albeno.Displays.Ocd.Client;
-using Albeno.Pos.Displays.Ocd;
-using Albeno.Pos.Shortcut.ShortcutCommands.Devices.Printers;
 using Albeno.Commons.Binary;
 
 namespace Albeno.Pos.UI.Forms
 {
-  using Albeno.Commons.Threading.Events;
   using System.ComponentModel.Design;
 
   internal partial class Master : Albeno.Pos.UI.Forms.Base, IManualBillDiscountPerformer, IDiscountReporter, Albeno.Pos.Discounts.IDiscountPointItemsExtension, Albeno.Pos.Discounts.IGetCountDiscountPerformer, Albeno.Pos.Discounts.IGetBufferDiscountPerformer

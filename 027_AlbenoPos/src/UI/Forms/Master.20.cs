@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using Albeno.Pos.Receipts;
 using System.Text;
 using System.Runtime.CompilerServices;
 

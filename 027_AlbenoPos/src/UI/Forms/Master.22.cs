@@ -1,9 +1,6 @@
 namespace Albeno.Pos.UI.Forms
 {
     using ESIR_API;
-    using Albeno.DbUtilities;
-    using Albeno.Devices.Bluetooth;
-    using Albeno.Devices.Printers.Fiscal;
     using Albeno.Displays.Ocd.Client;
     using Albeno.Fiscal.Common;
     using Albeno.Fiscal.Hubie;
@@ -11,33 +8,14 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.IngenicoBull;
     using Albeno.Licensing;
     using Albeno.Pos;
-    using Albeno.Pos.Applications;
-    using Albeno.Pos.Background;
-    using Albeno.Pos.Controls;
     using Albeno.Pos.Configuration;
     using Albeno.Pos.Devices;
     using Albeno.Pos.Discounts;
-    using Albeno.Pos.Display;
-    using Albeno.Pos.Drivers;
-    using Albeno.Pos.Forms;
     using Albeno.Pos.Formats;
     using Albeno.Pos.Hosts;
-    using Albeno.Pos.ILoyaltyCard;
-    using Albeno.Pos.Keyboards;
-    using Albeno.Pos.Loyalty;
-    using Albeno.Pos.Periodicals;
-    using Albeno.Pos.Receipt;
-    using Albeno.Pos.Reports;
     using Albeno.Pos.SCO;
-    using Albeno.Pos.Speech;
-    using Albeno.Pos.Tables;
     using Albeno.Pos.UI;
     using Albeno.Pos.UI.Controls;
-    using Albeno.Pos.Uploader;
-    using Albeno.Statistics;
-    using ExToolkit.Win.Controls;
-    using LoyaltyCardImplementation;
-    using LoyaltyCardImplementation.Entities;
     using MITAVEL;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;

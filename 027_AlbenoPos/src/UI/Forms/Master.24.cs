@@ -57,7 +57,6 @@ namespace Albeno.Pos.UI.Forms
 {
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
-#if DUPLICATE // processJSONCancelPort is built from Master.21.cs
         public void processJSONCancelPort(NetworkStream stream, string message, TcpClient tcpClient)
         {
             this.BeginInvoke(
@@ -66,8 +65,6 @@ namespace Albeno.Pos.UI.Forms
              );
 
         }
-#endif
-#if DUPLICATE // processJSONCancelPosEventPort is built from Master.21.cs
         public void processJSONCancelPosEventPort(NetworkStream stream, string message, TcpClient tcpClient)
         {
             this.BeginInvoke(
@@ -75,22 +72,14 @@ namespace Albeno.Pos.UI.Forms
               Environment.NewLine + "........................................" + Environment.NewLine + "   CANCEL POS EVENT... >>>:" + message
               );
         }
-#endif
-#if DUPLICATE // LogMe is built from Master.21.cs
         public void LogMe(string xmessage) { }
-#endif
-#if DUPLICATE // LogMeJSON is built from Master.21.cs
         public void LogMeJSON(string xmessage) { }
-#endif
 
-#if DUPLICATE // ModifierSCO is built from Master.21.cs
         public void ModifierSCO()
         {
             receiptModifiersManager.Modify();
             this.Refresh();
         }
-#endif
-#if DUPLICATE // LogOff is built from Master.21.cs
         public void LogOff()
         {
             // The null check below always passes, so EftLogoff runs once at the end of every
@@ -124,9 +113,7 @@ namespace Albeno.Pos.UI.Forms
                 this.Invoke(action);
             }
         }
-#endif
 
-#if DUPLICATE // ExecuteSecure is built from Master.21.cs
         /// <summary>
         /// Runs the action inline on the UI thread. From any other thread it is queued with
         /// BeginInvoke and not awaited, so the caller cannot see its result or exceptions.
@@ -141,8 +128,6 @@ namespace Albeno.Pos.UI.Forms
 
             a();
         }
-#endif
-#if DUPLICATE // ListenerMainCancel is built from Master.21.cs
         /// <summary>
         /// Serves one client connection for the given port until that client closes or a read
         /// fails, then shuts the program down for a restart. Only PORT_MAIN and PORT_CANCEL
@@ -240,14 +225,10 @@ namespace Albeno.Pos.UI.Forms
 
 
         }
-#endif
-#if DUPLICATE // writeWhileListener is built from Master.21.cs
         private void writeWhileListener(TcpListener TcpListener)
         {
             TcpClientListenerPOSEVENTS = TcpListener.AcceptTcpClient();
         }
-#endif
-#if DUPLICATE // RemoveLoyaltyCardValidatorCoupons is built from Master.21.cs
         /// <summary>
         /// Removes from the receipt every loyalty-card coupon that was applied, and deactivates its
         /// coupon line items.
@@ -273,8 +254,6 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
-#endif
-#if DUPLICATE // AddLoyaltyCardValidatorCoupons is built from Master.21.cs
         /// <summary>
         /// Applies every loyalty-card coupon not yet on the receipt and builds a summary line for
         /// each offer. A coupon already on the receipt is reported as accepted without being
@@ -330,7 +309,6 @@ namespace Albeno.Pos.UI.Forms
                 this.Refresh();
             }
         }
-#endif
         /// <summary>
         /// Runs the coupon entry synchronously on the UI thread, so error is set before it is
         /// returned. An empty result means the coupon was accepted and recorded in
@@ -368,7 +346,6 @@ namespace Albeno.Pos.UI.Forms
         }
 
 
-#if DUPLICATE // NscScoReseter is built from Master.21.cs
         /// <summary>
         /// Exceptions from removing the coupon are swallowed, so the item collection is always
         /// cleared even if removal fails.
@@ -384,6 +361,5 @@ namespace Albeno.Pos.UI.Forms
 
             this.ncrScoItemCollection.Clear();
         }
-#endif
     }
 }

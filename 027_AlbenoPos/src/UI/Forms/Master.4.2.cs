@@ -54,7 +54,6 @@ namespace Albeno.Pos.UI.Forms
     {
         #region Methods
 
-#if DUPLICATE // ExportItemsToDocument is built from Master.4.cs
         /// <summary>
         /// Exports the current basket to a back-office document of a type allowed for the sector.
         /// Returns true only when the server accepted the export; every cancel, empty basket,
@@ -141,9 +140,7 @@ namespace Albeno.Pos.UI.Forms
 
             return true;
         }
-#endif
 
-#if DUPLICATE // buttonFiscalAdvance_Clicked is built from Master.4.cs
         /// <summary>
         /// Starts advance-payment processing, and only while the button is in state 1. Errors are
         /// shown to the user but never thrown.
@@ -163,9 +160,7 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
-#endif
 
-#if DUPLICATE // DeactivateOnLoyalty is built from Master.4.cs
         /// <summary>
         /// The order matters: loyalty is switched off first, then the loyalty cards already on the
         /// receipt are reversed, and only then does the button return to the state given by the
@@ -177,9 +172,7 @@ namespace Albeno.Pos.UI.Forms
             ReverseReceiptLoyaltyCards(receiptsMaster.Receipt);
             buttonLoyalty.Ptr = this.loyaltyButtonChoiceModifier.ButtonPtr;
         }
-#endif
 
-#if DUPLICATE // buttonExportItemsToDocument_Clicked is built from Master.4.cs
         /// <summary>
         /// Runs the export only while the button is in state 1. A successful export always resets
         /// the screen. After a failed export the screen is reset only if the user confirms.
@@ -202,7 +195,6 @@ namespace Albeno.Pos.UI.Forms
                 ResetControls();
             }
         }
-#endif
 
         /// <summary>
         /// Closes a fiscal receipt for a document-based bill. Return codes: 0 means the receipt was

@@ -9,30 +9,17 @@ namespace Albeno.Pos.UI.Forms
 	using System.Windows.Forms;
 	using System.Diagnostics;
 	using System.Configuration;
-	using ESIR.Scope.Bull;
 	using ESIR_API.Hosts;
-	using TelmeTec;
 	using System.Globalization;
 	using System.Linq;
 	using System.Data.SqlClient;
 	using ESIR_API;
-	using Albeno.Common;
-	using Albeno.Configuration;
-	using Albeno.Firebird;
 	using Albeno.Pos.Configuration;
 	using Albeno.Pos.Devices;
 	using Albeno.Pos.Discounts;
-	using Albeno.Pos.Extensions;
-	using Albeno.Pos.Extensions.MainButtons;
 	using Albeno.Pos.Formats;
 	using Albeno.Pos.Hosts;
 	using Albeno.Pos.UI.Controls;
-	using Albeno.Pos.Utilities.DayChange;
-	using Albeno.Pos.XMLHelper;
-	using LoyaltyCard.Interface;
-	using VirtualCard;
-	using Hosts.Notifiers;
-	using Printers.Formatting;
 	using Devices.ThermalPrinter;
 	#endregion
 

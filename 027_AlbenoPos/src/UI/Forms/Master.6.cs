@@ -17,23 +17,16 @@ using System.Collections.Specialized;
 using Albeno.Pos.UI.Graphics;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Devices.RemoteFiscalCommunication;
-using Albeno.Devices.Drivers.Drawers;
-using Albeno.Pos.Devices.FiscalWriter;
 using Hubie = Albeno.Fiscal.Hubie;
-using Albeno.Pos.Parsers;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.SCO;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.BarCodeAsAPayment;
 
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Ixnenor.Cs300.Core;
 
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Enumerators;
-using Albeno.Containers.Reports;
 
 #endregion
 

@@ -6,29 +6,16 @@ using System.Windows.Forms;
 using System.Data;
 using System.ServiceProcess;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.UI.Themes;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Windows;
-using Albeno.Pos.UI.Extensions;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Controls;
 using log4net;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.UI.Util;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Printing;
-using Albeno.Pos.Controls.Digital;
 using Albeno.Ixnenor.Cs300.Core;
 using Albeno.Pos.UtilityBillPayment;
-using EpAverConfigService;
-using Albeno.Pos.ReceiptFiscalizations;
-using Albeno.Pos.Scanner;
-using Albeno.Pos.Scanner.Global;
 using Albeno.Devices.Printers.RawPrinterUtility;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Discounts.GeneralReceiptPromotions.SpecialReceiptModifiers.BarcodePrefixDiscounts.BarcodePrefixDiscountConsumers;
-using Albeno.Pos.Devices.MessageHubDevices;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -1,28 +1,15 @@
 namespace Albeno.Pos.UI.Forms
 {
     using Albeno.Displays.Ocd.Client;
-    using Albeno.Pos.Baskets;
     using Albeno.Pos.Configuration;
     using Albeno.Pos.Devices;
     using Albeno.Pos.Devices.Scales;
-    using Albeno.Pos.Devices.Serials;
     using Albeno.Pos.Devices.ThermalPrinter;
     using Albeno.Pos.Discounts;
-    using Albeno.Pos.Discounts.Wpos;
-    using Albeno.Pos.Discounts.Spos;
-    using Albeno.Pos.Discounts.Adjustment;
     using Albeno.Pos.Formats;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI.Controls;
     using Albeno.Pos.UI.Graphics;
-    using Albeno.Pos.UI.Keyboards;
-    using Albeno.Pos.UI.Touches;
-    using Albeno.Pos.UI.WindowsLogging;
-    using Albeno.Pos.UI.Printing;
-    using Albeno.Pos.Barcodes;
-    using Albeno.Pos.Exceptions;
-    using Albeno.Pos.Exceptions.Interceptions;
-    using Albeno.Pos.Exceptions.Interceptions.ExtensionMethods;
     using System;
     using System.Collections.Generic;
     using System.Drawing;
@@ -30,24 +17,11 @@ namespace Albeno.Pos.UI.Forms
     using System.Web.Services;
     using System.Windows.Forms;
     using System.Net;
-    using Albeno.Displays.Ocd.Client.Enums;
     using ESIR_API.Hosts;
-    using StartLife.SeniorCard;
     using Albeno.Pos.Kpos2;
     using Albeno.Ixnenor.Cs300.Core;
-    using Albeno.Pos.MultipleDevices;
-    using Albeno.Pos.Customer.Data;
-    using Albeno.Pos.Customer.Forms;
-    using Albeno.Pos.Customer.InvoiceRequest;
-    using Albeno.Pos.Customer.InvoiceRequest.RequestItems;
-    using Albeno.Pos.Discounts.Plasteni;
-    using Albeno.Pos.Setups;
     using System.Media;
-    using ESIR_API.Configuration.TaxOfficeGenerated;
     using PririDex.Configuration;
-    using Albeno.Pos.Hosts.Advance;
-    using Albeno.Pos.Hub.ValueVauchers;
-    using Albeno.Devices.Fiscals;
 
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {

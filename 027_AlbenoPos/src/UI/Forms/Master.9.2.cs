@@ -3,9 +3,6 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Pos.Hosts;
     using Albeno.Pos.Devices;
     using Albeno.Commons;
-    using Albeno.Pos.Common;
-    using Albeno.Pos.Requests;
-    using Albeno.Pos.WebService;
     using System;
     using System.Data;
     using System.Drawing;
@@ -13,15 +10,8 @@ namespace Albeno.Pos.UI.Forms
     using System.Drawing.Printing;
     using System.Windows.Forms;
     using Albeno.Pos.Configuration;
-    using Albeno.Pos.DataSets;
-    using Albeno.Pos.Payments;
-    using Albeno.Pos.Payments.IngenicoPayment;
-    using Albeno.Pos.PfrLoggerIntegration.Models;
-    using Albeno.Pos.WebService.Useful;
     using Devices;
-    using Albeno.Fiscal.Common.PFR;
     using System.Collections.Generic;
-    using Albeno.Fiscal.Common.PFR.Operations;
     #region [inner class]
     internal partial class Master : Base, IManualBillDiscountPerformer, Discounts.IDiscountReporter, Discounts.IDiscountPointItemsExtension, Discounts.IGetCountDiscountPerformer, Discounts.IGetBufferDiscountPerformer
     {

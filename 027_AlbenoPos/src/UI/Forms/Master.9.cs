@@ -7,11 +7,8 @@ using System.Globalization;
 using Microsoft.Win32;
 using System.Text;
 
-using Alsazo.Asistenti.Korpa;
 
 using System.Collections.Generic;
-using Albeno.Pos.Kibernetes;
-using Albeno.Pos.UI.Printing;
 
 
 namespace Albeno.Pos.UI.Forms

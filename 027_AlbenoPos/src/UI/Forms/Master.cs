@@ -14,20 +14,13 @@ using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Importers;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;
 using Albeno.Pos.StartLife;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Receipts;
-using Albeno.Pos.Packaging;
-using ESIR_API.Customers;
 using ESIR_API.Hosts;
-using ESIR_API.Models;
 using Albeno.Devices.Printers.RawPrinterUtility;
-using ESIR_API.BillItems;
-using Albeno.Pos.Partners;
 using Albeno.Pos.ProfitApp;
 namespace Albeno.Pos.UI.Forms {
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer {

@@ -1,11 +1,6 @@
 using System;
-using Albeno.Database.DataObjects;
-using Albeno.Pos.Database;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.ECR;
-using Albeno.Pos.Extensions;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Used;
 using Newtonsoft.Json;
 using Albeno.Pos.SCO;
 
