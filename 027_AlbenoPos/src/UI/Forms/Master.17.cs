@@ -241,7 +241,7 @@ namespace Albeno.Pos.UI.Forms
     /// swallowed, and the finally block returns the buttons controller to its saved position in
     /// every case.
     /// </summary>
-    private void RemoveControl(Control control, Point point)
+    private void RemoveControl(Control control, System.Drawing.Point point)
     {
       try
       {

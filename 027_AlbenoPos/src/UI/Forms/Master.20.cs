@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 namespace Albeno.Pos.UI.Forms
 {
 	internal partial class Master : Base,
-		Albeno.Pos.Discounts.IManualBillDiscountPerformer,
+		Albeno.Pos.IManualBillDiscountPerformer,
 		Albeno.Pos.Discounts.IDiscountReporter,
 		Albeno.Pos.Discounts.IDiscountPointItemsExtension,
 		Albeno.Pos.Discounts.IGetCountDiscountPerformer,

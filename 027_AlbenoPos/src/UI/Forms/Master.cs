@@ -52,7 +52,7 @@ namespace Albeno.Pos.UI.Forms {
 #if DUPLICATE // partnerProxy is built from Master.2.cs
         private PartnersProxy partnerProxy = new PartnersProxy();
 #endif
-        private IServer serverEsir = new HostDummy();
+        private ESIR_API.Hosts.IServer serverEsir = new HostDummy();
         private ILoyaltyButtonChoiceModifier loyaltyButtonChoiceModifier = new LoyaltyButtonChoiceModifier();
         private IStartLifeManage cardInfoStartLife = new StartLifeManageNull();
         private IDraftPropertyItemsReceiptsStatisticsBuild draftPropertyItems = new DraftPropertyItemsReceiptsStatisticsNull();

@@ -8,8 +8,9 @@ using Albeno.Pos.UI.Controls;
 namespace Albeno.Pos.UI.Forms
 {
     /// <summary>
-    /// The main window's handlers that MasterUI.cs, Master.8.cs (readers) and AdditionalButtonsController wire: item
-    /// entry from the prompt, the bar-code readers and the shortcuts, and the receipt list's events.
+    /// The main window's handlers that MasterUI.cs, Master.8.cs (readers) and AdditionalButtonsController wire (item
+    /// entry from the prompt, the bar-code readers and the shortcuts, the receipt list's events, additional buttons),
+    /// and the discount modifiers' calls back into the window (IDiscountReporter, IDiscountPointItemsExtension).
     /// </summary>
     internal partial class Master
     {
@@ -223,6 +224,41 @@ namespace Albeno.Pos.UI.Forms
         public void PosTerminalArchive_Clicked(object sender, EventArgs e)
         {
             new PosTerminalArchiveManager(host, fiscal).Manager(this);
+        }
+    
+        /// <summary>
+        /// A discount's message (a bill bar-code discount) is shown once; the same messages again are not shown.
+        /// </summary>
+        public void Report(int ptr, string message)
+        {
+            isReportShown.AddMessage(ptr, message);
+            string shown = isReportShown.Show();
+            if (shown.Length > 0)
+            {
+                MessageAlert.Show(this, shown);
+            }
+        }
+
+        /// <summary>
+        /// A coupon discount that won points lets the cashier choose the point items, once a bill for each coupon
+        /// discount; the items chosen are carried to each later draft of the bill.
+        /// </summary>
+        public void Extend(int points, Draft draft, CouponDiscount couponDiscount)
+        {
+            if (pointItems != null)
+            {
+                draft.PointItems = pointItems;
+            }
+            if (pointItemsCouponDiscount.Contains(couponDiscount))
+            {
+                return;
+            }
+            pointItemsCouponDiscount.Add(couponDiscount);
+            using (PointItems form = new PointItems(points, draft, couponDiscount))
+            {
+                form.ShowDialog(this);
+            }
+            pointItems = draft.PointItems;
         }
     }
 }
