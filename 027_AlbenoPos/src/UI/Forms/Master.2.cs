@@ -280,7 +280,7 @@ namespace Albeno.Pos.UI.Forms
                       AddReceiptPayment(bc, bc.Total);
                     }
 
-                    Albeno.Pos.Devices.FiscalTransactionState fiscalState = new Albeno.Pos.Devices.FiscalTransactionState();
+                    Albeno.Pos.FiscalTransactionState fiscalState = new Albeno.Pos.FiscalTransactionState();
                     DraftFault(fiscal.FaultLimit, ref fiscalState);
 
                     if (ReceiptClose(receiptsStatistics, null) != Albeno.Pos.Discounts.BillDiscountError.Ok)

@@ -223,7 +223,7 @@ namespace Albeno.Pos.UI.Forms
 
                                         // Fault
                                         Logger.Log.Debug("Solving optional fiscal receipt fault.");
-                                        Albeno.Pos.Devices.FiscalTransactionState state = new FiscalTransactionState();
+                                        Albeno.Pos.FiscalTransactionState state = new FiscalTransactionState();
 
                                         // ReceiptFault runs only when FlagPaidFault is set.
                                         // Otherwise state keeps the values of a new
@@ -720,7 +720,7 @@ namespace Albeno.Pos.UI.Forms
 									}
 
 									// Fault
-									Albeno.Pos.Devices.FiscalTransactionState state = new FiscalTransactionState();
+									Albeno.Pos.FiscalTransactionState state = new FiscalTransactionState();
 									if (this.fiscal.FlagPaidFault)
 									{
 										this.ReceiptFault(fiscal.FaultLimit, ref state);
@@ -885,7 +885,7 @@ namespace Albeno.Pos.UI.Forms
 									}
 
 									// Fault
-									Albeno.Pos.Devices.FiscalTransactionState state = new FiscalTransactionState();
+									Albeno.Pos.FiscalTransactionState state = new FiscalTransactionState();
 									if (this.fiscal.FlagPaidFault)
 									{
 										this.ReceiptFault(fiscal.FaultLimit, ref state);
@@ -969,7 +969,7 @@ namespace Albeno.Pos.UI.Forms
 		/// registers 0.50 cash and raises Tender to 100.50. A shortfall of 2 returns error 322 and
 		/// registers nothing.
 		/// </summary>
-		private Errors DraftFault(decimal limit, ref Albeno.Pos.Devices.FiscalTransactionState state)
+		private Errors DraftFault(decimal limit, ref Albeno.Pos.FiscalTransactionState state)
 		{
 			Errors errors;
 			if ((errors = fiscal.GetFiscalTransactionState(state)) != null)

@@ -722,7 +722,7 @@ namespace Albeno.Pos.UI.Forms
 		private bool Skip()
 		{
 			Errors error = null;
-			Albeno.Pos.Devices.FiscalTransactionState state = new Albeno.Pos.Devices.FiscalTransactionState();
+			Albeno.Pos.FiscalTransactionState state = new Albeno.Pos.FiscalTransactionState();
 			fiscal.GetFiscalTransactionState(state);
 			if (error == null)
 			{
@@ -785,7 +785,7 @@ namespace Albeno.Pos.UI.Forms
 		private bool SkipStart()
 		{
 			Errors error = null;
-			Albeno.Pos.Devices.FiscalTransactionState state = new Albeno.Pos.Devices.FiscalTransactionState();
+			Albeno.Pos.FiscalTransactionState state = new Albeno.Pos.FiscalTransactionState();
 			fiscal.GetFiscalTransactionState(state);
 			if (error == null)
 			{
@@ -837,7 +837,7 @@ namespace Albeno.Pos.UI.Forms
 		private void SkipDocument()
 		{
 			Logger.Log.Info("Skipping document if necessary.");
-			Albeno.Pos.Devices.FiscalTransactionState state = new Albeno.Pos.Devices.FiscalTransactionState();
+			Albeno.Pos.FiscalTransactionState state = new Albeno.Pos.FiscalTransactionState();
 			fiscal.GetFiscalTransactionState(state);
 			// Only a non-fiscal document is closed here. An open fiscal receipt stays as it is.
 			if (fiscal.HasDocument)
