@@ -14,20 +14,13 @@ using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Importers;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;
 using Albeno.Pos.StartLife;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.UI.Receipts;
-using Albeno.Pos.Packaging;
-using ESIR_API.Customers;
 using ESIR_API.Hosts;
-using ESIR_API.Models;
 using Albeno.Devices.Printers.RawPrinterUtility;
-using ESIR_API.BillItems;
-using Albeno.Pos.Partners;
 using Albeno.Pos.ProfitApp;
 namespace Albeno.Pos.UI.Forms {
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer {
@@ -59,7 +52,7 @@ namespace Albeno.Pos.UI.Forms {
 #if DUPLICATE // partnerProxy is built from Master.2.cs
         private PartnersProxy partnerProxy = new PartnersProxy();
 #endif
-        private IServer serverEsir = new HostDummy();
+        private ESIR_API.Hosts.IServer serverEsir = new HostDummy();
         private ILoyaltyButtonChoiceModifier loyaltyButtonChoiceModifier = new LoyaltyButtonChoiceModifier();
         private IStartLifeManage cardInfoStartLife = new StartLifeManageNull();
         private IDraftPropertyItemsReceiptsStatisticsBuild draftPropertyItems = new DraftPropertyItemsReceiptsStatisticsNull();
