@@ -28,9 +28,8 @@ namespace Albeno.Tests.PosLoyalty
         internal static Host Till(PosDatabase database, int port)
         {
             Host host = database.NewHost();
-            // At start the till reads its company's data and opens its settings; then the clerk logs on.
+            // At start the till reads its company's data; then the clerk logs on.
             Assert.Null(host.GetCompanyData(1, new CompanyData()));
-            Setup.Initialize(host.ConnectionString);
             Assert.Null(host.Logon("1111", 0));
             HostConfiguration configuration = host.ConfigurationCollection.GetHostConfiguration(HostConfigurationType.ProfitApp);
             configuration.PrimaryUrl = "http://127.0.0.1:" + port;

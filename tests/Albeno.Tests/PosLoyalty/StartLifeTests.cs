@@ -1,9 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Albeno.Pos;
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Discounts;
@@ -38,11 +36,7 @@ namespace Albeno.Tests.PosLoyalty
             public HostConfigurationType GetHostConfigurationType => HostConfigurationType.LifeStart;
         }
 
-        private JArray Rows(string table)
-        {
-            var live = (string)typeof(PosDatabase).GetField("live", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(database);
-            return (JArray)JObject.Parse(File.ReadAllText(live))[table]["rows"];
-        }
+        private JArray Rows(string table) => (JArray)JObject.Parse(database.Tables())[table]["rows"];
 
         [Fact]
         public void BalanceIsReadPointsOfASaleAreSentAndLoggedAndARefundTakesThemBack()
