@@ -3,6 +3,8 @@ using Albeno.Pos.UI.Graphics;
 
 namespace Albeno.Pos.ProfitApp
 {
+    using Formats = Albeno.Pos.UI.Graphics.Formats;
+
     /// <summary>
     /// Draws a red header over the message, with a white band across the lower part of the form.
     /// </summary>
