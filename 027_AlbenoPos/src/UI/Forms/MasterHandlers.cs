@@ -225,6 +225,26 @@ namespace Albeno.Pos.UI.Forms
         {
             new PosTerminalArchiveManager(host, fiscal).Manager(this);
         }
+
+        /// <summary>
+        /// The card terminal's menu for its last transaction (void it, or print its slip again).
+        /// </summary>
+        public void buttonPosTerminalLastTransaction_Clicked(object sender, EventArgs e)
+        {
+            new PosTerminalValidator(posTerminal).CreatePosTerminalManager(fiscal, host).Manager(this);
+        }
+
+        /// <summary>
+        /// The coupons the receipt earns as it stands, from a draft of it (as ReceiptDraftBuilder makes one).
+        /// </summary>
+        public void buttonCoupons_Clicked(object sender, EventArgs e)
+        {
+            CloneReceiptDraftBuilder draftBuilder = new CloneReceiptDraftBuilder(receiptsMaster.Receipt);
+            receiptModifiersManager.ModifyReceipt(BillClosingType.NormalPreview, draftBuilder.GetReceipt);
+            Draft draft = draftBuilder.Draft();
+            ModifyDraft(draft, BillClosingType.NormalPreview);
+            Coupon.Show(this, draft.CouponsDisplayItems.TotalCoupons, draft.CouponsDisplayItems);
+        }
     
         /// <summary>
         /// A discount's message (a bill bar-code discount) is shown once; the same messages again are not shown.
