@@ -31,7 +31,7 @@ namespace StandIns.Services
         VoucherStatusInfo GetSetVoucherInfoLite2(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus, int? fk_oj, int? brojkase, int? fk_kasir, bool revertToActive);
     }
 
-    public class LoyaltyCardService : IDisposable
+    public class LoyaltyCardService : MarshalByRefObject, IDisposable
     {
         /// <summary>One call, answered by the back end in its application (not web) mode.</summary>
         public class Operations : ILoyaltyCardService

@@ -20,7 +20,12 @@ namespace Albeno.Tests.Loyalty
             // appSettings SqlServer (127.0.0.1\LOYALTY): both reach the stand-in through its SQL Browser answer.
             database.Server.StartBrowser(1434);
             int port = Ports.Free();
-            service = new LoyaltyCardService(port);
+            // The back end reads its appSettings through ConfigurationManager. Under Mono, the first SOAP client the till's
+            // code makes (SoapHttpClientProtocol) switches this process's ConfigurationManager to System.Web's configuration,
+            // which has no appSettings here; so the service runs in an AppDomain of its own, as on its own server. The domain
+            // is not unloaded: Mono aborts in WCF in a new domain after one was unloaded.
+            AppDomain domain = AppDomain.CreateDomain("LoyaltyCardService", null, AppDomain.CurrentDomain.SetupInformation);
+            service = (LoyaltyCardService)domain.CreateInstanceAndUnwrap(typeof(LoyaltyCardService).Assembly.FullName, typeof(LoyaltyCardService).FullName, false, 0, null, new object[] { port }, null, null);
             LoyaltyCardHelper.Initialize(@"Data Source=dbserver\LOYALTY;Initial Catalog=hubie_pos;User ID=sa;Password=pos", 30000, 1, 1, "http://127.0.0.1:" + port + "/LoyaltyCardService.svc");
         }
 
