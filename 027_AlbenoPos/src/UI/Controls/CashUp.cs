@@ -35,7 +35,7 @@ namespace Albeno.Pos.UI.Controls
         {
             try
             {
-                return decimal.Parse(_Buffer, Digits.Local);
+                return decimal.Parse(_Buffer, Formats.Digits.Local);
             }
             catch
             {
@@ -53,9 +53,9 @@ namespace Albeno.Pos.UI.Controls
         {
             // A separator is accepted only after at least one digit, only once, and only while
             // nothing is confirmed.
-            if (0 == _Total && _Buffer.Length > 0 && _Buffer.Length <= _PaidHeader && -1 == _Buffer.IndexOf(Digits.Local.NumberDecimalSeparator))
+            if (0 == _Total && _Buffer.Length > 0 && _Buffer.Length <= _PaidHeader && -1 == _Buffer.IndexOf(Formats.Digits.Local.NumberDecimalSeparator))
             {
-                _Buffer += Digits.Local.NumberDecimalSeparator;
+                _Buffer += Formats.Digits.Local.NumberDecimalSeparator;
                 Invalidate();
                 return true;
             }
@@ -92,7 +92,7 @@ namespace Albeno.Pos.UI.Controls
 
         public bool OnDigit(char digit)
         {
-            int i = _Buffer.IndexOf(Digits.Local.NumberDecimalSeparator);
+            int i = _Buffer.IndexOf(Formats.Digits.Local.NumberDecimalSeparator);
             // Without a separator up to _PaidHeader characters; after one, at most two decimals,
             // as in "123.45".
             if (0 == _Total && _Buffer.Length < (-1 == i ? _PaidHeader : i + 3))
@@ -201,7 +201,7 @@ namespace Albeno.Pos.UI.Controls
             e.Graphics.FillRectangle(Graphics.Brushes.GrayDarker, 1f, 1f, 478, 40);
 
             e.Graphics.DrawString(                
-                _Header.ToString("N2", Digits.LocalFull),
+                _Header.ToString("N2", Formats.Digits.LocalFull),
                 Fonts.Bold18,
                 Graphics.Brushes.White,
                 new RectangleF(10, 5, 458, 34),
@@ -226,14 +226,14 @@ namespace Albeno.Pos.UI.Controls
                 decimal remains = _Header - _Total;
 
                 e.Graphics.DrawString(
-                    _Total.ToString("N2", Digits.LocalFull),
+                    _Total.ToString("N2", Formats.Digits.LocalFull),
                     Fonts.Bold18,
                     Graphics.Brushes.Black,
                     new RectangleF(6f, 43f, 242f, 40f),
                     Graphics.Formats.LeftEllipsisWrap);
 
                 e.Graphics.DrawString(
-                    remains.ToString("N2", Digits.LocalFull),
+                    remains.ToString("N2", Formats.Digits.LocalFull),
                     Fonts.Bold18,
                     Graphics.Brushes.Red,
                     new RectangleF(240f, 43f, 236f, 40f),
@@ -304,7 +304,7 @@ namespace Albeno.Pos.UI.Controls
 
                 if (0 == _Total)
                 {
-                    int i = _Buffer.IndexOf(Digits.Local.NumberDecimalSeparator);
+                    int i = _Buffer.IndexOf(Formats.Digits.Local.NumberDecimalSeparator);
                     decimal p = Parse();
                     if (_Buffer.Length > 0 && _Buffer.Length <= _PaidHeader && -1 == i)
                         v |= 1;

@@ -14,6 +14,7 @@ namespace Albeno.Pos.UI.Forms
 	using Brushes = Albeno.Pos.UI.Graphics.Brushes;
 	using Pens = Albeno.Pos.UI.Graphics.Pens;
 	using Formats = Albeno.Pos.UI.Graphics.Formats;
+	using Point = System.Drawing.Point;
 
 	internal class GarraNor : Form, ICardForm
 	{
