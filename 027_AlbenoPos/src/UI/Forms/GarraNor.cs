@@ -240,7 +240,7 @@ namespace Albeno.Pos.UI.Forms
 			e.Graphics.DrawString(Strings.List[809] + " ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(padding + 2 + padding + 4, 270, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
 			temp = CustomerPhone;
 			// Only the masked form of the phone number is ever drawn.
-			temp = temp.GetMaskedNumber(3);
+			temp = temp.GetMaskedNumber(3, '*', Converter.GetMaskedNumerType.VisibeFromRight);
 			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 270, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(CardStatusText + " ", Fonts.Regular8);
 			e.Graphics.DrawString(CardStatusText + " ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(padding + 2 + padding + 4, 295, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
@@ -492,7 +492,7 @@ namespace Albeno.Pos.UI.Forms
 			if (document.Count > 0)
 			{
 				bool flag = false;
-				// Retries until the printer reports no errors. Only a Failure answer from the
+				// Retries until the printer reports no errors. Only a Cancel answer from the
 				// prompt ends the loop, so any other answer prints again.
 				while (!flag)
 				{
@@ -506,7 +506,7 @@ namespace Albeno.Pos.UI.Forms
 					permit.ShowDialog(owner ?? this);
 					permit.BringToFront();
 					ThreeStateResultType result = permit.Result;
-					if (result == ThreeStateResultType.Failure)
+					if (result == ThreeStateResultType.Cancel)
 					{
 						Logger.Log.Warn("Error has been detected while creating non-fiscal document.");
 						// When the cashier gives up, any non-fiscal document still open on the

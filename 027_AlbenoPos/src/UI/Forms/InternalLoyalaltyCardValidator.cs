@@ -104,7 +104,7 @@ namespace Albeno.Pos.UI.Forms
                         method.StartPosition = FormStartPosition.CenterScreen;
                         method.ShowDialog((IWin32Window)owner);
                         result2 = method.Result;
-                        if (result2 == ThreeStateResultType.No)
+                        if (result2 == ThreeStateResultType.Cancel)
                         {
                             owner.Buffer = owner;
                             Logger.Log.InfoFormat("Internal card activation canceled. name {0}, id {1}", card.User.Name, card.Ptr);

@@ -38,11 +38,11 @@ namespace Albeno.Pos.UI.Forms
             permit.ShowDialog(owner);
             permit.BringToFront();
 
-            // Special cancels; No selects voiding; any other answer, Ok included, selects
+            // Special cancels; Cancel (the second button, 915) selects voiding; any other answer, Ok included, selects
             // registration.
             ThreeStateResultType answer = permit.Result;
             ProcessAdvancesType type = ProcessAdvancesType.Fiscalize;
-            if (answer == ThreeStateResultType.No)
+            if (answer == ThreeStateResultType.Cancel)
             {
                 type = ProcessAdvancesType.Void;
             }

@@ -536,7 +536,7 @@ namespace Albeno.Pos.UI.Forms
 
                 buttonResult = permit.Result;
 
-                if (buttonResult == ThreeStateResultType.No)
+                if (buttonResult == ThreeStateResultType.Cancel)
                 {
                     Logger.Log.Warn("Error has been detected while creating non-fiscal document.");
 
