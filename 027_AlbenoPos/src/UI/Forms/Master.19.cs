@@ -361,7 +361,7 @@ namespace Albeno.Pos.UI.Forms
                         {
                             Deposit deposit = new Deposit();
 
-                            Albeno.Pos.Devices.Errors pointErrorsOpenDeposit = this.fiscal.Deposit(deposit, 0);
+                            Albeno.Pos.Errors pointErrorsOpenDeposit = this.fiscal.Deposit(deposit, 0);
                             if (pointErrorsOpenDeposit == null)
                             {
                                 Draft preDraft1 = this.receiptsMaster.Draft();
@@ -452,14 +452,14 @@ namespace Albeno.Pos.UI.Forms
                                 // The EFT slip is printed before ModifyDraft checks the draft, so
                                 // it is printed even when that check then fails.
                                 EftPaymentPrintSlip.Print(draft.Payments, this.fiscal, 2);
-                                Albeno.Pos.Devices.Errors errors = this.ModifyDraft(draft, BillClosingType.Normal);
+                                Albeno.Pos.Errors errors = this.ModifyDraft(draft, BillClosingType.Normal);
                                 if (errors != null)
                                 {
                                     if (errors.Ptr != 207) return Strings.List[894] + ": " + errors.Message;
                                     return errors.Message + "#MSG207#";
                                 }
                                 this.AskForLoyaltyVoucherIssue(draft);
-                                Albeno.Pos.Devices.Errors error = (Albeno.Pos.Devices.Errors)null;
+                                Albeno.Pos.Errors error = (Albeno.Pos.Errors)null;
                                 bool draftReset = false;
                                 int ptr = this.CloseBill(draft, true, false, ref draftReset, ref error);
                                 if (ptr == 0)

@@ -40,7 +40,7 @@ namespace Albeno.Pos.UI.Forms
   internal partial class Master : Albeno.Pos.UI.Forms.Base, IManualBillDiscountPerformer, IDiscountReporter, Albeno.Pos.Discounts.IDiscountPointItemsExtension, Albeno.Pos.Discounts.IGetCountDiscountPerformer, Albeno.Pos.Discounts.IGetBufferDiscountPerformer
   {
     private Albeno.Pos.UI.Forms.Base buffer;
-    public Albeno.Pos.UI.Forms.Base Buffer { get; set; }
+    public Albeno.Pos.UI.Forms.Base Buffer { get { return buffer; } set { buffer = value; } }
 
     Albeno.Pos.Devices.IFiscal fiscal;
 #if DUPLICATE // Fiscal is built from Master.16.cs

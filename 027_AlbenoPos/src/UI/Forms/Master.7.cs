@@ -31,7 +31,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 			Logger.Log.Debug("Closing fiscal receipt.");
 
-			Albeno.Pos.Devices.Errors error = null;
+			Albeno.Pos.Errors error = null;
 			// The args are set once before the loop, so every retry closes with the same draft and
 			// loyalty identifier.
 			statistics.SetFiscalizationArgs(new ReceiptsStatisticsFiscalizationArgs(draft, receiptsMaster.LoyaltyCustomerIdentifier, partnerProxy)); 
@@ -70,7 +70,7 @@ namespace Albeno.Pos.UI.Forms
 		/// </summary>
 		private bool ReceiptFault(decimal limit, ref FiscalTransactionState state)
 		{
-			Albeno.Pos.Devices.Errors error = null;
+			Albeno.Pos.Errors error = null;
 			do
 			{
 				error = DraftFault(limit, ref state);
@@ -153,7 +153,7 @@ namespace Albeno.Pos.UI.Forms
 			{
 				ReceiptRecord record = ReceiptObjectsFactory.Instance.CreateRecord();
 				ReceiptItem item = ReceiptObjectsFactory.Instance.CreateItem();
-				Albeno.Pos.Devices.Errors error = host.Record(record, item, type, ptr, buffer, 0);
+				Albeno.Pos.Errors error = host.Record(record, item, type, ptr, buffer, 0);
                 // Runs before the error check, so it also sees the record when host.Record failed.
                 basketToItems.Modify(record, item);
 				if (error == null)
@@ -202,7 +202,7 @@ namespace Albeno.Pos.UI.Forms
 				ReceiptRecord record = ReceiptObjectsFactory.Instance.CreateRecord();
 				ReceiptItem item = ReceiptObjectsFactory.Instance.CreateItem();
 				// The card Ptr comes from Kpos2, and 0 is passed when there is no Kpos2 card.
-				Albeno.Pos.Devices.Errors error = host.Record(record, item,  type, ptr, buffer, (receiptsMaster.Receipt.Kpos2 != null && receiptsMaster.Receipt.Kpos2.Card != null) ? receiptsMaster.Receipt.Kpos2.Card.Ptr : 0);
+				Albeno.Pos.Errors error = host.Record(record, item,  type, ptr, buffer, (receiptsMaster.Receipt.Kpos2 != null && receiptsMaster.Receipt.Kpos2.Card != null) ? receiptsMaster.Receipt.Kpos2.Card.Ptr : 0);
 				if (ShouldCheckOnCheckoutScale(record))
 				{
 					// 999999 * 0.01 = 9999.99. A higher price is refused before any scale check.
@@ -310,7 +310,7 @@ namespace Albeno.Pos.UI.Forms
 			logOnPos.ActionLog(string.Empty, 1, ILogOnPosType.MLP_RECEIPT_START);
 			shortcutsMaster.DisplayTag(DisplayTagType.FiscalizationOnLineInfo, string.Empty); // kad je uspjesan fiskalizacija on agent, da pise da je racun ostao fiskaliziran prvi put.
 			
-            Albeno.Pos.Devices.Errors errors = onLineFiscalizeConfiguration.ConfigurationOK();
+            Albeno.Pos.Errors errors = onLineFiscalizeConfiguration.ConfigurationOK();
             if (errors != null)
             {
 				// An invalid online fiscalization configuration blocks starting a bill.
@@ -434,7 +434,7 @@ namespace Albeno.Pos.UI.Forms
 				{
 					ReceiptRecord record = ReceiptObjectsFactory.Instance.CreateRecord();
 					ReceiptItem item = ReceiptObjectsFactory.Instance.CreateItem();
-					Albeno.Pos.Devices.Errors error = host.Record(record, item, records, ptr, buffer, (receiptsMaster.Receipt.Kpos2 != null && receiptsMaster.Receipt.Kpos2.Card != null) ? receiptsMaster.Receipt.Kpos2.Card.Ptr : 0);
+					Albeno.Pos.Errors error = host.Record(record, item, records, ptr, buffer, (receiptsMaster.Receipt.Kpos2 != null && receiptsMaster.Receipt.Kpos2.Card != null) ? receiptsMaster.Receipt.Kpos2.Card.Ptr : 0);
 					if (error == null)
 					{
 						if ((record.Flags & 2L) == 2L && (record.Flags & 4L) == 4L)

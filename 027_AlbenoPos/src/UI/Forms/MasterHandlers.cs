@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
@@ -224,6 +226,34 @@ namespace Albeno.Pos.UI.Forms
         public void PosTerminalArchive_Clicked(object sender, EventArgs e)
         {
             new PosTerminalArchiveManager(host, fiscal).Manager(this);
+        }
+
+        /// <summary>
+        /// A free (gratis) item handed out is booked on the session: its bar code is read and looked up, and the item is
+        /// booked with the quantity its bar code stands for.
+        /// </summary>
+        public void buttonFreeTradeItems_Clicked(object sender, EventArgs e)
+        {
+            TextDialog textDialog = new TextDialog(Strings.List[567], Strings.List[567]);
+            Buffer = textDialog;
+            textDialog.SetInputLengthRange(1, 25);
+            textDialog.ShowDialog(this);
+            Buffer = this;
+            if (textDialog.DialogResult != DialogResult.OK)
+            {
+                return;
+            }
+            FreeTradeItem item = new FreeTradeItem();
+            Errors errors = host.GetFreeTradeItem(item, textDialog.DialogText);
+            if (errors == null)
+            {
+                item.Quantity = item.BarcodeQuantity;
+                errors = host.InsertFreeTradeItems(new List<FreeTradeItem> { item });
+            }
+            if (errors != null)
+            {
+                Message.Show(this, Strings.List[0], Strings.List[567], errors.Message);
+            }
         }
 
         /// <summary>
