@@ -12,6 +12,7 @@ namespace Albeno.HypercomAsseco
         public const string ParameterAuthorisationType = "AuthorisationType";
         public const string ParameterAmount = "Amount";
         public const string ParameterInstallments = "Installments";
+        public const string ParameterCashAmount = "CashAmount";
         public const string PrinterFlag = "PrintFlag";
 
         private readonly ITransactionParametersAdapterFactory factory;
@@ -57,6 +58,12 @@ namespace Albeno.HypercomAsseco
             // Setting up number of installments parameter if exists
             adapter.InstallmentsNumber = this.installmentsNumberConverter.Convert(parameters[ParameterInstallments]);
             this.Log("adapter.InstallmentsNumber = " + adapter.InstallmentsNumber);
+
+            // Setting up the cash part of a cashback sale if exists
+            if (parameters[ParameterCashAmount] != null)
+            {
+                adapter.CashAmount = this.amountConverter.Convert((decimal)parameters[ParameterCashAmount]);
+            }
 
             // Setting up printer flag value
             IPrinterFlagConverter printerFlagConverter = new PrinterFlagConverter();

@@ -121,6 +121,12 @@ namespace Albeno.HypercomAsseco
             set { signatureLine = value; }
         }
 
+        public string InstallmentsNumber { get; set; }
+
+        public long TransactionAmount1 { get; set; }
+
+        public int CashAmount { get; set; }
+
         /// <summary>
         /// There is no setter. Callers fill this list through SetTotalsV3, which clears it first.
         /// </summary>

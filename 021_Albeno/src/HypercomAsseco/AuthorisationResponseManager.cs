@@ -209,6 +209,22 @@ namespace Albeno.HypercomAsseco
 
             try
             {
+                response.InstallmentsNumber = adapter.InstallmentsNumber;
+            }
+            catch (Exception e)
+            {
+                response.InstallmentsNumber = string.Empty;
+                if (Logger.Log.IsDebugEnabled)
+                {
+                    Logger.Log.DebugFormat("Albeno.HypercomAsseco.AuthorisationResponse Manage InstallmentsNumber ===> {0}.", e.Message);
+                }
+            }
+
+            response.TransactionAmount1 = adapter.TransactionAmount1;
+            response.CashAmount = adapter.CashAmount;
+
+            try
+            {
                 // On failure the totals keep whatever rows SetTotalsV3 had added before the
                 // exception, possibly none.
                 response.SetTotalsV3(adapter.Totals);

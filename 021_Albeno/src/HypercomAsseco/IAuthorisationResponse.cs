@@ -39,6 +39,12 @@ namespace Albeno.HypercomAsseco
 
         string SignatureLine { get; set; }
 
+        string InstallmentsNumber { get; set; }
+
+        long TransactionAmount1 { get; set; }
+
+        int CashAmount { get; set; }
+
         List<GetTotalsV3> TOTALV3s { get; }
 
         void SetTotalsV3(List<TotalV3> totals);

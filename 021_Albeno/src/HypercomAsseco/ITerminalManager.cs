@@ -9,6 +9,8 @@ namespace Albeno.HypercomAsseco
 
         IAuthorisationResponse Authorise(decimal amount, int installments, string printerFlag);
 
+        IAuthorisationResponse CashBack(decimal amount, string printerFlag, decimal amount2);
+
         IAuthorisationResponse Void(string transactionNumber, string printerFlag);
 
         IAuthorisationResponse CloseDay(string printerFlag);

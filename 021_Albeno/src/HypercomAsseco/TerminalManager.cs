@@ -47,10 +47,25 @@ namespace Albeno.HypercomAsseco
                 this.authorisationCommand.AddParameter("Installments", null);
             }
 
+            this.authorisationCommand.AddParameter("CashAmount", null);
             this.authorisationCommand.AddParameter("PrintFlag", printerFlag);
             this.authorisationCommand.Execute();
             // ResponseValue can be null if the command could not build a response. The cast passes
             // null through.
+            return (IAuthorisationResponse)this.authorisationCommand.ResponseValue;
+        }
+
+        /// <summary>
+        /// A sale with a cash part (amount2) paid out by the till.
+        /// </summary>
+        public IAuthorisationResponse CashBack(decimal amount, string printerFlag, decimal amount2)
+        {
+            this.authorisationCommand.AddParameter("Amount", amount);
+            this.authorisationCommand.AddParameter("AuthorisationType", AuthorisationType.Sale);
+            this.authorisationCommand.AddParameter("Installments", null);
+            this.authorisationCommand.AddParameter("CashAmount", amount2);
+            this.authorisationCommand.AddParameter("PrintFlag", printerFlag);
+            this.authorisationCommand.Execute();
             return (IAuthorisationResponse)this.authorisationCommand.ResponseValue;
         }
 

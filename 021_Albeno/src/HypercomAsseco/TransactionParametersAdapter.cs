@@ -64,6 +64,12 @@ namespace Albeno.HypercomAsseco
             set { this.parameters.InstallmentsNumber = value; }
         }
 
+        public int CashAmount
+        {
+            get { return this.parameters.CashAmount; }
+            set { this.parameters.CashAmount = value; }
+        }
+
         public string TransactionNumber
         {
             get { return this.parameters.TransactionNumber; }
@@ -200,8 +206,6 @@ namespace Albeno.HypercomAsseco
         public string TacData { get; set; }
 
         public string IPReferenceNumber { get; set; }
-
-        public int CashAmount { get; set; }
 
         public string FormattedTextToPrint { get; set; }
 

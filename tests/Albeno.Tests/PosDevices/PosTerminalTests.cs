@@ -1,19 +1,32 @@
 using System;
 using System.IO;
 using System.Xml.Linq;
+using Albeno.Pos;
 using Albeno.Pos.Devices;
+using Albeno.Pos.Hosts;
+using Albeno.Tests.Asseco;
 using StandIns.Devices;
 using Xunit;
 
 namespace Albeno.Tests.PosDevices
 {
     /// <summary>
-    /// The till's card-terminal drivers (027 IPosTerminal) against the terminal stand-ins. DefaultPosTerminalFactory
-    /// builds the Asseco driver too, which calls members 021 does not have, so it stays out of the build:
-    /// each terminal is built here as the factory builds it.
+    /// The till's card-terminal drivers (027 IPosTerminal) against the terminal stand-ins, each built by
+    /// DefaultPosTerminalFactory from the setup's eft name as the till builds it.
     /// </summary>
     public class PosTerminalTests
     {
+        public PosTerminalTests()
+        {
+            // The sequence persisters keep their number in the till's settings (the registry without a database).
+            Setup.Initialize(null);
+        }
+
+        internal static IPosTerminal Create(PosTerminalConfiguration configuration, Host host = null)
+        {
+            return new DefaultPosTerminalFactory().Create(configuration, host);
+        }
+
         [Fact]
         public void BankSoftSaleIsApprovedAndVoidedAndADeclineIsRejected()
         {
@@ -21,9 +34,7 @@ namespace Albeno.Tests.PosDevices
             {
                 device.Start();
                 var configuration = new PosTerminalConfiguration { Name = "banksoft", Port = 29, LoginRepeat = 1, TransactionTimeout = 10 };
-                var terminalConfiguration = new PriteRio.TerminalConfiguration { Port = configuration.Port, LoginRepeat = configuration.LoginRepeat, AuthorizationTimeout = configuration.TransactionTimeout };
-                IPosTerminal terminal = new BankSoftEcrApiPosTerminal(configuration,
-                    new PriteRio.TerminalManagerFactory().Create(terminalConfiguration, new PriteRio.MemorySequencePersister()));
+                IPosTerminal terminal = Create(configuration);
                 terminal.Connect();
                 try
                 {
@@ -51,11 +62,10 @@ namespace Albeno.Tests.PosDevices
         {
             using (var pad = new BullPinPad("COM81"))
             {
-                // The sequence persister keeps its number in the till's settings (the registry without a database).
-                Albeno.Pos.Setup.Initialize(null);
-                var configuration = new PosTerminalConfiguration { Name = "bull", Port = 81, LoginRepeat = 1, TransactionTimeout = 5 };
-                var bullConfiguration = new Albeno.IngenicoBull.TerminalConfiguration { Port = configuration.Port, LoginRepeat = configuration.LoginRepeat, AuthorizationTimeout = configuration.TransactionTimeout, AmountExponent = 2, AmountCurrency = 941 };
-                IPosTerminal terminal = new BullEcrApiPosTerminal(configuration, new Albeno.IngenicoBull.TerminalManagerFactory().Create(bullConfiguration, new BullSequencePersister()), null);
+                // The factory takes the currency from the host's static items.
+                var host = new Host(new Albeno.Pos.Configuration.PosConfigurationManagerFactory().Create().Create(), null, null, null, null, null);
+                host.StaticItems.Add(StaticItemType.AmountCurrencyCode, new StaticItem(StaticItemType.AmountCurrencyCode, StaticItemDataType.Integer, "941"));
+                IPosTerminal terminal = Create(new PosTerminalConfiguration { Name = "bull", Port = 81, LoginRepeat = 1, TransactionTimeout = 5 }, host);
                 terminal.Connect();
                 try
                 {
@@ -89,7 +99,7 @@ namespace Albeno.Tests.PosDevices
                 IPosTerminal terminal;
                 try
                 {
-                    terminal = new DratetiaEcrApiPosTerminal(configuration, new PririDex.TerminalManagerFactory().Create(new PririDex.TerminalConfiguration { AuthorizationTimeout = configuration.TransactionTimeout }));
+                    terminal = Create(configuration);
                 }
                 finally
                 {
@@ -109,6 +119,28 @@ namespace Albeno.Tests.PosDevices
                     terminal.Disconnect();
                 }
             }
+        }
+    }
+
+    /// <summary>The Asseco stand-in and ECR's static port settings are the Asseco tests' fixture.</summary>
+    [Collection("Asseco terminal")]
+    public class AssecoPosTerminalTests
+    {
+        public AssecoPosTerminalTests(TerminalManagerTests.Terminal asseco)
+        {
+            Setup.Initialize(null);
+        }
+
+        [Fact]
+        public void AssecoSaleIsApprovedAndVoided()
+        {
+            IPosTerminal terminal = PosTerminalTests.Create(new PosTerminalConfiguration { Name = "asseco", PrintToPrinter = "0", LanCommunication = true });
+            AuthorizationReponse sale = terminal.Authorize(12.34m);
+            Assert.Equal("02", sale.TransactionFlag);
+            Assert.Equal(ECRProtocolType.Asseco, sale.ECRProtocolType);
+            Assert.Equal(12.34m, sale.Amount1);
+            AuthorizationReponse voided = terminal.VoidLast(new PosTerminalVoidLastParameters(sale.AuthorizationCode, sale.TransactionNumber));
+            Assert.Equal(sale.TransactionNumber, voided.TransactionNumber);
         }
     }
 }
