@@ -1,21 +1,14 @@
 using Albeno.HypercomAsseco;
-using Albeno.OCD.Test;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Drufos;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Controls.Paint;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Whish;
 using Albeno.StartLife;
-using Albeno.Tcp;
-using Albeno.Tcp.Message;
 using log4net;
 using Newtonsoft.Json.Linq;
 using System;
@@ -426,6 +419,7 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 
+#if DUPLICATE // CheckUnusedBarcodes is built from Master.11.2.cs
         /// <summary>
         /// The unused-barcode question is asked only once per payment attempt. The answer is cached
         /// in unusedBarcodeChoice until unusedBarcodesChecked is cleared. A cached refusal also
@@ -450,6 +444,7 @@ namespace Albeno.Pos.UI.Forms
             this.unusedBarcodeChoice = unusedBarcodesPolicy.UnusedBarcodeChoice(draft.UnusedBarcodes);
             return this.unusedBarcodeChoice;
         }
+#endif
         private void RedeemOfferCheck()
         {
             // The loop runs at most two passes, i = 1 and 2. A second pass happens only when the

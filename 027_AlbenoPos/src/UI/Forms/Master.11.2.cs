@@ -7,27 +7,17 @@ using System.Text;
 using System.Web.Services;
 using System.Windows;
 using System.Windows.Forms;
-using Albeno.Commons.Data;
 using Albeno.Commons.Threading;
 using Albeno.Displays.Ocd.Client;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.Exceptions;
-using Albeno.Pos.Exports.Dbf;
 using Albeno.Pos.Formats;
-using Albeno.Pos.GeneralConfiguration;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Kpos;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.Search;
 using Albeno.Pos.StartLife;
-using Albeno.Pos.UI.Properties;
-using Albeno.Pos.Users;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.SCO;
-using Albeno.Pos.StockEntry;
-using Albeno.Pos.Printers;
 using Albeno.Pos.Configuration;
 
 namespace Albeno.Pos.UI.Forms
@@ -35,6 +25,7 @@ namespace Albeno.Pos.UI.Forms
     internal partial class Master : Albeno.Pos.UI.Forms.Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
         #region Interface: IDocumentOnReceipt
+#if DUPLICATE // buttonDocument_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonDocument_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -85,6 +76,8 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
+#if DUPLICATE // WebShop is built from Master.10.cs
         private void WebShop(string documentCode)
         {
             IList<long> billOnLines = new List<long>();
@@ -208,6 +201,8 @@ namespace Albeno.Pos.UI.Forms
             idToShow.Close();
             ReceiptDraftBuilder(Albeno.Pos.Discounts.BillClosingType.NormalPreview);
         }
+#endif
+#if DUPLICATE // ImportGenericDocument is built from Master.10.cs
         /// <summary>
         /// Imports a generic document.
         /// </summary>
@@ -272,8 +267,10 @@ namespace Albeno.Pos.UI.Forms
                     }
             }
         }
+#endif
         #endregion
         #region Interface: IPartnersPerformer IDiscountItemExtension
+#if DUPLICATE // buttonCard_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonCard_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -362,6 +359,7 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
         #endregion
         #region Checking Unused Barcodes
 
@@ -384,6 +382,7 @@ namespace Albeno.Pos.UI.Forms
             return unusedBarcodeChoice;
         }
 
+#if DUPLICATE // RedeemOfferCheck is built from Master.10.cs
         private void RedeemOfferCheck()
         {
             // The redeem check runs at most twice. It stops early on no response, on a failed
@@ -416,9 +415,11 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
     
         #endregion
 
+#if DUPLICATE // AddPackages is built from Master.10.cs
         private void AddPackages()
         {
             IList<Albeno.Pos.UI.Forms.CoverItems> covers = packaging.GetCovers(receiptsMaster.Receipt.Items);
@@ -438,7 +439,9 @@ namespace Albeno.Pos.UI.Forms
                 receiptsMaster.SetAllowReceiptRecoverLog(true);
             }
         }
+#endif
 
+#if DUPLICATE // RemovePackages is built from Master.10.cs
         private void RemovePackages()
         {
             // Automatic deposit removal applies only when packaging is the dialog kind. Otherwise
@@ -461,7 +464,9 @@ namespace Albeno.Pos.UI.Forms
                 logOnPos.ActionLog("[INFO] [AUTO_KAUCIJA_BRISANJE]: " + receiptItem.Fiscal.Name + receiptItem.Count.ToString(), 28, ILogOnPosType.MLP_ITEM_AUTO_COVER_DELETE);
             }
         }
+#endif
 #region Interface: ICashInsert
+#if DUPLICATE // buttonCash_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonCash_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -639,7 +644,9 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
         }
+#endif
         #endregion
+#if DUPLICATE // OnDeactivateCoupon is built from Master.10.cs
         /// <summary>
         /// OnDeactivateCoupon
         /// </summary>
@@ -656,6 +663,8 @@ namespace Albeno.Pos.UI.Forms
                 receiptsMaster.Invalidate();
             }
         }
+#endif
+#if DUPLICATE // RefreshLogCoupon is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.RefreshLogCoupon
         /// </summary>
@@ -669,6 +678,8 @@ namespace Albeno.Pos.UI.Forms
                     Albeno.Pos.Hosts.Host.ReceiptRecover(0L, string.Empty, receiptItem.Fiscal.BarKod, string.Empty, 0.0m, 13, host.ConnectionString, -1);
             }
         }
+#endif
+#if DUPLICATE // buttonDelete_Clicked is built from Master.10.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonDelete_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -746,8 +757,10 @@ namespace Albeno.Pos.UI.Forms
             }
             ReceiptDraftBuilder(Albeno.Pos.Discounts.BillClosingType.NormalPreview);
         }
+#endif
 
 
+#if DUPLICATE // buttonDeposit_Clicked is built from Master.10.cs
         public void buttonDeposit_Clicked(object sender, EventArgs e)
         {
             Albeno.Pos.Devices.IOnLineDepositUpdate onLine = Albeno.Pos.Devices.OnLineDepositUpdateFactory.Create(host, fiscal, this);
@@ -776,5 +789,6 @@ namespace Albeno.Pos.UI.Forms
                     Message.Show(this, Albeno.Pos.UI.Strings.List[2], Albeno.Pos.UI.Strings.List[0], errorsResults.Message);
             }
         }
+#endif
     }
 }

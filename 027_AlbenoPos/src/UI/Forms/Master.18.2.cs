@@ -2,28 +2,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Albeno.Commons.Diagnostics;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Devices.Printers;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.DP.Business;
-using Albeno.Pos.DP.Client;
-using Albeno.Pos.Fiscal.GiftCard;
-using Albeno.Pos.Fiscal.GiftCard.Kinteks;
-using Albeno.Pos.GenericDB.Sql;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.HouseCard;
 using Albeno.Pos.Kpos2;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.OutOfService;
-using Albeno.Pos.Packaging;
-using Albeno.Pos.Rounding;
 using Albeno.Pos.StartLife;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Designer;
 using Point=System.Drawing.Point;
-using Albeno.Pos.Discounts.CouponsConuto;
 using System.Drawing;
 
 namespace Albeno.Pos.UI.Forms
@@ -34,6 +21,7 @@ namespace Albeno.Pos.UI.Forms
     ///
     partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
+#if DUPLICATE // buttonForcedDiscountItems_Clicked is built from Master.17.cs
         /// <summary>
         /// Forsirani popust
         /// </summary>
@@ -267,7 +255,9 @@ namespace Albeno.Pos.UI.Forms
             RemoveControl(xPane, buttonFormPositon);
             logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
         }
+#endif
 
+#if DUPLICATE // RemoveControl is built from Master.17.cs
         /// <summary>
         /// Socvaranja vracanje bufera i ostalih dizajnerskih expressions
         /// </summary>
@@ -300,6 +290,8 @@ namespace Albeno.Pos.UI.Forms
             }
 
         }
+#endif
+#if DUPLICATE // CoverSCO is built from Master.17.cs
         /// <summary>
         /// Checks the whole receipt at once. Returns an empty string when packaging covers every
         /// packaged record, otherwise the "not enough packaging" text with the first failing item's
@@ -362,7 +354,9 @@ namespace Albeno.Pos.UI.Forms
 
             return coverMessage;
         }
+#endif
 
+#if DUPLICATE // OnCoverCheckSCO is built from Master.17.cs
         /// <summary>
         /// Checks one record before xCount more units are added. Returns empty, or the "not enough
         /// packaging" text, using the same flag test as CoverSCO.
@@ -398,6 +392,8 @@ namespace Albeno.Pos.UI.Forms
             }
             return coverMessage;
         }
+#endif
+#if DUPLICATE // OnRecord_SCO is built from Master.17.cs
         private int OnRecord_SCO(ReceiptRecord record, ReceiptItem receiptItem, decimal count, bool canAccumulate)
         {
             // Result codes: 0 means added, 704 means receiptsMaster rejected it, and
@@ -552,6 +548,7 @@ namespace Albeno.Pos.UI.Forms
 
             return result;
         }
+#endif
 
 
         private bool CheckUnusedBarcodesSCO(Draft draft)
@@ -580,6 +577,7 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 
+#if DUPLICATE // passwordStartSCO is built from Master.17.cs
         private string passwordStartSCO(string password)
         {
             Errors errors = host.Logon(password, 0);
@@ -824,7 +822,10 @@ namespace Albeno.Pos.UI.Forms
             // user.
             return string.Empty;
         }
+#endif
 
+#if DUPLICATE // MESSAGE_SHOW is built from Master.17.cs
         public void MESSAGE_SHOW(string xmessage) { Message.Show(this, "HEADER SCO", xmessage, string.Empty); }
+#endif
     }
 }

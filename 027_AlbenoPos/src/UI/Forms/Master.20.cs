@@ -1,13 +1,12 @@
 using System;
 using System.Net.Sockets;
-using Albeno.Pos.Receipts;
 using System.Text;
 using System.Runtime.CompilerServices;
 
 namespace Albeno.Pos.UI.Forms
 {
 	internal partial class Master : Base,
-		Albeno.Pos.Discounts.IManualBillDiscountPerformer,
+		Albeno.Pos.IManualBillDiscountPerformer,
 		Albeno.Pos.Discounts.IDiscountReporter,
 		Albeno.Pos.Discounts.IDiscountPointItemsExtension,
 		Albeno.Pos.Discounts.IGetCountDiscountPerformer,

@@ -5,78 +5,60 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Net.Sockets;
 using Albeno.Pos.Discounts;
-using Albeno.Pos.DataLayer;
 using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Screen;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.DataLayer.Collections;
-using Albeno.Pos.UI.Entries;
-using Albeno.Pos.UI.Items;
-using Albeno.Pos.Cards;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Management;
 using System.Reflection;
 using Albeno.Displays;
 using Albeno.Fiscal;
-using Albeno.Pos.Printers;
 using Albeno.Pos.Hosts;
 using System.Linq;
-using Albeno.Pos.PaymentCards;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Cache;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.Import;
-using Albeno.Pos.PowerPos;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.UI.Fiscal;
 using Albeno.Pos.SCO;
 using System.Data;
 using System.Data.SqlClient;
-using Albeno.Pos.Scales;
-using Albeno.Pos.UI.Keyboards;
-using OnlineFiscal.Bih.RS.Api;
 using Newtonsoft.Json;
 using Albeno.Commons.Binary;
-using Albeno.Commons.Json;
 using Newtonsoft.Json.Linq;
-using Albeno.Pos.UI.Ncr.Socket;
-using Albeno.Pos.PowerPos.Papi;
-using Albeno.Pos.ZS;
-using Albeno.Pos.Helper;
-using Albeno.Pos.Data;
-using Albeno.Pos.Data.Synchronization;
-using Albeno.Pos.UI.Keyboards.Coupons;
-using Albeno.PointTypes.MitaRa;
-using Albeno.PointTypes.Apothecary.Soltaza;
-using Albeno.PointTypes.Apothecary.Soltaza.Printers.Bizerba;
-using Albeno.Commons.Extensions;
-using Albeno.Pos.LogOn;
-using Albeno.Pos.Hosts.PointStaticItems;
-using Albeno.Pos.Hosts.PointStaticItems.Entities;
-using Albeno.Pos.Hosts.PointStaticItems.Helper;
-using Albeno.Pos.ExpertExe;
 
 namespace Albeno.Pos.UI.Forms
 {
     partial class Master
     {
+#if DUPLICATE // buffer is built from Master.2.cs
         Albeno.Pos.UI.Forms.Base buffer = null;
+#endif
+#if DUPLICATE // fiscal is built from Master.2.cs
         Albeno.Pos.Devices.IFiscal fiscal;
+#endif
+#if DUPLICATE // host is built from Master.2.cs
         readonly Host host;
+#endif
+#if DUPLICATE // receiptModifiersManager is built from Master.2.cs
         readonly Albeno.Pos.Discounts.ReceiptModifiersManager receiptModifiersManager;
+#endif
+#if DUPLICATE // loyaltyCardValidator is built from Master.2.cs
         ILoyaltyCardValidator loyaltyCardValidator;
+#endif
+#if DUPLICATE // secondaryDisplay is built from Master.2.cs
         ISecondaryDisplay secondaryDisplay;
+#endif
         /*************************************************************************** BEG NCR SCO SERIALPORT *************************************/
         int ncrDepth = 0;
         int PORT_MAIN = Statup.PortMain;
         int PORT_CANCEL = Statup.PortCancel;
         NetworkStream[] nwStream = null;
         System.Net.Sockets.TcpClient TcpClientListenerPOSEVENTS;
+#if DUPLICATE // Fiscal is built from Master.16.cs
         public Albeno.Pos.Devices.IFiscal Fiscal
         {
             get { return fiscal; }
         }
+#endif
 
         Albeno.Pos.SCO.TransactionCollectionSCO transactionCollectionSCO;
         /*************************************************************************** END NCR SCO SERIALPORT *************************************/
@@ -415,6 +397,7 @@ namespace Albeno.Pos.UI.Forms
             ncrScoItemCollection.Clear();
         }
 
+#if DUPLICATE // processNCR is built from Master.25.cs
         /// <summary>
         /// ncrDepth counts calls still on the stack. A value above 1 means a message arrived before
         /// an earlier one finished; this is logged with the stack trace. The finally block restores
@@ -436,6 +419,7 @@ namespace Albeno.Pos.UI.Forms
                 ncrDepth--;
             }
         }
+#endif
 
     }
 }
