@@ -8,7 +8,7 @@ namespace Albeno.Pos.UI.Forms
     {
         internal BillPreview(Draft draft, string currency, string title, bool roundTotalOnPayment)
             : base(string.Format("{0} {1}", Strings.List[616], title).Trim(),
-                   string.Format("{0} {1} {2}", Strings.List[495], (roundTotalOnPayment ? decimal.Round(draft.Total, 0) : draft.Total).ToString("N2", Formats.Digits.Local), currency),
+                   string.Format("{0} {1} {2}", Strings.List[495], (roundTotalOnPayment ? decimal.Round(draft.Items.Total, 0) : draft.Items.Total).ToString("N2", Formats.Digits.Local), currency),
                    Strings.List[621],
                    Lines(draft))
         {

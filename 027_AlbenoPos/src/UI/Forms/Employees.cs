@@ -8,6 +8,7 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI;
     using Albeno.Pos.UI.Controls;
+    using Point = System.Drawing.Point;
 
     /// <summary>
     /// Staff lookup screen. Ptr 0 means the search input is active, Ptr 1 means results are shown

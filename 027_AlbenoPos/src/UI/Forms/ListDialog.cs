@@ -14,6 +14,7 @@ namespace Albeno.Pos.UI.Forms
 	/// </summary>
 	public class ListDialog : Base
 	{
+		private const int WM_KEYDOWN = 0x100;
 		private Albeno.Pos.UI.Controls.Button buttonOk;
 		private Albeno.Pos.UI.Controls.Button buttonCancel;
 		private DialogResult result;

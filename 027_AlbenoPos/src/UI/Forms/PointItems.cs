@@ -6,6 +6,7 @@ using Albeno.Pos.Discounts;
 using Albeno.Pos.Formats;
 using static Albeno.Pos.Search;
 using Albeno.Pos.UI.Controls;
+using Digits = Albeno.Pos.Formats.Digits;
 
 namespace Albeno.Pos.UI.Forms
 {
