@@ -78,6 +78,11 @@ namespace Albeno.Tests.PosScreens
             Assert.Equal("AKCIJA", kpos.Current.Name);
             Assert.Equal(12L, kpos.Buffer);
 
+            var draft = new Draft();
+            draft.Items.Add(new DraftItem(1, new Albeno.Pos.Devices.TradeItem("MLEKO", "8600000000017"), 2m, 100m, 0m, 1, 1, 0L, DateTime.Now, 1, DateTime.MinValue));
+            var preview = new BillPreview(draft, "RSD", string.Empty, false);
+            Show(preview, f => f.Close());
+
             Assert.Equal(DialogResult.Cancel, Show(new KposOption(50m, 10m, 5m, 45m, 1000m, 985m, 945m), f => f.GetType().GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { new System.Windows.Forms.Message(), Keys.Escape })));
         }
 
