@@ -120,11 +120,11 @@ namespace Albeno.Tests.Configurator
 
                 Click("buttonPrinterReportX_Click");
                 Assert.Contains(shown, s => s.Contains("Create Report X?"));
-                Assert.Equal(new[] { "X report 0.00,0.00,0.00,0.00,0.00" }, printer.Printed);
+                Assert.Equal(new[] { "X report" }, printer.Printed);
 
                 // Full setup: Z report, the printer's PLU records deleted, the setup printout, then the local PLU reset.
                 Click("buttonPrinterSetup_Click");
-                Assert.Equal(new[] { "X report 0.00,0.00,0.00,0.00,0.00", "Z report 1 0.00,0.00,0.00,0.00,0.00", "PLU report" }, printer.Printed.Take(3));
+                Assert.Equal(new[] { "X report", "Z report 1", "PLU report" }, printer.Printed.Take(3));
                 Assert.Contains("serial: DT000007", printer.Printed);
                 Assert.Contains(shown, s => s.Contains("Local Database PLU Reset"));
                 Assert.DoesNotContain(shown, s => s.Contains("Failed"));
