@@ -281,6 +281,11 @@ intptr_t SetParent(intptr_t child, intptr_t parent) { return 1; }
 
 BOOL ExitWindowsEx(int flags, int reason) { return fail(ERROR_ACCESS_DENIED); }
 
+/* SCO.Taskbar looks for the desktop's task bar: this desktop has none, so FindWindow finds no window. */
+intptr_t FindWindow(const char *class_name, const char *window_name) { return 0; }
+
+BOOL ShowWindow(intptr_t hwnd, int command) { return 0; }
+
 /* ---- advapi32 ---- */
 
 intptr_t OpenSCManager(const char *machine, const char *database, DWORD access) { return 1; }
