@@ -50,6 +50,108 @@ namespace Albeno.Pos.Hosts
 			return GetReport(report, 3, from, to);
 		}
 
+		/// <summary>
+		/// Returns last cached bill numbers.
+		/// </summary>
+		/// <remarks>
+		/// <paramref name="posNumber"/> is set to POS number on which hosted process last printed receipt.
+		/// </remarks>
+		public Errors GetLastBill(Albeno.Pos.Devices.ThermalPrinter.FiscalReceipt receipt, out int posNumber, out long receiptNumber)
+		{
+			try
+			{
+				if (null == connection) connection = new SqlConnection(connectionString);
+				if (ConnectionState.Open != connection.State) connection.Open();
+
+				SqlCommand command = new SqlCommand("sp_PosGetRacunPoslednji", connection);
+				command.CommandType = CommandType.StoredProcedure;
+				command.CommandTimeout = 60;
+				command.Parameters.Add("@sifra_preduzeca", SqlDbType.Int).Value = user.Point.Sector.Unit.Ptr;
+				command.Parameters.Add("@brojKase", SqlDbType.Int).Value = this.PosNumber;
+
+				SqlDataAdapter adapter = new SqlDataAdapter(command);
+				DataSet dataSet = new DataSet();
+				adapter.Fill(dataSet);
+
+				posNumber = (int)dataSet.Tables[0].Rows[0]["BrojKase"];
+				receiptNumber = (long)dataSet.Tables[0].Rows[0]["BrojRacuna"];
+				receipt.IKOF = dataSet.Tables[0].Rows[0]["IKOF"].ToString();
+				receipt.JIKR = dataSet.Tables[0].Rows[0]["JIKR"].ToString();
+                receipt.QRCODE_URL = dataSet.Tables[0].Rows[0]["QRCODE_URL"].ToString();
+
+                try
+                {
+                    receipt.DatumZatvaranjaRacuna = (DateTime)dataSet.Tables[0].Rows[0]["Datum_ZatvaranjaRacuna"];
+                }
+                catch
+                {
+                    receipt.DatumZatvaranjaRacuna = DateTime.Now;
+                }
+                try
+                {
+                    // A missing or non-Guid ID_GUID leaves the receipt with Guid.Empty instead of
+                    // aborting the reprint.
+                    receipt.GuidReceipt = (Guid)dataSet.Tables[0].Rows[0]["ID_GUID"];
+                }
+                catch { receipt.GuidReceipt = Guid.Empty; }
+
+				foreach (DataRow row in dataSet.Tables[1].Rows)
+				{
+					receipt.Add(new Albeno.Pos.Devices.ThermalPrinter.FiscalReceiptItem(
+						(string)row["NazivArtikla"],
+						(decimal)row["ProdajnaCena"],
+						(short)row["FiskalnaSifra"],
+						(decimal)row["Kolicina"],
+						(decimal)row["OriginalnaCena"],
+						0,
+						(string)row["JME"],
+						(string)string.Empty,
+						(decimal)row["FixMpCena"]));
+				}
+
+				foreach (DataRow row in dataSet.Tables[2].Rows)
+				{
+					Albeno.Pos.Devices.PaymentType paymentType = Albeno.Pos.Devices.PaymentType.Cash;
+
+					// Payment groups other than cash, cheque and prepaid card match no case and
+					// keep the Cash default set above.
+					switch ((int)row["ZbirnaSifra"])
+					{
+						case (int)Payment.PaymentTypeId.Cash:
+							{
+								paymentType = Albeno.Pos.Devices.PaymentType.Cash;
+								break;
+							}
+						case (int)Payment.PaymentTypeId.Cheque:
+							{
+								paymentType = Albeno.Pos.Devices.PaymentType.Cheque;
+								break;
+							}
+						case (int)Payment.PaymentTypeId.UsePrePaidCard:
+							{
+								paymentType = Albeno.Pos.Devices.PaymentType.Card;
+								break;
+							}
+					}
+
+					receipt.Add(new Albeno.Pos.Devices.ThermalPrinter.FiscalReceiptPayment(
+						new Payment(0, (decimal)row["Iznos"], paymentType),
+						(decimal)row["Iznos"]));
+				}
+
+				return null;
+			}
+			catch (SqlException e)
+			{
+				posNumber = 0;
+				receiptNumber = 0;
+				return new Errors(e.Message);
+			}
+			finally
+			{
+				Stop();
+			}
+		}
 
 		Errors GetReport(Albeno.Pos.Devices.ThermalPrinter.Report report, int reportType, DateTime from, DateTime to)
 		{

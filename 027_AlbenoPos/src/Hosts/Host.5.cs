@@ -275,6 +275,44 @@ namespace Albeno.Pos.Hosts
             return null;
         }
 
+        /// <summary>
+        /// Insert data about ProfitApp payment from other forms while payment type is type is Profit chosen on.
+        /// </summary>
+        /// <param name="cashBacks"></param>
+        /// <param name="profitAppPaysCancel"></param>
+        /// <returns></returns>
+        public Errors InsertRacunZaglavljeProfitApp(PaymentsCashBack cashBacks, long transactionIdReference, decimal profitAppPaysCancel)
+        {
+            //Get guidReceivt
+            FiscalReceipt lastBill = new FiscalReceipt();
+            int count;
+            long total;
+            // If the last bill cannot be read, its GUID is still used, as the log message says,
+            // and the insert goes ahead.
+            Errors error = GetLastBill(lastBill, out count, out total);
+            if (error != null)
+            {
+                Logger.Log.Error("ERROR on getLastBill GUID: EmptyGuid will be used as parameter. " + error.Message);
+            }
+
+            if (connection == null)
+            {
+                connection = new SqlConnection(connectionString);
+            }
+
+            if (connection.State != ConnectionState.Open)
+            {
+                connection.Open();
+            }
+
+            // This command runs outside any receipt transaction, so its rows stand on their own.
+            SqlCommand command = new SqlCommand("sp_posInsertRacunZaglavljeProfitApp", connection);
+            command.CommandType = CommandType.StoredProcedure;
+            command.CommandTimeout = 60;
+
+            return InsertRacunZaglavljeProfitApp(command, cashBacks, lastBill.GuidReceipt,
+                                                 transactionIdReference, profitAppPaysCancel);
+        }
 
 
         //EOS-404
