@@ -13,7 +13,7 @@ namespace Albeno.Pos.SCO
             switch (generateUserInterfaceType)
             {
                 case GenerateUserInterfaceType.None: return new GeneratePaymentsUserInterfaceNone();
-                case GenerateUserInterfaceType.Tax0_7:
+                case GenerateUserInterfaceType.Tax:
                 default:
                         // Anything that is not a BasketWpos is cast to Draft, so another type
                         // throws. A null obj yields a draft generator with total zero.

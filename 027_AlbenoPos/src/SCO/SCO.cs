@@ -84,7 +84,7 @@ namespace Albeno.Pos.SCO
                 // back to record.Count times promptMasterCount, rounded to 3 places.
                 if ((record.Flags & 4L) == 4L)
                     amount = amount == 0 ? Decimal.Round(record.Count * promptMasterCount, 3, MidpointRounding.AwayFromZero) : amount / 1000;
-                else if (_quantityWeightBarcodeType != QuantityWeightBarcodeType.Deactivated)
+                else if (_quantityWeightBarcodeType != QuantityWeightBarcodeType.Quantity)
                     amount = amount / (record.Price * (decimal)Math.Pow(10, _host.Scales.Digits));
             }
 

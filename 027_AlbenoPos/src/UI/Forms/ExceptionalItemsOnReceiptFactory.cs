@@ -11,7 +11,7 @@ namespace Albeno.Pos.UI.Forms
         {
             switch (exceptionalItemsOnReceiptType)
             {
-                case ExceptionalItemsOnReceiptType.GiftCardService:
+                case ExceptionalItemsOnReceiptType.GiftCardItem:
                     {
                         return new GiftCardServiceExceptionalItemsOnReceiptBuilder(host);
                     }

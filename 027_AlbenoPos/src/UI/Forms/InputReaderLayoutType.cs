@@ -1,10 +1,12 @@
 namespace Albeno.Pos.UI.Forms
 {
     /// <summary>
-    /// Only the MScan layout is defined.
+    /// The reader dialog's layout: MScan, or LoyaltySPoint, which asks for the QR code from the
+    /// customer's phone.
     /// </summary>
     internal enum InputReaderLayoutType
     { 
-        MScan = 0
+        MScan = 0,
+        LoyaltySPoint = 1
     }
 }

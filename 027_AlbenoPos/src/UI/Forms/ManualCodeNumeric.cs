@@ -350,8 +350,8 @@ namespace Albeno.Pos.UI.Forms
         /// </summary>
         private bool CheckOnClose(bool cancel)
         {
-            // NoCheck closes in every case, even when empty or cancelled.
-            if (this.checkType == ManualCodeNumericCheckType.NoCheck)
+            // None closes in every case, even when empty or cancelled.
+            if (this.checkType == ManualCodeNumericCheckType.None)
                 return true;
 
             // A non-empty buffer skips the question unless the user is cancelling, so Escape in

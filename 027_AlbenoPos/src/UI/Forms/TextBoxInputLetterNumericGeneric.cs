@@ -53,7 +53,7 @@ namespace Albeno.Pos.UI.Forms
             this.InitializeComponent();
 
             // Configuration
-            if (textBoxInputUtil.InputKeyboardType == TextBoxInputKeyboardType.Alpha ||
+            if (textBoxInputUtil.InputKeyboardType == TextBoxInputKeyboardType.AlphaNumericSpecial ||
                 textBoxInputUtil.InputKeyboardType == TextBoxInputKeyboardType.AlphaNumeric)
             {
                 digitsMaster.Visible = false;
