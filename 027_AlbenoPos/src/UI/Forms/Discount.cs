@@ -138,10 +138,10 @@ namespace Albeno.Pos.UI.Forms
                 if ( ReceiptItemStatusManager.SkipReceiptItem( item ) )
                     continue;
 
-                // An item qualifies only if it is not yet user-dated, is not already a WeighBill
+                // An item qualifies only if it is not yet user-dated, is not already a best-before scales
                 // discount and carries the Scales flag; every bit of Scales must be set, not just
                 // one.
-                if ( item.DateUser.Year <= 2000 && item.AcModel != (int)Discounts.DiscountType.WeighBill && ( item.Record.Flags & (long)ReceiptRecordItemFlags.Scales ) == (long)ReceiptRecordItemFlags.Scales )
+                if ( item.DateUser.Year <= 2000 && item.AcModel != (int)Discounts.DiscountType.DiscountBestBeforeScalesItem && ( item.Record.Flags & (long)ReceiptRecordItemFlags.Scales ) == (long)ReceiptRecordItemFlags.Scales )
                 {
                     // Ptrs are joined with a trailing "##", e.g. items 4 and 9 give "4##9##", and
                     // the host receives this string together with itemBasics.
