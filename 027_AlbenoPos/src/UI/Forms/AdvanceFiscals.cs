@@ -14,6 +14,7 @@ using ESIR_API.Fiscals;
 using ESIR_API.Hosts;
 using Host = Albeno.Pos.Hosts.Host;
 using IServer = ESIR_API.Hosts.IServer;
+using Digits = Albeno.Pos.Formats.Digits;
 
 namespace Albeno.Pos.UI.Forms
 {
