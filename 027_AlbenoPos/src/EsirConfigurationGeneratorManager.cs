@@ -3,7 +3,7 @@ using Albeno.Fiscal.Srb;
 namespace Albeno.Pos {
     class EsirConfigurationGeneratorManager {
         private readonly IEsirConfigurationGenerator vpfrConfigurationGenerator;
-        private readonly AlbenoFiscalHelperSrb.SDCType sdcTypeDefault = AlbenoFiscalHelperSrb.SDCType.Local;
+        private readonly AlbenoFiscalHelperSrb.SDCType sdcTypeDefault = AlbenoFiscalHelperSrb.SDCType.SYVEREL;
 
         /// <summary>
         /// The default mode is taken from the generator, which overrides the Local field
@@ -31,10 +31,10 @@ namespace Albeno.Pos {
         /// </summary>
         internal AlbenoFiscalHelperSrb.SDCType SDCTypeDefault {
             get {
-                if (sdcTypeDefault == AlbenoFiscalHelperSrb.SDCType.Local) {
-                    return AlbenoFiscalHelperSrb.SDCType.Versioned;
+                if (sdcTypeDefault == AlbenoFiscalHelperSrb.SDCType.SYVEREL) {
+                    return AlbenoFiscalHelperSrb.SDCType.VSDC;
                 }
-                return AlbenoFiscalHelperSrb.SDCType.Local;
+                return AlbenoFiscalHelperSrb.SDCType.SYVEREL;
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Albeno.Pos {
         /// Any type other than Local counts as virtual and is shown as "V".
         /// </summary>
         internal static string GetSDCTypeFlag(AlbenoFiscalHelperSrb.SDCType type) {
-            if (type == AlbenoFiscalHelperSrb.SDCType.Local) {
+            if (type == AlbenoFiscalHelperSrb.SDCType.SYVEREL) {
                 return "L";
             } 
             return "V";
@@ -21,12 +21,12 @@ namespace Albeno.Pos {
 
         internal static string GetSDCTypeInitializationMessage {
             get {
-                return string.Format("Inicijalizacija (ESIR => {0}-PFR) ", AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.Local ? "L" : "V");
+                return string.Format("Inicijalizacija (ESIR => {0}-PFR) ", AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.SYVEREL ? "L" : "V");
             }
         }
 
         internal static string GetSDCTypeInitializationMessageParameter(AlbenoFiscalHelperSrb.SDCType parameter) {
-            return string.Format("Inicijalizacija {0}-PFR u toku...molim sačekajte", (parameter == AlbenoFiscalHelperSrb.SDCType.Local ? "L" : "V"));
+            return string.Format("Inicijalizacija {0}-PFR u toku...molim sačekajte", (parameter == AlbenoFiscalHelperSrb.SDCType.SYVEREL ? "L" : "V"));
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Albeno.Pos {
             if (flagState == FlagStateType.False) {
                 return Brushes.Red;
             }
-            if (AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.Local) {
+            if (AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.SYVEREL) {
                 return Brushes.GreenReal;
             }
             return Brushes.LightBlue;
@@ -48,16 +48,16 @@ namespace Albeno.Pos {
         /// </summary>
         internal static AlbenoFiscalHelperSrb.SDCType ChangeSDCTypeFlag {
             get {
-                if (AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.Local) {
-                    return AlbenoFiscalHelperSrb.SDCType.Versioned;
+                if (AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.SYVEREL) {
+                    return AlbenoFiscalHelperSrb.SDCType.VSDC;
                 }
-                return AlbenoFiscalHelperSrb.SDCType.Local;
+                return AlbenoFiscalHelperSrb.SDCType.SYVEREL;
             }
         }
 
         internal static string GetSDCTypeChangeMessage {
             get {
-                return string.Format("Da li želite da promenite tip servisa na: {0}-PFR", AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.Local ? "V" : "L");
+                return string.Format("Da li želite da promenite tip servisa na: {0}-PFR", AlbenoFiscalHelperSrb.TipServisa == AlbenoFiscalHelperSrb.SDCType.SYVEREL ? "V" : "L");
             }
         }
     }

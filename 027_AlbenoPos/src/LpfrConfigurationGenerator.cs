@@ -17,13 +17,13 @@ namespace Albeno.Pos {
 
         public string Message {
             get {
-                return FiscalHelperSrbStatus.GetSDCTypeInitializationMessageParameter(AlbenoFiscalHelperSrb.SDCType.Local);
+                return FiscalHelperSrbStatus.GetSDCTypeInitializationMessageParameter(AlbenoFiscalHelperSrb.SDCType.SYVEREL);
             }
         }
                
         public AlbenoFiscalHelperSrb.SDCType DefaultSdcType {
             get {
-                return AlbenoFiscalHelperSrb.SDCType.Local;
+                return AlbenoFiscalHelperSrb.SDCType.SYVEREL;
             }
         }
     }

@@ -3,8 +3,8 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.Devices;
 namespace Albeno.Pos {
     class SdcTypeController {
-        private AlbenoFiscalHelperSrb.SDCType sdcType = AlbenoFiscalHelperSrb.SDCType.Local;
-        private AlbenoFiscalHelperSrb.SDCType sdcTypeDefault = AlbenoFiscalHelperSrb.SDCType.Local;
+        private AlbenoFiscalHelperSrb.SDCType sdcType = AlbenoFiscalHelperSrb.SDCType.SYVEREL;
+        private AlbenoFiscalHelperSrb.SDCType sdcTypeDefault = AlbenoFiscalHelperSrb.SDCType.SYVEREL;
 
         private ISetupConfigurationParser parser;
 

@@ -16,6 +16,7 @@ using Albeno.Pos.Devices.ThermalPrinter;
 using System.Collections.Specialized;
 using Albeno.Pos.UI.Forms;
 using InvoiceFiscalizationRequestBase = Albeno.Fiscal.Srb.InvoiceFiscalizationRequest;
+using IServer = ESIR_API.Hosts.IServer;
 
 namespace Albeno.Pos.Devices
 {
@@ -68,7 +69,7 @@ namespace Albeno.Pos.Devices
             converter = new AsciiConverter();
 
             if (fiscalInitializator.TrainingMode)
-                training = InvoiceFiscalizationRequestBase.InvoiceTypeEnum.TRAINING;
+                training = InvoiceFiscalizationRequestBase.InvoiceTypeEnum.Training;
 
             display = fiscalInitializator.Display;
             receiptFormatter = fiscalInitializator.ReceiptFormatter;
@@ -371,8 +372,8 @@ namespace Albeno.Pos.Devices
                 opens.InvoiceRequestParameters = new InvoiceFiscalizationRequestAll
                     (null, null, null,
                     string.Format("[{0}-{1}]", host.PosNumber, host.User.Point.Receipt - 1),
-                    InvoiceFiscalizationRequestBase.InvoiceTypeEnum.NORMAL,
-                    InvoiceFiscalizationRequestBase.TransactionTypeEnum.SALE,
+                    InvoiceFiscalizationRequestBase.InvoiceTypeEnum.Normal,
+                    InvoiceFiscalizationRequestBase.TransactionTypeEnum.Sale,
                     null, null, opens.PK_GUID_RECEIPT,
                     host.User.Name, null, null, null);
             }
@@ -420,7 +421,7 @@ namespace Albeno.Pos.Devices
                     {
                         Message = esirError.Message,
                         DisplayType = MessageReceivedDisplayType.Dialog,
-                        FlagState = esirError.LpfrOffLine ? FlagStateType.NookNook : FlagStateType.Nook
+                        FlagState = esirError.LpfrOffLine ? FlagStateType.False : FlagStateType.True
                     };
                     OnFiscalizationMessageReceived(messageReceivedDisplay);
                     // The handler may overwrite DisplayType on the shared object; this switch
@@ -433,7 +434,7 @@ namespace Albeno.Pos.Devices
                             // The new service type is stored both in the static helper and in the
                             // persisted setup, so the next FiscalizationResponse call and later
                             // sessions use the switched SDC.
-                            AlbenoFiscalHelperSrb.TipServisa = Albeno.Fiscal.Srb.FiscalHelperSrbStatus.ChangeSDCTypeFlag;
+                            AlbenoFiscalHelperSrb.TipServisa = FiscalHelperSrbStatus.ChangeSDCTypeFlag;
                             Setup.SetValueCustom(PosConfigurationSetupFlags.C_GET_SDCType, AlbenoFiscalHelperSrb.TipServisa.ToString(), 1);
                             Registrator.Logger.Log.Info(string.Format("results == MessageReceivedDisplayType.Dialog, switchSDC = true, TipServisa={0}", AlbenoFiscalHelperSrb.TipServisa));
                             break;
@@ -488,8 +489,8 @@ namespace Albeno.Pos.Devices
                     OnFiscalizationMessageReceived(new MessageReceivedDisplay
                     {
                         Message = esirError.Message,
-                        DisplayType = esirError.LpfrOffLine ? MessageReceivedDisplayType.NookNook : MessageReceivedDisplayType.Nook,
-                        FlagState = esirError.LpfrOffLine ? FlagStateType.NookNook : FlagStateType.Nook
+                        DisplayType = esirError.LpfrOffLine ? MessageReceivedDisplayType.Error : MessageReceivedDisplayType.Info,
+                        FlagState = esirError.LpfrOffLine ? FlagStateType.False : FlagStateType.True
                     });
 
                     return opens.ERROR;
@@ -504,7 +505,7 @@ namespace Albeno.Pos.Devices
                 {
                     Message = "Račun " + receiptNo + " fiskalizovan. " + errorMessageFiscal,
                     DisplayType = MessageReceivedDisplayType.Error,
-                    FlagState = esirError.LpfrOffLine ? FlagStateType.NookNook : FlagStateType.Nook
+                    FlagState = esirError.LpfrOffLine ? FlagStateType.False : FlagStateType.True
                 });
             }
 
