@@ -1,6 +1,8 @@
 using ESIR_API.Hosts;
 using Albeno.Pos.Hosts;
 using System.Windows.Forms;
+using Host = Albeno.Pos.Hosts.Host;
+using IServer = ESIR_API.Hosts.IServer;
 
 namespace Albeno.Pos.Devices
 {
