@@ -96,7 +96,8 @@ namespace Albeno.Tests.Esir
         }
     }
 
-    public class EsirTests : IClassFixture<EsirFixture>
+    [Collection("PosData")]
+    public class EsirTests
     {
         readonly EsirFixture fx;
 

@@ -69,7 +69,8 @@ namespace Albeno.Tests.PosData
     }
 
     [CollectionDefinition("PosData", DisableParallelization = true)]
-    public class PosDataCollection : ICollectionFixture<PosDatabase>
+    // ESIR_API initialises once a process, so its tests and TmSrb's share one Esir fixture here.
+    public class PosDataCollection : ICollectionFixture<PosDatabase>, ICollectionFixture<Albeno.Tests.Esir.EsirFixture>
     {
     }
 }

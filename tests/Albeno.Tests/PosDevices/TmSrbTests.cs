@@ -16,7 +16,7 @@ namespace Albeno.Tests.PosDevices
     /// against the fiscal-service stand-in (PIN 1234), and 025 prints the slip on the ESC/POS stand-in (the Esir fixture).
     /// </summary>
     [Collection("PosData")]
-    public class TmSrbTests : IClassFixture<EsirFixture>
+    public class TmSrbTests
     {
         readonly PosDatabase database;
         readonly EsirFixture esir;
@@ -46,7 +46,7 @@ namespace Albeno.Tests.PosDevices
             Assert.Null(fiscal.RegisterReceiptItem(new TradeItem(1, "HLEB", 65.50m, 65.50m, 2, "HLEB", 0m, "", "1", "kom", ""), 2m, 65.50m, 0m));
             Assert.Null(fiscal.RegisterReceiptItem(new TradeItem(2, "SOK", 189.99m, 189.99m, 1, "SOK", 0m, "", "2", "kom", ""), 1m, 189.99m, 0m));
             Assert.Null(fiscal.RegisterPayment(new Payment(1, 320.99m, PaymentType.Cash), 320.99m));
-            Assert.Null(fiscal.CloseFiscalReceipt(statistics));
+            Assert.Null(fiscal.CloseFiscalReceipt(statistics)?.Message);
 
             string invoiceNo = string.Format("[{0}-{1}]", host.PosNumber, host.User.Point.Receipt - 1);
             JournalListItem item;
