@@ -2,6 +2,7 @@ using System;
 
 using Albeno.Pos.UI.Forms;
 
+using Albeno.Pos.Devices;
 namespace Albeno.Pos
 {
     /// <summary>

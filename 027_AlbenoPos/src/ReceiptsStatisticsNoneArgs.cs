@@ -1,3 +1,4 @@
+using Albeno.Pos.Devices;
 namespace Albeno.Pos
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using VR_API;
 using VR_API.ENUM;
 
+using Albeno.Pos.LoyaltyWeb;
 namespace Albeno.Pos
 {
     public class VReceiptConfiguration : IVReceiptConfiguration

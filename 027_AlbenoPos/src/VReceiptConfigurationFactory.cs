@@ -2,6 +2,7 @@ using Albeno.Pos.UI.Forms;
 using System.Text;
 using VR_API.ENUM;
 
+using Albeno.Pos.LoyaltyWeb;
 namespace Albeno.Pos
 {
     /// <summary>

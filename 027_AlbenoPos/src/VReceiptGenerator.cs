@@ -4,6 +4,8 @@ using VR_API.PDF;
 using System.Drawing;
 using VR_API.CLASS_OBJECT;
 
+using Albeno.Pos.LoyaltyWeb;
+using IVReceiptConfiguration = Albeno.Pos.LoyaltyWeb.IVReceiptConfiguration;
 namespace Albeno.Pos
 {
     /// <summary>

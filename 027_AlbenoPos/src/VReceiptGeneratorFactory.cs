@@ -2,6 +2,7 @@ using Albeno.Pos.Devices;
 using ESIR_API.Hosts;
 using VR_API.ENUM;
 
+using Albeno.Pos.LoyaltyWeb;
 namespace Albeno.Pos
 {
     internal class VReceiptGeneratorFactory

@@ -1,3 +1,4 @@
+using Albeno.Pos.LoyaltyWeb;
 namespace Albeno.Pos
 {
     /// <summary>
