@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Search;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos
 {
