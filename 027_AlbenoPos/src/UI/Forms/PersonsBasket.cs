@@ -39,8 +39,8 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     private bool allowCombinePaymentWebCredit = true;
     private decimal totalRemainder, totalWebCredit;
-    private System.Collections.Generic.IList<Albeno.Pos.Hosts.PaymentSubmethod> pmdList 
-        = new System.Collections.Generic.List<Albeno.Pos.Hosts.PaymentSubmethod>();
+    private System.Collections.Generic.IList<Albeno.Pos.PaymentSubmethod> pmdList 
+        = new System.Collections.Generic.List<Albeno.Pos.PaymentSubmethod>();
     
     public PersonsBasket(string partner, string ptr,Albeno.Pos.Basket basket)
     {
@@ -170,7 +170,7 @@ namespace Albeno.Pos.UI.Forms
 
       // The submethods are copied, so later changes to the passed collection do not reach this
       // list.
-      foreach (Albeno.Pos.Hosts.PaymentSubmethod PaymentSubmethod in paymentMethodDictionary.PaymentSubethods)
+      foreach (Albeno.Pos.PaymentSubmethod PaymentSubmethod in paymentMethodDictionary.PaymentSubethods)
       {
           this.pmdList.Add(PaymentSubmethod);
       }
