@@ -100,6 +100,7 @@ namespace Albeno.Tests.PosScreens
                 };
                 closer.Start();
                 Albeno.Pos.UI.Forms.Message.Show(owner, "Info", "Stampanje", "Kraj");
+                CardsInsert.Show(owner, null, new Albeno.Pos.CardsServer.Card { AlterTrack = "1234567890", User = new Albeno.Pos.CardsServer.User { Name = "PETAR PETROVIC" } }, null);
                 closer.Stop();
 
                 WaitProgressBarBasic wait = WaitProgressBarBasic.Show("Molim sacekajte...", "Priprema stampaca ...", 0);
