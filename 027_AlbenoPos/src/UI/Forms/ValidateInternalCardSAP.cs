@@ -19,7 +19,7 @@ namespace Albeno.Pos.UI.Forms
             InternalCard RapInternalCard = new InternalCard();
             Employees employees = new Employees(host);
             employees.ShowDialog(owner);
-            if (employees.ResultStatus == Employees.Status.Failed)
+            if (employees.ResultStatus == Employees.ResultStatusType.Cancel)
             {
                 return new InternalCard();
             }

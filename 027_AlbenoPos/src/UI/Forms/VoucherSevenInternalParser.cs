@@ -21,7 +21,7 @@ namespace Albeno.Pos.UI.Forms
         public bool ChangeStatusOnLine(string input, LoyaltyCardHelperUtil.VoucherStatusType statusType, Albeno.Pos.Hosts.Host host, bool Reverse)
         {
             LoyaltyCardHelperUtil.VoucherStatusInfo voucherStatusInfo = LoyaltyCardHelperUtil.LoyaltyCardHelper.GetSetVoucherInfo(input, statusType,
-                null, new int?(host.User.Point.Sector.Ptr), new int?(host.PosNumber), new int?(host.User.Ptr), new System.Guid?(), Reverse);
+                null, new int?((int)host.User.Point.Sector.Ptr), new int?(host.PosNumber), new int?(host.User.Ptr), new System.Guid?(), Reverse);
             if (!voucherStatusInfo.IsOK)
             {
                 return false;
