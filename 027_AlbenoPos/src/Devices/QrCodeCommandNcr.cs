@@ -1,3 +1,4 @@
+using AsciiThermalPrinterChar = ESIR_API.Print.AsciiThermalPrinterChar;
 using System.Linq;
 using System.Windows.Forms;
 using Albeno.Pos.Configuration;
