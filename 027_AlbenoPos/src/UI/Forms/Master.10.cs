@@ -20,6 +20,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Deposit = Albeno.Pos.Devices.Deposit;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -558,7 +559,7 @@ namespace Albeno.Pos.UI.Forms
             ReceiptItemCollection receiptItemCollection = new ReceiptItemCollection();
             foreach (ReceiptItem item in receiptsMaster.Receipt.Items)
             {
-                if (item.ReceiptItemPackagingStatusType != ReceiptItemPackagingStatusType.NONE)
+                if (item.ReceiptItemPackagingStatusType != ReceiptItemPackagingStatusType.None)
                 {
                     receiptItemCollection.Add(item);
                 }

@@ -17,6 +17,7 @@ using Albeno.Pos.StartLife;
 using Albeno.Pos.UtilityBillPayment;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;
+using Point = System.Drawing.Point;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -753,7 +754,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 IdleManagerContext.Current.Stop();
                 // A break skips the confirmation. A plain logoff asks first.
-                if (onBreak != OnButtonLogoffType.None || Permit.Show(this, Strings.List[73], host.User.Name))		//[73]="Izbor odjave"
+                if (onBreak != OnButtonLogoffType.Empty || Permit.Show(this, Strings.List[73], host.User.Name))		//[73]="Izbor odjave"
                 {
                     digitsStart.OnDelete();
                     Ptr = 0;

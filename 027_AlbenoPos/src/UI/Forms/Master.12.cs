@@ -28,6 +28,8 @@ using Newtonsoft.Json;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
+using Deposit = Albeno.Pos.Devices.Deposit;
+using Digits = Albeno.Pos.Formats.Digits;
 
 #endregion
 

@@ -19,6 +19,8 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.UI.Forms;
 using Albeno.Commons.Binary;
 using Albeno.Pos.UI;
+using Host = Albeno.Pos.Hosts.Host;
+using Point = System.Drawing.Point;
 
 namespace Albeno.Pos.UI.Forms
 {

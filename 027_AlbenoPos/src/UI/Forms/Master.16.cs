@@ -15,6 +15,7 @@ using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Forms;
 using System.IO;
 using Albeno.Pos.Discounts;
+using Digits = Albeno.Pos.Formats.Digits;
 
 namespace Albeno.Pos.UI.Forms
 {

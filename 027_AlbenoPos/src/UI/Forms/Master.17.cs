@@ -10,6 +10,7 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.StartLife;
 using Albeno.Pos.UI.Controls;
+using Point = System.Drawing.Point;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -23,6 +23,7 @@ namespace Albeno.Pos.UI.Forms
     using System.Collections.Generic;
     using System.Drawing;
     using System.Windows.Forms;
+    using Deposit = Albeno.Pos.Devices.Deposit;
 
     internal partial class Master : Base, IManualBillDiscountPerformer, Albeno.Pos.Discounts.IDiscountReporter, Albeno.Pos.Discounts.IDiscountPointItemsExtension, Albeno.Pos.Discounts.IGetCountDiscountPerformer, Albeno.Pos.Discounts.IGetBufferDiscountPerformer
     {

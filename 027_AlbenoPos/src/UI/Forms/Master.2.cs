@@ -36,6 +36,7 @@ using Albeno.Commons.Binary;
 namespace Albeno.Pos.UI.Forms
 {
   using System.ComponentModel.Design;
+  using TradeItem = Albeno.Pos.Devices.TradeItem;
 
   internal partial class Master : Albeno.Pos.UI.Forms.Base, IManualBillDiscountPerformer, IDiscountReporter, Albeno.Pos.Discounts.IDiscountPointItemsExtension, Albeno.Pos.Discounts.IGetCountDiscountPerformer, Albeno.Pos.Discounts.IGetBufferDiscountPerformer
   {

@@ -36,6 +36,8 @@ namespace Albeno.Pos.UI.Forms
     using System.Text;
     using System.Threading;
     using System.Windows.Forms;
+    using Digits = Albeno.Pos.Formats.Digits;
+    using Errors = Albeno.Pos.Errors;
 
     internal partial class Master : Base, IManualBillDiscountPerformer, Albeno.Pos.Discounts.IDiscountReporter, Albeno.Pos.Discounts.IDiscountPointItemsExtension, Albeno.Pos.Discounts.IGetCountDiscountPerformer, Albeno.Pos.Discounts.IGetBufferDiscountPerformer
     {

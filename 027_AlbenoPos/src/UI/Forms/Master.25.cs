@@ -35,6 +35,7 @@ using System.Security;
 using Newtonsoft.Json.Linq;
 using System.Data;
 using System.Net.Http;
+using Digits = Albeno.Pos.Formats.Digits;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -18,6 +18,9 @@ using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 using Albeno.Pos.UtilityBillPayment;
+using Digits = Albeno.Pos.Formats.Digits;
+using Point = System.Drawing.Point;
+using TradeItem = Albeno.Pos.Devices.TradeItem;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -615,7 +618,7 @@ namespace Albeno.Pos.UI.Forms
                                         ReceiptFault(fiscal.FaultLimit, ref fiscalTransactionState);
 
                                     ReceiptCloseResultType receiptCloseResult = ReceiptClose(receiptsStatistics, draft);
-                                    if (receiptCloseResult != ReceiptCloseResultType.OK)
+                                    if (receiptCloseResult != ReceiptCloseResultType.isOk)
                                     {
                                         // isNotOkFiscalize returns 349 at once, without dropping
                                         // the draft or skipping the receipt.

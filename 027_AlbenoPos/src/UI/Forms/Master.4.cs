@@ -21,6 +21,8 @@ namespace Albeno.Pos.UI.Forms
 	using Albeno.Pos.Hosts;
 	using Albeno.Pos.UI.Controls;
 	using Devices.ThermalPrinter;
+	using Digits = Albeno.Pos.Formats.Digits;
+	using TradeItem = Albeno.Pos.Devices.TradeItem;
 	#endregion
 
 	/// <summary>
@@ -511,7 +513,7 @@ namespace Albeno.Pos.UI.Forms
             partnerDocumentFiscals.AdvancedFiscalManager.GetRequestParameters(draft.GuidHeaderReceipt,ref receiptStatistics);
 
             ReceiptCloseResultType result = ReceiptClose(receiptStatistics, draft);
-            if (result != ReceiptCloseResultType.Ok)
+            if (result != ReceiptCloseResultType.isOk)
             {
                 if (Logger.Log.IsWarnEnabled) { Logger.Log.Warn("Closing fiscal receipt has failed."); }
 
@@ -766,7 +768,7 @@ namespace Albeno.Pos.UI.Forms
             receiptStatistics.InvoiceRequestParameters = invRequestParametersBuilder.ProfakturaBuilder(documentReferenceHelper.ReferenceId, documentReferenceHelper.ReferenceDateTime, draft.GuidHeaderReceipt);
 
 			ReceiptCloseResultType result = ReceiptClose(receiptStatistics, draft);
-			if (result != ReceiptCloseResultType.Ok)
+			if (result != ReceiptCloseResultType.isOk)
 			{
 				if (Logger.Log.IsWarnEnabled) { Logger.Log.Warn("Closing fiscal receipt has failed."); }
 

@@ -20,6 +20,7 @@ using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Controls;
 using Timer = System.Windows.Forms.Timer;
+using Digits = Albeno.Pos.Formats.Digits;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -241,7 +242,7 @@ namespace Albeno.Pos.UI.Forms
                                         partnerDocumentFiscals.AdvancedFiscalManager.GetRequestParameters(draft.GuidHeaderReceipt, ref statistics);
 
                                         Albeno.Pos.Devices.ReceiptCloseResultType result = ReceiptClose(statistics, draft);
-                                        if (result != Albeno.Pos.Devices.ReceiptCloseResultType.OK)
+                                        if (result != Albeno.Pos.Devices.ReceiptCloseResultType.isOk)
                                         {
 											Logger.Log.Warn("Closing fiscal receipt has failed.");
                                             if (this.host.Server != null && basket.DropServer > 0)
@@ -727,7 +728,7 @@ namespace Albeno.Pos.UI.Forms
 									}
 
 									Albeno.Pos.Devices.ReceiptCloseResultType result = ReceiptClose(statistics, draft);
-									if (result != Albeno.Pos.Devices.ReceiptCloseResultType.OK)
+									if (result != Albeno.Pos.Devices.ReceiptCloseResultType.isOk)
 									{
 										if (result == Albeno.Pos.Devices.ReceiptCloseResultType.isNotOkFiscalize)
 										{
@@ -892,7 +893,7 @@ namespace Albeno.Pos.UI.Forms
 									}
 
 									Albeno.Pos.Devices.ReceiptCloseResultType result = ReceiptClose(statistics, draft);
-									if (result != Albeno.Pos.Devices.ReceiptCloseResultType.OK)
+									if (result != Albeno.Pos.Devices.ReceiptCloseResultType.isOk)
 									{
 										if (result == Albeno.Pos.Devices.ReceiptCloseResultType.isNotOkFiscalize)
 										{

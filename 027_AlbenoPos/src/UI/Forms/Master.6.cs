@@ -27,6 +27,7 @@ using Albeno.Ixnenor.Cs300.Core;
 
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Configuration;
+using Point = System.Drawing.Point;
 
 #endregion
 

@@ -12,6 +12,7 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Pos.Configuration;
     using Devices;
     using System.Collections.Generic;
+    using Deposit = Albeno.Pos.Devices.Deposit;
     #region [inner class]
     internal partial class Master : Base, IManualBillDiscountPerformer, Discounts.IDiscountReporter, Discounts.IDiscountPointItemsExtension, Discounts.IGetCountDiscountPerformer, Discounts.IGetBufferDiscountPerformer
     {

@@ -22,6 +22,9 @@ using Albeno.Pos.UI.Graphics;
 using ESIR_API.Hosts;
 using Albeno.Devices.Printers.RawPrinterUtility;
 using Albeno.Pos.ProfitApp;
+using Deposit = Albeno.Pos.Devices.Deposit;
+using Digits = Albeno.Pos.Formats.Digits;
+using Host = Albeno.Pos.Hosts.Host;
 namespace Albeno.Pos.UI.Forms {
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer {
 

@@ -223,6 +223,31 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 
+        /// <summary>
+        /// Utility bill payment (the button shows while the static item EnableUtilityBillPayment is set; nothing reads
+        /// its value): the cashier picks the payee and scans its slip (UbpPayeeList, also from the QR reader). The payees
+        /// are the six the list knows by id (1 to 6, see UbpPayeeList.GetPayeeBarCodeType); the payer helper holds every
+        /// payee's slip data, so it is asked for no single payee (NONE).
+        /// </summary>
+        internal void buttonHUB3_Clicked(object sender, EventArgs e)
+        {
+            PayeePaymentSlipBarCodeType[] types = { PayeePaymentSlipBarCodeType.EPS, PayeePaymentSlipBarCodeType.INFOSTAN, PayeePaymentSlipBarCodeType.TELENOR, PayeePaymentSlipBarCodeType.JKP_INFORMATIKA, PayeePaymentSlipBarCodeType.ORION_TELEKOM, PayeePaymentSlipBarCodeType.POSTA_NET };
+            List<UbpPayee> payees = new List<UbpPayee>();
+            for (int i = 0; i < types.Length; i++)
+            {
+                payees.Add(new UbpPayee(i + 1, types[i].ToString()));
+            }
+            Albeno.Pos.SCO.UbpPayerHelper ubpPayerHelper = host.GetUbpPayerHelper(PayeePaymentSlipBarCodeType.NONE);
+            if (ubpPayerHelper == null)
+            {
+                return;
+            }
+            using (UbpPayeeList form = new UbpPayeeList(payees, Strings.List[708], string.Empty, readerQR, ubpPayerHelper))
+            {
+                form.ShowDialog(this);
+            }
+        }
+
         public void PosTerminalArchive_Clicked(object sender, EventArgs e)
         {
             new PosTerminalArchiveManager(host, fiscal).Manager(this);
