@@ -579,7 +579,7 @@ namespace Albeno.Pos.UI.Forms
         private void buttonCash_Clicked(object sender, EventArgs e)
         {
             // Payment in training mode is refused while a loyalty card is active.
-            if (trainingMode == TrainingModeFiscalType.Training && receiptModifiersManager.IsActive)
+            if (trainingMode == TrainingModeFiscalType.TrainingLite && receiptModifiersManager.IsActive)
             {
                 buttonTrainingRestriction_Clicked(sender, new EventArgsOnTraining("Loyalty kartica ne može biti prijavljena u režimu obuke."));
                 return;
@@ -726,7 +726,7 @@ namespace Albeno.Pos.UI.Forms
                     }
 
                     Draft draftZeroTotal = receiptsMaster.Draft();
-                    Errors errorsZeroTotal = host.Draft(draftZeroTotal, false, trainingMode == TrainingModeFiscalType.Training, null);
+                    Errors errorsZeroTotal = host.Draft(draftZeroTotal, false, trainingMode == TrainingModeFiscalType.TrainingLite, null);
 
                     if (errorsZeroTotal == null)
                     {

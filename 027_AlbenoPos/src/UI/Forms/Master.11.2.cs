@@ -474,7 +474,7 @@ namespace Albeno.Pos.UI.Forms
         {
             // Training mode refuses closing while a loyalty card is active, so loyalty data is not
             // produced by training receipts.
-            if (trainingMode == TrainingModeFiscalType.On && receiptModifiersManager.IsActive)
+            if (trainingMode == TrainingModeFiscalType.TrainingLite && receiptModifiersManager.IsActive)
             {
                 buttonTrainingRestriction_Clicked(sender, new EventArgsOnTraining("Loyalty kartica ne može biti prijavljena u režimu obuke."));
                 return;
@@ -595,7 +595,7 @@ namespace Albeno.Pos.UI.Forms
                     else if (RightsUser(18, Albeno.Pos.UI.Strings.List[194]) == 0)
                         return;
                     Draft draft = receiptsMaster.Draft();
-                    Errors errors = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.On, null);
+                    Errors errors = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.TrainingLite, null);
                     if (errors == null)
                     {
                         OnDraft(draft);

@@ -42,7 +42,7 @@ namespace Albeno.Pos.UI.Forms
             EventArgs e)
         {
             // Payment is not available in training mode; the restriction handler runs instead.
-            if (trainingMode == TrainingModeFiscalType.TrainingMode)
+            if (trainingMode == TrainingModeFiscalType.TrainingLite)
             {
                 buttonTrainingRestriction_Clicked(sender, new EventArgsOnTraining());
                 return;
@@ -722,7 +722,7 @@ namespace Albeno.Pos.UI.Forms
                             ResetControls();
                             return;
                         }
-                        Errors error = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.TrainingMode, null);
+                        Errors error = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.TrainingLite, null);
                         // On success the draft is passed on and the controls are reset. On
                         // failure, error.Ptr selects the message text and the receipt stays as it
                         // is.

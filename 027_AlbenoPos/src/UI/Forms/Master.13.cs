@@ -765,7 +765,7 @@ namespace Albeno.Pos.UI.Forms
 	                // only Extended prints the closing slip.
 	                fiscal.Drawer();
 	                SkipDocument();
-	                if (posConfiguration.SessionClose == SessionCloseType.Extended)
+	                if (posConfiguration.SessionClose == SessionCloseType.OpenDrawerAndPrintDocument)
 	                {
 	                    StringCollection strings = new StringCollection();
 	                    strings.Add(host.User.Point.Sector.Unit.Name);

@@ -373,7 +373,7 @@ namespace Albeno.Pos.UI.Forms
               receiptItem.Count = count == new Decimal(0) ? Decimal.Round(receiptItem.Count * this.promptMaster.Count, 3, MidpointRounding.AwayFromZero) : count;
               if (receiptItem.Count <= new Decimal(0))
                 return 81;
-              if (Fiscals.Count(receiptItem.Count).Length >= 6 && this.posConfiguration.Split == SplitType.SplitChangeFlag)
+              if (Fiscals.Count(receiptItem.Count).Length >= 6 && this.posConfiguration.Split == SplitType.Split)
                 return 81;
               // The line total, price times count, must pass the fiscal check as well as the unit
               // price above.

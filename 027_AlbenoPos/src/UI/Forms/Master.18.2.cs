@@ -422,7 +422,7 @@ namespace Albeno.Pos.UI.Forms
                             // allowed, since only NoSplittingOnFiscalOutOfRange returns 81 here.
                             bool quantityIsOk = receiptItem.Count > 0 && Fiscals.Count(receiptItem.Count).Length < 6;
 
-                            if (quantityIsOk == false && posConfiguration.Split == SplitType.NoSplittingOnFiscalOutOfRange)
+                            if (quantityIsOk == false && posConfiguration.Split == SplitType.Split)
                             {
                                 return 81;
                             }

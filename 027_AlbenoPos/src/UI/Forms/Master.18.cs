@@ -110,7 +110,7 @@ namespace Albeno.Pos.UI.Forms
             }
 
             var isQuantityValid = receiptItem.Count > 0 && Fiscals.Count(receiptItem.Count).Length < 6;
-            if (!isQuantityValid && posConfiguration.Split == SplitType.Forbidden)
+            if (!isQuantityValid && posConfiguration.Split == SplitType.Split)
             {
                 return "Prodaja artikla nije moguca. Neregularna tezina";
             }
@@ -164,7 +164,7 @@ namespace Albeno.Pos.UI.Forms
             decimal decimalValueOfQuantityChange = countAdd;
             decimal decimalValueWholeNumber = (int)decimalValueOfQuantityChange;
             decimal decimalValueFraction = decimalValueOfQuantityChange - decimalValueWholeNumber;
-            bool splitAfterTenPieces = posConfiguration.Split == SplitType.Forbidden && decimalValueOfQuantityChange >= 10;
+            bool splitAfterTenPieces = posConfiguration.Split == SplitType.Split && decimalValueOfQuantityChange >= 10;
             bool hasFiveDecimals = Fiscals.Count(decimalValueFraction).Length > 4;
             if (splitAfterTenPieces && hasFiveDecimals)
             {
@@ -435,7 +435,7 @@ namespace Albeno.Pos.UI.Forms
                                 SkipDocument();
 
 
-                                if (posConfiguration.SessionClose == SessionCloseType.ReportUser)
+                                if (posConfiguration.SessionClose == SessionCloseType.OpenDrawerAndPrintDocument)
                                 {
                                     StringCollection text = new StringCollection();
                                     text.Add(host.User.Point.Sector.Unit.Name);
@@ -849,7 +849,7 @@ namespace Albeno.Pos.UI.Forms
                         Errors errors = null;
                         if (draft.Items.Count > 0)
                         {
-                            errors = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.Always, null);
+                            errors = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.TrainingLite, null);
                         }
                         if (errors == null)
                         {

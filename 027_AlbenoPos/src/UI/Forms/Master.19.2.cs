@@ -99,7 +99,7 @@ namespace Albeno.Pos.UI.Forms
                             : countAdd / 1000;
                     }
                     else
-                        if (posConfiguration.QuantityWeightBarcodes == QuantityWeightBarcodeType.Weight)
+                        if (posConfiguration.QuantityWeightBarcodes == QuantityWeightBarcodeType.Quantity)
                     {
                         receiptItem.Count = countAdd;
                     }
@@ -115,7 +115,7 @@ namespace Albeno.Pos.UI.Forms
                 }
             }
             bool countValid = receiptItem.Count > 0 && Fiscals.Count(receiptItem.Count).Length < 6;
-            if (!countValid && posConfiguration.Split == SplitType.Enabled)
+            if (!countValid && posConfiguration.Split == SplitType.Split)
             {
                 return "Prodaja artikla nije moguca. Neregularna tezina";
             }
@@ -174,7 +174,7 @@ namespace Albeno.Pos.UI.Forms
             decimal amount = (int)count;
             decimal rest = count - amount;
 
-            if (((posConfiguration.Split == SplitType.Enabled
+            if (((posConfiguration.Split == SplitType.Split
                 && count >= maxCountBefore)
                 && Fiscals.Count(rest).Length > maxDecimals))
             {
@@ -246,7 +246,7 @@ namespace Albeno.Pos.UI.Forms
                         }
                         else
                         {
-                            if (posConfiguration.QuantityWeightBarcodes != QuantityWeightBarcodeType.Weight)
+                            if (posConfiguration.QuantityWeightBarcodes != QuantityWeightBarcodeType.Quantity)
                             {
                                 count = count / (decimal)(action.Record.Price * (decimal)Math.Pow(10, host.Scales.Digits));
                             }
@@ -365,7 +365,7 @@ namespace Albeno.Pos.UI.Forms
                         }
                         else
                         {
-                            if (posConfiguration.QuantityWeightBarcodes != QuantityWeightBarcodeType.Weight)
+                            if (posConfiguration.QuantityWeightBarcodes != QuantityWeightBarcodeType.Quantity)
                             {
                                 count = count / (decimal)(action.Record.Price * (decimal)Math.Pow(10, host.Scales.Digits));
                             }
@@ -463,11 +463,11 @@ namespace Albeno.Pos.UI.Forms
                                 }
                             }
                             // 2. Otvaranje ladjice sa novcem + ispis za unitmanager-a
-                            if (posConfiguration.SessionClose != SessionCloseType.Disabled)
+                            if (posConfiguration.SessionClose != SessionCloseType.None)
                             {
                                 fiscal.Drawer();
                                 this.SkipDocument();
-                                if (posConfiguration.SessionClose == SessionCloseType.Enabled)
+                                if (posConfiguration.SessionClose == SessionCloseType.OpenDrawerAndPrintDocument)
                                 {
                                     StringCollection stringCollection1 = new StringCollection();
                                     stringCollection1.Add(host.User.Point.Sector.Unit.Name);
@@ -895,7 +895,7 @@ namespace Albeno.Pos.UI.Forms
                         Errors e = null;
                         if (draft.Items.Count > 0)
                         {
-                            e = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.Enabled, null);
+                            e = host.Draft(draft, false, trainingMode == TrainingModeFiscalType.TrainingLite, null);
                         }
 
                         if (e == null)

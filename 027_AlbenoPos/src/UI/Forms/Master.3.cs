@@ -463,7 +463,7 @@ namespace Albeno.Pos.UI.Forms
                                         (error =
                                          host.Draft(draft, carder,
                                                     trainingMode ==
-                                                    TrainingModeFiscalType.ActiveVAT
+                                                    TrainingModeFiscalType.TrainingLite
                                                         ? true
                                                         : false, null)) !=
                                         null)

@@ -23,6 +23,7 @@ namespace Albeno.Pos.UI.Forms
 	using Devices.ThermalPrinter;
 	using Digits = Albeno.Pos.Formats.Digits;
 	using TradeItem = Albeno.Pos.Devices.TradeItem;
+	using Errors = Albeno.Pos.Errors;
 	#endregion
 
 	/// <summary>

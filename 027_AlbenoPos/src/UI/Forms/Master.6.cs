@@ -365,7 +365,7 @@ namespace Albeno.Pos.UI.Forms
             // passes without a measurement.
             if ((record.Flags & 6L) == 6L)
             {
-                Unit checkoutScaleUnit = new Unit();
+                Albeno.Ixnenor.Cs300.Core.Unit checkoutScaleUnit = new Albeno.Ixnenor.Cs300.Core.Unit();
                 // The scale unit takes a float price, so the decimal price is narrowed.
                 checkoutScaleUnit.Price = (float)record.Price;
                 checkoutScaleUnit.Text = receiptItem.Fiscal.NameItemScreenDisplay.Replace(Environment.NewLine, string.Empty).TrimEnd();
@@ -477,7 +477,7 @@ namespace Albeno.Pos.UI.Forms
         private bool CheckCheckoutScale(ReceiptRecord record, ReceiptItem receiptItem, decimal weight)
         {
             // Unit
-            Unit checkoutScaleUnit = new Unit();
+            Albeno.Ixnenor.Cs300.Core.Unit checkoutScaleUnit = new Albeno.Ixnenor.Cs300.Core.Unit();
             checkoutScaleUnit.Price = (float)record.Price;
             checkoutScaleUnit.Text = receiptItem.Fiscal.NameItemScreenDisplay.Replace(Environment.NewLine, string.Empty).TrimEnd();
 

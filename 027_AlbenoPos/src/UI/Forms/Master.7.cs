@@ -164,7 +164,7 @@ namespace Albeno.Pos.UI.Forms
 					decimal frac = count - wi;
 					// With splitting enabled, a count of at least 10 whose fraction text from
 					// Fiscals.Count is longer than 4 becomes two lines: whole part and fraction.
-					if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.True
+					if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.Split
 						&& count >= 10 && Fiscals.Count(frac).Length > 4)
 					{
 						// Splitting needs Capacity above 1. Otherwise the limit handler runs and
@@ -253,7 +253,7 @@ namespace Albeno.Pos.UI.Forms
 					
 					decimal wi = (decimal)(Int32)count;
 					decimal frac = count - wi;
-					if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.True
+					if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.Split
 						&& count >= 10 && Fiscals.Count(frac).Length > 4)
 					{
 						if (receiptsMaster.Capacity > 1)
@@ -443,7 +443,7 @@ namespace Albeno.Pos.UI.Forms
 							{
 								decimal amount = (decimal)(Int32)promptMaster.Count;
 								decimal fraction = promptMaster.Count - amount;
-								if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.True && promptMaster.Count >= 10 && Fiscals.Count(fraction).Length > 4)
+								if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.Split && promptMaster.Count >= 10 && Fiscals.Count(fraction).Length > 4)
 								{
 									if (receiptsMaster.Capacity > 1)
 									{
@@ -556,7 +556,7 @@ namespace Albeno.Pos.UI.Forms
 										frac = count - wi;
 									}
 								}
-								if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.True && count >= 10 && Fiscals.Count(frac).Length > 4)
+								if (posConfiguration.Split == Albeno.Pos.Configuration.SplitType.Split && count >= 10 && Fiscals.Count(frac).Length > 4)
 								{
 									if (receiptsMaster.Capacity > 1)
 									{
@@ -579,7 +579,7 @@ namespace Albeno.Pos.UI.Forms
 							}
 							else
 							{
-								if (posConfiguration.QuantityWeightBarcodes == Albeno.Pos.Configuration.QuantityWeightBarcodeType.True)
+								if (posConfiguration.QuantityWeightBarcodes == Albeno.Pos.Configuration.QuantityWeightBarcodeType.Quantity)
 								{
 									// The 5-digit field is taken directly as the piece count.
 									OnRecord(record, item, kg, true);

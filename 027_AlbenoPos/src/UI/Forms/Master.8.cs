@@ -22,6 +22,7 @@ namespace Albeno.Pos.UI.Forms
     using Albeno.Ixnenor.Cs300.Core;
     using System.Media;
     using PririDex.Configuration;
+    using Port = Albeno.Pos.Devices.Serials.Port;
 
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
@@ -84,7 +85,7 @@ namespace Albeno.Pos.UI.Forms
                 }
 
                 // Touch must be set before the idle manager is created from it.
-                Touch = (posConfiguration.Mode == PosModeType.Touch);
+                Touch = (posConfiguration.Mode == PosModeType.TouchScreen);
 
                 IIdleManager idleManager = IdleManagerFactory.Create(host, Touch);
                 IdleManagerContext.Initialize(idleManager);
@@ -195,7 +196,7 @@ namespace Albeno.Pos.UI.Forms
                         {
                             if (this.posConfiguration.Scale != null)
                             {
-                                this.scale = Scale.Get(this.posConfiguration.Scale);
+                                this.scale = Albeno.Pos.Devices.Scales.Scale.Get(this.posConfiguration.Scale);
                             }
                             if (this.scale != null)
                             {
@@ -306,7 +307,7 @@ namespace Albeno.Pos.UI.Forms
                                 if (posPrinterType == PosPrinterType.ThermalSerial)
                                 {
                                     trainingMode = (TrainingModeFiscalType)((IThermalPrinterSerialConfiguration)(posConfiguration.Printer)).TrainingMode;
-                                    shortcutsMaster.DisplayTag(DisplayTagType.TrainingMode, (trainingMode == TrainingModeFiscalType.NotActivated) ? string.Empty : Strings.List[906]);
+                                    shortcutsMaster.DisplayTag(DisplayTagType.TrainingMode, (trainingMode == TrainingModeFiscalType.None) ? string.Empty : Strings.List[906]);
                                     var fiscalInitializator = new FiscalInitializator(host, (IThermalPrinterSerialConfiguration)(posConfiguration.Printer));
                                     // serverEsir is created only for the serial thermal printer.
                                     // The other printer types pass the field as it already stands.
