@@ -21,6 +21,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Deposit = Albeno.Pos.Devices.Deposit;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -30,6 +30,7 @@ using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
 using Deposit = Albeno.Pos.Devices.Deposit;
 using Digits = Albeno.Pos.Formats.Digits;
+using static Albeno.Pos.Search;
 
 #endregion
 

@@ -21,6 +21,7 @@ using Albeno.Commons.Binary;
 using Albeno.Pos.UI;
 using Host = Albeno.Pos.Hosts.Host;
 using Point = System.Drawing.Point;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -16,6 +16,7 @@ using Albeno.Pos.UI.Forms;
 using System.IO;
 using Albeno.Pos.Discounts;
 using Digits = Albeno.Pos.Formats.Digits;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {

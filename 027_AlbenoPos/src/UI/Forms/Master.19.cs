@@ -24,6 +24,7 @@ namespace Albeno.Pos.UI.Forms
     using System.Drawing;
     using System.Windows.Forms;
     using Deposit = Albeno.Pos.Devices.Deposit;
+    using static Albeno.Pos.Search;
 
     internal partial class Master : Base, IManualBillDiscountPerformer, Albeno.Pos.Discounts.IDiscountReporter, Albeno.Pos.Discounts.IDiscountPointItemsExtension, Albeno.Pos.Discounts.IGetCountDiscountPerformer, Albeno.Pos.Discounts.IGetBufferDiscountPerformer
     {

@@ -37,6 +37,7 @@ namespace Albeno.Pos.UI.Forms
 {
   using System.ComponentModel.Design;
   using TradeItem = Albeno.Pos.Devices.TradeItem;
+  using static Albeno.Pos.Search;
 
   internal partial class Master : Albeno.Pos.UI.Forms.Base, IManualBillDiscountPerformer, IDiscountReporter, Albeno.Pos.Discounts.IDiscountPointItemsExtension, Albeno.Pos.Discounts.IGetCountDiscountPerformer, Albeno.Pos.Discounts.IGetBufferDiscountPerformer
   {

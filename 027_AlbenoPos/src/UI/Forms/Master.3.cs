@@ -21,6 +21,7 @@ using Albeno.Pos.UtilityBillPayment;
 using Digits = Albeno.Pos.Formats.Digits;
 using Point = System.Drawing.Point;
 using TradeItem = Albeno.Pos.Devices.TradeItem;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {

@@ -23,6 +23,7 @@ namespace Albeno.Pos.UI.Forms
     using System.Media;
     using PririDex.Configuration;
     using Port = Albeno.Pos.Devices.Serials.Port;
+    using static Albeno.Pos.Search;
 
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {

@@ -9,6 +9,7 @@ using System.Text;
 
 
 using System.Collections.Generic;
+using static Albeno.Pos.Search;
 
 
 namespace Albeno.Pos.UI.Forms
