@@ -15,6 +15,8 @@ using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Forms;
 using System.IO;
 using Albeno.Pos.Discounts;
+using Digits = Albeno.Pos.Formats.Digits;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {
