@@ -20,6 +20,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Deposit = Albeno.Pos.Devices.Deposit;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -558,7 +560,7 @@ namespace Albeno.Pos.UI.Forms
             ReceiptItemCollection receiptItemCollection = new ReceiptItemCollection();
             foreach (ReceiptItem item in receiptsMaster.Receipt.Items)
             {
-                if (item.ReceiptItemPackagingStatusType != ReceiptItemPackagingStatusType.NONE)
+                if (item.ReceiptItemPackagingStatusType != ReceiptItemPackagingStatusType.None)
                 {
                     receiptItemCollection.Add(item);
                 }
@@ -578,7 +580,7 @@ namespace Albeno.Pos.UI.Forms
         private void buttonCash_Clicked(object sender, EventArgs e)
         {
             // Payment in training mode is refused while a loyalty card is active.
-            if (trainingMode == TrainingModeFiscalType.Training && receiptModifiersManager.IsActive)
+            if (trainingMode == TrainingModeFiscalType.TrainingLite && receiptModifiersManager.IsActive)
             {
                 buttonTrainingRestriction_Clicked(sender, new EventArgsOnTraining("Loyalty kartica ne može biti prijavljena u režimu obuke."));
                 return;
@@ -725,7 +727,7 @@ namespace Albeno.Pos.UI.Forms
                     }
 
                     Draft draftZeroTotal = receiptsMaster.Draft();
-                    Errors errorsZeroTotal = host.Draft(draftZeroTotal, false, trainingMode == TrainingModeFiscalType.Training, null);
+                    Errors errorsZeroTotal = host.Draft(draftZeroTotal, false, trainingMode == TrainingModeFiscalType.TrainingLite, null);
 
                     if (errorsZeroTotal == null)
                     {

@@ -19,6 +19,9 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.UI.Forms;
 using Albeno.Commons.Binary;
 using Albeno.Pos.UI;
+using Host = Albeno.Pos.Hosts.Host;
+using Point = System.Drawing.Point;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -763,7 +766,7 @@ namespace Albeno.Pos.UI.Forms
 	                // only Extended prints the closing slip.
 	                fiscal.Drawer();
 	                SkipDocument();
-	                if (posConfiguration.SessionClose == SessionCloseType.Extended)
+	                if (posConfiguration.SessionClose == SessionCloseType.OpenDrawerAndPrintDocument)
 	                {
 	                    StringCollection strings = new StringCollection();
 	                    strings.Add(host.User.Point.Sector.Unit.Name);

@@ -18,6 +18,10 @@ using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
 using Albeno.Pos.UtilityBillPayment;
+using Digits = Albeno.Pos.Formats.Digits;
+using Point = System.Drawing.Point;
+using TradeItem = Albeno.Pos.Devices.TradeItem;
+using static Albeno.Pos.Search;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -460,7 +464,7 @@ namespace Albeno.Pos.UI.Forms
                                         (error =
                                          host.Draft(draft, carder,
                                                     trainingMode ==
-                                                    TrainingModeFiscalType.ActiveVAT
+                                                    TrainingModeFiscalType.TrainingLite
                                                         ? true
                                                         : false, null)) !=
                                         null)
@@ -615,7 +619,7 @@ namespace Albeno.Pos.UI.Forms
                                         ReceiptFault(fiscal.FaultLimit, ref fiscalTransactionState);
 
                                     ReceiptCloseResultType receiptCloseResult = ReceiptClose(receiptsStatistics, draft);
-                                    if (receiptCloseResult != ReceiptCloseResultType.OK)
+                                    if (receiptCloseResult != ReceiptCloseResultType.isOk)
                                     {
                                         // isNotOkFiscalize returns 349 at once, without dropping
                                         // the draft or skipping the receipt.
