@@ -7,7 +7,7 @@ namespace Albeno.Pos
     /// </summary>
     class DocumentOnReceiptNone : IDocumentOnReceipt
     {
-        public Albeno.Errors DocumentFinish(decimal Total)
+        public Errors DocumentFinish(decimal Total)
         {
             return null;
         }

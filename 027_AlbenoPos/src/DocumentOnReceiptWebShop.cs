@@ -24,7 +24,7 @@ namespace Albeno.Pos
         /// Returns null when there are no ids, when linking is refused, or when every link
         /// succeeds.
         /// </summary>
-        public Albeno.Errors DocumentFinish(decimal Total)
+        public Errors DocumentFinish(decimal Total)
         {
             if (ids.Count == 0)
             {
@@ -43,7 +43,7 @@ namespace Albeno.Pos
             } 
 
             string errorMessage = String.Empty;            
-            Albeno.Errors error;
+            Errors error;
 
             // Every id is tried even after a failure. Failures are gathered as " - message" lines
             // and returned as one error.
@@ -62,7 +62,7 @@ namespace Albeno.Pos
                 return null;
             }
 
-            return new Albeno.Errors(errorMessage);
+            return new Errors(errorMessage);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Albeno.Pos.Devices.Common;
 
 namespace Albeno.Pos
 {

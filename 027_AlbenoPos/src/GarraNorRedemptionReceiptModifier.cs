@@ -3,8 +3,6 @@ using Albeno;
 using Albeno.Pos;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Nonfiscal;
-using Albeno.Pos.UI.Dialogs;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;

@@ -1,4 +1,3 @@
-using Albeno.Pos.Drivers.Touch;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
 using System;

@@ -1,6 +1,5 @@
 using System;
 using Albeno.Pos.Hosts;
-using Albeno.Fiscal.WBrowserOperator;
 using Albeno.Pos.UI.Forms;
 using Microsoft.Win32;
 using System.Windows.Forms;
