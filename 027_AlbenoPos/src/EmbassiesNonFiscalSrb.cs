@@ -48,7 +48,7 @@ namespace Albeno.Pos
         /// </summary>
         public void PrintNonFiscal(Draft draft, System.Collections.Generic.List<string> additionalText)
         {
-            Devices.ReceiptsStatistics statistics = new ReceiptsStatistics();
+            ReceiptsStatistics statistics = new ReceiptsStatistics();
             StringCollection strings = new StringCollection();
             List<TaxRatesValue> listTaxRates = new List<TaxRatesValue>();
             IEncodingConverter encodingConverter = new AsciiConverter();
@@ -324,7 +324,7 @@ namespace Albeno.Pos
         /// </summary>
         private void SkipDocument()
         {
-            Devices.FiscalTransactionState fiscalState = new FiscalTransactionState();
+            FiscalTransactionState fiscalState = new FiscalTransactionState();
             Logger.Log.Info("Skipping document if necessary.");
             fiscal.GetFiscalTransactionState(fiscalState);
 
