@@ -13,7 +13,7 @@ namespace Albeno.Pos
 
         /// <summary>
         /// A single configured type is returned without a dialog; when the chooser ends with
-        /// DialogResult.None the result is null.
+        /// Cancel the result is null.
         /// </summary>
         internal string GetDocument()
         {
@@ -25,7 +25,7 @@ namespace Albeno.Pos
             Albeno.Pos.UI.Forms.GenericDocumentChoice form = new UI.Forms.GenericDocumentChoice(564, list);
             form.ShowDialog();
 
-            if (form.Result == System.Windows.Forms.DialogResult.None)
+            if (form.Result == UI.Forms.ThreeStateResultType.Cancel)
             {
                 return null;
             }
