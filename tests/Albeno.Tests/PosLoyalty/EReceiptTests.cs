@@ -35,7 +35,7 @@ namespace Albeno.Tests.PosLoyalty
 
                 PDFVReceipt receipt = new GenerateReceiptStringCollection().SetStringCollection(draft, host);
                 receipt.AdditionalInfo = new PDFVReceiptAdditionalInfo { SectorId = host.User.Point.Sector.Id.ToString(), SectorName = host.User.Point.Sector.Name, ReceiptTotal = draft.Items.Total, LoyaltyPoint = "0", GUIDReceipt = draft.GuidHeaderReceipt };
-                var configuration = new VReceiptConfiguration { StorageType = VReceiptStorageType.LocalWebRequest, PrimaryURL = "http://127.0.0.1:" + port + "/PS2Sync/RecieveReceipt", TimeOutMillisec = 5000, ConnectionString = host.ConnectionString, PathHDD = Path.GetTempPath() };
+                var configuration = new VR_API.CLASS_OBJECT.VReceiptConfiguration { StorageType = VReceiptStorageType.LocalWebRequest, PrimaryURL = "http://127.0.0.1:" + port + "/PS2Sync/RecieveReceipt", TimeOutMillisec = 5000, ConnectionString = host.ConnectionString, PathHDD = Path.GetTempPath() };
                 VReceiptError sent = new PDF_V3(receipt, Albeno.Pos.Formats.Digits.LocalFull, configuration).GenerateTestPdf();
 
                 Assert.True(sent.Ok_Web, sent.Message);
