@@ -10,7 +10,7 @@ namespace Albeno.Pos.UI.Forms
     internal class DiscountDialog : Base
     {
         private Albeno.Pos.UI.Controls.Button buttonEnd;
-        private Offs offsOff;
+        private OffDiscounter offsOff;
         private Digits digitsOff;
         
         /// <summary>
@@ -37,7 +37,7 @@ namespace Albeno.Pos.UI.Forms
         private void InitializeComponent()
         {
             this.buttonEnd = new Albeno.Pos.UI.Controls.Button();
-            this.offsOff = new Albeno.Pos.UI.Controls.Offs();
+            this.offsOff = new OffDiscounter();
             this.digitsOff = new Albeno.Pos.UI.Controls.Digits();
             this.SuspendLayout();
             // buttonEnd

@@ -71,6 +71,15 @@ namespace Albeno.Pos.UI.Forms
             this._Off = 0.00M;
         }
 
+        /// <summary>
+        /// As Set(message), with Off starting at the item's last discount.
+        /// </summary>
+        public void Set(string message, decimal last)
+        {
+            Set(message);
+            this._Off = last;
+        }
+
         public bool OnDecimal()
         {
             // A separator is accepted only after one or two integer digits, never after "99", and

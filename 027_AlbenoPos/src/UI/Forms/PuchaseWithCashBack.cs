@@ -201,7 +201,7 @@ namespace Albeno.Pos.UI.Forms {
             // textAmount
             // 
             this.textAmount.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.textAmount.Keyboard = Albeno.Pos.UI.Controls.KeyboardType.Numeric;
+            this.textAmount.Keyboard = Albeno.Pos.UI.KeyboardType.Numeric;
             this.textAmount.Location = new System.Drawing.Point(160, 219);
             this.textAmount.Masked = false;
             this.textAmount.MaximalLength = 5;
