@@ -1,6 +1,5 @@
 using System;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.SqlClient.Resource;
 
 namespace Albeno.Pos.UI
 {

@@ -1,7 +1,6 @@
 using Albeno.Pos.ApiComponent;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.SCO;
-using Albeno.Pos.SqlClient.Resource;
 using System;
 using System.Text.RegularExpressions;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Albeno.Pos.Hosts;
 using System.Text.RegularExpressions;
-using Albeno.Pos.SqlClient.Resource;
 
 namespace Albeno.Pos.UI
 {

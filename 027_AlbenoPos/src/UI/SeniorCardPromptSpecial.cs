@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.SqlClient.Resource;
 using Albeno.Pos.ApiComponent;
 
 namespace Albeno.Pos.UI

@@ -368,8 +368,8 @@ namespace Albeno.Pos.UI.Forms
                 p.StartPosition = FormStartPosition.CenterScreen;
                 p.ShowDialog(this);
                 Logger.Log.InfoFormat("CheckOnClose / ManualCodeNumeric => Permit Dialog: {0}, Result: {1}", this.message, p.Result);
-                // Only a None answer keeps the dialog open. Any other answer lets it close.
-                if (p.Result == DialogResult.None)
+                // Only a Cancel answer keeps the dialog open. Any other answer lets it close.
+                if (p.Result == ThreeStateResultType.Cancel)
                     return false;
                 else
                     return true;
