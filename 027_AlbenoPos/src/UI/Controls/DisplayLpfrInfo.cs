@@ -27,7 +27,7 @@ namespace Albeno.Pos.UI.Controls
         {
             try
             {
-                Errors er = Configuration.AttentionService(ErrorType.FDE);
+                ESIR_API.Errors er = ESIR_API.Configuration.AttentionService(ErrorType.FDE);
                 // No returned error means the service is fine, so the flag is True.
                 return er == null ? FlagStateType.True : FlagStateType.False;
             }

@@ -53,7 +53,7 @@ namespace Albeno.Pos.UI.Forms
         public EsirInfo()
         {
             InitializeComponent();
-            resultsSearch.ResultExtendedPreviewModel = Controls.ResultExtendedPreviewModel.HighLight2D;
+            resultsSearch.ResultExtendedPreviewModel = Albeno.Pos.UI.Controls.ResultExtendedPreviewModel.HighLight2D;
             FillTaxes();
             
         }

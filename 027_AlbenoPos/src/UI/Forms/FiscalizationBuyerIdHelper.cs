@@ -114,7 +114,7 @@ namespace Albeno.Pos.UI.Forms
             }
 
             // An opening error is only logged; registration still proceeds.
-            errors = fiscal.OpenFiscalReceipt();
+            errors = fiscal.OpenFiscalReceipt(null, null, 0);
             if (errors != null)
             {
                 Logger.Log.Debug("FiscalizationBuyerIdHelper fiscal.OpenFiscalReceipt [Error] ==> " + errors.Message);
@@ -324,7 +324,7 @@ namespace Albeno.Pos.UI.Forms
                 return new Errors("Parametri nisu validirani, opcija nije dostupna.");
             }
 
-            errors = fiscal.OpenFiscalReceipt();
+            errors = fiscal.OpenFiscalReceipt(null, null, 0);
             if (errors != null)
             {
                 Logger.Log.Debug("FiscalizationBuyerIdHelper fiscal.OpenFiscalReceipt [Error] ==> " + errors.Message);

@@ -150,7 +150,7 @@ namespace Albeno.Pos.UI.Forms
                 buyerId,
                 null,
                 "[" + host.PosNumber + "-" + (host.User.Point.Receipt - 1) + "]",
-                InvoiceFiscalizationRequest.InvoiceTypeEnum.New,
+                InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal,
                 InvoiceFiscalizationRequest.TransactionTypeEnum.Sale,
                 referenceDocument,
                 referenceDocumentDate,

@@ -37,7 +37,7 @@ namespace Albeno.Pos.UI.Forms
             header.Ptr = 666; // Listic za ponistavanje uvjetovanih artikala
             buttonOk.Ptr = 670; // Ponisti sve
             buttonDelete.Ptr = 671; // Ponisti jedan 
-            resultsSearch.ResultExtendedPreviewModel = ResultExtendedPreviewModel.BillPreview;
+            resultsSearch.ResultExtendedPreviewModel = Albeno.Pos.UI.Controls.ResultExtendedPreviewModel.BillPreview;
             // The list is filled before initialized is set, so an empty list at this point does
             // not close a form that is still being built.
             RefreshRestrictedItems();
@@ -426,7 +426,7 @@ namespace Albeno.Pos.UI.Forms
                                         // 1.250; a weight of 0 takes the item's count instead.
                                         qty = ((qty == 0)) ? Math.Round(restricted[i].Count, 3, MidpointRounding.AwayFromZero) : (qty / (decimal)1000);
                                     }
-                                    else if (quantityWeightBarcodeType != QuantityWeightBarcodeType.Accelio)
+                                    else if (quantityWeightBarcodeType != QuantityWeightBarcodeType.Quantity)
                                     {
                                         // Here the 5 digits are a price, and dividing by the unit
                                         // price scaled by the configured digits gives the
