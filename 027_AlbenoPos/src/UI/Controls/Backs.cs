@@ -18,7 +18,6 @@ namespace Albeno.Pos.UI.Controls
     using Pens = Albeno.Pos.UI.Graphics.Pens;
     using Fonts = Albeno.Pos.UI.Graphics.Fonts;
     using Formats = Albeno.Pos.UI.Graphics.Formats;
-    using Digits = Albeno.Pos.Formats.Digits;
 
     internal class Backs : Control, IEdit
     {
@@ -313,9 +312,9 @@ namespace Albeno.Pos.UI.Controls
         {
             // A separator is accepted once, only after at least one digit, and only while the
             // buffer is under five characters.
-            if (this._List != null && this._Buffer.Length > 0 && this._Buffer.Length < 5 && this._Buffer.IndexOf(Digits.Local.NumberDecimalSeparator) == -1)
+            if (this._List != null && this._Buffer.Length > 0 && this._Buffer.Length < 5 && this._Buffer.IndexOf(Albeno.Pos.Formats.Digits.Local.NumberDecimalSeparator) == -1)
             {
-                this._Buffer = this._Buffer + Digits.Local.NumberDecimalSeparator;
+                this._Buffer = this._Buffer + Albeno.Pos.Formats.Digits.Local.NumberDecimalSeparator;
                 this.Invalidate();
                 return true;
             }
@@ -356,7 +355,7 @@ namespace Albeno.Pos.UI.Controls
             if (this._List != null)
             {
                 Back back = this._List[this._Current];
-                int num = this._Buffer.IndexOf(Digits.Local.NumberDecimalSeparator);
+                int num = this._Buffer.IndexOf(Albeno.Pos.Formats.Digits.Local.NumberDecimalSeparator);
                 // Allows at most five characters and at most three digits after the separator.
                 // With a point separator, "1.25" may still take a digit and "1.253" may not.
                 if (this._Buffer.Length < 5 && (num == -1 || this._Buffer.Length - num < 4))
@@ -372,7 +371,7 @@ namespace Albeno.Pos.UI.Controls
                     string str = this._Buffer + digit;
                     // The buffer plus the new digit is checked as if already entered. The count
                     // itself only changes in OnEnter.
-                    decimal num1 = decimal.Parse(str, (IFormatProvider)Digits.Local);
+                    decimal num1 = decimal.Parse(str, (IFormatProvider)Albeno.Pos.Formats.Digits.Local);
 
                     // A quantity above the item's returnable limit is refused, and the buffer
                     // stays as it was.
@@ -394,7 +393,7 @@ namespace Albeno.Pos.UI.Controls
                     if (num2 > this._Deposit)
                     {
                         if (this.LimitDeposit != null)
-                            this.LimitDeposit(this, new EventArgsValue(num2.ToString("N2", (IFormatProvider)Digits.LocalFull)));
+                            this.LimitDeposit(this, new EventArgsValue(num2.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
 
                         return false;
                     }
@@ -421,7 +420,7 @@ namespace Albeno.Pos.UI.Controls
             // nothing changed.
             if (this._Buffer.Length > 0)
             {
-                decimal result = this._Buffer.Length == 0 ? new decimal() : decimal.Parse(this._Buffer, Digits.Local);
+                decimal result = this._Buffer.Length == 0 ? new decimal() : decimal.Parse(this._Buffer, Albeno.Pos.Formats.Digits.Local);
                 
                 if (result != back.Count)
                 {
@@ -623,7 +622,7 @@ namespace Albeno.Pos.UI.Controls
             Brush brush = this._Leader > 0 ? Brushes.Green : Brushes.GreenLight;
             e.Graphics.FillRectangle(brush, 1f, 1f, single, 40f);
             // The deposit is only shown while View is set.
-            e.Graphics.DrawString(this._View ? this._Deposit.ToString("N2", (IFormatProvider)Digits.LocalFull) : "...", Fonts.Bold18, Brushes.White, new RectangleF(1f, 1f, single, 40f), Formats.Center);
+            e.Graphics.DrawString(this._View ? this._Deposit.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull) : "...", Fonts.Bold18, Brushes.White, new RectangleF(1f, 1f, single, 40f), Formats.Center);
 
             if (this._List != null)
             {
@@ -652,11 +651,11 @@ namespace Albeno.Pos.UI.Controls
                     }
                     else if (item.Count > 0)
                     {
-                        e.Graphics.DrawString(item.Count.ToString(Digits.Local), Fonts.Bold18, item.Deactivated ? Brushes.GrayLight : Brushes.Red, new RectangleF(single - 190f, single2 + 2f, 180f, single1 - 4f), Formats.LeftEllipsisWrap);
+                        e.Graphics.DrawString(item.Count.ToString(Albeno.Pos.Formats.Digits.Local), Fonts.Bold18, item.Deactivated ? Brushes.GrayLight : Brushes.Red, new RectangleF(single - 190f, single2 + 2f, 180f, single1 - 4f), Formats.LeftEllipsisWrap);
                     }
                     else
                     {
-                        e.Graphics.DrawString(item.Limit.ToString(Digits.Local), Fonts.Bold8, Brushes.Gray, new RectangleF(single - 190f, single2 + 2f, 180f, single1 - 4f), Formats.Right);
+                        e.Graphics.DrawString(item.Limit.ToString(Albeno.Pos.Formats.Digits.Local), Fonts.Bold8, Brushes.Gray, new RectangleF(single - 190f, single2 + 2f, 180f, single1 - 4f), Formats.Right);
                     }
                 }
             }
@@ -665,7 +664,7 @@ namespace Albeno.Pos.UI.Controls
             e.Graphics.FillRectangle(brush, 1f, (float)(this.Height - 41), single, 40f);
             if (this._List != null)
             {
-                e.Graphics.DrawString(this._List.Total.ToString("N2", (IFormatProvider)Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(1f, (float)(this.Height - 41), single, 40f), Formats.Center);
+                e.Graphics.DrawString(this._List.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(1f, (float)(this.Height - 41), single, 40f), Formats.Center);
             }
 
             e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, this.Width - 1, this.Height - 1);
@@ -691,7 +690,7 @@ namespace Albeno.Pos.UI.Controls
             if (current != -1)
             {
                 Back item = this._List[this._Current];
-                this._Buffer = item.Count > 0 ? this._List[this._Current].Count.ToString(Digits.Local) : string.Empty;
+                this._Buffer = item.Count > 0 ? this._List[this._Current].Count.ToString(Albeno.Pos.Formats.Digits.Local) : string.Empty;
             }
             if (this.CurrentChanged != null)
                 this.CurrentChanged((object)this, new EventArgs());
@@ -839,9 +838,9 @@ namespace Albeno.Pos.UI.Controls
                 long mask = 0;
                 if (this._List != null)
                 {
-                    int decimalSeparatorIndex = this._Buffer.IndexOf(Digits.Local.NumberDecimalSeparator);
+                    int decimalSeparatorIndex = this._Buffer.IndexOf(Albeno.Pos.Formats.Digits.Local.NumberDecimalSeparator);
 
-                    if (this._Buffer.Length > 0 && this._Buffer.Length < 5 && this._Buffer.IndexOf(Digits.Local.NumberDecimalSeparator) == -1)
+                    if (this._Buffer.Length > 0 && this._Buffer.Length < 5 && this._Buffer.IndexOf(Albeno.Pos.Formats.Digits.Local.NumberDecimalSeparator) == -1)
                         mask |= 1;
 
                     if (this._Buffer.Length < 5 && (decimalSeparatorIndex == -1 || this._Buffer.Length - decimalSeparatorIndex < 4))
