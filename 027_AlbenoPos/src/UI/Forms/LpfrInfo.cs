@@ -437,21 +437,21 @@ namespace Albeno.Pos.UI.Forms
             this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Tekući datum i vreme:", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), new object[1]));
 
             var status = this.lpfrInfoHelper.LPFRStatus();
-            // The bool flag takes the place of the empty object array used on plain rows, so these
+            // The bool flag goes in the object array that plain rows leave empty, so these
             // rows carry pass or fail.
-            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Status:", status.Info, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Status:", status.Info, new object[] { status.Status }));
 
             status = this.lpfrInfoHelper.CardReaderName();
-            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, new object[] { status.Status }));
 
             status = this.lpfrInfoHelper.SEPresent();
-            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, new object[] { status.Status }));
 
             status = this.lpfrInfoHelper.LPFRInitialized();
-            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, new object[] { status.Status }));
 
             status = this.lpfrInfoHelper.PinEntered();
-            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, status.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + status.Info, string.Empty, new object[] { status.Status }));
 
             this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Broj neposlatih računa:", this.lpfrInfoHelper.NumberOfUnsentDocuments(), new object[1]));
             this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Bezbednosni element ističe:", this.lpfrInfoHelper.SeExpireDate(), new object[1]));
@@ -497,7 +497,7 @@ namespace Albeno.Pos.UI.Forms
             }
 
             var licence = this.lpfrInfoHelper.LicenceActivated();
-            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + licence.Info, " ", licence.Status));
+            this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    " + licence.Info, " ", new object[] { licence.Status }));
 
             this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "Podaci o L-PFR".ToUpper(), string.Empty, new object[1]));
             this.resultsStatus.Add(new Albeno.Pos.Search.Result(0, 0, "    Verzija softvera:", this.lpfrInfoHelper.SoftwareVersion(), new object[1]));
