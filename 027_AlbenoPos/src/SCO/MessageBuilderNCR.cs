@@ -21,7 +21,7 @@ namespace Albeno.Pos.SCO
             Array.Reverse(bytes);
             // The prefix counts UTF-8 bytes, not characters, so a non-ASCII description makes it
             // larger than the string length.
-            return MITAVEL.NcrMessages.Combine(new byte[][] { bytes, sourceArray });
+            return MITAVEL.NcrMessages.Combine(bytes, sourceArray);
         }
 
         internal byte[] EndTransactionNcrSco(string transactionId)
@@ -32,7 +32,7 @@ namespace Albeno.Pos.SCO
             byte[] sourceArray = Encoding.UTF8.GetBytes(xml);
             byte[] bytes = BitConverter.GetBytes(sourceArray.Length);
             Array.Reverse(bytes);
-            return MITAVEL.NcrMessages.Combine(new byte[][] { bytes, sourceArray });
+            return MITAVEL.NcrMessages.Combine(bytes, sourceArray);
         }
 
         private MITAVEL.NcrXmlMessage ItemSoldQuantityXmlMessage(string description, string barkod, string price, string itemno, bool age18plus, bool antiTheftTag, string extendedPrice, string weigth, bool itemWeightNoCheckSCO)
@@ -55,7 +55,7 @@ namespace Albeno.Pos.SCO
             }
             // Weight and ExtendedPrice are sent only when the weight parses to more than zero; a
             // zero or unparsable weight leaves both out.
-            decimal cnvtoDec = Albeno.Pos.Converter.Convert2Decimal(weigth);
+            decimal cnvtoDec = Albeno.Pos.SCO.Converter.Convert2Decimal(weigth);
             if (cnvtoDec > decimal.Zero)
             {
                 decimal num = cnvtoDec;
