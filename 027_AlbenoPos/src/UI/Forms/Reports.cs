@@ -152,7 +152,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 
 			DateTime dt=System.DateTime.Now;
-			Devices.Errors e=this.fiscal.Time(ref dt);
+			Albeno.Pos.Errors e=this.fiscal.Time(ref dt);
 			if (e!=null)
 			{
 
@@ -206,7 +206,7 @@ namespace Albeno.Pos.UI.Forms
 				{
 
 					Wait w=Wait.Show(Strings.List[9]);
-					Devices.Errors e=this.fiscal.CheckServer(result);
+					Albeno.Pos.Errors e=this.fiscal.CheckServer(result);
 					w.Close();
 
 					//OKE GOTOV
@@ -225,7 +225,7 @@ namespace Albeno.Pos.UI.Forms
 			// The receipt close is first tried with ReceiptsStatistics(false), then once more with
 			// (true); the error is shown only when both fail.
 			ReceiptsStatistics rs=new ReceiptsStatistics(false);
-			Devices.Errors e=this.fiscal.CloseFiscalReceipt(rs);
+			Albeno.Pos.Errors e=this.fiscal.CloseFiscalReceipt(rs);
 			if (e!=null)
 			{
 				rs=new ReceiptsStatistics(true);
@@ -269,7 +269,7 @@ namespace Albeno.Pos.UI.Forms
 		public static string OnReportsSCO_X(Host host, IFiscal fiscal, string agentIp)
 		{
 			string exception = string.Empty;
-			Albeno.Pos.Devices.Errors e;
+			Albeno.Pos.Errors e;
 
 			try
 			{
@@ -280,7 +280,7 @@ namespace Albeno.Pos.UI.Forms
 			catch (Exception er)
 			{
 
-				e = new Albeno.Pos.Devices.Errors(er.Message);
+				e = new Albeno.Pos.Errors(er.Message);
 				Logger.Log.Error("Albeno.Pos.UI.Forms.Reports.OnX()", er);
 
 			}
@@ -320,7 +320,7 @@ namespace Albeno.Pos.UI.Forms
 			// FP-600/150/700cg
 			if (fiscal is Fp600 || fiscal is Fp150 || fiscal is Fp700cg || fiscal is Fp550cg || fiscal is Fp160cg)
 			{
-				Albeno.Pos.Devices.Errors e=fiscal.RemainingZReport(reportZResultFiscal);
+				Albeno.Pos.Errors e=fiscal.RemainingZReport(reportZResultFiscal);
 				//Svi FP-600/150/700cg
 				if (e==null)
 				{
@@ -334,7 +334,7 @@ namespace Albeno.Pos.UI.Forms
 			}
 			// "pos.finish" holds the end of the last completed closing; the 1800-01-01 default
 			// makes the first run look back over all data.
-			Albeno.Pos.Devices.Errors er=host.Finish(_finish, Setup.Get("pos.finish", new DateTime(1800, 01, 01)));
+			Albeno.Pos.Errors er=host.Finish(_finish, Setup.Get("pos.finish", new DateTime(1800, 01, 01)));
 
 			if (er==null)
 			{
@@ -373,7 +373,7 @@ namespace Albeno.Pos.UI.Forms
 							// message 108 to the warnings.
 							if (!requestOnDemand.Request())
 							{
-								exception1=Albeno.Pos.UI.Forms.Strings.List[108];
+								exception1=Albeno.Pos.UI.Strings.List[108];
 							}
 
 						}
@@ -392,8 +392,8 @@ namespace Albeno.Pos.UI.Forms
 								}
 								else
 								{
-									exception1=exception1==null ? Albeno.Pos.UI.Forms.Strings.List[109] :
-										exception1+"\n"+Albeno.Pos.UI.Forms.Strings.List[109];
+									exception1=exception1==null ? Albeno.Pos.UI.Strings.List[109] :
+										exception1+"\n"+Albeno.Pos.UI.Strings.List[109];
 								}
 							}
 							else
@@ -401,7 +401,7 @@ namespace Albeno.Pos.UI.Forms
 								int i;
 								for (i=0; i<_finish.Fiscals.Count; i++)
 								{
-									Albeno.Pos.Devices.Errors e1=fiscal.DeleteTradeItem((int)_finish.Fiscals[i]);
+									Albeno.Pos.Errors e1=fiscal.DeleteTradeItem((int)_finish.Fiscals[i]);
 									er=e1;
 									// Error 27 stops the loop and sets the returned text. Other
 									// per-item errors are kept in er but do not stop the loop.
@@ -497,14 +497,14 @@ namespace Albeno.Pos.UI.Forms
 				if (fiscal.Time(ref dtO)!=null)
 					dtO=DateTime.MinValue;
 
-				Devices.Errors e = null;
+				Albeno.Pos.Errors e = null;
 				try
 				{
 					e = fiscal.Time(back);
 				}
 				catch (Exception er)
 				{
-					e = new Devices.Errors(er.Message);
+					e = new Albeno.Pos.Errors(er.Message);
 					Logger.Log.Error("Albeno.Pos.UI.Forms.Times.Time()", er);
 				}
 
@@ -516,7 +516,7 @@ namespace Albeno.Pos.UI.Forms
 			}
 			else
 			{
-				exception = Forms.Strings.List[222];
+				exception = Strings.List[222];
 			}
 
 			return exception;
@@ -577,8 +577,8 @@ namespace Albeno.Pos.UI.Forms
 			//ukoliko se string ne paresuje na sledeći način: 31.03.2021 u formatu dd.mm.yyyy
 			if (dateStart.Year < 2000 || dateEnd.Year < 2000)
 			{
-				Logger.Log.Error("Albeno.Pos.UI.Forms.Times.Time()...Error = " + Forms.Strings.List[686]);
-				return Forms.Strings.List[686];
+				Logger.Log.Error("Albeno.Pos.UI.Forms.Times.Time()...Error = " + Strings.List[686]);
+				return Strings.List[686];
 			}
 			// A reversed range is refused without calling the printer.
 			if (dateEnd < dateStart)
@@ -589,7 +589,7 @@ namespace Albeno.Pos.UI.Forms
 			else
 			{
 
-				Devices.Errors e = null;
+				Albeno.Pos.Errors e = null;
 				try
 				{
 
@@ -599,7 +599,7 @@ namespace Albeno.Pos.UI.Forms
 				catch (Exception er)
 				{
 
-					e = new Devices.Errors(er.Message);
+					e = new Albeno.Pos.Errors(er.Message);
 
 				}
 
@@ -630,7 +630,7 @@ namespace Albeno.Pos.UI.Forms
 			Finish _finish=new Finish();
 
 			Wait wait=Wait.Show(Strings.List[98]);
-			Albeno.Pos.Devices.Errors e=this.host.Finish(_finish, Setup.Get("pos.finish", new DateTime(1800, 01, 01)));
+			Albeno.Pos.Errors e=this.host.Finish(_finish, Setup.Get("pos.finish", new DateTime(1800, 01, 01)));
 			if (e==null)
 			{
 
@@ -667,7 +667,7 @@ namespace Albeno.Pos.UI.Forms
 							IRequestOnDemand requestOnDemand=new RequestOnDemandFactory().Create(host, agentIp);
 							if (!requestOnDemand.Request())
 							{
-								exception=Albeno.Pos.UI.Forms.Strings.List[108];
+								exception=Albeno.Pos.UI.Strings.List[108];
 							}
 
 						}
@@ -685,8 +685,8 @@ namespace Albeno.Pos.UI.Forms
 								}
 								else
 								{
-									exception=exception==null ? Albeno.Pos.UI.Forms.Strings.List[109] :
-										exception+"\n"+Albeno.Pos.UI.Forms.Strings.List[109];
+									exception=exception==null ? Albeno.Pos.UI.Strings.List[109] :
+										exception+"\n"+Albeno.Pos.UI.Strings.List[109];
 								}
 
 							}
@@ -705,7 +705,7 @@ namespace Albeno.Pos.UI.Forms
 									// Percent is computed before each delete, e.g. the 3rd of 12
 									// items shows 25.
 									progress.Current=(int)((++handeld/totaal)*100);
-									Albeno.Pos.Devices.Errors e2=fiscal.DeleteTradeItem((int)_finish.Fiscals[i]);
+									Albeno.Pos.Errors e2=fiscal.DeleteTradeItem((int)_finish.Fiscals[i]);
 									e=e2;
 									// Error 27 stops the loop; other per-item errors are kept in e
 									// without stopping.
@@ -775,7 +775,7 @@ namespace Albeno.Pos.UI.Forms
 					this.buttonOk.Enabled=!(this.buttonBack.Enabled=true);
 					if (Base.Touch)
 						this.buttonOk.Visible=!(this.buttonBack.Visible=true);
-					this.labelReports.Text=Albeno.Pos.UI.Forms.Strings.List[104];
+					this.labelReports.Text=Albeno.Pos.UI.Strings.List[104];
 					this.pageSessions.BringToFront();
 				}
 
@@ -823,7 +823,7 @@ namespace Albeno.Pos.UI.Forms
 		private void OnZ()
 		{
 			ReportZResultFiscal rzrf = new ReportZResultFiscal();
-			Albeno.Pos.Devices.Errors e;
+			Albeno.Pos.Errors e;
 			string exceptionZ = string.Empty;
 
 			if (fiscal is Fp600 || fiscal is Fp150 || fiscal is Fp700cg || fiscal is Fp550cg || fiscal is Fp160cg)
@@ -925,7 +925,7 @@ namespace Albeno.Pos.UI.Forms
 
 			//Užimanje slobodne tarife
 			Tariffs tariffs=new Tariffs();
-			Devices.Errors eT=fiscal.Tariffs(tariffs);
+			Albeno.Pos.Errors eT=fiscal.Tariffs(tariffs);
 			if (eT!=null)
 			{
 				MessageBox.Show(this, "Greška prilikom proveravanja tarifa u štampaču ...", "Priprema štampača neuspešna!",
@@ -1124,7 +1124,7 @@ namespace Albeno.Pos.UI.Forms
 
 			//Užimanje slobodne tarife
 			Tariffs tariffs=new Tariffs();
-			Devices.Errors eT = fiscal.Tariffs(tariffs);
+			Albeno.Pos.Errors eT = fiscal.Tariffs(tariffs);
 
 			int ix=-1;
 			for (int i=0; i<tariffs.Tariff.Length; i++)
@@ -1231,7 +1231,7 @@ namespace Albeno.Pos.UI.Forms
 			if (Forms.Permit.Show(this, Strings.List[65], Strings.List[this.fiscalsWrapper.OnReportXPtr]))
 			{
 
-				Albeno.Pos.Devices.Errors e;
+				Albeno.Pos.Errors e;
 				Wait wait=Wait.Show(Strings.List[63]);
 				try
 				{
@@ -1248,7 +1248,7 @@ namespace Albeno.Pos.UI.Forms
 				catch (Exception er)
 				{
 
-					e=new Albeno.Pos.Devices.Errors(er.Message);
+					e=new Albeno.Pos.Errors(er.Message);
 					Logger.Log.Error("Albeno.Pos.UI.Forms.Reports.OnX()", er);
 
 				}
@@ -1271,7 +1271,7 @@ namespace Albeno.Pos.UI.Forms
 			if (Forms.Permit.Show(this, Strings.List[65], Strings.List[62]))
 			{
 
-				Albeno.Pos.Devices.Errors e;
+				Albeno.Pos.Errors e;
 				Wait wait=Wait.Show(Strings.List[63]);
 				try
 				{
@@ -1282,7 +1282,7 @@ namespace Albeno.Pos.UI.Forms
 				catch (Exception er)
 				{
 
-					e=new Albeno.Pos.Devices.Errors(er.Message);
+					e=new Albeno.Pos.Errors(er.Message);
 					Logger.Log.Error("Albeno.Pos.UI.Forms.Reports.OnPeriod()", er);
 
 				}
@@ -1325,7 +1325,7 @@ namespace Albeno.Pos.UI.Forms
 			}
 			else
 			{
-				Forms.Message.Show(this, Albeno.Pos.UI.Forms.Strings.List[2], Albeno.Pos.UI.Forms.Strings.List[222], null);
+				Forms.Message.Show(this, Albeno.Pos.UI.Strings.List[2], Albeno.Pos.UI.Strings.List[222], null);
 			}
 		}
 
@@ -1642,7 +1642,7 @@ namespace Albeno.Pos.UI.Forms
 					if (Base.Touch)
 						this.buttonOk.Visible=!(this.buttonBack.Visible=false);
 					this.buttonOk.Enabled=!(this.buttonBack.Enabled=false);
-					this.labelReports.Text=Albeno.Pos.UI.Forms.Strings.List[55];
+					this.labelReports.Text=Albeno.Pos.UI.Strings.List[55];
 					this.pageStart.BringToFront();
 					this.dateStart.OnDelete();
 					this.dateEnd.OnDelete();
@@ -1652,7 +1652,7 @@ namespace Albeno.Pos.UI.Forms
 					if (Base.Touch)
 						this.buttonOk.Visible=!(this.buttonBack.Visible=false);
 					this.buttonOk.Enabled=!(this.buttonBack.Enabled=false);
-					this.labelReports.Text=Albeno.Pos.UI.Forms.Strings.List[55];
+					this.labelReports.Text=Albeno.Pos.UI.Strings.List[55];
 					this.pageStart.BringToFront();
 					this.sessionsReports.List=null;
 					break;
@@ -1708,7 +1708,7 @@ namespace Albeno.Pos.UI.Forms
 					this.buttonOk.Enabled=!(this.buttonBack.Enabled=true);
 					if (Base.Touch)
 						this.buttonOk.Visible=!(this.buttonBack.Visible=true);
-					this.labelReports.Text=Albeno.Pos.UI.Forms.Strings.List[56];
+					this.labelReports.Text=Albeno.Pos.UI.Strings.List[56];
 					this.pagePeriod.BringToFront();
 					break;
 				case 6:
@@ -1749,8 +1749,8 @@ namespace Albeno.Pos.UI.Forms
 			// A reversed range shows message 138 and keeps the user on the date page.
 			if (end<start)
 			{
-				Forms.Message.Show(this, Albeno.Pos.UI.Forms.Strings.List[2], Albeno.Pos.UI.Forms.Strings.List[72],
-					Albeno.Pos.UI.Forms.Strings.List[138]);
+				Forms.Message.Show(this, Albeno.Pos.UI.Strings.List[2], Albeno.Pos.UI.Strings.List[72],
+					Albeno.Pos.UI.Strings.List[138]);
 				return;
 			}
 			else
