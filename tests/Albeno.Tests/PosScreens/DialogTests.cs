@@ -68,6 +68,10 @@ namespace Albeno.Tests.PosScreens
             Show(quantity, f => Press(f, "OnEnter"));
             Assert.Equal(3m, quantity.Kolicina);
 
+            var off = new DiscountDialog("MLEKO", 5m);
+            Assert.Equal(DialogResult.OK, Show(off, f => { Press(f, "OnDigit", '1'); Press(f, "OnDigit", '5'); Press(f, "OnEnter"); }));
+            Assert.Equal(15m, off.Result);
+
             var unused = new BarcodesNotUsed(new List<UnusedBarcode> { new UnusedBarcode("2900001000017", "No items for discount") });
             Assert.Equal(DialogResult.Cancel, Show(unused, f => Press(f, "OnEscape")));
 
