@@ -3,17 +3,14 @@
 // return, the end mark both readers wait for.
 // Usage: StandIns.Devices.exe BarcodeReader LINK   (e.g. COM1; each line typed is sent as one code, an empty line ends it)
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Text;
-using System.Threading;
 
 namespace StandIns.Devices
 {
     public class BarcodeReader : IDisposable
     {
         readonly string link;
-        Process socat;
+        SocatPty pty;
 
         public BarcodeReader(string link)
         {
@@ -35,26 +32,18 @@ namespace StandIns.Devices
 
         public void Start()
         {
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            pty = new SocatPty(link);
         }
 
         public void Send(string code)
         {
-            var bytes = Encoding.UTF8.GetBytes(code + "\r");
-            socat.StandardInput.BaseStream.Write(bytes, 0, bytes.Length);
-            socat.StandardInput.BaseStream.Flush();
+            pty.Write(Encoding.UTF8.GetBytes(code + "\r"));
         }
 
         public void Dispose()
         {
-            if (socat == null) return;
-            socat.StandardInput.Close();
-            if (!socat.WaitForExit(3000)) socat.Kill();
-            socat = null;
-            File.Delete(link);
+            pty?.Dispose();
+            pty = null;
         }
     }
 }

@@ -4,7 +4,6 @@
 // The weight in kg is what a test sets (Weight, up to 99.999) or a person types.
 // Usage: StandIns.Devices.exe Digi980Scale LINK   (e.g. COM7; type a weight such as 1.25, an empty line ends it)
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -15,7 +14,7 @@ namespace StandIns.Devices
     public class Digi980Scale : IDisposable
     {
         readonly string link;
-        Process socat;
+        SocatPty pty;
         Thread sender;
 
         public decimal Weight { get; set; }
@@ -40,17 +39,14 @@ namespace StandIns.Devices
 
         public void Start()
         {
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            pty = new SocatPty(link);
             sender = new Thread(Send) { IsBackground = true };
             sender.Start();
         }
 
         void Send()
         {
-            var output = socat.StandardInput.BaseStream;
+            var output = pty.Output;
             try
             {
                 while (true)
@@ -67,12 +63,8 @@ namespace StandIns.Devices
 
         public void Dispose()
         {
-            if (socat == null) return;
-            var process = socat;
-            socat = null;
-            process.StandardInput.Close();
-            if (!process.WaitForExit(3000)) process.Kill();
-            File.Delete(link);
+            pty?.Dispose();
+            pty = null;
         }
     }
 }

@@ -6,8 +6,6 @@
 // Usage: StandIns.Devices.exe EscPosPrinter LINK   (e.g. COM5; Enter ends it)
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Text;
 using System.Threading;
 
@@ -19,7 +17,7 @@ namespace StandIns.Devices
 
         readonly string link;
         readonly List<byte> received = new List<byte>();
-        Process socat;
+        SocatPty pty;
 
         public EscPosPrinter(string link)
         {
@@ -51,25 +49,19 @@ namespace StandIns.Devices
 
         public void Start()
         {
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
+            pty = new SocatPty(link);
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
-            if (socat == null) return;
-            socat.StandardInput.Close();
-            if (!socat.WaitForExit(3000)) socat.Kill();
-            socat = null;
-            File.Delete(link);
+            pty?.Dispose();
+            pty = null;
         }
 
         void Listen()
         {
-            var input = socat.StandardOutput.BaseStream;
+            var input = pty.Input;
             var buffer = new byte[4096];
             int n;
             while ((n = input.Read(buffer, 0, buffer.Length)) > 0)
@@ -92,9 +84,7 @@ namespace StandIns.Devices
 
         void Answer(byte value)
         {
-            var output = socat.StandardInput.BaseStream;
-            output.WriteByte(value);
-            output.Flush();
+            pty.Write(new[] { value });
         }
     }
 }

@@ -17,7 +17,6 @@
 // Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL]   (e.g. COM1 DT000001; Enter ends it)
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -33,7 +32,7 @@ namespace StandIns.Devices
 
         readonly object sync = new object();
         readonly SortedDictionary<int, string> records = new SortedDictionary<int, string>();
-        readonly Process socat;
+        readonly SocatPty pty;
         TimeSpan clock = TimeSpan.Zero;
         int zReports, documents, next;
         bool documentOpen, receiptOpen;
@@ -66,17 +65,13 @@ namespace StandIns.Devices
         {
             Serial = serial;
             DiagnosticInfo = "1.50SR 01Jan26 1200,FFFF,00000000,SR," + serial;
-            File.Delete(link);
-            socat = Process.Start(new ProcessStartInfo("socat", "pty,link=" + link + ",raw,echo=0 STDIO")
-            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            for (int i = 0; i < 100 && !File.Exists(link); i++) Thread.Sleep(50);
-            new Thread(() => Serve(socat.StandardOutput.BaseStream, socat.StandardInput.BaseStream)) { IsBackground = true }.Start();
+            pty = new SocatPty(link);
+            new Thread(() => Serve(pty.Input, pty.Output)) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
-            socat.StandardInput.Close();
-            if (!socat.WaitForExit(3000)) socat.Kill();
+            pty.Dispose();
         }
 
         void Serve(Stream input, Stream output)
