@@ -7,9 +7,7 @@ namespace Albeno.Pos
     using System.Drawing;
     using System.Windows.Forms;
     using ESIR_API.Fiscals;
-    using Albeno.Pos.Threading;
     using System.Collections.Generic;
-    using AlbenoCommunication;
 
     /// <summary>
     /// Processes a refund imported from the back office: it fiscalizes with the buyer ID and then

@@ -11,6 +11,7 @@ using Albeno.Pos.UI.Forms;
 using Albeno.Pos.ProfitApp;
 using System.Drawing;
 using Albeno.Pos.Hosts;
+using Deposit = Albeno.Pos.Devices.Deposit;
 
 namespace Albeno.Pos
 {

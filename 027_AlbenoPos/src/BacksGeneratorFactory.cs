@@ -1,6 +1,7 @@
 using Albeno.Pos.Devices;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.Hosts;
+using Deposit = Albeno.Pos.Devices.Deposit;
 
 namespace Albeno.Pos
 {

@@ -3,35 +3,15 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.Devices;
-using Albeno.Pos.Devices.Printers;
-using Albeno.Pos.Devices.Printers.Fiscal.Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
-using Albeno.Pos.Logging;
-using Albeno.Pos.Protocols.Enums;
-using Albeno.Pos.Scales;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Forms;
 using Albeno.Pos.UI.Graphics;
-using Albeno.Pos.Bizerba.Cs300.Core.Enum;
 
-using Albeno.Pos.UI.Actions;
-using Albeno.Pos.UI.Events;
-using Albeno.Pos.UI.Forms.Payment;
-using Albeno.Pos.SeniorCardApp;
-using Albeno.Pos.Explorer;
 using Albeno.Pos.ProfitApp;
-using Albeno.Pos.VR;
-using Albeno.Pos.UI.EditValueProviders;
-using Albeno.Pos.ComTradeLoyaltyCard;
 using Albeno.Pos.Configuration;
-using Albeno.Pos.MpsTelecomLoyaltyCard;
-using Albeno.Pos.Tracing;
 using Albeno.Pos.SCO;
-using Albeno.Pos.Common.WinService;
-using Albeno.WebApplication.WcfObjects;
-using Albeno.Pos.Protocols.Eft;
-using Albeno.Pos.Pinpad;
 using Button = Albeno.Pos.UI.Controls.Button;
 
 namespace Albeno.Pos
@@ -246,7 +226,7 @@ namespace Albeno.Pos
             SetButtonEventHandler(master);
         }
 
-        private void MainButtonLocation(string buttonName, Panel pageHolder, Point point)
+        private void MainButtonLocation(string buttonName, Panel pageHolder, System.Drawing.Point point)
         {
             // A button not found on that panel is skipped without error.
             Control button = pageHolder.Controls[buttonName];

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Albeno.Pos.Cards;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;

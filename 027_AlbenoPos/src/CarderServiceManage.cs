@@ -6,7 +6,6 @@ namespace Albeno.Pos
     using System.Windows.Forms;
     using UI;
     using UI.Forms;
-    using Utils;
 
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI.Forms;

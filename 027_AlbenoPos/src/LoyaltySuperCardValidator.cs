@@ -29,7 +29,7 @@ namespace Albeno.Pos
         private Albeno.Pos.LoyaltyWeb.ILoyaltyCardConfiguration configuration;
         private Albeno.Pos.LoyaltyWeb.ILoyaltyCardInfoResponse cardInfoResponce;
         private Albeno.Pos.LoyaltyWeb.LoyaltyCardSetTransactionResponse cardSetTransactionResponce;
-        private Point infoLabelLocation;
+        private System.Drawing.Point infoLabelLocation;
         private Size infoLabelSize;
         private ILogOnPos logOnPos = new LogOnPosNone();
 

@@ -2,7 +2,6 @@ namespace Albeno.Pos
 {
     using Albeno.Pos.Hosts;
     using Albeno.Pos.UI.Forms;
-    using AlbenoCommunication;
     using System.Collections;
     using System.Collections.Generic;
     using System.Windows.Forms;

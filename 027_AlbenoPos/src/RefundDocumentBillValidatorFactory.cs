@@ -3,7 +3,6 @@ using Albeno.Pos.Devices;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI.Forms;
-using Albeno.Pos.UI.Forms.Configuration;
 using ESIR_API.Fiscals;
 
 namespace Albeno.Pos

@@ -16,7 +16,7 @@ namespace Albeno.Pos.Hosts
     {
         private EmbassySetupType setupType;
         private bool paidsEvent;
-        private Albeno.Pos.Hosts.EmbassiesNonFiscalModelConfiguration embassiesNonFiscalModel;
+        private Albeno.Pos.EmbassiesNonFiscalModelConfiguration embassiesNonFiscalModel;
         private Host host;
         private decimal total;
         private PartnersProxy partnerProxy = new PartnersProxy();
@@ -149,7 +149,7 @@ namespace Albeno.Pos.Hosts
             get { return this.paidsEvent; }
         }
 
-        public Albeno.Pos.Hosts.EmbassiesNonFiscalModelConfiguration EmbassiesNonFiscalModel
+        public Albeno.Pos.EmbassiesNonFiscalModelConfiguration EmbassiesNonFiscalModel
         {
             get { return this.embassiesNonFiscalModel; }
         }

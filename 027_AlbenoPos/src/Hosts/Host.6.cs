@@ -12,6 +12,7 @@ namespace Albeno.Pos.Hosts
 
 	using Configuration;
 	using UI.Forms;
+	using Basket = Albeno.Pos.Basket;
 
 	internal partial class Host
 	{

@@ -5,6 +5,7 @@ namespace Albeno.Pos.Hosts;
 
     using Albeno.Pos.UI.Forms;
     using Search = Albeno.Pos.Search;
+    using Basket = Albeno.Pos.Basket;
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.UI.Graphics;
-using Search;
 
 namespace Albeno.Pos.UI.Controls
 {
@@ -233,7 +232,7 @@ namespace Albeno.Pos.UI.Controls
 
         [Browsable(false)]
         [DefaultValue(null)]
-        public ResultCollection List
+        public Search.ResultCollection List
         {
             get { return navigator.List; }
 

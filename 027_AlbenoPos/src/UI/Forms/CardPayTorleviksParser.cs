@@ -2,7 +2,7 @@ using System;
 
 namespace Albeno.Pos.UI.Forms
 {
-    class CardPayTorleviksParser : AbstractLoyaltyVoucherParser
+    class CardPayTorleviksParser : AbstractCardPayParser
     {
         string serialno="6087435";
 

@@ -330,7 +330,7 @@ namespace Albeno.Pos.UI.Forms
             return true;
         }
 
-        public string Extend(string identifier, bool explicitChoice, System.Collections.Generic.IList<Devices.Printers.ReceiptRecord> records)
+        public string Extend(string identifier, bool explicitChoice, System.Collections.Generic.IList<ReceiptRecord> records)
         {
             // Adds nothing to receipt records.
             return string.Empty;

@@ -1,0 +1,6 @@
+namespace Albeno.Pos.Devices.ThermalPrinter
+{
+    internal class FiscalReceiptManager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Albeno.Pos.UI.Forms
+{
+    internal class HUB3AccountReceived
+    {
+    }
+}
