@@ -9,6 +9,27 @@ namespace Albeno.Devices.Printers.RawPrinterUtility
     public static class PosPrinterNative
     {
         /// <summary>
+        /// Whether the printer path can be opened for writing (winspool's OpenPrinter). Nothing is held open
+        /// here, so the handle given back only tells success (1) from failure (0) and needs no closing.
+        /// </summary>
+        public static bool OpenPrinter(string printerName, out IntPtr hPrinter, IntPtr pDefault)
+        {
+            hPrinter = IntPtr.Zero;
+            try
+            {
+                using (new FileStream(printerName, FileMode.Append, FileAccess.Write))
+                {
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            hPrinter = new IntPtr(1);
+            return true;
+        }
+
+        /// <summary>
         /// Writes the bytes to the printer path; a path that cannot be written raises RawPrinterException.
         /// </summary>
         public static void EpPrintRawDocument(string printerName, byte[] bytes)

@@ -21,7 +21,7 @@ namespace Albeno.Pos.Devices
 
             foreach (PayMethodType p in helperPayMethodType)
             {
-                if (p.Type == Albeno.Fiscal.ZenmeZa.AlbenoFiscalHelper.GetPUPaymentMethod(cashId))
+                if (p.Type == ZenmeZa.AlbenoFiscalHelper.GetPUPaymentMethod(cashId))
                 {
                     if (Logger.Log.IsWarnEnabled) Logger.Log.WarnFormat("AddPaymentRoundDifference.GetPayMethodType(): PayMethodType return value CASH = {0}", p.Type);
                     return p;

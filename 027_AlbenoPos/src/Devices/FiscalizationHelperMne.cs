@@ -432,10 +432,10 @@ namespace Albeno.Pos.Devices
             int fiscalCounter = OnLineFiscalizationReceiptCounter.GetFiscalReceiptSugested(-1);
             if (fiscalCounter <= 0)
             {
-                return OnLineFiscalizationReceiptCounter.ErrorResult();
+                return OnLineFiscalizationReceiptCounter.ErrorResult(fiscalCounter);
             }
 
-            IRegisterInvoiceBuilder reg = new RegisterInvoiceBuilder(receiptId, created, InvoiceSType.CASH_INVOICE, created, fiscalCounter);
+            IRegisterInvoiceBuilder reg = new RegisterInvoiceBuilder(receiptId, created, InvoiceSType.Item0, created, fiscalCounter);
 
             reg.AddTotalsOnPrice(items, TotVATAmt, ExemptFromVATSpecified);
             reg.AddItemsList(items.ToArray());

@@ -59,9 +59,9 @@ namespace Albeno.Pos.Devices {
                     permit.BringToFront();
                     ThreeStateResultType result = permit.Result;
 
-                    // A negative answer ends the attempt and closes any receipt left open; every
+                    // Cancel ends the attempt and closes any receipt left open; every
                     // other answer retries.
-                    if (result == ThreeStateResultType.Negative) {
+                    if (result == ThreeStateResultType.Cancel) {
                         Logger.Log.Warn("/Štampa isečka - " + message + " * Proverite status štampača */ Error has been detected while creating non-fiscal document.");
                         SkipDocument();
                         return false;

@@ -23,17 +23,17 @@ namespace Albeno.Pos.Devices
         public void Manager(IWin32Window owner)
         {
             int fk_Kasir = 0;
-            if (host.User.Rights.Contains(Right.PosTransactionArchive))
+            if (host.User.Rights.Contains(Rights.RightOnPrintPosTransactionAndCloseDayCopy))
             {
                 // The right's value is cast to bool; a false value means the user holds the entry
                 // but needs someone else to approve.
-                if ((bool)host.User.Rights[Right.PosTransactionArchive])
+                if ((bool)host.User.Rights[Rights.RightOnPrintPosTransactionAndCloseDayCopy])
                 {
                     fk_Kasir = host.User.Ptr;
                 }
                 else
                 {
-                    var form = new Albeno.Pos.UI.Forms.Rights(host, Right.PosTransactionArchive,
+                    var form = new Albeno.Pos.UI.Forms.Rights(host, Rights.RightOnPrintPosTransactionAndCloseDayCopy,
                         "Štampa realizovanih POS transakcija, zaključaka prometa?");
                     form.ShowDialog(owner);
                     fk_Kasir = form.Result;

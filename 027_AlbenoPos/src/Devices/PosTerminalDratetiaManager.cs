@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Albeno.Pos.UI.Forms;
+using Message = Albeno.Pos.UI.Forms.Message;
 using Albeno.Pos.Hosts;
 
 namespace Albeno.Pos.Devices
@@ -22,7 +23,7 @@ namespace Albeno.Pos.Devices
             this.posTerminal = posTerminal;
             this.fiscal = fiscal;
             this.host = host;
-            this.width = fiscal.PaperWidth;
+            this.width = ((FiscalBase)fiscal).PaperWidth;
         }
 
         public void Manager(IWin32Window owner)
@@ -65,15 +66,15 @@ namespace Albeno.Pos.Devices
                 // dialog when the user's flag is false.
                 int fk_Kasir = 0;
 
-                if (host.User.Rights.Contains((int)AuthorizationItemType.PosTransactionLastVoidWithouthCopyReceipt))
+                if (host.User.Rights.Contains(Rights.RightPosTransactionVoidLast))
                 {
-                    if ((bool)host.User.Rights[(int)AuthorizationItemType.PosTransactionLastVoidWithouthCopyReceipt])
+                    if ((bool)host.User.Rights[Rights.RightPosTransactionVoidLast])
                     {
                         fk_Kasir = host.User.Ptr;
                     }
                     else
                     {
-                        Rights rightsDialog = new Rights(host, (int)AuthorizationItemType.PosTransactionLastVoidWithouthCopyReceipt, "Storniranje poslednje POS transakcije?");
+                        Rights rightsDialog = new Rights(host, Rights.RightPosTransactionVoidLast, "Storniranje poslednje POS transakcije?");
                         rightsDialog.ShowDialog(owner);
                         fk_Kasir = rightsDialog.Result;
                     }
@@ -175,7 +176,7 @@ namespace Albeno.Pos.Devices
                 }
                 #endregion
 
-                Wait wait = Wait.Show(Albeno.Pos.UI.Strings.List[Strings.VOID_LAST_TRANSACTION]);
+                Wait wait = Wait.Show(Albeno.Pos.UI.Strings.List[486]);
 
                 decimal amount = 0;
                 try
@@ -195,7 +196,7 @@ namespace Albeno.Pos.Devices
 
                     bool success = response != null && !Albeno.Pos.UI.Forms.EftPaymentProtocolExceptionMessageParser.RejectTransaction(response.TransactionFlag);
 
-                    INonFiscalPrintManager printer = new NonFiscalPrintFactory().Create(host, response, Albeno.Pos.UI.Forms.EftTransactionType.VoidLast, amount.ToString("0.00", Albeno.Pos.Formats.Digits.Local), 0, fiscal.PaperWidth, posTerminal);
+                    INonFiscalPrintManager printer = new NonFiscalPrintFactory().Create(host, response, Albeno.Pos.UI.Forms.EftTransactionType.VoidLast, amount.ToString("0.00", Albeno.Pos.Formats.Digits.Local), 0, ((FiscalBase)fiscal).PaperWidth, posTerminal);
 
                     IPosTerminalNonFiscalPrintManager printerRectangle = new PosTerminalNonFiscalPrintManagerFactory().Create(posTerminal, owner, fiscal, "Plaćanje karticom - storno");
                     // The slip is printed whether or not the void succeeded, so rejected attempts
@@ -207,7 +208,7 @@ namespace Albeno.Pos.Devices
                         wait.Hide();
                         wait.Close();
 
-                        Message.Show(owner, Albeno.Pos.UI.Strings.List[Strings.ERROR], Albeno.Pos.UI.Strings.List[Strings.VOID_LAST_TRANSACTION], "Storniranje transakcije neuspešno.");
+                        Message.Show(owner, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[486], "Storniranje transakcije neuspešno.");
                         return;
                     }
 
@@ -238,7 +239,7 @@ namespace Albeno.Pos.Devices
                         Albeno.Pos.UI.Forms.EftTransactionType.VoidLast, amount, PaymentType.Card, "", "",
                         true, "", "", 2, "voidPrevious", string.Empty, null), null, 0);
 
-                    Message.Show(owner, Albeno.Pos.UI.Strings.List[Strings.ERROR], Albeno.Pos.UI.Strings.List[Strings.VOID_LAST_TRANSACTION], "Storniranje transakcije prekinuto.");
+                    Message.Show(owner, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[486], "Storniranje transakcije prekinuto.");
                     return;
                 }
                 catch (PosTerminalException)
@@ -249,7 +250,7 @@ namespace Albeno.Pos.Devices
                         Albeno.Pos.UI.Forms.EftTransactionType.VoidLast, amount, PaymentType.Card, "", "",
                         true, "", "", 3, "voidPrevious", string.Empty, null), null, 0);
 
-                    Message.Show(owner, Albeno.Pos.UI.Strings.List[Strings.ERROR], Albeno.Pos.UI.Strings.List[Strings.VOID_LAST_TRANSACTION], "Storniranje transakcije prekinuto.");
+                    Message.Show(owner, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[486], "Storniranje transakcije prekinuto.");
                     return;
                 }
 
@@ -264,17 +265,17 @@ namespace Albeno.Pos.Devices
             if (type == PosTerminalButtonChoiceType.CheckState)
             {
                 Wait wait = Wait.Show("Obrada u toku, molim sačekajte...");
-                PosTerminalCheckStateResponse checkStateReponse = posTerminal.CheckState();
+                PosTerminalCheckStateResponse checkStateReponse = ((IPosTerminalTransaction)posTerminal).CheckState();
                 wait.Hide();
                 wait.Close();
 
                 if (checkStateReponse.HasErrorOccured)
                 {
-                    Message.Show(owner, Albeno.Pos.UI.Strings.List[Strings.ERROR], string.Format("KOD GREŠKE: {0}", checkStateReponse.ErrorCode), checkStateReponse.ErrorMessage);
+                    Message.Show(owner, Albeno.Pos.UI.Strings.List[0], string.Format("KOD GREŠKE: {0}", checkStateReponse.ErrorCode), checkStateReponse.ErrorMessage);
                 }
                 else
                 {
-                    Message.Show(owner, Albeno.Pos.UI.Strings.List[Strings.INFO], "Status pos terminala...", "Spreman za rad.");
+                    Message.Show(owner, Albeno.Pos.UI.Strings.List[2], "Status pos terminala...", "Spreman za rad.");
                 }
                 return;
             }
@@ -284,7 +285,7 @@ namespace Albeno.Pos.Devices
             if (type == PosTerminalButtonChoiceType.ConfirmTransaction)
             {
                 Wait wait = Wait.Show("Obrada u toku, molim sačekajte...");
-                PosTerminalCheckStateResponse checkStateReponse = posTerminal.CheckState();
+                PosTerminalCheckStateResponse checkStateReponse = ((IPosTerminalTransaction)posTerminal).CheckState();
                 wait.Hide();
                 wait.Close();
 
@@ -295,18 +296,18 @@ namespace Albeno.Pos.Devices
                     // to the user.
                     if (checkStateReponse.ErrorCode == 1001 && checkStateReponse.Tag > 0)
                     {
-                        posTerminal.Confirm(new PosTerminalTransactionParameters(checkStateReponse.Tag));
+                        ((IPosTerminalTransaction)posTerminal).Confirm(new PosTerminalTransactionParameters(checkStateReponse.Tag));
                     }
                     else
                     {
-                        Message.Show(owner, Albeno.Pos.UI.Strings.List[Strings.INFO], "Status pos terminala...", string.Format("[{0}] {1}", checkStateReponse.ErrorCode, checkStateReponse.ErrorMessage));
+                        Message.Show(owner, Albeno.Pos.UI.Strings.List[2], "Status pos terminala...", string.Format("[{0}] {1}", checkStateReponse.ErrorCode, checkStateReponse.ErrorMessage));
                     }
                 }
                 else
                 {
                     // No error means nothing is pending, so the message names the missing
                     // transaction under an error title.
-                    Message.Show(owner, Albeno.Pos.UI.Strings.List[Strings.ERROR], "Nema transakcija koje čekaju potvrdu.", "Status terminala - Spreman za rad");
+                    Message.Show(owner, Albeno.Pos.UI.Strings.List[0], "Nema transakcija koje čekaju potvrdu.", "Status terminala - Spreman za rad");
                 }
                 return;
             }

@@ -4,6 +4,7 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
+using Message = Albeno.Pos.UI.Forms.Message;
 
 namespace Albeno.Pos.Devices
 {
@@ -36,8 +37,8 @@ namespace Albeno.Pos.Devices
             PosTransactionChoise manager = new PosTransactionChoise(this.posTerminal);
             PosTerminalButtonChoiceType typeTransaction = manager.Choice(owner);
 
-            // Picking Session leaves the menu without reading the log or talking to the terminal.
-            if (typeTransaction == PosTerminalButtonChoiceType.Session)
+            // Leaving the choice without a pick (None) leaves the menu without reading the log or talking to the terminal.
+            if (typeTransaction == PosTerminalButtonChoiceType.None)
                 return;
 
 
@@ -69,13 +70,13 @@ namespace Albeno.Pos.Devices
                 // Users with the right enabled void under their own id. Users with the right
                 // disabled need another user to authorize, and users without the right are
                 // refused.
-                if (host.User.Rights.Contains(P.Pos_Void_Last_Transaction))
+                if (host.User.Rights.Contains(Rights.RightPosTransactionVoidLast))
                 {
-                    if ((bool)host.User.Rights[P.Pos_Void_Last_Transaction])
+                    if ((bool)host.User.Rights[Rights.RightPosTransactionVoidLast])
                         ptr = host.User.Ptr;
                     else
                     {
-                        Rights r = new Rights(host, P.Pos_Void_Last_Transaction, "Storniranje poslednje POS transakcije?");
+                        Rights r = new Rights(host, Rights.RightPosTransactionVoidLast, "Storniranje poslednje POS transakcije?");
                         r.ShowDialog(owner);
                         ptr = r.Result;
                     }
@@ -156,7 +157,7 @@ namespace Albeno.Pos.Devices
 
 
 
-                w = Wait.Show(Strings.List[Keys.WaitProcessingRequest]);
+                w = Wait.Show(Strings.List[486]);
 
                 decimal toPay = 0;
                 try
@@ -184,7 +185,7 @@ namespace Albeno.Pos.Devices
                     {
                         w.Hide();
                         w.Close();
-                        Message.Show(owner, Strings.List[Keys.Message], Strings.List[Keys.WaitProcessingRequest], "Storniranje transakcije neuspešno.");
+                        Message.Show(owner, Strings.List[1], Strings.List[486], "Storniranje transakcije neuspešno.");
                         return;
                     }
 
@@ -208,7 +209,7 @@ namespace Albeno.Pos.Devices
                             authorizationResponse);
                         EftTransactionDataReceived.Id = EftTransactionType.VoidLast;
                         EftTransactionDataReceived.Name = "voidPrevious";
-                        host.SetEftTransactionDataReceived(EftTransactionDataReceived);
+                        host.SetEftTransactionDataReceived(EftTransactionDataReceived, null, 0);
                     }
 
                 }
@@ -217,15 +218,15 @@ namespace Albeno.Pos.Devices
                     w.Hide();
                     // The status argument is 2 for a terminal rejection and 3 for any other
                     // terminal error.
-                    host.SetEftTransactionDataReceived(new EftTransactionDataReceived(EftTransactionType.VoidLast, toPay, PaymentType.Card, "", "", true, "", "", 2, "voidPrevious", string.Empty));
-                    Message.Show(owner, Strings.List[Keys.Message], Strings.List[Keys.WaitProcessingRequest], "Storniranje transakcije prekinuto.");
+                    host.SetEftTransactionDataReceived(new EftTransactionDataReceived(EftTransactionType.VoidLast, toPay, PaymentType.Card, "", "", true, "", "", 2, "voidPrevious", string.Empty, null), null, 0);
+                    Message.Show(owner, Strings.List[1], Strings.List[486], "Storniranje transakcije prekinuto.");
                     return;
                 }
                 catch (PosTerminalException)
                 {
                     w.Hide();
-                    host.SetEftTransactionDataReceived(new EftTransactionDataReceived(EftTransactionType.VoidLast, toPay, PaymentType.Card, "", "", true, "", "", 3, "voidPrevious", string.Empty));
-                    Message.Show(owner, Strings.List[Keys.Message], Strings.List[Keys.WaitProcessingRequest], "Storniranje transakcije prekinuto.");
+                    host.SetEftTransactionDataReceived(new EftTransactionDataReceived(EftTransactionType.VoidLast, toPay, PaymentType.Card, "", "", true, "", "", 3, "voidPrevious", string.Empty, null), null, 0);
+                    Message.Show(owner, Strings.List[1], Strings.List[486], "Storniranje transakcije prekinuto.");
                     return;
                 }
                 w.Close();
@@ -237,7 +238,7 @@ namespace Albeno.Pos.Devices
 
                 // A stored sequence of -9, also the default when the setting is missing, means no
                 // terminal transactions are known.
-                int seq = Albeno.Pos.SCO.Setup.Get("eft.sequence", -9);
+                int seq = Albeno.Pos.Setup.Get("eft.sequence", -9);
                 if (seq == -9)
                 {
                     OnLogger.OnDebugLog("Getting eft.sequence flag, Seq equals null.");
