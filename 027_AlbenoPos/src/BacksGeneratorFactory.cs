@@ -14,8 +14,8 @@ namespace Albeno.Pos
 
         internal static IBacksGenerator Create(int model, int header, Host host, IFiscal fiscal, Deposit deposit, ILoyaltyCardValidator loyaltyCardValidator, string agentIp, SetBacksReturnedGoods returnedGoods, IRefundChoiceType refundChoiceType)
         {
-            // Aborted gives a generator that does nothing, so callers never get null.
-            if (refundChoiceType.RefundChoice == RefundChoiceType.Aborted)
+            // Cancel gives a generator that does nothing, so callers never get null.
+            if (refundChoiceType.RefundChoice == RefundChoiceType.Cancel)
             {
                 return new BacksNull();
             }

@@ -13,6 +13,7 @@ using Albeno.Pos.ProfitApp;
 using Albeno.Pos.Configuration;
 using Albeno.Pos.SCO;
 using Button = Albeno.Pos.UI.Controls.Button;
+using Point = System.Drawing.Point;
 
 namespace Albeno.Pos
 {

@@ -55,7 +55,7 @@ namespace Albeno.Pos
                         permit.StartPosition = FormStartPosition.CenterScreen;
                         permit.ShowDialog(owner);
                         dialogResult = permit.Result;
-                        if (dialogResult == ThreeStateResultType.Regular)
+                        if (dialogResult == ThreeStateResultType.Cancel)
                         {
                             owner.Buffer = owner;
                             Logger.Log.InfoFormat("Internal card activation canceled. name {0}, id {1}", cardsServer.User.Name, cardsServer.Ptr);

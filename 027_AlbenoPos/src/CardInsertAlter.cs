@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
+using Message = Albeno.Pos.UI.Forms.Message;
 
 namespace Albeno.Pos
 {
@@ -64,13 +65,13 @@ namespace Albeno.Pos
                         permit.CustomButtonText(130, 649);
                         permit.StartPosition = FormStartPosition.CenterScreen;
 
-                        // False cancels without activating. Special activates but skips the card
+                        // Cancel cancels without activating. Special activates but skips the card
                         // read that follows. Any other result activates and then reads.
                         permit.ShowDialog(owner);
 
                         permitResult = permit.Result;
 
-                        if (permitResult == ThreeStateResultType.False)
+                        if (permitResult == ThreeStateResultType.Cancel)
                         {
                             owner.Buffer = owner;
 

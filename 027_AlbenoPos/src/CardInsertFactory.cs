@@ -33,9 +33,9 @@ namespace Albeno.Pos
 
                     ThreeStateResultType permitResult = permit.Result;
 
-                    // False cancels and Special picks the senior flow. Any other result falls
+                    // Cancel cancels and Special picks the senior flow. Any other result falls
                     // through to the Alter or regular choice below.
-                    if (permitResult == ThreeStateResultType.False)
+                    if (permitResult == ThreeStateResultType.Cancel)
                     {
                         return new CardInsertCancel();
                     }

@@ -63,7 +63,7 @@ namespace Albeno.Pos
                 if (activation == 0)
                 {
                     ThreeStateResultType dialogResult;
-                    // The cashier chooses among three answers: Regular cancels, Special only
+                    // The cashier chooses among three answers: Cancel cancels, Special only
                     // activates the card, and the third activates the card and goes on with it.
                     Albeno.Pos.UI.Forms.Permit permit = new Albeno.Pos.UI.Forms.Permit(Strings.List[652], string.Empty, true);
                     permit.EnableSpecial(648);
@@ -71,7 +71,7 @@ namespace Albeno.Pos
                     permit.StartPosition = FormStartPosition.CenterScreen;
                     permit.ShowDialog(owner);
                     dialogResult = permit.Result;
-                    if (dialogResult == ThreeStateResultType.Regular)
+                    if (dialogResult == ThreeStateResultType.Cancel)
                     {
                         // The card object is filled by the status call, so the user name and
                         // pointer here come from the card server.

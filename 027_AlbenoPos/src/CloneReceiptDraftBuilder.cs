@@ -36,7 +36,7 @@ namespace Albeno.Pos {
             // total are left as the new draft has them; only the loyalty identifier is still
             // copied.
             if (receipt.Items.Count > 0) {
-                foreach (var receiptItem in receipt.Items) {
+                foreach (ReceiptItem receiptItem in receipt.Items) {
                     // Skipped items are left out of both the item pass and the record pass, so
                     // items and records stay aligned.
                     if (ReceiptItemStatusManager.SkipReceiptItem(receiptItem))
@@ -193,7 +193,7 @@ namespace Albeno.Pos {
 
                 // Records are added in a second pass so they follow the same order and skip rule
                 // as the items.
-                foreach (var receiptItem in receipt.Items) {
+                foreach (ReceiptItem receiptItem in receipt.Items) {
                     if (ReceiptItemStatusManager.SkipReceiptItem(receiptItem))
                     {
                         continue;

@@ -18,6 +18,7 @@ namespace Albeno.Pos
     using VR_API.CLASS_OBJECT;
     using VR_API.ENUM;
     using IxdaTia;
+    using Point = System.Drawing.Point;
 
     internal class LoyaltySuperCardValidator : ILoyaltyCardValidator
     {
@@ -140,14 +141,14 @@ namespace Albeno.Pos
 
  
             IScanInputOnPromptSpecial parser = new RegisterPromptOnSuperCard().CreateSuperCard(onSuperCardInputDialog.DialogResultText, LoyaltySuperCardConfiguration.LoyaltyCardActivateNewModel(host));
-            if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+            if (Albeno.Pos.Logger.Log.IsInfoEnabled)
             {
-                Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Identifying loyalty Super card: {0}", onSuperCardInputDialog.DialogResultText);
+                Albeno.Pos.Logger.Log.InfoFormat("Identifying loyalty Super card: {0}", onSuperCardInputDialog.DialogResultText);
             }
 
             // The input is parsed first, then checked against the host's pattern. Either failure
             // leaves cardNumber null and sets a message for DisplayInfoMessage.
-            if (parser.DoPromptLoyaltyRegister() != PromptVersionYourCard.Success)
+            if (parser.DoPromptLoyaltyRegister() != PromptSpecialRegistration.Yes)
             {
                 Albeno.Pos.SCO.OnLogger.OnInfoLog("Card number parse not valid. CARD NUMBER >> " + parser.Buffer);
                 this.messageGUI = "SKENIRANI (UNETI) KOD SUPER KARTICE NEISPRAVAN.";
@@ -173,9 +174,9 @@ namespace Albeno.Pos
 
             if (this.GetCardInfo(parser))
             {
-                if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsDebugEnabled)
+                if (Albeno.Pos.Logger.Log.IsDebugEnabled)
                 {
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.DebugFormat("Loyalty Super card: {0} has been identified successfully.", this.cardNumber);
+                    Albeno.Pos.Logger.Log.DebugFormat("Loyalty Super card: {0} has been identified successfully.", this.cardNumber);
                 }
 
 
@@ -184,7 +185,7 @@ namespace Albeno.Pos
             }
             else
             {
-                Albeno.Pos.LoyaltyWeb.Logger.Log.Debug(string.Format("Loyalty Super card:  {0} identification has failed.", this.cardNumber));
+                Albeno.Pos.Logger.Log.Debug(string.Format("Loyalty Super card:  {0} identification has failed.", this.cardNumber));
 
                 return false;
             }
@@ -228,9 +229,9 @@ namespace Albeno.Pos
 
             if (Responce == null)
             {
-                if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+                if (Albeno.Pos.Logger.Log.IsInfoEnabled)
                 {
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error on loyalty Super card reverse transaction responce /no reply/ Transaction Code: {0}", transactionCode);
+                    Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card reverse transaction responce /no reply/ Transaction Code: {0}", transactionCode);
                 }
 
                 return false;
@@ -243,13 +244,13 @@ namespace Albeno.Pos
                 if( Responce.HttpStatusCode == System.Net.HttpStatusCode.OK)
                 {
                     this.messageGUI = "GREŠKA PRILIKOM STORNIRANJA BODOVA SUPER KARTICE";
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
                     return false;
                 }
                 if (Responce.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
                     this.messageGUI = "NEISPRAVNA AUTORIZACIJA ZAHTEVA /greška 401/" + errorCodeMsg;
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
                     return false;
                 }
 
@@ -261,7 +262,7 @@ namespace Albeno.Pos
                                     "STORNIRANJE BODOVA BIĆE NAKNADNO ODRAĐENO (automatski)" +
                                      errorCodeMsg;
 
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
                     return true;
                 }
 
@@ -271,14 +272,14 @@ namespace Albeno.Pos
                                        "STORNIRANJE BODOVA BIĆE NAKNADNO ODRAĐENO (automatski)" +
                                          errorCodeMsg;
 
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
                     return true;
 
                 }
                 if (Responce.HttpStatusCode == HttpStatusCode.ServiceUnavailable)
                 {
                     this.messageGUI = "SERVIS ZA STORNIRANJE BODOVA KARTICA NIJE DOSTUPAN /greška 503/" + errorCodeMsg;
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", transactionCode);
                     return false;
                 }
 
@@ -448,9 +449,9 @@ namespace Albeno.Pos
 
             if (this.cardSetTransactionResponce == null)
             {
-                if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+                if (Albeno.Pos.Logger.Log.IsInfoEnabled)
                 {
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardSetTransaction responce /no reply/: {0}", cardNumber);
+                    Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardSetTransaction responce /no reply/: {0}", cardNumber);
                 }
 
                 return false;
@@ -469,26 +470,26 @@ namespace Albeno.Pos
 
     
                     errorCodeMsg = errorCodeMsg.TrimEnd();
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error card LoyaltyCardSetTransaction responce number: {0} name: {1}  description: {2}",
+                    Albeno.Pos.Logger.Log.InfoFormat("Error card LoyaltyCardSetTransaction responce number: {0} name: {1}  description: {2}",
                                                                  cardNumber,
                                                                  this.cardSetTransactionResponce.Status.name,
                                                                  this.cardSetTransactionResponce.Status.description);
                 }
                 else
                 {
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardSetTransaction responce /null Responce.Status/: {0}", cardNumber);
+                    Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardSetTransaction responce /null Responce.Status/: {0}", cardNumber);
                 }
 
                 if (this.cardSetTransactionResponce.HttpStatusCode == HttpStatusCode.OK)
                 {
                     this.messageGUI = "NEISPRAVAN BROJ SUPER KARTICE /greška 200/ " + errorCodeMsg;
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0} (ili pogresni ulazni parametri; valuta, sifarnici)", cardNumber);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0} (ili pogresni ulazni parametri; valuta, sifarnici)", cardNumber);
                     return false;
                 }
                 if (this.cardSetTransactionResponce.HttpStatusCode == HttpStatusCode.Unauthorized)
                 {
                     this.messageGUI = "NEISPRAVNA AUTORIZACIJA ZAHTEVA /greška 401/" + errorCodeMsg;
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
                     return false;
                 }
 
@@ -500,7 +501,7 @@ namespace Albeno.Pos
                                     "BODOVI BIĆE NAKNADNO UPISANI NA VAŠU KARTICU." +
                                      errorCodeMsg;
 
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
                     return true;
                 }
 
@@ -510,7 +511,7 @@ namespace Albeno.Pos
                                        "BODOVI BIĆE NAKNADNO UPISANI NA VAŠU KARTICU." +
                                          errorCodeMsg;
 
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
                     return true;
 
                 }
@@ -518,7 +519,7 @@ namespace Albeno.Pos
                 if (this.cardSetTransactionResponce.HttpStatusCode == HttpStatusCode.ServiceUnavailable)
                 {
                     this.messageGUI = "SERVIS ZA PRIJAVU KARTICA NIJE DOSTUPAN /greška 503/" + errorCodeMsg;
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", cardNumber);
                     return false;
                 }
 
@@ -536,7 +537,7 @@ namespace Albeno.Pos
         private List<IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_INPUT> TransactionItemProductInput(Draft draft)
         {
             List<IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_INPUT> transactionItemProductInputs = new List<IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_INPUT>();
-            if( this.sendItemsViaService == SendReceiptItemsViaService.NotSend)
+            if( this.sendItemsViaService == SendReceiptItemsViaService.Empty)
                 return transactionItemProductInputs;
 
             this.host.GetTransactionItemProductInput(draft.GuidHeaderReceipt, transactionItemProductInputs);
@@ -1387,9 +1388,9 @@ namespace Albeno.Pos
 
                 if (Responce == null)
                 {
-                    if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+                    if (Albeno.Pos.Logger.Log.IsInfoEnabled)
                     {
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardPaymentResponse responce /no reply/: [card= {0}] [amout= {1}]", cardno, amountredemption);
+                        Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardPaymentResponse responce /no reply/: [card= {0}] [amout= {1}]", cardno, amountredemption);
                     }
 
                     return new Albeno.Pos.LoyaltyWeb.LoyaltySuperCardPayment(amountredemption,
@@ -1409,12 +1410,12 @@ namespace Albeno.Pos
                         errorCodeMsg = Responce.Status.description ?? string.Empty;
                         errorCodeMsg = "\n\n" + errorCodeMsg;
                         errorCodeMsg = errorCodeMsg.TrimEnd();
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error card LoyaltyCardPaymentResponse responce number: {0} name: {1}  description: {2}",cardno,
+                        Albeno.Pos.Logger.Log.InfoFormat("Error card LoyaltyCardPaymentResponse responce number: {0} name: {1}  description: {2}",cardno,
                                                                                                 Responce.Status.name, Responce.Status.description);
                     }
                     else
                     {
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardPaymentResponse responce /null Responce.Status/: {0}", cardno);
+                        Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardPaymentResponse responce /null Responce.Status/: {0}", cardno);
                     }
 
                     string returnMsg = string.Empty;
@@ -1423,20 +1424,20 @@ namespace Albeno.Pos
                     if (Responce.HttpStatusCode == HttpStatusCode.OK)
                     {
                         returnMsg = "NEISPRAVAN BROJ SUPER KARTICE /greška 200/ " + errorCodeMsg; ;
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
+                        Albeno.Pos.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
 
                     }
                     if (Responce.HttpStatusCode == HttpStatusCode.Unauthorized)
                     {
                         returnMsg = "NEISPRAVNA AUTORIZACIJA ZAHTEVA /greška 401/" + errorCodeMsg;
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
+                        Albeno.Pos.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
 
                     }
 
                     if (Responce.HttpStatusCode == HttpStatusCode.InternalServerError)
                     {
                         returnMsg = "* INTERNA GREŠKA SERVERA /greška 500/." + errorCodeMsg;
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
+                        Albeno.Pos.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
 
 
                     }
@@ -1444,14 +1445,14 @@ namespace Albeno.Pos
                     if (Responce.HttpStatusCode == HttpStatusCode.RequestTimeout)
                     {
                         returnMsg = "* TIMEOUT PREDVIDJEN ZA PLAĆANJE BODOVIMA JE ISTEKAO /greška 408/" + errorCodeMsg;
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
+                        Albeno.Pos.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
 
                     }
 
                     if (Responce.HttpStatusCode == HttpStatusCode.ServiceUnavailable)
                     {
                         returnMsg = "* SERVIS ZA PLAĆANJE BODOVIMA KARTICA NIJE DOSTUPAN /greška 503/" + errorCodeMsg;
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
+                        Albeno.Pos.Logger.Log.InfoFormat(returnMsg + ": {0}", cardno);
                     }
 
                     if (string.IsNullOrEmpty(returnMsg))
@@ -1527,9 +1528,9 @@ namespace Albeno.Pos
         {
             Albeno.Pos.LoyaltyWeb.LoyaltyCardCancelPaymentResponse Responce = this.LoyaltyCardCancelPayment(this.configuration.ApiUser, this.configuration.ApiPassword, paymentRequestCode);
 
-            if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+            if (Albeno.Pos.Logger.Log.IsInfoEnabled)
             {
-                Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Method CancelPayment has been called [paymentRequestCode]: {0}", paymentRequestCode);
+                Albeno.Pos.Logger.Log.InfoFormat("Method CancelPayment has been called [paymentRequestCode]: {0}", paymentRequestCode);
             }
 
             return Responce.IsOK;
@@ -1565,9 +1566,9 @@ namespace Albeno.Pos
                 }
                 else
                 {
-                    if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+                    if (Albeno.Pos.Logger.Log.IsInfoEnabled)
                     {
-                        Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Method LoyaltyCardCancelPayment has failed in its attempt no: {0}, [paymentRequestCode]: {1}", i, paymentRequestCode);
+                        Albeno.Pos.Logger.Log.InfoFormat("Method LoyaltyCardCancelPayment has failed in its attempt no: {0}, [paymentRequestCode]: {1}", i, paymentRequestCode);
                     }
 
 
@@ -1615,9 +1616,9 @@ namespace Albeno.Pos
 
             if (this.cardInfoResponce == null)
             {
-                if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+                if (Albeno.Pos.Logger.Log.IsInfoEnabled)
                 {
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error on loyalty Super card info responce /no reply/: {0}", parser.Buffer);
+                    Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card info responce /no reply/: {0}", parser.Buffer);
                 }
 
                 return false;
@@ -1632,12 +1633,12 @@ namespace Albeno.Pos
                     errorCodeMsg = this.cardInfoResponce.Status.description ?? string.Empty;
                     errorCodeMsg = "\n\n" + errorCodeMsg;
                     errorCodeMsg = errorCodeMsg.TrimEnd();
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error card info responce number: {0} name: {1}  description: {2}",parser.Buffer,
+                    Albeno.Pos.Logger.Log.InfoFormat("Error card info responce number: {0} name: {1}  description: {2}",parser.Buffer,
                                                                                                 this.cardInfoResponce.Status.name, this.cardInfoResponce.Status.description);
                 }
                 else
                 {
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Error on loyalty Super card info responce /null Responce.Status/: {0}", parser.Buffer);
+                    Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card info responce /null Responce.Status/: {0}", parser.Buffer);
                 }
 
 
@@ -1646,7 +1647,7 @@ namespace Albeno.Pos
                     // Under HTTP 200 the service's own description, in upper case, is preferred
                     // over the generic text.
                     this.messageGUI = errorCodeMsg.Length > 0 ? errorCodeMsg.ToUpper() : "NEISPRAVAN BROJ SUPER KARTICE";
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
                     // A status of -20999 still counts as identified, even though the service
                     // reported an error with HTTP 200. The purchase goes on with the card attached
                     // and the description shown to the user.
@@ -1660,7 +1661,7 @@ namespace Albeno.Pos
                 if (this.cardInfoResponce.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
                     this.messageGUI = "NEISPRAVNA AUTORIZACIJA ZAHTEVA /greška 401/" + errorCodeMsg;
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
                     return false;
                 }
                 // 500, 408 and 503 return true. The customer keeps shopping with the card
@@ -1671,7 +1672,7 @@ namespace Albeno.Pos
                                     "PROCES KUPOVINE/NAPLATE SE NASTAVLJA UZ NEMOGUĆNOST ISKORIŠĆENJA BODOVA (NIJE DOSTUPAN SALDO)" +
                                     errorCodeMsg;
 
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
                     return true;
                 }
 
@@ -1681,7 +1682,7 @@ namespace Albeno.Pos
                                       "PROCES KUPOVINE/NAPLATE SE NASTAVLJA UZ NEMOGUĆNOST ISKORIŠĆENJA BODOVA (NIJE DOSTUPAN SALDO)" +
                                         errorCodeMsg;
 
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
                     return true;
 
                 }
@@ -1689,7 +1690,7 @@ namespace Albeno.Pos
                 if (this.cardInfoResponce.HttpStatusCode == System.Net.HttpStatusCode.ServiceUnavailable)
                 {
                     this.messageGUI = "* SERVIS ZA PRIJAVU KARTICA NIJE DOSTUPAN /greška 503/" + errorCodeMsg;
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
+                    Albeno.Pos.Logger.Log.InfoFormat(this.messageGUI + ": {0}", parser.Buffer);
                     return true;
                 }
 
@@ -1755,23 +1756,23 @@ namespace Albeno.Pos
 
             this.transactionCode = WebLoyaltySuperCardConfiguratorHelper.GetTransactionCodeSuperCard(this, this.host.User.Point.Sector.Id, this.host.PosNumber, this.host.User.Point.Receipt, DateTime.Now);
 
-            if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsInfoEnabled)
+            if (Albeno.Pos.Logger.Log.IsInfoEnabled)
             {
-                Albeno.Pos.LoyaltyWeb.Logger.Log.InfoFormat("Identifying loyalty Super card recovery: {0}", this.cardNumber);
+                Albeno.Pos.Logger.Log.InfoFormat("Identifying loyalty Super card recovery: {0}", this.cardNumber);
             }
 
             if (this.GetCardInfo(idCard))
             {
                 this.OnDisplayLabel(true);
 
-                if (Albeno.Pos.LoyaltyWeb.Logger.Log.IsDebugEnabled)
+                if (Albeno.Pos.Logger.Log.IsDebugEnabled)
                 {
-                    Albeno.Pos.LoyaltyWeb.Logger.Log.DebugFormat("Loyalty Super card recovery: {0} has been identified successfully.", this.cardNumber);
+                    Albeno.Pos.Logger.Log.DebugFormat("Loyalty Super card recovery: {0} has been identified successfully.", this.cardNumber);
                 }
             }
             else
             {
-                Albeno.Pos.LoyaltyWeb.Logger.Log.Debug(string.Format("Loyalty Super card recovery:  {0} identification has failed.", this.cardNumber));
+                Albeno.Pos.Logger.Log.Debug(string.Format("Loyalty Super card recovery:  {0} identification has failed.", this.cardNumber));
             }
 
             return MessageGUI;

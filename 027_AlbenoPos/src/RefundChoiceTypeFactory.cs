@@ -94,7 +94,7 @@ namespace Albeno.Pos
         using (BacksChoices backsChoicesFrm = new BacksChoices(976, backsChoices))
         {
             backsChoicesFrm.ShowDialog();
-            if (backsChoicesFrm.Result != ResultType.Cancel)
+            if (backsChoicesFrm.Result != ThreeStateResultType.Cancel)
             {
                 if (backsChoicesFrm.SelectedCode == "1")
                 {

@@ -40,6 +40,44 @@ namespace Albeno.Pos.CardsServer
         public User User { get; set; }
         public LoyaltyCardDiscount[] LoyaltyCardDiscounts { get; set; }
         public Error Error { get; set; }
+        public Owner Owner { get; set; }
+        public DateTime Expired { get; set; }
+        public bool IsPaymentCard { get; set; }
+        public int CreditTypeId { get; set; }
+        public decimal Amount { get; set; }
+        public decimal AvailableAmount { get; set; }
+        public decimal AvailablePersonalAmount { get; set; }
+        public decimal Turnover { get; set; }
+        public decimal DailyTurnover { get; set; }
+        public decimal DailyLimit { get; set; }
+        public decimal TransactionLimit { get; set; }
+        public PoolOff[] PoolOffs { get; set; }
+    }
+
+    /// <summary>
+    /// The card's owner (the company or partner the card is issued for).
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class Owner
+    {
+        public string Name { get; set; }
+    }
+
+    /// <summary>
+    /// A turnover level of the card and the discount percent (Off) the card gives once its
+    /// turnover reaches it.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class PoolOff
+    {
+        public decimal Pool { get; set; }
+        public decimal Off { get; set; }
     }
 
     /// <summary>
@@ -53,6 +91,8 @@ namespace Albeno.Pos.CardsServer
     {
         public int Ptr { get; set; }
         public string Name { get; set; }
+        public int Fk_St_201 { get; set; }
+        public int Fk_Id { get; set; }
     }
 
     /// <summary>
