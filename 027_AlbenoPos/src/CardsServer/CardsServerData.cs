@@ -55,7 +55,8 @@ namespace Albeno.Pos.CardsServer
     }
 
     /// <summary>
-    /// The card's owner (the company or partner the card is issued for).
+    /// The card's owner, the partner the card is issued for: its id, name and tax code, and
+    /// whether it is blocked.
     /// </summary>
     [Serializable]
     [GeneratedCode("System.Xml", "4.8.9037.0")]
@@ -63,7 +64,10 @@ namespace Albeno.Pos.CardsServer
     [XmlType(Namespace = Service.Namespace)]
     public partial class Owner
     {
+        public int Id { get; set; }
         public string Name { get; set; }
+        public string TaxCode { get; set; }
+        public bool Blocked { get; set; }
     }
 
     /// <summary>
