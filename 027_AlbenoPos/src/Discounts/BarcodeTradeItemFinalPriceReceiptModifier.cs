@@ -10,6 +10,7 @@ using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;
+using Digits = Albeno.Pos.Formats.Digits;
 
 namespace Albeno.Pos.Discounts
 {

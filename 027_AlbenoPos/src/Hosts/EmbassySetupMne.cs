@@ -43,7 +43,7 @@ namespace Albeno.Pos.Hosts
 
             this.partnerProxy.DoSet(host, owner, false, PartnersProxyFilter.FilterVat);
 
-            if (this.partnerProxy.PartnersResultProxy.ResultStatus == PartnersProxyResultStatus.Cancel)
+            if (this.partnerProxy.PartnersResultProxy.ResultStatus == Partners.ResultStatusType.Cancel)
             {
                 this.partnerProxy.DoReset();
                 return false;

@@ -62,14 +62,14 @@ namespace Albeno.Pos.Hosts
                 return false;
             }
 
-            // Only the True answer goes through partner selection. Any other result keeps code at
+            // Only the Ok answer goes through partner selection. Any other result keeps code at
             // Default and goes straight to the id prompts with no partner chosen.
-            if (showResult == ThreeStateResultType.True)
+            if (showResult == ThreeStateResultType.Ok)
             {
                 code = InvoiceRequestValidatorType.Embassies;
                 this.partnerProxy.DoSet(host, owner, false, PartnersProxyFilter.FilterVat);
 
-                if (this.partnerProxy.PartnersResultProxy.ResultStatus == PartnersProxyResultStatus.Cancel)
+                if (this.partnerProxy.PartnersResultProxy.ResultStatus == Partners.ResultStatusType.Cancel)
                 {
                     // Resetting clears a partially set proxy so a cancelled selection does not
                     // stay attached to the sale.
@@ -109,7 +109,7 @@ namespace Albeno.Pos.Hosts
 
             // The model follows the code chosen above. The adapter then uses it to decide whether
             // the buyer id is rewritten.
-            this.embassiesNonFiscalModel = (code == InvoiceRequestValidatorType.Embassies) ? EmbassiesNonFiscalModelConfiguration.Embassy : EmbassiesNonFiscalModelConfiguration.Other;
+            this.embassiesNonFiscalModel = (code == InvoiceRequestValidatorType.Embassies) ? EmbassiesNonFiscalModelConfiguration.Embassy : EmbassiesNonFiscalModelConfiguration.Refaction;
             this.partnerProxy.BuyerId = identificationNumber2;
             this.partnerProxy.BuyerCostCenterId = identificationNumber;
 

@@ -225,7 +225,7 @@ namespace Albeno.Pos.Hosts
                                                     loyaltyComparator,
                                                     user.Point.Sector.DiscountNonFiscalReceipt,
                                                     user.Point.Sector.Unit.CurrencyDisplayShortName, configuration,
-                                                    user.Point.StaticItems.GetInteger(Albeno.Pos.StaticItemType.EnableModelDiscountDisplayOnItemFiscalCG) == 3);
+                                                    user.Point.StaticItems.GetInteger(Albeno.Pos.Hosts.StaticItemType.EnableModelDiscountDisplayOnItemFiscalCG) == 3);
         }
 
         private IReceiptModifier GetStartLifeReceiptModifier()

@@ -181,7 +181,7 @@ namespace Albeno.Pos.Hosts
             // branches below. In that case the condition is created without items.
             AdditionalConditionType type = (AdditionalConditionType)((short)ds.Tables[0].Rows[0]["NivoPrimene"]);
 
-            if (type != AdditionalConditionType.None)
+            if (type != AdditionalConditionType.Unknown)
             {
                 discount.AdditionalCondition = new CouponDiscountAdditionalCondition();
                 discount.AdditionalCondition.Type = type;

@@ -5,6 +5,7 @@ namespace Albeno.Pos.Hosts
     using Albeno.Pos.SCO;
     using static Albeno.Pos.Search;
     using Albeno.Pos.UI.Forms;
+    using Basket = Albeno.Pos.Basket;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -140,7 +140,7 @@ namespace Albeno.Pos.Hosts
                 decimal total = status.Amount; // cijena gift kartice
 
                 // pravim demo fiskalni racun
-                Deposit deposit = new Deposit();
+                Albeno.Pos.Devices.Deposit deposit = new Albeno.Pos.Devices.Deposit();
                 // The deposit document is created on the fiscal device before the payment window
                 // opens, because the window takes it as an argument.
                 messageError = fiscal.Deposit(deposit, 0);
@@ -152,7 +152,7 @@ namespace Albeno.Pos.Hosts
                 }
 
                 // dodajem u draft stavku gift kartice
-                TradeItem item = new TradeItem(); // apstrakcija
+                Albeno.Pos.Devices.TradeItem item = new Albeno.Pos.Devices.TradeItem(); // apstrakcija
                 // The sale has one line with quantity 1 at the card amount, so the draft total
                 // equals the card amount.
                 DraftItem draftItem = new DraftItem(-1, item, 1, total, 0, 0, 0, 0, DateTime.Now, 0, DateTime.MinValue);

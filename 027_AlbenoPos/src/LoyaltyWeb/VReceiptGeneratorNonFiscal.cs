@@ -84,9 +84,9 @@ namespace Albeno.Pos.LoyaltyWeb
         internal StringCollection PrepareStringCollection(PDFVReceipt vReceipt)
         {
             var collection = new StringCollection();
-            collection.Add(new String('*', fiscal.PaperWidth));
-            collection.Add(formatStringPad.CenterString("* GOTOVINSKI RAČUN *", fiscal.PaperWidth));
-            collection.Add(new String('*', fiscal.PaperWidth));
+            collection.Add(new String('*', ((FiscalBase)fiscal).PaperWidth));
+            collection.Add(formatStringPad.CenterString("* GOTOVINSKI RAČUN *", ((FiscalBase)fiscal).PaperWidth));
+            collection.Add(new String('*', ((FiscalBase)fiscal).PaperWidth));
             // Z1
             try
             {
@@ -103,7 +103,7 @@ namespace Albeno.Pos.LoyaltyWeb
                     }
                     // Long values are wrapped to the paper width, so one database row can become
                     // several lines.
-                    var array = WordWrapper.TextSplitter(data, fiscal.PaperWidth);
+                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
                     foreach (String item in array)
                     {
                         collection.Add(item);
@@ -114,7 +114,7 @@ namespace Albeno.Pos.LoyaltyWeb
             {
 
             }
-            collection.Add(new String('*', fiscal.PaperWidth));
+            collection.Add(new String('*', ((FiscalBase)fiscal).PaperWidth));
            
             // Z2
             try
@@ -126,7 +126,7 @@ namespace Albeno.Pos.LoyaltyWeb
                     {
                         continue;
                     }
-                    var array = WordWrapper.TextSplitter(data, fiscal.PaperWidth);
+                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
                     foreach (String item in array)
                     {
                         collection.Add(item);
@@ -140,7 +140,7 @@ namespace Albeno.Pos.LoyaltyWeb
 
              
 
-            collection.Add(new String('*', fiscal.PaperWidth));
+            collection.Add(new String('*', ((FiscalBase)fiscal).PaperWidth));
 
             // Z4
             try
@@ -152,7 +152,7 @@ namespace Albeno.Pos.LoyaltyWeb
                     {
                         continue;
                     }
-                    var array = WordWrapper.TextSplitter(data, fiscal.PaperWidth);
+                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
                     foreach (String item in array)
                     {
                         collection.Add(item);
@@ -166,9 +166,9 @@ namespace Albeno.Pos.LoyaltyWeb
             //end zaglavlje
             collection.Add(String.Format("{0,-14}{1,16}", "račun broj:", partnersCashAccount.BrojRacuna));
             // The fixed field widths add up to 30 characters (10+20, 14+16, 15+15, 16+14), which
-            // matches the width requested from the database, not fiscal.PaperWidth.
+            // matches the width requested from the database, not ((FiscalBase)fiscal).PaperWidth.
             collection.Add(String.Format("{0,-10}{1,20}", "kasa:", partnersCashAccount.BrojKase));
-            collection.Add(new string('-', fiscal.PaperWidth));
+            collection.Add(new string('-', ((FiscalBase)fiscal).PaperWidth));
 
             foreach (PDFVReceiptItem item in vReceipt.ReceiptItems)
             {
@@ -178,11 +178,11 @@ namespace Albeno.Pos.LoyaltyWeb
                 collection.Add(
                     String.Format("{0,-15}{1,15}",
                         item.Quantity.ToString(Albeno.Pos.Formats.Digits.Local) + "x " + item.Price.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull),
-                        Decimal.Round(item.Quantity * item.Price, ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero).ToString(ThermalPrinter.RoundDecimalsConfiguration.StringFormatter, Albeno.Pos.Formats.Digits.LocalFull) + " " + item.TarrifFlag
+                        Decimal.Round(item.Quantity * item.Price, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero).ToString(Devices.ThermalPrinter.RoundDecimalsConfiguration.StringFormatter, Albeno.Pos.Formats.Digits.LocalFull) + " " + item.TarrifFlag
                         )
                 );
             }
-            collection.Add(new string('=', fiscal.PaperWidth));
+            collection.Add(new string('=', ((FiscalBase)fiscal).PaperWidth));
             foreach (PDFVReceiptVAT item in vReceipt.VATS)
             {
                 collection.Add(
@@ -194,14 +194,14 @@ namespace Albeno.Pos.LoyaltyWeb
 
             }
 
-            collection.Add(new string('=', fiscal.PaperWidth));
+            collection.Add(new string('=', ((FiscalBase)fiscal).PaperWidth));
             collection.Add(
                 String.Format("{0,-16}{1,14}", 
                     "za fakturisanje:", 
                     vReceipt.Total.Amount
                     )
             ); 
-            collection.Add(new string('=', fiscal.PaperWidth));
+            collection.Add(new string('=', ((FiscalBase)fiscal).PaperWidth));
             //Z3
             try
             {
@@ -213,7 +213,7 @@ namespace Albeno.Pos.LoyaltyWeb
                     {
                         continue;
                     }
-                    var array = WordWrapper.TextSplitter(data, fiscal.PaperWidth);
+                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
                     foreach (String item in array)
                     {
                         collection.Add(item);

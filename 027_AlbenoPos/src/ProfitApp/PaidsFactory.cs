@@ -124,7 +124,7 @@ namespace Albeno.Pos.ProfitApp
                                     //Manual generated command
                                     IPaids paidsManual = new OnManual(profitAppHelper);
                                     paidsManual.Start(ProfitAppPayment);
-                                    (paidsManual.Result as Paids).PaymentsCashBack = paymentsCashBack;
+                                    paidsManual.Result.PaymentsCashBack = paymentsCashBack;
                                     return paidsManual;
                                 }
                                 // For a partial payment, cancel data is stored so the points

@@ -59,7 +59,7 @@ namespace Albeno.Pos.ProfitApp
             this.totalAmount = draft.Items.Total;
             this.registeredLoyalty = registeredLoyalty;
             this.draftToHelper = new DraftToProfitAppHelper(draft);
-            this.profitAppConfiguration = this.host.ConfigurationCollection.GetHostConfiguration(HostConfigurationType.ProfitApp).ProfitAppConfiguration();
+            this.profitAppConfiguration = HostConfigurationConverter.ProfitAppConfiguration(this.host.ConfigurationCollection.GetHostConfiguration(HostConfigurationType.ProfitApp));
             this.errorResponseValidator = new ProfitAppErrorResponseValidator();
         }
 
@@ -109,7 +109,7 @@ namespace Albeno.Pos.ProfitApp
             decimal cashBack = Albeno.Pos.SCO.Converter.Convert2Decimal(result.Responce.cashback);
             EftTransactionDataReceived data = new EftTransactionDataReceived(EftTransactionType.ProfitAppCashBack,
                                                 this.amount, this.paymentMethod.Fiscal, emvCode, card,
-                                                true, documentLink, aid, 0, customInfo, string.Empty, cashBack);
+                                                true, documentLink, aid, 0, customInfo, string.Empty, cashBack, null);
 
             // Payment records the amount asked for, not the cash-back returned; the cash-back goes
             // in the EFT data.
@@ -127,7 +127,7 @@ namespace Albeno.Pos.ProfitApp
             Payment.TagCollection tagsa = new Payment.TagCollection(tags);
 
             // Tag 827 gets the service transaction id, and tag 3486 gets the ProfitApp marker.
-            foreach (var tag in tagsa)
+            foreach (Payment.Tag tag in tagsa)
             {
                 switch (tag.Ptr.Ptr)
                 {

@@ -11,6 +11,7 @@ namespace Albeno.Pos.ProfitApp
         None = 0,
         CashBack = 1,
         Payment = 2,
-        Cancel = 3
+        Cancel = 3,
+        TokenPostFirst = 4
     }
 }

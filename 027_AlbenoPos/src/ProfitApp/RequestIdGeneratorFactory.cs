@@ -11,7 +11,7 @@ namespace Albeno.Pos.ProfitApp
 
             switch (profitAppOnBacks.AppRequestType)
             {
-                case RequestTypeProfitApp.TokenPostFirst: return new RequestIdGeneratorNull();
+                case ProfitAppRequestType.TokenPostFirst: return new RequestIdGeneratorNull();
                 default: return new RequestIdGenerator();
             }
         }
