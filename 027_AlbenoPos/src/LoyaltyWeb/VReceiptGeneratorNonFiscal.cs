@@ -166,7 +166,7 @@ namespace Albeno.Pos.LoyaltyWeb
             //end zaglavlje
             collection.Add(String.Format("{0,-14}{1,16}", "račun broj:", partnersCashAccount.BrojRacuna));
             // The fixed field widths add up to 30 characters (10+20, 14+16, 15+15, 16+14), which
-            // matches the width requested from the database, not ((FiscalBase)fiscal).PaperWidth.
+            // matches the width requested from the database, not fiscal.PaperWidth.
             collection.Add(String.Format("{0,-10}{1,20}", "kasa:", partnersCashAccount.BrojKase));
             collection.Add(new string('-', ((FiscalBase)fiscal).PaperWidth));
 
