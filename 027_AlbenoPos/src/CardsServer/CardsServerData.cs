@@ -25,8 +25,8 @@ namespace Albeno.Pos.CardsServer
     }
 
     /// <summary>
-    /// A card as the server knows it: its id (Ptr), its tracks, its holder, the partner that owns
-    /// it, the loyalty discounts it carries, or the error that stood in the way.
+    /// A card as the server knows it: its id (Ptr), its tracks, its holder, the loyalty discounts it
+    /// carries, or the error that stood in the way.
     /// </summary>
     [Serializable]
     [GeneratedCode("System.Xml", "4.8.9037.0")]
@@ -38,7 +38,6 @@ namespace Albeno.Pos.CardsServer
         public Guid Track { get; set; }
         public string AlterTrack { get; set; }
         public User User { get; set; }
-        public Owner Owner { get; set; }
         public LoyaltyCardDiscount[] LoyaltyCardDiscounts { get; set; }
         public Error Error { get; set; }
         public Owner Owner { get; set; }
