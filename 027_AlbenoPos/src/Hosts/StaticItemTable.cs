@@ -148,6 +148,10 @@ namespace Albeno.Pos.Hosts;
 
         EnableEcrModeManualCardSelection = 7168,
 
+        // Read by EftPaymentEcrMode (how the ECR mode text of the payment methods is parsed); the
+        // source names no number for it, so it takes a free key after the last one.
+        PurchaseWithCashBackParseModel = 9399,
+
         DefaultDepositAmountFiscalization = 7251,
 
         UsbFlashPartitionForBackUp = 7252,

@@ -42,6 +42,22 @@ namespace Albeno.Pos.UI.Forms
 
         public decimal TotalPDV { get; private set; }
 
+        /// <summary>
+        /// The picked advances' document ids, comma-separated, for the request that closes them.
+        /// </summary>
+        public string GetIdDocumentsRequestDelimiter
+        {
+            get
+            {
+                string[] ids = new string[List.Count];
+                for (int i = 0; i < List.Count; i++)
+                {
+                    ids[i] = ((Advance)List[i]).IdDocument;
+                }
+                return string.Join(",", ids);
+            }
+        }
+
         public void Add(Advance advance)
         {
             List.Add(advance);

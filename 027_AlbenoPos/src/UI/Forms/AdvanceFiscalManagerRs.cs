@@ -132,7 +132,7 @@ namespace Albeno.Pos.UI.Forms
                                             null,
                                             null,
                                             string.Format("[{0}-{1}]", this.host.PosNumber, this.host.User.Point.Receipt - 1),
-                                            InvoiceFiscalizationRequest.InvoiceTypeEnum.Invoice,
+                                            InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal,
                                             InvoiceFiscalizationRequest.TransactionTypeEnum.Sale,
                                             advanceFiscal.ReferenceDoc,
                                             advanceFiscal.ReferenceDateTime,

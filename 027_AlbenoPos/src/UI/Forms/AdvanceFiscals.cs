@@ -266,7 +266,7 @@ namespace Albeno.Pos.UI.Forms
                     // Datum uplate
                     DateTime? dateDeposit = null;
 
-                    ESIR_API.IInvoiceFiscalizationRequestParameters invoiceRequest;
+                    ESIR_API.InvoiceFiscalizationRequestAll invoiceRequest;
                     if (type == ProcessAdvancesType.Fiscalize)
                     {
                         // Defaultni datum je juce

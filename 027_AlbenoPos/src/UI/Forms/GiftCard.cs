@@ -226,7 +226,7 @@ namespace Albeno.Pos.UI.Forms
             // textAmount
             // 
             this.textAmount.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom)));
-            this.textAmount.Keyboard = Albeno.Pos.UI.Controls.KeyboardType.Numeric;
+            this.textAmount.Keyboard = Albeno.Pos.UI.KeyboardType.Numeric;
             this.textAmount.Location = new System.Drawing.Point(160, 191);
             this.textAmount.Masked = false;
             this.textAmount.MaximalLength = 5;
@@ -429,7 +429,7 @@ namespace Albeno.Pos.UI.Forms
                         "Gift",
                         data.TransactionIdentifier ?? string.Empty,
                         data
-                        ), null
+                        ), null, 0L
                         );
 
                     Message.Show(this, Strings.List[0], Strings.List[576], "ODBIJENO", textAmount.Location);
@@ -541,7 +541,7 @@ namespace Albeno.Pos.UI.Forms
                         "Gift",
                         data.TransactionIdentifier ?? string.Empty,
                         data
-                        ), null
+                        ), null, 0L
                         );
 
                     Message.Show(this, Strings.List[0], Strings.List[576], "ODBIJENO", textAmount.Location);
@@ -591,7 +591,7 @@ namespace Albeno.Pos.UI.Forms
                     "Gift",
                     string.Empty,
                     null
-                    ), null
+                    ), null, 0L
                     );
 
                 // Only this path returns a helper carrying the card. The message tells the cashier
@@ -622,7 +622,7 @@ namespace Albeno.Pos.UI.Forms
                     "Gift",
                     string.Empty,
                     null
-                    ), null
+                    ), null, 0L
                     );
 
                 Albeno.Pos.SCO.OnLogger.OnErrorLog("Gift card barcode activation exception error. [PosTerminalTransactionRejectedException]", ex);
@@ -648,7 +648,7 @@ namespace Albeno.Pos.UI.Forms
                     "Gift",
                     string.Empty,
                     null
-                    ), null
+                    ), null, 0L
                     );
 
                 Albeno.Pos.SCO.OnLogger.OnErrorLog("Gift card barcode activation exception error. [PosTerminalException]", ex);

@@ -33,10 +33,10 @@ namespace Albeno.Pos.UI.Forms
             // Other response types leave the status unchanged and return null.
             switch (this.hub3AccountReceived.HUB3ResponceTransactionType)
             {
-                case HUB3ResponceTransactionType.NonFiscal:
+                case HUB3ResponceTransactionType.CheckAccount:
                     // Code "000" marks success. For a validation, any other code is stored as
-                    // ValidatedError.
-                    errors = this.SetterStatus(host, zid, (this.hub3AccountReceived.ResponceCode == "000") ? HUB3AccountStatus.ValidatedOk : HUB3AccountStatus.ValidatedError);
+                    // ValidatedFalse.
+                    errors = this.SetterStatus(host, zid, (this.hub3AccountReceived.ResponceCode == "000") ? HUB3AccountStatus.ValidatedOk : HUB3AccountStatus.ValidatedFalse);
                     break;
 
                 case HUB3ResponceTransactionType.VoidAccount:

@@ -170,7 +170,7 @@ namespace Albeno.Pos.UI.Forms
         {
             // Fills the rest of the line from a string-table entry, which must be at least 30
             // characters long.
-            return string.Format("{0}{1}", left, Albeno.Pos.UI.Forms.Strings.List[0xba].Substring(0, 30 - left.Length));
+            return string.Format("{0}{1}", left, Albeno.Pos.UI.Strings.List[0xba].Substring(0, 30 - left.Length));
         }
 
         private string FormatLine(string left, string right)

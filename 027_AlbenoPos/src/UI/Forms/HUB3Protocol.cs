@@ -121,7 +121,7 @@ namespace Albeno.Pos.UI.Forms
             // host's description together with the success flag.
             hub3AccountReceived.SetError(new ErrorsValidation(hub3AccountReceived.Description, hub3AccountReceived.ResponceCode == responceCodeOk));
             // Accounts are flagged as validated and paid only on success. On failure they are left
-            // as they were, while the session is still stored as Unsuccessful.
+            // as they were, while the session is still stored as Unauthorized.
             if (hub3AccountReceived.ResponceCode == responceCodeOk)
                 foreach (HUB3Account hub3Account in hub3Session.HUB3AccountCollection) {
                     hub3Account.SetterValidatedPaid();
@@ -129,7 +129,7 @@ namespace Albeno.Pos.UI.Forms
 
             // Both outcomes go through SetAuthorized, so its return value, not the response code,
             // decides what the caller receives.
-            return hub3Session.SetAuthorized(hub3AccountReceived,host,hub3Session.ZID.ZID,hub3AccountReceived.ResponceCode == responceCodeOk?HUB3SessionStatus.Succeful : HUB3SessionStatus.Unsuccessful);
+            return hub3Session.SetAuthorized(hub3AccountReceived,host,hub3Session.ZID.ZID,hub3AccountReceived.ResponceCode == responceCodeOk?HUB3SessionStatus.Authorized : HUB3SessionStatus.Unauthorized);
         }
 
         static public Errors HUB3Echo(HUB3Session hub3Session, string ipaddress, int portno )
@@ -182,11 +182,11 @@ namespace Albeno.Pos.UI.Forms
                         // Fees arrive as text. Values such as "0012.50" are parsed by the
                         // leading-zero-aware parser into a decimal.
                         return new HUB3AccountReceived( provjeraReceivedFromXml.ProvjeraArray[0].ZID
-                            ,provjeraReceivedFromXml.ProvjeraArray[0].redni_broj.IntParserLeadingZero()
+                            ,Converter.IntParserLeadingZero(provjeraReceivedFromXml.ProvjeraArray[0].redni_broj)
                             ,provjeraReceivedFromXml.ProvjeraArray[0].response_code
                             ,provjeraReceivedFromXml.ProvjeraArray[0].opis
-                            ,provjeraReceivedFromXml.ProvjeraArray[0].naknada.DecimalParserLeadingZero()
-                            ,provjeraReceivedFromXml.ProvjeraArray[0].naknada_kartice.DecimalParserLeadingZero()
+                            ,Converter.DecimalParserLeadingZero(provjeraReceivedFromXml.ProvjeraArray[0].naknada)
+                            ,Converter.DecimalParserLeadingZero(provjeraReceivedFromXml.ProvjeraArray[0].naknada_kartice)
                             ,HUB3ResponceTransactionType.CheckAccount);
                     }
             return new HUB3AccountReceived(zid,"902",  String.Format( messageCommuniqueErrorCheckAccount , hub3Account.RedniBroj ), 0.0M, 0.0M, HUB3ResponceTransactionType.CheckAccount);
@@ -264,7 +264,7 @@ namespace Albeno.Pos.UI.Forms
                     if (stornoNalogaSesijeReceivedCollection.StornoNalogaSesijeReceivedArray.Length > 0){
                         return new HUB3AccountReceived(
                             zid,
-                            stornoNalogaSesijeReceivedCollection.StornoNalogaSesijeReceivedArray[0].redni_broj.IntParserLeadingZero(),
+                            Converter.IntParserLeadingZero(stornoNalogaSesijeReceivedCollection.StornoNalogaSesijeReceivedArray[0].redni_broj),
                             stornoNalogaSesijeReceivedCollection.StornoNalogaSesijeReceivedArray[0].response_code
                             , stornoNalogaSesijeReceivedCollection.StornoNalogaSesijeReceivedArray[0].opis
                             , 0.0M,0.0M
@@ -312,8 +312,8 @@ namespace Albeno.Pos.UI.Forms
                             , izvrsenjeSesijeReceivedFromXml.IzvrsenjeSesijeReceivedArray[0].opis
                             , 0.0M, 0.0M
                             ,izvrsenjeSesijeReceivedFromXml.IzvrsenjeSesijeReceivedArray[0].referentna_oznaka
-                            ,izvrsenjeSesijeReceivedFromXml.IzvrsenjeSesijeReceivedArray[0].komada_naloga.IntParserLeadingZero()
-                            ,izvrsenjeSesijeReceivedFromXml.IzvrsenjeSesijeReceivedArray[0].iznos_naloga.DecimalParserLeadingZero()
+                            ,Converter.IntParserLeadingZero(izvrsenjeSesijeReceivedFromXml.IzvrsenjeSesijeReceivedArray[0].komada_naloga)
+                            ,Converter.DecimalParserLeadingZero(izvrsenjeSesijeReceivedFromXml.IzvrsenjeSesijeReceivedArray[0].iznos_naloga)
                             ,HUB3ResponceTransactionType.AuthorizeSession);
                     }
                 }

@@ -7,6 +7,7 @@ using Albeno.Pos.Formats;
 
 using ESIR_API;
 using ESIR_API.Fiscals;
+using IServer = ESIR_API.Hosts.IServer;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -55,7 +56,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 partners.ShowDialog(owner);
                 // Closing the partner picker without a choice ends the flow with no error.
-                if (partners.ResultStatus == ThreeStateResultType.Undefined) { return null; }
+                if (partners.ResultStatus == Partners.ResultStatusType.Cancel) { return null; }
 
                 errors = host.Server.AdvancesFiscals(results, (int)host.User.Point.Sector.Unit.Ptr, host.User.Point.Sector.Unit.Lang, (int)host.User.Point.Sector.Ptr, partners.Result.Ptr, type);
             }
