@@ -35,7 +35,7 @@ namespace Albeno.Pos.UI.Forms
         /// <summary>
         /// Keeps the host's authorization reply, stores the session status with the reference mark
         /// in the database, and returns null only for an authorized session stored without error;
-        /// otherwise the storing error or the host's description.
+        /// otherwise the storing error or the host's answer.
         /// </summary>
         public Errors SetAuthorized(HUB3AccountReceived hub3AccountReceived, Host host, string zid, HUB3SessionStatus status)
         {
@@ -53,6 +53,11 @@ namespace Albeno.Pos.UI.Forms
 
             if (status != HUB3SessionStatus.Authorized)
             {
+                // The host's validation attached to the reply (HUB3Protocol), else its description.
+                if (hub3AccountReceived.ErrorsValidation != null)
+                {
+                    return hub3AccountReceived.ErrorsValidation;
+                }
                 return new Errors(hub3AccountReceived.Description);
             }
             return null;
