@@ -165,6 +165,8 @@ namespace Albeno.Pos
             dataTypes.Add(StaticItemType.ModelButtonReceiptListLayout, StaticItemDataType.Integer);
             dataTypes.Add(StaticItemType.EnableAutomaticLogOffInactivity, StaticItemDataType.String);
             dataTypes.Add(StaticItemType.EnableDocReferenceWebShopProformaInvoice, StaticItemDataType.Integer);
+            dataTypes.Add(StaticItemType.FiscalMaxAttempts, StaticItemDataType.Integer);
+            dataTypes.Add(StaticItemType.EnableScoCoverHandle, StaticItemDataType.Boolean);
         }
 
         /// <summary>

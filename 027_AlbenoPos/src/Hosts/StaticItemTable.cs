@@ -274,4 +274,10 @@ namespace Albeno.Pos.Hosts;
         EnableAutomaticLogOffInactivity = 9290,
 
         EnableDocReferenceWebShopProformaInvoice = 9396,
+
+        // The two keys below are read by Master (fiscal retry on error 349, SCO cover handling);
+        // the source names no number for them, so they take the next free keys.
+        FiscalMaxAttempts = 9397,
+
+        EnableScoCoverHandle = 9398,
     }

@@ -11,6 +11,10 @@ namespace Albeno.Pos.ProfitApp
         None = 0,
         CashBack = 1,
         Payment = 2,
-        Cancel = 3
+        Cancel = 3,
+        /// <summary>
+        /// No ProfitApp request on the receipt (cash payment may start): the None state.
+        /// </summary>
+        DiscontGet = None
     }
 }

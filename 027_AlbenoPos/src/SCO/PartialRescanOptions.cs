@@ -7,6 +7,10 @@ namespace Albeno.Pos.SCO
     {
         Cancel = 0,
         RescanTrue = 1,
-        RescanFalse = 2
+        RescanFalse = 2,
+        /// <summary>
+        /// Leaving the scan: the Cancel RescanSelfScan answers.
+        /// </summary>
+        ExitMscan = Cancel
     }
 }

@@ -6,6 +6,11 @@ namespace Albeno.Pos.SCO
     /// </summary>
     public struct ValuesBarcodePair
     {
+        /// <summary>
+        /// The pair value of a barcode that has no pair (SelfScanItemsCollection.AddItem's -1).
+        /// </summary>
+        public const int IdPairNoPair = -1;
+
         public string Barcode;
         public int PairIndex;
         public bool Unknown;

@@ -188,7 +188,7 @@ namespace Albeno.Pos.UI.Forms
                     Logger.Log.DebugFormat("Retrieving invoice {0}.", invoice.Ptr);
                 }
                 w = Wait.Show(Strings.List[881] + "....");
-                Basket basket = new Basket();
+                Albeno.Pos.Basket basket = new Albeno.Pos.Basket();
                 errors = host.Basket(basket, invoice.Ptr);
 
                 if (errors != null)
@@ -202,7 +202,7 @@ namespace Albeno.Pos.UI.Forms
                 }
                 // Items are recorded before the code and Ptr are appended. A failed basket fetch
                 // therefore leaves both lists and webShopResult unchanged.
-                foreach (Basket.Item item in basket.Items)
+                foreach (Albeno.Pos.Basket.Item item in basket.Items)
                 {
                     Record(1, item.Ptr, null, item.Count, item);
                 }
@@ -653,11 +653,11 @@ namespace Albeno.Pos.UI.Forms
                     RedeemOfferCheck();
                     this.receiptModifiersManager.ModifyReceipt(BillClosingType.Normal, this.receiptsMaster.Receipt);
                     OnInitializeBillPromoMessage(PromoMessageOnScreenType.EndOfBill);
-                    if (Ac(Keys.None))
+                    if (PerformPayments(Keys.None))
                     {
                         return;
                     }
-                    // Ptr 3 marks the cash-entry stage. It is set only after Ac has not taken
+                    // Ptr 3 marks the cash-entry stage. It is set only after PerformPayments has not taken
                     // over, and is reset to 1 if the unused-barcode check is refused.
                     Ptr = 3;
                     Draft draft = receiptsMaster.Draft();

@@ -541,9 +541,9 @@ namespace Albeno.Pos.UI.Forms
                             RedeemOfferCheck();
                             receiptModifiersManager.ModifyReceipt(Albeno.Pos.Discounts.BillClosingType.Normal, receiptsMaster.Receipt);
                                 OnInitializeBillPromoMessage(PromoMessageOnScreenType.EndOfBill);
-                            // Ac returns true when it finished the close itself. Otherwise the
+                            // PerformPayments returns true when it finished the close itself. Otherwise the
                             // cash entry screen is prepared.
-                            if (true != Ac(Keys.None))
+                            if (true != PerformPayments(Keys.None))
                             {
                                 Draft draft = null;
                                 Ptr = 3;

@@ -117,7 +117,7 @@ namespace Albeno.Pos.UI.Forms
                         fiscal.Header(fiscal.LinePtr, string.Empty);
                         fiscal.Header(fiscal.LineUser, string.Empty);
 
-                        Albeno.Pos.Devices.ReceiptsStatistics statistics = new ReceiptsStatistics();
+                        Albeno.Pos.ReceiptsStatistics statistics = new ReceiptsStatistics();
 
                         // SkipDocument runs only when the print call returns a non-null result.
                         if (fiscal.PrintNonFiscalReceipt(statistics, print) != null)

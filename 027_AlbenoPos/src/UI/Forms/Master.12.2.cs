@@ -55,7 +55,7 @@ namespace Albeno.Pos.UI.Forms
                     index = index + 1;
                     idPosDokument = (long)dr[0];
                     opis = dr[1].ToString();
-                    Basket basket = new Basket();
+                    Albeno.Pos.Basket basket = new Albeno.Pos.Basket();
                     Errors eLoad = host.Basket(basket, (int)idPosDokument);
                     if (eLoad != null)
                     {

@@ -84,9 +84,9 @@ namespace Albeno.Pos.UI.Forms
 
                     OnInitializeBillPromoMessage(PromoMessageOnScreenType.EndOfBill);
 
-                    // The payment dialog opens only when Ac returns false for the payment button
+                    // The payment dialog opens only when PerformPayments returns false for the payment button
                     // keys.
-                    if (!Ac(buttonPayments.ButtonKeysArgs))
+                    if (!PerformPayments(buttonPayments.ButtonKeysArgs))
                     {
                         Deposit deposit = new Deposit();
                         // A zero deposit is made before the draft is built. If it fails, the
@@ -551,9 +551,9 @@ namespace Albeno.Pos.UI.Forms
                                     KposOption option = new KposOption(total1, box1.Off, box1.Off1, box2.Off2, box1.Total + box1.Off, box1.Items.Total, box2.Items.Total);
                                     switch (option.ShowDialog(this))
                                     {
-                                        case DialogResult.Cancel:
+                                        case System.Windows.Forms.DialogResult.Cancel:
                                             break;
-                                        case DialogResult.Yes:
+                                        case System.Windows.Forms.DialogResult.Yes:
                                             if (receiptsMaster.Receipt.Kpos2.Stick != null && receiptsMaster.Receipt.Kpos2.Stick.Partner)
                                             {
                                                 if (Permit.Show(this, Strings.List[88], Strings.List[370]))
@@ -624,7 +624,7 @@ namespace Albeno.Pos.UI.Forms
                                                 CloseBillKpos2(box2, payments, info);
                                             }
                                             break;
-                                        case DialogResult.No:
+                                        case System.Windows.Forms.DialogResult.No:
                                             if (receiptsMaster.Receipt.Kpos2.Stick != null && receiptsMaster.Receipt.Kpos2.Stick.Partner)
                                             {
                                                 if (Permit.Show(this, Strings.List[88], Strings.List[370]))

@@ -116,7 +116,7 @@ namespace Albeno.Pos.UI.Forms
 				Message.Show(this, Strings.List[0], Strings.List[894], errors.Message);
 				return;
 			}
-			Basket basket = null;
+			Albeno.Pos.Basket basket = null;
 			// A basket exists only when a server is configured; with no server it stays null and
 			// every total below falls back to the receipt total.
 			if (host.Server != null)

@@ -284,7 +284,7 @@ namespace Albeno.Pos.UI.Forms
 
 				#region Checking if user allowed to do CASH ACCOUNT printing on LO via Web Windows Service
 				flagCashAccount = new Albeno.Pos.LoyaltyWeb.ReceiptCopyOutput(host, posConfiguration);
-				VReceiptConfiguration = Albeno.Pos.LoyaltyWeb.VReceiptConfigurationFactory.Create(host, posConfiguration, this);
+				VReceiptConfiguration = Albeno.Pos.VReceiptConfigurationFactory.Create(host, posConfiguration, this);
 				printViaServiceConfiguration = new PrintViaServiceConfiguration(posConfiguration, host);
 				#endregion
 

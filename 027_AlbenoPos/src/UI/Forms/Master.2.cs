@@ -166,7 +166,7 @@ namespace Albeno.Pos.UI.Forms
             errors = fiscal.SetOperatorName(host.User.Name);
             if (errors == null)
             {
-              Albeno.Pos.Devices.ReceiptsStatistics receiptsStatistics = new Albeno.Pos.Devices.ReceiptsStatistics();
+              Albeno.Pos.ReceiptsStatistics receiptsStatistics = new Albeno.Pos.ReceiptsStatistics();
               if ((errors = fiscal.OpenFiscalReceipt(receiptsStatistics, fiscal.User, host.PosNumber)) == null)
               {
                 // The number the receipt opened here will get, one past the count read when it was
@@ -285,7 +285,7 @@ namespace Albeno.Pos.UI.Forms
                     Albeno.Pos.FiscalTransactionState fiscalState = new Albeno.Pos.FiscalTransactionState();
                     DraftFault(fiscal.FaultLimit, ref fiscalState);
 
-                    if (ReceiptClose(receiptsStatistics, null) != Albeno.Pos.Discounts.BillDiscountError.Ok)
+                    if (ReceiptClose(receiptsStatistics, null) != ReceiptCloseResultType.isOk)
                     {
                       throw new Exception("FP-Close() Failed.");
                     }

@@ -58,9 +58,9 @@ namespace Albeno.Pos.UI.Forms
                         return;
                     }
 
-                    if (Albeno.Logger.Log.IsDebugEnabled)
+                    if (Albeno.Pos.Logger.Log.IsDebugEnabled)
                     {
-                        Albeno.Logger.Log.DebugFormat("Administrative ban (cease & desist order) (Person) {0}, PersonnelID: {1} has been choosen.", dialog.Result.Name, dialog.Result.Tag);
+                        Albeno.Pos.Logger.Log.DebugFormat("Administrative ban (cease & desist order) (Person) {0}, PersonnelID: {1} has been choosen.", dialog.Result.Name, dialog.Result.Tag);
                     }
 
                     // A non-positive Ptr means no usable employee record, so no document is made.
@@ -70,13 +70,13 @@ namespace Albeno.Pos.UI.Forms
                         return;
                     }
 
-                    Basket receiptCopy = null;
+                    Albeno.Pos.Basket receiptCopy = null;
                     // Applies the InvoicePerson modifiers before the draft is taken, so the copy
                     // and the total shown in the prompt include them.
                     receiptModifiersManager.ModifyReceipt(BillClosingType.InvoicePerson, receiptsMaster.Receipt);
 
                     Draft draft = receiptsMaster.Draft();
-                    Albeno.Pos.Hosts.Errors errors = ModifyDraft(draft, BillClosingType.InvoicePerson);
+                    Albeno.Pos.Errors errors = ModifyDraft(draft, BillClosingType.InvoicePerson);
                     if (errors != null)
                     {
                         Message.Show(this, Strings.List[0], Strings.List[894], errors.Message);
@@ -134,9 +134,9 @@ namespace Albeno.Pos.UI.Forms
                         draft.Payments.Add(payment);
 
                         bool reset = false;
-                        if (Albeno.Logger.Log.IsDebugEnabled)
+                        if (Albeno.Pos.Logger.Log.IsDebugEnabled)
                         {
-                            Albeno.Logger.Log.Debug("Modifying bill (draft).");
+                            Albeno.Pos.Logger.Log.Debug("Modifying bill (draft).");
                         }
 
                         // Coupons are disabled only for this one ModifyDraft call and are
@@ -161,9 +161,9 @@ namespace Albeno.Pos.UI.Forms
 
                         AskForLoyaltyVoucherIssue(draft);
 
-                        if (Albeno.Logger.Log.IsDebugEnabled)
+                        if (Albeno.Pos.Logger.Log.IsDebugEnabled)
                         {
-                            Albeno.Logger.Log.Debug("Processing bill (draft).");
+                            Albeno.Pos.Logger.Log.Debug("Processing bill (draft).");
                         }
 
                         IDocumentReferenceHelper documentReferenceHelper = new DocumentReferenceNone(host, false, fiscal);
@@ -175,9 +175,9 @@ namespace Albeno.Pos.UI.Forms
                         // reset after any result.
                         if (processResult == 0)
                         {
-                            if (Albeno.Logger.Log.IsDebugEnabled)
+                            if (Albeno.Pos.Logger.Log.IsDebugEnabled)
                             {
-                                Albeno.Logger.Log.Debug("Bill (draft) has been processed successfully. Processing non-fiscal parts. Resetting controls.");
+                                Albeno.Pos.Logger.Log.Debug("Bill (draft) has been processed successfully. Processing non-fiscal parts. Resetting controls.");
                             }
 
                             OnDraft(draft);
@@ -209,7 +209,7 @@ namespace Albeno.Pos.UI.Forms
                 return false;
             }
 
-            Basket basket = receiptsMaster.Basket();
+            Albeno.Pos.Basket basket = receiptsMaster.Basket();
             if (basket.Items.Count == 0)
             {
                 Message.Show(this, Strings.List[0], Strings.List[751], Strings.List[719]);
@@ -282,7 +282,7 @@ namespace Albeno.Pos.UI.Forms
             if (Ptr == 1)
             {
                 ProcessAdvances pc = new ProcessAdvances(this, host, serverEsir);
-                Albeno.Pos.Hosts.Errors error = pc.Execute();
+                Albeno.Pos.Errors error = pc.Execute();
                 if (error != null)
                 {
                     MessageAlert.Show(this, error.Message);
@@ -568,7 +568,7 @@ namespace Albeno.Pos.UI.Forms
             // is kept.
             if (host.Server != null && ptr > 0)
             {
-                documentReferenceHelper = new DocumentReferenceFactory().Create(receiptStatistics, host, false, fiscal, ptr, true, new Basket());
+                documentReferenceHelper = new DocumentReferenceFactory().Create(receiptStatistics, host, false, fiscal, ptr, true, new Albeno.Pos.Basket());
             }
 
             if (Logger.Log.IsDebugEnabled) { Logger.Log.Debug("Fiscal receipt has been closed successfully. Displaying bill summary."); }
@@ -821,7 +821,7 @@ namespace Albeno.Pos.UI.Forms
             // is kept.
             if (host.Server != null && ptr > 0)
             {
-                documentReferenceHelper = new DocumentReferenceFactory().Create(receiptStatistics, host, false, fiscal, ptr, true, new Basket());
+                documentReferenceHelper = new DocumentReferenceFactory().Create(receiptStatistics, host, false, fiscal, ptr, true, new Albeno.Pos.Basket());
             }
 
             if (Logger.Log.IsDebugEnabled) { Logger.Log.Debug("Fiscal receipt has been closed successfully. Displaying bill summary."); }

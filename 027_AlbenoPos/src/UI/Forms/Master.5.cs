@@ -41,7 +41,7 @@ namespace Albeno.Pos.UI.Forms
 		/// <param name="reset">Set when the bill has to be reset.</param>
 		/// <param name="partnerDocumentFiscals">Partner document fiscals.</param>
 		/// <returns>Result.</returns>
-		private int CloseBillInstitution(Draft draft, bool drawer, Basket basket, string documentTypeCode, ref bool reset, IPartnerDocumentFiscals partnerDocumentFiscals)
+		private int CloseBillInstitution(Draft draft, bool drawer, Albeno.Pos.Basket basket, string documentTypeCode, ref bool reset, IPartnerDocumentFiscals partnerDocumentFiscals)
 		{
 			// With this flag set no fiscal receipt is printed and the drawer is not opened. The
 			// basket is only stored as a document, and the caller gets 0 or 149 from
@@ -112,7 +112,7 @@ namespace Albeno.Pos.UI.Forms
                                     Logger.Log.Debug("TradeItems check has been finished successfully. Opening fiscal receipt.");
 
                                     // Fiscal receipt initialize.
-                                    Albeno.Pos.Devices.ReceiptsStatistics statistics = new Albeno.Pos.Devices.ReceiptsStatistics();
+                                    Albeno.Pos.ReceiptsStatistics statistics = new Albeno.Pos.ReceiptsStatistics();
                                     if (partnerDocumentFiscals.ReceiptFiscalParameters != null)
                                         statistics.ReceiptFiscalParameter = partnerDocumentFiscals.ReceiptFiscalParameters;
 
@@ -505,7 +505,7 @@ namespace Albeno.Pos.UI.Forms
 		/// Stores the basket as a document with no fiscal receipt, then tries printing through the
 		/// print service.
 		/// </summary>
-		private int CloseBillInstitutionNoFiscal(Basket basket, string documentTypeCode, Guid guidReceipt)
+		private int CloseBillInstitutionNoFiscal(Albeno.Pos.Basket basket, string documentTypeCode, Guid guidReceipt)
 		{
 			// A null basket counts as success although nothing is stored.
 			if (basket == null)
@@ -535,7 +535,7 @@ namespace Albeno.Pos.UI.Forms
         /// Runs only without online fiscalization and only when the setting is "1" or "2". Setting
         /// "2" asks the operator first. The port and ip handling matches CloseBillInstitution.
         /// </summary>
-        private void PrintViaWinService(Basket basket)
+        private void PrintViaWinService(Albeno.Pos.Basket basket)
         {
 			if (this.fiscal.OnLineFiscalization == false)
 			{
@@ -671,7 +671,7 @@ namespace Albeno.Pos.UI.Forms
 							if (errors == null)
 							{
 								// Fiscal receipt initialize.
-								Albeno.Pos.Devices.ReceiptsStatistics statistics = new Albeno.Pos.Devices.ReceiptsStatistics();
+								Albeno.Pos.ReceiptsStatistics statistics = new Albeno.Pos.ReceiptsStatistics();
 								// With online fiscalization the fiscal parameter must be on
 								// statistics before OpenFiscalReceipt.
 								if (this.flagCashAccount.FlagCashAccount == Albeno.Pos.LoyaltyWeb.FlagCashAccountType.OnLineFiscalization)
@@ -847,7 +847,7 @@ namespace Albeno.Pos.UI.Forms
 							if (errors == null)
 							{
 								// Fiscal receipt initialize.
-								Albeno.Pos.Devices.ReceiptsStatistics statistics = new Albeno.Pos.Devices.ReceiptsStatistics();
+								Albeno.Pos.ReceiptsStatistics statistics = new Albeno.Pos.ReceiptsStatistics();
 								if ((errors = fiscal.OpenFiscalReceipt(statistics, fiscal.User, host.PosNumber)) == null)
 								{
 									draft.Fiscal = statistics.Receipt + 1;

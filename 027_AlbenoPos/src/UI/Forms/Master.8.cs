@@ -260,7 +260,7 @@ namespace Albeno.Pos.UI.Forms
                                 {
                                     try
                                     {
-                                        var wpos = new Hosts.Wpos(this.posConfiguration.Wpos.Hostname);
+                                        var wpos = new Albeno.Pos.Wpos(this.posConfiguration.Wpos.Hostname);
                                         wpos.Sector = this.posConfiguration.Wpos.DepartmentCode;
                                         wpos.AllowCoupons = this.posConfiguration.Wpos.AllowCoupons;
                                         host.Wpos = wpos;

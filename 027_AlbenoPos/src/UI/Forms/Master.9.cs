@@ -402,7 +402,7 @@ namespace Albeno.Pos.UI.Forms
 						// For result 349 the user can choose to reset the controls.
 						if (result == 349)
 						{
-							if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Forms.Strings.List[340], Albeno.Pos.UI.Forms.Strings.List[341]))
+							if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Strings.List[340], Albeno.Pos.UI.Strings.List[341]))
 							{
 								ResetControls();
 							}
@@ -741,7 +741,7 @@ namespace Albeno.Pos.UI.Forms
 
 							if (result == 349)
 							{
-								if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Forms.Strings.List[340], Albeno.Pos.UI.Forms.Strings.List[341]))
+								if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Strings.List[340], Albeno.Pos.UI.Strings.List[341]))
 								{
 									ResetControls();
 								}
@@ -880,7 +880,7 @@ namespace Albeno.Pos.UI.Forms
 							// midnight seven days later.
 							date = date + new TimeSpan(days.Result, 0, 0, 0);
 
-							if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Forms.Strings.List[155], invoiceId))
+							if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Strings.List[155], invoiceId))
 							{
 								basket.Date = new DateTime(date.Year, date.Month, date.Day, 0, 0, 0);
 								Errors e = host.Basket(basket, invoiceNo, 0, "sp_posProfakturaFizLiceZaglavlje", "sp_posProfakturaFizLiceStavka");
@@ -991,7 +991,7 @@ namespace Albeno.Pos.UI.Forms
 								}
 								date = date + new TimeSpan(days.Result, 0, 0, 0);
 
-								if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Forms.Strings.List[155], partners.Result.Name))
+								if (Albeno.Pos.UI.Forms.Permit.Show(this, Albeno.Pos.UI.Strings.List[155], partners.Result.Name))
 								{
 									basket.Date = new DateTime(date.Year, date.Month, date.Day, 0, 0, 0);
 

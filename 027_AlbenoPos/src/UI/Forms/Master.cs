@@ -343,14 +343,14 @@ namespace Albeno.Pos.UI.Forms {
         }
         public void buttonTrainingRestriction_Clicked(object sender, EventArgs e) {
             if(DesignMode) return;
-            Albeno.Pos.UI.Graphics.MessageAlert.Show(this, EventArgsOnTrainingInfo.Message(e));
+            Albeno.Pos.UI.Forms.MessageAlert.Show(this, EventArgsOnTrainingInfo.Message(e));
         }
         /// <summary>
         /// Warns the cashier first, then drops the card and restores the loyalty button and the
         /// receipt mode.
         /// </summary>
         private void LoyaltyDeactivator(string infoMessage) {
-            Albeno.Pos.UI.Graphics.MessageAlert.Show(this, string.Format("{0}{1}", infoMessage, "Loyalty kartica koja je ranije prijavljena biće deaktivirana."), Colors.Black, SystemColors.Control, Colors.GrayLight, Colors.Yellow);
+            Albeno.Pos.UI.Forms.MessageAlert.Show(this, string.Format("{0}{1}", infoMessage, "Loyalty kartica koja je ranije prijavljena biće deaktivirana."), Colors.Black, SystemColors.Control, Colors.GrayLight, Colors.Yellow);
             DeactivateLoyalty();
 
             buttonLoyalty.Ptr = loyaltyButtonChoiceModifier.ButtonPtr;
@@ -422,7 +422,7 @@ namespace Albeno.Pos.UI.Forms {
             Draft draft = receiptsMaster.Draft();
             Errors error = ModifyDraft(draft, BillClosingType.Normal);
             if(error != null) {
-                Albeno.Pos.UI.Graphics.Message.Show(this, Strings.List[0], Strings.List[894], error.Message);
+                Albeno.Pos.UI.Forms.Message.Show(this, Strings.List[0], Strings.List[894], error.Message);
                 return true;
             }
 
@@ -482,7 +482,7 @@ namespace Albeno.Pos.UI.Forms {
                             draft.BacksReturnedGoods = backsReturnedGoods;
                             error = ModifyDraft(draft, BillClosingType.Normal);
                             if(error != null) {
-                                Albeno.Pos.UI.Graphics.Message.Show(this, Strings.List[0], Strings.List[894], error.Message);
+                                Albeno.Pos.UI.Forms.Message.Show(this, Strings.List[0], Strings.List[894], error.Message);
                                 return true;
                             }
                             AskForLoyaltyVoucherIssue(draft);
@@ -524,7 +524,7 @@ namespace Albeno.Pos.UI.Forms {
                                     // The result also indexes Strings.List, and a negative result
                                     // uses its absolute value. For example, -87 shows
                                     // Strings.List[87].
-                                    Albeno.Pos.UI.Graphics.Message.Show(this, Strings.List[0], Strings.List[87], Strings.List[result < 0 ? -result : result] + (error != null ? "\n" + error.Message : string.Empty));
+                                    Albeno.Pos.UI.Forms.Message.Show(this, Strings.List[0], Strings.List[87], Strings.List[result < 0 ? -result : result] + (error != null ? "\n" + error.Message : string.Empty));
                                     if(result < 0) Logs(draft, "ptr-tot03");
 
                                     // Choosing yes abandons the bill. When retries are on, the
@@ -573,7 +573,7 @@ namespace Albeno.Pos.UI.Forms {
                         }
                     } else {
                         unusedBarcodesChecked = false;
-                        Albeno.Pos.UI.Graphics.Message.Show(this, Strings.List[0], Strings.List[32], deposited.Message);
+                        Albeno.Pos.UI.Forms.Message.Show(this, Strings.List[0], Strings.List[32], deposited.Message);
                     }
                 }
                 return draft.ApplyPayments;

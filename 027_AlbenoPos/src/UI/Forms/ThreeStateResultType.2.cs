@@ -7,6 +7,12 @@ namespace Albeno.Pos.UI.Forms
     {
         Cancel, 
         Ok,
-        Special
+        Special,
+        /// <summary>
+        /// The names some callers give the Cancel outcome (the No, close or exit button).
+        /// </summary>
+        No = Cancel,
+        Close = Cancel,
+        Exit = Cancel
     }
 }
