@@ -15,4 +15,14 @@ namespace Albeno.Pos
     {
         void Modify(ReceiptRecord record, ReceiptItem receiptItem);
     }
+
+    /// <summary>
+    /// Does nothing, for items that need no adjustment.
+    /// </summary>
+    class BasketToItemsBlank : IBasketToItems
+    {
+        public void Modify(ReceiptRecord record, ReceiptItem receiptItem)
+        {
+        }
+    }
 }

@@ -19,7 +19,10 @@ namespace Albeno.Pos.LoyaltyWeb;
         UnusedBarcodeRedeemOffer GetBarCodeStatus(string barcode);
         void PrintUnusedBarCodes(Host host, IFiscal fiscal);
 
-        void DeactivateOnLineBarCodes(ReceiptModifiersManager manager, System.Collections.Generic.IList<string> coupons);
+        /// <summary>
+        /// Returns the codes it deactivated and removed from coupons.
+        /// </summary>
+        System.Collections.Generic.IList<string> DeactivateOnLineBarCodes(ReceiptModifiersManager manager, System.Collections.Generic.IList<string> coupons);
         /// <summary>
         /// SubjectOfferIds selects which offers from the response are confirmed.
         /// </summary>

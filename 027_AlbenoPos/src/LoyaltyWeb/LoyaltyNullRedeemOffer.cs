@@ -38,8 +38,9 @@ namespace Albeno.Pos.LoyaltyWeb
         {
         }
 
-        public void DeactivateOnLineBarCodes(ReceiptModifiersManager manager, IList<string> coupons)
+        public IList<string> DeactivateOnLineBarCodes(ReceiptModifiersManager manager, IList<string> coupons)
         {
+            return new List<string>();
         }
 
         public bool OnConfirmRedeemOffer(LoyaltyCardRedeemOfferResponse loyaltyCardRedeemOfferResponse, long[] subjectOfferIds)

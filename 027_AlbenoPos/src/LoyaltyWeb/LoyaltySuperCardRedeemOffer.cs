@@ -622,7 +622,7 @@ namespace Albeno.Pos.LoyaltyWeb
         /// Deactivates every coupon whose status is not OK; removal from the list comes after the
         /// loop so the indexes stay valid while it runs.
         /// </summary>
-        public void DeactivateOnLineBarCodes(ReceiptModifiersManager manager, IList<string> coupons)
+        public IList<string> DeactivateOnLineBarCodes(ReceiptModifiersManager manager, IList<string> coupons)
         {
             UnusedBarcodeRedeemOffer unUsedResult;
             IList<string> removeCoupons = new List<string>(); 
@@ -641,6 +641,7 @@ namespace Albeno.Pos.LoyaltyWeb
             {
                 coupons.Remove(removeCoupons[i]);
             }
+            return removeCoupons;
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Albeno.Pos.UI.Forms
             // current item (-1), nothing is reset.
             if (documentOnReceipt is DocumentOnReceiptWebShop && receiptsMaster.Current != -1)
             {
-                if (!Permit.Show(this, Strings.List[884]))
+                if (!Permit.Show(this, Strings.List[884], string.Empty))
                 {
                     return;
                 }
@@ -60,7 +60,7 @@ namespace Albeno.Pos.UI.Forms
                     if (this.fiscal.Deposit(deposit, new decimal(0, 0, 0, false, 0)) != null || deposit.Status < new decimal(100, 0, 0, false, 2))
                     {
                         Logger.Log.Warn("There is no at least 1 deposit. Aborting bill closing operation.");
-                        Message.Show(this, Strings.List[2], Strings.List[448]);
+                        Message.Show(this, Strings.List[2], Strings.List[448], string.Empty);
 
                         return;
                     }
@@ -206,7 +206,7 @@ namespace Albeno.Pos.UI.Forms
                 {
                     Record(1, item.Ptr, null, item.Count, item);
                 }
-                webShopResult.Add(new Result(1, 1, documentCode, "", invoice.Ptr, DateTime.Now));
+                webShopResult.Add(new Result(1, 1, documentCode, "", new object[] { invoice.Ptr, DateTime.Now }));
                 dicCoder.Add(webShopCode);
                 blCoder.Add(invoice.Ptr);
                 retF7 = Permit.Show(this, Strings.List[886], "[" + documentCode + "]");
@@ -816,7 +816,7 @@ namespace Albeno.Pos.UI.Forms
                                     String.Empty,
                                     0,
                                     22,
-                                    host.ConnectionString);
+                                    host.ConnectionString, -1);
                 receiptsMaster.Invalidate();
             }
         }
@@ -837,7 +837,7 @@ namespace Albeno.Pos.UI.Forms
                                         String.Empty,
                                         0,
                                         13,
-                                        host.ConnectionString);
+                                        host.ConnectionString, -1);
                 }
             }
         }

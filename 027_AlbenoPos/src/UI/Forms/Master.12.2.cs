@@ -717,7 +717,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 // When set to Shutdown, the machine shuts down without asking. Other modes ask the
                 // cashier first. Touch terminals never shut down from here.
-                if (posConfiguration.Shutdown == ShutdownType.Force || Permit.Show(this, Strings.List[234]))
+                if (posConfiguration.Shutdown == ShutdownType.Force || Permit.Show(this, Strings.List[234], string.Empty))
                 {
                     Albeno.Pos.Agents.Windows.Shutdown();
                 }

@@ -99,7 +99,7 @@ namespace Albeno.Pos.UI.Forms
             Logger.Log.Debug("Asking user to choose the institution.");
 			Partners dialogPartners = new Partners(host, this, false);
 			dialogPartners.ShowDialog(this);
-			if (dialogPartners.ResultStatus == ResultType.Cancel)
+			if (dialogPartners.ResultStatus == Partners.ResultStatusType.Cancel)
 			{
 				Logger.Log.Warn("User did not choose the institution. Aborting bill closing operation.");
                 receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);    
@@ -189,7 +189,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 GenericDocumentChoice genericDocumentChoice = new GenericDocumentChoice(564, host.User.Point.Sector.ExportDocumentAlphaCodes);
                 genericDocumentChoice.ShowDialog();
-                if (genericDocumentChoice.Result == ResultType.Cancel)
+                if (genericDocumentChoice.Result == ThreeStateResultType.Cancel)
                 {
                     receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                     return;

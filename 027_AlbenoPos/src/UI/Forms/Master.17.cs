@@ -77,7 +77,7 @@ namespace Albeno.Pos.UI.Forms
           Decimal num7 = new Decimal(0);
           Decimal num8 = new Decimal(0);
           int num9 = -1;
-          using (ForcedDiscount forcedDiscount = new ForcedDiscount((System.Collections.Generic.IList<ReceiptItem>) this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (BillDiscountAddition) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
+          using (ForcedDiscount forcedDiscount = new ForcedDiscount((System.Collections.Generic.IList<ReceiptItem>) this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (int) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
           {
             forcedDiscount.ShowDialog((IWin32Window) this);
             panel1.BringToFront();
@@ -527,11 +527,11 @@ namespace Albeno.Pos.UI.Forms
         }
       }
       // The validator is created before the redeem offer, which takes it as an argument.
-      this.loyaltyCardValidator = new LoyaltyCardValidatorFactory((Form) this, this.host, this.posConfiguration.Printer, this.fiscal.OnLineFiscalization, (ILoyaltyCardActivater) this.shortcutsMaster).Create(this.host.User.Point.Sector.LoyaltyCard);
+      this.loyaltyCardValidator = new LoyaltyCardValidatorFactory(this, this.host, this.posConfiguration.Printer, this.fiscal.OnLineFiscalization, (IMasterShortCutsDisplayLoyalty) this.shortcutsMaster).Create(this.host.User.Point.Sector.LoyaltyCard);
       this.cardsServerResult = (ICardsServerResult) null;
       this.receiptModifiersManager.Deactivate();
       this.loyaltyCardValidator.DeactivateLoyaltyCardResponse();
-      this.ILoyaltySuperCardRedeemOffer = LoyaltyRedeemOfferFactory.Create(this.host.User.Point.Sector.LoyaltyCard, (Form) this, (IHost) this.host, this.loyaltyCardValidator);
+      this.ILoyaltySuperCardRedeemOffer = LoyaltyRedeemOfferFactory.Create(this.host.User.Point.Sector.LoyaltyCard, (Form) this, this.host, this.loyaltyCardValidator);
       // The next receipt number is fetched only while the local number is 1, and taken only when
       // the server returns more than 1.
       if (this.host.Server != null && this.host.User.Point.Receipt == 1L)
@@ -588,7 +588,7 @@ namespace Albeno.Pos.UI.Forms
         }
         return "error OldSessionCheck";
       }
-      if (!InitializeDepozitInFactory.Allow(this.host, this.fiscal, (IDisplayMessage) this))
+      if (!InitializeDepozitInFactory.Allow(this.host, this.fiscal, (IWin32Window) this))
       {
         if (Base.Touch)
           this.holderStart.Visible = this.digitsStart.Visible = true;
@@ -648,7 +648,7 @@ namespace Albeno.Pos.UI.Forms
       this.loyaltyButtonChoiceModifier = (ILoyaltyButtonChoiceModifier) new LoyaltyButtonChoiceModifier(this.host);
       this.buttonLoyalty.Visible = this.loyaltyButtonChoiceModifier.ButtonVisible;
       this.buttonLoyalty.Enabled = this.loyaltyButtonChoiceModifier.ButtonVisible;
-      this.cardInfoStartLife = Albeno.Pos.StartLife.StartLifeManageFactory.Create(this.host, (Control) this.shortcutsMaster);
+      this.cardInfoStartLife = Albeno.Pos.StartLife.StartLifeManageFactory.Create(this.host, this.shortcutsMaster);
       if (Base.Touch)
         this.holderStart.Visible = this.digitsStart.Visible = true;
       return string.Empty;

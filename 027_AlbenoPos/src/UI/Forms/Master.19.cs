@@ -442,7 +442,7 @@ namespace Albeno.Pos.UI.Forms
                                 return paids.ERROR_SCO;
                             }
                             this.buffer = (Base)paids;
-                            paids.Start((Failure)null);
+                            paids.Start((Payment)null);
                             paids.ShowSco((Base)this);
                             this.buffer = (Base)this;
                             this.Refresh();

@@ -49,8 +49,10 @@ namespace Albeno.Pos.UI.Forms
 #endif
         /*************************************************************************** BEG NCR SCO SERIALPORT *************************************/
         int ncrDepth = 0;
+#if DUPLICATE // PORT_MAIN and PORT_CANCEL are built from Master.cs (Master.23.cs sets them from the setup)
         int PORT_MAIN = Statup.PortMain;
         int PORT_CANCEL = Statup.PortCancel;
+#endif
         NetworkStream[] nwStream = null;
         System.Net.Sockets.TcpClient TcpClientListenerPOSEVENTS;
 #if DUPLICATE // Fiscal is built from Master.16.cs
@@ -272,7 +274,7 @@ namespace Albeno.Pos.UI.Forms
                 foreach (string discount in removingBarCodeCoupons)
                 {
                     Albeno.Pos.SCO.NCR_SCO.RemoveBarCodeCoupon(receiptModifiersManager, receiptsMaster.Receipt.BarcodeCoupons, discount);
-                    foreach (var item in receiptsMaster.Receipt.Items)
+                    foreach (ReceiptItem item in receiptsMaster.Receipt.Items)
                     {
                         // Receipt items that carry the removed barcode as a coupon are also
                         // deactivated.

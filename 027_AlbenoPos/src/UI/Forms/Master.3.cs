@@ -755,7 +755,7 @@ namespace Albeno.Pos.UI.Forms
 
                                                                 Partners partner = new Partners(host, this, false);
                                                                 partner.ShowDialog(this);
-                                                                if (partner.ResultStatus == DialogResult.None)
+                                                                if (partner.ResultStatus == Partners.ResultStatusType.Cancel)
                                                                 {
                                                                     Logger.Log.Warn("User did not choose partner...preparing cash account printing...");
                                                                 }

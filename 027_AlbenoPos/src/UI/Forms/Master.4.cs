@@ -53,7 +53,7 @@ namespace Albeno.Pos.UI.Forms
                 {
                     Employees dialog = new Employees(host);
                     dialog.ShowDialog(this);
-                    if (dialog.ResultStatus == ThreeStateResultType.Cancel)
+                    if (dialog.ResultStatus == Employees.ResultStatusType.Cancel)
                     {
                         return;
                     }

@@ -286,7 +286,7 @@ namespace Albeno.Pos.UI.Forms
 
 					Logger.Log.Debug("Processing bill (draft).");
 
-					IDocumentReferenceHelper reference2 = new DocumentReferenceNone(host, false, fiscal);
+					Albeno.Pos.Hosts.IDocumentReferenceHelper reference2 = new Albeno.Pos.Hosts.DocumentReferenceNone(host, false, fiscal);
 					// Zero means success. A non-zero result picks its message by absolute value,
 					// so -12 and 12 both show entry 12. Only a negative result also writes logs
 					// and, unless the draft was removed, closes the form.
@@ -346,7 +346,7 @@ namespace Albeno.Pos.UI.Forms
 								ThreeStateResultType dialogResult;
 								if (host.User.Point.StaticItems.GetString(Hosts.StaticItemType.EnableDocumentPrintingViaWindowsService) == "2")
 								{
-									if (Permit.Show(this, Strings.List[594]))
+									if (Permit.Show(this, Strings.List[594], string.Empty))
 									{
 										dialogResult = ThreeStateResultType.Ok;
 									}
@@ -632,7 +632,7 @@ namespace Albeno.Pos.UI.Forms
 							new Albeno.Pos.Devices.ThermalPrinter.GenerateReceiptIdMne(host.GetCompany.PUBusinessUnitCode,host.User.Point.PUTcrCode),
 							new ParameterHelperRawManager(fiscalManager.AdvancedFiscalManager.Buffer, "sp_posProfakturaKraj"));
 
-						IDocumentReferenceHelper reference2 = new DocumentReferenceNone(host, false, fiscal);
+						Albeno.Pos.Hosts.IDocumentReferenceHelper reference2 = new Albeno.Pos.Hosts.DocumentReferenceNone(host, false, fiscal);
 
 						Logger.Log.Debug("Processing bill (draft).");
 						// Here the fiscal manager is passed in, while the person path passes a
@@ -685,7 +685,7 @@ namespace Albeno.Pos.UI.Forms
 									ThreeStateResultType dialogResult;
 									if (host.User.Point.StaticItems.GetString(Hosts.StaticItemType.EnableDocumentPrintingViaWindowsService) == "2")
 									{
-										if (Permit.Show(this, Strings.List[594]))
+										if (Permit.Show(this, Strings.List[594], string.Empty))
 										{
 											dialogResult = ThreeStateResultType.Ok;
 										}
@@ -919,7 +919,7 @@ namespace Albeno.Pos.UI.Forms
 											ThreeStateResultType dialogResult;
 											if (host.User.Point.StaticItems.GetString(Hosts.StaticItemType.EnableDocumentPrintingViaWindowsService) == "2")
 											{
-												if (Permit.Show(this, Strings.List[594]))
+												if (Permit.Show(this, Strings.List[594], string.Empty))
 												{
 													dialogResult = ThreeStateResultType.Ok;
 												}
@@ -1026,7 +1026,7 @@ namespace Albeno.Pos.UI.Forms
 												ThreeStateResultType dialogResult;
 												if (host.User.Point.StaticItems.GetString(Hosts.StaticItemType.EnableDocumentPrintingViaWindowsService) == "2")
 												{
-													if (Permit.Show(this, Strings.List[594]))
+													if (Permit.Show(this, Strings.List[594], string.Empty))
 													{
 														dialogResult = ThreeStateResultType.Ok;
 													}

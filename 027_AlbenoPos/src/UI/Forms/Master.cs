@@ -170,12 +170,8 @@ namespace Albeno.Pos.UI.Forms {
 		private NcrPeriodicalReport NcrPeriodicalReport = new NcrPeriodicalReport();
         private string IP_ADDRESS = string.Empty;
         private string PASSWORD_SCO = string.Empty;
-#if DUPLICATE // PORT_MAIN is built from Master.21.cs
         private int PORT_MAIN;
-#endif
-#if DUPLICATE // PORT_CANCEL is built from Master.21.cs
         private int PORT_CANCEL;
-#endif
         private int PORT_POSEVENTS;
         private int PORT_CANCELPOSEVENTS;
         System.Net.IPEndPoint[] ipPoints;
