@@ -40,6 +40,34 @@ namespace Albeno.Pos.CardsServer
         public User User { get; set; }
         public LoyaltyCardDiscount[] LoyaltyCardDiscounts { get; set; }
         public Error Error { get; set; }
+        // What the till's card payment reads (Master): the sector lock, the discount kind (1 a
+        // discount on the bill), which total counts toward the turnover, the turnover and its
+        // limits, the balance, whether another payment may top the card up, and the discount
+        // tiers by turnover.
+        public bool SectorLock { get; set; }
+        public int DiscountType { get; set; }
+        public Poolers Pooler { get; set; }
+        public decimal Turnover { get; set; }
+        public decimal TurnoverLimit { get; set; }
+        public bool AllowedAdditionalPayments { get; set; }
+        public decimal AvailableAmount { get; set; }
+        public decimal TransactionLimit { get; set; }
+        public decimal DailyTurnover { get; set; }
+        public decimal DailyLimit { get; set; }
+        public PoolOff[] PoolOffs { get; set; }
+    }
+
+    /// <summary>
+    /// A discount tier of a card: Off percent on the turnover above Pool.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class PoolOff
+    {
+        public decimal Pool { get; set; }
+        public decimal Off { get; set; }
     }
 
     /// <summary>

@@ -150,7 +150,7 @@ namespace Albeno.Pos.UI.Forms
                 string aux = "[" + host.PosNumber + "-" + (host.User.Point.Receipt - 1) + "]";
 
                 // The whole list is logged once, before any document is printed.
-                logOnPos.ActionLogStringCollection(documents, (short) PosConfiguration.Module.Master,
+                logOnPos.ActionLogStringCollection(documents, (short) 50,
                                                    ILogOnPosType.MLP_RECEIPT_NONFISCAL_INFO);
                 foreach (StringCollection document in documents)
                     if (document.Count > 0)

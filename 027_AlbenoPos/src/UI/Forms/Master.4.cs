@@ -510,7 +510,7 @@ namespace Albeno.Pos.UI.Forms
 
             // Built before ReceiptClose so the close request carries the reference of the helper
             // passed in.
-            receiptStatistics.InvoiceRequestParameters = invRequestParametersBuilder.ProfakturaBuilder(documentReferenceHelper.ReferenceId, documentReferenceHelper.ReferenceDateTime, draft.GuidHeaderReceipt);
+            receiptStatistics.InvoiceRequestParameters = invRequestParametersBuilder.ProfakturaBuilder(documentReferenceHelper.ReferenceId, documentReferenceHelper.ReferenceDateTime, draft.GuidHeaderReceipt, null);
             partnerDocumentFiscals.AdvancedFiscalManager.GetRequestParameters(draft.GuidHeaderReceipt,ref receiptStatistics);
 
             ReceiptCloseResultType result = ReceiptClose(receiptStatistics, draft);
@@ -766,7 +766,7 @@ namespace Albeno.Pos.UI.Forms
 
 			if (Logger.Log.IsDebugEnabled) { Logger.Log.Debug("Closing fiscal receipt."); }
 
-            receiptStatistics.InvoiceRequestParameters = invRequestParametersBuilder.ProfakturaBuilder(documentReferenceHelper.ReferenceId, documentReferenceHelper.ReferenceDateTime, draft.GuidHeaderReceipt);
+            receiptStatistics.InvoiceRequestParameters = invRequestParametersBuilder.ProfakturaBuilder(documentReferenceHelper.ReferenceId, documentReferenceHelper.ReferenceDateTime, draft.GuidHeaderReceipt, null);
 
 			ReceiptCloseResultType result = ReceiptClose(receiptStatistics, draft);
 			if (result != ReceiptCloseResultType.isOk)

@@ -19,9 +19,9 @@ namespace Albeno.Pos.UI.Forms
         private Master owner;
         private Host host;
 
-        private IServer server;
+        private ESIR_API.Hosts.IServer server;
 
-        internal ProcessAdvances(Master owner, Host host, IServer server)
+        internal ProcessAdvances(Master owner, Host host, ESIR_API.Hosts.IServer server)
         {
             this.owner = owner;
             this.host = host;
