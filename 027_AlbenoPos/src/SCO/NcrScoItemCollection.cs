@@ -53,6 +53,18 @@ namespace Albeno.Pos.SCO
                     break;
                 }
         }
+        /// <summary>
+        /// The same for the line with this number and this bar code.
+        /// </summary>
+        internal void ModifyQuantity(int redniBroj, decimal kolicina, string barkod)
+        {
+            foreach (NcrScoItem item in this)
+                if (item.REDNIBROJ == redniBroj && item.BARKOD == barkod)
+                {
+                    item.KOLICINA = kolicina;
+                    break;
+                }
+        }
         internal void Void(int redniBroj)
         {
             foreach (NcrScoItem item in this)

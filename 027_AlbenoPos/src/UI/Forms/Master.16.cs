@@ -791,11 +791,11 @@ namespace Albeno.Pos.UI.Forms
                     logOnPos.ActionLog("[INFO] [RINFUZ PRED ISTEK ROKA - ODUSTAO]", 64, ILogOnPosType.MLP_BESTBEFORESCALES_STOP);
                     return;
                 }
-                discountModifier.Apply(receiptItem, DiscountBestBeforeScalesItems);
+                discountModifier.Apply(receiptItem, DiscountBestBeforeScalesItems, Albeno.Pos.Discounts.DiscountType.DiscountBestBeforeScalesItem);
                 host.SetFiscalTradeItemPlu(receiptItem.Fiscal, receiptItem.Record.Ptr);
                 if (receiptItem.Pair > -1)
                 {
-                    discountModifier.Apply(receiptsMaster.Receipt.Items[receiptItem.Pair], DiscountBestBeforeScalesItems);
+                    discountModifier.Apply(receiptsMaster.Receipt.Items[receiptItem.Pair], DiscountBestBeforeScalesItems, Albeno.Pos.Discounts.DiscountType.DiscountBestBeforeScalesItem);
                     // The paired line gets the fiscal PLU from the main item's record, so both
                     // lines stay under the same PLU.
                     host.SetFiscalTradeItemPlu(receiptsMaster.Receipt.Items[receiptItem.Pair].Fiscal, receiptItem.Record.Ptr);

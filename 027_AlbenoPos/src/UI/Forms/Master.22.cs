@@ -115,11 +115,11 @@ namespace Albeno.Pos.UI.Forms
                 if (ncrParser.isMessage("LoyaltyCard"))
                 {
                     string loyaltyNum = ncrParser.GetFieldData("AccountNumber", "");
-                    Albeno.Pos.UI.Controls.ScoPromptOnTextFactory scoOnTextFatory = new Albeno.Pos.UI.Controls.ScoPromptOnTextFactory();
+                    Albeno.Pos.UI.Paths.ScoPromptOnTextFactory scoOnTextFatory = new Albeno.Pos.UI.Paths.ScoPromptOnTextFactory();
                     // The prompt may replace the card number. Whatever it returns is echoed back
                     // in the LoyaltyCard reply.
                     IScanInputOnPromptSpecial scanInputLayout = scoOnTextFatory.Create(loyaltyNum, host);
-                    if (scanInputLayout.DoPromptLoyaltyRegister() == ClosingInputDialogState.Ok)
+                    if (scanInputLayout.DoPromptLoyaltyRegister() == PromptSpecialRegistration.Yes)
                     {
                         loyaltyNum = scanInputLayout.Buffer;
                     }
@@ -269,10 +269,10 @@ namespace Albeno.Pos.UI.Forms
                             // Coupons always end here and never reach the item lookup below.
                             return;
                         }
-                        Albeno.Pos.UI.Controls.ScoPromptOnTextFactory scoOnTextFatory = new Albeno.Pos.UI.Controls.ScoPromptOnTextFactory();
+                        Albeno.Pos.UI.Paths.ScoPromptOnTextFactory scoOnTextFatory = new Albeno.Pos.UI.Paths.ScoPromptOnTextFactory();
                         IScanInputOnPromptSpecial scanInputLayout = scoOnTextFatory.Create(barCodeOnScreen, host);
                         // The prompt may replace the scanned code before the item lookup.
-                        if (scanInputLayout.DoPromptLoyaltyRegister() == ClosingInputDialogState.Ok)
+                        if (scanInputLayout.DoPromptLoyaltyRegister() == PromptSpecialRegistration.Yes)
                         {
                             barCodeOnScreen = scanInputLayout.Buffer;
                         }

@@ -114,8 +114,8 @@ namespace Albeno.Pos.UI.Forms
 
                     string scoStringLoyalty = xp.GetFieldData("AccountNumber", "");
 
-                    IScanInputOnPromptSpecial promptLoyaltyLocal = new Albeno.Pos.UI.Controls.ScoPromptOnTextFactory().Create(scoStringLoyalty, host);
-                    if (promptLoyaltyLocal.DoPromptLoyaltyRegister() == ePromptOperationResult.Ok)
+                    IScanInputOnPromptSpecial promptLoyaltyLocal = new Albeno.Pos.UI.Paths.ScoPromptOnTextFactory().Create(scoStringLoyalty, host);
+                    if (promptLoyaltyLocal.DoPromptLoyaltyRegister() == PromptSpecialRegistration.Yes)
                     {
                         scoStringLoyalty = promptLoyaltyLocal.Buffer;
                     }
@@ -258,8 +258,8 @@ namespace Albeno.Pos.UI.Forms
                         return;
                     }
 
-                    IScanInputOnPromptSpecial prompt = new Albeno.Pos.UI.Controls.ScoPromptOnTextFactory().Create(scoString, host);
-                    if (prompt.DoPromptLoyaltyRegister() == ePromptOperationResult.Ok)
+                    IScanInputOnPromptSpecial prompt = new Albeno.Pos.UI.Paths.ScoPromptOnTextFactory().Create(scoString, host);
+                    if (prompt.DoPromptLoyaltyRegister() == PromptSpecialRegistration.Yes)
                     {
                         scoString = prompt.Buffer;
                     }
