@@ -52,6 +52,14 @@ namespace Albeno.Pos.CardsServer
         public decimal DailyLimit { get; set; }
         public decimal TransactionLimit { get; set; }
         public PoolOff[] PoolOffs { get; set; }
+        // What the till's card payment (Master) reads besides: the sector lock, the discount kind
+        // (1 a discount on the bill), which total counts toward the turnover, the periodic limit,
+        // and whether another payment may top the card up.
+        public bool SectorLock { get; set; }
+        public int DiscountType { get; set; }
+        public Poolers Pooler { get; set; }
+        public decimal TurnoverLimit { get; set; }
+        public bool AllowedAdditionalPayments { get; set; }
     }
 
     /// <summary>

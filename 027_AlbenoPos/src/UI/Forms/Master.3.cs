@@ -150,7 +150,7 @@ namespace Albeno.Pos.UI.Forms
                 string aux = "[" + host.PosNumber + "-" + (host.User.Point.Receipt - 1) + "]";
 
                 // The whole list is logged once, before any document is printed.
-                logOnPos.ActionLogStringCollection(documents, (short) PosConfiguration.Module.Master,
+                logOnPos.ActionLogStringCollection(documents, (short) 50,
                                                    ILogOnPosType.MLP_RECEIPT_NONFISCAL_INFO);
                 foreach (StringCollection document in documents)
                     if (document.Count > 0)
@@ -755,7 +755,7 @@ namespace Albeno.Pos.UI.Forms
 
                                                                 Partners partner = new Partners(host, this, false);
                                                                 partner.ShowDialog(this);
-                                                                if (partner.ResultStatus == DialogResult.None)
+                                                                if (partner.ResultStatus == Partners.ResultStatusType.Cancel)
                                                                 {
                                                                     Logger.Log.Warn("User did not choose partner...preparing cash account printing...");
                                                                 }
