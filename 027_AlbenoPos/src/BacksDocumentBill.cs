@@ -12,6 +12,7 @@ using Albeno.Pos.ProfitApp;
 using System.Drawing;
 using Albeno.Pos.Hosts;
 using Deposit = Albeno.Pos.Devices.Deposit;
+using Card = Albeno.Pos.CardsServer.Card;
 
 namespace Albeno.Pos
 {

@@ -12,12 +12,12 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     internal class CardsInsert : Message
     {
-        public CardsInsert(Card card)
+        public CardsInsert(Albeno.Pos.CardsServer.Card card)
             : base(Strings.List[643], card.User == null ? string.Empty : card.User.Name, card.AlterTrack)
         {
         }
 
-        public static void Show(IWin32Window owner, Host host, Card card, IFiscal fiscal)
+        public static void Show(IWin32Window owner, Host host, Albeno.Pos.CardsServer.Card card, IFiscal fiscal)
         {
             if (card == null || Albeno.Pos.SCO.Configuration.JE_SCO)
             {

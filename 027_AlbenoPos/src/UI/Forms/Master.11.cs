@@ -27,7 +27,7 @@ namespace Albeno.Pos.UI.Forms
         {
             if (host.Kpos2 != null)
             {
-                Card card = null;
+                Albeno.Pos.Kpos2.Card card = null;
                 decimal off = 0;
 
                 Wait wait = null;

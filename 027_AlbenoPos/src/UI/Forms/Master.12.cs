@@ -470,7 +470,7 @@ namespace Albeno.Pos.UI.Forms
                             try
                             {
                                 decimal total0 = 0;
-                                Card card = host.Kpos2.Card(host.User.Point.Sector.Unit.Ptr, null, receiptsMaster.Receipt.Kpos2.Card.Ptr, ref total0);
+                                Albeno.Pos.Kpos2.Card card = host.Kpos2.Card(host.User.Point.Sector.Unit.Ptr, null, receiptsMaster.Receipt.Kpos2.Card.Ptr, ref total0);
                                 // The wait window is closed right after the lookup and again in
                                 // the catch, so it does not stay open if the lookup throws.
                                 wait.Close();

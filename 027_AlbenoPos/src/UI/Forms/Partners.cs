@@ -248,7 +248,7 @@ namespace Albeno.Pos.UI.Forms
             }
 			if (dialog.DialogResult == DialogResult.OK)
 			{
-				Card cardInformation = new Card();
+				Albeno.Pos.CardsServer.Card cardInformation = new Albeno.Pos.CardsServer.Card();
 				Wait cardGetWait = Wait.Show(Strings.List[166]);
 				string error = host.Carder.Get(cardId, alterTrack, manual, bufferRight, cardInformation);
 				cardGetWait.Close();
