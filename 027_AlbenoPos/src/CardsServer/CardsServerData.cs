@@ -43,7 +43,8 @@ namespace Albeno.Pos.CardsServer
     }
 
     /// <summary>
-    /// The card's holder.
+    /// The card's holder: the purchase that activates the card (Fk_St_201, Fk_Id), and the
+    /// greetings the till shows when the card is read (birthday, patron saint's day, a message).
     /// </summary>
     [Serializable]
     [GeneratedCode("System.Xml", "4.8.9037.0")]
@@ -53,6 +54,11 @@ namespace Albeno.Pos.CardsServer
     {
         public int Ptr { get; set; }
         public string Name { get; set; }
+        public int Fk_St_201 { get; set; }
+        public int Fk_Id { get; set; }
+        public bool IsBirthday { get; set; }
+        public bool IsSlava { get; set; }
+        public string DisplayedMessage { get; set; }
     }
 
     /// <summary>

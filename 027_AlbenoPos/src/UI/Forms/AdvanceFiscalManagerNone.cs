@@ -10,7 +10,7 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     internal class AdvanceFiscalManagerNone : IAdvanceFiscalManager
     {
-        public Errors Manage(Basket basket, Draft draft, ref decimal total, IDraftTaxCalculator taxCalculator)
+        public Errors Manage(Albeno.Pos.Basket basket, Draft draft, ref decimal total, IDraftTaxCalculator taxCalculator)
         {
             return null;
         }

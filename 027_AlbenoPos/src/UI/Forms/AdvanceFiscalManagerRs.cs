@@ -29,7 +29,7 @@ namespace Albeno.Pos.UI.Forms
             this.server = server;
         }
 
-        public Errors Manage(Basket basket, Draft draft, ref decimal total, IDraftTaxCalculator taxCalculator)
+        public Errors Manage(Albeno.Pos.Basket basket, Draft draft, ref decimal total, IDraftTaxCalculator taxCalculator)
         {
             // Reset first so a previous call's selection never leaks into the buffer or request
             // parameters.

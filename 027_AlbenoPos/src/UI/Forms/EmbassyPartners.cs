@@ -15,7 +15,7 @@ namespace Albeno.Pos.UI.Forms
         /// On success, stores the buyer identifiers and sets ReduceTax; on any failure returns an
         /// error and leaves the earlier state as it was.
         /// </summary>
-        internal Albeno.Pos.Errors EmbassyPartnersManage(Host host, Basket basket, IWin32Window owner, Draft draft, EmbassyDateUserYearType embassyDateUser, IBuyersIdButtonChoiceResult buyersIdChoiceResult)
+        internal Albeno.Pos.Errors EmbassyPartnersManage(Host host, Albeno.Pos.Basket basket, IWin32Window owner, Draft draft, EmbassyDateUserYearType embassyDateUser, IBuyersIdButtonChoiceResult buyersIdChoiceResult)
         {
 
             // Validation against the basket total runs before any dialog, so an invalid setup

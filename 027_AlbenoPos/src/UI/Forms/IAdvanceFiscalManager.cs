@@ -10,7 +10,7 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     internal interface IAdvanceFiscalManager
     {
-        Errors Manage(Basket basket, Draft draft, ref decimal total, IDraftTaxCalculator taxCalculator);
+        Errors Manage(Albeno.Pos.Basket basket, Draft draft, ref decimal total, IDraftTaxCalculator taxCalculator);
 
         string Buffer { get; }
 

@@ -186,7 +186,7 @@ namespace Albeno.Pos.UI.Forms
 		/// </summary>
 		private void whatSearch_EditsEnter(object sender, EventArgs e)
 		{
-			Search helperSearch = new Search(this.whatSearch.Buffer);
+			Albeno.Pos.Search helperSearch = new Albeno.Pos.Search(this.whatSearch.Buffer);
 			// The wait window is hidden before any error message and closed after both paths.
 			Wait waitSearch = Wait.Show(Strings.List[68]);
 			Errors errors = host.Partners(helperSearch,filterVat);

@@ -297,7 +297,7 @@ namespace Albeno.Pos.UI.Forms
 
     private void whatSearch_EditsEnter(object sender, System.EventArgs e)
     {
-      Albeno.Pos.Search search=new Search(whatSearch.Buffer);
+      Albeno.Pos.Search search=new Albeno.Pos.Search(whatSearch.Buffer);
 
       Wait wait = Wait.Show(Strings.List[156]);
 

@@ -136,7 +136,7 @@ namespace Albeno.Pos.UI.Forms
             List<string> list = new List<string>();
 
             Errors err = host.GetPosTransactionTidLog(
-                new PosTransactionPrintLogParameters(string.Empty, bufferDate, sector.Ptr), list);
+                new PosTransactionPrintLogParameters(string.Empty, bufferDate, (int)sector.Ptr), list);
 
             // A failed fetch is reported, but the dialog still opens, holding whatever TIDs the
             // list received.
@@ -170,7 +170,7 @@ namespace Albeno.Pos.UI.Forms
 
             try
             {
-                foreach (Hosts.PaymentSubmethod paymentSubmethod in sector.Cards.PaymentSubethods)
+                foreach (Albeno.Pos.PaymentSubmethod paymentSubmethod in sector.Cards.PaymentSubethods)
                 {
                     if (paymentSubmethod.Id == id)
                     {
@@ -235,7 +235,7 @@ namespace Albeno.Pos.UI.Forms
             // textAmount
             // 
             this.textAmount.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            this.textAmount.Keyboard = Albeno.Pos.UI.Controls.KeyboardType.Numeric;
+            this.textAmount.Keyboard = Albeno.Pos.UI.KeyboardType.Numeric;
             this.textAmount.Location = new System.Drawing.Point(160, 198);
             this.textAmount.Masked = false;
             this.textAmount.MaximalLength = 8;
@@ -423,7 +423,7 @@ namespace Albeno.Pos.UI.Forms
             if (this.result == PosTransactionArchiveChoiseType.CloseDay)
             {
                 PrintSlipCloseDayLog printSlipCloseDayLog = new PrintSlipCloseDayLog(host, fiscal, this,
-                    new PosTransactionPrintLogParameters(tid, bufferDate, host.User.Point.Sector.Ptr));
+                    new PosTransactionPrintLogParameters(tid, bufferDate, (int)host.User.Point.Sector.Ptr));
 
                 Errors err = printSlipCloseDayLog.Print();
                 if (err != null)
@@ -448,7 +448,7 @@ namespace Albeno.Pos.UI.Forms
             }
 
             PosTransactionPrintLogParameters p = new PosTransactionPrintLogParameters(tid,
-                this.bufferDate, asd, amount, host.User.Point.Sector.Ptr);
+                this.bufferDate, asd, amount, (int)host.User.Point.Sector.Ptr);
 
             List<AuthorizationReponse> list = new List<AuthorizationReponse>();
             Errors errors = this.host.GetPosTransactionLog(p, list);
