@@ -83,6 +83,15 @@ namespace FraudManagementHelperUtil
             return Send<ClosedCumulativeShoppingCartResponse>("smartShop/closedCumulativeShoppingCart?locationCode=" + locationCode, new { basketId = basketId }, null, null, null);
         }
 
+        /// <summary>
+        /// The self-scan basket a QR code from the customer's phone names (its id, the loyalty card
+        /// and the card's expiry as YYMM), as the shopping service reads it for the location.
+        /// </summary>
+        public static QRBasketData ProcessQRData(string qrData, int locationCode)
+        {
+            return Send<QRBasketData>("smartShop/processQRData?locationCode=" + locationCode, new { qrData = qrData }, null, null, null);
+        }
+
         private static T Send<T>(string path, object body, string apiuser, string apipassword, LoyaltyID? loyaltyId) where T : BaseClass, new()
         {
             try
@@ -292,6 +301,18 @@ namespace FraudManagementHelperUtil
         }
 
         public class FinishShoppingResponse : BaseResponse { }
+
+        public class QRBasketData : BaseResponse
+        {
+            public long basketId { get; set; }
+            public string cardCRD { get; set; }
+            public string cardEXP { get; set; }
+            public bool noAdditionalItems { get; set; }
+            public bool protectionFlag { get; set; }
+
+            [JsonIgnore]
+            public bool isOK { get { return IsOK; } }
+        }
 
         public class ClosedCumulativeShoppingCartResponse : BaseResponse
         {

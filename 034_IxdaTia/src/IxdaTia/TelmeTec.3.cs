@@ -142,6 +142,36 @@ namespace IxdaTia
         }
 
         /// <summary>
+        /// Reads the SuperCard QR code of the new model: prefix;Version;UUID;BrojKartice;OTPType;OTP;CRC.
+        /// With validate the code must hold all seven fields, a card number and a numeric OTP type;
+        /// what does not fit comes back in errorMessage (isOK false), never as an exception.
+        /// </summary>
+        public static QRData ProcessQRData(string input, bool validate)
+        {
+            QRData qrData = new QRData();
+            string[] fields = (input ?? string.Empty).Split(';');
+            if (validate && (fields.Length < 7 || String.IsNullOrWhiteSpace(fields[3])))
+            {
+                qrData.errorMessage = String.Format("QR code has {0} fields or no card number.", fields.Length);
+                return qrData;
+            }
+            qrData.prefix = fields.Length > 0 ? fields[0].Trim() : null;
+            qrData.Version = fields.Length > 1 ? fields[1].Trim() : null;
+            qrData.UUID = fields.Length > 2 ? fields[2].Trim() : null;
+            qrData.BrojKartice = fields.Length > 3 ? fields[3].Trim() : null;
+            byte otpType = 0;
+            if (fields.Length > 4 && !Byte.TryParse(fields[4].Trim(), out otpType) && validate)
+            {
+                qrData.errorMessage = String.Format("QR code OTP type '{0}' is not a number.", fields[4]);
+                return qrData;
+            }
+            qrData.OTPType = otpType;
+            qrData.OTP = fields.Length > 5 ? fields[5].Trim() : null;
+            qrData.CRC = fields.Length > 6 ? fields[6].Trim() : null;
+            return qrData;
+        }
+
+        /// <summary>
         /// Sets the same value here and in InstantPaymentHelper, so both keep the same timeout.
         /// Because the field is static, the change applies to every later call in the process.
         /// </summary>

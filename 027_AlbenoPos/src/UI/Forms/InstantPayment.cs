@@ -9,6 +9,7 @@ namespace Albeno.Pos.UI.Forms
     using InstantPaymentHelperUtil;
     using Albeno.Pos.Hosts;
     using Albeno.Pos.SCO;
+    using Point = System.Drawing.Point;
 
     /// <summary>
     /// BEG-31659 = INSTANT PLAĆANJE = 

@@ -262,7 +262,7 @@ namespace Albeno.Pos.UI.Forms
 		                ThreeStateResultType retVal = permit.Result;
 		                // Only an explicit No stops activation; any other result goes on to
 		                // activate.
-		                if (retVal == ThreeStateResultType.NO)
+		                if (retVal == ThreeStateResultType.Cancel)
 		                {
 		                    return false;
 		                }
@@ -272,7 +272,7 @@ namespace Albeno.Pos.UI.Forms
 		                voucherStatusInfo = LoyaltyCardHelperUtil.LoyaltyCardHelper.GetSetVoucherInfo(barCode,
 		                                                                                              LoyaltyCardHelperUtil.VoucherStatusType.Aktivna,
 		                                                                                              null,
-		                                                                                              host.User.Point.Sector.Ptr,
+		                                                                                              (int)host.User.Point.Sector.Ptr,
 		                                                                                              host.PosNumber,
 		                                                                                              -1*_user,
 		                                                                                              null,

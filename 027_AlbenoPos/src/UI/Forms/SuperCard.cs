@@ -15,6 +15,8 @@ using Albeno.Pos.ProfitApp;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Graphics;
+using Point = System.Drawing.Point;
+using Digits = Albeno.Pos.Formats.Digits;
 
 
 

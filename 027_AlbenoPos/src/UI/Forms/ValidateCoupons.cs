@@ -443,7 +443,7 @@ namespace Albeno.Pos.UI.Forms
                     // The typed or scanned code is activated through the loyalty service for this
                     // card, point sector, POS number and user. GUID_receipt stays Guid.Empty when
                     // the dialog was built without a receipt.
-                    VoucherStatusInfo vocoherStatusInfo = LoyaltyCardHelper.GetSetVoucherInfo(buffer.ToString(), VoucherStatusType.Active, cardInfoResponce.CardNumber, host.User.Point.Sector.Ptr, host.PosNumber, host.User.Ptr,GUID_receipt, false);
+                    VoucherStatusInfo vocoherStatusInfo = LoyaltyCardHelper.GetSetVoucherInfo(buffer.ToString(), VoucherStatusType.Active, cardInfoResponce.CardNumber, (int)host.User.Point.Sector.Ptr, host.PosNumber, host.User.Ptr,GUID_receipt, false);
                     // On a refusal the code and the service's error text are shown in the status
                     // frame. The buffer is cleared, so the cashier starts the next code from an
                     // empty field.
