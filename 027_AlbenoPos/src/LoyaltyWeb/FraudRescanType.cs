@@ -9,9 +9,5 @@ namespace Albeno.Pos.LoyaltyWeb
         FullRescan = 6,
         PartialRescan = 7,
         SkipRescan = 8,
-        /// <summary>
-        /// The cashier declined a retry: the None the proxy answers then.
-        /// </summary>
-        NoRescan = None,
     }
 }

@@ -12,10 +12,6 @@ namespace Albeno.Pos.LoyaltyWeb
         /// Output goes to both the laser printer and the fiscal printer.
         /// </summary>
         Both = 2,
-        FiscalizationService = 3,
-        /// <summary>
-        /// The copy printed for partners through the print service: the laser printer output.
-        /// </summary>
-        PrintedForPartners = LaserPrinter
+        FiscalizationService = 3
     }
 }

@@ -12,10 +12,6 @@ namespace Albeno.Pos.ProfitApp
         CashBack = 1,
         Payment = 2,
         Cancel = 3,
-        TokenPostFirst = 4,
-        /// <summary>
-        /// No ProfitApp request on the receipt (cash payment may start): the None state.
-        /// </summary>
-        DiscontGet = None
+        TokenPostFirst = 4
     }
 }

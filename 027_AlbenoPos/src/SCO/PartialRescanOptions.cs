@@ -7,10 +7,6 @@ namespace Albeno.Pos.SCO
     {
         Cancel = 0,
         RescanTrue = 1,
-        RescanFalse = 2,
-        /// <summary>
-        /// Leaving the scan: the Cancel RescanSelfScan answers.
-        /// </summary>
-        ExitMscan = Cancel
+        RescanFalse = 2
     }
 }

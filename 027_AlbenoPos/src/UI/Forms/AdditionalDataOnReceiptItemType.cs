@@ -5,10 +5,6 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     internal enum AdditionalDataOnReceiptItemType
     { 
-        GiftCard = 0,
-        /// <summary>
-        /// A line paid through the terminal when it was added (the gift card line).
-        /// </summary>
-        Payment = GiftCard
+        GiftCard = 0
     }
 }

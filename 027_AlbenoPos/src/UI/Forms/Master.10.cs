@@ -256,7 +256,7 @@ namespace Albeno.Pos.UI.Forms
 
             switch (genericDocumentChoice.Result)
             {
-                case ThreeStateResultType.Exit:
+                case ThreeStateResultType.Cancel:
                     return true;
 
                 case ThreeStateResultType.Special:
@@ -612,7 +612,7 @@ namespace Albeno.Pos.UI.Forms
                 {
                     // A partner result or any profit-app request other than DiscontGet sends the
                     // receipt to the general payments screen instead of cash.
-                    if (partnerProxy.PartnersResultProxy.Result != null || profitAppHelper != ProfitAppRequestType.DiscontGet)
+                    if (partnerProxy.PartnersResultProxy.Result != null || profitAppHelper != ProfitAppRequestType.None)
                     {
                         buttonPaids_Clicked(null, null);
                         return;
@@ -853,7 +853,7 @@ namespace Albeno.Pos.UI.Forms
             // Lines carrying payment data cannot be deleted here.
             if (receiptItem.AdditionalDataOnReceiptItem != null &&
                 receiptItem.AdditionalDataOnReceiptItem.AdditionalDataOnReceiptItemType ==
-                AdditionalDataOnReceiptItemType.Payment)
+                AdditionalDataOnReceiptItemType.GiftCard)
             {
                 MessageAlert.Show(this, Strings.List[747]);
                 return;

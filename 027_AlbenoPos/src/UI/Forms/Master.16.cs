@@ -195,7 +195,7 @@ namespace Albeno.Pos.UI.Forms
 
                 FraudRescanType fraudRescanType = fraudManagementProxy.FraudManagement(this);
                 // NoRescan is treated as the cashier cancelling, so nothing is changed.
-                if (fraudRescanType == FraudRescanType.NoRescan)
+                if (fraudRescanType == FraudRescanType.None)
                 {
                     MessageAlert.Show(this, "ODUSTALI STE OD Sken za tren-a.");
                     return;
@@ -435,7 +435,7 @@ namespace Albeno.Pos.UI.Forms
                     permitComplete.StartPosition = FormStartPosition.CenterScreen;
                     permitComplete.ShowDialog(this);
                     ThreeStateResultType result = permitComplete.Result;
-                    if (result == ThreeStateResultType.Close)
+                    if (result == ThreeStateResultType.Cancel)
                         return;
                     if (result == ThreeStateResultType.Special)
                     {
@@ -547,7 +547,7 @@ namespace Albeno.Pos.UI.Forms
                             permitComplete.StartPosition = FormStartPosition.CenterScreen;
                             permitComplete.ShowDialog(this);
                             ThreeStateResultType result = permitComplete.Result;
-                            if (result == ThreeStateResultType.Close)
+                            if (result == ThreeStateResultType.Cancel)
                             {
                                 SelfScanDropped(true);
                                 return;
@@ -570,7 +570,7 @@ namespace Albeno.Pos.UI.Forms
                                 // reused.
                                 SelfScan.RefreshItemsNewPkId(this, ssHeader.Pk_id, ref selfScanItemCollection);
 
-                                if (options == PartialRescanOptions.ExitMscan)
+                                if (options == PartialRescanOptions.Cancel)
                                 {
                                     SelfScanDropped(true);
                                     return;

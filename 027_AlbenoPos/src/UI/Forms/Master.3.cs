@@ -730,7 +730,7 @@ namespace Albeno.Pos.UI.Forms
 
                                             if (isConfOk == false)
                                             {
-                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.PrintedForPartners || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
+                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.LaserPrinter || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
                                                 {
                                                     Message.Show(this, Strings.List[0], Strings.List[2], Strings.List[580], textInputStart.Location);
                                                     Logger.Log.Debug("Windows Service configuration is not valid /check Host ip parameter/");
@@ -782,7 +782,7 @@ namespace Albeno.Pos.UI.Forms
                                                                     IVReceiptGenerator vReceiptGenerator = new VReceiptGeneratorNonFiscal(fiscal, partnersCashAccount);
                                                                     vReceiptGenerator.Generate(draft, host);
                                                                 }
-                                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.PrintedForPartners || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
+                                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.LaserPrinter || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
                                                                 {
                                                                     // Order of the values sent to the print service:
                                                                     // draft, organisational unit, partner, POS number.

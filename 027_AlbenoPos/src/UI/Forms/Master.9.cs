@@ -40,7 +40,7 @@ namespace Albeno.Pos.UI.Forms
 				documentDialog.StartPosition = FormStartPosition.CenterScreen;
 				documentDialog.ShowDialog(this);
 				ThreeStateResultType documentDialogResult = documentDialog.Result;
-				if (documentDialogResult == ThreeStateResultType.No)
+				if (documentDialogResult == ThreeStateResultType.Cancel)
 				{
 					return;
 				}
@@ -160,7 +160,7 @@ namespace Albeno.Pos.UI.Forms
 
 					Refresh();
 
-					if (basketInvoice.Result == ThreeStateResultType.No)
+					if (basketInvoice.Result == ThreeStateResultType.Cancel)
 					{
 						// Cancelling undoes the loyalty state only while receipt modifiers are
 						// active.
@@ -554,7 +554,7 @@ namespace Albeno.Pos.UI.Forms
 						basketInvoice.ShowDialog(this);
 
 						Refresh();
-						if (basketInvoice.Result == ThreeStateResultType.No)
+						if (basketInvoice.Result == ThreeStateResultType.Cancel)
 						{
 							return;
 						}
@@ -566,7 +566,7 @@ namespace Albeno.Pos.UI.Forms
 							GenericDocumentChoice xmlPatternDialog = new GenericDocumentChoice(564,
 										host.User.Point.Sector.ExportDocumentAlphaCodes);
 							xmlPatternDialog.ShowDialog();
-							if (xmlPatternDialog.Result == ThreeStateResultType.No)
+							if (xmlPatternDialog.Result == ThreeStateResultType.Cancel)
 							{
 								return;
 							}
@@ -787,7 +787,7 @@ namespace Albeno.Pos.UI.Forms
 					ThreeStateResultType documentDialogResult = documentDialog.Result;
 					Albeno.Pos.Basket basket = null;
 
-					if (documentDialogResult == ThreeStateResultType.No)
+					if (documentDialogResult == ThreeStateResultType.Cancel)
 					{
 						Logger.Log.Warn("Canceling pro-forma invoice document. (dialog result selection...)");
 						receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
@@ -828,7 +828,7 @@ namespace Albeno.Pos.UI.Forms
 					{
 						string invoiceNo = string.Empty;
 						DateTime date = DateTime.Now;
-						if (documentDialogResult == ThreeStateResultType.No)
+						if (documentDialogResult == ThreeStateResultType.Cancel)
 						{
 							Logger.Log.Warn("Canceling pro-forma invoice document. (dialog result selection...)");
 							receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);

@@ -7,12 +7,6 @@ namespace Albeno.Pos.UI.Forms
     {
         Cancel, 
         Ok,
-        Special,
-        /// <summary>
-        /// The names some callers give the Cancel outcome (the No, close or exit button).
-        /// </summary>
-        No = Cancel,
-        Close = Cancel,
-        Exit = Cancel
+        Special
     }
 }
