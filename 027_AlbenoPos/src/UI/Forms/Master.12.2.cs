@@ -55,7 +55,7 @@ namespace Albeno.Pos.UI.Forms
                     index = index + 1;
                     idPosDokument = (long)dr[0];
                     opis = dr[1].ToString();
-                    Basket basket = new Basket();
+                    Albeno.Pos.Basket basket = new Albeno.Pos.Basket();
                     Errors eLoad = host.Basket(basket, (int)idPosDokument);
                     if (eLoad != null)
                     {
@@ -717,7 +717,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 // When set to Shutdown, the machine shuts down without asking. Other modes ask the
                 // cashier first. Touch terminals never shut down from here.
-                if (posConfiguration.Shutdown == ShutdownType.Force || Permit.Show(this, Strings.List[234]))
+                if (posConfiguration.Shutdown == ShutdownType.Force || Permit.Show(this, Strings.List[234], string.Empty))
                 {
                     Albeno.Pos.Agents.Windows.Shutdown();
                 }
