@@ -2,7 +2,8 @@
 // product (the till's FraudManagementHelperUtil client). Baskets are put in by a test or a person
 // (Put: basket id, card, items with barcode, name, quantity, price in hundredths, weighed flag).
 // smartShop/closeShopping gives the basket's items, smartShop/closedCumulativeShoppingCart its
-// barcodes with summed quantities, smartShop/finishShopping closes it. Behind Basic auth with the
+// barcodes with summed quantities, smartShop/finishShopping closes it, smartShop/processQRData reads
+// the basket a phone's QR code names (Base64 of "basketId;YYMM"). Behind Basic auth with the
 // configured user: selfScan/openBasket starts a session under the request's uuid, selfScan/closeBasket
 // keeps the actions and asks for a rescan of RescanPercent of the pieces (100: a full rescan),
 // selfScan/rescanBasket lists the products whose rescanned quantity differs from the closed basket,
@@ -84,6 +85,8 @@ namespace StandIns.Services
 
         object SmartShop(string operation, JObject body)
         {
+            if (operation == "processQRData")
+                return ProcessQRData((string)body["qrData"]);
             Basket basket = Find(body["basketId"]);
             if (basket == null || (body["cardcode"] != null && (string)body["cardcode"] != basket.card))
                 return Error("404", "Korpa ne postoji");
@@ -105,6 +108,22 @@ namespace StandIns.Services
                     return new { };
             }
             return Error("404", operation);
+        }
+
+        /// <summary>
+        /// The QR code a customer's phone shows for a basket: here the Base64 of "basketId;YYMM" (the
+        /// card's expiry). Answers the basket's id and card with that expiry.
+        /// </summary>
+        object ProcessQRData(string qrData)
+        {
+            string[] fields;
+            try { fields = Encoding.UTF8.GetString(Convert.FromBase64String(qrData ?? string.Empty)).Split(';'); }
+            catch (FormatException) { return Error("400", "QR kod nije ispravan"); }
+            long id;
+            Basket basket = fields.Length == 2 && long.TryParse(fields[0], out id) ? Find(id) : null;
+            if (basket == null)
+                return Error("404", "Korpa ne postoji");
+            return new { basketId = long.Parse(fields[0]), cardCRD = basket.card, cardEXP = fields[1], noAdditionalItems = true, protectionFlag = false };
         }
 
         object SelfScan(string operation, JObject body)
