@@ -148,6 +148,10 @@ namespace Albeno.Pos.Hosts;
 
         EnableEcrModeManualCardSelection = 7168,
 
+        // Read by EftPaymentEcrMode (how the ECR mode text of the payment methods is parsed); the
+        // source names no number for it, so it takes a free key after the last one.
+        PurchaseWithCashBackParseModel = 9399,
+
         DefaultDepositAmountFiscalization = 7251,
 
         UsbFlashPartitionForBackUp = 7252,
@@ -274,4 +278,10 @@ namespace Albeno.Pos.Hosts;
         EnableAutomaticLogOffInactivity = 9290,
 
         EnableDocReferenceWebShopProformaInvoice = 9396,
+
+        // The two keys below are read by Master (fiscal retry on error 349, SCO cover handling);
+        // the source names no number for them, so they take the next free keys.
+        FiscalMaxAttempts = 9397,
+
+        EnableScoCoverHandle = 9398,
     }

@@ -34,7 +34,7 @@ namespace Albeno.Pos.UI.Forms
             // current item (-1), nothing is reset.
             if (documentOnReceipt is DocumentOnReceiptWebShop && receiptsMaster.Current != -1)
             {
-                if (!Permit.Show(this, Strings.List[884]))
+                if (!Permit.Show(this, Strings.List[884], string.Empty))
                 {
                     return;
                 }
@@ -60,7 +60,7 @@ namespace Albeno.Pos.UI.Forms
                     if (this.fiscal.Deposit(deposit, new decimal(0, 0, 0, false, 0)) != null || deposit.Status < new decimal(100, 0, 0, false, 2))
                     {
                         Logger.Log.Warn("There is no at least 1 deposit. Aborting bill closing operation.");
-                        Message.Show(this, Strings.List[2], Strings.List[448]);
+                        Message.Show(this, Strings.List[2], Strings.List[448], string.Empty);
 
                         return;
                     }
@@ -188,7 +188,7 @@ namespace Albeno.Pos.UI.Forms
                     Logger.Log.DebugFormat("Retrieving invoice {0}.", invoice.Ptr);
                 }
                 w = Wait.Show(Strings.List[881] + "....");
-                Basket basket = new Basket();
+                Albeno.Pos.Basket basket = new Albeno.Pos.Basket();
                 errors = host.Basket(basket, invoice.Ptr);
 
                 if (errors != null)
@@ -202,11 +202,11 @@ namespace Albeno.Pos.UI.Forms
                 }
                 // Items are recorded before the code and Ptr are appended. A failed basket fetch
                 // therefore leaves both lists and webShopResult unchanged.
-                foreach (Basket.Item item in basket.Items)
+                foreach (Albeno.Pos.Basket.Item item in basket.Items)
                 {
                     Record(1, item.Ptr, null, item.Count, item);
                 }
-                webShopResult.Add(new Result(1, 1, documentCode, "", invoice.Ptr, DateTime.Now));
+                webShopResult.Add(new Result(1, 1, documentCode, "", new object[] { invoice.Ptr, DateTime.Now }));
                 dicCoder.Add(webShopCode);
                 blCoder.Add(invoice.Ptr);
                 retF7 = Permit.Show(this, Strings.List[886], "[" + documentCode + "]");
@@ -256,7 +256,7 @@ namespace Albeno.Pos.UI.Forms
 
             switch (genericDocumentChoice.Result)
             {
-                case ThreeStateResultType.Exit:
+                case ThreeStateResultType.Cancel:
                     return true;
 
                 case ThreeStateResultType.Special:
@@ -612,7 +612,7 @@ namespace Albeno.Pos.UI.Forms
                 {
                     // A partner result or any profit-app request other than DiscontGet sends the
                     // receipt to the general payments screen instead of cash.
-                    if (partnerProxy.PartnersResultProxy.Result != null || profitAppHelper != ProfitAppRequestType.DiscontGet)
+                    if (partnerProxy.PartnersResultProxy.Result != null || profitAppHelper != ProfitAppRequestType.None)
                     {
                         buttonPaids_Clicked(null, null);
                         return;
@@ -653,11 +653,11 @@ namespace Albeno.Pos.UI.Forms
                     RedeemOfferCheck();
                     this.receiptModifiersManager.ModifyReceipt(BillClosingType.Normal, this.receiptsMaster.Receipt);
                     OnInitializeBillPromoMessage(PromoMessageOnScreenType.EndOfBill);
-                    if (Ac(Keys.None))
+                    if (PerformPayments(Keys.None))
                     {
                         return;
                     }
-                    // Ptr 3 marks the cash-entry stage. It is set only after Ac has not taken
+                    // Ptr 3 marks the cash-entry stage. It is set only after PerformPayments has not taken
                     // over, and is reset to 1 if the unused-barcode check is refused.
                     Ptr = 3;
                     Draft draft = receiptsMaster.Draft();
@@ -816,7 +816,7 @@ namespace Albeno.Pos.UI.Forms
                                     String.Empty,
                                     0,
                                     22,
-                                    host.ConnectionString);
+                                    host.ConnectionString, -1);
                 receiptsMaster.Invalidate();
             }
         }
@@ -837,7 +837,7 @@ namespace Albeno.Pos.UI.Forms
                                         String.Empty,
                                         0,
                                         13,
-                                        host.ConnectionString);
+                                        host.ConnectionString, -1);
                 }
             }
         }
@@ -853,7 +853,7 @@ namespace Albeno.Pos.UI.Forms
             // Lines carrying payment data cannot be deleted here.
             if (receiptItem.AdditionalDataOnReceiptItem != null &&
                 receiptItem.AdditionalDataOnReceiptItem.AdditionalDataOnReceiptItemType ==
-                AdditionalDataOnReceiptItemType.Payment)
+                AdditionalDataOnReceiptItemType.GiftCard)
             {
                 MessageAlert.Show(this, Strings.List[747]);
                 return;

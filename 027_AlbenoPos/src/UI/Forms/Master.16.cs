@@ -195,7 +195,7 @@ namespace Albeno.Pos.UI.Forms
 
                 FraudRescanType fraudRescanType = fraudManagementProxy.FraudManagement(this);
                 // NoRescan is treated as the cashier cancelling, so nothing is changed.
-                if (fraudRescanType == FraudRescanType.NoRescan)
+                if (fraudRescanType == FraudRescanType.None)
                 {
                     MessageAlert.Show(this, "ODUSTALI STE OD Sken za tren-a.");
                     return;
@@ -435,7 +435,7 @@ namespace Albeno.Pos.UI.Forms
                     permitComplete.StartPosition = FormStartPosition.CenterScreen;
                     permitComplete.ShowDialog(this);
                     ThreeStateResultType result = permitComplete.Result;
-                    if (result == ThreeStateResultType.Close)
+                    if (result == ThreeStateResultType.Cancel)
                         return;
                     if (result == ThreeStateResultType.Special)
                     {
@@ -547,7 +547,7 @@ namespace Albeno.Pos.UI.Forms
                             permitComplete.StartPosition = FormStartPosition.CenterScreen;
                             permitComplete.ShowDialog(this);
                             ThreeStateResultType result = permitComplete.Result;
-                            if (result == ThreeStateResultType.Close)
+                            if (result == ThreeStateResultType.Cancel)
                             {
                                 SelfScanDropped(true);
                                 return;
@@ -570,7 +570,7 @@ namespace Albeno.Pos.UI.Forms
                                 // reused.
                                 SelfScan.RefreshItemsNewPkId(this, ssHeader.Pk_id, ref selfScanItemCollection);
 
-                                if (options == PartialRescanOptions.ExitMscan)
+                                if (options == PartialRescanOptions.Cancel)
                                 {
                                     SelfScanDropped(true);
                                     return;
@@ -791,11 +791,11 @@ namespace Albeno.Pos.UI.Forms
                     logOnPos.ActionLog("[INFO] [RINFUZ PRED ISTEK ROKA - ODUSTAO]", 64, ILogOnPosType.MLP_BESTBEFORESCALES_STOP);
                     return;
                 }
-                discountModifier.Apply(receiptItem, DiscountBestBeforeScalesItems);
+                discountModifier.Apply(receiptItem, DiscountBestBeforeScalesItems, Albeno.Pos.Discounts.DiscountType.DiscountBestBeforeScalesItem);
                 host.SetFiscalTradeItemPlu(receiptItem.Fiscal, receiptItem.Record.Ptr);
                 if (receiptItem.Pair > -1)
                 {
-                    discountModifier.Apply(receiptsMaster.Receipt.Items[receiptItem.Pair], DiscountBestBeforeScalesItems);
+                    discountModifier.Apply(receiptsMaster.Receipt.Items[receiptItem.Pair], DiscountBestBeforeScalesItems, Albeno.Pos.Discounts.DiscountType.DiscountBestBeforeScalesItem);
                     // The paired line gets the fiscal PLU from the main item's record, so both
                     // lines stay under the same PLU.
                     host.SetFiscalTradeItemPlu(receiptsMaster.Receipt.Items[receiptItem.Pair].Fiscal, receiptItem.Record.Ptr);
