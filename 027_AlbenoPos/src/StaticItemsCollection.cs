@@ -167,6 +167,7 @@ namespace Albeno.Pos
             dataTypes.Add(StaticItemType.EnableDocReferenceWebShopProformaInvoice, StaticItemDataType.Integer);
             dataTypes.Add(StaticItemType.FiscalMaxAttempts, StaticItemDataType.Integer);
             dataTypes.Add(StaticItemType.EnableScoCoverHandle, StaticItemDataType.Boolean);
+            dataTypes.Add(StaticItemType.HideUnusedBarcodeInfo, StaticItemDataType.Boolean);
         }
 
         /// <summary>

@@ -60,6 +60,9 @@ namespace Albeno.Pos.CardsServer
         public Poolers Pooler { get; set; }
         public decimal TurnoverLimit { get; set; }
         public bool AllowedAdditionalPayments { get; set; }
+        // What GetRestrictedItems returns: the ids of the items (of those asked about) that the
+        // card's group may not buy.
+        public int[] RestrictedItems { get; set; }
     }
 
     /// <summary>

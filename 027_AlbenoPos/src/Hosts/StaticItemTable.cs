@@ -284,4 +284,8 @@ namespace Albeno.Pos.Hosts;
         FiscalMaxAttempts = 9397,
 
         EnableScoCoverHandle = 9398,
+
+        // Read by UnusedBarcodesPolicyManager (whether the till shows the coupons left unused on a
+        // bill); the source names no number for it, so it takes a free key.
+        HideUnusedBarcodeInfo = 9400,
     }

@@ -24,6 +24,21 @@ namespace Albeno.Pos.SCO
             return MITAVEL.NcrMessages.Combine(bytes, sourceArray);
         }
 
+        /// <summary>
+        /// ItemSold for a packaging (cover) line sold together with its item: the unit price, the
+        /// whole quantity and their product as the extended price, framed like ItemSoldQuantity.
+        /// </summary>
+        internal byte[] ItemSoldQuantityCover(string description, string barkod, string price, string itemno, bool itemWeightNoCheckSCO, bool antiTheftTag, int quantity)
+        {
+            MITAVEL.NcrXmlMessage xmlMessage = this.ItemSoldQuantityCoverXmlMessage(description, barkod, price, itemno, itemWeightNoCheckSCO, antiTheftTag, quantity);
+            string xml = xmlMessage.GetXML();
+            Albeno.Pos.Logger.Log.InfoFormat("#<<BYPOS >> ({0}) ItemSold (cover).", "sent = " + xml);
+            byte[] sourceArray = Encoding.UTF8.GetBytes(xml);
+            byte[] bytes = BitConverter.GetBytes(sourceArray.Length);
+            Array.Reverse(bytes);
+            return MITAVEL.NcrMessages.Combine(bytes, sourceArray);
+        }
+
         internal byte[] EndTransactionNcrSco(string transactionId)
         {
             MITAVEL.NcrXmlMessage xmlMessage = MITAVEL.NcrMessages.EndTransactionB2("normal", transactionId);
@@ -66,6 +81,30 @@ namespace Albeno.Pos.SCO
             }
             // Fixed codes that tell the terminal to skip its bagging and substitution checks for
             // this item.
+            if (itemWeightNoCheckSCO)
+            {
+                message.IntegerField("RequiresSecurityBagging", "4");
+                message.IntegerField("RequiresSubsCheck", "2");
+            }
+            message.EndMessage();
+            return message;
+        }
+
+        private MITAVEL.NcrXmlMessage ItemSoldQuantityCoverXmlMessage(string description, string barkod, string price, string itemno, bool itemWeightNoCheckSCO, bool antiTheftTag, int quantity)
+        {
+            MITAVEL.NcrXmlMessage message = new MITAVEL.NcrXmlMessage();
+            message.WithID();
+            message.BeginMessageB2("ItemSold");
+            message.StringField("Description", description);
+            message.StringField("UPC", barkod);
+            message.IntegerField("Price", price);
+            message.IntegerField("ItemNumber", itemno);
+            message.IntegerField("Quantity", quantity.ToString());
+            message.IntegerField("ExtendedPrice", (Albeno.Pos.SCO.Converter.Convert2Int(price) * quantity).ToString());
+            if (antiTheftTag)
+            {
+                message.IntegerField("VisualVerifyRequired", "1");
+            }
             if (itemWeightNoCheckSCO)
             {
                 message.IntegerField("RequiresSecurityBagging", "4");

@@ -10,10 +10,10 @@ namespace Albeno.Pos.UI.Forms
     class BestBeforeScalesDiscount : ChoiceDialog
     {
         private readonly List<DiscountBestBeforeScalesItem> discounts;
-        private readonly IList<ReceiptItem> items;
+        private readonly ReceiptItemCollection items;
         private readonly string title;
 
-        public BestBeforeScalesDiscount(List<DiscountBestBeforeScalesItem> discounts, IList<ReceiptItem> items, string header, bool useDiscountBlockType, int current, string title, int differentItemTypes, BestBeforeScalesDiscountType discountType)
+        public BestBeforeScalesDiscount(List<DiscountBestBeforeScalesItem> discounts, ReceiptItemCollection items, string header, bool useDiscountBlockType, int current, string title, int differentItemTypes, BestBeforeScalesDiscountType discountType)
         {
             this.discounts = discounts;
             this.items = items;

@@ -10,7 +10,7 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     class ForcedDiscount : ChoiceDialog
     {
-        public ForcedDiscount(IList<ReceiptItem> items, string header, bool onActionItems, bool useDiscountBlockType, int current, string reason, int differentItemTypes)
+        public ForcedDiscount(ReceiptItemCollection items, string header, bool onActionItems, bool useDiscountBlockType, int current, string reason, int differentItemTypes)
         {
             this.header.Buffer = header;
             this.Text = reason;

@@ -8,6 +8,6 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     internal interface IPartnerDocumentFiscalsWrapper
     { 
-        IPartnerDocumentFiscals ManageFiscals(PartnerInfo partnerInfo, Basket basket, Draft draft);
+        IPartnerDocumentFiscals ManageFiscals(PartnerInfo partnerInfo, Albeno.Pos.Basket basket, Draft draft);
     }
 }

@@ -77,7 +77,7 @@ namespace Albeno.Pos.UI.Forms
           Decimal num7 = new Decimal(0);
           Decimal num8 = new Decimal(0);
           int num9 = -1;
-          using (ForcedDiscount forcedDiscount = new ForcedDiscount((System.Collections.Generic.IList<ReceiptItem>) this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (int) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
+          using (ForcedDiscount forcedDiscount = new ForcedDiscount(this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (int) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
           {
             forcedDiscount.ShowDialog((IWin32Window) this);
             panel1.BringToFront();

@@ -576,6 +576,85 @@ namespace Albeno.Pos.UI.Forms {
             }
         }
         /// <summary>
+        /// Asks the cards server which items on the receipt the internal card's group may not buy
+        /// (GetRestrictedItems). When there are some, the cashier takes them off in the banned
+        /// items list and they are voided on the receipt. Returns 0 when the sale may go on, the
+        /// number of banned items found, or the card server's error (a Strings index) after its
+        /// message.
+        /// </summary>
+        private int BannedItemsLoyaltyCheck(int cardId) {
+            IList<int> itemIds = new List<int>();
+            foreach(ReceiptItem receiptItem in receiptsMaster.Receipt.Items) {
+                if(receiptItem.User == 0 && ReceiptItemStatusManager.CheckReceiptItemStatusType(receiptItem, ReceiptItemStatusType.Item) && !itemIds.Contains(receiptItem.Record.Ptr))
+                    itemIds.Add(receiptItem.Record.Ptr);
+            }
+            if(itemIds.Count == 0)
+                return 0;
+
+            Albeno.Pos.CardsServer.Card card = host.Carder.Card;
+            int result = host.Carder.GetRestrictedItems(card != null ? card.Track : Guid.Empty, card != null ? card.AlterTrack : null, false, false,
+                host.Carder.Caller.Unit, host.Carder.Caller.Lang, string.Join(",", itemIds), cardId, host.PosNumber, (int)host.User.Point.Sector.Ptr);
+            if(result != 0) {
+                Albeno.Pos.UI.Forms.Message.Show(this, Strings.List[0], Strings.List[666], Strings.List[result]);
+                return result;
+            }
+
+            int[] restrictedIds = host.Carder.Card != null ? host.Carder.Card.RestrictedItems : null;
+            if(restrictedIds == null || restrictedIds.Length == 0)
+                return 0;
+
+            // RestrictedIndex keeps the line's place on the receipt, so the line can be voided
+            // once the cashier has taken the item off.
+            RestrictedItemsCollection restricted = new RestrictedItemsCollection();
+            for(int i = 0; i < receiptsMaster.Receipt.Items.Count; i++) {
+                ReceiptItem receiptItem = receiptsMaster.Receipt.Items[i];
+                if(receiptItem.User != 0 || !ReceiptItemStatusManager.CheckReceiptItemStatusType(receiptItem, ReceiptItemStatusType.Item) || !restrictedIds.Contains(receiptItem.Record.Ptr))
+                    continue;
+                RestrictedItems item = new RestrictedItems(receiptItem.Record.Barcode, receiptItem.Fiscal.Name, receiptItem.Count, receiptItem.Record.Ptr, false,
+                                                           receiptItem.Record.Flags, receiptItem.Pair, receiptItem.Record.Price, receiptItem.Pair);
+                item.RestrictedIndex = i;
+                restricted.Add(item);
+            }
+            if(restricted.Count == 0)
+                return 0;
+
+            // Scans go to the list while it is open, not to the receipt.
+            Base current = buffer;
+            buffer = null;
+            using(RestrictedItemsList restrictedItemsList = new RestrictedItemsList(restricted, host, posConfiguration.QuantityWeightBarcodes)) {
+                if(readerPrimary != null)
+                    readerPrimary.ReadBuffer += restrictedItemsList.ReadBuffer;
+                if(readerSecondary != null)
+                    readerSecondary.ReadBuffer += restrictedItemsList.ReadBuffer;
+                try {
+                    restrictedItemsList.ShowDialog(this);
+                } finally {
+                    if(readerPrimary != null)
+                        readerPrimary.ReadBuffer -= restrictedItemsList.ReadBuffer;
+                    if(readerSecondary != null)
+                        readerSecondary.ReadBuffer -= restrictedItemsList.ReadBuffer;
+                    buffer = current;
+                }
+            }
+
+            // What the cashier took off is voided on the receipt; a failure is shown under
+            // Strings 668 (voiding the banned items failed).
+            string errors = string.Empty;
+            foreach(RestrictedItems item in restricted) {
+                if(!item.Voided)
+                    continue;
+                string voided = receiptsMaster.Delete(host.User.Ptr, receiptsMaster.Receipt.Items[item.RestrictedIndex], true);
+                if(voided.Length > 0)
+                    errors += item.FiscalName + ": " + voided + "\n";
+                else
+                    logOnPos.ActionLog("[INFO] [BRISANJE] " + item.FiscalName + " [x" + item.Count.ToString() + "]", 1002, ILogOnPosType.MLP_ITEM_VOID);
+            }
+            receiptsMaster.Refresh();
+            if(errors.Length > 0)
+                Albeno.Pos.UI.Forms.Message.Show(this, Strings.List[0], Strings.List[668], errors);
+            return restricted.Count;
+        }
+        /// <summary>
         /// Prepares the screen for the next sale after a bill is closed or abandoned. Steps that
         /// read the receipt come before receiptsMaster.Clear.
         /// </summary>

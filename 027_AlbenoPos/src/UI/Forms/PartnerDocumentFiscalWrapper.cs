@@ -35,7 +35,7 @@ namespace Albeno.Pos.UI.Forms
             fiscalAllowEmbassies = new PartnerDocumentEmbassiesFactory().Create(String.IsNullOrEmpty(documentTypeCode) ? string.Empty : documentTypeCode, host, fiscal);
             this.buyersIdChoiceResult = new BuyersIdButtonChoiceResulter().Create(host, owner, this.fiscal);
         }
-        public IPartnerDocumentFiscals ManageFiscals(PartnerInfo partnerInfo, Basket basket, Draft draft)
+        public IPartnerDocumentFiscals ManageFiscals(PartnerInfo partnerInfo, Albeno.Pos.Basket basket, Draft draft)
         {
             // Without a basket nothing is issued: no advance handling, no parameters, no error and
             // no slip.
@@ -102,7 +102,7 @@ namespace Albeno.Pos.UI.Forms
             fiscalAllowEmbassies = new PartnerDocumentEmbassiesFactory().Create(String.IsNullOrEmpty(documentTypeCode) ? string.Empty : documentTypeCode, host, fiscal);
             this.buyersIdChoiceResult = new BuyersIdButtonChoiceResulter().Create(host, owner, this.fiscal);
         }
-        public IPartnerDocumentFiscals ManageFiscals(PartnerInfo partnerInfo, Basket basket, Draft draft)
+        public IPartnerDocumentFiscals ManageFiscals(PartnerInfo partnerInfo, Albeno.Pos.Basket basket, Draft draft)
         {
             if (basket == null)
             {
