@@ -304,6 +304,111 @@ namespace Albeno.Pos.UI.Forms
 			}
 		}
 
+		/// <summary>
+		/// Forced discount on part of receipt line id: quantity pieces of the item (type and ptr as
+		/// in Record, the EAN id with type 3) go on a line of their own at the forced price, and line
+		/// id keeps count, the rest. Returns 0 when applied, 1 when the discount on that quantity
+		/// exceeds the line maximum (the caller asks for the quantity again), 2 when the item cannot
+		/// be recorded.
+		/// </summary>
+		private int RecordForced(int type, int ptr, string buffer, decimal quantity, decimal discount, decimal discountPercent, int id, decimal count, decimal oldDiscountPercent, decimal originalPrice, decimal currentPrice, int DeclarationId, DiscountForcedConfiguration discountForcedConfiguration)
+		{
+			decimal price = ForcedPrice(discount, discountPercent);
+			if (!ForcedDiscountWithinMaximum(discount, price, quantity, discountForcedConfiguration))
+			{
+				return 1;
+			}
+
+			ReceiptItem receiptItem = receiptsMaster.Receipt.Items[id];
+			ReceiptRecord record = ReceiptObjectsFactory.Instance.CreateRecord();
+			ReceiptItem item = ReceiptObjectsFactory.Instance.CreateItem();
+			Albeno.Pos.Errors error = host.Record(record, item, type, ptr, buffer, (receiptsMaster.Receipt.Kpos2 != null && receiptsMaster.Receipt.Kpos2.Card != null) ? receiptsMaster.Receipt.Kpos2.Card.Ptr : 0, quantity, price, discountPercent);
+			if (error == null)
+			{
+				item.Count = quantity;
+				error = receiptsMaster.Add(record, item, host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt), giftCardExceptionalItemsOnReceipt);
+			}
+			if (error != null)
+			{
+				Message.Show(this, Strings.List[0], Strings.List[74], error.Message);
+				return 2;
+			}
+
+			// The pieces moved to the new line come off line id; the record, which both lines share,
+			// counts them once. Only the new line carries the forced price.
+			receiptItem.Count = count;
+			receiptItem.Record.Count -= quantity;
+			item.ForcedDiscountApplied = true;
+			item.ForcedReceiptParameters = new DiscountForcedReceiptParameters(originalPrice, currentPrice, discount, price, quantity, oldDiscountPercent, discountPercent, (int)Albeno.Pos.Discounts.DiscountType.ForcedDiscount, DeclarationId, discountForcedConfiguration.RazlogNaziv);
+			item.Fiscal.OriginalPrice = discount;
+			item.Fiscal.Price = price;
+			item.Fiscal.DiscountPercent = discountPercent;
+			item.AcModel = (int)Albeno.Pos.Discounts.DiscountType.ForcedDiscount;
+			receiptsMaster.Refresh();
+			return 0;
+		}
+
+		/// <summary>
+		/// Forced discount on the whole line (record and receiptItem, line id): the record takes the
+		/// forced price and percent on the discount base, as the best-before discount does. Returns
+		/// 0 when applied and 1 when the discount exceeds the line maximum; on anything but 0 the
+		/// caller restores the line from its own copy.
+		/// </summary>
+		private int RecordForced(int type, int ptr, string buffer, decimal quantity, decimal discount, decimal discountPercent, int id, decimal count, decimal oldDiscountPercent, decimal originalPrice, decimal currentPrice, int DeclarationId, ReceiptRecord record, ReceiptItem receiptItem, DiscountForcedConfiguration discountForcedConfiguration)
+		{
+			decimal price = ForcedPrice(discount, discountPercent);
+			if (!ForcedDiscountWithinMaximum(discount, price, quantity, discountForcedConfiguration))
+			{
+				return 1;
+			}
+
+			receiptItem.ForcedDiscountApplied = true;
+			receiptItem.ForcedReceiptParameters = new DiscountForcedReceiptParameters(originalPrice, currentPrice, discount, price, quantity, oldDiscountPercent, discountPercent, (int)Albeno.Pos.Discounts.DiscountType.ForcedDiscount, DeclarationId, discountForcedConfiguration.RazlogNaziv);
+
+			record.OriginalPrice = discount;
+			record.Fiscal.OriginalPrice = discount;
+			record.Price = price;
+			record.Fiscal.Price = price;
+			record.Discount.Price = price;
+			record.DiscountPercent = discountPercent;
+			record.Discount.Percent = discountPercent;
+			record.Fiscal.DiscountPercent = discountPercent;
+			receiptItem.AcModel = (int)Albeno.Pos.Discounts.DiscountType.ForcedDiscount;
+			record.Discount.AcModel = (int)Albeno.Pos.Discounts.DiscountType.ForcedDiscount;
+			// Fiscal is copied from the record only after the record has its new values.
+			receiptItem.Fiscal = record.Fiscal.Copy();
+			receiptsMaster.Refresh();
+			return 0;
+		}
+
+		/// <summary>
+		/// The forced price: discountPercent off the discount base, to the cent.
+		/// </summary>
+		private static decimal ForcedPrice(decimal discount, decimal discountPercent)
+		{
+			return decimal.Round(discount * (100 - discountPercent) / 100, 2, MidpointRounding.AwayFromZero);
+		}
+
+		/// <summary>
+		/// A configured maximum (MaxIznosPopustaStavke above 0) bounds the discount on one line.
+		/// Beyond it the cashier is told the maximum and the largest quantity it allows (Strings
+		/// 625, 628, 630), and false is returned.
+		/// </summary>
+		private bool ForcedDiscountWithinMaximum(decimal discount, decimal price, decimal quantity, DiscountForcedConfiguration discountForcedConfiguration)
+		{
+			decimal maximum = discountForcedConfiguration.MaxIznosPopustaStavke;
+			decimal unitDiscount = discount - price;
+			if (maximum <= 0 || unitDiscount <= 0 || unitDiscount * quantity <= maximum)
+			{
+				return true;
+			}
+			decimal maximumQuantity = decimal.Floor(maximum / unitDiscount);
+			Message.Show(this, Strings.List[0], Strings.List[625],
+				Strings.List[628] + ": " + maximum.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull) + Environment.NewLine +
+				Strings.List[630] + " " + maximumQuantity.ToString(Albeno.Pos.Formats.Digits.Local));
+			return false;
+		}
+
 		private bool InitializeBill()
 		{
 			IdleManagerContext.Current.Start();
