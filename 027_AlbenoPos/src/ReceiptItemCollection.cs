@@ -12,6 +12,11 @@ namespace Albeno.Pos
             return List.Add(item);
         }
 
+        public void Remove(ReceiptItem item)
+        {
+            List.Remove(item);
+        }
+
         public ReceiptItem this[int index]
         {
             get { return (ReceiptItem)List[index]; }

@@ -26,6 +26,9 @@ namespace Albeno.Pos.UI.Controls
     using Brushes = Albeno.Pos.UI.Graphics.Brushes;
     using Formats = Albeno.Pos.UI.Graphics.Formats;
     using Pens = Albeno.Pos.UI.Graphics.Pens;
+    using Host = Albeno.Pos.Hosts.Host;
+    using Point = System.Drawing.Point;
+    using TradeItem = Albeno.Pos.Devices.TradeItem;
 
     /// <summary>
     /// Receipt list control for the checkout screen. It runs in one of two display modes chosen by
@@ -3288,7 +3291,7 @@ namespace Albeno.Pos.UI.Controls
         private void DisplayIsSeflScan(ReceiptHandlerType type)
         {
             isSCOflag = DisplayInfoCaption.GetCaption(type);
-            if (type != ReceiptHandlerType.Undefined)
+            if (type != ReceiptHandlerType.None)
             {
                 sizef = GraphicsHelper.MeasureString(isSCOflag, Fonts.Bold8);
                 pointF = new PointF(203, 14);    // place at middle of upper bar

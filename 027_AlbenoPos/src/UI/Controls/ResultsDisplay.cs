@@ -6,6 +6,9 @@ using Albeno.Pos.UI.Graphics;
 
 namespace Albeno.Pos.UI.Controls
 {
+    using Brushes = Albeno.Pos.UI.Graphics.Brushes;
+    using Pens = Albeno.Pos.UI.Graphics.Pens;
+
     internal class ResultsDisplay : Control
     {
         private float height;
@@ -70,7 +73,7 @@ namespace Albeno.Pos.UI.Controls
                         for (int r = 0; r < rows; r++)
                         {
                             int index = navigator.FirstIndexOnPage + r;
-                            Result result = navigator.List[index];
+                            Search.Result result = navigator.List[index];
 
                             // Rows start below the 40 px top bar and its one-pixel border and gap,
                             // and step by the unshrunk row height.
@@ -143,7 +146,7 @@ namespace Albeno.Pos.UI.Controls
                         for (int r = 0; r < rows; r++)
                         {
                             int index = navigator.FirstIndexOnPage + r;
-                            Result result = navigator.List[index];
+                            Search.Result result = navigator.List[index];
 
                             float top = 42 + this.height * r;
 

@@ -33,8 +33,8 @@ namespace Albeno.Pos.UI.Forms {
             this.user = user;
             // Contains is checked before the cast, so a user without this right gets false instead
             // of a failed lookup.
-            this.depositsList.View = this.host.User.Rights.Contains(Right.Depozit_VidjetVeceIzneseDepozite)
-                && (bool) this.host.User.Rights[Right.Depozit_VidjetVeceIzneseDepozite];
+            this.depositsList.View = this.host.User.Rights.Contains(Rights.RightViewDeposit)
+                && (bool) this.host.User.Rights[Rights.RightViewDeposit];
             // Keypad input is sent to the paid field whose EditsEnter books the entry.
             this.digitsDeposits.Owner = this.paidDeposits;
             // Without a touch screen, the on-screen keypad and End button are hidden and the
@@ -121,7 +121,7 @@ namespace Albeno.Pos.UI.Forms {
             this.buttonEnd.Anchor = System.Windows.Forms.AnchorStyles.Top;
             this.buttonEnd.Location = new System.Drawing.Point(350, 0);
             this.buttonEnd.Name = "buttonEnd";
-            this.buttonEnd.Ptr = Albeno.Pos.UI.Color.Pink;
+            this.buttonEnd.Ptr = 632;
             this.buttonEnd.Size = new System.Drawing.Size(100, 40);
             this.buttonEnd.TabIndex = 9;
             this.buttonEnd.Clicked += new System.EventHandler(this.buttonEnd_Clicked);
@@ -215,7 +215,7 @@ namespace Albeno.Pos.UI.Forms {
                     // A zero amount is rejected for every type except DepositOut, which may book
                     // 0.
                     if ((amount == 0) && (this.depositOnLineType != DepositOnLineType.DepositOut)) {
-                        Message.Show(this, Albeno.Pos.Strings.List[2], string.Empty, "IZNOS DEPOZITA NE MOŽE BITI NULA");
+                        Message.Show(this, Albeno.Pos.UI.Strings.List[2], string.Empty, "IZNOS DEPOZITA NE MOŽE BITI NULA");
                         return;
                     }
                     // A separate device object is used, so this.deposit.Status keeps the value
@@ -236,7 +236,7 @@ namespace Albeno.Pos.UI.Forms {
                             }
                             if (result != null) {
                                 result = fiscal.Deposit(deposit2, -this.deposit.Status);
-                                Message.Show(this, Albeno.Pos.Strings.List[0], Albeno.Pos.Strings.List[83], Albeno.Pos.Strings.List[result == null ? 113 : 114]);
+                                Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[83], Albeno.Pos.UI.Strings.List[result == null ? 113 : 114]);
                             }
                         }
                         // The device booking comes first and the server save second, so a server
@@ -249,13 +249,13 @@ namespace Albeno.Pos.UI.Forms {
                             // open, and the message shows whether the undo succeeded (113) or not
                             // (114).
                             result = fiscal.Deposit(deposit2, -amount);
-                            Message.Show(this, Albeno.Pos.Strings.List[0], Albeno.Pos.Strings.List[83], Albeno.Pos.Strings.List[result == null ? 113 : 114]);
+                            Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[83], Albeno.Pos.UI.Strings.List[result == null ? 113 : 114]);
                         }
                     } else {
-                        Message.Show(this, Albeno.Pos.Strings.List[0], Albeno.Pos.Strings.List[32], result.Message);
+                        Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[32], result.Message);
                     }
                 } else {
-                    Message.Show(this, Albeno.Pos.Strings.List[2], Albeno.Pos.Strings.List[72], Albeno.Pos.Strings.List[112]);
+                    Message.Show(this, Albeno.Pos.UI.Strings.List[2], Albeno.Pos.UI.Strings.List[72], Albeno.Pos.UI.Strings.List[112]);
                 }
             }
         }

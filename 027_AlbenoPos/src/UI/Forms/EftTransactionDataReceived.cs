@@ -11,7 +11,7 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     internal class EftTransactionDataReceived
     {
-        private readonly EftTransactionType id;
+        private EftTransactionType id;
         private readonly decimal total;
         private readonly PaymentType fiscal;
         private readonly string cardType;
@@ -20,7 +20,7 @@ namespace Albeno.Pos.UI.Forms
         private readonly string transactionNumber;
         private readonly string authorizationCode;
         private readonly int errorState;
-        private readonly string name;
+        private string name;
         private readonly string transactionIdentifier;
         private readonly decimal total2;
         private readonly AuthorizationReponse authorizationReponse;
@@ -49,7 +49,7 @@ namespace Albeno.Pos.UI.Forms
             this.authorizationReponse = authorizationReponse;
         }
 
-        public EftTransactionType Id { get { return id; } }
+        public EftTransactionType Id { get { return id; } set { id = value; } }
         public decimal Total { get { return total; } }
         public PaymentType Fiscal { get { return fiscal; } }
         public string CardType { get { return cardType; } }
@@ -58,7 +58,7 @@ namespace Albeno.Pos.UI.Forms
         public string TransactionNumber { get { return transactionNumber; } }
         public string AuthorizationCode { get { return authorizationCode; } }
         public int ErrorState { get { return errorState; } }
-        public string Name { get { return name; } }
+        public string Name { get { return name; } set { name = value; } }
         public string TransactionIdentifier { get { return transactionIdentifier; } }
         public decimal Total2 { get { return total2; } }
         public AuthorizationReponse AuthorizationReponse { get { return authorizationReponse; } }

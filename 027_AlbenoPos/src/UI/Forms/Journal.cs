@@ -441,7 +441,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 IList<JournalListHeader> journalList = new List<JournalListHeader>();
                 JournalListItem JournalListItem = new JournalListItem();
-                Errors error;
+                ESIR_API.Errors error;
                 string Search = whatSearch.Buffer;
                 // Invoice numbers are looked up with the POS number prefixed, e.g. POS 12 and
                 // input 345 become "[12-345]"; the last argument tells the server the text is an
@@ -450,7 +450,7 @@ namespace Albeno.Pos.UI.Forms
                 {
                     Search = string.Format("[{0}-{1}]", host.PosNumber, Search);
                 }
-                error = server.SelectJournalList(Search, out JournalListItem, out journalList, btnSelector.Ptr == (int)SearchJournalType.InvoiceNo);
+                error = server.SelectJournalList(Search, ref JournalListItem, ref journalList, btnSelector.Ptr == (int)SearchJournalType.InvoiceNo);
                 // The keypads are cleared before the error checks, so a failed search also leaves
                 // an empty entry.
                 if (lettersWhats.Visible)
@@ -505,8 +505,8 @@ namespace Albeno.Pos.UI.Forms
             }
             IList<JournalListHeader> journalList = new List<JournalListHeader>();
             JournalListItem JournalListItem = new JournalListItem();
-            Errors error;
-            error = server.SelectJournalList(DateStart, DateEnd, out JournalListItem, out journalList);
+            ESIR_API.Errors error;
+            error = server.SelectJournalList(DateStart, DateEnd, ref JournalListItem, ref journalList);
             // The range is shown as text only in messages, e.g. "01.03.2024 - 31.03.2024".
             string Search = string.Format("{0} - {1}", DateStart.ToString("dd.MM.yyyy"), DateEnd.ToString("dd.MM.yyyy"));
             if (error != null)
@@ -872,7 +872,7 @@ namespace Albeno.Pos.UI.Forms
         private void SetJournalCurrent(string document)
         {
             this.tbJournal.Suspend();
-            this.pbQrCode.Suspend();
+            this.pbQrCode.SuspendLayout();
             // The old receipt is cleared first so a failed or empty lookup never leaves the
             // previous receipt visible or printable.
             tbJournal.Text = string.Empty;
@@ -887,7 +887,7 @@ namespace Albeno.Pos.UI.Forms
             try
             {
                 IList<JournalListHeader> journalList = new List<JournalListHeader>();
-                server.SelectJournalList(document, out journalListItem, out journalList);
+                server.SelectJournalList(document, ref journalListItem, ref journalList, false);
                 try
                 {
                     // The QR image is shown only when a verification URL exists; the image itself
@@ -916,7 +916,7 @@ namespace Albeno.Pos.UI.Forms
             {
             }
             this.tbJournal.Resume();
-            this.pbQrCode.Resume();
+            this.pbQrCode.ResumeLayout();
         }
 
         private void btnSelectionBack_Clicked(object sender, EventArgs e)
@@ -956,7 +956,7 @@ namespace Albeno.Pos.UI.Forms
             // The copy reuses the original buyer, issue time, transaction type and cashier, with
             // the invoice type set to Copy. It references the original document and time and gets
             // a fresh GUID as its own request id.
-            IInvoiceFiscalizationRequestParameters parameters
+            InvoiceFiscalizationRequestAll parameters
                 = new InvoiceFiscalizationRequestAll(
                     invoiceFiscalizationRequest.buyerCostCenterId,
                     invoiceFiscalizationRequest.buyerId,
@@ -977,7 +977,7 @@ namespace Albeno.Pos.UI.Forms
             parameters.NonFiscalText = journalListItem.NonFiscalText;
             ErrorInvoiceResponse errorInvoiceResponse
                 = ESIR_API.Configuration.Fiscalize(parameters, invoiceRegister);
-            Errors error = errorInvoiceResponse.Error;
+            ESIR_API.Errors error = errorInvoiceResponse.Error;
             if (error != null)
             {
                 Message.Show(this, Strings.List[2], Strings.List[901], error.Message);

@@ -23,6 +23,7 @@ namespace Albeno.Pos.UI.Forms
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using Digits = Albeno.Pos.Formats.Digits;
+    using Point = System.Drawing.Point;
 
     internal class Paids : Base, IPaymentValidator
     {
@@ -1679,7 +1680,7 @@ namespace Albeno.Pos.UI.Forms
                                     // A local void or blocked check runs only after the range and
                                     // change checks pass. A failure discards the scan.
                                     VoucherLocalCheckStatus validateStatus = this.host.CheckVoidVoucher(this.silent);
-                                    if (VoucherLocalCheckStatus.Ok != validateStatus)
+                                    if (VoucherLocalCheckStatus.StatusOk != validateStatus)
                                     {
                                         Message.Show(this, Strings.List[2], Strings.List[342], validateStatus == VoucherLocalCheckStatus.Blocked ? Strings.List[0x310] : Strings.List[0x312]);
                                         this.silent = string.Empty;
@@ -1796,7 +1797,7 @@ namespace Albeno.Pos.UI.Forms
                                 if ((totalVaucher + amount) <= this.paidsPaids.Header)
                                 {
                                     VoucherLocalCheckStatus validateStatus = this.host.CheckVoidVoucher(this.silent);
-                                    if (VoucherLocalCheckStatus.Ok != validateStatus)
+                                    if (VoucherLocalCheckStatus.StatusOk != validateStatus)
                                     {
                                         Message.Show(this, Strings.List[2], Strings.List[342], validateStatus == VoucherLocalCheckStatus.Blocked ? Strings.List[0x310] : Strings.List[0x312]);
                                         this.silent = string.Empty;
@@ -2222,12 +2223,12 @@ namespace Albeno.Pos.UI.Forms
                     ProfitAppCancelResponceError respCancel = deleteProfitApp.Request();
                     if (respCancel.Error != null)
                     {
-                        if (respCancel.StatusType == ProfitAppStatusType.TIMEOUT || respCancel.StatusType == ProfitAppStatusType.ERROR)
+                        if (respCancel.StatusType == ProfitAppStatusType.Timeout || respCancel.StatusType == ProfitAppStatusType.Error)
                         {
                             Logger.Log.InfoFormat("Delete profitApp transaction --> profitAppPayment.StatusType = " + respCancel.StatusType, new object[] { });
                             ThreeStateResultType Permit2 = PermitDialogOnRepeat(this, (respCancel.Error == null) ? "Predviđeno vreme za komunikaciju sa servisom je isteklo." : respCancel.Error.Message, "Ponoviti pokušaj storno transakcije?");
                             
-                            if (ThreeStateResultType.Message == Permit2)
+                            if (ThreeStateResultType.Cancel == Permit2)
                             {
                                 Logger.Log.InfoFormat("Generating ProfitApps in Paids Delete profitApp Payment", new object[] { });
                                 response = 0;
