@@ -40,10 +40,61 @@ namespace Albeno.Pos.CardsServer
         public User User { get; set; }
         public LoyaltyCardDiscount[] LoyaltyCardDiscounts { get; set; }
         public Error Error { get; set; }
+        public Owner Owner { get; set; }
+        public DateTime Expired { get; set; }
+        public bool IsPaymentCard { get; set; }
+        public int CreditTypeId { get; set; }
+        public decimal Amount { get; set; }
+        public decimal AvailableAmount { get; set; }
+        public decimal AvailablePersonalAmount { get; set; }
+        public decimal Turnover { get; set; }
+        public decimal DailyTurnover { get; set; }
+        public decimal DailyLimit { get; set; }
+        public decimal TransactionLimit { get; set; }
+        public PoolOff[] PoolOffs { get; set; }
+        // What the till's card payment (Master) reads besides: the sector lock, the discount kind
+        // (1 a discount on the bill), which total counts toward the turnover, the periodic limit,
+        // and whether another payment may top the card up.
+        public bool SectorLock { get; set; }
+        public int DiscountType { get; set; }
+        public Poolers Pooler { get; set; }
+        public decimal TurnoverLimit { get; set; }
+        public bool AllowedAdditionalPayments { get; set; }
     }
 
     /// <summary>
-    /// The card's holder.
+    /// The card's owner, the partner the card is issued for: its id, name and tax code, and
+    /// whether it is blocked.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class Owner
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string TaxCode { get; set; }
+        public bool Blocked { get; set; }
+    }
+
+    /// <summary>
+    /// A turnover level of the card and the discount percent (Off) the card gives once its
+    /// turnover reaches it.
+    /// </summary>
+    [Serializable]
+    [GeneratedCode("System.Xml", "4.8.9037.0")]
+    [DesignerCategory("code")]
+    [XmlType(Namespace = Service.Namespace)]
+    public partial class PoolOff
+    {
+        public decimal Pool { get; set; }
+        public decimal Off { get; set; }
+    }
+
+    /// <summary>
+    /// The card's holder: the purchase that activates the card (Fk_St_201, Fk_Id), and the
+    /// greetings the till shows when the card is read (birthday, patron saint's day, a message).
     /// </summary>
     [Serializable]
     [GeneratedCode("System.Xml", "4.8.9037.0")]
@@ -53,6 +104,11 @@ namespace Albeno.Pos.CardsServer
     {
         public int Ptr { get; set; }
         public string Name { get; set; }
+        public int Fk_St_201 { get; set; }
+        public int Fk_Id { get; set; }
+        public bool IsBirthday { get; set; }
+        public bool IsSlava { get; set; }
+        public string DisplayedMessage { get; set; }
     }
 
     /// <summary>

@@ -150,7 +150,7 @@ namespace Albeno.Pos.UI.Forms
                 string aux = "[" + host.PosNumber + "-" + (host.User.Point.Receipt - 1) + "]";
 
                 // The whole list is logged once, before any document is printed.
-                logOnPos.ActionLogStringCollection(documents, (short) PosConfiguration.Module.Master,
+                logOnPos.ActionLogStringCollection(documents, (short) 50,
                                                    ILogOnPosType.MLP_RECEIPT_NONFISCAL_INFO);
                 foreach (StringCollection document in documents)
                     if (document.Count > 0)
@@ -730,7 +730,7 @@ namespace Albeno.Pos.UI.Forms
 
                                             if (isConfOk == false)
                                             {
-                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.PrintedForPartners || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
+                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.LaserPrinter || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
                                                 {
                                                     Message.Show(this, Strings.List[0], Strings.List[2], Strings.List[580], textInputStart.Location);
                                                     Logger.Log.Debug("Windows Service configuration is not valid /check Host ip parameter/");
@@ -755,7 +755,7 @@ namespace Albeno.Pos.UI.Forms
 
                                                                 Partners partner = new Partners(host, this, false);
                                                                 partner.ShowDialog(this);
-                                                                if (partner.ResultStatus == DialogResult.None)
+                                                                if (partner.ResultStatus == Partners.ResultStatusType.Cancel)
                                                                 {
                                                                     Logger.Log.Warn("User did not choose partner...preparing cash account printing...");
                                                                 }
@@ -782,7 +782,7 @@ namespace Albeno.Pos.UI.Forms
                                                                     IVReceiptGenerator vReceiptGenerator = new VReceiptGeneratorNonFiscal(fiscal, partnersCashAccount);
                                                                     vReceiptGenerator.Generate(draft, host);
                                                                 }
-                                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.PrintedForPartners || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
+                                                                if ((flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.LaserPrinter || flagCashAccount.ReceiptOutputType == ReceiptCopyOutputType.Both))
                                                                 {
                                                                     // Order of the values sent to the print service:
                                                                     // draft, organisational unit, partner, POS number.
