@@ -3,17 +3,15 @@ using System;
 namespace Albeno.Pos.UI.Controls
 {
     /// <summary>
-    /// The receipt list as it was before drafts were shown: each line shows only its own values
-    /// and the footer the receipt's own total. The draft is kept but nothing of it is drawn, so a
-    /// new draft needs no repaint.
+    /// The receipt list without the draft: each line shows only its own values and the footer the
+    /// receipt's own total. Nothing of a draft is drawn, so none is kept (Draft is null) and a new
+    /// draft needs no repaint.
     /// </summary>
     internal class ReceiptItemDisplayManagerDefault : IReceiptItemDisplayManager
     {
-        private Draft draft;
-
         public void InitializeDraft(Draft draft)
         {
-            this.draft = draft;
+            // No draft is shown, so there is none to keep.
         }
 
         public bool DoInvalidate
@@ -23,7 +21,7 @@ namespace Albeno.Pos.UI.Controls
 
         public void DraftItemsClear()
         {
-            draft = null;
+            // No draft is kept, so there is none to clear.
         }
 
         public int RowIndex
