@@ -168,6 +168,7 @@ namespace Albeno.Pos
             dataTypes.Add(StaticItemType.FiscalMaxAttempts, StaticItemDataType.Integer);
             dataTypes.Add(StaticItemType.EnableScoCoverHandle, StaticItemDataType.Boolean);
             dataTypes.Add(StaticItemType.HideUnusedBarcodeInfo, StaticItemDataType.Boolean);
+            dataTypes.Add(StaticItemType.PurchaseWithCashBackParseModel, StaticItemDataType.Integer);
         }
 
         /// <summary>
