@@ -129,9 +129,9 @@ namespace Albeno.Pos.UI.Forms
 			// 
 			// cardPayments
 			// 
-			this.cardPayments.Location = new System.Drawing.Point(10, 206);
+			this.cardPayments.Location = new System.Drawing.Point(10, 212);
 			this.cardPayments.Name = "cardPayments";
-			this.cardPayments.Size = new System.Drawing.Size(460, 74);
+			this.cardPayments.Size = new System.Drawing.Size(460, 72);
 			this.cardPayments.TabIndex = 3;
 			// 
 			// Card
