@@ -20,24 +20,116 @@ namespace Albeno.Tests.PosScreens
     [Collection("PosScreens")]
     public class DialogTests
     {
-        private static void Press(Form form, string key, params object[] args)
+        internal static void Press(Form form, string key, params object[] args)
         {
             form.GetType().GetMethod(key, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(form, args);
         }
 
-        private static DialogResult Show(Form form, Action<Form> answer)
+        /// <summary>A key pressed on the form: its WM_KEYDOWN as the message loop hands it on (PreProcessMessage: ProcessCmdKey, where
+        /// the till's forms take Enter, Escape, F11, F12 and the arrows, then ProcessDialogKey).</summary>
+        internal static void Key(Form form, Keys key)
         {
-            Exception error = null;
+            var message = System.Windows.Forms.Message.Create(form.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+            form.PreProcessMessage(ref message);
+        }
+
+        /// <summary>Characters typed on the form (KeyPress: Base hands digits and letters to OnDigit and OnLetter).</summary>
+        internal static void Type(Form form, string text)
+        {
+            foreach (char c in text)
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyPressEventArgs(c) });
+        }
+
+        /// <summary>Alt and a key (Base: Alt+letter is OnOperator, Alt+other OnAlt).</summary>
+        internal static void Alt(Form form, Keys key)
+        {
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key | Keys.Alt) });
+        }
+
+        // Per test thread: the PosScreens and PosData collections run side by side, each with its own forms.
+        [ThreadStatic] private static List<Exception> errorList;
+        [ThreadStatic] private static List<Timer> waitingList;
+        private static List<Exception> errors => errorList ?? (errorList = new List<Exception>());
+        private static List<Timer> waiting => waitingList ?? (waitingList = new List<Timer>());
+
+        /// <summary>
+        /// The next form of type T that opens (one not open now) is answered by answer once it is on screen. The till's
+        /// code opens it, so this waits for it from the message loop of the dialog that is open by then.
+        /// </summary>
+        internal static void When<T>(Action<T> answer) where T : Form
+        {
+            var before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+            var timer = new Timer { Interval = 50, Tag = typeof(T).Name };
+            List<Timer> pending = waiting;
+            List<Exception> failed = errors;
+            pending.Add(timer);
+            timer.Tick += delegate
+            {
+                T form = Application.OpenForms.OfType<T>().LastOrDefault(f => !f.InvokeRequired && f.Visible && !before.Contains(f));
+                if (form == null)
+                    return;
+                timer.Stop();
+                pending.Remove(timer);
+                form.BeginInvoke(new Action(() =>
+                {
+                    try { answer(form); }
+                    catch (Exception e) { failed.Add(e); form.Close(); }
+                }));
+            };
+            timer.Start();
+        }
+
+        /// <summary>Runs the till's code that opens dialogs (answered by When), then checks that each awaited dialog opened.</summary>
+        internal static void Run(Action caller)
+        {
+            // A dialog left open (an answer that did not close it) is closed after a minute, and the test fails.
+            var watchdog = new Timer { Interval = 20000 };
+            watchdog.Tick += delegate
+            {
+                errors.Add(new TimeoutException("Dialogs still open: " + string.Join(", ", Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f.Visible).Select(Describe))));
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f.Modal).Reverse().ToList())
+                    form.Close();
+            };
+            watchdog.Start();
+            try
+            {
+                caller();
+            }
+            finally
+            {
+                watchdog.Stop();
+                string[] missed = waiting.Select(t => t.Tag as string).ToArray();
+                foreach (Timer timer in waiting)
+                    timer.Stop();
+                waiting.Clear();
+                Exception error = errors.FirstOrDefault();
+                errors.Clear();
+                if (error != null)
+                    throw new Exception("A dialog's answer failed", error);
+                Assert.True(missed.Length == 0, "Did not open: " + string.Join(", ", missed));
+            }
+        }
+
+        /// <summary>A form's type and the texts it holds (for a failure's message).</summary>
+        private static string Describe(Form form)
+        {
+            var texts = form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string))
+                .Select(f => f.GetValue(form) as string).Concat(form.Controls.Cast<Control>().Select(c => c.Text)).Where(t => !string.IsNullOrEmpty(t));
+            return form.GetType().Name + " [" + string.Join(" | ", texts) + "]";
+        }
+
+        internal static DialogResult Show(Form form, Action<Form> answer)
+        {
             form.Shown += delegate
             {
                 form.BeginInvoke(new Action(() =>
                 {
                     try { answer(form); }
-                    catch (Exception e) { error = e; form.Close(); }
+                    catch (Exception e) { errors.Add(e); form.Close(); }
                 }));
             };
-            DialogResult result = form.ShowDialog();
-            if (error != null) throw error;
+            DialogResult result = DialogResult.None;
+            Run(() => result = form.ShowDialog());
             return result;
         }
 
@@ -88,6 +180,34 @@ namespace Albeno.Tests.PosScreens
             Show(preview, f => f.Close());
 
             Assert.Equal(DialogResult.Cancel, Show(new KposOption(50m, 10m, 5m, 45m, 1000m, 985m, 945m), f => f.GetType().GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { new System.Windows.Forms.Message(), Keys.Escape })));
+
+            using (var owner = new Form())
+            {
+                owner.Show();
+                // The internal card pays the bill (570 after its discount from 600) up to its available amount; Enter proceeds.
+                var card = new Albeno.Pos.CardsServer.Card { Owner = new Albeno.Pos.CardsServer.Owner { Name = "FIRMA DOO" }, User = new Albeno.Pos.CardsServer.User { Name = "ANA ANIC" },
+                    CreditTypeId = 1, AvailableAmount = 400m, TransactionLimit = 1000m, DailyLimit = 1000m };
+                When<Albeno.Pos.UI.Forms.Card>(f => Key(f, Keys.Enter));
+                CardPaymentParameters split = null;
+                Run(() => split = Albeno.Pos.UI.Forms.Card.Show(owner, card, 600m, 570m, false));
+                Assert.True(split.Proceed);
+                Assert.Equal(400m, split.Limit);
+                Assert.Equal(170m, split.Leftover);
+
+                // The payment form's VAT button for a buyer exempt from VAT: the tax line goes in once the cashier confirms (F11),
+                // and a second time it is refused with a message.
+                var payments = new PaymentCollection();
+                var tax = new Payment(9, 120m, Albeno.Pos.Devices.PaymentType.Cash);
+                var push = new Albeno.Pos.UI.Controls.PushCustomText("PDV: 120,00");
+                When<Permit>(f => Key(f, Keys.F11));
+                bool added = false;
+                Run(() => added = new AddPaymentTaxValue(120m, payments, push, tax).Add(owner));
+                Assert.True(added);
+                payments.Add(tax);
+                When<Albeno.Pos.UI.Forms.Message>(f => Key(f, Keys.Escape));
+                Run(() => added = new AddPaymentTaxValue(120m, payments, push, tax).Add(owner));
+                Assert.False(added);
+            }
         }
 
         [Fact]
@@ -106,6 +226,14 @@ namespace Albeno.Tests.PosScreens
                 Albeno.Pos.UI.Forms.Message.Show(owner, "Info", "Stampanje", "Kraj");
                 CardsInsert.Show(owner, null, new Albeno.Pos.CardsServer.Card { AlterTrack = "1234567890", User = new Albeno.Pos.CardsServer.User { Name = "PETAR PETROVIC" } }, null);
                 closer.Stop();
+
+                // The notices of a gratis receipt and of a free gift, closed with Enter; the card holder's birthday greeting.
+                When<Gratis>(f => Key(f, Keys.Enter));
+                Run(() => Gratis.Show(owner, 1234.50m, 0, true));
+                When<Gratis>(f => Key(f, Keys.Escape));
+                Run(() => Gratis.Show(owner, 99m, 0, false));
+                When<MessageAlert>(f => Key(f, Keys.Escape));
+                Run(() => MessageAlertDisplay.MessageAlertDisplayCarderInfo(owner, new Albeno.Pos.CardsServer.Card { User = new Albeno.Pos.CardsServer.User { Name = "Ana Anic", IsBirthday = true } }, "Prodavnica 1"));
 
                 WaitProgressBarBasic wait = WaitProgressBarBasic.Show("Molim sacekajte...", "Priprema stampaca ...", 0);
                 wait.Update(null, "Brisanje artikala", 50);

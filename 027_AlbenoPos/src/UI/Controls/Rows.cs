@@ -68,12 +68,13 @@ namespace Albeno.Pos.UI.Controls
         }
 
         /// <summary>
-        /// The rows were replaced: nothing is current, the first page is shown.
+        /// The rows were replaced: the first row is current (the dialogs read their list's current row as soon as
+        /// they set it), the first page is shown.
         /// </summary>
         protected void Reset()
         {
             first = 0;
-            Select(-1);
+            Select(0);
         }
 
         public bool OnArrow(Keys keys)

@@ -89,7 +89,7 @@ namespace Albeno.Pos.UI.Forms
             // The rest to pay is offered; the cashier may pay less by card.
             if (amount > 0)
             {
-                digits.OnPacket(amount.ToString("0.00", Digits.Local));
+                textAmount.Buffer = amount.ToString("0.00", Digits.Local);
             }
         }
 
