@@ -230,15 +230,16 @@ namespace StandIns.SqlServer
         private static ResultSet Select(Table table, List<object[]> rows, List<KeyValuePair<string, string>> columns)
         {
             var set = new ResultSet();
-            // max(C) and sum(C) aggregate the selected rows, grouped by the plain columns beside them.
-            Func<string, bool> isAggregate = k => k.StartsWith("max(", StringComparison.OrdinalIgnoreCase) || k.StartsWith("sum(", StringComparison.OrdinalIgnoreCase);
-            Func<string, string> column = k => isAggregate(k) ? k.Substring(4).TrimEnd(')') : k;
+            // max(C), sum(C) and count(C) aggregate the selected rows, grouped by the plain columns beside them.
+            Func<string, bool> isCount = k => k.StartsWith("count(", StringComparison.OrdinalIgnoreCase);
+            Func<string, bool> isAggregate = k => k.StartsWith("max(", StringComparison.OrdinalIgnoreCase) || k.StartsWith("sum(", StringComparison.OrdinalIgnoreCase) || isCount(k);
+            Func<string, string> column = k => isAggregate(k) ? k.Substring(k.IndexOf('(') + 1).TrimEnd(')') : k;
             var aggregate = columns.Any(c => isAggregate(c.Key));
             DateTime now = DateTime.Now;
             foreach (var c in columns)
             {
                 string col = column(c.Key);
-                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, IsNow(col) ? SqlType.Parse("datetime") : table.Columns[table.Index(col)].Type));
+                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, IsNow(col) ? SqlType.Parse("datetime") : isCount(c.Key) ? SqlType.Parse("int") : table.Columns[table.Index(col)].Type));
             }
             if (aggregate)
             {
@@ -252,6 +253,7 @@ namespace StandIns.SqlServer
                     {
                         if (!isAggregate(c.Key)) return IsNow(c.Key) ? now : g[0][table.Index(c.Key)];
                         var values = g.Select(r => r[table.Index(column(c.Key))]).Where(v => v != null);
+                        if (isCount(c.Key)) return values.Count();
                         return c.Key.StartsWith("sum(", StringComparison.OrdinalIgnoreCase)
                             ? set.Columns[i].Value.Coerce(values.Select(v => Convert.ToDecimal(v, CultureInfo.InvariantCulture)).Sum())
                             : values.DefaultIfEmpty(set.Columns[i].Value.Coerce(0)).Max();
