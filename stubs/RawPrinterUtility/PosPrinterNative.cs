@@ -17,7 +17,7 @@ namespace Albeno.Devices.Printers.RawPrinterUtility
             hPrinter = IntPtr.Zero;
             try
             {
-                using (new FileStream(printerName, FileMode.Append, FileAccess.Write))
+                using (Open(printerName))
                 {
                 }
             }
@@ -29,6 +29,17 @@ namespace Albeno.Devices.Printers.RawPrinterUtility
             return true;
         }
 
+        // A file is written at its end; a tty (a pty's link) cannot seek, so FileMode.Append is refused there.
+        static FileStream Open(string printerName)
+        {
+            var stream = new FileStream(printerName, FileMode.OpenOrCreate, FileAccess.Write);
+            if (stream.CanSeek)
+            {
+                stream.Seek(0, SeekOrigin.End);
+            }
+            return stream;
+        }
+
         /// <summary>
         /// Writes the bytes to the printer path; a path that cannot be written raises RawPrinterException.
         /// </summary>
@@ -36,7 +47,7 @@ namespace Albeno.Devices.Printers.RawPrinterUtility
         {
             try
             {
-                using (FileStream stream = new FileStream(printerName, FileMode.Append, FileAccess.Write))
+                using (FileStream stream = Open(printerName))
                 {
                     stream.Write(bytes, 0, bytes.Length);
                 }
