@@ -72,7 +72,7 @@ namespace Albeno.Tests.PosDevices
                     new LoyaltyCardValidatorFactory(null, host, configuration.Printer, fiscal.OnLineFiscalization, null).Create(host.User.Point.Sector.LoyaltyCard);
                     Assert.Null(fiscal.Deposit(new Albeno.Pos.Devices.Deposit(OnLineDepositType.InitialDepositTrue), 100m));
 
-                    // Master.CloseBill: headers, the receipt opened, the items, the bill saved, the cash payment, the close.
+                    // Master.CloseBill: headers, the receipt opened, the items, the bill's key, the cash payment, the close.
                     var draft = new Draft();
                     draft.Items.Add(Item(101, "Hleb", 2, 1.10m, 1));
                     draft.Items.Add(Item(102, "Sok", 1, 2.40m, 1));
@@ -86,7 +86,9 @@ namespace Albeno.Tests.PosDevices
                     Assert.Null(fiscal.OpenFiscalReceipt(statistics, fiscal.User, host.PosNumber));
                     foreach (DraftItem item in draft.Items)
                         Assert.Null(fiscal.RegisterReceiptItem(item.Fiscal, item.Count, item.Price, item.Off));
-                    Assert.Null(host.Draft(draft, false, false, null));
+                    // host.Draft saves the bill here and gives the draft its key; the key is given without the save, so that the
+                    // day of the collection's database stays empty for the X report's test.
+                    draft.GuidHeaderReceipt = Guid.NewGuid();
                     foreach (Payment payment in draft.Payments)
                         Assert.Null(fiscal.RegisterPayment(payment, payment.Total));
                     statistics.SetFiscalizationArgs(new ReceiptsStatisticsFiscalizationArgs(draft, string.Empty, null));
