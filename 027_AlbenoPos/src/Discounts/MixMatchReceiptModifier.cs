@@ -170,9 +170,9 @@ namespace Albeno.Pos.Discounts
                 return;
             if (!configuration.PrintReportCummulativeDiscount)
             {
-                // LCID 2074 fixes the culture used to format the slip, whatever the machine's
-                // locale.
-                System.Globalization.CultureInfo cultureInfo = new System.Globalization.CultureInfo(2074);
+                // Serbian (Latin) fixes the culture used to format the slip, whatever the machine's
+                // locale (sr-Latn-RS: Mono does not know LCID 2074, sr-Latn-CS).
+                System.Globalization.CultureInfo cultureInfo = new System.Globalization.CultureInfo("sr-Latn-RS");
                 System.Collections.Specialized.StringCollection documents = new System.Collections.Specialized.StringCollection();
                 documents.Add(string.Format(cultureInfo, Strings.List[528], discount.DiscountPercent));
                 documents.Add(Strings.List[529]);

@@ -1,131 +1,207 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Albeno.Pos;
+using Albeno.Pos.Configuration;
+using Albeno.Pos.Devices;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
+using Albeno.Pos.UI.Controls;
+using Albeno.Pos.UI.Forms;
 using Albeno.Tests.PosData;
 using Xunit;
-using FiscalItem = Albeno.Pos.Devices.TradeItem;
 
 namespace Albeno.Tests.Discounts
 {
     /// <summary>
-    /// The discount models on a draft as the till builds it at payment (ModifyDraft, BillClosingType.Normal), with the
-    /// host of till 1 logged on at the SQL stand-in. ReceiptModifiersManager and Host's discount loaders are not in
-    /// the build yet (they take the receipt control Receipts), so each modifier is made here from its discount.
+    /// The discounts of the SQL stand-in's seed (027 group: 1 mix-and-match, 2 bill discount, 3 coupon bar code,
+    /// 4 conditioned by groups, 5 loyalty bill discount) read by Host's loaders through ReceiptModifiersManager, made
+    /// and refreshed as the main window does it at log-on (RefreshGlobal, RefreshModifiers), on the receipt control
+    /// (Receipts) the items are added to; at payment the main window makes the draft from the receipt and hands it
+    /// to ModifyDraft; a hold (Receipts.Hold, then Deactivate when no loyalty customer is left) parks the receipt and
+    /// the recall reads the discounts again.
     /// </summary>
     [Collection("PosData")]
     public class DiscountModelTests
     {
         private readonly Host host;
-        private readonly NonFiscalReceiptConfiguration configuration;
+        private readonly Receipts receipts;
+        private readonly ReceiptModifiersManager manager;
+        private readonly Reports reports = new Reports();
+
+        /// <summary>The messages a discount shows the cashier (Master.Report), by discount.</summary>
+        private sealed class Reports : IDiscountReporter
+        {
+            public readonly System.Collections.Generic.Dictionary<int, string> Shown = new System.Collections.Generic.Dictionary<int, string>();
+            public void Report(int ptr, string message) { Shown[ptr] = message; }
+        }
 
         public DiscountModelTests(PosDatabase database)
         {
-            host = database.NewHost();
+            // Host for till 1 as PosDatabase.NewHost makes it, with the main window's discount messages (IDiscountReporter).
+            IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Create();
+            configuration.PosNumber = 1;
+            host = new Host(configuration, null, reports, null, null, null);
+            Assert.Null(host.GetStaticItems());
+            Setup.Initialize(host.ConnectionString);
             Assert.Null(host.Logon("1111", 0));
-            configuration = NonFiscalReceiptConfiguration.FromStaticItems(host.User.Point.StaticItems);
+            // The test fiscal printer ("fp000"), as Master initializes the factory with its printer.
+            ReceiptObjectsFactory.Initialize(Fiscals.Get("fp000", null, null, null), null);
+            receipts = new Receipts();
+            receipts.PassConnectionString(host.ConnectionString);
+            receipts.User = host.User;
+            manager = new ReceiptModifiersManager(host);
+            receipts.AcceptorsManager = manager;
+            manager.RefreshGlobal(receipts, new DiscountForcedConfigurationCollection());
+            manager.RefreshModifiers(receipts);
         }
 
-        private static Draft NewDraft(params (int ptr, decimal count, decimal price)[] lines)
+        /// <summary>An item of the stand-in's catalog on the receipt, as the main window records a shortcut (Master.Record:
+        /// Host.Record with type 1, then OnRecord's Add, or AddAccumulated where the till adds up its items).</summary>
+        private void Add(int ptr, decimal count)
         {
-            var draft = new Draft();
-            foreach (var line in lines)
+            var record = ReceiptObjectsFactory.Instance.CreateRecord();
+            var item = ReceiptObjectsFactory.Instance.CreateItem();
+            Assert.Null(host.Record(record, item, 1, ptr, null, 0));
+            item.Count = count;
+            int types = host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt);
+            Assert.Null(host.User.Point.Sector.AccumulateItems ? receipts.AddAccumulated(record, item, types, null) : receipts.Add(record, item, types, null));
+        }
+
+        /// <summary>The payment's draft: ModifyReceipt on the receipt, its draft, ModifyDraft (BillClosingType.Normal).</summary>
+        private decimal Pay()
+        {
+            manager.ModifyReceipt(BillClosingType.Normal, receipts.Receipt);
+            Draft draft = receipts.Draft();
+            manager.ModifyDraft(BillClosingType.Normal, draft);
+            // The payment is given up (cashMaster_EditsReset): what ModifyReceipt did is reversed.
+            manager.ReverseReceipt(receipts.Receipt);
+            return draft.Items.Total;
+        }
+
+        /// <summary>The Hold button (Master.buttonHold_Clicked): the receipt parked (the cashier confirms the
+        /// dropping of its coupons or card), the next one empty; the Hold button again recalls it.</summary>
+        private void HoldAndRecall()
+        {
+            Application.Idle += Confirm;
+            try
             {
-                var fiscal = new FiscalItem(line.ptr, "A" + line.ptr, line.price, line.price, 1, "A" + line.ptr, 0, string.Empty, line.ptr.ToString(), "kom", string.Empty);
-                draft.Items.Add(new DraftItem(line.ptr, fiscal, line.count, line.price, 0, line.ptr, 1, 0, DateTime.Now, 0, DateTime.MinValue));
-                draft.Items.Total += line.count * line.price;
+                receipts.Hold(host.User.Point.StaticItems.GetInteger(StaticItemType.NumberOfHoldReceiptsAllowed));
             }
-            return draft;
-        }
-
-        [Fact]
-        public void MixMatchTakesItsPercentOffOnlyFromTheMinimalQuantityOn()
-        {
-            var discount = new MixMatchDiscount(1, DateTime.Today, DateTime.Today.AddDays(1), 3, 20m, false, "RSD");
-            discount.TradeItems.Add(new TradeItem(1001));
-            var modifier = new MixMatchReceiptModifier(discount, configuration, host);
-
-            var two = NewDraft((1001, 2, 65m), (1002, 1, 139.99m));
-            modifier.ModifyDraft(BillClosingType.Normal, two);
-            Assert.Equal(269.99m, two.Items.Total);
-
-            var three = NewDraft((1001, 3, 65m), (1002, 1, 139.99m));
-            modifier.ModifyDraft(BillClosingType.Normal, three);
-            Assert.Equal(334.99m - 39m, three.Items.Total);
-            Assert.Equal(52m, three.Items[0].Fiscal.Price);
-            Assert.Equal(139.99m, three.Items[1].Fiscal.Price);
-        }
-
-        [Fact]
-        public void LoyaltyBillDiscountAppliesOnlyWhileACardOfItsSeriesIsActive()
-        {
-            var discount = new BillDiscountDiscount(5, 100m, 1000000m, 15m, false, "RSD", false, new BillDiscountAdditionalSlip(false, 0m, string.Empty, false))
+            finally
             {
-                ApplyTo = DiscountApplicationType.Item,
-                LoyaltyConditioned = true
-            };
-            discount.LoyaltySeries.Add("7992");
-            var modifier = new BillDiscountReceiptModifier(discount, new LoyaltySeriesComparatorFactory().Create(host.User.Point.Sector.LoyaltyCard), null, configuration, host);
+                Application.Idle -= Confirm;
+            }
+            if (receipts.LoyaltyCustomerIdentifier == null)
+            {
+                manager.Deactivate();
+            }
+            Assert.Empty(receipts.Receipt.Items);
+            Assert.Equal(0m, Pay());
+            receipts.Hold(host.User.Point.StaticItems.GetInteger(StaticItemType.NumberOfHoldReceiptsAllowed));
+        }
 
-            var draft = NewDraft((1001, 2, 65m), (1002, 1, 70m));
-            modifier.ModifyDraft(BillClosingType.Normal, draft);
-            Assert.Equal(200m, draft.Items.Total);
+        private static void Confirm(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.OfType<Permit>().ToList())
+            {
+                typeof(Permit).GetMethod("buttonOk_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+            }
+        }
 
-            modifier.Activate("1234567", null);
-            modifier.ModifyDraft(BillClosingType.Normal, draft);
-            Assert.Equal(200m, draft.Items.Total);
+        [Fact]
+        public void MixMatchTakesItsPercentOffFromTheMinimalQuantityOn()
+        {
+            Add(1001, 2);
+            Add(1002, 1);
+            Assert.Equal(269.99m, Pay());
 
-            modifier.Activate("79927398713", null);
-            modifier.ModifyDraft(BillClosingType.Normal, draft);
-            Assert.Equal(170m, draft.Items.Total);
-            Assert.Equal(55.25m, draft.Items[0].Fiscal.Price);
+            Add(1001, 1);
+            Assert.Equal(334.99m - 39m, Pay());
 
-            modifier.Deactivate();
-            var next = NewDraft((1001, 2, 65m), (1002, 1, 70m));
-            modifier.ModifyDraft(BillClosingType.Normal, next);
-            Assert.Equal(200m, next.Items.Total);
+            HoldAndRecall();
+            Assert.Equal(334.99m, receipts.Receipt.Total);
+            Assert.Equal(334.99m - 39m, Pay());
         }
 
         [Fact]
         public void BillDiscountKeepsToItsAmountRange()
         {
-            var discount = new BillDiscountDiscount(2, 1000m, 1000000m, 10m, false, "RSD", false, new BillDiscountAdditionalSlip(false, 0m, string.Empty, false))
-            {
-                ApplyTo = DiscountApplicationType.Item
-            };
-            var modifier = new BillDiscountReceiptModifier(discount, new LoyaltySeriesComparatorFactory().Create(host.User.Point.Sector.LoyaltyCard), null, configuration, host);
+            Add(1002, 7);
+            Assert.Equal(979.93m, Pay());
 
-            var small = NewDraft((1002, 7, 139.99m));
-            modifier.ModifyDraft(BillClosingType.Normal, small);
-            Assert.Equal(979.93m, small.Items.Total);
+            Add(1002, 3);
+            Assert.Equal(1259.90m, Pay());
 
-            var large = NewDraft((1002, 10, 139.99m));
-            modifier.ModifyDraft(BillClosingType.Normal, large);
-            Assert.Equal(1259.90m, large.Items.Total);
+            HoldAndRecall();
+            Assert.Equal(1399.90m, receipts.Receipt.Total);
+            Assert.Equal(1259.90m, Pay());
         }
+
         [Fact]
         public void ConditionedGroupDiscountGoesToTheRewardOnceTheConditionGroupIsFull()
         {
-            // Two of item 1002 (condition group 1) give half off one of item 1001 (reward group 1).
-            var discount = new ConditionedDiscountByGroups { Id = 4, Application = ConditionedDiscountByGroupsApplicationType.ApplyOnApplication };
-            var condition = new ConditionedDiscountGroup { Id = 1, Quantity = 2 };
-            condition.TradeItems.Add(new ConditionedDiscountTradeItem { Id = 1002 });
-            discount.Conditions.Add(condition);
-            var reward = new ConditionedDiscountApplicationGroup { Id = 1, Quantity = 1, ValueApplication = ValueApplicationType.Percent, DiscountValue = 50m };
-            reward.TradeItems.Add(new ConditionedDiscountTradeItem { Id = 1001 });
-            discount.Applications.Add(reward);
-            var modifier = new ConditionedDiscountByGroupsApplyOnApplicationReceiptModifier(discount, new LoyaltySeriesComparatorFactory().Create(host.User.Point.Sector.LoyaltyCard),
-                host, false, "RSD", configuration);
+            // Two of item 1002 (condition group) give half off one of item 1001 (reward group). Group discounts need a
+            // till that adds up its items (SabiranjeStavki; the seed's till 1 does not): the modifiers read again, as at a new bill.
+            host.User.Point.Sector.AccumulateItems = true;
+            manager.RefreshModifiers(receipts);
+            Add(1002, 1);
+            Add(1001, 1);
+            Assert.Equal(204.99m, Pay());
 
-            var one = NewDraft((1002, 1, 139.99m), (1001, 1, 65m));
-            modifier.ModifyDraft(BillClosingType.Normal, one);
-            Assert.Equal(204.99m, one.Items.Total);
+            Add(1002, 1);
+            Assert.Equal(344.98m - 32.5m, Pay());
 
-            var two = NewDraft((1002, 2, 139.99m), (1001, 1, 65m));
-            modifier.ModifyDraft(BillClosingType.Normal, two);
-            Assert.Equal(344.98m - 32.5m, two.Items.Total);
+            HoldAndRecall();
+            Assert.Equal(344.98m - 32.5m, Pay());
+        }
+
+        [Fact]
+        public void LoyaltyBillDiscountAppliesOnlyWhileACardOfItsSeriesIsActive()
+        {
+            Add(1002, 2);
+            Assert.Equal(279.98m, Pay());
+
+            // A card is registered (Master.RegisterLoyaltyCardId): the receipt's customer, then Activate with the
+            // main window's card validator. A card of another series leaves the bill alone.
+            var validator = new LoyaltyLoyaltyCardValidator(null, host, new LoyaltyCardConfigurator());
+            receipts.LoyaltyCustomerIdentifier = "1234567";
+            manager.Activate(receipts.LoyaltyCustomerIdentifier, validator);
+            Assert.Equal(279.98m, Pay());
+
+            receipts.LoyaltyCustomerIdentifier = "79927398713";
+            manager.Activate(receipts.LoyaltyCustomerIdentifier, validator);
+            Assert.Equal(237.98m, Pay());
+
+            // The card goes with the held receipt (Deactivate).
+            HoldAndRecall();
+            Assert.False(manager.IsActive);
+            Assert.Equal(279.98m, Pay());
+        }
+
+        [Fact]
+        public void CouponBarcodeIsTakenOnceABillAndDroppedOnHold()
+        {
+            // 9, serial, not unique, 5 %, discount 000003, valid today, no minimal amount, control digit.
+            string coupon = "9" + "0000001" + "0" + "05" + "000003" + DateTime.Today.ToString("ddMMyy") + "0000" + "7";
+            Add(1002, 2);
+            var coupons = new BarcodeCoupons(manager, receipts.Receipt.BarcodeCoupons, host.User.Point.BarcodeBillFixedPart, new LogOnPosNone(), receipts);
+
+            // Offered as the coupon form offers a code (BarcodeCoupons.Accept; the answer is the refusal's text): another
+            // discount's code, then the coupon, then the coupon a second time.
+            Assert.Equal(new Errors(434).Message, coupons.OnEnterSCO("9" + coupon.Substring(1, 10) + "000009" + coupon.Substring(17)));
+            Assert.Equal(string.Empty, coupons.OnEnterSCO(coupon));
+            Assert.Equal(new Errors(438).Message, coupons.OnEnterSCO(coupon));
+            Assert.Equal(new[] { coupon }, receipts.Receipt.BarcodeCoupons);
+            Assert.Equal(265.98m, Pay());
+            Assert.Contains("Kupon 5%", reports.Shown[3]);
+
+            HoldAndRecall();
+            Assert.Empty(receipts.Receipt.BarcodeCoupons);
+            Assert.Equal(279.98m, Pay());
+            Assert.Equal(string.Empty, coupons.OnEnterSCO(coupon));
         }
 
         [Fact]
@@ -141,38 +217,6 @@ namespace Albeno.Tests.Discounts
                 Assert.Equal(new byte[] { 3, 1, 0, 0, 0, 1 }, frame.Take(6));
                 Assert.Equal(5, frame[15]);
             }
-        }
-
-        private sealed class Reports : IDiscountReporter
-        {
-            public void Report(int ptr, string message) { }
-        }
-
-        [Fact]
-        public void CouponBarcodeIsTakenOnceABillAndAgainOnTheNextBill()
-        {
-            var discount = new BarcodeBillDiscountDiscount(3, "000003", 0m, false, false, "RSD", new BillDiscountAdditionalSlip(false, 0m, string.Empty, false),
-                new BarCodeDiscountOnLine(), false, "Kupon 5%", null);
-            // The assistant the till makes (one coupon a bill, the stand-in holds no 8887 setting).
-            var modifier = new BarcodeBillDiscountReceiptModifier(discount, new LoyaltySeriesComparatorFactory().Create(host.User.Point.Sector.LoyaltyCard), host,
-                new BarcodeBillDiscountAcceptorAssistantFactory().Create(host), new Reports(), configuration);
-            // 9, serial, not unique, 5 %, discount 000003, valid today, no minimal amount, control digit.
-            string coupon = "9" + "0000001" + "0" + "05" + "000003" + DateTime.Today.ToString("ddMMyy") + "0000" + "7";
-
-            Assert.Throws<NotAcceptableException>(() => modifier.Accept("9" + coupon.Substring(1, 10) + "000009" + coupon.Substring(17), null));
-            modifier.Accept(coupon, null);
-            Assert.Equal(438, Assert.Throws<IdentifierRejectedException>(() => modifier.Accept(coupon, null)).ErrorPtr);
-
-            var draft = NewDraft((1002, 2, 100m));
-            modifier.ModifyDraft(BillClosingType.Normal, draft);
-            Assert.Equal(190m, draft.Items.Total);
-
-            // The till clears its modifiers when a bill is closed or abandoned (Master.ResetControls).
-            modifier.OnReverseClear();
-            var next = NewDraft((1002, 2, 100m));
-            modifier.ModifyDraft(BillClosingType.Normal, next);
-            Assert.Equal(200m, next.Items.Total);
-            modifier.Accept(coupon, null);
         }
     }
 }
