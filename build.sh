@@ -23,6 +23,9 @@ w32=stubs/Win32
 # Mono opens a socat pty as a serial port only with this shim preloaded (stubs/Devices/ptyioctl.c).
 [ "stubs/Devices/bin/libptyioctl.so" -nt "stubs/Devices/ptyioctl.c" ] ||
   { mkdir -p stubs/Devices/bin && gcc -shared -fPIC -O2 -o stubs/Devices/bin/libptyioctl.so stubs/Devices/ptyioctl.c -ldl; }
+# The F-Link program's stand-in (stubs/Devices/flink.c): FpFLINKbhrs looks for a process named flink.
+[ "stubs/Devices/bin/flink" -nt "stubs/Devices/flink.c" ] ||
+  { mkdir -p stubs/Devices/bin && gcc -O2 -o stubs/Devices/bin/flink stubs/Devices/flink.c -lm; }
 dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary\;ErrorsOnly
 out=tests/Albeno.Tests/bin/Debug
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
