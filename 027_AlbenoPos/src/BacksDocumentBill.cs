@@ -516,7 +516,7 @@ namespace Albeno.Pos
         /// Prints non-fiscal lines, retrying while the user agrees; each retry first closes any
         /// open document.
         /// </summary>
-        private bool Print(StringCollection tags, System.Windows.Forms.IWin32Window owner)
+        internal bool Print(StringCollection tags, System.Windows.Forms.IWin32Window owner)
         {
             ReceiptsStatistics statistics = new ReceiptsStatistics();
             Errors errors = fiscal.PrintNonFiscalReceipt(statistics, tags);
@@ -546,7 +546,7 @@ namespace Albeno.Pos
         /// True if the item was registered, or if the printer's record count or amount changed
         /// after a reported error, meaning the item did go in.
         /// </summary>
-        private bool AddReceiptItem(Back record, IReceiptOnBacks receiptOnBacks, System.Windows.Forms.IWin32Window owner)
+        internal bool AddReceiptItem(Back record, IReceiptOnBacks receiptOnBacks, System.Windows.Forms.IWin32Window owner)
         {
             if (Logger.Log.IsInfoEnabled)
             {
@@ -599,7 +599,7 @@ namespace Albeno.Pos
 
             return false;
         }
-        private bool ReceiptClose(ReceiptsStatistics statistics, System.Windows.Forms.IWin32Window owner)
+        internal bool ReceiptClose(ReceiptsStatistics statistics, System.Windows.Forms.IWin32Window owner)
         {
             Logger.Log.Debug("Closing fiscal receipt.");
 
@@ -624,7 +624,7 @@ namespace Albeno.Pos
             return false;
         }
 
-        private bool ReceiptFault(decimal limit, int indexReceiptEnumeration, Payment payment, System.Windows.Forms.IWin32Window owner)
+        internal bool ReceiptFault(decimal limit, int indexReceiptEnumeration, Payment payment, System.Windows.Forms.IWin32Window owner)
         {
             Errors errors = null;
 
@@ -728,7 +728,7 @@ namespace Albeno.Pos
         /// Tries to leave the printer with no open receipt; true when that worked or nothing was
         /// open.
         /// </summary>
-        private bool OnSkip()
+        internal bool OnSkip()
         {
             Errors errors = null;
 

@@ -24,6 +24,8 @@ namespace Albeno.Pos.UI.Forms
         private IFiscal fiscal;
         private string agentIp;
         private SetBacksReturnedGoods returnedGoods;
+        // The refund receipt is printed with the printer steps of the bill refund (BacksDocumentBill).
+        private BacksDocumentBill printing;
 
         private int point;
         private long receipt;
@@ -59,6 +61,7 @@ namespace Albeno.Pos.UI.Forms
             this.fiscal = fiscal;
             this.agentIp = agentIp;
             this.returnedGoods = returnedGoods;
+            this.printing = new BacksDocumentBill(host, fiscal, deposit);
 
             headerBacks.Ptr = header;
             labelPoint.Text = Strings.List[131];
@@ -519,7 +522,7 @@ namespace Albeno.Pos.UI.Forms
             StringCollection slip = slipManager.Slip();
             if (slip != null)
             {
-                Print(slip);
+                printing.Print(slip, this);
             }
 
             if (backs.ProfitAppOnBacks != null && backs.ProfitAppOnBacks.AppRequestType == ProfitAppRequestType.Payment && backs.ProfitAppOnBacks.ProfitAppAmount > 0)
@@ -564,12 +567,12 @@ namespace Albeno.Pos.UI.Forms
             {
                 foreach (Back record in backs)
                 {
-                    if (!this.AddReceiptItem(record, receiptOnBacks))
+                    if (!printing.AddReceiptItem(record, receiptOnBacks, this))
                     {
                         Logger.Log.Error("Adding receipt item failure has been detected. Trying to skip fiscal receipt and returning corresponding error.");
 
                         // 31 means the open receipt was cleared, 32 that it could not be.
-                        return this.OnSkip() ? new Errors(31) : new Errors(32);
+                        return printing.OnSkip() ? new Errors(31) : new Errors(32);
                     }
                 }
             }
@@ -582,7 +585,7 @@ namespace Albeno.Pos.UI.Forms
                 {
                     Logger.Log.Error("Error has been detected while creating bill in a database. Trying to skip fiscal receipt. " + errors.Message);
 
-                    return this.OnSkip() ? new Errors(31) : new Errors(32);
+                    return printing.OnSkip() ? new Errors(31) : new Errors(32);
                 }
             }
 
@@ -590,275 +593,18 @@ namespace Albeno.Pos.UI.Forms
             {
                 foreach (Payment payment in payments)
                 {
-                    this.ReceiptFault(payment.Total, receiptOnBacks.ReceiptEnumeratorIndex, payment);
+                    printing.ReceiptFault(payment.Total, receiptOnBacks.ReceiptEnumeratorIndex, payment, this);
                 }
             }
 
-            if (!this.ReceiptClose(statistics))
+            if (!printing.ReceiptClose(statistics, this))
             {
                 Logger.Log.Error("Closing fiscal receipt error has been detected on fiscal printer. Handling error.");
 
-                return this.OnSkip() ? new Errors(31) : new Errors(32);
+                return printing.OnSkip() ? new Errors(31) : new Errors(32);
             }
 
             return null;
-        }
-
-        /// <summary>
-        /// True if the item was registered, or if the printer's record count or amount changed
-        /// after a reported error, meaning the item did go in.
-        /// </summary>
-        private bool AddReceiptItem(Back record, IReceiptOnBacks receiptOnBacks)
-        {
-            if (Logger.Log.IsInfoEnabled)
-            {
-                Logger.Log.InfoFormat("Adding fiscal receipt item (Ptr = {0}, Name = {1}, Count = {2}).", record.Ptr, record.Name, record.Count);
-            }
-
-            Errors errors;
-            bool pre = false;
-
-            do
-            {
-                FiscalTransactionState preChecks = new FiscalTransactionState();
-
-                FiscalTransactionState postChecks = new FiscalTransactionState();
-
-                Errors stateErrors;
-
-                if (fiscal.StatusOnRecord)
-                {
-                    stateErrors = fiscal.GetFiscalTransactionState(preChecks);
-
-                    if (stateErrors == null)
-                        pre = true;
-                }
-
-                errors = receiptOnBacks.RegisterReceiptItem(record, fiscal);
-
-                if (errors == null)
-                    return true;
-
-                if (fiscal.StatusOnRecord)
-                {
-                    if (pre)
-                    {
-                        stateErrors = fiscal.GetFiscalTransactionState(postChecks);
-
-                        if (stateErrors == null)
-                            if (preChecks.Records != postChecks.Records || preChecks.Amount != postChecks.Amount)
-                                return true;
-                    }
-                }
-
-                // Error 333 is never retried.
-                if (errors.Ptr == 333)
-                    return false;
-            }
-            while (Loop(errors.Ptr));
-
-            return false;
-        }
-
-        private bool ReceiptClose(ReceiptsStatistics statistics)
-        {
-            Logger.Log.Debug("Closing fiscal receipt.");
-
-            Errors errors = null;
-
-            do
-            {
-                errors = fiscal.CloseFiscalReceipt(statistics);
-
-                if (errors == null)
-                    return true;
-
-                // 333, 348 and 349 end at once; the code is kept in statistics.Tag.
-                if (errors.Ptr == 333 || errors.Ptr == 348 || errors.Ptr == 349)
-                {
-                    statistics.Tag = errors.Ptr;
-                    return false;
-                }
-            }
-            while (Loop(errors.Ptr));
-
-            return false;
-        }
-
-        private bool ReceiptFault(decimal limit, int indexReceiptEnumeration, Payment payment)
-        {
-            Errors errors = null;
-
-            do
-            {
-                // Footer text is set only for this call and cleared after.
-                fiscal.AdditionalInfoNonFiscalTextList = new string[] { host.PosNumber.ToString(System.Globalization.CultureInfo.InvariantCulture) + "-" + (host.User.Point.Receipt - indexReceiptEnumeration).ToString(System.Globalization.CultureInfo.InvariantCulture), "", "", "" };
-                errors = fiscal.RegisterPayment(payment, limit);
-                fiscal.AdditionalInfoNonFiscalTextList = null;
-
-                if (errors == null)
-                    return true;
-
-                // 322 and 333 are not retried.
-                if (errors.Ptr == 322)
-                    return false;
-
-                if (errors.Ptr == 333)
-                    return false;
-            }
-            while (Loop(errors.Ptr));
-
-            return false;
-        }
-
-        /// <summary>
-        /// Tries to leave the printer with no open receipt; true when that worked or nothing was
-        /// open.
-        /// </summary>
-        private bool OnSkip()
-        {
-            Errors errors = null;
-
-            FiscalTransactionState transactionState = new FiscalTransactionState();
-            fiscal.GetFiscalTransactionState(transactionState);
-
-            if (transactionState.Open)
-            {
-                if (fiscal.HasDocument)
-                    return (errors = fiscal.CloseNonFiscalReceipt()) == null;
-
-                // A receipt with amount and tender already paid cannot be undone here.
-                if (transactionState.Amount > 0 && transactionState.Tender > 0)
-                    return false;
-
-                if (fiscal.FlagCancel)
-                {
-                    errors = fiscal.Cancel();
-
-                    if (errors == null)
-                    {
-                        TradeItemsStatistics t = new TradeItemsStatistics();
-                        fiscal.GetTradeItemsStatistics(t);
-                    }
-
-                    return errors == null;
-                }
-
-                // Deletes items until the printer reports an error; only error 31 counts as all
-                // items removed.
-                do
-                {
-                    errors = fiscal.DeleteReceiptItem(true);
-                }
-                while (errors == null);
-
-                if (errors.Ptr != 31)
-                    return false;
-
-                if ((errors = fiscal.GetFiscalTransactionState(transactionState)) != null)
-                    return false;
-
-                if (transactionState.Amount > 0)
-                    return false;
-
-                // An empty receipt is closed by paying a zero cash total.
-                fiscal.RegisterCashPaymentTotal();
-
-                ReceiptsStatistics statistics = new ReceiptsStatistics();
-
-                return (errors = fiscal.CloseFiscalReceipt(statistics)) == null;
-            }
-
-            return true;
-        }
-
-        /// <summary>
-        /// Asks the cashier whether to retry after a printer error; true means check status and
-        /// device again and retry.
-        /// </summary>
-        private bool Loop(int ptr)
-        {
-            if (!fiscal.FlagDetect)
-                return false;
-
-            while (true)
-            {
-                // The cashier refused to retry and confirmed the second prompt, so the receipt is
-                // handed to recovery and retrying stops.
-                if (!Permit.Show(this, Strings.List[ptr], Strings.List[84]) && Permit.Show(this, Strings.List[820], Strings.List[821]))
-                {
-                    Host.ReceiptRecover(
-                        host.User.Point.Receipt,
-                        string.Empty,
-                        string.Empty,
-                        string.Empty,
-                        0m,
-                        27,
-                        host.ConnectionString,
-                        -1);
-
-                    return false;
-                }
-
-                Errors errors = fiscal.Status();
-
-                if (errors == null)
-                {
-                    if ((errors = this.Detect()) == null)
-                        return true;
-                }
-
-                ptr = errors.Ptr;
-            }
-        }
-
-        private Errors Detect()
-        {
-            Errors errors = null;
-
-            if (fiscal.FlagDetect)
-            {
-                Detects detects = new Detects();
-
-                if ((errors = fiscal.Detects(detects)) == null)
-                {
-                    // A serial differing from the fp.serial setting returns error 29.
-                    if (!detects.Serial.Equals(Setup.Get("fp.serial", "xxxxx")))
-                        return new Errors(29);
-                    else
-                        return null;
-                }
-            }
-
-            return errors;
-        }
-
-        /// <summary>
-        /// Prints non-fiscal lines, retrying while the cashier agrees; each retry first closes any
-        /// open document.
-        /// </summary>
-        private bool Print(StringCollection tags)
-        {
-            ReceiptsStatistics statistics = new ReceiptsStatistics();
-            Errors errors = fiscal.PrintNonFiscalReceipt(statistics, tags);
-
-            // Ends on success or when the cashier declines; a decline returns false.
-            while (errors != null && Permit.Show(this, Strings.List[310], Strings.List[311]))
-            {
-                Skip();
-                errors = fiscal.PrintNonFiscalReceipt(statistics, tags);
-            }
-
-            return errors == null;
-        }
-
-        private void Skip()
-        {
-            FiscalTransactionState transactionState = new FiscalTransactionState();
-            fiscal.GetFiscalTransactionState(transactionState);
-
-            if (fiscal.HasDocument)
-                fiscal.CloseNonFiscalReceipt();
         }
 
         #endregion
