@@ -91,7 +91,8 @@ namespace Albeno.Tests.PosScreens
             Assert.Null(fiscal.Deposit(deposit, 0));
             using (var master = new Master(new PosConfigurationManagerFactory().Create().Create()))
             {
-                // Refund by receipt (Master.9.2's split refund): the receipt number typed and Enter looks it up.
+                // Refund by receipt (Master.9.2's split refund): the receipt number typed and Enter looks it up; the stand-in
+                // answers sp_posGetStavkeRacuna with no rows, so the refusal is shown, then Escape leaves.
                 When<Backs>(f =>
                 {
                     When<Albeno.Pos.UI.Forms.Message>(m => Key(m, Keys.Escape));
@@ -113,7 +114,7 @@ namespace Albeno.Tests.PosScreens
                 Run(() => new PosTransactionArchive().Choice(host, master, fiscal));
             }
 
-            // The list of the day's card transactions (PosTransactionPrintLogOptional), as the log gives them.
+            // The list of the day's card transactions that PosTransactionPrintLogOptional opens for a terminal, as Host reads the log.
             var parameters = new PosTransactionPrintLogParameters("TID00001", DateTime.Today, string.Empty, 0m, (int)host.User.Point.Sector.Ptr);
             var transactions = new List<AuthorizationReponse> { new AuthorizationReponse { AuthorizationCode = "123456", CardType = "VISA", CardNumber = "************1234", TransactionNumber = "17" } };
             Show(new PosTransactionPrintLogList(host, transactions, parameters, fiscal), f => Key(f, Keys.Escape));
@@ -129,6 +130,8 @@ namespace Albeno.Tests.PosScreens
             Host host = Till();
             using (var master = new Master(new PosConfigurationManagerFactory().Create().Create()))
             {
+                // The partner search (Master.13): a name typed and Enter lists what sp_posGlobalPartner finds (the stand-in: none),
+                // Escape goes back to the search and Escape again leaves without a partner.
                 var partners = new Partners(host, master, false);
                 Show(partners, f => { Type(f, "MARKO"); Key(f, Keys.Enter); Key(f, Keys.Escape); Key(f, Keys.Escape); });
                 Assert.Equal(Partners.ResultStatusType.Cancel, partners.ResultStatus);
@@ -176,7 +179,7 @@ namespace Albeno.Tests.PosScreens
         }
 
         [Fact]
-        public void CouponAndLoyaltyDialogsTakeTheirCodes()
+        public void CouponAndLoyaltyDialogsTakeTheirCodesAndCards()
         {
             Host host = Till();
             var manager = new ReceiptModifiersManager(host);
@@ -205,6 +208,29 @@ namespace Albeno.Tests.PosScreens
             GarraNorInfoResponce info = GarraNorInfoResponseConverter.Convert(card);
             When<Permit>(f => Key(f, Keys.F11));
             Show(new ValidateCoupons(info.VoucherStat.AvailableForIssue, info, host, Guid.NewGuid()), f => Key(f, Keys.Escape));
+
+            // A SuperCard till: the card is read (typed and Enter in the card dialog) and identified at the SuperCard service
+            // (stand-in; the configuration is the one LoyaltyCardValidatorFactory builds, with the credentials decrypted, as the
+            // placeholder key cannot), then the loyalty button shows the card's form, which the cashier keeps (F11).
+            int port = Albeno.Tests.Support.Ports.Free();
+            using (new StandIns.Services.SuperCard(port, "pos", "secret", "9000001:K100"))
+            using (var master = new Master(new PosConfigurationManagerFactory().Create().Create()))
+            {
+                host.User.Point.RegexLoyaltyRegisterPrompt = new List<string> { "^9[0-9]{6}$" };
+                var configuration = new LoyaltyCardConfigurator { TimeOutMillisec = 5000, ApiUser = "pos", ApiPassword = "secret", CurrencyCode = host.User.Point.Sector.Unit.CurrencyDisplayShortName,
+                    ProductCode = "1", UnitCode = "KOM", Istest = false, LoyaltyServicePath = "http://127.0.0.1:" + port + "/" };
+                var validator = new LoyaltySuperCardValidator(master, host, configuration, null, new VReceiptExecutorFactory().Create(new PosConfigurationManagerFactory().Create().CreatePrinter("fp000")));
+                When<CardDialog>(f => { Type(f, "9000001"); Key(f, Keys.Enter); });
+                bool identified = false;
+                Run(() => identified = validator.Identify());
+                Assert.True(identified, validator.MessageGUI);
+                Assert.Equal("9000001", validator.CardNumber);
+
+                When<Albeno.Pos.UI.Forms.SuperCard>(f => Key(f, Keys.F11));
+                DialogResult kept = DialogResult.None;
+                Run(() => kept = CardFormFactory.Get(LoyaltyCardType.SuperCard).ShowCardForm(master, validator, Printer(), host));
+                Assert.Equal(DialogResult.OK, kept);
+            }
         }
     }
 }
