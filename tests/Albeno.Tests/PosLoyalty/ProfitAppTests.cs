@@ -8,11 +8,18 @@ using Albeno.Pos.ProfitApp;
 using Albeno.Pos.UI.Forms;
 using Albeno.Tests.PosData;
 using Albeno.Tests.Support;
+using Newtonsoft.Json.Linq;
 using Xunit;
+using Deposit = Albeno.Pos.Devices.Deposit;
+using Form = System.Windows.Forms.Form;
+using IWin32Window = System.Windows.Forms.IWin32Window;
+using Keys = System.Windows.Forms.Keys;
+using GeneratePaymentsUserInterface = Albeno.Pos.SCO.GeneratePaymentsUserInterface;
 
 namespace Albeno.Tests.PosLoyalty
 {
-    /// <summary>ProfitApp cash-back on a logged-on till, on the ProfitApp stand-in: the steps OnPaids runs after a sale and on a receipt drop.</summary>
+    /// <summary>ProfitApp on a logged-on till, on the ProfitApp stand-in: the payment dialog as the till opens it at the bill's close
+    /// (PaidsFactory, OnPaids), the cashier's answers given by <see cref="Cashier"/>; cash-back collected, paying from it, and the revert on a dropped receipt.</summary>
     [Collection("PosData")]
     public class ProfitAppTests
     {
@@ -37,6 +44,10 @@ namespace Albeno.Tests.PosLoyalty
             configuration.PassWord = "secret";
             configuration.TimeOutMillisec = 5000;
             configuration.Validated = true;
+            // This service is new: no token kept from another one.
+            var token = new TokenWebDbProfitApp(host);
+            token.ResetStringToken();
+            token.ResetDateTimeTokenValid();
             return host;
         }
 
@@ -56,40 +67,96 @@ namespace Albeno.Tests.PosLoyalty
             return draft;
         }
 
-        private static WaitProgress Wait() => WaitProgress.Show("UPISA BODOVA U TOKU", new Point(0, 0), 5, 0f, 100, new Point(365, 5), new Point(132, 5), Albeno.Pos.UI.Graphics.Fonts.Bold8, Albeno.Pos.UI.Graphics.Fonts.Regular8);
+        /// <summary>The payment dialog as Master's buttonPaids_Clicked opens it (Paids on the till's fp000 printer), with the ProfitApp request type the cashier chose.</summary>
+        internal static IPaids Payments(Host host, IFiscal fiscal, Draft draft, IWin32Window owner, ProfitAppRequestType request)
+        {
+            return new PaidsFactory().OnPaids(owner, host, null, fiscal, draft, new Deposit(), fiscal.PaidBorder, fiscal.PaidHeader, false,
+                GeneratePaymentsUserInterface.GetGeneratePaymentsUserInterface(draft, host.User.Point.StaticItems.GetInteger(StaticItemType.PaymentAdditionalUI)),
+                new SetBacksReturnedGoods(), new PaymentImplemeterFactory().Create(host.User.Point.Sector.PaymentTaxFree, draft, null), request, EventArgs.Empty, new Point(0, 0));
+        }
+
+        /// <summary>The cashier pays the rest in cash: the amount typed, Enter, and OK (F6) when the dialog stays open.</summary>
+        internal static Action<Form> PayCash(string amount) => form =>
+        {
+            Cashier.Type(form, amount);
+            Cashier.Press(form, "OnEnter");
+            if (form.Visible) ((Paids)form).OnShortCutKey(Keys.F6);
+        };
+
+        private JArray Rows(string table) => (JArray)JObject.Parse(database.Tables())[table]["rows"];
 
         [Fact]
         public void CashBackIsEarnedAfterASaleShownOnItsSlipAndRevertedWhenTheReceiptIsDropped()
         {
             int port = Ports.Free();
             using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
+            using (var cashier = new Cashier())
+            using (var owner = new Form())
             {
-                service.Balances["C-1"] = 0m;
+                service.Balances["4711"] = 0m;
                 Host host = Till(database, port);
+                IFiscal fiscal = Fiscals.Get("fp000", null, null, null);
                 Draft draft = Sale(300m, 200m);
 
-                string requestId = new RequestIdGenerator().RequestId;
-                ProfitAppPaymentResponceError earned = new ProfitAppCommandCashBack(host, "C-1", draft, Wait()).Request(requestId);
-                Assert.Null(earned.Error);
-                Assert.Equal("50.00", earned.Responce.cashback);
-                Assert.Equal(50m, service.Balances["C-1"]);
+                // The cashier pressed PROFITAPP (collect): the payment dialog, then the customer's code.
+                cashier.Answer("Paids", PayCash("500"));
+                cashier.Answer("ManualCodeNumeric", form => { Cashier.Type(form, "4711"); Cashier.Press(form, "OnEnter"); });
+                IPaids paids = Payments(host, fiscal, draft, owner, ProfitAppRequestType.CashBack);
+                paids.Start(null);
+                paids.ShowDialog(owner);
+                paids.SetCashBacks(draft, owner);
+                Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                Assert.Equal(ProfitAppRequestType.CashBack, paids.CheckProfitAppTransType);
+                PaymentCollection payments = paids.Result;
+                Assert.Equal(500m, payments.Total);
+                Assert.Equal(50m, payments.PaymentsCashBack.CashBack);
+                Assert.Equal(50m, service.Balances["4711"]);
 
-                // As OnPaids keeps it on the payment, and the bill's close prints it.
-                draft.Payments.PaymentsCashBack = new PaymentsCashBack
-                {
-                    RequestId = earned.Responce.request_id, TransactionId = long.Parse(earned.Responce.transaction_id),
-                    CashBack = decimal.Parse(earned.Responce.cashback, System.Globalization.CultureInfo.InvariantCulture),
-                    AppRequestType = ProfitAppRequestType.CashBack, RequestParameter = earned.RequestParameters
-                };
-                var slip = new ProfitAppSlipManager(draft).Slip().Cast<string>().ToList();
-                Assert.Contains("ID:" + "C-1".PadLeft(29), slip);
+                // The bill closes on a draft made again from the receipt, with these payments; its slip (Master.OnDraft).
+                Draft closed = Sale(300m, 200m);
+                closed.Payments = payments;
+                var slip = new ProfitAppSlipManager(closed).GenerateSlip().Single().Cast<string>().ToList();
+                Assert.Contains("ID:" + "4711".PadLeft(29), slip);
                 Assert.Contains("Iznos racuna:" + "500,00".PadLeft(19), slip);
                 Assert.Contains("Prikupljeno racunom:" + "50,00".PadLeft(12), slip);
 
-                // Dropped receipt: the cash-back is reverted with the token the till kept in its database.
-                ProfitAppCancelResponceError reverted = new ProfitAppCommandCancel(host, draft, 0m, new RequestIdGenerator().RequestId).Request();
-                Assert.Null(reverted.Error);
-                Assert.Equal(0m, service.Balances["C-1"]);
+                // The bill is not closed (the printer refused it): the receipt is dropped and the cash-back reverted (RevertPaidsAndReceipt).
+                paids.RevertTransaction(closed, owner);
+                Assert.Equal(0m, service.Balances["4711"]);
+                // Recorded as a cancel of the earned transaction (TransactionFlag, ID_Code, TransactionIdReference).
+                var cancel = Rows("pos_RacunZaglavljeProfitApp").Last();
+                Assert.Equal(new object[] { (int)ProfitAppRequestType.Cancel, "4711", payments.PaymentsCashBack.TransactionId }, new object[] { (int)cancel[5], (string)cancel[6], (long)cancel[9] });
+            }
+        }
+
+        [Fact]
+        public void PartOfABillIsPaidFromTheCashBackBalance()
+        {
+            int port = Ports.Free();
+            using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
+            using (var cashier = new Cashier())
+            using (var owner = new Form())
+            {
+                service.Balances["4711"] = 250m;
+                Host host = Till(database, port);
+                IFiscal fiscal = Fiscals.Get("fp000", null, null, null);
+                Draft draft = Sale(300m, 200m);
+
+                // The cashier pressed PROFITAPP (pay): the amount from the balance, the customer's code, then the rest in cash.
+                cashier.Answer("Amount", form => { Cashier.Type(form, "200"); Cashier.Press(form, "OnEnter"); });
+                cashier.Answer("ManualCodeNumeric", form => { Cashier.Type(form, "4711"); Cashier.Press(form, "OnEnter"); });
+                cashier.Answer("Paids", PayCash("300"));
+                IPaids paids = Payments(host, fiscal, draft, owner, ProfitAppRequestType.Payment);
+                paids.Start(null);
+                paids.ShowDialog(owner);
+                paids.SetCashBacks(draft, owner);
+                Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+
+                Assert.Equal(50m, service.Balances["4711"]);
+                PaymentCollection payments = paids.Result;
+                Assert.Equal(new[] { 200m, 300m }, payments.Cast<Payment>().Select(p => p.Total));
+                Assert.Equal(ProfitAppRequestType.Payment, payments.PaymentsCashBack.AppRequestType);
+                Assert.Equal("200.00", payments.PaymentsCashBack.RequestParameter.BaseAmount);
             }
         }
     }

@@ -14,7 +14,8 @@ namespace Albeno.Pos.UI.Controls
         public PaymentSubethodCollection List
         {
             get { return list; }
-            set { list = value; Reset(); }
+            // The first kind is current at once: the payment form reads PaymentSubmethod whenever the list changes.
+            set { list = value; Select(0); }
         }
 
         [Browsable(false)]
