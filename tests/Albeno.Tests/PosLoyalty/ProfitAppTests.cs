@@ -34,7 +34,11 @@ namespace Albeno.Tests.PosLoyalty
         /// encrypted with the key the tree leaves as a placeholder, so they are set here as the decrypted configuration.</summary>
         internal static Host Till(PosDatabase database, int port)
         {
-            Host host = database.NewHost();
+            return LogOn(database.NewHost(), port);
+        }
+
+        internal static Host LogOn(Host host, int port)
+        {
             // At start the till reads its company's data; then the clerk logs on.
             Assert.Null(host.GetCompanyData(1, new CompanyData()));
             Assert.Null(host.Logon("1111", 0));
