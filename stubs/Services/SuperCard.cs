@@ -6,7 +6,8 @@
 //   POST redeemOffer | couponRedemption          reserves the card's free codes (item status 50 = OK)
 //   PUT  redeemOffer|couponRedemption/{id}/confirm   uses the reserved items listed by id
 //   PUT  redeemOffer|couponRedemption/{request code}/cancel   frees what that request reserved
-// A wrong user or password gets 401; an unknown card gets resultCode ERROR.
+// A wrong user or password gets 401; an unknown card gets resultCode ERROR. Codes given under an empty card
+// name (":CODE,...") are coupons of no card: a request without a card (cardCode "") redeems them.
 // Run: StandIns.Services.exe SuperCard PORT USER PASSWORD CARD[:CODE,CODE...] ...
 using System;
 using System.Collections.Generic;
@@ -56,6 +57,12 @@ namespace StandIns.Services
                 foreach (string code in parts.Length > 1 ? parts[1].Split(',') : new string[0]) account.Codes[code] = "free";
             }
             Start();
+        }
+
+        /// <summary>What became of a card's code: free, reserved or used (null when the card does not have it).</summary>
+        public string CodeState(string card, string code)
+        {
+            return accounts.TryGetValue(card, out var account) && account.Codes.TryGetValue(code, out var state) ? state : null;
         }
 
         protected override void Answer(HttpListenerContext context)
@@ -164,7 +171,8 @@ namespace StandIns.Services
         private object Confirm(string id, JToken itemIds)
         {
             var redemption = redemptions.FirstOrDefault(r => r.Id.ToString() == id);
-            var ids = (itemIds ?? new JArray()).Values<long>().ToList();
+            // No list of items (the till confirms with none) confirms every item the redemption reserved.
+            var ids = itemIds == null || itemIds.Type == JTokenType.Null ? redemption?.Items.Select(item => item.Id).ToList() : itemIds.Values<long>().ToList();
             if (redemption == null || ids.Any(i => redemption.Items.All(item => item.Id != i))) return Error("REDEMPTION_NOT_FOUND", id);
             foreach (var item in redemption.Items.Where(item => ids.Contains(item.Id))) accounts[redemption.Card].Codes[item.Code] = "used";
             return new { resultCode = "OK", transactionId = redemption.Id };
