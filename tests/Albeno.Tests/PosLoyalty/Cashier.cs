@@ -61,7 +61,8 @@ namespace Albeno.Tests.PosLoyalty
             }
         }
 
-        private static string Texts(Control control)
+        /// <summary>The texts a dialog shows, in its controls.</summary>
+        internal static string Texts(Control control)
         {
             var texts = new List<string>();
             foreach (Control child in control.Controls)
