@@ -1,19 +1,21 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Albeno.Pos;
-using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
+using Albeno.Pos.UI.Forms;
 using Albeno.Tests.PosData;
 using Albeno.Tests.Support;
-using VR_API.CLASS_OBJECT;
+using Newtonsoft.Json.Linq;
 using VR_API.ENUM;
-using VR_API.PDF;
 using Xunit;
 
 namespace Albeno.Tests.PosLoyalty
 {
-    /// <summary>The e-receipt of a sale on a logged-on till, made and sent as VReceiptGenerator does, to the e-receipt stand-in.</summary>
+    /// <summary>The e-receipt of a SuperCard customer's sale, made after the sale as Master.OnDraft makes it
+    /// (VReceiptGeneratorFactory, on the till's fp000 printer: VReceiptGenerator) and stored as the sector's e-receipt
+    /// settings say: a PDF file in the back office's folder, logged in the till's database for the back office.</summary>
     [Collection("PosData")]
     public class EReceiptTests
     {
@@ -25,31 +27,46 @@ namespace Albeno.Tests.PosLoyalty
         }
 
         [Fact]
-        public void SaleIsMadeIntoAPdfAndAcceptedByTheService()
+        public void SaleOfACardHolderIsMadeIntoAPdfInTheBackOfficeFolder()
         {
             int port = Ports.Free();
-            using (var service = new StandIns.Services.EReceipt(port, null))
+            string folder = Path.Combine(Path.GetTempPath(), "vreceipt-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000001"))
+            using (var cashier = new Cashier())
             {
-                Host host = ProfitAppTests.Till(database, Ports.Free());
-                Draft draft = ProfitAppTests.Sale(300m, 200m);
-
-                PDFVReceipt receipt = new GenerateReceiptStringCollection().SetStringCollection(draft, host);
-                receipt.AdditionalInfo = new PDFVReceiptAdditionalInfo { SectorId = host.User.Point.Sector.Id.ToString(), SectorName = host.User.Point.Sector.Name, ReceiptTotal = draft.Items.Total, LoyaltyPoint = "0", GUIDReceipt = draft.GuidHeaderReceipt };
-                var configuration = new VR_API.CLASS_OBJECT.VReceiptConfiguration { StorageType = VReceiptStorageType.LocalWebRequest, PrimaryURL = "http://127.0.0.1:" + port + "/PS2Sync/RecieveReceipt", TimeOutMillisec = 5000, ConnectionString = host.ConnectionString, PathHDD = Path.GetTempPath() };
-                VReceiptError sent = new PDF_V3(receipt, Albeno.Pos.Formats.Digits.LocalFull, configuration).GenerateTestPdf();
-
-                Assert.True(sent.Ok_Web, sent.Message);
-                Assert.Equal(VReceiptResponseTransactionFlag.Accepted, sent.VReceiptResponseTransaction);
-                string pdf = Path.Combine(Path.GetTempPath(), draft.GuidHeaderReceipt + ".pdf");
-                File.WriteAllBytes(pdf, service.Documents[draft.GuidHeaderReceipt.ToString()]);
-                using (Process text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+                var till = SuperCardOfferTests.SuperCardTill(port);
+                using (var window = new Master(till.Configuration))
                 {
-                    string content = text.StandardOutput.ReadToEnd();
-                    Assert.Contains("ARTIKAL 1", content);
-                    Assert.Contains("500,00", content);
+                    // The customer's SuperCard, typed by the cashier in the card dialog.
+                    ILoyaltyCardValidator validator = SuperCardOfferTests.Validator(till, window);
+                    cashier.Answer("CardDialog", form => { Cashier.Type(form, "9000001"); Cashier.Press(form, "OnEnter"); });
+                    Assert.True(validator.Identify(), validator.MessageGUI);
+
+                    till.Add(1001, 1);
+                    till.Add(1002, 1);
+                    Draft draft = till.Close();
+
+                    var configuration = new VReceiptConfiguration { StorageType = VReceiptStorageType.SaveAsFile, PathHDD = folder, ConnectionString = till.Host.ConnectionString, TimeOutMillisec = 5000 };
+                    new VReceiptGeneratorFactory().Generator(validator, configuration, till.Fiscal, null).Generate(draft, till.Host);
+                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+
+                    string pdf = Directory.GetFiles(folder).Single();
+                    Assert.StartsWith("PdfR_" + draft.GuidHeaderReceipt, Path.GetFileName(pdf));
+                    using (Process text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+                    {
+                        string content = text.StandardOutput.ReadToEnd();
+                        Assert.Contains("HLEB BELI 500G", content);
+                        Assert.Contains("MLEKO 1L", content);
+                        Assert.Contains("204,99", content);
+                    }
+                    // Logged in the till's database as saved (sp_SetLayaltyTransactionForRetry: sent, flag -1, the file's path).
+                    var logged = ((JArray)JObject.Parse(database.Tables())["VReceiptLayaltyTransactionForRetry"]["rows"]).Last();
+                    Assert.Equal(new object[] { draft.GuidHeaderReceipt.ToString(), true, -1 }, new object[] { (string)logged[0], (bool)logged[2], (int)logged[3] });
+                    Assert.EndsWith(Path.GetFileName(pdf), ((string)logged[4]).Replace('\\', '/'));
                 }
-                File.Delete(pdf);
             }
+            Directory.Delete(folder, true);
         }
     }
 }

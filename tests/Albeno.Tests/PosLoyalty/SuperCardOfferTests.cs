@@ -32,18 +32,20 @@ namespace Albeno.Tests.PosLoyalty
         private static string Coupon(string serial) => "9" + serial + "0" + "10" + "000006" + DateTime.Today.ToString("ddMMyy") + "0000" + "7";
 
         /// <summary>A till of a SuperCard sector whose service is on this port.</summary>
-        private static Till SuperCardTill(int port) => new Till(host =>
+        internal static Till SuperCardTill(int port) => new Till(host =>
         {
             host.User.Point.Sector.LoyaltyCard = LoyaltyCardType.SuperCard;
             Till.Set(host, StaticItemType.LoyaltyServicePath, StaticItemDataType.String, "http://127.0.0.1:" + port + "/");
             Till.Set(host, StaticItemType.LoyaltyCardWebTimeout, StaticItemDataType.Integer, "5");
+            // The SuperCard numbers the card dialog takes (the log-on's REGEX_LOYALTY_PROMPT).
+            host.User.Point.RegexLoyaltyRegisterPrompt = new System.Collections.Generic.List<string> { "^9[0-9]{6}$" };
         });
 
         /// <summary>The SuperCard validator as the main window makes it at log-on. The sector's SuperCard credentials are
         /// kept encrypted with the key the tree leaves as a placeholder: they are set here as they decrypt.</summary>
-        private static ILoyaltyCardValidator Validator(Till till)
+        internal static ILoyaltyCardValidator Validator(Till till, Master owner = null)
         {
-            var validator = (LoyaltySuperCardValidator)new LoyaltyCardValidatorFactory(null, till.Host, till.Configuration.Printer, false, new Shortcuts()).Create(till.Host.User.Point.Sector.LoyaltyCard);
+            var validator = (LoyaltySuperCardValidator)new LoyaltyCardValidatorFactory(owner, till.Host, till.Configuration.Printer, false, new Shortcuts()).Create(till.Host.User.Point.Sector.LoyaltyCard);
             validator.Configuration.ApiUser = "pos";
             validator.Configuration.ApiPassword = "secret";
             return validator;
