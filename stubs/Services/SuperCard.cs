@@ -8,6 +8,9 @@
 //   PUT  redeemOffer|couponRedemption/{request code}/cancel   frees what that request reserved
 // A wrong user or password gets 401; an unknown card gets resultCode ERROR. Codes given under an empty card
 // name (":CODE,...") are coupons of no card: a request without a card (cardCode "") redeems them.
+//   POST archiveDocument           the card holders' digital receipts: each document's file must be base64 of a PDF;
+//                                  kept by document id with its metadata
+// A card listed in DigitalReceipts wants its receipts digitally (digitalReceipt in account info and transaction).
 // Run: StandIns.Services.exe SuperCard PORT USER PASSWORD CARD[:CODE,CODE...] ...
 using System;
 using System.Collections.Generic;
@@ -60,6 +63,12 @@ namespace StandIns.Services
         }
 
         /// <summary>What became of a card's code: free, reserved or used (null when the card does not have it).</summary>
+        /// <summary>Cards whose holders take their receipts digitally.</summary>
+        public HashSet<string> DigitalReceipts { get; } = new HashSet<string>();
+
+        /// <summary>The archived receipts by document id: the PDF and the metadata sent with it.</summary>
+        public Dictionary<string, Tuple<byte[], JObject>> Archive { get; } = new Dictionary<string, Tuple<byte[], JObject>>();
+
         public string CodeState(string card, string code)
         {
             return accounts.TryGetValue(card, out var account) && account.Codes.TryGetValue(code, out var state) ? state : null;
@@ -67,11 +76,11 @@ namespace StandIns.Services
 
         protected override void Answer(HttpListenerContext context)
         {
-            JObject request;
+            JToken request;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
             {
                 string body = reader.ReadToEnd();
-                request = body.Length == 0 ? new JObject() : JObject.Parse(body);
+                request = body.Length == 0 ? new JObject() : JToken.Parse(body);
             }
             if (context.Request.Headers["Authorization"] != authorization)
             {
@@ -82,8 +91,10 @@ namespace StandIns.Services
             Reply(context, 200, "application/json", JsonConvert.SerializeObject(Answer(path, request)));
         }
 
-        private object Answer(string[] path, JObject request)
+        private object Answer(string[] path, JToken body)
         {
+            if (path[path.Length - 1] == "archiveDocument") return ArchiveDocuments((JArray)body);
+            var request = (JObject)body;
             string last = path[path.Length - 1];
             bool byKey = (last == "confirm" || last == "cancel") && path.Length >= 3;
             string operation = byKey ? path[path.Length - 3] + "/" + last : last;
@@ -123,6 +134,7 @@ namespace StandIns.Services
             {
                 resultCode = "OK",
                 transactionId = ++lastId,
+                digitalReceipt = DigitalReceipts.Contains(card),
                 accountSummary = Summary(account),
                 activatedOffers = account.Codes.Where(c => c.Value == "free").Select(c => new { barcode = c.Key, promotionCode = c.Key }).ToArray()
             };
@@ -140,6 +152,7 @@ namespace StandIns.Services
             {
                 resultCode = "OK",
                 transactionId = ++lastId,
+                digitalReceipt = DigitalReceipts.Contains(card),
                 accountSummary = Summary(account),
                 transactionItems = new[] { new { transactionItemTypeId = 0, amount, points } }
             };
@@ -166,6 +179,21 @@ namespace StandIns.Services
             redemptions.Add(redemption);
             if (coupons) return new { resultCode = "OK", transactionId = redemption.Id, couponRedemptionItems = items };
             return new { resultCode = "OK", transactionId = redemption.Id, redeemOffers = items };
+        }
+
+        private object ArchiveDocuments(JArray documents)
+        {
+            foreach (JObject document in documents)
+            {
+                string id = (string)document["document_id"];
+                byte[] pdf;
+                try { pdf = Convert.FromBase64String((string)document.SelectToken("document_file.data") ?? ""); }
+                catch (FormatException) { pdf = new byte[0]; }
+                if (string.IsNullOrEmpty(id) || pdf.Length < 5 || Encoding.ASCII.GetString(pdf, 0, 5) != "%PDF-")
+                    return new { status = "ERROR", code = "INVALID_DOCUMENT", message = "Dokument nije PDF: " + id };
+                Archive[id] = Tuple.Create(pdf, (JObject)document["metadata"] ?? new JObject());
+            }
+            return new { status = "OK" };
         }
 
         private object Confirm(string id, JToken itemIds)
