@@ -1,79 +1,184 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Albeno.Pos;
+using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
-using Albeno.Tests.Loyalty;
+using Albeno.Pos.UI;
+using Albeno.Pos.UI.Forms;
+using Albeno.Tests.PosData;
 using Albeno.Tests.Support;
-using FraudManagementHelperUtil;
 using StandIns.Services;
+using SuperCard = StandIns.Services.SuperCard;
 using Xunit;
 
 namespace Albeno.Tests.PosLoyalty
 {
-    /// <summary>A self-scanned basket taken over at the till: the steps FraudManagementProxy runs, on the fraud service stand-in.</summary>
-    [Collection("Loyalty")]
-    public class SelfScanTests : IDisposable
+    /// <summary>
+    /// A self-scanned ("Sken za tren") basket taken over at a logged-on till of a SuperCard sector (<see cref="Till"/>,
+    /// the main window as the dialogs' owner), as Master.MScan_Clicked does it, on the fraud/shopping service stand-in
+    /// (at the address of static item 6150 in the SQL stand-in's seed, 127.0.0.1:8096) and the SuperCard stand-in: the
+    /// fraud client made ready at log-on by the SuperCard validator, the phone's QR code read by the reader dialog
+    /// (TextBoxInputReader, through smartShop/processQRData), the basket closed and loaded (FraudManagementProxy), checked
+    /// at the fraud service, the basket's card identified; the cashier's rescan compared; at the bill's close the basket
+    /// finished (Master.OnSetTransaction).
+    /// </summary>
+    [Collection("PosData")]
+    public class SelfScanTests
     {
-        private readonly LoyaltyDatabase database;
-        private readonly FraudService service;
-        private readonly FraudMConfiguration configuration = new FraudMConfiguration() { UserName = "mpc", PassWord = "mpc-pass", PartnerId = 7140, LocationCode = 101 };
+        private const int FraudPort = 8096;
 
-        public SelfScanTests()
+        public SelfScanTests(PosDatabase database)
         {
-            int port = Ports.Free();
-            // The service address is static item 6150 of the till's database.
-            database = new LoyaltyDatabase(seed => seed.Replace("http://127.0.0.1:8096/", "http://127.0.0.1:" + port + "/"));
-            service = new FraudService(port, "mpc", "mpc-pass") { RescanPercent = 50 };
-            FraudManagementHelper.InitializePaths(false, database.ConnectionString, 1, 1);
-            service.Put(77, "CRD-1",
-                new FraudService.Item() { barcode = "8600000000011", internalCode = "11", name = "MLEKO", quantity = 3, price = 12500 },
-                new FraudService.Item() { barcode = "2100000000001", internalCode = "21", name = "SIR", quantity = 1.25m, price = 98000, FlagVaga = 1 });
         }
 
-        public void Dispose()
+        /// <summary>A SuperCard sector with self-scan (static items 4405, 7590, 7591, 7140).</summary>
+        private static Till SelfScanTill(int superCardPort, string password) => new Till(host =>
         {
-            service.Dispose();
-            database.Dispose();
+            host.User.Point.Sector.LoyaltyCard = LoyaltyCardType.SuperCard;
+            Till.Set(host, StaticItemType.LoyaltyServicePath, StaticItemDataType.String, "http://127.0.0.1:" + superCardPort + "/");
+            Till.Set(host, StaticItemType.LoyaltyCardWebTimeout, StaticItemDataType.Integer, "5");
+            Till.Set(host, StaticItemType.EnableSelfScan, StaticItemDataType.Integer, "1");
+            Till.Set(host, StaticItemType.VirtualBasketUserName, StaticItemDataType.String, "mpc");
+            Till.Set(host, StaticItemType.VirtualBasketPassword, StaticItemDataType.String, password);
+            Till.Set(host, StaticItemType.IdPartnerViaMpc, StaticItemDataType.Integer, "7140");
+        });
+
+        /// <summary>The QR code the customer's phone shows for a basket (the fraud service's: Base64 of "basketId;YYMM").</summary>
+        private static string PhoneQr(long basket) => Convert.ToBase64String(Encoding.UTF8.GetBytes(basket + ";" + DateTime.Today.AddYears(1).ToString("yyMM")));
+
+        /// <summary>The reader dialog's hidden box gets the scanner's text and its Enter.</summary>
+        private static void Scan(Form reader, string text)
+        {
+            var box = (TextBox)reader.Controls.Find("textBox1", false).Single();
+            box.Text = text;
+            reader.GetType().GetMethod("textBox1_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(reader, new object[] { box, new KeyEventArgs(Keys.Enter) });
+        }
+
+        /// <summary>The cashier touches the dialog's OK button (a Permit, the basket's preview).</summary>
+        private static void Ok(Form dialog)
+        {
+            dialog.GetType().GetMethod("buttonOk_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, null });
+        }
+
+        private static void Cancel(Form permit)
+        {
+            typeof(Permit).GetMethod("buttonCancel_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(permit, new object[] { null, null });
+        }
+
+        /// <summary>MScan_Clicked's first press: the configuration, the phone's QR code, the basket closed and loaded.</summary>
+        private static FraudManagementProxy TakeOver(Till till, Cashier cashier, IWin32Window window, long basket, out IScanQRCode scan)
+        {
+            IFraudMConfiguration configuration = FraudConfigurator.OnInitFraudManagement(till.Host);
+            Assert.Null(FraudConfigurator.CheckFraudMConfiguration(configuration));
+            cashier.Answer("TextBoxInputReader", form => Scan(form, PhoneQr(basket) + "#"));
+            cashier.Answer("Permit", Ok);
+            using (var reader = new TextBoxInputReader(InputReaderLayoutType.MScan, till.Host))
+            {
+                reader.ShowDialog(window);
+                scan = ScanQrRCodeParser.Create(reader.InputReaderItems);
+            }
+            Assert.NotNull(scan);
+            var proxy = new FraudManagementProxy(configuration, scan, new LogOnPosNone());
+            return proxy;
         }
 
         [Fact]
-        public void BasketIsLoadedCheckedByARescanAndFinished()
+        public void BasketIsTakenOverCheckedByARescanAndFinishedAtTheBillsClose()
         {
-            var scan = new ScanQRCode(77, "CRD-1");
-            var shopping = new MScanShoppingResponse(configuration);
-            MScanResponse closed = shopping.CloseShoppingResponse(scan);
-            Assert.False(closed.Response.isError);
-            // Pieces once per unit, the weighed item once.
-            Assert.Equal(new[] { "8600000000011", "8600000000011", "8600000000011", "2100000000001" }, shopping.GetItems2Load(scan).Items);
+            using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
+            using (var superCard = new SuperCard(Ports.Free(), "pos", "secret", "9000003"))
+            using (var cashier = new Cashier())
+            {
+                fraud.Put(77, "9000003",
+                    new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 },
+                    new FraudService.Item() { barcode = "8600000000024", internalCode = "1002", name = "Mleko 1l", quantity = 1, price = 13999 });
+                var till = SelfScanTill(superCard.Port, "mpc-pass");
+                using (var window = new Master(till.Configuration))
+                {
+                    ILoyaltyCardValidator validator = SuperCardOfferTests.Validator(till, window);
 
-            var fraud = new FraudManagement(configuration, scan);
-            Assert.Equal(FraudResponseType.OK, fraud.OpenBasketResponse().FraudResult);
-            FraudManagementCloseBasketResponse close = fraud.CloseBasketResponse(closed.ShoppedItems, closed.CouponList);
-            Assert.Equal(FraudResponseType.OK, close.FraudResult);
-            Assert.Equal(FraudRescanType.PartialRescan, close.RescanType);
-            Assert.Equal(3, close.RescanProductCount);
+                    var proxy = TakeOver(till, cashier, window, 77, out IScanQRCode scan);
+                    Assert.Equal(new object[] { 77L, "9000003" }, new object[] { scan.BasketID, scan.CardCRD });
+                    Assert.Null(proxy.CloseShopping());
+                    // The basket's preview: the cashier confirms the partial check.
+                    cashier.Answer("ScannedItemsPreview", Ok);
+                    Assert.Equal(FraudRescanType.PartialRescan, proxy.FraudManagement(window));
+                    Assert.Equal(2, proxy.RescanCount);
+                    Assert.Equal(string.Empty, validator.IdentifyReceiptRecover(new LoyaltyRegisterPromptBasic(scan.CardCRD)));
+                    Assert.Equal("9000003", validator.CardNumber);
 
-            // The cashier finds two of the three pieces.
-            var rescanned = closed.ShoppedItems.Where(i => i.scanCode == "8600000000011").Select(i => new FraudManagementHelper.MBSItem() { internalCode = i.internalCode, name = i.name, scanCode = i.scanCode, quantity = 2, priceBruto = 125 }).ToList();
-            FraudManagementScanResponse rescan = fraud.RescanBasketResponse(rescanned, close.RescanType, close.RescanProductCount);
-            Assert.True(rescan.RescanFault);
-            Assert.Equal(1m, rescan.Differences.Single().Quantity);
+                    // The second press: the cashier's rescan (the three loaves) agrees with the basket, which is then
+                    // loaded (pieces once per unit).
+                    till.Add(1001, 3);
+                    var check = proxy.FraudManagementScan(till.Receipts.Receipt.Items, false);
+                    Assert.Null(check.Error);
+                    Assert.False(check.RescanFault);
+                    Assert.Equal(new[] { "8600000000017", "8600000000017", "8600000000017", "8600000000024" }, proxy.GetBarCodeList);
 
-            Assert.Equal(FraudResponseType.OK, fraud.FinishResponse().FraudResult);
-            Assert.False(shopping.FinishShoppingResponse(scan).Response.isError);
-            Assert.True(service.Baskets[77].finished);
+                    // The bill is closed.
+                    Assert.Null(proxy.FraudManagementScan(till.Receipts.Receipt.Items, true).Error);
+                    Assert.Null(proxy.FinishShopping());
+                    Assert.True(fraud.Baskets[77].finished && fraud.Baskets[77].fraudFinished);
+                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                }
+            }
+        }
+
+        [Fact]
+        public void ARescanShortOfTheBasketIsAFault()
+        {
+            using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
+            using (var superCard = new SuperCard(Ports.Free(), "pos", "secret", "9000003"))
+            using (var cashier = new Cashier())
+            {
+                fraud.Put(78, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 });
+                var till = SelfScanTill(superCard.Port, "mpc-pass");
+                using (var window = new Master(till.Configuration))
+                {
+                    SuperCardOfferTests.Validator(till, window);
+                    var proxy = TakeOver(till, cashier, window, 78, out IScanQRCode scan);
+                    Assert.Null(proxy.CloseShopping());
+                    // The basket's preview: the cashier confirms the partial check.
+                    cashier.Answer("ScannedItemsPreview", Ok);
+                    Assert.Equal(FraudRescanType.PartialRescan, proxy.FraudManagement(window));
+
+                    // Two loaves of three found.
+                    till.Add(1001, 2);
+                    var check = proxy.FraudManagementScan(till.Receipts.Receipt.Items, false);
+                    Assert.True(check.RescanFault);
+                    Assert.Equal(1m, check.Differences.Single().Quantity);
+                }
+            }
         }
 
         [Fact]
         public void RefusedCredentialsAndAFractionalPieceStopTheTakeover()
         {
-            var scan = new ScanQRCode(77, "CRD-1");
-            configuration.PassWord = "wrong";
-            Assert.Equal(FraudResponseType.ERROR, new FraudManagement(configuration, scan).OpenBasketResponse().FraudResult);
+            using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
+            using (var superCard = new SuperCard(Ports.Free(), "pos", "secret", "9000003"))
+            using (var cashier = new Cashier())
+            {
+                fraud.Put(79, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 1, price = 6500 });
+                fraud.Put(80, "9000003", new FraudService.Item() { barcode = "8600000000024", internalCode = "1002", name = "Mleko 1l", quantity = 2.5m, price = 13999 });
+                var till = SelfScanTill(superCard.Port, "wrong");
+                using (var window = new Master(till.Configuration))
+                {
+                    SuperCardOfferTests.Validator(till, window);
+                    // The fraud service refuses the till's credentials; the cashier gives up the retry.
+                    var proxy = TakeOver(till, cashier, window, 79, out IScanQRCode scan);
+                    Assert.Null(proxy.CloseShopping());
+                    cashier.Answer("Permit", Cancel);
+                    Assert.Equal(FraudRescanType.None, proxy.FraudManagement(window));
 
-            service.Put(78, "CRD-2", new FraudService.Item() { barcode = "8600000000028", name = "HLEB", quantity = 2.5m, price = 6000 });
-            var shopping = new MScanShoppingResponse(configuration);
-            shopping.CloseShoppingResponse(new ScanQRCode(78, "CRD-2"));
-            Assert.StartsWith("KOMADNI ARTIKAL SADRŽI NEDOZVOLJENU KOLIČINU", shopping.GetItems2Load(new ScanQRCode(78, "CRD-2")).Message);
+                    // A piece in a fractional quantity: the basket cannot be loaded.
+                    proxy = TakeOver(till, cashier, window, 80, out scan);
+                    Assert.StartsWith("Stavke od strane Sken za tren servisa nisu dostupne", proxy.CloseShopping().Message);
+                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                }
+            }
         }
     }
 }

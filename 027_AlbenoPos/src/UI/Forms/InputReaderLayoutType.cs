@@ -1,12 +1,11 @@
 namespace Albeno.Pos.UI.Forms
 {
     /// <summary>
-    /// The reader dialog's layout: MScan, or LoyaltySPoint, which asks for the QR code from the
-    /// customer's phone.
+    /// The reader dialog's layout: MScan asks for the QR code from the customer's phone (the self-scan
+    /// basket).
     /// </summary>
     internal enum InputReaderLayoutType
     { 
-        MScan = 0,
-        LoyaltySPoint = 1
+        MScan = 0
     }
 }

@@ -56,9 +56,9 @@ namespace Albeno.Pos.UI.Forms
         {        
             switch (this.layoutType)
             {
-                // Only LoyaltySPoint shows an initial scan prompt. Other layouts start with no
+                // Only MScan shows an initial scan prompt. Other layouts start with no
                 // message.
-                case InputReaderLayoutType.LoyaltySPoint:
+                case InputReaderLayoutType.MScan:
                     {
                         messageInfoDisplay.Add(string.Format("SKENIRAJTE QR KOD SA MOBILNOG TELEFONA"));
                         break;
@@ -194,7 +194,7 @@ namespace Albeno.Pos.UI.Forms
                 {
                     switch (this.layoutType)
                     {
-                        case InputReaderLayoutType.LoyaltySPoint:
+                        case InputReaderLayoutType.MScan:
                             {
                                 this.TextReaderMScan();
                                
