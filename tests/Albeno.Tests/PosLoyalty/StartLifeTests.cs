@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
 using Albeno.Pos;
@@ -19,7 +21,7 @@ namespace Albeno.Tests.PosLoyalty
     /// modifiers made at log-on (ReceiptModifiersManager, which registers the sector's StartLife settings and makes the
     /// StartLife modifier), the card read by the StartLife manager (StartLifeManageFactory), the points request the
     /// modifier puts on the draft at the bill's close, the request run after the sale (OnDraftApiRequestCommander, as
-    /// Master.OnDraft runs it) and its log, and the refund Host.Back sends with the receipt's card.</summary>
+    /// Master.OnDraft runs it) and its log, and the refund Host.Back's API step sends with the receipt's card.</summary>
     [Collection("PosData")]
     public class StartLifeTests
     {
@@ -74,12 +76,20 @@ namespace Albeno.Tests.PosLoyalty
                 var logged = Rows("pos_RacunZaglavljeStartLife").Last();
                 Assert.Equal(new object[] { draft.GuidHeaderReceipt.ToString(), "4400", 204.99m }, new object[] { (string)logged[1], (string)logged[11], (decimal)logged[13] });
 
-                // The bread comes back (Backs.buttonOk_Clicked, on the receipt as Host loads it: its StartLife card, no
-                // ProfitApp, refunded in cash): the refund takes its points back.
-                var backs = new BackCollection { GuidReceiptHeader = draft.GuidHeaderReceipt, BufferCodeStartLife = "4400", ProfitAppOnBacks = new ProfitAppResponseOnBacks(), IdPaymentBacks = 1 };
+                // The bread comes back (Backs.buttonOk_Clicked, on the receipt as Host loads it: its StartLife card; the refund's
+                // header key as Host.Back gives it): the refund takes its points back.
+                var backs = new BackCollection { GuidReceiptHeader = draft.GuidHeaderReceipt, BufferCodeStartLife = "4400", GuidReceiptBacksNew = Guid.NewGuid() };
                 backs.Add(new Back(1001, "Hleb beli 500g", 1, 65m, 65m, 0, 1, 1001, 1001, false, 20m, 1, "", "kom", DateTime.Now, "", 0, "", false, 0, "", "1", 1, "Petrovic Petar", 0, false,
                     new DraftItemFrofitAppFlags(), new DraftPropertyItem(DraftPropertyType.StartLifeDiscountItem, true)) { Count = 1 });
-                Assert.Null(host.Back(backs, DateTime.Now, new BacksOnInsertApiItemCollectionGenerator().OnBacksRegular(true, backs.BufferCodeStartLife, "1-1")));
+                // Host.Back's step for the APIs (BackOnApiManager on Host.Back's command), with the insert helper Backs makes;
+                // the refund receipt itself is not saved, so the PosData day stays empty for the X report test.
+                var insertHelper = new BacksOnInsertApiItemCollectionGenerator().OnBacksRegular(true, backs.BufferCodeStartLife, "1-1");
+                using (var connection = new SqlConnection(host.ConnectionString))
+                {
+                    connection.Open();
+                    var command = new SqlCommand("", connection) { CommandType = CommandType.StoredProcedure };
+                    Assert.Null(BackOnApiManager.Create(insertHelper, command, host, backs).ExecuteErrors());
+                }
                 Assert.Equal(239.99m, service.Points["4400"]);
             }
         }
