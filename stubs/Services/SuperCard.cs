@@ -8,6 +8,8 @@
 //   PUT  redeemOffer|couponRedemption/{request code}/cancel   frees what that request reserved
 // A wrong user or password gets 401; an unknown card gets resultCode ERROR. Codes given under an empty card
 // name (":CODE,...") are coupons of no card: a request without a card (cardCode "") redeems them.
+//   POST payment                   pays from the card's balance (Balances; refused beyond it), kept by payment request code
+//   PUT  payment/{request code}/cancel   gives a payment back to the balance
 //   POST archiveDocument           the card holders' digital receipts: each document's file must be base64 of a PDF;
 //                                  kept by document id with its metadata
 // A card listed in DigitalReceipts wants its receipts digitally (digitalReceipt in account info and transaction).
@@ -63,6 +65,11 @@ namespace StandIns.Services
         }
 
         /// <summary>What became of a card's code: free, reserved or used (null when the card does not have it).</summary>
+        /// <summary>The money on each card that may pay a bill (account summary balance.amount).</summary>
+        public Dictionary<string, decimal> Balances { get; } = new Dictionary<string, decimal>();
+
+        private readonly Dictionary<string, Tuple<string, decimal>> payments = new Dictionary<string, Tuple<string, decimal>>();
+
         /// <summary>Cards whose holders take their receipts digitally.</summary>
         public HashSet<string> DigitalReceipts { get; } = new HashSet<string>();
 
@@ -107,6 +114,8 @@ namespace StandIns.Services
                 case "couponRedemption": return Redeem((JObject)request["couponRedemption"], "barcodes", true);
                 case "redeemOffer/confirm": return Confirm(key, request["subjectOfferIds"]);
                 case "couponRedemption/confirm": return Confirm(key, request["couponRedemptionItemIds"]);
+                case "payment": return Payment((JObject)request["paymentRequest"]);
+                case "payment/cancel": return CancelPayment(key);
                 case "redeemOffer/cancel":
                 case "couponRedemption/cancel": return Cancel(key, request["redeemOffers"]);
             }
@@ -120,11 +129,33 @@ namespace StandIns.Services
 
         private object Summary(Account account)
         {
+            string card = accounts.First(a => a.Value == account).Key;
             return new
             {
                 points = new { collectedPoints = account.Points.Sum(), redeemedPoints = 0, currentPoints = account.Points.Sum() },
-                analytics = new { amountSpent = account.Amounts.Sum() }
+                analytics = new { amountSpent = account.Amounts.Sum() },
+                balance = new { amount = Balances.TryGetValue(card, out var balance) ? balance : 0m, discountAmount = 0m, validTo = DateTime.Today.AddYears(1).ToString("dd.MM.yyyy") }
             };
+        }
+
+        private object Payment(JObject input)
+        {
+            string card = (string)input.SelectToken("transactionData.cardCode");
+            if (card == null || !accounts.TryGetValue(card, out var account)) return Error("CARD_NOT_FOUND", card);
+            decimal amount = ((decimal?)input["amount"] ?? 0) + ((decimal?)input["discountAmount"] ?? 0);
+            decimal balance = Balances.TryGetValue(card, out var b) ? b : 0m;
+            if (amount <= 0 || amount > balance) return Error("INSUFFICIENT_BALANCE", "Nedovoljno sredstava: " + balance);
+            Balances[card] = balance - amount;
+            payments[(string)input["paymentRequestCode"]] = Tuple.Create(card, amount);
+            return new { resultCode = "OK", transactionId = ++lastId, accountSummary = Summary(account) };
+        }
+
+        private object CancelPayment(string requestCode)
+        {
+            if (requestCode == null || !payments.TryGetValue(requestCode, out var payment)) return Error("PAYMENT_NOT_FOUND", requestCode);
+            payments.Remove(requestCode);
+            Balances[payment.Item1] += payment.Item2;
+            return new { resultCode = "OK", transactionId = ++lastId, accountSummary = Summary(accounts[payment.Item1]) };
         }
 
         private object AccountInfo(string card)

@@ -14,12 +14,14 @@ using Xunit;
 namespace Albeno.Tests.PosLoyalty
 {
     /// <summary>
-    /// An on-line coupon of a SuperCard sector at the bill's close, on the SuperCard stand-in and a logged-on till
-    /// (<see cref="Till"/>; the stand-in's discount 6 is a coupon bill discount with on-line authorisation): the SuperCard
-    /// validator and its redeem offer made as the main window makes them at log-on (LoyaltyCardValidatorFactory,
-    /// LoyaltyRedeemOfferFactory), the coupon taken by the coupon form (BarcodeCoupons), then Master.RedeemOfferCheck's
-    /// steps (the receipt modifiers' on-line coupons, redeemed at the service) and, once the bill is closed without a
-    /// loyalty customer, Master.OnSetTransaction's confirmation.
+    /// SuperCard at the bill's close of a SuperCard sector, on the SuperCard stand-in and a logged-on till
+    /// (<see cref="Till"/>), with the SuperCard validator and its redeem offer made as the main window makes them at
+    /// log-on (LoyaltyCardValidatorFactory, LoyaltyRedeemOfferFactory): an on-line coupon (the stand-in's discount 6 is a
+    /// coupon bill discount with on-line authorisation) taken by the coupon form (BarcodeCoupons), redeemed in
+    /// Master.RedeemOfferCheck's steps (the receipt modifiers' on-line coupons) and, once the bill is closed without a
+    /// loyalty customer, confirmed as Master.OnSetTransaction does; and a card holder's money paid at the close through
+    /// the receipt modifiers (SuperCardRedemptionReceiptModifier, SuperCardPaymentFactory's dialog), given back when the
+    /// bill is dropped.
     /// </summary>
     [Collection("PosData")]
     public class SuperCardOfferTests
@@ -123,6 +125,42 @@ namespace Albeno.Tests.PosLoyalty
                 Assert.Equal(new[] { coupon }, offer.DeactivateOnLineBarCodes(till.Modifiers, till.Receipts.Receipt.BarcodeCoupons));
                 Assert.Empty(till.Receipts.Receipt.BarcodeCoupons);
                 Assert.Equal(279.98m, till.Close().Items.Total);
+            }
+        }
+
+        [Fact]
+        public void PartOfABillIsPaidFromTheCardAtTheBillsCloseAndGivenBackWhenTheBillIsDropped()
+        {
+            int port = Ports.Free();
+            using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000004"))
+            using (var cashier = new Cashier())
+            {
+                service.Balances["9000004"] = 120m;
+                var till = SuperCardTill(port);
+                using (var window = new Master(till.Configuration))
+                {
+                    // The customer's SuperCard, typed in the card dialog, activates the receipt modifiers (Master.ActivateLoyalty).
+                    ILoyaltyCardValidator validator = Validator(till, window);
+                    cashier.Answer("CardDialog", form => { Cashier.Type(form, "9000004"); Cashier.Press(form, "OnEnter"); });
+                    Assert.True(validator.Identify(), validator.MessageGUI);
+                    till.Modifiers.Activate(validator.CardNumber, validator);
+                    till.Modifiers.RegisterLoyaltySuperCardValidator(validator, window);
+
+                    till.Add(1001, 1);
+                    till.Add(1002, 1);
+                    // At the bill's close the SuperCard redemption offers the card's money; the cashier pays 50.00 with it.
+                    cashier.Answer("SuperCardPayment", form => { Cashier.Type(form, "50"); Cashier.Press(form, "OnEnter"); });
+                    Draft draft = till.Close();
+                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                    Assert.Equal(50m, draft.DraftLoyaltyPayment.AmountPaymentRedeemed);
+                    Assert.Equal(154.99m, draft.Items.Total);
+                    Assert.Equal(70m, service.Balances["9000004"]);
+
+                    // The bill is dropped (RevertPaidsAndReceipt: the modifiers reversed): the payment is cancelled.
+                    till.Modifiers.ReverseReceipt(till.Receipts.Receipt);
+                    Assert.Null(till.Modifiers.ErrorOccurred);
+                    Assert.Equal(120m, service.Balances["9000004"]);
+                }
             }
         }
     }
