@@ -6,7 +6,13 @@
 //   POST redeemOffer | couponRedemption          reserves the card's free codes (item status 50 = OK)
 //   PUT  redeemOffer|couponRedemption/{id}/confirm   uses the reserved items listed by id
 //   PUT  redeemOffer|couponRedemption/{request code}/cancel   frees what that request reserved
-// A wrong user or password gets 401; an unknown card gets resultCode ERROR.
+// A wrong user or password gets 401; an unknown card gets resultCode ERROR. Codes given under an empty card
+// name (":CODE,...") are coupons of no card: a request without a card (cardCode "") redeems them.
+//   POST payment                   pays from the card's balance (Balances; refused beyond it), kept by payment request code
+//   PUT  payment/{request code}/cancel   gives a payment back to the balance
+//   POST archiveDocument           the card holders' digital receipts: each document's file must be base64 of a PDF;
+//                                  kept by document id with its metadata
+// A card listed in DigitalReceipts wants its receipts digitally (digitalReceipt in account info and transaction).
 // Run: StandIns.Services.exe SuperCard PORT USER PASSWORD CARD[:CODE,CODE...] ...
 using System;
 using System.Collections.Generic;
@@ -58,13 +64,30 @@ namespace StandIns.Services
             Start();
         }
 
+        /// <summary>What became of a card's code: free, reserved or used (null when the card does not have it).</summary>
+        /// <summary>The money on each card that may pay a bill (account summary balance.amount).</summary>
+        public Dictionary<string, decimal> Balances { get; } = new Dictionary<string, decimal>();
+
+        private readonly Dictionary<string, Tuple<string, decimal>> payments = new Dictionary<string, Tuple<string, decimal>>();
+
+        /// <summary>Cards whose holders take their receipts digitally.</summary>
+        public HashSet<string> DigitalReceipts { get; } = new HashSet<string>();
+
+        /// <summary>The archived receipts by document id: the PDF and the metadata sent with it.</summary>
+        public Dictionary<string, Tuple<byte[], JObject>> Archive { get; } = new Dictionary<string, Tuple<byte[], JObject>>();
+
+        public string CodeState(string card, string code)
+        {
+            return accounts.TryGetValue(card, out var account) && account.Codes.TryGetValue(code, out var state) ? state : null;
+        }
+
         protected override void Answer(HttpListenerContext context)
         {
-            JObject request;
+            JToken request;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
             {
                 string body = reader.ReadToEnd();
-                request = body.Length == 0 ? new JObject() : JObject.Parse(body);
+                request = body.Length == 0 ? new JObject() : JToken.Parse(body);
             }
             if (context.Request.Headers["Authorization"] != authorization)
             {
@@ -75,8 +98,10 @@ namespace StandIns.Services
             Reply(context, 200, "application/json", JsonConvert.SerializeObject(Answer(path, request)));
         }
 
-        private object Answer(string[] path, JObject request)
+        private object Answer(string[] path, JToken body)
         {
+            if (path[path.Length - 1] == "archiveDocument") return ArchiveDocuments((JArray)body);
+            var request = (JObject)body;
             string last = path[path.Length - 1];
             bool byKey = (last == "confirm" || last == "cancel") && path.Length >= 3;
             string operation = byKey ? path[path.Length - 3] + "/" + last : last;
@@ -89,6 +114,8 @@ namespace StandIns.Services
                 case "couponRedemption": return Redeem((JObject)request["couponRedemption"], "barcodes", true);
                 case "redeemOffer/confirm": return Confirm(key, request["subjectOfferIds"]);
                 case "couponRedemption/confirm": return Confirm(key, request["couponRedemptionItemIds"]);
+                case "payment": return Payment((JObject)request["paymentRequest"]);
+                case "payment/cancel": return CancelPayment(key);
                 case "redeemOffer/cancel":
                 case "couponRedemption/cancel": return Cancel(key, request["redeemOffers"]);
             }
@@ -102,11 +129,33 @@ namespace StandIns.Services
 
         private object Summary(Account account)
         {
+            string card = accounts.First(a => a.Value == account).Key;
             return new
             {
                 points = new { collectedPoints = account.Points.Sum(), redeemedPoints = 0, currentPoints = account.Points.Sum() },
-                analytics = new { amountSpent = account.Amounts.Sum() }
+                analytics = new { amountSpent = account.Amounts.Sum() },
+                balance = new { amount = Balances.TryGetValue(card, out var balance) ? balance : 0m, discountAmount = 0m, validTo = DateTime.Today.AddYears(1).ToString("dd.MM.yyyy") }
             };
+        }
+
+        private object Payment(JObject input)
+        {
+            string card = (string)input.SelectToken("transactionData.cardCode");
+            if (card == null || !accounts.TryGetValue(card, out var account)) return Error("CARD_NOT_FOUND", card);
+            decimal amount = ((decimal?)input["amount"] ?? 0) + ((decimal?)input["discountAmount"] ?? 0);
+            decimal balance = Balances.TryGetValue(card, out var b) ? b : 0m;
+            if (amount <= 0 || amount > balance) return Error("INSUFFICIENT_BALANCE", "Nedovoljno sredstava: " + balance);
+            Balances[card] = balance - amount;
+            payments[(string)input["paymentRequestCode"]] = Tuple.Create(card, amount);
+            return new { resultCode = "OK", transactionId = ++lastId, accountSummary = Summary(account) };
+        }
+
+        private object CancelPayment(string requestCode)
+        {
+            if (requestCode == null || !payments.TryGetValue(requestCode, out var payment)) return Error("PAYMENT_NOT_FOUND", requestCode);
+            payments.Remove(requestCode);
+            Balances[payment.Item1] += payment.Item2;
+            return new { resultCode = "OK", transactionId = ++lastId, accountSummary = Summary(accounts[payment.Item1]) };
         }
 
         private object AccountInfo(string card)
@@ -116,6 +165,7 @@ namespace StandIns.Services
             {
                 resultCode = "OK",
                 transactionId = ++lastId,
+                digitalReceipt = DigitalReceipts.Contains(card),
                 accountSummary = Summary(account),
                 activatedOffers = account.Codes.Where(c => c.Value == "free").Select(c => new { barcode = c.Key, promotionCode = c.Key }).ToArray()
             };
@@ -133,6 +183,7 @@ namespace StandIns.Services
             {
                 resultCode = "OK",
                 transactionId = ++lastId,
+                digitalReceipt = DigitalReceipts.Contains(card),
                 accountSummary = Summary(account),
                 transactionItems = new[] { new { transactionItemTypeId = 0, amount, points } }
             };
@@ -161,10 +212,26 @@ namespace StandIns.Services
             return new { resultCode = "OK", transactionId = redemption.Id, redeemOffers = items };
         }
 
+        private object ArchiveDocuments(JArray documents)
+        {
+            foreach (JObject document in documents)
+            {
+                string id = (string)document["document_id"];
+                byte[] pdf;
+                try { pdf = Convert.FromBase64String((string)document.SelectToken("document_file.data") ?? ""); }
+                catch (FormatException) { pdf = new byte[0]; }
+                if (string.IsNullOrEmpty(id) || pdf.Length < 5 || Encoding.ASCII.GetString(pdf, 0, 5) != "%PDF-")
+                    return new { status = "ERROR", code = "INVALID_DOCUMENT", message = "Dokument nije PDF: " + id };
+                Archive[id] = Tuple.Create(pdf, (JObject)document["metadata"] ?? new JObject());
+            }
+            return new { status = "OK" };
+        }
+
         private object Confirm(string id, JToken itemIds)
         {
             var redemption = redemptions.FirstOrDefault(r => r.Id.ToString() == id);
-            var ids = (itemIds ?? new JArray()).Values<long>().ToList();
+            // No list of items (the till confirms with none) confirms every item the redemption reserved.
+            var ids = itemIds == null || itemIds.Type == JTokenType.Null ? redemption?.Items.Select(item => item.Id).ToList() : itemIds.Values<long>().ToList();
             if (redemption == null || ids.Any(i => redemption.Items.All(item => item.Id != i))) return Error("REDEMPTION_NOT_FOUND", id);
             foreach (var item in redemption.Items.Where(item => ids.Contains(item.Id))) accounts[redemption.Card].Codes[item.Code] = "used";
             return new { resultCode = "OK", transactionId = redemption.Id };
