@@ -14,8 +14,7 @@ namespace Albeno.Pos.UI.Controls
         public PaymentSubethodCollection List
         {
             get { return list; }
-            // The first kind is current at once: the payment form reads PaymentSubmethod whenever the list changes.
-            set { list = value; Select(0); }
+            set { list = value; Reset(); }
         }
 
         [Browsable(false)]
