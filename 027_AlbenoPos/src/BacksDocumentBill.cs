@@ -310,7 +310,7 @@ namespace Albeno.Pos
 
                                         // Balances are printed only when the user has the Balances
                                         // right and it is set to true.
-                                        if (host.User.Rights.Contains(UserRight.Balances) && (bool)host.User.Rights[UserRight.Balances])
+                                        if (host.User.Rights.Contains(UI.Forms.Rights.RightCardsBuffer) && (bool)host.User.Rights[UI.Forms.Rights.RightCardsBuffer])
                                         {
                                             isAuthorized = true;
                                         }

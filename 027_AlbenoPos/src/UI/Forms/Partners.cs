@@ -227,7 +227,7 @@ namespace Albeno.Pos.UI.Forms
 			string alterTrack = null;
 			bool manual = false;
 			// The manual reading right counts only when present and set to true.
-			bool bufferRight = this.host.User.Rights.Contains(UserRights.ManualCardReading) && (bool)this.host.User.Rights[UserRights.ManualCardReading];
+			bool bufferRight = this.host.User.Rights.Contains(Rights.RightCardsBuffer) && (bool)this.host.User.Rights[Rights.RightCardsBuffer];
 			// Readers in alter mode return a track string with a manual flag; others return a card
 			// identifier.
 			if (this.host.Carder.Alter)
