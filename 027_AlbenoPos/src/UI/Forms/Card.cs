@@ -46,19 +46,7 @@ namespace Albeno.Pos.UI.Forms
 			this.totalBefore = totalBefore;
 			this.total = total;
 
-			// The card covers the least of the bill, its available amount and its transaction
-			// limit, and no more than is left of its daily limit.
-			decimal cardAmount = Math.Min(total, card.AvailableAmount);
-			cardAmount = Math.Min(cardAmount, card.TransactionLimit);
-			if (card.DailyTurnover + cardAmount > card.DailyLimit)
-			{
-				cardAmount = card.DailyLimit - card.DailyTurnover;
-			}
-			if (cardAmount < 0)
-			{
-				cardAmount = 0;
-			}
-			this.leftoverMinimum = total - cardAmount;
+			this.leftoverMinimum = total - Covered(card, total);
 
 			this.parameters = new CardPaymentParameters();
 			this.parameters.Add(new CardPaymentParameter(CardPaymentType.Limit, Strings.List[550], 0));
@@ -70,6 +58,25 @@ namespace Albeno.Pos.UI.Forms
 			Split(this.leftoverMinimum);
 
 			this.cardPayments.SetParameters(this.parameters);
+		}
+
+		/// <summary>
+		/// What the card covers of a bill: the least of the bill, its available amount and its
+		/// transaction limit, and no more than is left of its daily limit (0 when that is spent).
+		/// </summary>
+		internal static decimal Covered(Albeno.Pos.CardsServer.Card card, decimal total)
+		{
+			decimal cardAmount = Math.Min(total, card.AvailableAmount);
+			cardAmount = Math.Min(cardAmount, card.TransactionLimit);
+			if (card.DailyTurnover + cardAmount > card.DailyLimit)
+			{
+				cardAmount = card.DailyLimit - card.DailyTurnover;
+			}
+			if (cardAmount < 0)
+			{
+				cardAmount = 0;
+			}
+			return cardAmount;
 		}
 
 		/// <summary>

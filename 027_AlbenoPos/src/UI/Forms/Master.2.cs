@@ -578,17 +578,7 @@ namespace Albeno.Pos.UI.Forms
       // never more than what is left of the daily limit. It is floored at 0 when the daily limit
       // is already exceeded. Example: bill 500, balance 400, transaction limit 300 gives 300.
       // Daily limit 1000 with 850 already spent cuts it to 150, so fromBill is 350.
-      availableAmount = Math.Min(draft.Items.Total, card.AvailableAmount);
-      availableAmount = Math.Min(availableAmount, card.TransactionLimit);
-
-      if (card.DailyTurnover + availableAmount > card.DailyLimit)
-      {
-        availableAmount = card.DailyLimit - card.DailyTurnover;
-      }
-      if (availableAmount < 0)
-      {
-        availableAmount = 0;
-      }
+      availableAmount = Albeno.Pos.UI.Forms.Card.Covered(card, draft.Items.Total);
 
       decimal fromBill = draft.Items.Total - availableAmount;
 
