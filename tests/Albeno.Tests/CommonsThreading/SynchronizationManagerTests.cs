@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
 using System.Threading.Tasks;
 using Albeno.Commons.Threading;
 using Xunit;
@@ -14,12 +17,26 @@ namespace Albeno.Tests.CommonsThreading
         }
 
         [Fact]
-        public async Task SetFromAnotherThreadReleasesWait()
+        public void SetFromAnotherThreadReleasesWaitThenAndNotBefore()
         {
             var manager = new SynchronizationManager(false);
-            var setter = Task.Run(async () => { await Task.Delay(100); manager.Set(); });
+            var watch = Stopwatch.StartNew();
+            var setter = Task.Run(() => { Thread.Sleep(300); manager.Set(); });
             manager.Wait(5000);
-            await setter;
+            Assert.InRange(watch.ElapsedMilliseconds, 280, 4000);
+            setter.Wait();
+        }
+
+        [Fact]
+        public void ErrorThrownFromAnotherThreadReachesTheWaiterInsideSynchronizationManagerException()
+        {
+            // As 004's commands pass a bad answer of the terminal to the thread that waits for it.
+            var manager = new SynchronizationManager(false);
+            var error = new InvalidOperationException("no answer");
+            var thrower = Task.Run(() => { Thread.Sleep(100); manager.Throw(error); });
+            var caught = Assert.Throws<SynchronizationManagerException>(() => manager.Wait(5000));
+            Assert.Same(error, caught.InnerException);
+            thrower.Wait();
         }
     }
 }

@@ -8,7 +8,11 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using Albeno.Pos.Configuration;
+using Albeno.Pos.Configurator.Configurations;
+using Albeno.Pos.Configurator.UI.Forms;
 using Albeno.Tests.Support;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Albeno.Tests.Configurator
@@ -79,9 +83,10 @@ namespace Albeno.Tests.Configurator
             return result;
         }
 
-        private T Control<T>(string name)
+        private T Control<T>(string name, Form form = null)
         {
-            return (T)master.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(master);
+            form = form ?? master;
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         private void Click(string handler)
@@ -185,6 +190,42 @@ namespace Albeno.Tests.Configurator
 
             Click("buttonAgent3_Click");
             Assert.Contains(shown, s => s.Contains("Request Task Message") && s.Contains("Not Connected"));
+        }
+
+        [Fact]
+        public void VpfrSettingsShowTheStoredValuesAndSaveTheChangedOnesInTheTillsSystemConfiguration()
+        {
+            Start();
+            // The settings open behind the service code, which AuthorizationLogin refuses whatever is typed: as the
+            // additional-configuration button's Configure opens them once a code holds, on Master's store of the till's settings.
+            var store = Control<ISystemConfigurationManager>("posSystemConfigurationManager");
+            store.SetString(AdditionalConfigurationTags.TAG_VPFR_PAK, "PAK-1");
+            store.SetString(AdditionalConfigurationTags.TAG_VPFR_SERIAL, "SER-1");
+            store.SetInt32(AdditionalConfigurationTags.TAG_VPFR_TIMEOUT, 30);
+            using (var esir = new AdditionalConfigEsir(new AdditionalConfigEsirManager(store)))
+            {
+                esir.Show(master);
+                Assert.Equal("PAK-1", Control<TextBox>("textVpfrPAK", esir).Text);
+                Assert.Equal("SER-1", Control<TextBox>("textVpfrSerial", esir).Text);
+                Assert.Equal(30m, Control<NumericUpDown>("numericVpfrTimeout", esir).Value);
+                Assert.Equal("SYVEREL", Control<ComboBox>("cbSDCTypeDefault", esir).Text);
+
+                Control<TextBox>("textVpfrPAK", esir).Text = "PAK-2";
+                Control<TextBox>("textVpfrProxy", esir).Text = "127.0.0.1:3128";
+                Control<NumericUpDown>("numericVpfrTimeout", esir).Value = 45;
+                Control<ComboBox>("cbSDCTypeDefault", esir).Text = "VSDC";
+                esir.GetType().GetMethod("buttonApply_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(esir, new object[] { null, EventArgs.Empty });
+                Assert.True(shown.Count == 1 && shown[0].Contains("Save Setup?"), string.Join("\n", shown));
+                Assert.False(esir.Visible);
+            }
+
+            var saved = ((JArray)JObject.Parse(File.ReadAllText(live))["pos_SistemskaKonfiguracija"]["rows"])
+                .Where(row => (int)row[0] == (int)ConfigurationDomainType.Pos).ToDictionary(row => (string)row[1], row => (string)row[2]);
+            Assert.Equal("PAK-2", saved["e.Pak"]);
+            Assert.Equal("SER-1", saved["e.Serial"]);
+            Assert.Equal("127.0.0.1:3128", saved["e.Proxy"]);
+            Assert.Equal("45", saved["e.VpfrTimeOut"]);
+            Assert.Equal("VSDC", saved["e.SDCTypeDefault"]);
         }
 
         [Fact]

@@ -110,12 +110,29 @@ namespace Albeno.Tests.PosScreens
             }
         }
 
+        /// <summary>The texts a form shows: the strings it paints (its fields, those of its base classes too) and its controls' texts.</summary>
+        private static List<string> Texts(Form form)
+        {
+            var texts = new List<string>();
+            for (Type type = form.GetType(); type != typeof(Form); type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                    texts.AddRange(field.GetValue(form) is string text ? new[] { text } : field.GetValue(form) as string[] ?? new string[0]);
+            Func<Control, IEnumerable<Control>> all = null;
+            all = c => c.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(all(child)));
+            texts.AddRange(all(form).Select(c => c.Text));
+            return texts.Where(t => !string.IsNullOrEmpty(t)).ToList();
+        }
+
         /// <summary>A form's type and the texts it holds (for a failure's message).</summary>
         private static string Describe(Form form)
         {
-            var texts = form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string))
-                .Select(f => f.GetValue(form) as string).Concat(form.Controls.Cast<Control>().Select(c => c.Text)).Where(t => !string.IsNullOrEmpty(t));
-            return form.GetType().Name + " [" + string.Join(" | ", texts) + "]";
+            return form.GetType().Name + " [" + string.Join(" | ", Texts(form)) + "]";
+        }
+
+        private static void Shows(Form form, params string[] expected)
+        {
+            foreach (string text in expected)
+                Assert.True(Texts(form).Any(t => t.Contains(text)), Describe(form) + " does not show " + text);
         }
 
         internal static DialogResult Show(Form form, Action<Form> answer)
@@ -216,42 +233,50 @@ namespace Albeno.Tests.PosScreens
             using (var owner = new Form())
             {
                 owner.Show();
-                var closer = new Timer { Interval = 300 };
-                closer.Tick += delegate
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                        form.Close();
-                };
-                closer.Start();
-                Albeno.Pos.UI.Forms.Message.Show(owner, "Info", "Stampanje", "Kraj");
-                CardsInsert.Show(owner, null, new Albeno.Pos.CardsServer.Card { AlterTrack = "1234567890", User = new Albeno.Pos.CardsServer.User { Name = "PETAR PETROVIC" } }, null);
-                closer.Stop();
+                When<Albeno.Pos.UI.Forms.Message>(f => { Shows(f, "Info", "Stampanje", "Kraj"); Key(f, Keys.Escape); });
+                Run(() => Albeno.Pos.UI.Forms.Message.Show(owner, "Info", "Stampanje", "Kraj"));
+                When<CardsInsert>(f => { Shows(f, "PETAR PETROVIC", "1234567890"); Key(f, Keys.Escape); });
+                Run(() => CardsInsert.Show(owner, null, new Albeno.Pos.CardsServer.Card { AlterTrack = "1234567890", User = new Albeno.Pos.CardsServer.User { Name = "PETAR PETROVIC" } }, null));
 
-                // The notices of a gratis receipt and of a free gift, closed with Enter; the card holder's birthday greeting.
-                When<Gratis>(f => Key(f, Keys.Enter));
+                // The notices of a gratis receipt and of a free gift (their texts chosen by the flag, with the total), closed with
+                // Enter and Escape; the card holder's birthday greeting with the holder and the shop.
+                When<Gratis>(f => { Assert.Equal(1234.50m, Field(f, "total")); Assert.Equal(true, Field(f, "gratis")); Key(f, Keys.Enter); });
                 Run(() => Gratis.Show(owner, 1234.50m, 0, true));
-                When<Gratis>(f => Key(f, Keys.Escape));
+                When<Gratis>(f => { Assert.Equal(false, Field(f, "gratis")); Key(f, Keys.Escape); });
                 Run(() => Gratis.Show(owner, 99m, 0, false));
-                When<MessageAlert>(f => Key(f, Keys.Escape));
+                When<MessageAlert>(f => { Shows(f, "ANA ANIC", "PRODAVNICA 1"); Key(f, Keys.Escape); });
                 Run(() => MessageAlertDisplay.MessageAlertDisplayCarderInfo(owner, new Albeno.Pos.CardsServer.Card { User = new Albeno.Pos.CardsServer.User { Name = "Ana Anic", IsBirthday = true } }, "Prodavnica 1"));
 
+                // A step's update without a header keeps the header and replaces the step.
                 WaitProgressBarBasic wait = WaitProgressBarBasic.Show("Molim sacekajte...", "Priprema stampaca ...", 0);
                 wait.Update(null, "Brisanje artikala", 50);
-                Assert.True(wait.Visible);
+                Shows(wait, "Molim sacekajte...", "Brisanje artikala");
+                Assert.DoesNotContain("Priprema stampaca ...", Texts(wait));
                 wait.Close();
 
-                var notificator = new Notificator { KolikoMiliSekundiPrikazDialoga = 100 };
+                // The print service's notice, as Master sets it, closes itself after its interval.
+                var notificator = new Notificator { TextZaglavlje = "Info", TextPoruka = "Stampanje je preuzeo servis za stampu", KolikoMiliSekundiPrikazDialoga = 100 };
                 notificator.Show(owner);
-                Application.DoEvents();
-                notificator.Close();
+                Shows(notificator, "Info", "Stampanje je preuzeo servis za stampu");
+                for (int i = 0; i < 300 && notificator.Visible; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+                Assert.False(notificator.Visible);
 
                 var display = (SecondDisplay)SecondaryDisplayFactory.Create(true);
                 display.Show(Screen.PrimaryScreen);
                 display.Display("MLEKO", "100,00", "2", "200,00", string.Empty, "200,00", string.Empty);
-                display.Refresh();
+                Shows(display, "MLEKO", "100,00", "200,00");
                 Assert.Equal(Screen.PrimaryScreen.Bounds, display.Bounds);
                 display.Close();
             }
+        }
+
+        private static object Field(Form form, string name)
+        {
+            return form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
     }
 }

@@ -1,46 +1,47 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net.NetworkInformation;
-using System.Runtime.InteropServices;
+using Albeno.Pos.Hosts;
 using Xunit;
 
 namespace Albeno.Tests.Win32
 {
+    /// <summary>
+    /// 027's AdapterCollection.Get (the adapters the till's start registers with its server), through GetAdaptersInfo of stubs/Win32.
+    /// </summary>
     public class AdaptersInfoTests
     {
-        // Declared as Albeno.Pos.Hosts.AdapterCollection declares it (that class is not in the build yet).
-        [DllImport("iphlpapi.dll", CharSet = CharSet.Ansi)]
-        private static extern int GetAdaptersInfo(IntPtr pAdapterInfo, ref long pBufOutLen);
+        private static IEnumerable<NetworkInterface> Ethernet()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces().Where(n => n.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
+        }
+
+        private static bool Ip(string arguments)
+        {
+            var ip = Process.Start(new ProcessStartInfo("ip", arguments) { UseShellExecute = false });
+            ip.WaitForExit();
+            return ip.ExitCode == 0;
+        }
 
         [Fact]
-        public void AdaptersInfoListsThisMachinesAdaptersInTheLayoutTheTillReads()
+        public void GetListsThisMachinesEthernetAdaptersWithTheirHardwareAddresses()
         {
-            long length = 0;
-            Assert.Equal(111, GetAdaptersInfo(IntPtr.Zero, ref length)); // ERROR_BUFFER_OVERFLOW gives the size
-            IntPtr buffer = Marshal.AllocHGlobal(new IntPtr(length));
+            // A run in a network namespace of its own has the loopback alone: a veth pair gives it two Ethernet adapters.
+            bool made = !Ethernet().Any() && Ip("link add albeno0 type veth peer name albeno1");
             try
             {
-                Assert.Equal(0, GetAdaptersInfo(buffer, ref length));
-                // Offsets of AdapterName, AddressLength, Address, Type and IpAddressList.IpAddress
-                // in the IP_ADAPTER_INFO that AdapterCollection marshals (64-bit).
-                var adapters = new Dictionary<string, (string Mac, uint Type, string Ip)>();
-                for (IntPtr e = buffer; e != IntPtr.Zero; e = Marshal.ReadIntPtr(e))
-                {
-                    var mac = new byte[Marshal.ReadInt32(e, 404)];
-                    Marshal.Copy(e + 408, mac, 0, mac.Length);
-                    adapters[Marshal.PtrToStringAnsi(e + 12)] = (BitConverter.ToString(mac), (uint)Marshal.ReadInt32(e, 420), Marshal.PtrToStringAnsi(e + 448));
-                }
-                Assert.Equal("127.0.0.1", adapters["lo"].Ip);
-                foreach (var ni in NetworkInterface.GetAllNetworkInterfaces().Where(n => n.NetworkInterfaceType == NetworkInterfaceType.Ethernet))
-                {
-                    Assert.Equal(6u, adapters[ni.Name].Type);
-                    Assert.Equal(BitConverter.ToString(ni.GetPhysicalAddress().GetAddressBytes()), adapters[ni.Name].Mac);
-                }
+                var expected = Ethernet().ToDictionary(n => n.Name, n => BitConverter.ToString(n.GetPhysicalAddress().GetAddressBytes()));
+                Assert.NotEmpty(expected);
+
+                var adapters = AdapterCollection.Get().Cast<Adapter>().ToDictionary(a => a.Name, a => a.Address);
+
+                Assert.Equal(expected.OrderBy(e => e.Key), adapters.OrderBy(e => e.Key));
             }
             finally
             {
-                Marshal.FreeHGlobal(buffer);
+                if (made) Ip("link del albeno0");
             }
         }
     }

@@ -329,8 +329,9 @@ namespace Albeno.Pos.Configurator.UI.Forms
             textVpfrProxy.Text = additionalConfigurationEsir.Proxy;
             textVpfrProxyUser.Text = additionalConfigurationEsir.ProxyUserName;
             textVpfrProxyPassword.Text = additionalConfigurationEsir.ProxyPassword;
-            // The designer limits the timeout box to 0 through 300.
-            numericVpfrTimeout.Text = additionalConfigurationEsir.VpfrTimeout.ToString();
+            // The designer limits the timeout box to 0 through 300, so a missing value (-1) shows as 0.
+            // Set as Value: Mono's NumericUpDown leaves Value as it was when only Text is set.
+            numericVpfrTimeout.Value = Math.Min(Math.Max(additionalConfigurationEsir.VpfrTimeout, numericVpfrTimeout.Minimum), numericVpfrTimeout.Maximum);
             // A null or empty stored type shows as "SYVEREL", the second of the two list entries.
             cbSDCTypeDefault.Text = additionalConfigurationEsir.SdcTypeDefault == null || string.IsNullOrEmpty(additionalConfigurationEsir.SdcTypeDefault) ? "SYVEREL" : additionalConfigurationEsir.SdcTypeDefault;
         }

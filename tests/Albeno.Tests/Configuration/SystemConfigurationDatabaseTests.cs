@@ -1,20 +1,22 @@
 using System;
-using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using Albeno.Pos.Configuration;
 using Microsoft.Win32;
 using Xunit;
 
-namespace Albeno.Tests.SqlServer
+namespace Albeno.Tests.Configuration
 {
-    public class SqlServerStandInTests : IDisposable
+    /// <summary>
+    /// 026's configuration store in the database (ConfigurationManagerFactory with a connection string), on the SQL Server stand-in.
+    /// </summary>
+    public class SystemConfigurationDatabaseTests : IDisposable
     {
         private readonly string live = Path.Combine(Path.GetTempPath(), "sqlserver-test-" + Guid.NewGuid().ToString("N") + ".json");
         private readonly StandIns.SqlServer.SqlServer server;
         private readonly string connectionString;
 
-        public SqlServerStandInTests()
+        public SystemConfigurationDatabaseTests()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             server = new StandIns.SqlServer.SqlServer(0, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
@@ -64,18 +66,6 @@ namespace Albeno.Tests.SqlServer
             finally
             {
                 Registry.LocalMachine.DeleteSubKeyTree(path, false);
-            }
-        }
-
-        [Fact]
-        public void ProcedureMissingFromTheMapIsAnSqlExceptionNamingIt()
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                var command = new SqlCommand("sp_posNotInTheMap", connection) { CommandType = CommandType.StoredProcedure };
-                connection.Open();
-                var error = Assert.Throws<SqlException>(() => command.ExecuteNonQuery());
-                Assert.Contains("sp_posNotInTheMap", error.Message);
             }
         }
     }
