@@ -98,6 +98,51 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
+        /// Keys typed go to the keypad the cashier would touch: the log-on keypad before the log-on (Ptr 0), the main
+        /// keypad after it, as the dialogs forward them to theirs; Escape clears what the keypad's owner holds.
+        /// </summary>
+        private Digits Keypad
+        {
+            get { return Ptr == 0 ? digitsStart : digitsMaster; }
+        }
+
+        protected override bool OnDecimal()
+        {
+            Keypad.OnDecimal();
+            return true;
+        }
+
+        protected override bool OnDelete()
+        {
+            Keypad.OnDelete();
+            return true;
+        }
+
+        protected override bool OnDigit(char digit)
+        {
+            Keypad.OnDigit(digit);
+            return true;
+        }
+
+        protected override bool OnEnter()
+        {
+            Keypad.OnEnter();
+            return true;
+        }
+
+        protected override bool OnMultiply()
+        {
+            Keypad.OnMultiply();
+            return true;
+        }
+
+        protected override bool OnEscape()
+        {
+            Keypad.OnReset();
+            return true;
+        }
+
+        /// <summary>
         /// A shortcut takes its item as a search result does: with the scale's weight when one was taken.
         /// </summary>
         private void shortcutsMaster_CurrentChanged(object sender, EventArgs e)
