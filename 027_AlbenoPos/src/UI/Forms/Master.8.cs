@@ -439,6 +439,16 @@ namespace Albeno.Pos.UI.Forms
                 Message.Show(this, Strings.List[0], Strings.List[18], errors.Message);
             }
 
+            StopDevices();
+            return false;
+        }
+
+        /// <summary>
+        /// Stops what Start started: the host, the fiscal device, the reader, the card terminal and the scale (after a
+        /// failed start, and when the window closes).
+        /// </summary>
+        private void StopDevices()
+        {
             if (host != null)
             {
                 host.Stop();
@@ -462,8 +472,6 @@ namespace Albeno.Pos.UI.Forms
             {
                 scale.Stop();
             }
-
-            return false;
         }
 
         internal void Master_OnMessageReceivedInform(object sender, MessageReceivedDisplay messageReceivedDisplay)

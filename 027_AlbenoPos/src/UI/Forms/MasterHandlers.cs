@@ -143,6 +143,15 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
+        /// The window closed (End): the devices are stopped as after a failed start, so that no reader is left in its read.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            StopDevices();
+            base.OnClosed(e);
+        }
+
+        /// <summary>
         /// A shortcut takes its item as a search result does: with the scale's weight when one was taken.
         /// </summary>
         private void shortcutsMaster_CurrentChanged(object sender, EventArgs e)

@@ -1,0 +1,145 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using StandIns.Devices;
+using StandIns.Services;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// The till's main window behind its licence check (see <see cref="Window"/>), with the demo setup's stand-ins on the
+    /// addresses it names: the local SQL stand-in on 1433, the central one on 1533, the fiscal service on 8088 (PIN 1234),
+    /// the slip printer on COM1 and the bar-code reader on COM2 in the working folder. ESIR initialises once a process, so
+    /// the till runs in an application domain of its own, one for the collection; a test that ends it (End) or wants the
+    /// other mode gets a new one. Usage: <c>Window till = fixture.LogOn();</c> then <c>till.Type("101\n")</c>,
+    /// <c>till.Press("buttonCash_Clicked")</c>, <c>till.Answer("Message", "Close")</c>, <c>till.Read("receiptsMaster.Receipt.Total")</c>,
+    /// <c>fixture.Reader.Send(code)</c>, <c>fixture.Printer.Text</c>, <c>fixture.Rows("pos_DnevniRacunZaglavlje")</c>.
+    /// </summary>
+    public sealed class TillFixture : IDisposable
+    {
+        readonly string live = Path.Combine(Path.GetTempPath(), "postill-" + Guid.NewGuid().ToString("N") + ".json");
+        readonly string centralLive = Path.Combine(Path.GetTempPath(), "postill-central-" + Guid.NewGuid().ToString("N") + ".json");
+        public readonly StandIns.SqlServer.SqlServer Sql, Central;
+        public readonly FiscalServiceSrb Fiscal;
+        public readonly EscPosPrinter Printer;
+        public readonly BarcodeReader Reader;
+        AppDomain domain;
+        Window window;
+        bool touch;
+
+        public TillFixture()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory, data = Path.Combine(dir, "SqlServerData.json"), map = Path.Combine(dir, "SqlServerProcedures.map");
+            // Another test run on this machine may hold the port for a while: wait for it.
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    Sql = new StandIns.SqlServer.SqlServer(1433, data, map, live);
+                    break;
+                }
+                catch (SocketException) when (attempt < 120)
+                {
+                    Thread.Sleep(1000);
+                }
+            }
+            Central = new StandIns.SqlServer.SqlServer(1533, data, map, centralLive);
+            Fiscal = new FiscalServiceSrb(8088);
+            Printer = new EscPosPrinter(Path.Combine(Directory.GetCurrentDirectory(), "COM1"));
+            Printer.Start();
+            Reader = new BarcodeReader(Path.Combine(Directory.GetCurrentDirectory(), "COM2"));
+            Reader.Start();
+        }
+
+        /// <summary>The till's window, in keyboard mode (the demo setup) or touch mode.</summary>
+        public Window Till(bool touch = false)
+        {
+            if (window != null && !window.Ended && this.touch == touch) return window;
+            Close();
+            this.touch = touch;
+            domain = AppDomain.CreateDomain("till", null, AppDomain.CurrentDomain.SetupInformation);
+            window = (Window)domain.CreateInstanceAndUnwrap(typeof(Window).Assembly.FullName, typeof(Window).FullName);
+            window.Start(touch);
+            return window;
+        }
+
+        /// <summary>The till with a clerk logged on (password typed and Enter, as the cashier does), unless one already is.</summary>
+        public Window LogOn(bool touch = false, string password = "1111")
+        {
+            Window till = Till(touch);
+            if (till.Read("Ptr") == "0")
+            {
+                till.Type(password + "\n");
+                Assert.Equal("1", till.Read("Ptr"));
+            }
+            return till;
+        }
+
+        /// <summary>The till with nobody logged on: a clerk logged on logs off (Master.buttonLogoff_Clicked).</summary>
+        public Window LogOff(bool touch = false)
+        {
+            Window till = Till(touch);
+            if (till.Read("Ptr") != "0")
+            {
+                till.Press("buttonLogoff_Clicked");
+                Assert.Equal("0", till.Read("Ptr"));
+            }
+            return till;
+        }
+
+        /// <summary>A table of the local SQL stand-in as it last wrote it.</summary>
+        public JArray Rows(string table)
+        {
+            return (JArray)JObject.Parse(File.ReadAllText(live))[table]["rows"];
+        }
+
+        /// <summary>Waits (up to 20 s) until the condition holds, letting the window work meanwhile.</summary>
+        public bool Until(Func<bool> condition)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end; Thread.Sleep(200))
+            {
+                if (window != null && !window.Ended) window.Settle();
+                if (condition()) return true;
+            }
+            return false;
+        }
+
+        void Close()
+        {
+            if (domain == null) return;
+            try
+            {
+                window.Close();
+                AppDomain.Unload(domain);
+            }
+            catch (CannotUnloadAppDomainException)
+            {
+                // A device thread still in a native read keeps the old domain; the next one starts anyway.
+            }
+            domain = null;
+            window = null;
+        }
+
+        public void Dispose()
+        {
+            Reader.Dispose();
+            Printer.Dispose();
+            Close();
+            Fiscal.Dispose();
+            SqlConnection.ClearAllPools();
+            Sql.Stop();
+            Central.Stop();
+            File.Delete(live);
+            File.Delete(centralLive);
+        }
+    }
+
+    [CollectionDefinition("PosTill", DisableParallelization = true)]
+    public class PosTillCollection : ICollectionFixture<TillFixture>
+    {
+    }
+}

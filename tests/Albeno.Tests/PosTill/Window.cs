@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Albeno.Pos;
+using Albeno.Pos.Configuration;
+using Albeno.Pos.Devices;
+using Albeno.Pos.UI.Forms;
+using Timer = System.Windows.Forms.Timer;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// The till's main window in the domain the fixture makes for it, begun behind the licence check as TILL.md says:
+    /// Master made as Program.Main makes it, Start() run to its licence check (the PIN and the start's messages
+    /// answered), then what Start's failure path undid put back (fiscal started on its port, the reader on COM2,
+    /// ReceiptObjectsFactory initialised), then Application.Run(master) on a thread of its own. The test drives
+    /// Master's own handlers and keys on that thread; every modal dialog is answered from the script the test gave
+    /// (<see cref="Answer"/>), or noted in <see cref="Unexpected"/> and closed.
+    /// </summary>
+    public sealed class Window : MarshalByRefObject
+    {
+        const BindingFlags F = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        Master master;
+        Thread thread;
+        readonly Dictionary<string, Queue<string[]>> answers = new Dictionary<string, Queue<string[]>>();
+        readonly Dictionary<Form, DateTime> open = new Dictionary<Form, DateTime>();
+        readonly List<string> seen = new List<string>(), unexpected = new List<string>(), errors = new List<string>();
+        bool ended;
+
+        public override object InitializeLifetimeService() => null;
+
+        /// <summary>Starts the till (touch: the setup's mode set to TouchScreen) and returns once its window runs.</summary>
+        public void Start(bool touch)
+        {
+            var running = new ManualResetEvent(false);
+            Exception failed = null;
+            thread = new Thread(() =>
+            {
+                try
+                {
+                    Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+                    Application.ThreadException += (s, e) => { lock (errors) errors.Add(e.Exception.ToString()); };
+                    var timer = new Timer { Interval = 100 };
+                    timer.Tick += delegate { Look(); };
+                    timer.Start();
+                    Answer("InputPin", "=1234", "Authenticate");
+                    Answer("Message", "Close");
+                    IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Get();
+                    if (touch) configuration.Mode = PosModeType.TouchScreen;
+                    master = new Master(configuration);
+                    if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
+                    Errors error = master.Fiscal.Start(null);
+                    if (error != null) throw new InvalidOperationException("fiscal: " + error.Message);
+                    object reader = Field(master, "readerPrimary");
+                    error = (Errors)reader.GetType().GetMethod("Start").Invoke(reader, new object[] { new Serials.Port((uint)configuration.ReaderPrimary.Port, (uint)configuration.ReaderPrimary.BaudRate) });
+                    if (error != null) throw new InvalidOperationException("reader: " + error.Message);
+                    ReceiptObjectsFactory.Initialize(master.Fiscal, configuration.Printer as IThermalPrinterSerialConfiguration);
+                    lock (answers) answers.Clear();
+                    master.Shown += delegate { running.Set(); };
+                    Application.Run(master);
+                }
+                catch (Exception e)
+                {
+                    failed = e;
+                }
+                ended = true;
+                running.Set();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            running.WaitOne(TimeSpan.FromMinutes(3));
+            if (failed != null) throw new InvalidOperationException("the till did not start: " + failed);
+        }
+
+        /// <summary>True once the window's loop has ended (End, or a crash).</summary>
+        public bool Ended => ended;
+
+        /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
+        /// OnLetter), "Close" closes it, any other step is a method of the dialog (a handler gets null, EventArgs.Empty).</summary>
+        public void Answer(string dialog, params string[] steps)
+        {
+            lock (answers)
+            {
+                if (!answers.TryGetValue(dialog, out var queue)) answers[dialog] = queue = new Queue<string[]>();
+                queue.Enqueue(steps);
+            }
+        }
+
+        /// <summary>The dialogs shown so far ("Type: texts"), those that came with no answer waiting, and what the
+        /// window's thread threw; each call hands them over and starts a new list.</summary>
+        public string[] Seen() => Take(seen);
+        public string[] Unexpected() => Take(unexpected);
+        public string[] Thrown() => Take(errors);
+
+        static string[] Take(List<string> list)
+        {
+            lock (list)
+            {
+                var all = list.ToArray();
+                list.Clear();
+                return all;
+            }
+        }
+
+        /// <summary>Keys typed at the window: digits, '.' and '*' as on the keypad, '\n' Enter, '\b' Delete, '\x1b' Escape.</summary>
+        public void Type(string keys)
+        {
+            foreach (char c in keys)
+            {
+                string key = c == '\n' ? "OnEnter" : c == '\b' ? "OnDelete" : c == '\x1b' ? "OnEscape" : c == '*' ? "OnMultiply"
+                    : c == '.' || c == ',' ? "OnDecimal" : "OnDigit";
+                On(() => Step(master, key == "OnDigit" ? "=" + c : key));
+            }
+        }
+
+        /// <summary>A handler of the window (buttonCash_Clicked …) or another of its methods, with no arguments.</summary>
+        public void Press(string handler)
+        {
+            On(() => Step(master, handler));
+        }
+
+        /// <summary>A value of the window, by a path of fields and properties from Master (receiptsMaster.Receipt.Total).</summary>
+        public string Read(string path)
+        {
+            return On(() =>
+            {
+                object value = master;
+                foreach (string name in path.Split('.'))
+                    value = value == null ? null : Member(value, name);
+                return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            });
+        }
+
+        /// <summary>Closes the window (as the End button does after its questions) and waits for its loop to end.</summary>
+        public void Close()
+        {
+            if (!ended) master.BeginInvoke(new Action(master.Close));
+            thread.Join(TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>Lets the window's thread work off what is queued (a reader's packet, a BeginInvoke).</summary>
+        public void Settle()
+        {
+            On(() => { Application.DoEvents(); return 0; });
+        }
+
+        T On<T>(Func<T> job) => (T)master.Invoke(job);
+
+        void On(Action job) => master.Invoke(job);
+
+        static object Field(object target, string name) => target.GetType().GetField(name, F).GetValue(target);
+
+        static object Member(object target, string name)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, F | BindingFlags.DeclaredOnly);
+                if (field != null) return field.GetValue(target);
+                PropertyInfo property = type.GetProperty(name, F | BindingFlags.DeclaredOnly);
+                if (property != null) return property.GetValue(target, null);
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        static void Step(Form form, string step)
+        {
+            if (step.StartsWith("="))
+            {
+                foreach (char c in step.Substring(1))
+                {
+                    if (c == '.' || c == ',') Call(form, "OnDecimal");
+                    else if (char.IsLetter(c)) Call(form, "OnLetter", c);
+                    else Call(form, "OnDigit", c);
+                }
+            }
+            else if (step == "Close")
+            {
+                form.Close();
+            }
+            else
+            {
+                Call(form, step);
+            }
+        }
+
+        static void Call(Form form, string name, params object[] args)
+        {
+            for (Type type = form.GetType(); type != null; type = type.BaseType)
+            {
+                MethodInfo method = type.GetMethods(F | BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == name && (args.Length > 0 ? m.GetParameters().Length == args.Length : m.GetParameters().Length == 0 || m.GetParameters().Length == 2 && m.GetParameters()[1].ParameterType == typeof(EventArgs)));
+                if (method == null) continue;
+                try
+                {
+                    method.Invoke(form, args.Length > 0 || method.GetParameters().Length == 0 ? args : new object[] { null, EventArgs.Empty });
+                }
+                catch (TargetInvocationException e)
+                {
+                    throw e.InnerException;
+                }
+                return;
+            }
+            throw new MissingMethodException(form.GetType().Name, name);
+        }
+
+        /// <summary>Each new modal dialog gets its answer (or is noted and closed); one still open 20 s after is closed.</summary>
+        void Look()
+        {
+            foreach (var stuck in open.Where(s => s.Value < DateTime.Now && s.Key.Visible).ToList())
+            {
+                lock (unexpected) unexpected.Add(stuck.Key.GetType().Name + " still open: " + Texts(stuck.Key));
+                open[stuck.Key] = DateTime.MaxValue;
+                stuck.Key.Close();
+            }
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && !open.ContainsKey(f)).ToList())
+            {
+                open[form] = DateTime.Now.AddSeconds(20);
+                string name = form.GetType().Name;
+                lock (seen) seen.Add(name + ": " + Texts(form));
+                string[] steps = null;
+                lock (answers)
+                    if (answers.TryGetValue(name, out var queue) && queue.Count > 0) steps = queue.Dequeue();
+                if (steps == null)
+                {
+                    lock (unexpected) unexpected.Add(name + ": " + Texts(form));
+                    steps = new[] { "Close" };
+                }
+                form.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        foreach (string step in steps) if (!form.IsDisposed) Step(form, step);
+                    }
+                    catch (Exception e)
+                    {
+                        lock (errors) errors.Add(name + " answer: " + e);
+                    }
+                }));
+            }
+            foreach (Form gone in open.Keys.Where(f => f.IsDisposed).ToList()) open.Remove(gone);
+        }
+
+        /// <summary>What a dialog shows: its own text fields (a message's header, text and footer) and its controls' texts.</summary>
+        static string Texts(Control control)
+        {
+            var texts = control is Form
+                ? control.GetType().GetFields(F | BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(control)).ToList()
+                : new List<string>();
+            foreach (Control child in control.Controls)
+            {
+                texts.Add(child.Text);
+                texts.Add(Texts(child));
+            }
+            return string.Join(" | ", texts.Where(t => !string.IsNullOrEmpty(t)));
+        }
+    }
+}
