@@ -281,6 +281,12 @@ namespace StandIns.SqlServer
         /// a number, null, now, today or newid.</summary>
         private static object Value(string token, Dictionary<string, object> vars)
         {
+            // a+b: the sum of numbers (the next receipt number: @BrojRacuna+1); null if any is.
+            if (token.IndexOf('+') > 0 && !token.StartsWith("'"))
+            {
+                var terms = token.Split('+').Select(term => Value(term, vars)).ToList();
+                return terms.Contains(null) ? null : (object)terms.Sum(term => Convert.ToDecimal(term, CultureInfo.InvariantCulture));
+            }
             // a*b*...: the product of numbers (a line's value: @Kolicina*@ProdajnaCena); null if any is.
             if (token.IndexOf('*') > 0 && !token.StartsWith("'"))
             {

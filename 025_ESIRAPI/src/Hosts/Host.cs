@@ -64,7 +64,8 @@ namespace ESIR_API.Hosts
 
         /// <summary>
         /// JIKR is the number the service signed the invoice under (ReferenceInvoiceNumber),
-        /// InvoiceNumber the till's own receipt number; the total is read from the request (payload).
+        /// InvoiceNumber the till's own receipt number; the total is read from the request (payload): its items, since a cash
+        /// payment holds what was handed over.
         /// </summary>
         public Errors InsertJournal(IInvoiceResponse invoiceResponse, short tip, IList<string> nonFiscalText)
         {
@@ -76,7 +77,7 @@ namespace ESIR_API.Hosts
                 command.Parameters.Add("@IKOF", SqlDbType.UniqueIdentifier).Value = invoiceResponse.RequestId;
                 command.Parameters.Add("@JIKR", SqlDbType.NVarChar, 100).Value = Value(invoiceResponse.ReferenceInvoiceNumber);
                 command.Parameters.Add("@BrojRacuna", SqlDbType.NVarChar, 100).Value = Value(invoiceResponse.InvoiceNumber);
-                command.Parameters.Add("@Ukupno", SqlDbType.Decimal).Value = request == null || request.payment == null ? 0m : request.payment.Sum(p => p.amount ?? 0m);
+                command.Parameters.Add("@Ukupno", SqlDbType.Decimal).Value = request == null || request.items == null ? 0m : request.items.Sum(i => i.totalAmount ?? 0m);
                 command.Parameters.Add("@Journal", SqlDbType.NVarChar, -1).Value = Value(invoiceResponse.Journal);
                 command.Parameters.Add("@Payload", SqlDbType.NVarChar, -1).Value = Value(invoiceResponse.PayLoadJSon);
                 command.Parameters.Add("@VerifyUrl", SqlDbType.NVarChar, -1).Value = Value(invoiceResponse.VerificationUrl);

@@ -40,10 +40,10 @@ namespace Albeno.Tests.PosData
             var report = new Report("X", DateTime.Now, "PDV", "UKUPNO", new byte[0], new byte[0]);
             Assert.Null(host.GetXReport(report));
             var byRate = report.Items.ToDictionary(i => i.Name);
-            Assert.Equal(120m, byRate["Đ"].TotalAmount);
-            Assert.Equal(20m, Math.Round(byRate["Đ"].TaxAmount, 2));
-            Assert.Equal(110m, byRate["E"].TotalAmount);
-            Assert.Equal(10m, Math.Round(byRate["E"].TaxAmount, 2));
+            Assert.Equal(120m, byRate["Ђ"].TotalAmount);
+            Assert.Equal(20m, Math.Round(byRate["Ђ"].TaxAmount, 2));
+            Assert.Equal(110m, byRate["Е"].TotalAmount);
+            Assert.Equal(10m, Math.Round(byRate["Е"].TaxAmount, 2));
             Assert.Equal(230m, report.PaymentItems.Total);
         }
     }

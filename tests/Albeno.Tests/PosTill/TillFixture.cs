@@ -91,6 +91,12 @@ namespace Albeno.Tests.PosTill
             return till;
         }
 
+        /// <summary>Nothing came that the test did not expect (the window's Unexpected or Thrown).</summary>
+        public static void Quiet(string[] list)
+        {
+            Assert.True(list.Length == 0, string.Join("\n", list));
+        }
+
         /// <summary>A table of the local SQL stand-in as it last wrote it.</summary>
         public JArray Rows(string table)
         {
@@ -102,7 +108,14 @@ namespace Albeno.Tests.PosTill
         {
             for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end; Thread.Sleep(200))
             {
-                if (window != null && !window.Ended) window.Settle();
+                try
+                {
+                    if (window != null && !window.Ended) window.Settle();
+                }
+                catch (System.Exception)
+                {
+                    // The window closed meanwhile.
+                }
                 if (condition()) return true;
             }
             return false;

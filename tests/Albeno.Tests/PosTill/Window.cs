@@ -60,6 +60,7 @@ namespace Albeno.Tests.PosTill
                     if (error != null) throw new InvalidOperationException("reader: " + error.Message);
                     ReceiptObjectsFactory.Initialize(master.Fiscal, configuration.Printer as IThermalPrinterSerialConfiguration);
                     lock (answers) answers.Clear();
+                    Take(seen);
                     master.Shown += delegate { running.Set(); };
                     Application.Run(master);
                 }
@@ -81,7 +82,8 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter), "Close" closes it, any other step is a method of the dialog (a handler gets null, EventArgs.Empty).</summary>
+        /// OnLetter), "#N" touches its push or button labelled with string N, "Close" closes it, any other step is a method
+        /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
             lock (answers)
@@ -107,11 +109,16 @@ namespace Albeno.Tests.PosTill
             }
         }
 
-        /// <summary>Keys typed at the window: digits, '.' and '*' as on the keypad, '\n' Enter, '\b' Delete, '\x1b' Escape.</summary>
+        /// <summary>Keys typed at the window: digits, '.' and '*' as on the keypad, '\n' Enter, '\b' Delete, '\x1b' Escape, '↑' '↓' arrows.</summary>
         public void Type(string keys)
         {
             foreach (char c in keys)
             {
+                if (c == '↑' || c == '↓')
+                {
+                    On(() => Call(master, "OnArrow", c == '↑' ? Keys.Up : Keys.Down));
+                    continue;
+                }
                 string key = c == '\n' ? "OnEnter" : c == '\b' ? "OnDelete" : c == '\x1b' ? "OnEscape" : c == '*' ? "OnMultiply"
                     : c == '.' || c == ',' ? "OnDecimal" : "OnDigit";
                 On(() => Step(master, key == "OnDigit" ? "=" + c : key));
@@ -133,6 +140,18 @@ namespace Albeno.Tests.PosTill
                 foreach (string name in path.Split('.'))
                     value = value == null ? null : Member(value, name);
                 return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            });
+        }
+
+        /// <summary>Sets a value of the window, by a path as <see cref="Read"/> takes (pushReceiptList.Pushed: the List button pushed).</summary>
+        public void Set(string path, object value)
+        {
+            On(() =>
+            {
+                int dot = path.LastIndexOf('.');
+                object target = master;
+                foreach (string name in path.Substring(0, dot).Split('.')) target = Member(target, name);
+                target.GetType().GetProperty(path.Substring(dot + 1), F).SetValue(target, value, null);
             });
         }
 
@@ -181,6 +200,13 @@ namespace Albeno.Tests.PosTill
             else if (step == "Close")
             {
                 form.Close();
+            }
+            else if (step.StartsWith("#"))
+            {
+                // The dialog's push or button labelled with this string (its Ptr), touched.
+                Control control = Controls(form).First(c => (c as Albeno.Pos.UI.Controls.Push)?.Ptr.ToString() == step.Substring(1) || (c as Albeno.Pos.UI.Controls.Button)?.Ptr.ToString() == step.Substring(1));
+                if (control is Albeno.Pos.UI.Controls.Push push) push.Pushed = true;
+                else ((EventHandler)control.GetType().GetField("Clicked", F).GetValue(control))(control, EventArgs.Empty);
             }
             else
             {
@@ -243,6 +269,8 @@ namespace Albeno.Tests.PosTill
             }
             foreach (Form gone in open.Keys.Where(f => f.IsDisposed).ToList()) open.Remove(gone);
         }
+
+        static IEnumerable<Control> Controls(Control control) => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
         /// <summary>What a dialog shows: its own text fields (a message's header, text and footer) and its controls' texts.</summary>
         static string Texts(Control control)

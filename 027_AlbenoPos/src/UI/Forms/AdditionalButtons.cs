@@ -7,8 +7,8 @@ using Albeno.Pos.UI.Controls;
 namespace Albeno.Pos.UI.Forms
 {
     /// <summary>
-    /// The form of the additional buttons (AdditionalButtonsController): one row of pushes a group, each labelled with
-    /// its string (ButtonInfo.Ptr); a touch closes the form and runs the button's handler on the main window.
+    /// The form of the additional buttons (AdditionalButtonsController): the pushes of a group in rows of their own, each
+    /// labelled with its string (ButtonInfo.Ptr); a touch closes the form and runs the button's handler on the main window.
     /// </summary>
     internal class AdditionalButtons : Base
     {
@@ -22,8 +22,11 @@ namespace Albeno.Pos.UI.Forms
             ShowInTaskbar = false;
         }
 
+        private IList<ButtonGroupInfo> groups;
+
         public void Initialize(IList<ButtonGroupInfo> groups)
         {
+            this.groups = groups;
             int columns = 0;
             for (int row = 0; row < groups.Count; row++)
             {
@@ -49,6 +52,37 @@ namespace Albeno.Pos.UI.Forms
                 columns = Math.Max(columns, column);
             }
             ClientSize = new Size(columns * PushWidth, groups.Count * PushHeight);
+        }
+
+        /// <summary>
+        /// Once shown (the main window has set which buttons show), the buttons shown take the places: as many in a row as
+        /// the main window is wide, each group from a new row; the form then sits in the main window's bottom right corner.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            int perRow = Math.Max(1, (Owner == null ? Screen.PrimaryScreen.Bounds.Width : Owner.Width) / PushWidth), row = 0, columns = 0;
+            foreach (ButtonGroupInfo group in groups)
+            {
+                int column = 0;
+                foreach (ButtonInfo info in group.ButtonMap.Values)
+                {
+                    if (!info.Push.Visible)
+                        continue;
+                    if (column == perRow)
+                    {
+                        row++;
+                        column = 0;
+                    }
+                    info.Push.Location = new Point(column * PushWidth, row * PushHeight);
+                    info.Position = new Coordinate(column, row);
+                    columns = Math.Max(columns, ++column);
+                }
+                row += column > 0 ? 1 : 0;
+            }
+            ClientSize = new Size(columns * PushWidth, row * PushHeight);
+            if (Owner != null)
+                Location = new Point(Owner.Right - Width, Owner.Bottom - Height);
+            base.OnShown(e);
         }
     }
 }

@@ -66,11 +66,11 @@ namespace Albeno.Pos.UI.Forms
 
     private Albeno.Pos.UI.Controls.Receipts receiptsMaster;
 
-    private SetBacksReturnedGoods backsReturnedGoods;
+    private SetBacksReturnedGoods backsReturnedGoods = new SetBacksReturnedGoods();
 
 
 
-    private PartnersProxy partnerProxy;
+    private PartnersProxy partnerProxy = new PartnersProxy();
     
     #region IGetCountDiscountPerformer Members
 

@@ -378,7 +378,7 @@ namespace Albeno.Pos.UI.Forms
         }
 
 
-        SCO.NcrScoItemCollection ncrScoItemCollection;
+        SCO.NcrScoItemCollection ncrScoItemCollection = new SCO.NcrScoItemCollection();
 
         List<int> lastTotalsExpectedCardAmounts = new List<int>();
         private void NscScoReseter()

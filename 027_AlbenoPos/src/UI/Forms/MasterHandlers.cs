@@ -143,6 +143,14 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
+        /// The arrows move through the receipt's lines (once the list is on, to pick a line to void), as the dialogs' lists.
+        /// </summary>
+        protected override bool OnArrow(Keys keys)
+        {
+            return Ptr != 0 && receiptsMaster.OnArrow(keys);
+        }
+
+        /// <summary>
         /// The window closed (End): the devices are stopped as after a failed start, so that no reader is left in its read.
         /// </summary>
         protected override void OnClosed(EventArgs e)
@@ -187,7 +195,7 @@ namespace Albeno.Pos.UI.Forms
         /// </summary>
         private void pushReceipt_PushChanged(object sender, EventArgs e)
         {
-            receiptsMaster.Enabled = pushReceiptList.Pushed;
+            receiptsMaster.IS_Enabled = pushReceiptList.Pushed;
         }
 
         /// <summary>

@@ -1,0 +1,131 @@
+using System.Linq;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// A cashier's sale in the main window (keyboard mode, the demo setup): items by code, by the reader and with a
+    /// quantity, a line voided from the list, cash paid and the receipt signed by the fiscal service, printed on the slip
+    /// printer and saved; the X report; log-off through the additional buttons and End.
+    /// </summary>
+    [Collection("PosTill")]
+    public class SaleTests
+    {
+        readonly TillFixture fixture;
+
+        public SaleTests(TillFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        string Total(Window till) => till.Read("receiptsMaster.Receipt.Total");
+
+        /// <summary>The receipt paid in cash with this amount typed (Cash, the amount, Enter twice) and shown empty again.</summary>
+        void PayCash(Window till, string amount)
+        {
+            till.Press("buttonCash_Clicked");
+            // Enter shows the change, a second Enter closes the receipt.
+            till.Type(amount + "\n\n");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+        }
+
+        [Fact]
+        public void ItemsAreEnteredByCodeByTheReaderAndWithAQuantityAndAnUnknownCodeIsRefused()
+        {
+            Window till = fixture.LogOn();
+            till.Type("1001");
+            Assert.Equal("1001", till.Read("promptMaster.Buffer"));
+            till.Type("\n");
+            fixture.Reader.Send("8600000000024");
+            Assert.True(fixture.Until(() => Total(till) == "204.99"), Total(till));
+            till.Type("3*1001\n");
+            Assert.Equal("399.99", Total(till));
+
+            till.Answer("MessageAlert", "Close");
+            till.Type("4711\n");
+            Assert.Contains(till.Seen(), s => s.StartsWith("MessageAlert:"));
+            Assert.Equal("399.99", Total(till));
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            PayCash(till, "400");
+        }
+
+        [Fact]
+        public void TheLineChosenInTheListIsVoided()
+        {
+            Window till = fixture.LogOn();
+            till.Type("1001\n1002\n");
+            Assert.Equal("204.99", Total(till));
+            till.Set("pushReceiptList.Pushed", true);
+            till.Type("↑");
+            till.Press("buttonDelete_Clicked");
+            till.Set("pushReceiptList.Pushed", false);
+            Assert.Equal("139.99", Total(till));
+            TillFixture.Quiet(till.Thrown());
+            PayCash(till, "139.99");
+        }
+
+        [Fact]
+        public void ACashSaleIsSignedPrintedAndSavedWithItsTotalAndTheNextNumber()
+        {
+            Window till = fixture.LogOn();
+            int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
+            till.Type("1001\n1002\n");
+            PayCash(till, "600");
+
+            var header = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+            Assert.Equal(204.99m, (decimal)header[7]);
+            var journal = fixture.Rows("esir_Zurnal").Last();
+            Assert.Equal(204.99m, (decimal)journal[5]);
+            Assert.Contains("204,99", fixture.Printer.Text);
+
+            // The next receipt is numbered on from this one.
+            till.Type("1001\n");
+            PayCash(till, "65");
+            Assert.Equal((long)header[3] + 1, (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3]);
+        }
+
+        [Fact]
+        public void TheXReportNeedsTheRightAndPrintsTheDaysTotals()
+        {
+            Window till = fixture.LogOn();
+            till.Type("1001\n");
+            PayCash(till, "100");
+            till = fixture.LogOff();
+
+            // Clerk 2222 lacks the right to the reports.
+            till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
+            till.Answer("Message", "Close");
+            till.Press("buttonReports_Clicked");
+            Assert.DoesNotContain(till.Seen(), s => s.StartsWith("Reports:"));
+
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Rights", "=1111", "OnEnter");
+            till.Answer("Reports", "OnX", "buttonEnd_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonReports_Clicked");
+            Assert.Contains(till.Seen(), s => s.StartsWith("Reports:"));
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            string report = fixture.Printer.Text.Substring(printed);
+            Assert.Contains("65,00", report);
+        }
+
+        [Fact]
+        public void TheClerkLogsOffFromTheAdditionalButtonsAndEndStopsTheTill()
+        {
+            Window till = fixture.LogOn();
+            till.Answer("AdditionalButtons", "#527");
+            till.Answer("Permit", "OnYes");
+            till.Press("buttonAdditional_Clicked");
+            Assert.True(fixture.Until(() => till.Read("Ptr") == "0"));
+            TillFixture.Quiet(till.Unexpected());
+
+            till.Press("buttonEnd_Clicked");
+            Assert.True(fixture.Until(() => till.Ended));
+        }
+    }
+}
