@@ -88,30 +88,50 @@ namespace Albeno.Tests.PosTill
             Assert.Equal((long)header[3] + 1, (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3]);
         }
 
+        /// <summary>The X report from the log-on page (Reports, a clerk's password for the right, X, confirmed): its TOTAL line.</summary>
+        decimal XReport(Window till)
+        {
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Rights", "=1111", "OnEnter");
+            till.Answer("Reports", "OnX", "buttonEnd_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonReports_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            string total = fixture.Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
+            return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
+        }
+
         [Fact]
         public void TheXReportNeedsTheRightAndPrintsTheDaysTotals()
         {
-            Window till = fixture.LogOn();
-            till.Type("1001\n");
-            PayCash(till, "100");
-            till = fixture.LogOff();
-
+            Window till = fixture.LogOff();
             // Clerk 2222 lacks the right to the reports.
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
             till.Answer("Message", "Close");
             till.Press("buttonReports_Clicked");
             Assert.DoesNotContain(till.Seen(), s => s.StartsWith("Reports:"));
 
-            int printed = fixture.Printer.Text.Length;
-            till.Answer("Rights", "=1111", "OnEnter");
-            till.Answer("Reports", "OnX", "buttonEnd_Clicked");
-            till.Answer("Permit", "buttonOk_Clicked");
-            till.Press("buttonReports_Clicked");
-            Assert.Contains(till.Seen(), s => s.StartsWith("Reports:"));
+            decimal before = XReport(till);
+            till = fixture.LogOn();
+            till.Type("1001\n");
+            PayCash(till, "100");
+            Assert.Equal(before + 65m, XReport(fixture.LogOff()));
+        }
+
+        [Fact]
+        public void OnATouchScreenTheCashierWorksOnTheKeypads()
+        {
+            Window till = fixture.LogOff(touch: true);
+            till.Touch("digitsStart", "1111\n");
+            Assert.Equal("1", till.Read("Ptr"));
+            till.Touch("digitsMaster", "2*1002\n");
+            Assert.Equal("279.98", Total(till));
+            till.Press("buttonCash_Clicked");
+            till.Touch("digitsMaster", "300\n\n");
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
-            string report = fixture.Printer.Text.Substring(printed);
-            Assert.Contains("65,00", report);
         }
 
         [Fact]
@@ -119,7 +139,7 @@ namespace Albeno.Tests.PosTill
         {
             Window till = fixture.LogOn();
             till.Answer("AdditionalButtons", "#527");
-            till.Answer("Permit", "OnYes");
+            till.Answer("Permit", "buttonOk_Clicked");
             till.Press("buttonAdditional_Clicked");
             Assert.True(fixture.Until(() => till.Read("Ptr") == "0"));
             TillFixture.Quiet(till.Unexpected());

@@ -85,6 +85,7 @@ namespace Albeno.Tests.PosTill
             Window till = Till(touch);
             if (till.Read("Ptr") != "0")
             {
+                till.Answer("Permit", "buttonOk_Clicked");
                 till.Press("buttonLogoff_Clicked");
                 Assert.Equal("0", till.Read("Ptr"));
             }

@@ -125,6 +125,19 @@ namespace Albeno.Tests.PosTill
             }
         }
 
+        /// <summary>Keys touched on one of the window's keypads (digitsStart, digitsMaster): digits, '.', '*', '\b' Delete, '\n' Enter.</summary>
+        public void Touch(string keypad, string keys)
+        {
+            On(() =>
+            {
+                object digits = Member(master, keypad);
+                int[] gets = (int[])digits.GetType().GetField("gets", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                MethodInfo get = digits.GetType().GetMethod("Get", F);
+                foreach (char c in keys)
+                    get.Invoke(digits, new object[] { Array.IndexOf(gets, c == '.' ? 1 : c == '\b' ? 2 : c == '\n' ? 3 : c == '*' ? 4 : (int)c) });
+            });
+        }
+
         /// <summary>A handler of the window (buttonCash_Clicked …) or another of its methods, with no arguments.</summary>
         public void Press(string handler)
         {
