@@ -53,6 +53,24 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
+        public void ItemsAreTakenFromTheSearchAndAShortcutAndThePriceIsChecked()
+        {
+            Window till = fixture.LogOn();
+            till.Answer("Search", "=HLEB", "OnEnter", "OnEnter");
+            till.Press("buttonSearch1_Clicked");
+            Assert.Equal("65.00", Total(till));
+            // The log-on's shortcuts: the second group (Mlecni), its first shortcut touched (below the tags' 60 px).
+            till.Set("groupsMaster.Current", 1);
+            till.TouchAt("shortcutsMaster", 10, 70);
+            Assert.Equal("204.99", Total(till));
+            till.Answer("Prices", "=8600000000024", "OnEnter", "OnEscape");
+            till.Press("buttonPrice_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            PayCash(till, "204.99");
+        }
+
+        [Fact]
         public void TheLineChosenInTheListIsVoided()
         {
             Window till = fixture.LogOn();

@@ -138,6 +138,18 @@ namespace Albeno.Tests.PosTill
             });
         }
 
+        /// <summary>A touch (press and release) at this point of one of the window's controls (shortcutsMaster …).</summary>
+        public void TouchAt(string control, int x, int y)
+        {
+            On(() =>
+            {
+                object target = Member(master, control);
+                var at = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+                foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+                    typeof(Control).GetMethod(name, F).Invoke(target, new object[] { at });
+            });
+        }
+
         /// <summary>A handler of the window (buttonCash_Clicked …) or another of its methods, with no arguments.</summary>
         public void Press(string handler)
         {
