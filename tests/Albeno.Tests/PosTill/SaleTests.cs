@@ -37,6 +37,7 @@ namespace Albeno.Tests.PosTill
             Window till = fixture.LogOn();
             till.Type("1001");
             Assert.Equal("1001", till.Read("promptMaster.Buffer"));
+            Assert.Equal("True", till.Read("promptMaster.Visible"));
             till.Type("\n");
             fixture.Reader.Send("8600000000024");
             Assert.True(fixture.Until(() => Total(till) == "204.99"), Total(till));

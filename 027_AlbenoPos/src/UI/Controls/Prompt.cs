@@ -175,6 +175,15 @@ namespace Albeno.Pos.UI.Controls
             return changed;
         }
 
+        /// <summary>
+        /// The prompt shows over the receipt's total while something is typed or counted, and hides again once it is empty.
+        /// </summary>
+        protected override void OnTextChanged(EventArgs e)
+        {
+            Visible = Buffer.Length > 0 || count != 1;
+            base.OnTextChanged(e);
+        }
+
         public override long Mask
         {
             get

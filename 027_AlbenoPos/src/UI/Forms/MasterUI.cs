@@ -100,6 +100,7 @@ namespace Albeno.Pos.UI.Forms
             this.promptMaster.Name = "promptMaster";
             this.promptMaster.Size = new System.Drawing.Size(480, 42);
             this.promptMaster.TabIndex = 2;
+            this.promptMaster.Visible = false;
             this.promptMaster.WeightMultiply = false;
             this.promptMaster.CountCancel += new Albeno.Pos.UI.Controls.Prompt.CountCancelHandler(this.promptMaster_CountCancel);
             this.promptMaster.EditsEnter += new System.EventHandler(this.promptMaster_EditsEnter);
