@@ -165,7 +165,7 @@ namespace Albeno.Tests.Esir
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JournalLogs");
             Directory.CreateDirectory(folder);
             string file = Path.Combine(folder, Guid.NewGuid() + ".txt");
-            File.WriteAllText(file, "@JournalRaw = \nЈОШ ЈЕДАН РАЧУН\r\n,@Payload = {\"payment\":[{\"amount\":12.5,\"paymentType\":1}]}\n,@Ikof = "
+            File.WriteAllText(file, "@JournalRaw = \nЈОШ ЈЕДАН РАЧУН\r\n,@Payload = {\"items\":[{\"name\":\"Sok\",\"quantity\":1,\"unitPrice\":12.5,\"totalAmount\":12.5,\"labels\":[\"Ђ\"]}],\"payment\":[{\"amount\":20,\"paymentType\":1}]}\n,@Ikof = "
                 + Guid.NewGuid() + "\n,@verificationQRCode=R0lG\n,@InvoiceNo=[1-30]\n,@InvoiceExtension=NS");
 
             Assert.Null(new EsirLogSynchronization(fx.Server).SynchronizeAll());
