@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.UI.Controls;
@@ -60,7 +61,9 @@ namespace Albeno.Pos.UI.Forms
         /// </summary>
         protected override void OnShown(EventArgs e)
         {
-            int perRow = Math.Max(1, (Owner == null ? Screen.PrimaryScreen.Bounds.Width : Owner.Width) / PushWidth), row = 0, columns = 0;
+            // The pushes' size as the form's scaling left it.
+            Size cell = groups.Count > 0 && groups[0].ButtonMap.Count > 0 ? groups[0].ButtonMap.Values.First().Push.Size : new Size(PushWidth, PushHeight);
+            int perRow = Math.Max(1, (Owner == null ? Screen.PrimaryScreen.Bounds.Width : Owner.Width) / cell.Width), row = 0, columns = 0;
             foreach (ButtonGroupInfo group in groups)
             {
                 int column = 0;
@@ -73,13 +76,13 @@ namespace Albeno.Pos.UI.Forms
                         row++;
                         column = 0;
                     }
-                    info.Push.Location = new Point(column * PushWidth, row * PushHeight);
+                    info.Push.Location = new Point(column * cell.Width, row * cell.Height);
                     info.Position = new Coordinate(column, row);
                     columns = Math.Max(columns, ++column);
                 }
                 row += column > 0 ? 1 : 0;
             }
-            ClientSize = new Size(columns * PushWidth, row * PushHeight);
+            ClientSize = new Size(columns * cell.Width, row * cell.Height);
             if (Owner != null)
                 Location = new Point(Owner.Right - Width, Owner.Bottom - Height);
             base.OnShown(e);
