@@ -124,16 +124,24 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void TheXReportNeedsTheRightAndPrintsTheDaysTotals()
         {
-            Window till = fixture.LogOff();
+            // A sale of the day first: the X report refuses a day without one.
+            Window till = fixture.LogOn();
+            till.Type("1001\n");
+            PayCash(till, "65");
+            till = fixture.LogOff();
             // Clerk 2222 lacks the right to the reports.
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
             till.Answer("Message", "Close");
             till.Press("buttonReports_Clicked");
             Assert.DoesNotContain(till.Seen(), s => s.StartsWith("Reports:"));
 
+            // A sale with a voided line adds what was paid for.
             decimal before = XReport(till);
             till = fixture.LogOn();
-            till.Type("1001\n");
+            till.Type("1001\n1002\n");
+            till.Set("pushReceiptList.Pushed", true);
+            till.Press("buttonDelete_Clicked");
+            till.Set("pushReceiptList.Pushed", false);
             PayCash(till, "100");
             Assert.Equal(before + 65m, XReport(fixture.LogOff()));
         }
