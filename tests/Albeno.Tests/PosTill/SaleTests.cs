@@ -147,6 +147,20 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
+        public void OnTheKeyboardAloneTheCashierVoidsAndPays()
+        {
+            Window till = fixture.LogOn();
+            // Down on the last line stays there; Up picks the first, which is voided.
+            till.Type("1001\n1002\n^L↓↑^D^L");
+            Assert.Equal("139.99", Total(till));
+            till.Type("^X200\n\n");
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            Assert.Equal(139.99m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+        }
+
+        [Fact]
         public void OnATouchScreenTheCashierWorksOnTheKeypads()
         {
             Window till = fixture.LogOff(touch: true);
@@ -171,7 +185,8 @@ namespace Albeno.Tests.PosTill
             Assert.True(fixture.Until(() => till.Read("Ptr") == "0"));
             TillFixture.Quiet(till.Unexpected());
 
-            till.Press("buttonEnd_Clicked");
+            // F1 on the log-on page.
+            till.Press("OnEnd");
             Assert.True(fixture.Until(() => till.Ended));
         }
     }

@@ -109,11 +109,19 @@ namespace Albeno.Tests.PosTill
             }
         }
 
-        /// <summary>Keys typed at the window: digits, '.' and '*' as on the keypad, '\n' Enter, '\b' Delete, '\x1b' Escape, '↑' '↓' arrows.</summary>
+        /// <summary>Keys typed at the window: digits, '.' and '*' as on the keypad, '\n' Enter, '\b' Delete, '\x1b' Escape, '↑' '↓' arrows,
+        /// '^' and a letter Alt and that letter.</summary>
         public void Type(string keys)
         {
-            foreach (char c in keys)
+            for (int i = 0; i < keys.Length; i++)
             {
+                char c = keys[i];
+                if (c == '^')
+                {
+                    Keys letter = (Keys)keys[++i];
+                    On(() => Call(master, "OnOperator", letter));
+                    continue;
+                }
                 if (c == '↑' || c == '↓')
                 {
                     On(() => Call(master, "OnArrow", c == '↑' ? Keys.Up : Keys.Down));

@@ -2177,7 +2177,7 @@ namespace Albeno.Pos.UI.Controls
                     case Keys.Down:
                         // Items[current + 1] throws past the end instead of returning null. The
                         // null check never ends the movement.
-                        if (this.receipt.Items[current + 1] != null)
+                        if (current + 1 < this.receipt.Items.Count)
                         {
                             current++;
                             
@@ -2191,7 +2191,7 @@ namespace Albeno.Pos.UI.Controls
                         }
                         break;
                     case Keys.Up:
-                        if (this.receipt.Items[current - 1] != null)
+                        if (current > 0)
                         {
                             current--;
 
@@ -2216,7 +2216,7 @@ namespace Albeno.Pos.UI.Controls
                 switch (keys)
                 {
                     case Keys.Down:
-                        if (this.receipt.Items[current + 1] != null)
+                        if (current + 1 < this.receipt.Items.Count)
                         {
                             leader = Leader(current = current + 1);
 
@@ -2258,7 +2258,7 @@ namespace Albeno.Pos.UI.Controls
                         }
                         break;
                     case Keys.Up:
-                        if (this.receipt.Items[current - 1] != null)
+                        if (current > 0)
                         {
                             leader = Leader(current = current - 1);
 

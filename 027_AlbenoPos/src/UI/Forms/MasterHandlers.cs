@@ -151,6 +151,39 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
+        /// F1 on the log-on page is End, as on the dialogs with a start page (Backs).
+        /// </summary>
+        protected override bool OnEnd()
+        {
+            if (Ptr == 0)
+            {
+                buttonEnd_Clicked(null, null);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Without touch the keypad hides with the buttons beside it; their keys are the payment dialog's (Paids): Alt+X
+        /// cash, Alt+L the list, Alt+D void, each while its button would take a touch.
+        /// </summary>
+        protected override bool OnOperator(Keys keys)
+        {
+            if (Ptr == 1 && keys == Keys.X && buttonCash.Enabled)
+            {
+                buttonCash_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.L && pushReceiptList.Enabled)
+            {
+                pushReceiptList.Pushed = !pushReceiptList.Pushed;
+            }
+            else if (Ptr == 1 && keys == Keys.D && buttonVoid.Enabled)
+            {
+                buttonDelete_Clicked(null, null);
+            }
+            return true;
+        }
+
+        /// <summary>
         /// The window closed (End): the devices are stopped as after a failed start, so that no reader is left in its read.
         /// </summary>
         protected override void OnClosed(EventArgs e)
