@@ -98,6 +98,101 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
+        /// Keys typed go to the keypad the cashier would touch: the log-on keypad before the log-on (Ptr 0), the main
+        /// keypad after it, as the dialogs forward them to theirs; Escape clears what the keypad's owner holds.
+        /// </summary>
+        private Digits Keypad
+        {
+            get { return Ptr == 0 ? digitsStart : digitsMaster; }
+        }
+
+        protected override bool OnDecimal()
+        {
+            Keypad.OnDecimal();
+            return true;
+        }
+
+        protected override bool OnDelete()
+        {
+            Keypad.OnDelete();
+            return true;
+        }
+
+        protected override bool OnDigit(char digit)
+        {
+            Keypad.OnDigit(digit);
+            return true;
+        }
+
+        protected override bool OnEnter()
+        {
+            Keypad.OnEnter();
+            return true;
+        }
+
+        protected override bool OnMultiply()
+        {
+            Keypad.OnMultiply();
+            return true;
+        }
+
+        protected override bool OnEscape()
+        {
+            Keypad.OnReset();
+            return true;
+        }
+
+        /// <summary>
+        /// The arrows move through the receipt's lines (once the list is on, to pick a line to void), as the dialogs' lists.
+        /// </summary>
+        protected override bool OnArrow(Keys keys)
+        {
+            return Ptr != 0 && receiptsMaster.OnArrow(keys);
+        }
+
+        /// <summary>
+        /// F1 on the log-on page is End, as on the dialogs with a start page (Backs).
+        /// </summary>
+        protected override bool OnEnd()
+        {
+            if (Ptr == 0)
+            {
+                buttonEnd_Clicked(null, null);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Without touch the keypad hides with the buttons beside it; their keys are the payment dialog's (Paids): Alt+X
+        /// cash, Alt+L the list, Alt+D void, each while its button would take a touch.
+        /// </summary>
+        protected override bool OnOperator(Keys keys)
+        {
+            if (Ptr == 1 && keys == Keys.X && buttonCash.Enabled)
+            {
+                buttonCash_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.L && pushReceiptList.Enabled)
+            {
+                pushReceiptList.Pushed = !pushReceiptList.Pushed;
+            }
+            else if (Ptr == 1 && keys == Keys.D && buttonVoid.Enabled)
+            {
+                buttonDelete_Clicked(null, null);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The window closed (End): the devices are stopped as after a failed start, so that no reader is left in its read.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            StopDevices();
+            base.OnClosed(e);
+        }
+
+        /// <summary>
         /// A shortcut takes its item as a search result does: with the scale's weight when one was taken.
         /// </summary>
         private void shortcutsMaster_CurrentChanged(object sender, EventArgs e)
@@ -133,7 +228,7 @@ namespace Albeno.Pos.UI.Forms
         /// </summary>
         private void pushReceipt_PushChanged(object sender, EventArgs e)
         {
-            receiptsMaster.Enabled = pushReceiptList.Pushed;
+            receiptsMaster.IS_Enabled = pushReceiptList.Pushed;
         }
 
         /// <summary>
