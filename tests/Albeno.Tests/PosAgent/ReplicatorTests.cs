@@ -4,42 +4,68 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using Albeno.Pos;
 using Albeno.Pos.Agent;
+using Albeno.Pos.Configuration;
+using Albeno.Pos.Devices;
+using Albeno.Pos.Hosts;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Albeno.Tests.PosAgent
 {
-    /// <summary>The till's local instance and the central one (stand-ins on free ports), and the agent's
-    /// replicator and request server joined as Service.DelayedStart joins them.</summary>
+    /// <summary>The till's local database where the till looks for it (the stand-in on port 1433), the central one (a stand-in
+    /// on a free port), the agent's replicator and request server joined as Service.DelayedStart joins them, and till 1's
+    /// data layer (Host) on the local database, its clerk logged on.</summary>
     public sealed class AgentFixture : IDisposable
     {
         public readonly string LocalLive = Live(), CentralLive = Live();
         public readonly Replicator Replicator = new Replicator();
         private readonly Server server = new Server();
         private readonly StandIns.SqlServer.SqlServer local, central;
+        internal readonly Host Host;
 
         public AgentFixture()
         {
-            local = StandIn(LocalLive);
-            central = StandIn(CentralLive);
+            // Another test run on this machine may hold the port for a while: wait for it.
+            for (int attempt = 0; local == null; attempt++)
+            {
+                try { local = StandIn(1433, LocalLive); }
+                catch (SocketException) when (attempt < 120) { Thread.Sleep(1000); }
+            }
+            central = StandIn(0, CentralLive);
             Replicator.ServerDatabaseServerName = "127.0.0.1," + central.Port;
-            Replicator.LocalDatabaseConnectionString = "data source=127.0.0.1," + local.Port + ";initial catalog=hubie_pos;user id=posnet;password=pos";
+            Replicator.LocalDatabaseConnectionString = "data source=127.0.0.1;initial catalog=hubie_pos;user id=posnet;password=pos";
             Replicator.Unit = 1;
-            // The agent's own log (Sql, read once from the setup) goes to this local instance too, as it would
-            // with a setup that names it; otherwise the log written when Stop aborts the worker waits on port 1433.
+            // The agent's own log (Sql, read once from the setup) goes to the local instance.
             typeof(Replicator).Assembly.GetType("Albeno.Pos.Agent.Sql").GetField("_getConnectionString", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Replicator.LocalDatabaseConnectionString);
             server.LocalAddress = "127.0.0.1";
             Assert.True(Replicator.Start(server, 1) && server.Start(Replicator));
+
+            Host = NewHost();
+            Setup.Initialize(Host.ConnectionString);
+            Assert.Null(Host.Logon("1111", 0));
+            ReceiptObjectsFactory.Initialize(Fiscals.Get("fp000", null, null, null), null);
+        }
+
+        /// <summary>Till 1's data layer as the till's start makes it: the static items read before anyone logs on.</summary>
+        internal Host NewHost()
+        {
+            IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Create();
+            configuration.PosNumber = 1;
+            var host = new Host(configuration, null, null, null, null, null);
+            Assert.Null(host.GetStaticItems());
+            return host;
         }
 
         private static string Live() => Path.Combine(Path.GetTempPath(), "agent-test-" + Guid.NewGuid().ToString("N") + ".json");
 
-        private static StandIns.SqlServer.SqlServer StandIn(string live)
+        private static StandIns.SqlServer.SqlServer StandIn(int port, string live)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            return new StandIns.SqlServer.SqlServer(0, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
+            return new StandIns.SqlServer.SqlServer(port, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
         }
 
         /// <summary>Sends two-byte requests [id, wait] to the agent's port and returns its two-byte answers.</summary>
@@ -57,6 +83,24 @@ namespace Albeno.Tests.PosAgent
         }
 
         public static JArray Rows(string live, string table) => (JArray)JObject.Parse(File.ReadAllText(live))[table]["rows"];
+
+        /// <summary>An item of the till's catalog as the till records it (Host.Record, type 1); null when the till has none.</summary>
+        internal ReceiptRecord Record(int ptr)
+        {
+            var record = ReceiptObjectsFactory.Instance.CreateRecord();
+            return Host.Record(record, ReceiptObjectsFactory.Instance.CreateItem(), 1, ptr, null, 0) == null ? record : null;
+        }
+
+        /// <summary>A receipt paid at the till and saved as the till saves it (Host.Draft).</summary>
+        internal void Sell(decimal total, Payment payment, params ReceiptRecord[] records)
+        {
+            var draft = new Draft();
+            foreach (var r in records)
+                draft.Items.Add(new DraftItem(r.Ptr, r.Fiscal, 1, r.Price, 0, r.Ptr, r.Tariff, 0, DateTime.Now, 0, DateTime.MinValue));
+            draft.Items.Total = total;
+            draft.Payments.Add(payment);
+            Assert.Null(Host.Draft(draft, false, false, null));
+        }
 
         public void Dispose()
         {
@@ -79,30 +123,127 @@ namespace Albeno.Tests.PosAgent
             this.agent = agent;
         }
 
+        private JArray Central(string table) => AgentFixture.Rows(agent.CentralLive, table);
+
+        private JArray Local(string table) => AgentFixture.Rows(agent.LocalLive, table);
+
         [Fact]
-        public void CatalogPullBringsTheServerItemsIntoTheLocalDatabase()
+        public void AnItemAddedOnTheCentralIsSoldAtTheTillAfterJob1AndItsReceiptReachesTheCentral()
         {
+            Assert.Null(agent.Record(1003));
+
             Assert.Equal(new byte[] { 1, 0 }, agent.Ask(1, 1));
 
-            var items = AgentFixture.Rows(agent.LocalLive, "pos_Artikli");
-            Assert.Equal(new[] { 1001, 1002 }, items.Select(r => (int)r[0]).OrderBy(s => s));
-            Assert.Empty(AgentFixture.Rows(agent.CentralLive, "pos_Artikli"));
+            var yoghurt = agent.Record(1003);
+            Assert.Equal("Jogurt 180g", yoghurt.Fiscal.Name);
+            Assert.Equal(2, yoghurt.Tariff);
+            agent.Sell(49.99m, new Payment(1, 49.99m, PaymentType.Cash), yoghurt);
+            Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
+            var receipt = Assert.Single(Central("Racun"), r => (decimal)r[8] == 49.99m);
+            Assert.Equal(1003, (int)Assert.Single(Central("RacunStavka"), i => (int)i[0] == (int)receipt[0])[2]);
         }
 
         [Fact]
-        public void ReceiptPushBringsTheLocalReceiptAndItsItemsToTheServer()
+        public void Job2BringsTheCentralsTaxRatesAndPrices()
         {
+            Assert.Equal(new byte[] { 2, 0 }, agent.Ask(2, 1));
+
+            Assert.Equal(149.99m, agent.Record(1002).Price);
+            Assert.Contains(Local("pos_StopePDV"), r => (int)r[0] == 4 && (string)r[1] == "G");
+        }
+
+        [Fact]
+        public void Job3BringsAClerkWhoThenLogsOnAtTheTill()
+        {
+            var host = agent.NewHost();
+            Assert.NotNull(host.Logon("3333", 0));
+
+            Assert.Equal(new byte[] { 3, 0 }, agent.Ask(3, 1));
+
+            Assert.Null(host.Logon("3333", 0));
+            Assert.Equal("Milic Milan", host.User.Name);
+        }
+
+        [Fact]
+        public void Job4BringsTheCentralsStaticItemsThatTheTillReadsAtItsStart()
+        {
+            Assert.Equal(new byte[] { 4, 0 }, agent.Ask(4, 1));
+
+            Assert.Equal("MLP", agent.NewHost().StaticItems[StaticItemType.EnableLogTimeline].Value);
+        }
+
+        [Fact]
+        public void Job5BringsAReceiptPaidAtTheTillWithItsItemsAndPaymentsToTheCentralOnce()
+        {
+            var bread = agent.Record(1001);
+            agent.Sell(130m, new Payment(1, 130m, PaymentType.Cash), bread, bread);
+
             Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
 
-            var receipt = Assert.Single(AgentFixture.Rows(agent.CentralLive, "Racun"));
-            Assert.Equal(1, (int)receipt[1]);
-            var items = AgentFixture.Rows(agent.CentralLive, "RacunStavka");
-            Assert.Equal(2, items.Count);
-            Assert.All(items, i => Assert.Equal((int)receipt[0], (int)i[0]));
+            var receipt = Assert.Single(Central("Racun"), r => (decimal)r[8] == 130m);
+            Assert.Equal(2, Central("RacunStavka").Count(i => (int)i[0] == (int)receipt[0] && (int)i[2] == 1001));
+            Assert.Equal(130m, (decimal)Assert.Single(Central("RacunFinTransakcija"), p => (int)p[0] == (int)receipt[0])[3]);
 
             // The pointer moved past the receipt: a second push sends nothing again.
+            int receipts = Central("Racun").Count;
             Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
-            Assert.Single(AgentFixture.Rows(agent.CentralLive, "Racun"));
+            Assert.Equal(receipts, Central("Racun").Count);
+        }
+
+        [Fact]
+        public void Job6BringsTheCardDataOfAPaymentToTheCentral()
+        {
+            var tags = new PaymentMethod.TagCollection();
+            tags.Add(new PaymentMethod.Tag(146, "Broj kartice", string.Empty));
+            var milk = agent.Record(1002);
+            var card = new Payment(3, milk.Price, PaymentType.Card) { Tags = new Payment.TagCollection(tags) };
+            card.Tags[0].Buffer = "411111******1111";
+            agent.Sell(milk.Price, card, milk);
+
+            Assert.Equal(new byte[] { 6, 0 }, agent.Ask(6, 1));
+
+            var analytics = Assert.Single(Central("RacunFinTransAnalitika"));
+            var data = Assert.Single(Central("RacunFinTransAnaPodatak"));
+            Assert.Equal((int)analytics[0], (int)data[0]);
+            Assert.Equal("411111******1111", (string)data[2]);
+        }
+
+        [Fact]
+        public void Job7BringsTheTillsCashDepositToTheCentral()
+        {
+            Assert.Null(agent.Host.SetDeposit(1, 5000m, agent.Host.User.Ptr, null));
+
+            Assert.Equal(new byte[] { 7, 0 }, agent.Ask(7, 1));
+
+            var deposit = Assert.Single(Central("Kolekcija"));
+            Assert.Equal(5000m, (decimal)deposit[4]);
+        }
+
+        [Fact]
+        public void Job8BringsTheTillsTimelineToTheCentralAndPurgesIt()
+        {
+            Assert.Null(agent.Host.LogPosTimeline(1, "Prijava kasira", "LOGON", "0", DateTime.Now, null, null, -1));
+            Assert.Single(Local("pos_LogPosTimeline"));
+
+            Assert.Equal(new byte[] { 8, 0 }, agent.Ask(8, 1));
+
+            Assert.Equal("Prijava kasira", (string)Assert.Single(Central("LogPosTimeline"))[2]);
+            Assert.Empty(Local("pos_LogPosTimeline"));
+        }
+
+        [Fact]
+        public void Job9CopiesTheReceiptsTheCentralLacksOnceAndRecordsTheBackup()
+        {
+            agent.Sell(65m, new Payment(1, 65m, PaymentType.Cash), agent.Record(1001));
+
+            Assert.Equal(new byte[] { 9, 0 }, agent.Ask(9, 1));
+
+            var receipt = Assert.Single(Central("Racun"), r => (decimal)r[8] == 65m);
+            Assert.Single(Central("RacunStavka"), i => (int)i[0] == (int)receipt[0]);
+            Assert.NotEmpty(Local("agent_Backup"));
+            // Job 5 finds the receipt on the central by its GUID and sends it no second time.
+            Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
+            Assert.Single(Central("Racun"), r => (decimal)r[8] == 65m);
         }
 
         [Fact]
@@ -110,10 +251,8 @@ namespace Albeno.Tests.PosAgent
         {
             // An id outside 1..9 is refused; a job asked again while it is queued or running is busy.
             Assert.Equal(new byte[] { 12, 2 }, agent.Ask(12, 1));
-            Assert.Equal(new byte[] { 1, 0, 1, 3 }, agent.Ask(1, 0, 1, 0));
-            Assert.True(agent.Replicator.Events[1].WaitOne(30000));
-            // The central server has no catalog for job 3: nothing arrives and the job has failed.
-            Assert.Equal(new byte[] { 3, 4 }, agent.Ask(3, 1));
+            Assert.Equal(new byte[] { 2, 0, 2, 3 }, agent.Ask(2, 0, 2, 0));
+            Assert.True(agent.Replicator.Events[2].WaitOne(30000));
         }
     }
 }
