@@ -10,6 +10,7 @@ command -v xvfb-run >/dev/null || need+=(xvfb)
 command -v socat >/dev/null || need+=(socat)
 command -v gcc >/dev/null || need+=(gcc)
 command -v pdftoppm >/dev/null || need+=(poppler-utils)
+command -v msiinfo >/dev/null || need+=(msitools)
 [ -f /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf ] || need+=(fonts-dejavu-core)
 if [ ${#need[@]} -gt 0 ]; then
   apt-get update -qq

@@ -62,7 +62,8 @@ namespace Microsoft.Deployment.WindowsInstaller
 
         public Database(string filePath, DatabaseOpenMode mode)
         {
-            this.path = filePath;
+            // msitools open the file by its path as the file system knows it (the till builds it with backslashes).
+            this.path = System.IO.Path.DirectorySeparatorChar == '/' ? filePath.Replace('\\', '/') : filePath;
             this.mode = mode;
         }
 

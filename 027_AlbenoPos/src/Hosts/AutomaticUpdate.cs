@@ -296,7 +296,8 @@ namespace Albeno.Pos.Hosts
                                         proc.StartInfo.RedirectStandardOutput = true;
                                         proc.StartInfo.RedirectStandardError = true;
                                         proc.StartInfo.CreateNoWindow = true;
-                                        proc.StartInfo.FileName = dallaNiaFile;
+                                        // Under Mono a program started by a backslash path loads its assemblies from no folder.
+                                        proc.StartInfo.FileName = dallaNiaFile.Replace('\\', System.IO.Path.DirectorySeparatorChar);
                                         proc.StartInfo.Arguments = dallaNiaParameters;
                                         proc.Start();
                                         // A timeout of zero returns immediately, so the till does
