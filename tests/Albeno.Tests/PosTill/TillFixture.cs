@@ -23,7 +23,7 @@ namespace Albeno.Tests.PosTill
     {
         readonly string live = Path.Combine(Path.GetTempPath(), "postill-" + Guid.NewGuid().ToString("N") + ".json");
         readonly string centralLive = Path.Combine(Path.GetTempPath(), "postill-central-" + Guid.NewGuid().ToString("N") + ".json");
-        public readonly StandIns.SqlServer.SqlServer Sql, Central;
+        public StandIns.SqlServer.SqlServer Sql, Central;
         public readonly FiscalServiceSrb Fiscal;
         public readonly EscPosPrinter Printer;
         public readonly BarcodeReader Reader;
@@ -89,6 +89,21 @@ namespace Albeno.Tests.PosTill
                 Assert.Equal("0", till.Read("Ptr"));
             }
             return till;
+        }
+
+        /// <summary>The data of the local (or the central) stand-in changed, with the till ended: the stand-in starts again on what
+        /// its live file holds, changed, and the next till reads it.</summary>
+        public void ChangeData(bool central, Action<JObject> change)
+        {
+            if (window != null && !window.Ended) window.Close();
+            string dir = AppDomain.CurrentDomain.BaseDirectory, data = Path.Combine(dir, "SqlServerData.json"), file = central ? centralLive : live;
+            (central ? Central : Sql).Stop();
+            SqlConnection.ClearAllPools();
+            var tables = JObject.Parse(File.ReadAllText(File.Exists(file) ? file : data));
+            change(tables);
+            File.WriteAllText(file, tables.ToString());
+            var server = new StandIns.SqlServer.SqlServer(central ? 1533 : 1433, data, Path.Combine(dir, "SqlServerProcedures.map"), file);
+            if (central) Central = server; else Sql = server;
         }
 
         /// <summary>A table of the local SQL stand-in as it last wrote it.</summary>
