@@ -35,19 +35,24 @@ namespace Albeno.Tests.PosAgent
                 catch (SocketException) when (attempt < 120) { Thread.Sleep(1000); }
             }
             central = StandIn(0, CentralLive);
-            Replicator.ServerDatabaseServerName = "127.0.0.1," + central.Port;
-            Replicator.LocalDatabaseConnectionString = "data source=127.0.0.1;initial catalog=hubie_pos;user id=posnet;password=pos";
-            Replicator.Unit = 1;
-            // The agent's own log (Sql, read once from the setup) goes to the local instance.
-            typeof(Replicator).Assembly.GetType("Albeno.Pos.Agent.Sql").GetField("_getConnectionString", BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, Replicator.LocalDatabaseConnectionString);
-            server.LocalAddress = "127.0.0.1";
-            Assert.True(Replicator.Start(server, 1) && server.Start(Replicator));
-
+            Start(Replicator, server, "127.0.0.1," + central.Port);
             Host = NewHost();
             Setup.Initialize(Host.ConnectionString);
             Assert.Null(Host.Logon("1111", 0));
             ReceiptObjectsFactory.Initialize(Fiscals.Get("fp000", null, null, null), null);
+        }
+
+        /// <summary>The agent on the till's local database (127.0.0.1:1433) and the central one, started as Service.DelayedStart starts it.</summary>
+        internal static void Start(Replicator replicator, Server server, string central)
+        {
+            replicator.ServerDatabaseServerName = central;
+            replicator.LocalDatabaseConnectionString = "data source=127.0.0.1;initial catalog=hubie_pos;user id=posnet;password=pos";
+            replicator.Unit = 1;
+            // The agent's own log (Sql, read once from the setup) goes to the local instance.
+            typeof(Replicator).Assembly.GetType("Albeno.Pos.Agent.Sql").GetField("_getConnectionString", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, replicator.LocalDatabaseConnectionString);
+            server.LocalAddress = "127.0.0.1";
+            Assert.True(replicator.Start(server, 1) && server.Start(replicator));
         }
 
         /// <summary>Till 1's data layer as the till's start makes it: the static items read before anyone logs on.</summary>
@@ -69,7 +74,7 @@ namespace Albeno.Tests.PosAgent
         }
 
         /// <summary>Sends two-byte requests [id, wait] to the agent's port and returns its two-byte answers.</summary>
-        public byte[] Ask(params byte[] requests)
+        public static byte[] Ask(params byte[] requests)
         {
             using (var client = new TcpClient("127.0.0.1", 5151))
             {
@@ -128,25 +133,22 @@ namespace Albeno.Tests.PosAgent
         private JArray Local(string table) => AgentFixture.Rows(agent.LocalLive, table);
 
         [Fact]
-        public void AnItemAddedOnTheCentralIsSoldAtTheTillAfterJob1AndItsReceiptReachesTheCentral()
+        public void Job1BringsAnItemAddedOnTheCentralIntoTheTillsCatalog()
         {
             Assert.Null(agent.Record(1003));
 
-            Assert.Equal(new byte[] { 1, 0 }, agent.Ask(1, 1));
+            Assert.Equal(new byte[] { 1, 0 }, AgentFixture.Ask(1, 1));
 
             var yoghurt = agent.Record(1003);
             Assert.Equal("Jogurt 180g", yoghurt.Fiscal.Name);
+            Assert.Equal(49.99m, yoghurt.Price);
             Assert.Equal(2, yoghurt.Tariff);
-            agent.Sell(49.99m, new Payment(1, 49.99m, PaymentType.Cash), yoghurt);
-            Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
-            var receipt = Assert.Single(Central("Racun"), r => (decimal)r[8] == 49.99m);
-            Assert.Equal(1003, (int)Assert.Single(Central("RacunStavka"), i => (int)i[0] == (int)receipt[0])[2]);
         }
 
         [Fact]
         public void Job2BringsTheCentralsTaxRatesAndPrices()
         {
-            Assert.Equal(new byte[] { 2, 0 }, agent.Ask(2, 1));
+            Assert.Equal(new byte[] { 2, 0 }, AgentFixture.Ask(2, 1));
 
             Assert.Equal(149.99m, agent.Record(1002).Price);
             Assert.Contains(Local("pos_StopePDV"), r => (int)r[0] == 4 && (string)r[1] == "G");
@@ -158,7 +160,7 @@ namespace Albeno.Tests.PosAgent
             var host = agent.NewHost();
             Assert.NotNull(host.Logon("3333", 0));
 
-            Assert.Equal(new byte[] { 3, 0 }, agent.Ask(3, 1));
+            Assert.Equal(new byte[] { 3, 0 }, AgentFixture.Ask(3, 1));
 
             Assert.Null(host.Logon("3333", 0));
             Assert.Equal("Milic Milan", host.User.Name);
@@ -167,7 +169,7 @@ namespace Albeno.Tests.PosAgent
         [Fact]
         public void Job4BringsTheCentralsStaticItemsThatTheTillReadsAtItsStart()
         {
-            Assert.Equal(new byte[] { 4, 0 }, agent.Ask(4, 1));
+            Assert.Equal(new byte[] { 4, 0 }, AgentFixture.Ask(4, 1));
 
             Assert.Equal("MLP", agent.NewHost().StaticItems[StaticItemType.EnableLogTimeline].Value);
         }
@@ -178,7 +180,7 @@ namespace Albeno.Tests.PosAgent
             var bread = agent.Record(1001);
             agent.Sell(130m, new Payment(1, 130m, PaymentType.Cash), bread, bread);
 
-            Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
+            Assert.Equal(new byte[] { 5, 0 }, AgentFixture.Ask(5, 1));
 
             var receipt = Assert.Single(Central("Racun"), r => (decimal)r[8] == 130m);
             Assert.Equal(2, Central("RacunStavka").Count(i => (int)i[0] == (int)receipt[0] && (int)i[2] == 1001));
@@ -186,7 +188,7 @@ namespace Albeno.Tests.PosAgent
 
             // The pointer moved past the receipt: a second push sends nothing again.
             int receipts = Central("Racun").Count;
-            Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
+            Assert.Equal(new byte[] { 5, 0 }, AgentFixture.Ask(5, 1));
             Assert.Equal(receipts, Central("Racun").Count);
         }
 
@@ -200,7 +202,7 @@ namespace Albeno.Tests.PosAgent
             card.Tags[0].Buffer = "411111******1111";
             agent.Sell(milk.Price, card, milk);
 
-            Assert.Equal(new byte[] { 6, 0 }, agent.Ask(6, 1));
+            Assert.Equal(new byte[] { 6, 0 }, AgentFixture.Ask(6, 1));
 
             var analytics = Assert.Single(Central("RacunFinTransAnalitika"));
             var data = Assert.Single(Central("RacunFinTransAnaPodatak"));
@@ -213,7 +215,7 @@ namespace Albeno.Tests.PosAgent
         {
             Assert.Null(agent.Host.SetDeposit(1, 5000m, agent.Host.User.Ptr, null));
 
-            Assert.Equal(new byte[] { 7, 0 }, agent.Ask(7, 1));
+            Assert.Equal(new byte[] { 7, 0 }, AgentFixture.Ask(7, 1));
 
             var deposit = Assert.Single(Central("Kolekcija"));
             Assert.Equal(5000m, (decimal)deposit[4]);
@@ -225,7 +227,7 @@ namespace Albeno.Tests.PosAgent
             Assert.Null(agent.Host.LogPosTimeline(1, "Prijava kasira", "LOGON", "0", DateTime.Now, null, null, -1));
             Assert.Single(Local("pos_LogPosTimeline"));
 
-            Assert.Equal(new byte[] { 8, 0 }, agent.Ask(8, 1));
+            Assert.Equal(new byte[] { 8, 0 }, AgentFixture.Ask(8, 1));
 
             Assert.Equal("Prijava kasira", (string)Assert.Single(Central("LogPosTimeline"))[2]);
             Assert.Empty(Local("pos_LogPosTimeline"));
@@ -236,13 +238,13 @@ namespace Albeno.Tests.PosAgent
         {
             agent.Sell(65m, new Payment(1, 65m, PaymentType.Cash), agent.Record(1001));
 
-            Assert.Equal(new byte[] { 9, 0 }, agent.Ask(9, 1));
+            Assert.Equal(new byte[] { 9, 0 }, AgentFixture.Ask(9, 1));
 
             var receipt = Assert.Single(Central("Racun"), r => (decimal)r[8] == 65m);
             Assert.Single(Central("RacunStavka"), i => (int)i[0] == (int)receipt[0]);
             Assert.NotEmpty(Local("agent_Backup"));
             // Job 5 finds the receipt on the central by its GUID and sends it no second time.
-            Assert.Equal(new byte[] { 5, 0 }, agent.Ask(5, 1));
+            Assert.Equal(new byte[] { 5, 0 }, AgentFixture.Ask(5, 1));
             Assert.Single(Central("Racun"), r => (decimal)r[8] == 65m);
         }
 
@@ -250,8 +252,8 @@ namespace Albeno.Tests.PosAgent
         public void RequestsAreAnsweredWithTheirResultCodes()
         {
             // An id outside 1..9 is refused; a job asked again while it is queued or running is busy.
-            Assert.Equal(new byte[] { 12, 2 }, agent.Ask(12, 1));
-            Assert.Equal(new byte[] { 2, 0, 2, 3 }, agent.Ask(2, 0, 2, 0));
+            Assert.Equal(new byte[] { 12, 2 }, AgentFixture.Ask(12, 1));
+            Assert.Equal(new byte[] { 2, 0, 2, 3 }, AgentFixture.Ask(2, 0, 2, 0));
             Assert.True(agent.Replicator.Events[2].WaitOne(30000));
         }
     }
