@@ -23,7 +23,7 @@ namespace Albeno.Tests.PosTill
     {
         readonly string live = Path.Combine(Path.GetTempPath(), "postill-" + Guid.NewGuid().ToString("N") + ".json");
         readonly string centralLive = Path.Combine(Path.GetTempPath(), "postill-central-" + Guid.NewGuid().ToString("N") + ".json");
-        public readonly StandIns.SqlServer.SqlServer Sql, Central;
+        public StandIns.SqlServer.SqlServer Sql, Central;
         public readonly FiscalServiceSrb Fiscal;
         public readonly EscPosPrinter Printer;
         public readonly BarcodeReader Reader;
@@ -92,16 +92,31 @@ namespace Albeno.Tests.PosTill
             return till;
         }
 
+        /// <summary>The data of the local (or the central) stand-in changed, with the till ended: the stand-in starts again on what
+        /// its live file holds, changed, and the next till reads it.</summary>
+        public void ChangeData(bool central, Action<JObject> change)
+        {
+            if (window != null && !window.Ended) window.Close();
+            string dir = AppDomain.CurrentDomain.BaseDirectory, data = Path.Combine(dir, "SqlServerData.json"), file = central ? centralLive : live;
+            (central ? Central : Sql).Stop();
+            SqlConnection.ClearAllPools();
+            var tables = JObject.Parse(File.ReadAllText(File.Exists(file) ? file : data));
+            change(tables);
+            File.WriteAllText(file, tables.ToString());
+            var server = new StandIns.SqlServer.SqlServer(central ? 1533 : 1433, data, Path.Combine(dir, "SqlServerProcedures.map"), file);
+            if (central) Central = server; else Sql = server;
+        }
+
         /// <summary>Nothing came that the test did not expect (the window's Unexpected or Thrown).</summary>
         public static void Quiet(string[] list)
         {
             Assert.True(list.Length == 0, string.Join("\n", list));
         }
 
-        /// <summary>A table of the local SQL stand-in as it last wrote it.</summary>
-        public JArray Rows(string table)
+        /// <summary>A table of the local (or the central) SQL stand-in as it last wrote it.</summary>
+        public JArray Rows(string table, bool central = false)
         {
-            return (JArray)JObject.Parse(File.ReadAllText(live))[table]["rows"];
+            return (JArray)JObject.Parse(File.ReadAllText(central ? centralLive : live))[table]["rows"];
         }
 
         /// <summary>Waits (up to 20 s) until the condition holds, letting the window work meanwhile.</summary>
