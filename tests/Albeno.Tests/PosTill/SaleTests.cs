@@ -117,6 +117,7 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonReports_Clicked");
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
+            Assert.True(fixture.Until(() => fixture.Printer.Text.Substring(printed).Contains("TOTAL:")));
             string total = fixture.Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
             return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
         }
