@@ -421,7 +421,6 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 
-#if DUPLICATE // CheckUnusedBarcodes is built from Master.11.2.cs
         /// <summary>
         /// The unused-barcode question is asked only once per payment attempt. The answer is cached
         /// in unusedBarcodeChoice until unusedBarcodesChecked is cleared. A cached refusal also
@@ -446,7 +445,6 @@ namespace Albeno.Pos.UI.Forms
             this.unusedBarcodeChoice = unusedBarcodesPolicy.UnusedBarcodeChoice(draft.UnusedBarcodes);
             return this.unusedBarcodeChoice;
         }
-#endif
         private void RedeemOfferCheck()
         {
             // The loop runs at most two passes, i = 1 and 2. A second pass happens only when the

@@ -362,7 +362,7 @@ namespace Albeno.Pos.UI.Forms
 #endif
         #endregion
         #region Checking Unused Barcodes
-
+#if DUPLICATE // CheckUnusedBarcodes is built from Master.10.cs
         private bool CheckUnusedBarcodes(Draft draft)
         {
             if (draft.UnusedBarcodes.Count == 0)
@@ -381,6 +381,7 @@ namespace Albeno.Pos.UI.Forms
             unusedBarcodeChoice = unusedBarcodesToShow.DialogResult == DialogResult.OK;
             return unusedBarcodeChoice;
         }
+#endif
 
 #if DUPLICATE // RedeemOfferCheck is built from Master.10.cs
         private void RedeemOfferCheck()

@@ -191,11 +191,15 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
-        /// The card of the external loyalty scheme is read for this receipt.
+        /// The card of the external loyalty scheme is read for this receipt, which keeps it (the receipt's modifier and
+        /// its header read it).
         /// </summary>
         public void buttonExternalLoyalty_Clicked(object sender, EventArgs e)
         {
-            externalLoyaltyCardValidator.Identify();
+            if (externalLoyaltyCardValidator.Identify())
+            {
+                receiptsMaster.Receipt.ExternalLoyaltyIdentifier = externalLoyaltyCardValidator.CardNumber;
+            }
         }
 
         public void ActivateLoyaltyCard_Clicked(object sender, EventArgs e)
