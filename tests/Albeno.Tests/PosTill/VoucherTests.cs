@@ -5,9 +5,9 @@ using Xunit;
 namespace Albeno.Tests.PosTill
 {
     /// <summary>
-    /// Gift vouchers in the main window: the status of a voucher changed on-line (buttonOnLineVoucherStatusChange_Clicked)
-    /// and a gift card sold (buttonGiftVoucher_Clicked), through the loyalty-card service stand-in (static item 6150) and
-    /// its back end's tables in the SQL stand-in (LoyaltyVaucer: ID, ..., VoucherStatus).
+    /// Vouchers in the main window: the status of a voucher changed on-line (buttonOnLineVoucherStatusChange_Clicked),
+    /// through the loyalty-card service stand-in (static item 6150) and its back end's tables in the SQL stand-in
+    /// (LoyaltyVaucer: ID, ..., VoucherStatus).
     /// </summary>
     [Collection("PosTill")]
     public class VoucherTests
