@@ -37,9 +37,10 @@ namespace Albeno.Tests.PosTill
                 till.Answer("StatusVouchersCheckChange", "=2000000000048", "OnEnter", "=2000000000048", "OnEnter", "Close");
                 till.Press("buttonOnLineVoucherStatusChange_Clicked");
 
-                Assert.Equal("Aktivna", Status("2000000000048"));
+                string[] seen = till.Seen();
+                Assert.True(fixture.Until(() => Status("2000000000048") == "Aktivna"), string.Join("\n", seen.Concat(till.Unexpected())));
                 // The second scan finds it active: the till says so (string 839) and changes nothing.
-                Assert.Contains(till.Seen(), s => s.StartsWith("Message:"));
+                Assert.Contains(seen, s => s.StartsWith("Message:"));
                 Assert.Empty(till.Unexpected());
                 Assert.Empty(till.Thrown());
             }
