@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using StandIns.Services;
 using Xunit;
@@ -29,7 +30,11 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void AVoucherNotYetActivatedIsActivatedAndAnActiveOneIsRefused()
         {
-            using (new LoyaltyCardService(8093))
+            // The service runs in a domain of its own: SqlClient keeps what the SQL Browser answered for 127.0.0.1\LOYALTY
+            // per domain, and other tests' stand-ins may have answered it before.
+            AppDomain service = AppDomain.CreateDomain("loyalty", null, AppDomain.CurrentDomain.SetupInformation);
+            service.DoCallBack(StartService);
+            try
             {
                 Window till = fixture.LogOn();
                 till.Answer("Permit", "buttonOk_Clicked");
@@ -44,6 +49,17 @@ namespace Albeno.Tests.PosTill
                 Assert.Empty(till.Unexpected());
                 Assert.Empty(till.Thrown());
             }
+            finally
+            {
+                AppDomain.Unload(service);
+            }
+        }
+
+        static LoyaltyCardService running;
+
+        static void StartService()
+        {
+            running = new LoyaltyCardService(8093);
         }
     }
 }
