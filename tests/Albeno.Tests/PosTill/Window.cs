@@ -82,7 +82,7 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter), "#N" touches its push or button labelled with string N, "Close" closes it, any other step is a method
+        /// OnLetter), "#N" touches its push or button labelled with string N, "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
@@ -229,6 +229,10 @@ namespace Albeno.Tests.PosTill
                     else if (char.IsLetter(c)) Call(form, "OnLetter", c);
                     else Call(form, "OnDigit", c);
                 }
+            }
+            else if (step == "Up" || step == "Down")
+            {
+                Call(form, "OnArrow", step == "Up" ? Keys.Up : Keys.Down);
             }
             else if (step == "Close")
             {
