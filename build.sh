@@ -31,6 +31,7 @@ dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary\;ErrorsOnly
 out=tests/Albeno.Tests/bin/Debug
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e
+rm -f "$out/results.xml"
 xvfb-run -a env LD_PRELOAD="$PWD/stubs/Devices/bin/libptyioctl.so" mono "$runner" "$out/Albeno.Tests.dll" -xml "$out/results.xml" -noshadow "$@"
 rc=$?
 set -e
