@@ -1,8 +1,10 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using Albeno.Pos.Hosts;
 using Newtonsoft.Json.Linq;
 using StandIns.Devices;
 using StandIns.Services;
@@ -91,6 +93,43 @@ namespace Albeno.Tests.PosTill
             }
             return till;
         }
+
+        /// <summary>A test's steps run in the till's domain (<see cref="Window.Run"/>) on a till logged on afresh with the sector's
+        /// settings as the back office sets them in the local stand-in: its static items and its web loyalty type
+        /// (pos_KasaPodaci.KoristimTipLoyaltyWeb, 1: SuperCard); "{port}" in a value is a free port, which the steps get for their
+        /// service. After the steps the settings are as they were and the till ends.</summary>
+        internal object Run(Func<Window, int, object> steps, int loyaltyWeb = 0, params (StaticItemType type, StaticItemDataType dataType, string value)[] items)
+        {
+            JToken[] saved = null;
+            int port = Albeno.Tests.Support.Ports.Free();
+            ChangeData(false, tables =>
+            {
+                saved = new[] { Table(tables, "pos_StaticneStavke").DeepClone(), Table(tables, "pos_KasaPodaci").DeepClone() };
+                var rows = (JArray)Table(tables, "pos_StaticneStavke")["rows"];
+                foreach (var item in items)
+                {
+                    var row = rows.FirstOrDefault(r => (int)r[0] == (int)item.type);
+                    if (row == null) rows.Add(row = new JArray((int)item.type, 0, ""));
+                    row[1] = (int)item.dataType;
+                    row[2] = item.value.Replace("{port}", port.ToString());
+                }
+                foreach (var row in Table(tables, "pos_KasaPodaci")["rows"]) row["KoristimTipLoyaltyWeb"] = loyaltyWeb;
+            });
+            try
+            {
+                return LogOn().Run(steps, port);
+            }
+            finally
+            {
+                ChangeData(false, tables =>
+                {
+                    Table(tables, "pos_StaticneStavke").Replace(saved[0]);
+                    Table(tables, "pos_KasaPodaci").Replace(saved[1]);
+                });
+            }
+        }
+
+        static JToken Table(JObject tables, string name) => tables.Descendants().OfType<JProperty>().First(p => p.Name == name).Value;
 
         /// <summary>The data of the local (or the central) stand-in changed, with the till ended: the stand-in starts again on what
         /// its live file holds, changed, and the next till reads it.</summary>

@@ -26,7 +26,7 @@ namespace Albeno.Tests.PosTill
 
         Master master;
         Thread thread;
-        readonly Dictionary<string, Queue<string[]>> answers = new Dictionary<string, Queue<string[]>>();
+        readonly Dictionary<string, Queue<Action<Form>>> answers = new Dictionary<string, Queue<Action<Form>>>();
         readonly Dictionary<Form, DateTime> open = new Dictionary<Form, DateTime>();
         readonly List<string> seen = new List<string>(), unexpected = new List<string>(), errors = new List<string>();
         bool ended;
@@ -86,11 +86,23 @@ namespace Albeno.Tests.PosTill
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
+            Answer(dialog, form => Steps(form, steps));
+        }
+
+        /// <summary>The next modal dialog of this class gets this answer (from a test's steps in the till's domain, <see cref="Run"/>).</summary>
+        internal void Answer(string dialog, Action<Form> answer)
+        {
             lock (answers)
             {
-                if (!answers.TryGetValue(dialog, out var queue)) answers[dialog] = queue = new Queue<string[]>();
-                queue.Enqueue(steps);
+                if (!answers.TryGetValue(dialog, out var queue)) answers[dialog] = queue = new Queue<Action<Form>>();
+                queue.Enqueue(answer);
             }
+        }
+
+        /// <summary>Steps (as <see cref="Answer(string, string[])"/> takes them) taken on a dialog.</summary>
+        internal static void Steps(Form form, params string[] steps)
+        {
+            foreach (string step in steps) if (!form.IsDisposed) Step(form, step);
         }
 
         /// <summary>The dialogs shown so far ("Type: texts"), those that came with no answer waiting, and what the
@@ -201,6 +213,42 @@ namespace Albeno.Tests.PosTill
             On(() => { Application.DoEvents(); return 0; });
         }
 
+        /// <summary>A test's steps run in the till's domain, on the window's thread, with this window and a port for a service: a
+        /// static method (its delegate crosses the domains), which hands back a plain value; what it throws comes back as its text.</summary>
+        public object Run(Func<Window, int, object> steps, int port)
+        {
+            object[] result = On(() =>
+            {
+                try
+                {
+                    return new[] { steps(this, port), null };
+                }
+                catch (Exception e)
+                {
+                    return new object[] { null, e.ToString() };
+                }
+            });
+            if (result[1] != null) throw new InvalidOperationException((string)result[1]);
+            return result[0];
+        }
+
+        // Master's own objects, for the steps run in the till's domain.
+        internal Master Master => master;
+        internal Albeno.Pos.Hosts.Host Host => (Albeno.Pos.Hosts.Host)Member(master, "host");
+        internal Albeno.Pos.UI.Controls.Receipts Receipts => (Albeno.Pos.UI.Controls.Receipts)Member(master, "receiptsMaster");
+        internal Albeno.Pos.Discounts.ReceiptModifiersManager Modifiers => (Albeno.Pos.Discounts.ReceiptModifiersManager)Member(master, "receiptModifiersManager");
+        internal IPosConfiguration Configuration => (IPosConfiguration)Member(master, "posConfiguration");
+        internal T Get<T>(string name) => (T)Member(master, name);
+
+        /// <summary>The bill's close as Master.buttonPaids_Clicked begins it: the modifiers on the receipt, its draft, the modifiers on the draft.</summary>
+        internal Draft CloseBill()
+        {
+            Modifiers.ModifyReceipt(Albeno.Pos.Discounts.BillClosingType.Normal, Receipts.Receipt);
+            Draft draft = Receipts.Draft();
+            Modifiers.ModifyDraft(Albeno.Pos.Discounts.BillClosingType.Normal, draft);
+            return draft;
+        }
+
         T On<T>(Func<T> job) => (T)master.Invoke(job);
 
         void On(Action job) => master.Invoke(job);
@@ -280,19 +328,19 @@ namespace Albeno.Tests.PosTill
                 open[form] = DateTime.Now.AddSeconds(20);
                 string name = form.GetType().Name;
                 lock (seen) seen.Add(name + ": " + Texts(form));
-                string[] steps = null;
+                Action<Form> answer = null;
                 lock (answers)
-                    if (answers.TryGetValue(name, out var queue) && queue.Count > 0) steps = queue.Dequeue();
-                if (steps == null)
+                    if (answers.TryGetValue(name, out var queue) && queue.Count > 0) answer = queue.Dequeue();
+                if (answer == null)
                 {
                     lock (unexpected) unexpected.Add(name + ": " + Texts(form));
-                    steps = new[] { "Close" };
+                    answer = f => f.Close();
                 }
                 form.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        foreach (string step in steps) if (!form.IsDisposed) Step(form, step);
+                        answer(form);
                     }
                     catch (Exception e)
                     {
