@@ -68,6 +68,8 @@ namespace StandIns.SqlServer
                 try { client = listener.AcceptTcpClient(); }
                 catch (SocketException) { return; }
                 catch (ObjectDisposedException) { return; }
+                // Stop() came between two accepts: the listener is no longer listening.
+                catch (InvalidOperationException) { return; }
                 new Thread(() =>
                 {
                     try { new TdsSession(client, engine, Log).Run(); }

@@ -3,98 +3,102 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Albeno.Pos;
+using Albeno.Pos.Configuration;
+using Albeno.Pos.Devices;
 using Albeno.Pos.LoyaltyWeb;
+using Albeno.Pos.UI.Controls;
 using Albeno.Pos.UI.Forms;
-using Albeno.Tests.PosData;
-using Albeno.Tests.Support;
+using Albeno.Tests.PosTill;
 using Newtonsoft.Json.Linq;
 using VR_API.ENUM;
 using Xunit;
 
 namespace Albeno.Tests.PosLoyalty
 {
-    /// <summary>The e-receipt of a SuperCard customer's sale (the card typed in the card dialog of the validator the main
-    /// window makes), on the SuperCard stand-in and a logged-on till (<see cref="Till"/>), as the sector's e-receipt
-    /// settings say: a PDF in the back office's folder, made after the sale as Master.OnDraft makes it
-    /// (VReceiptGeneratorFactory, on the till's fp000 printer: VReceiptGenerator) and logged in the till's database;
-    /// or, for a holder who takes digital receipts, sent to the card's archive after the sale's points
-    /// (Master.OnSetTransaction: SetTransaction, VirtualReceipt).</summary>
-    [Collection("PosData")]
+    /// <summary>The e-receipt of a SuperCard customer's sale (the card typed in the card dialog of the validator Master's log-on
+    /// makes), in the till's main window of a SuperCard sector (<see cref="SuperCardOfferTests.SuperCardTill"/>), on the SuperCard
+    /// stand-in, as the sector's e-receipt settings say: a PDF in the back office's folder, made after the sale as Master.OnDraft
+    /// makes it (VReceiptGeneratorFactory, on the till's fiscal device) and logged in the till's database; or, for a holder who
+    /// takes digital receipts, sent to the card's archive after the sale's points (Master.OnSetTransaction: SetTransaction,
+    /// VirtualReceipt).</summary>
+    [Collection("PosTill")]
     public class EReceiptTests
     {
-        private readonly PosDatabase database;
+        readonly TillFixture fixture;
 
-        public EReceiptTests(PosDatabase database)
+        public EReceiptTests(TillFixture fixture)
         {
-            this.database = database;
+            this.fixture = fixture;
+        }
+
+        static string PdfText(string pdf)
+        {
+            using (Process text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
+                return text.StandardOutput.ReadToEnd();
+        }
+
+        /// <summary>The customer's SuperCard typed by the cashier in the card dialog, then bread and milk on the receipt.</summary>
+        static ILoyaltyCardValidator CardHoldersSale(Window till, string card, ILoyaltyCardValidator validator)
+        {
+            till.Answer("CardDialog", "=" + card, "OnEnter");
+            Assert.True(validator.Identify(), validator.MessageGUI);
+            till.Type("1001\n1002\n");
+            return validator;
         }
 
         [Fact]
         public void SaleOfACardHolderIsMadeIntoAPdfInTheBackOfficeFolder()
         {
-            int port = Ports.Free();
-            string folder = Path.Combine(Path.GetTempPath(), "vreceipt-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000001"))
-            using (var cashier = new Cashier())
+            var made = (string[])SuperCardOfferTests.SuperCardTill(fixture, (till, port) =>
             {
-                var till = SuperCardOfferTests.SuperCardTill(port);
-                using (var window = new Master(till.Configuration))
+                string folder = Path.Combine(Path.GetTempPath(), "vreceipt-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000001"))
                 {
-                    // The customer's SuperCard, typed by the cashier in the card dialog.
-                    ILoyaltyCardValidator validator = SuperCardOfferTests.Validator(till, window);
-                    cashier.Answer("CardDialog", form => { Cashier.Type(form, "9000001"); Cashier.Press(form, "OnEnter"); });
-                    Assert.True(validator.Identify(), validator.MessageGUI);
-
-                    till.Add(1001, 1);
-                    till.Add(1002, 1);
-                    Draft draft = till.Close();
+                    ILoyaltyCardValidator validator = CardHoldersSale(till, "9000001", SuperCardOfferTests.Validator(till));
+                    Draft draft = till.CloseBill();
 
                     var configuration = new VReceiptConfiguration { StorageType = VReceiptStorageType.SaveAsFile, PathHDD = folder, ConnectionString = till.Host.ConnectionString, TimeOutMillisec = 5000 };
-                    new VReceiptGeneratorFactory().Generator(validator, configuration, till.Fiscal, null).Generate(draft, till.Host);
-                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                    new VReceiptGeneratorFactory().Generator(validator, configuration, Fiscals.Get("fp000", null, null, null), null).Generate(draft, till.Host);
+                    TillFixture.Quiet(till.Unexpected());
 
                     string pdf = Directory.GetFiles(folder).Single();
                     Assert.StartsWith("PdfR_" + draft.GuidHeaderReceipt, Path.GetFileName(pdf));
-                    using (Process text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
-                    {
-                        string content = text.StandardOutput.ReadToEnd();
-                        Assert.Contains("HLEB BELI 500G", content);
-                        Assert.Contains("MLEKO 1L", content);
-                        Assert.Contains("204,99", content);
-                    }
-                    // Logged in the till's database as saved (sp_SetLayaltyTransactionForRetry: sent, flag -1, the file's path).
-                    var logged = ((JArray)JObject.Parse(database.Tables())["VReceiptLayaltyTransactionForRetry"]["rows"]).Last();
-                    Assert.Equal(new object[] { draft.GuidHeaderReceipt.ToString(), true, -1 }, new object[] { (string)logged[0], (bool)logged[2], (int)logged[3] });
-                    Assert.EndsWith(Path.GetFileName(pdf), ((string)logged[4]).Replace('\\', '/'));
+                    string content = PdfText(pdf);
+                    Assert.Contains("HLEB BELI 500G", content);
+                    Assert.Contains("MLEKO 1L", content);
+                    Assert.Contains(204.99m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), content);
+                    Directory.Delete(folder, true);
+                    return new[] { draft.GuidHeaderReceipt.ToString(), Path.GetFileName(pdf) };
                 }
-            }
-            Directory.Delete(folder, true);
+            });
+            // Logged in the till's database as saved (sp_SetLayaltyTransactionForRetry: sent, flag -1, the file's path).
+            var logged = fixture.Rows("VReceiptLayaltyTransactionForRetry").Last();
+            Assert.Equal(new object[] { made[0], true, -1 }, new object[] { (string)logged[0], (bool)logged[2], (int)logged[3] });
+            Assert.EndsWith(made[1], ((string)logged[4]).Replace('\\', '/'));
         }
 
         [Fact]
         public void SaleOfADigitalReceiptHolderIsSentToTheCardsArchive()
         {
-            int port = Ports.Free();
-            using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000002"))
-            using (var cashier = new Cashier())
+            SuperCardOfferTests.SuperCardTill(fixture, (till, port) =>
             {
-                // The holder of card 9000002 takes the receipts digitally; the sector sends its e-receipts to SuperCard.
-                service.DigitalReceipts.Add("9000002");
-                var till = SuperCardOfferTests.SuperCardTill(port);
-                using (var window = new Master(till.Configuration))
+                using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000002"))
                 {
-                    ILoyaltyCardValidator validator = SuperCardOfferTests.Validator(till, window);
-                    cashier.Answer("CardDialog", form => { Cashier.Type(form, "9000002"); Cashier.Press(form, "OnEnter"); });
-                    Assert.True(validator.Identify(), validator.MessageGUI);
-
-                    till.Add(1001, 1);
-                    till.Add(1002, 1);
-                    Draft draft = till.Close();
-                    cashier.Answer("Paids", ProfitAppTests.PayCash("204.99"));
-                    var paids = ProfitAppTests.Payments(till.Host, till.Fiscal, draft, window, Albeno.Pos.ProfitApp.ProfitAppRequestType.None);
+                    // The holder of card 9000002 takes the receipts digitally; the sector sends its e-receipts to SuperCard.
+                    service.DigitalReceipts.Add("9000002");
+                    // The validator Master's log-on makes for a printer other than the ESIR's (TMSRB takes the e-receipt from the
+                    // signed receipt's journal), with the credentials as they decrypt (and the card numbers, as for Master's own).
+                    SuperCardOfferTests.Validator(till);
+                    var superCard = (LoyaltySuperCardValidator)new LoyaltyCardValidatorFactory(till.Master, till.Host, new PosConfigurationManagerFactory().Create().Create().Printer, false, till.Get<Shortcuts>("shortcutsMaster")).Create(Albeno.Pos.Hosts.LoyaltyCardType.SuperCard);
+                    superCard.Configuration.ApiUser = "pos";
+                    superCard.Configuration.ApiPassword = "secret";
+                    ILoyaltyCardValidator validator = CardHoldersSale(till, "9000002", superCard);
+                    Draft draft = till.CloseBill();
+                    till.Answer("Paids", form => ProfitAppTests.PayCash(form, "204.99"));
+                    var paids = ProfitAppTests.Payments(till.Host, Fiscals.Get("fp000", null, null, null), draft, till.Master, Albeno.Pos.ProfitApp.ProfitAppRequestType.None);
                     paids.Start(null);
-                    paids.ShowDialog(window);
+                    paids.ShowDialog(till.Master);
                     // The bill's draft made again from the receipt, with the payments (Master.buttonPaids_Clicked).
                     draft = till.Receipts.Draft();
                     draft.Payments = paids.Result;
@@ -104,22 +108,20 @@ namespace Albeno.Tests.PosLoyalty
                     var configuration = new VReceiptConfiguration { StorageType = VReceiptStorageType.ForResponceFormat, TimeOutMillisec = 5000, ConnectionString = till.Host.ConnectionString };
                     Assert.True(validator.SetTransaction(draft, null, draft.Items.Total, till.Receipts.Receipt.BigTotal), validator.MessageGUI);
                     Assert.True(validator.VirtualReceipt(draft, till.Host, configuration, new VReceiptHelper(null)));
-                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                    TillFixture.Quiet(till.Unexpected());
 
                     var archived = service.Archive.Values.Single();
                     Assert.Equal("9000002", (string)archived.Item2["mpay:pan"]);
                     Assert.Equal("204,9900", (string)archived.Item2["mpay:receipt_amount"]);
                     string pdf = Path.Combine(Path.GetTempPath(), draft.GuidHeaderReceipt + ".pdf");
                     File.WriteAllBytes(pdf, archived.Item1);
-                    using (Process text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
-                    {
-                        string content = text.StandardOutput.ReadToEnd();
-                        Assert.Contains("HLEB BELI 500G", content);
-                        Assert.Contains("204,99", content);
-                    }
+                    string content = PdfText(pdf);
+                    Assert.Contains("HLEB BELI 500G", content);
+                    Assert.Contains(204.99m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), content);
                     File.Delete(pdf);
+                    return null;
                 }
-            }
+            });
         }
     }
 }

@@ -7,8 +7,7 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.ProfitApp;
 using Albeno.Pos.UI.Forms;
 using Albeno.Tests.PosData;
-using Albeno.Tests.Support;
-using Newtonsoft.Json.Linq;
+using Albeno.Tests.PosTill;
 using Xunit;
 using Deposit = Albeno.Pos.Devices.Deposit;
 using Form = System.Windows.Forms.Form;
@@ -18,16 +17,17 @@ using GeneratePaymentsUserInterface = Albeno.Pos.SCO.GeneratePaymentsUserInterfa
 
 namespace Albeno.Tests.PosLoyalty
 {
-    /// <summary>ProfitApp on a logged-on till, on the ProfitApp stand-in: the payment dialog as the till opens it at the bill's close
-    /// (PaidsFactory, OnPaids), the cashier's answers given by <see cref="Cashier"/>; cash-back collected, paying from it, and the revert on a dropped receipt.</summary>
-    [Collection("PosData")]
+    /// <summary>ProfitApp in the till's main window (<see cref="TillFixture"/>), on the ProfitApp stand-in: the payment dialog as
+    /// Master opens it at the bill's close (PaidsFactory, OnPaids, owned by Master, on its fiscal device); cash-back collected,
+    /// paying from it, and the revert on a dropped receipt.</summary>
+    [Collection("PosTill")]
     public class ProfitAppTests
     {
-        private readonly PosDatabase database;
+        readonly TillFixture fixture;
 
-        public ProfitAppTests(PosDatabase database)
+        public ProfitAppTests(TillFixture fixture)
         {
-            this.database = database;
+            this.fixture = fixture;
         }
 
         /// <summary>A logged-on till whose sector has the ProfitApp service. The sector's credentials are kept
@@ -42,6 +42,12 @@ namespace Albeno.Tests.PosLoyalty
             // At start the till reads its company's data; then the clerk logs on.
             Assert.Null(host.GetCompanyData(1, new CompanyData()));
             Assert.Null(host.Logon("1111", 0));
+            return Service(host, port);
+        }
+
+        /// <summary>The logged-on clerk's sector has the ProfitApp service on this port.</summary>
+        internal static Host Service(Host host, int port)
+        {
             HostConfiguration configuration = host.ConfigurationCollection.GetHostConfiguration(HostConfigurationType.ProfitApp);
             configuration.PrimaryUrl = "http://127.0.0.1:" + port;
             configuration.UserName = "till";
@@ -80,36 +86,37 @@ namespace Albeno.Tests.PosLoyalty
         }
 
         /// <summary>The cashier pays the rest in cash: the amount typed, Enter, and OK (F6) when the dialog stays open.</summary>
-        internal static Action<Form> PayCash(string amount) => form =>
+        internal static void PayCash(Form form, string amount)
         {
-            Cashier.Type(form, amount);
-            Cashier.Press(form, "OnEnter");
+            Window.Steps(form, "=" + amount, "OnEnter");
             if (form.Visible) ((Paids)form).OnShortCutKey(Keys.F6);
-        };
-
-        private JArray Rows(string table) => (JArray)JObject.Parse(database.Tables())[table]["rows"];
+        }
 
         [Fact]
         public void CashBackIsEarnedAfterASaleShownOnItsSlipAndRevertedWhenTheReceiptIsDropped()
         {
-            int port = Ports.Free();
+            long earned = (long)fixture.Run(CashBack);
+            // The revert is recorded as a cancel of the earned transaction (TransactionFlag, ID_Code, TransactionIdReference).
+            var cancel = fixture.Rows("pos_RacunZaglavljeProfitApp").Last();
+            Assert.Equal(new object[] { (int)ProfitAppRequestType.Cancel, "4711", earned }, new object[] { (int)cancel[5], (string)cancel[6], (long)cancel[9] });
+        }
+
+        static object CashBack(Window till, int port)
+        {
             using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
-            using (var cashier = new Cashier())
-            using (var owner = new Form())
             {
                 service.Balances["4711"] = 0m;
-                Host host = Till(database, port);
-                IFiscal fiscal = Fiscals.Get("fp000", null, null, null);
+                Host host = Service(till.Host, port);
                 Draft draft = Sale(300m, 200m);
 
                 // The cashier pressed PROFITAPP (collect): the payment dialog, then the customer's code.
-                cashier.Answer("Paids", PayCash("500"));
-                cashier.Answer("ManualCodeNumeric", form => { Cashier.Type(form, "4711"); Cashier.Press(form, "OnEnter"); });
-                IPaids paids = Payments(host, fiscal, draft, owner, ProfitAppRequestType.CashBack);
+                till.Answer("Paids", form => PayCash(form, "500"));
+                till.Answer("ManualCodeNumeric", "=4711", "OnEnter");
+                IPaids paids = Payments(host, till.Master.Fiscal, draft, till.Master, ProfitAppRequestType.CashBack);
                 paids.Start(null);
-                paids.ShowDialog(owner);
-                paids.SetCashBacks(draft, owner);
-                Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                paids.ShowDialog(till.Master);
+                paids.SetCashBacks(draft, till.Master);
+                TillFixture.Quiet(till.Unexpected());
                 Assert.Equal(ProfitAppRequestType.CashBack, paids.CheckProfitAppTransType);
                 PaymentCollection payments = paids.Result;
                 Assert.Equal(500m, payments.Total);
@@ -121,47 +128,46 @@ namespace Albeno.Tests.PosLoyalty
                 closed.Payments = payments;
                 var slip = new ProfitAppSlipManager(closed).GenerateSlip().Single().Cast<string>().ToList();
                 Assert.Contains("ID:" + "4711".PadLeft(29), slip);
-                Assert.Contains("Iznos racuna:" + "500,00".PadLeft(19), slip);
-                Assert.Contains("Prikupljeno racunom:" + "50,00".PadLeft(12), slip);
+                // Amounts in the company's language, as Master's start sets the formats.
+                Assert.Contains("Iznos racuna:" + 500m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull).PadLeft(19), slip);
+                Assert.Contains("Prikupljeno racunom:" + 50m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull).PadLeft(12), slip);
 
                 // The bill is not closed (the printer refused it): the receipt is dropped and the cash-back reverted (RevertPaidsAndReceipt).
-                paids.RevertTransaction(closed, owner);
+                paids.RevertTransaction(closed, till.Master);
                 Assert.Equal(0m, service.Balances["4711"]);
-                // Recorded as a cancel of the earned transaction (TransactionFlag, ID_Code, TransactionIdReference).
-                var cancel = Rows("pos_RacunZaglavljeProfitApp").Last();
-                Assert.Equal(new object[] { (int)ProfitAppRequestType.Cancel, "4711", payments.PaymentsCashBack.TransactionId }, new object[] { (int)cancel[5], (string)cancel[6], (long)cancel[9] });
+                return payments.PaymentsCashBack.TransactionId;
             }
         }
 
         [Fact]
         public void PartOfABillIsPaidFromTheCashBackBalance()
         {
-            int port = Ports.Free();
-            using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
-            using (var cashier = new Cashier())
-            using (var owner = new Form())
+            fixture.Run((till, port) =>
             {
+              using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
+              {
                 service.Balances["4711"] = 250m;
-                Host host = Till(database, port);
-                IFiscal fiscal = Fiscals.Get("fp000", null, null, null);
+                Host host = Service(till.Host, port);
                 Draft draft = Sale(300m, 200m);
 
                 // The cashier pressed PROFITAPP (pay): the amount from the balance, the customer's code, then the rest in cash.
-                cashier.Answer("Amount", form => { Cashier.Type(form, "200"); Cashier.Press(form, "OnEnter"); });
-                cashier.Answer("ManualCodeNumeric", form => { Cashier.Type(form, "4711"); Cashier.Press(form, "OnEnter"); });
-                cashier.Answer("Paids", PayCash("300"));
-                IPaids paids = Payments(host, fiscal, draft, owner, ProfitAppRequestType.Payment);
+                till.Answer("Amount", "=200", "OnEnter");
+                till.Answer("ManualCodeNumeric", "=4711", "OnEnter");
+                till.Answer("Paids", form => PayCash(form, "300"));
+                IPaids paids = Payments(host, till.Master.Fiscal, draft, till.Master, ProfitAppRequestType.Payment);
                 paids.Start(null);
-                paids.ShowDialog(owner);
-                paids.SetCashBacks(draft, owner);
-                Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                paids.ShowDialog(till.Master);
+                paids.SetCashBacks(draft, till.Master);
+                TillFixture.Quiet(till.Unexpected());
 
                 Assert.Equal(50m, service.Balances["4711"]);
                 PaymentCollection payments = paids.Result;
                 Assert.Equal(new[] { 200m, 300m }, payments.Cast<Payment>().Select(p => p.Total));
                 Assert.Equal(ProfitAppRequestType.Payment, payments.PaymentsCashBack.AppRequestType);
                 Assert.Equal("200.00", payments.PaymentsCashBack.RequestParameter.BaseAmount);
-            }
+                return null;
+              }
+            });
         }
     }
 }

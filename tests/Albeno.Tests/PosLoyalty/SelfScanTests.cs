@@ -8,8 +8,7 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Forms;
-using Albeno.Tests.PosData;
-using Albeno.Tests.Support;
+using Albeno.Tests.PosTill;
 using StandIns.Services;
 using SuperCard = StandIns.Services.SuperCard;
 using Xunit;
@@ -17,34 +16,31 @@ using Xunit;
 namespace Albeno.Tests.PosLoyalty
 {
     /// <summary>
-    /// A self-scanned ("Sken za tren") basket taken over at a logged-on till of a SuperCard sector (<see cref="Till"/>,
-    /// the main window as the dialogs' owner), as Master.MScan_Clicked does it, on the fraud/shopping service stand-in
+    /// A self-scanned ("Sken za tren") basket taken over in the till's main window of a SuperCard sector
+    /// (<see cref="SuperCardOfferTests.SuperCardTill"/>, Master as the dialogs' owner), as Master.MScan_Clicked does it, on the fraud/shopping service stand-in
     /// (at the address of static item 6150 in the SQL stand-in's seed, 127.0.0.1:8096) and the SuperCard stand-in: the
     /// fraud client made ready at log-on by the SuperCard validator, the phone's QR code read by the reader dialog
     /// (TextBoxInputReader, through smartShop/processQRData), the basket closed and loaded (FraudManagementProxy), checked
     /// at the fraud service, the basket's card identified; the cashier's rescan compared; at the bill's close the basket
     /// finished (Master.OnSetTransaction).
     /// </summary>
-    [Collection("PosData")]
+    [Collection("PosTill")]
     public class SelfScanTests
     {
         private const int FraudPort = 8096;
+        readonly TillFixture fixture;
 
-        public SelfScanTests(PosDatabase database)
+        public SelfScanTests(TillFixture fixture)
         {
+            this.fixture = fixture;
         }
 
-        /// <summary>A SuperCard sector with self-scan (static items 4405, 7590, 7591, 7140).</summary>
-        private static Till SelfScanTill(int superCardPort, string password) => new Till(host =>
-        {
-            host.User.Point.Sector.LoyaltyCard = LoyaltyCardType.SuperCard;
-            Till.Set(host, StaticItemType.LoyaltyServicePath, StaticItemDataType.String, "http://127.0.0.1:" + superCardPort + "/");
-            Till.Set(host, StaticItemType.LoyaltyCardWebTimeout, StaticItemDataType.Integer, "5");
-            Till.Set(host, StaticItemType.EnableSelfScan, StaticItemDataType.Integer, "1");
-            Till.Set(host, StaticItemType.VirtualBasketUserName, StaticItemDataType.String, "mpc");
-            Till.Set(host, StaticItemType.VirtualBasketPassword, StaticItemDataType.String, password);
-            Till.Set(host, StaticItemType.IdPartnerViaMpc, StaticItemDataType.Integer, "7140");
-        });
+        /// <summary>The steps on a till of a SuperCard sector with self-scan (static items 4405, 7590, 7591, 7140).</summary>
+        private void SelfScanTill(string password, Func<Window, int, object> steps) => SuperCardOfferTests.SuperCardTill(fixture, steps,
+            (StaticItemType.EnableSelfScan, StaticItemDataType.Integer, "1"),
+            (StaticItemType.VirtualBasketUserName, StaticItemDataType.String, "mpc"),
+            (StaticItemType.VirtualBasketPassword, StaticItemDataType.String, password),
+            (StaticItemType.IdPartnerViaMpc, StaticItemDataType.Integer, "7140"));
 
         /// <summary>The QR code the customer's phone shows for a basket (the fraud service's: Base64 of "basketId;YYMM").</summary>
         private static string PhoneQr(long basket) => Convert.ToBase64String(Encoding.UTF8.GetBytes(basket + ";" + DateTime.Today.AddYears(1).ToString("yyMM")));
@@ -57,27 +53,16 @@ namespace Albeno.Tests.PosLoyalty
             reader.GetType().GetMethod("textBox1_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(reader, new object[] { box, new KeyEventArgs(Keys.Enter) });
         }
 
-        /// <summary>The cashier touches the dialog's OK button (a Permit, the basket's preview).</summary>
-        private static void Ok(Form dialog)
-        {
-            dialog.GetType().GetMethod("buttonOk_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, null });
-        }
-
-        private static void Cancel(Form permit)
-        {
-            typeof(Permit).GetMethod("buttonCancel_Clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(permit, new object[] { null, null });
-        }
-
         /// <summary>MScan_Clicked's first press: the configuration, the phone's QR code, the basket closed and loaded.</summary>
-        private static FraudManagementProxy TakeOver(Till till, Cashier cashier, IWin32Window window, long basket, out IScanQRCode scan)
+        private static FraudManagementProxy TakeOver(Window till, long basket, out IScanQRCode scan)
         {
             IFraudMConfiguration configuration = FraudConfigurator.OnInitFraudManagement(till.Host);
             Assert.Null(FraudConfigurator.CheckFraudMConfiguration(configuration));
-            cashier.Answer("TextBoxInputReader", form => Scan(form, PhoneQr(basket) + "#"));
-            cashier.Answer("Permit", Ok);
+            till.Answer("TextBoxInputReader", form => Scan(form, PhoneQr(basket) + "#"));
+            till.Answer("Permit", "buttonOk_Clicked");
             using (var reader = new TextBoxInputReader(InputReaderLayoutType.MScan, till.Host))
             {
-                reader.ShowDialog(window);
+                reader.ShowDialog(till.Master);
                 scan = ScanQrRCodeParser.Create(reader.InputReaderItems);
             }
             Assert.NotNull(scan);
@@ -88,31 +73,29 @@ namespace Albeno.Tests.PosLoyalty
         [Fact]
         public void BasketIsTakenOverCheckedByARescanAndFinishedAtTheBillsClose()
         {
-            using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
-            using (var superCard = new SuperCard(Ports.Free(), "pos", "secret", "9000003"))
-            using (var cashier = new Cashier())
+            SelfScanTill("mpc-pass", (till, port) =>
             {
-                fraud.Put(77, "9000003",
-                    new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 },
-                    new FraudService.Item() { barcode = "8600000000024", internalCode = "1002", name = "Mleko 1l", quantity = 1, price = 13999 });
-                var till = SelfScanTill(superCard.Port, "mpc-pass");
-                using (var window = new Master(till.Configuration))
+                using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
+                using (var superCard = new SuperCard(port, "pos", "secret", "9000003"))
                 {
-                    ILoyaltyCardValidator validator = SuperCardOfferTests.Validator(till, window);
+                    fraud.Put(77, "9000003",
+                        new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 },
+                        new FraudService.Item() { barcode = "8600000000024", internalCode = "1002", name = "Mleko 1l", quantity = 1, price = 13999 });
+                    ILoyaltyCardValidator validator = SuperCardOfferTests.Validator(till);
 
-                    var proxy = TakeOver(till, cashier, window, 77, out IScanQRCode scan);
+                    var proxy = TakeOver(till, 77, out IScanQRCode scan);
                     Assert.Equal(new object[] { 77L, "9000003" }, new object[] { scan.BasketID, scan.CardCRD });
                     Assert.Null(proxy.CloseShopping());
                     // The basket's preview: the cashier confirms the partial check.
-                    cashier.Answer("ScannedItemsPreview", Ok);
-                    Assert.Equal(FraudRescanType.PartialRescan, proxy.FraudManagement(window));
+                    till.Answer("ScannedItemsPreview", "buttonOk_Clicked");
+                    Assert.Equal(FraudRescanType.PartialRescan, proxy.FraudManagement(till.Master));
                     Assert.Equal(2, proxy.RescanCount);
                     Assert.Equal(string.Empty, validator.IdentifyReceiptRecover(new LoyaltyRegisterPromptBasic(scan.CardCRD)));
                     Assert.Equal("9000003", validator.CardNumber);
 
                     // The second press: the cashier's rescan (the three loaves) agrees with the basket, which is then
                     // loaded (pieces once per unit).
-                    till.Add(1001, 3);
+                    till.Type("3*1001\n");
                     var check = proxy.FraudManagementScan(till.Receipts.Receipt.Items, false);
                     Assert.Null(check.Error);
                     Assert.False(check.RescanFault);
@@ -122,63 +105,62 @@ namespace Albeno.Tests.PosLoyalty
                     Assert.Null(proxy.FraudManagementScan(till.Receipts.Receipt.Items, true).Error);
                     Assert.Null(proxy.FinishShopping());
                     Assert.True(fraud.Baskets[77].finished && fraud.Baskets[77].fraudFinished);
-                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                    TillFixture.Quiet(till.Unexpected());
+                    return null;
                 }
-            }
+            });
         }
 
         [Fact]
         public void ARescanShortOfTheBasketIsAFault()
         {
-            using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
-            using (var superCard = new SuperCard(Ports.Free(), "pos", "secret", "9000003"))
-            using (var cashier = new Cashier())
+            SelfScanTill("mpc-pass", (till, port) =>
             {
-                fraud.Put(78, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 });
-                var till = SelfScanTill(superCard.Port, "mpc-pass");
-                using (var window = new Master(till.Configuration))
+                using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
+                using (var superCard = new SuperCard(port, "pos", "secret", "9000003"))
                 {
-                    SuperCardOfferTests.Validator(till, window);
-                    var proxy = TakeOver(till, cashier, window, 78, out IScanQRCode scan);
+                    fraud.Put(78, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 });
+                    SuperCardOfferTests.Validator(till);
+                    var proxy = TakeOver(till, 78, out IScanQRCode scan);
                     Assert.Null(proxy.CloseShopping());
                     // The basket's preview: the cashier confirms the partial check.
-                    cashier.Answer("ScannedItemsPreview", Ok);
-                    Assert.Equal(FraudRescanType.PartialRescan, proxy.FraudManagement(window));
+                    till.Answer("ScannedItemsPreview", "buttonOk_Clicked");
+                    Assert.Equal(FraudRescanType.PartialRescan, proxy.FraudManagement(till.Master));
 
                     // Two loaves of three found.
-                    till.Add(1001, 2);
+                    till.Type("2*1001\n");
                     var check = proxy.FraudManagementScan(till.Receipts.Receipt.Items, false);
                     Assert.True(check.RescanFault);
                     Assert.Equal(1m, check.Differences.Single().Quantity);
+                    return null;
                 }
-            }
+            });
         }
 
         [Fact]
         public void RefusedCredentialsAndAFractionalPieceStopTheTakeover()
         {
-            using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
-            using (var superCard = new SuperCard(Ports.Free(), "pos", "secret", "9000003"))
-            using (var cashier = new Cashier())
+            SelfScanTill("wrong", (till, port) =>
             {
-                fraud.Put(79, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 1, price = 6500 });
-                fraud.Put(80, "9000003", new FraudService.Item() { barcode = "8600000000024", internalCode = "1002", name = "Mleko 1l", quantity = 2.5m, price = 13999 });
-                var till = SelfScanTill(superCard.Port, "wrong");
-                using (var window = new Master(till.Configuration))
+                using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
+                using (var superCard = new SuperCard(port, "pos", "secret", "9000003"))
                 {
-                    SuperCardOfferTests.Validator(till, window);
+                    fraud.Put(79, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 1, price = 6500 });
+                    fraud.Put(80, "9000003", new FraudService.Item() { barcode = "8600000000024", internalCode = "1002", name = "Mleko 1l", quantity = 2.5m, price = 13999 });
+                    SuperCardOfferTests.Validator(till);
                     // The fraud service refuses the till's credentials; the cashier gives up the retry.
-                    var proxy = TakeOver(till, cashier, window, 79, out IScanQRCode scan);
+                    var proxy = TakeOver(till, 79, out IScanQRCode scan);
                     Assert.Null(proxy.CloseShopping());
-                    cashier.Answer("Permit", Cancel);
-                    Assert.Equal(FraudRescanType.None, proxy.FraudManagement(window));
+                    till.Answer("Permit", "buttonCancel_Clicked");
+                    Assert.Equal(FraudRescanType.None, proxy.FraudManagement(till.Master));
 
                     // A piece in a fractional quantity: the basket cannot be loaded.
-                    proxy = TakeOver(till, cashier, window, 80, out scan);
+                    proxy = TakeOver(till, 80, out scan);
                     Assert.StartsWith("Stavke od strane Sken za tren servisa nisu dostupne", proxy.CloseShopping().Message);
-                    Assert.True(cashier.Unexpected.Count == 0, string.Join("\n", cashier.Unexpected));
+                    TillFixture.Quiet(till.Unexpected());
+                    return null;
                 }
-            }
+            });
         }
     }
 }

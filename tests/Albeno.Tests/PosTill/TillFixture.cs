@@ -97,14 +97,16 @@ namespace Albeno.Tests.PosTill
         /// <summary>A test's steps run in the till's domain (<see cref="Window.Run"/>) on a till logged on afresh with the sector's
         /// settings as the back office sets them in the local stand-in: its static items and its web loyalty type
         /// (pos_KasaPodaci.KoristimTipLoyaltyWeb, 1: SuperCard); "{port}" in a value is a free port, which the steps get for their
-        /// service. After the steps the settings are as they were and the till ends.</summary>
+        /// service. After the steps the till ends, the settings are as they were and the receipt left open is dropped (the
+        /// recovery log, pos_RacunLog, as it was).</summary>
         internal object Run(Func<Window, int, object> steps, int loyaltyWeb = 0, params (StaticItemType type, StaticItemDataType dataType, string value)[] items)
         {
+            string[] kept = { "pos_StaticneStavke", "pos_KasaPodaci", "pos_RacunLog" };
             JToken[] saved = null;
             int port = Albeno.Tests.Support.Ports.Free();
             ChangeData(false, tables =>
             {
-                saved = new[] { Table(tables, "pos_StaticneStavke").DeepClone(), Table(tables, "pos_KasaPodaci").DeepClone() };
+                saved = kept.Select(t => Table(tables, t).DeepClone()).ToArray();
                 var rows = (JArray)Table(tables, "pos_StaticneStavke")["rows"];
                 foreach (var item in items)
                 {
@@ -113,7 +115,11 @@ namespace Albeno.Tests.PosTill
                     row[1] = (int)item.dataType;
                     row[2] = item.value.Replace("{port}", port.ToString());
                 }
-                foreach (var row in Table(tables, "pos_KasaPodaci")["rows"]) row["KoristimTipLoyaltyWeb"] = loyaltyWeb;
+                // The seed's rows are objects, the live file's arrays.
+                JToken till = Table(tables, "pos_KasaPodaci");
+                int column = till["columns"].Select(c => ((string)c).Split(' ')[0]).ToList().IndexOf("KoristimTipLoyaltyWeb");
+                foreach (var row in till["rows"])
+                    if (row is JObject) row["KoristimTipLoyaltyWeb"] = loyaltyWeb; else row[column] = loyaltyWeb;
             });
             try
             {
@@ -123,8 +129,7 @@ namespace Albeno.Tests.PosTill
             {
                 ChangeData(false, tables =>
                 {
-                    Table(tables, "pos_StaticneStavke").Replace(saved[0]);
-                    Table(tables, "pos_KasaPodaci").Replace(saved[1]);
+                    for (int i = 0; i < kept.Length; i++) Table(tables, kept[i]).Replace(saved[i]);
                 });
             }
         }

@@ -240,6 +240,9 @@ namespace Albeno.Tests.PosTill
         internal IPosConfiguration Configuration => (IPosConfiguration)Member(master, "posConfiguration");
         internal T Get<T>(string name) => (T)Member(master, name);
 
+        /// <summary>One of Master's own methods with these arguments (OnSetTransaction, a draft).</summary>
+        internal void Do(string method, params object[] args) => Call(master, method, args);
+
         /// <summary>The bill's close as Master.buttonPaids_Clicked begins it: the modifiers on the receipt, its draft, the modifiers on the draft.</summary>
         internal Draft CloseBill()
         {
