@@ -30,22 +30,19 @@ namespace Albeno.Tests.PosLoyalty
             this.fixture = fixture;
         }
 
-        /// <summary>A logged-on till whose sector has the ProfitApp service. The sector's credentials are kept
-        /// encrypted with the key the tree leaves as a placeholder, so they are set here as the decrypted configuration.</summary>
+        /// <summary>A host logged on at the PosData stand-in whose sector has the ProfitApp service (for the dialog and TMSRB
+        /// tests of that collection).</summary>
         internal static Host Till(PosDatabase database, int port)
         {
-            return LogOn(database.NewHost(), port);
-        }
-
-        internal static Host LogOn(Host host, int port)
-        {
+            Host host = database.NewHost();
             // At start the till reads its company's data; then the clerk logs on.
             Assert.Null(host.GetCompanyData(1, new CompanyData()));
             Assert.Null(host.Logon("1111", 0));
             return Service(host, port);
         }
 
-        /// <summary>The logged-on clerk's sector has the ProfitApp service on this port.</summary>
+        /// <summary>The logged-on clerk's sector has the ProfitApp service on this port. The sector's credentials are kept
+        /// encrypted with the key the tree leaves as a placeholder, so they are set here as the decrypted configuration.</summary>
         internal static Host Service(Host host, int port)
         {
             HostConfiguration configuration = host.ConfigurationCollection.GetHostConfiguration(HostConfigurationType.ProfitApp);
@@ -142,10 +139,13 @@ namespace Albeno.Tests.PosLoyalty
         [Fact]
         public void PartOfABillIsPaidFromTheCashBackBalance()
         {
-            fixture.Run((till, port) =>
+            fixture.Run(PayFromBalance);
+        }
+
+        static object PayFromBalance(Window till, int port)
+        {
+            using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
             {
-              using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
-              {
                 service.Balances["4711"] = 250m;
                 Host host = Service(till.Host, port);
                 Draft draft = Sale(300m, 200m);
@@ -166,8 +166,7 @@ namespace Albeno.Tests.PosLoyalty
                 Assert.Equal(ProfitAppRequestType.Payment, payments.PaymentsCashBack.AppRequestType);
                 Assert.Equal("200.00", payments.PaymentsCashBack.RequestParameter.BaseAmount);
                 return null;
-              }
-            });
+            }
         }
     }
 }
