@@ -399,7 +399,6 @@ namespace Albeno.Pos.UI.Forms
             ncrScoItemCollection.Clear();
         }
 
-#if DUPLICATE // processNCR is built from Master.25.cs
         /// <summary>
         /// ncrDepth counts calls still on the stack. A value above 1 means a message arrived before
         /// an earlier one finished; this is logged with the stack trace. The finally block restores
@@ -421,7 +420,6 @@ namespace Albeno.Pos.UI.Forms
                 ncrDepth--;
             }
         }
-#endif
 
     }
 }

@@ -42,7 +42,7 @@ namespace Albeno.Pos.UI.Forms
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
         #region NCR processNCR
-
+#if DUPLICATE // processNCR is built from Master.21.cs (it hands each message to processNCRCore, Master.22.cs)
         public void processNCR(NetworkStream stream, string message, TcpClient tcpClient)
         {
             try
@@ -1289,6 +1289,7 @@ namespace Albeno.Pos.UI.Forms
                 this.BeginInvoke(new Action<string>(LogMeJSON), new object[] { Environment.NewLine + "........................................" + Environment.NewLine + "   JSON SEND>>>:" + Environment.NewLine + ex.Message + Environment.NewLine + "........................................" + Environment.NewLine });
             }
         }
+#endif
         #endregion
     }
 }
