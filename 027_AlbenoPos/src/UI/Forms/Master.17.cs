@@ -273,7 +273,7 @@ namespace Albeno.Pos.UI.Forms
       SortedList sortedList = new SortedList();
       // First pass: the allowance per packaging Ptr is item count times Cover.Count, summed over
       // items. For example, 3 items with Cover.Count 2 plus 1 item with Cover.Count 1 allow 7.
-      foreach (ReceiptRecord record in (IEnumerable<ReceiptRecord>) this.receiptsMaster.Receipt.Records)
+      foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
       {
         if (record.Cover != null)
         {
@@ -283,7 +283,7 @@ namespace Albeno.Pos.UI.Forms
             sortedList.Add((object) record.Cover.Ptr, (object) new Receipt.Cover(record.Cover.Ptr, record.Count * record.Cover.Count));
         }
       }
-      foreach (ReceiptRecord record in (IEnumerable<ReceiptRecord>) this.receiptsMaster.Receipt.Records)
+      foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
       {
         // Only records with flag 1 set, flag 16 clear and a positive count are checked as
         // packaging.
@@ -329,7 +329,7 @@ namespace Albeno.Pos.UI.Forms
       Decimal num2 = new Decimal(0);
       if ((xReceiptRecord.Flags & 1L) == 1L && (xReceiptRecord.Flags & 16L) == 0L && xCount > new Decimal(0))
       {
-        foreach (ReceiptRecord record in (IEnumerable<ReceiptRecord>) this.receiptsMaster.Receipt.Records)
+        foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
         {
           if (Logger.Log.IsDebugEnabled)
             Logger.Log.DebugFormat("Checking packaging for record {0}", (object) xReceiptRecord.Ptr);
