@@ -1,0 +1,193 @@
+using System.Linq;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// A cashier's sale in the main window (keyboard mode, the demo setup): items by code, by the reader and with a
+    /// quantity, a line voided from the list, cash paid and the receipt signed by the fiscal service, printed on the slip
+    /// printer and saved; the X report; log-off through the additional buttons and End.
+    /// </summary>
+    [Collection("PosTill")]
+    public class SaleTests
+    {
+        readonly TillFixture fixture;
+
+        public SaleTests(TillFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        string Total(Window till) => till.Read("receiptsMaster.Receipt.Total");
+
+        /// <summary>The receipt paid in cash with this amount typed (Cash, the amount, Enter twice) and shown empty again.</summary>
+        void PayCash(Window till, string amount)
+        {
+            till.Press("buttonCash_Clicked");
+            // Enter shows the change, a second Enter closes the receipt.
+            till.Type(amount + "\n\n");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+        }
+
+        [Fact]
+        public void ItemsAreEnteredByCodeByTheReaderAndWithAQuantityAndAnUnknownCodeIsRefused()
+        {
+            Window till = fixture.LogOn();
+            till.Type("1001");
+            Assert.Equal("1001", till.Read("promptMaster.Buffer"));
+            Assert.Equal("True", till.Read("promptMaster.Visible"));
+            till.Type("\n");
+            fixture.Reader.Send("8600000000024");
+            Assert.True(fixture.Until(() => Total(till) == "204.99"), Total(till));
+            till.Type("3*1001\n");
+            Assert.Equal("399.99", Total(till));
+
+            till.Answer("MessageAlert", "Close");
+            till.Type("4711\n");
+            Assert.Contains(till.Seen(), s => s.StartsWith("MessageAlert:"));
+            Assert.Equal("399.99", Total(till));
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            PayCash(till, "400");
+        }
+
+        [Fact]
+        public void ItemsAreTakenFromTheSearchAndAShortcutAndThePriceIsChecked()
+        {
+            Window till = fixture.LogOn();
+            till.Answer("Search", "=HLEB", "OnEnter", "OnEnter");
+            till.Press("buttonSearch1_Clicked");
+            Assert.Equal("65.00", Total(till));
+            // The log-on's shortcuts: the second group (Mlecni), its first shortcut touched (below the tags' 60 px).
+            till.Set("groupsMaster.Current", 1);
+            till.TouchAt("shortcutsMaster", 10, 70);
+            Assert.Equal("204.99", Total(till));
+            till.Answer("Prices", "=8600000000024", "OnEnter", "OnEscape");
+            till.Press("buttonPrice_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            PayCash(till, "204.99");
+        }
+
+        [Fact]
+        public void TheLineChosenInTheListIsVoided()
+        {
+            Window till = fixture.LogOn();
+            till.Type("1001\n1002\n");
+            Assert.Equal("204.99", Total(till));
+            till.Set("pushReceiptList.Pushed", true);
+            till.Type("↑");
+            till.Press("buttonDelete_Clicked");
+            till.Set("pushReceiptList.Pushed", false);
+            Assert.Equal("139.99", Total(till));
+            TillFixture.Quiet(till.Thrown());
+            PayCash(till, "139.99");
+        }
+
+        [Fact]
+        public void ACashSaleIsSignedPrintedAndSavedWithItsTotalAndTheNextNumber()
+        {
+            Window till = fixture.LogOn();
+            int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
+            till.Type("1001\n1002\n");
+            PayCash(till, "600");
+
+            var header = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+            Assert.Equal(204.99m, (decimal)header[7]);
+            var journal = fixture.Rows("esir_Zurnal").Last();
+            Assert.Equal(204.99m, (decimal)journal[5]);
+            Assert.Contains("204,99", fixture.Printer.Text);
+
+            // The next receipt is numbered on from this one.
+            till.Type("1001\n");
+            PayCash(till, "65");
+            Assert.Equal((long)header[3] + 1, (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3]);
+        }
+
+        /// <summary>The X report from the log-on page (Reports, a clerk's password for the right, X, confirmed): its TOTAL line.</summary>
+        decimal XReport(Window till)
+        {
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Rights", "=1111", "OnEnter");
+            till.Answer("Reports", "OnX", "buttonEnd_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonReports_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            string total = fixture.Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
+            return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
+        }
+
+        [Fact]
+        public void TheXReportNeedsTheRightAndPrintsTheDaysTotals()
+        {
+            // A sale of the day first: the X report refuses a day without one.
+            Window till = fixture.LogOn();
+            till.Type("1001\n");
+            PayCash(till, "65");
+            till = fixture.LogOff();
+            // Clerk 2222 lacks the right to the reports.
+            till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
+            till.Answer("Message", "Close");
+            till.Press("buttonReports_Clicked");
+            Assert.DoesNotContain(till.Seen(), s => s.StartsWith("Reports:"));
+
+            // A sale with a voided line adds what was paid for.
+            decimal before = XReport(till);
+            till = fixture.LogOn();
+            till.Type("1001\n1002\n");
+            till.Set("pushReceiptList.Pushed", true);
+            till.Press("buttonDelete_Clicked");
+            till.Set("pushReceiptList.Pushed", false);
+            PayCash(till, "100");
+            Assert.Equal(before + 65m, XReport(fixture.LogOff()));
+        }
+
+        [Fact]
+        public void OnTheKeyboardAloneTheCashierVoidsAndPays()
+        {
+            Window till = fixture.LogOn();
+            // Down on the last line stays there; Up picks the first, which is voided.
+            till.Type("1001\n1002\n^L↓↑^D^L");
+            Assert.Equal("139.99", Total(till));
+            till.Type("^X200\n\n");
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            Assert.Equal(139.99m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+        }
+
+        [Fact]
+        public void OnATouchScreenTheCashierWorksOnTheKeypads()
+        {
+            Window till = fixture.LogOff(touch: true);
+            till.Touch("digitsStart", "1111\n");
+            Assert.Equal("1", till.Read("Ptr"));
+            till.Touch("digitsMaster", "2*1002\n");
+            Assert.Equal("279.98", Total(till));
+            till.Press("buttonCash_Clicked");
+            till.Touch("digitsMaster", "300\n\n");
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+        }
+
+        [Fact]
+        public void TheClerkLogsOffFromTheAdditionalButtonsAndEndStopsTheTill()
+        {
+            Window till = fixture.LogOn();
+            till.Answer("AdditionalButtons", "#527");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonAdditional_Clicked");
+            Assert.True(fixture.Until(() => till.Read("Ptr") == "0"));
+            TillFixture.Quiet(till.Unexpected());
+
+            // F1 on the log-on page.
+            till.Press("OnEnd");
+            Assert.True(fixture.Until(() => till.Ended));
+        }
+    }
+}
