@@ -30,6 +30,7 @@ namespace Albeno.Tests.PosTill
         AppDomain domain;
         Window window;
         bool touch;
+        string setup;
 
         public TillFixture()
         {
@@ -55,22 +56,24 @@ namespace Albeno.Tests.PosTill
             Reader.Start();
         }
 
-        /// <summary>The till's window, in keyboard mode (the demo setup) or touch mode.</summary>
-        public Window Till(bool touch = false)
+        /// <summary>The till's window, in keyboard mode (the demo setup) or touch mode; setup names a variant of the demo
+        /// setup beside it (Albeno.Pos.SETUP.setup: Sco, Kpos, Wpos).</summary>
+        public Window Till(bool touch = false, string setup = null)
         {
-            if (window != null && !window.Ended && this.touch == touch) return window;
+            if (window != null && !window.Ended && this.touch == touch && this.setup == setup) return window;
             Close();
             this.touch = touch;
+            this.setup = setup;
             domain = AppDomain.CreateDomain("till", null, AppDomain.CurrentDomain.SetupInformation);
             window = (Window)domain.CreateInstanceAndUnwrap(typeof(Window).Assembly.FullName, typeof(Window).FullName);
-            window.Start(touch);
+            window.Start(touch, setup);
             return window;
         }
 
         /// <summary>The till with a clerk logged on (password typed and Enter, as the cashier does), unless one already is.</summary>
-        public Window LogOn(bool touch = false, string password = "1111")
+        public Window LogOn(bool touch = false, string password = "1111", string setup = null)
         {
-            Window till = Till(touch);
+            Window till = Till(touch, setup);
             if (till.Read("Ptr") == "0")
             {
                 till.Type(password + "\n");
@@ -80,9 +83,9 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>The till with nobody logged on: a clerk logged on logs off (Master.buttonLogoff_Clicked).</summary>
-        public Window LogOff(bool touch = false)
+        public Window LogOff(bool touch = false, string setup = null)
         {
-            Window till = Till(touch);
+            Window till = Till(touch, setup);
             if (till.Read("Ptr") != "0")
             {
                 till.Answer("Permit", "buttonOk_Clicked");

@@ -34,7 +34,7 @@ namespace Albeno.Tests.PosTill
         public override object InitializeLifetimeService() => null;
 
         /// <summary>Starts the till (touch: the setup's mode set to TouchScreen) and returns once its window runs.</summary>
-        public void Start(bool touch)
+        public void Start(bool touch, string setup = null)
         {
             var running = new ManualResetEvent(false);
             Exception failed = null;
@@ -49,7 +49,7 @@ namespace Albeno.Tests.PosTill
                     timer.Start();
                     Answer("InputPin", "=1234", "Authenticate");
                     Answer("Message", "Close");
-                    IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Get();
+                    IPosConfiguration configuration = Configuration(setup);
                     if (touch) configuration.Mode = PosModeType.TouchScreen;
                     master = new Master(configuration);
                     if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
@@ -76,6 +76,23 @@ namespace Albeno.Tests.PosTill
             thread.Start();
             running.WaitOne(TimeSpan.FromMinutes(3));
             if (failed != null) throw new InvalidOperationException("the till did not start: " + failed);
+        }
+
+        /// <summary>The demo setup, or its variant Albeno.Pos.SETUP.setup read in its place (the reader knows one file name).</summary>
+        static IPosConfiguration Configuration(string setup)
+        {
+            if (setup == null) return new PosConfigurationManagerFactory().Create().Get();
+            string demo = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Albeno.Pos.setup");
+            byte[] kept = System.IO.File.ReadAllBytes(demo);
+            System.IO.File.Copy(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Albeno.Pos." + setup + ".setup"), demo, true);
+            try
+            {
+                return new PosConfigurationManagerFactory().Create().Get();
+            }
+            finally
+            {
+                System.IO.File.WriteAllBytes(demo, kept);
+            }
         }
 
         /// <summary>True once the window's loop has ended (End, or a crash).</summary>
