@@ -244,6 +244,9 @@ namespace Albeno.Tests.PosTill
                 {
                     if (c == '.' || c == ',') Call(form, "OnDecimal");
                     else if (char.IsLetter(c)) Call(form, "OnLetter", c);
+                    // A plain form (KposCard) takes its keys as a window does: characters, and Enter as a command key.
+                    else if (c == '\n') Call(form, "ProcessCmdKey", new System.Windows.Forms.Message { Msg = 256 }, Keys.Return);
+                    else if (form.GetType().GetMethod("OnDigit", F) == null) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
                     else Call(form, "OnDigit", c);
                 }
             }
