@@ -101,10 +101,10 @@ namespace Albeno.Tests.PosTill
             Assert.True(list.Length == 0, string.Join("\n", list));
         }
 
-        /// <summary>A table of the local SQL stand-in as it last wrote it.</summary>
-        public JArray Rows(string table)
+        /// <summary>A table of the local SQL stand-in (or the central one) as it last wrote it.</summary>
+        public JArray Rows(string table, bool central = false)
         {
-            return (JArray)JObject.Parse(File.ReadAllText(live))[table]["rows"];
+            return (JArray)JObject.Parse(File.ReadAllText(central ? centralLive : live))[table]["rows"];
         }
 
         /// <summary>Waits (up to 20 s) until the condition holds, letting the window work meanwhile.</summary>

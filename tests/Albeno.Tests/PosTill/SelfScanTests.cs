@@ -1,0 +1,46 @@
+using System.Linq;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// A self-scanned basket taken over in the main window (Master.SelfScan_Clicked): the customer's loyalty card
+    /// identified, the basket's header and items read from the back office's self-scan tables (SCO/SCO.cs), the items
+    /// put on the receipt; at the paid receipt's close the basket is handed back (sp_InsertSelfScanTransactionOut) and
+    /// cannot be taken over again.
+    /// </summary>
+    [Collection("PosTill")]
+    public class SelfScanTests
+    {
+        readonly TillFixture fixture;
+
+        public SelfScanTests(TillFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void ABasketIsTakenOverByTheCustomersCardPaidAndHandedBack()
+        {
+            Window till = fixture.LogOn();
+            till.Answer("CardDialog", "=1000009", "OnEnter");
+            till.Press("SelfScan_Clicked");
+            Assert.Equal("204.99", till.Read("receiptsMaster.Receipt.Total"));
+            Assert.Equal("SelfScan", till.Read("receiptsMaster.IsSelfScan"));
+
+            till.Press("buttonCash_Clicked");
+            till.Type("205\n\n");
+            TillFixture.Quiet(till.Unexpected());
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            var handedBack = fixture.Rows("ss_ScanOut", central: true).Last();
+            Assert.Equal(1L, (long)handedBack[4]);
+            Assert.Equal("1000009", (string)fixture.Rows("pos_RacunBod").Last()[1]);
+
+            // The basket is closed: the card finds none now.
+            till.Answer("CardDialog", "=1000009", "OnEnter");
+            till.Press("SelfScan_Clicked");
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            TillFixture.Quiet(till.Thrown());
+        }
+    }
+}
