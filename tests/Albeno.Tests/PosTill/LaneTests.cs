@@ -48,7 +48,7 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
-        public void ALaneSignsOnSellsTwoItemsTakesCashAndTheReceiptIsSaved()
+        public void ALaneSignsOnSellsTwoItemsIsRefusedAChangedCardAmountTakesCashAndTheReceiptIsSaved()
         {
             Window till = fixture.LogOff(setup: "Sco");
             NcrLane lane = null;
@@ -78,6 +78,11 @@ namespace Albeno.Tests.PosTill
 
                 lane.Send(Message("EnterTenderMode"));
                 string due = Replies(lane, "Totals").Last().GetFieldData("BalanceDue", "");
+
+                // A card tendered for another amount than the last totals is refused, and the totals go out again.
+                lane.Send(Message("Tender", Field("TenderType", "Credit") + Field("Amount", int.Parse(due) - 100)));
+                Assert.Contains("IZNOS ZA PLACANJE JE PROMENJEN", Replies(lane, "TenderException").Last().GetXML());
+                Assert.Equal(due, Replies(lane, "Totals").Last().GetFieldData("BalanceDue", ""));
 
                 lane.Send(Message("Tender", Field("TenderType", "Cash") + Field("Amount", due)));
                 var end = Replies(lane, "EndTransaction");
