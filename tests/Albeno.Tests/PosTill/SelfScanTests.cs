@@ -6,7 +6,7 @@ namespace Albeno.Tests.PosTill
     /// <summary>
     /// A self-scanned basket taken over in the main window (Master.SelfScan_Clicked): the customer's loyalty card
     /// identified, the basket's header and items read from the back office's self-scan tables (SCO/SCO.cs), the items
-    /// put on the receipt; at the paid receipt's close the basket is handed back (sp_InsertSelfScanTransactionOut) and
+    /// put on the receipt; a basket given up is open again; at the paid receipt's close the basket is handed back (sp_InsertSelfScanTransactionOut) and
     /// cannot be taken over again.
     /// </summary>
     [Collection("PosTill")]
@@ -20,13 +20,22 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
-        public void ABasketIsTakenOverByTheCustomersCardPaidAndHandedBack()
+        public void ABasketIsTakenOverByTheCustomersCardGivenUpTakenOverAgainPaidAndHandedBack()
         {
             Window till = fixture.LogOn();
             till.Answer("CardDialog", "=1000009", "OnEnter");
             till.Press("SelfScan_Clicked");
             Assert.Equal("204.99", till.Read("receiptsMaster.Receipt.Total"));
             Assert.Equal("SelfScan", till.Read("receiptsMaster.IsSelfScan"));
+
+            // A second press in self-scan mode gives the basket up (sp_CancelSelfScanTransactionHeader): it is open again.
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("SelfScan_Clicked");
+            Assert.Equal("None", till.Read("receiptsMaster.IsSelfScan"));
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            till.Answer("CardDialog", "=1000009", "OnEnter");
+            till.Press("SelfScan_Clicked");
+            Assert.Equal("204.99", till.Read("receiptsMaster.Receipt.Total"));
 
             till.Press("buttonCash_Clicked");
             till.Type("205\n\n");
