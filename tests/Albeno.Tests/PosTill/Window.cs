@@ -49,7 +49,7 @@ namespace Albeno.Tests.PosTill
                     timer.Start();
                     Answer("InputPin", "=1234", "Authenticate");
                     Answer("Message", "Close");
-                    IPosConfiguration configuration = Configuration(setup);
+                    IPosConfiguration configuration = SetupConfiguration(setup);
                     if (touch) configuration.Mode = PosModeType.TouchScreen;
                     master = new Master(configuration);
                     if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
@@ -79,7 +79,7 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>The demo setup, or its variant Albeno.Pos.SETUP.setup read in its place (the reader knows one file name).</summary>
-        static IPosConfiguration Configuration(string setup)
+        static IPosConfiguration SetupConfiguration(string setup)
         {
             if (setup == null) return new PosConfigurationManagerFactory().Create().Get();
             string demo = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Albeno.Pos.setup");
