@@ -154,7 +154,7 @@ namespace StandIns.SqlServer
                     case "status": s.Status = tokens[++i]; continue;
                 }
                 if (clause == null) throw new FormatException(where + ": '" + tk + "' outside a clause");
-                int eq = clause == s.Return ? tk.IndexOf(':') : clause == s.Where ? tk.IndexOfAny(new[] { '=', '>', '<', '~' }) : tk.IndexOf('=');
+                int eq = clause == s.Return ? tk.IndexOf(':') : clause == s.Where ? tk.IndexOfAny(new[] { '=', '>', '<', '~', '%' }) : tk.IndexOf('=');
                 if (clause == s.Return) clause.Add(new KeyValuePair<string, string>(eq < 0 ? tk : tk.Substring(0, eq), eq < 0 ? tk : tk.Substring(eq + 1)));
                 else if (eq < 0) throw new FormatException(where + ": expected NAME=VALUE, got " + tk);
                 else clause.Add(new KeyValuePair<string, string>(tk.Substring(0, tk[eq] == '=' ? eq : eq + 1), tk.Substring(eq + 1)));
@@ -186,7 +186,7 @@ namespace StandIns.SqlServer
                 if (s.Verb == "call") { if (!Run(s.Table, vars, result)) return false; continue; }
                 if (s.When.Any(w => !Matches(Value(w.Key, vars), w.Value, vars))) continue;
                 if (!tables.TryGetValue(s.Table, out var table)) throw new SqlError(208, "Invalid object name '" + s.Table + "' (" + s.Line + ").");
-                var rows = table.Rows.Where(r => s.Where.All(w => Matches(r[table.Index(w.Key.TrimEnd('>', '<', '~'))], w.Value, vars, w.Key[w.Key.Length - 1]))).ToList();
+                var rows = table.Rows.Where(r => s.Where.All(w => Matches(r[table.Index(w.Key.TrimEnd('>', '<', '~', '%'))], w.Value, vars, w.Key[w.Key.Length - 1]))).ToList();
                 object[] first = rows.FirstOrDefault();
                 switch (s.Verb)
                 {
@@ -305,7 +305,7 @@ namespace StandIns.SqlServer
             return decimal.Parse(token, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Equality (or, when op is '>' or '<', order; '~', one of a list) as the map's "where" means it: a parameter
+        /// <summary>Equality (or, when op is '>' or '<', order; '~', one of a list; '%', a part of the text) as the map's "where" means it: a parameter
         /// the caller did not send, or sent as NULL, matches every row; strings compare without regard to case.</summary>
         private static bool Matches(object cell, string token, Dictionary<string, object> vars, char op = '=')
         {
@@ -315,6 +315,9 @@ namespace StandIns.SqlServer
             if (cell is bool cb) cell = cb ? 1 : 0;
             if (v is bool vb) v = vb ? 1 : 0;
             // C~V: the cell is one of the values listed in V (split at anything not a letter or digit: "4##9##", "1,2").
+            // C%V: the cell holds the text V (a name searched by part of it).
+            if (op == '%')
+                return Convert.ToString(cell, CultureInfo.InvariantCulture).IndexOf(Convert.ToString(v, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase) >= 0;
             if (op == '~')
                 return Regex.Split(Convert.ToString(v, CultureInfo.InvariantCulture), "[^0-9A-Za-z_]+").Where(x => x.Length > 0).Any(x => Matches(cell, "'" + x + "'", vars));
             if (op == '>' || op == '<')
