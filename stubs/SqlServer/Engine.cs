@@ -321,11 +321,11 @@ namespace StandIns.SqlServer
             if (cell is bool cb) cell = cb ? 1 : 0;
             if (v is bool vb) v = vb ? 1 : 0;
             // C~V: the cell is one of the values listed in V (split at anything not a letter or digit: "4##9##", "1,2").
-            // C%V: the cell holds the text V (a name searched by part of it).
-            if (op == '%')
-                return Convert.ToString(cell, CultureInfo.InvariantCulture).IndexOf(Convert.ToString(v, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase) >= 0;
             if (op == '~')
                 return Regex.Split(Convert.ToString(v, CultureInfo.InvariantCulture), "[^0-9A-Za-z_]+").Where(x => x.Length > 0).Any(x => Matches(cell, "'" + x + "'", vars));
+            // C%V: the cell's text holds V's (an item's name holds what the cashier searches for).
+            if (op == '%')
+                return Convert.ToString(cell, CultureInfo.InvariantCulture).IndexOf(Convert.ToString(v, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase) >= 0;
             if (op == '>' || op == '<')
             {
                 int order = IsNumber(cell) && IsNumber(v) ? Convert.ToDecimal(cell).CompareTo(Convert.ToDecimal(v))

@@ -103,6 +103,12 @@ namespace Albeno.Tests.PosTill
             return (JArray)JObject.Parse(File.ReadAllText(live))[table]["rows"];
         }
 
+        /// <summary>A table of the central SQL stand-in (the back office) as it last wrote it.</summary>
+        public JArray CentralRows(string table)
+        {
+            return (JArray)JObject.Parse(File.ReadAllText(centralLive))[table]["rows"];
+        }
+
         /// <summary>Waits (up to 20 s) until the condition holds, letting the window work meanwhile.</summary>
         public bool Until(Func<bool> condition)
         {
