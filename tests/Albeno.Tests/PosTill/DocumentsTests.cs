@@ -1,9 +1,14 @@
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Albeno.Tests.PosTill
 {
-    /// <summary>The additional buttons for documents, partners and free items in the main window (issue 33).</summary>
+    /// <summary>
+    /// The additional buttons for documents, partners and free items in the main window (issue 33): what each keeps on the
+    /// back office (the central SQL stand-in) and on the till, and the bills they print through the fiscal service.
+    /// </summary>
     [Collection("PosTill")]
     public class DocumentsTests
     {
@@ -14,17 +19,132 @@ namespace Albeno.Tests.PosTill
             this.fixture = fixture;
         }
 
+        /// <summary>The cashier puts cash in the drawer (the document buttons refuse to work without it).</summary>
+        static void Deposit(Window till)
+        {
+            till.Answer("Deposits", "=1000", "OnEnter");
+            till.Press("buttonDeposit_Clicked");
+        }
+
+        static void Quiet(Window till)
+        {
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+        }
+
+        JToken Document(int type) => fixture.CentralRows("pos_Dokument").Last(d => (int)d[1] == type);
+
+        JArray Items(JToken document) => new JArray(fixture.CentralRows("pos_DokumentStavka").Where(i => (long)i[1] == (long)document[0]));
+
         [Fact]
         public void AFreeItemIsIssuedByItsBarcodeWithTheQuantityTheBarcodeStandsFor()
         {
             Window till = fixture.LogOn();
             till.Answer("TextDialog", "=2900000000015", "OnEnter");
             till.Press("buttonFreeTradeItems_Clicked");
-            Assert.Empty(till.Unexpected());
-            Assert.Empty(till.Thrown());
+            Quiet(till);
             var issued = fixture.Rows("pos_GratisArtikalIzdat").Last();
             Assert.Equal(1001, (int)issued[2]);
             Assert.Equal(2, (int)issued[3]);
+
+            till.Answer("TextDialog", "=2900000000022", "OnEnter");
+            till.Answer("Message", "Close");
+            till.Press("buttonFreeTradeItems_Clicked");
+            Assert.Contains(till.Seen(), s => s.StartsWith("Message:"));
+            Assert.Single(fixture.Rows("pos_GratisArtikalIzdat"));
+        }
+
+        [Fact]
+        public void APartnerIsChosenForTheBillWhichIsPaidByTransferAndKeptOnTheBackOffice()
+        {
+            Window till = fixture.LogOn();
+            Deposit(till);
+            till.Type("1001\n");
+            till.Answer("Partners", "=GRAD", "OnEnter", "buttonOk_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("PredefinedListBuyerIdHelper", "buttonSales_Clicked");
+            till.Press("buttonPartner_Clicked");
+            Quiet(till);
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+
+            JToken bill = Document(6);
+            Assert.Equal(1, (int)bill[5]);
+            Assert.Equal(1001, (int)Items(bill).Single()[2]);
+            JToken payment = fixture.Rows("pos_DnevniRacunFinTransakcija").Last();
+            Assert.Equal(8, (int)payment[2]);
+            Assert.Equal(65m, (decimal)payment[5]);
+        }
+
+        [Fact]
+        public void AProFormaForAPersonIsSavedOnTheBackOffice()
+        {
+            Window till = fixture.LogOn();
+            Deposit(till);
+            till.Type("1002\n");
+            till.Answer("Permit", "buttonSpecial_Clicked");
+            till.Answer("TextBoxInputLetterNumeric", "=MARKO", "OnEnter", "=BULEVAR", "OnEnter", "=BEOGRAD", "OnEnter", "=NAPOMENA", "OnEnter");
+            till.Answer("PartnersDays", "=7", "OnEnter");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonInvoice_Clicked");
+            Quiet(till);
+            JToken proForma = Document(2);
+            Assert.Equal("MARKO,BULEVAR,BEOGRAD,NAPOMENA", (string)proForma[9]);
+            Assert.Equal(139.99m, (decimal)Items(proForma).Single()[9]);
+            Assert.False((bool)proForma[16]);
+        }
+
+        [Fact]
+        public void AnAdministrativeBanIsKeptForTheEmployeeAndTheBillPaidWithIt()
+        {
+            Window till = fixture.LogOn(true);
+            till.Type("1002\n");
+            till.Answer("Employees", "=ANA", "OnEnter", "OnEnter");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonAdministrativeBan_Clicked");
+            Quiet(till);
+            JToken ban = Document(3);
+            Assert.Equal(2, (int)ban[6]);
+            Assert.Equal(1002, (int)Items(ban).Single()[2]);
+            Assert.Equal(9, (int)fixture.Rows("pos_DnevniRacunFinTransakcija").Last()[2]);
+        }
+
+        [Fact]
+        public void TheDocumentsListedForTheTillArePrintedAsFiscalBillsOnce()
+        {
+            Window till = fixture.LogOn();
+            Directory.CreateDirectory("ImportDokumenti");
+            File.WriteAllText(Path.Combine("ImportDokumenti", "DocumentsPos.txt"), "1\n");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("MessageAlert", "Close");
+            till.Press("buttonFiscalPrintImportedDocuments_Clicked");
+            Assert.Contains(till.Seen(), s => s.Contains("Printed in total: 1"));
+            Quiet(till);
+            Assert.True((bool)fixture.CentralRows("pos_Dokument").First(d => (int)d[0] == 1)[16]);
+            Assert.False(File.Exists(Path.Combine("ImportDokumenti", "DocumentsPos.txt")));
+        }
+
+        [Fact]
+        public void ItemsExportedToADocumentAreImportedOntoAReceiptByTheDocumentsNumber()
+        {
+            Window till = fixture.LogOn();
+            Deposit(till);
+            till.Type("3*1001\n");
+            till.Answer("Comments", "=NARUDZBINA", "buttonEnd_Clicked");
+            till.Press("buttonExportItemsToDocument_Clicked");
+            Quiet(till);
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            JToken order = Document(5);
+            Assert.Equal("NAR", (string)order[2]);
+            Assert.Equal(3m, (decimal)Items(order).Single()[3]);
+
+            till.Answer("GenericDocumentChoice", "OnEnter");
+            till.Answer("TextDialog", "=" + (long)order[0], "OnEnter");
+            till.Press("buttonDocument_Clicked");
+            Quiet(till);
+            Assert.Equal("195.00", till.Read("receiptsMaster.Receipt.Total"));
+            till.Press("buttonCash_Clicked");
+            till.Type("200\n\n");
+            Quiet(till);
         }
     }
 }

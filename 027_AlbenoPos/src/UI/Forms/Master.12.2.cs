@@ -273,8 +273,8 @@ namespace Albeno.Pos.UI.Forms
                 string downloadFolder = host.User.Point.StaticItems.GetString(Albeno.Pos.Hosts.StaticItemType.EnableFiscalPrintImportedDocuments);
                 // Both the file name and the archive subfolder are fixed and sit under the folder
                 // that is set in the point's static items.
-                string DownloadFile = downloadFolder + "\\DocumentsPos.txt";
-                string fileArchive = downloadFolder + @"\Archive";
+                string DownloadFile = Path.Combine(downloadFolder, "DocumentsPos.txt");
+                string fileArchive = Path.Combine(downloadFolder, "Archive");
                 bool insertNewImport;
                 Errors eReadFile;
                 do
@@ -339,7 +339,7 @@ namespace Albeno.Pos.UI.Forms
                     Filetxt = (System.IO.FileInfo)d.GetFiles("DocumentsPos.txt").GetValue(0);
                     // The archive name is ddMM_HHmmss_DocumentsPos.txt. It has no year, so names
                     // can repeat across years and MoveTo would then fail.
-                    archiveFileName = fileArchive + @"\" + dateSuffixArchive + "_" + Filetxt.Name;
+                    archiveFileName = Path.Combine(fileArchive, dateSuffixArchive + "_" + Filetxt.Name);
                     Filetxt.MoveTo(archiveFileName);
                 }
                 catch
