@@ -146,5 +146,22 @@ namespace Albeno.Tests.PosTill
             till.Type("200\n\n");
             Quiet(till);
         }
+
+        [Fact]
+        public void APartnersAdvanceIsFiscalizedAndItsFiscalNumberKeptOnTheBackOffice()
+        {
+            Window till = fixture.LogOn();
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("Partners", "=GRAD", "OnEnter", "buttonOk_Clicked");
+            till.Answer("AdvanceFiscals", "btnSelector_Clicked", "buttonEnd_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonFiscalAdvance_Clicked");
+            Quiet(till);
+            JToken advance = fixture.CentralRows("pos_Avans").First(a => (long)a[1] == 55);
+            Assert.Equal(1, (int)advance[13]);
+            Assert.False(string.IsNullOrEmpty((string)advance[14]));
+        }
     }
 }
