@@ -163,5 +163,21 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(1, (int)advance[13]);
             Assert.False(string.IsNullOrEmpty((string)advance[14]));
         }
+
+        [Fact]
+        public void AForcedDiscountOfTheChosenPercentageIsGivenOnTheChosenLine()
+        {
+            Window till = fixture.LogOn();
+            Assert.Equal("1", till.Read("discountForcedParametersCollection.Count"));
+            till.Type("1001\n");
+            till.Answer("ForcedDiscount", "OnEnter");
+            till.Answer("ForcedDiscountPercentage", "OnEnter");
+            till.Press("buttonForcedDiscountItems_Clicked");
+            Quiet(till);
+            Assert.Equal("58.50", till.Read("receiptsMaster.Receipt.Total"));
+            till.Press("buttonCash_Clicked");
+            till.Type("100\n\n");
+            Quiet(till);
+        }
     }
 }
