@@ -60,7 +60,7 @@ namespace Albeno.Tests.PosTill
             Window till = fixture.LogOn();
             Deposit(till);
             till.Type("1001\n");
-            till.Answer("Partners", "=GRAD", "OnEnter", "buttonOk_Clicked");
+            till.Answer("Partners", "=SKOLA", "OnEnter", "buttonOk_Clicked");
             till.Answer("Permit", "buttonOk_Clicked");
             till.Answer("PredefinedListBuyerIdHelper", "buttonSales_Clicked");
             till.Press("buttonPartner_Clicked");
@@ -68,7 +68,7 @@ namespace Albeno.Tests.PosTill
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
 
             JToken bill = Document(6);
-            Assert.Equal(1, (int)bill[5]);
+            Assert.Equal(2, (int)bill[5]);
             Assert.Equal(1001, (int)Items(bill).Single()[2]);
             JToken payment = fixture.Rows("pos_DnevniRacunFinTransakcija").Last();
             Assert.Equal(8, (int)payment[2]);
