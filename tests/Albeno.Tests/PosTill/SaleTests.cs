@@ -37,6 +37,7 @@ namespace Albeno.Tests.PosTill
             Window till = fixture.LogOn();
             till.Type("1001");
             Assert.Equal("1001", till.Read("promptMaster.Buffer"));
+            Assert.Equal("True", till.Read("promptMaster.Visible"));
             till.Type("\n");
             fixture.Reader.Send("8600000000024");
             Assert.True(fixture.Until(() => Total(till) == "204.99"), Total(till));
@@ -123,18 +124,40 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void TheXReportNeedsTheRightAndPrintsTheDaysTotals()
         {
-            Window till = fixture.LogOff();
+            // A sale of the day first: the X report refuses a day without one.
+            Window till = fixture.LogOn();
+            till.Type("1001\n");
+            PayCash(till, "65");
+            till = fixture.LogOff();
             // Clerk 2222 lacks the right to the reports.
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
             till.Answer("Message", "Close");
             till.Press("buttonReports_Clicked");
             Assert.DoesNotContain(till.Seen(), s => s.StartsWith("Reports:"));
 
+            // A sale with a voided line adds what was paid for.
             decimal before = XReport(till);
             till = fixture.LogOn();
-            till.Type("1001\n");
+            till.Type("1001\n1002\n");
+            till.Set("pushReceiptList.Pushed", true);
+            till.Press("buttonDelete_Clicked");
+            till.Set("pushReceiptList.Pushed", false);
             PayCash(till, "100");
             Assert.Equal(before + 65m, XReport(fixture.LogOff()));
+        }
+
+        [Fact]
+        public void OnTheKeyboardAloneTheCashierVoidsAndPays()
+        {
+            Window till = fixture.LogOn();
+            // Down on the last line stays there; Up picks the first, which is voided.
+            till.Type("1001\n1002\n^L↓↑^D^L");
+            Assert.Equal("139.99", Total(till));
+            till.Type("^X200\n\n");
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            Assert.Equal(139.99m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
         }
 
         [Fact]
@@ -162,7 +185,8 @@ namespace Albeno.Tests.PosTill
             Assert.True(fixture.Until(() => till.Read("Ptr") == "0"));
             TillFixture.Quiet(till.Unexpected());
 
-            till.Press("buttonEnd_Clicked");
+            // F1 on the log-on page.
+            till.Press("OnEnd");
             Assert.True(fixture.Until(() => till.Ended));
         }
     }
