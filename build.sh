@@ -31,17 +31,28 @@ dotnet build EnterpriseApplications.sln -nologo -v q -clp:NoSummary\;ErrorsOnly
 out=tests/Albeno.Tests/bin/Debug
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 set +e
-rm -f "$out/results.xml"
-xvfb-run -a env LD_PRELOAD="$PWD/stubs/Devices/bin/libptyioctl.so" mono "$runner" "$out/Albeno.Tests.dll" -xml "$out/results.xml" -noshadow "$@"
+rm -f "$out/results.xml" "$out/run.log"
+# Mono may hang unloading the tests' domain after the last test (a timer thread spinning under the unload's abort),
+# so the results file is never written: 60 s after the run has finished the runner is ended, and the counts come
+# from its per-test lines (-verbose) instead.
+( until grep -qs '^  Finished:' "$out/run.log"; do sleep 5; done; sleep 60; pkill -f "xunit.console.exe $PWD/$out/Albeno.Tests.dll" ) &
+watchdog=$!
+xvfb-run -a env LD_PRELOAD="$PWD/stubs/Devices/bin/libptyioctl.so" mono "$runner" "$PWD/$out/Albeno.Tests.dll" -xml "$out/results.xml" -noshadow -verbose "$@" > >(tee "$out/run.log") 2>&1
 rc=$?
+kill $watchdog 2>/dev/null
 set -e
-[ -f "$out/results.xml" ] || { echo "0 passed, 1 failed"; exit 1; }
-python3 - "$out/results.xml" <<'PY'
-import sys, xml.etree.ElementTree as ET
-r = ET.parse(sys.argv[1]).getroot()
-p = sum(int(a.get("passed", 0)) for a in r.iter("assembly"))
-f = sum(int(a.get("failed", 0)) + int(a.get("errors", 0) or 0) for a in r.iter("assembly"))
-s = sum(int(a.get("skipped", 0)) for a in r.iter("assembly"))
-print(f"{p} passed, {f} failed" + (f", {s} skipped" if s else ""))
+python3 - "$out/results.xml" "$out/run.log" <<'PY'
+import os, sys, xml.etree.ElementTree as ET
+if os.path.exists(sys.argv[1]):
+    r = ET.parse(sys.argv[1]).getroot()
+    p = sum(int(a.get("passed", 0)) for a in r.iter("assembly"))
+    f = sum(int(a.get("failed", 0)) + int(a.get("errors", 0) or 0) for a in r.iter("assembly"))
+    s = sum(int(a.get("skipped", 0)) for a in r.iter("assembly"))
+else:
+    log = open(sys.argv[2], errors="replace").read().splitlines() if os.path.exists(sys.argv[2]) else []
+    f = sum("[FAIL]" in l for l in log) + (0 if any(l.startswith("  Finished:") for l in log) else 1)
+    s = sum("[SKIP]" in l for l in log)
+    p = sum("[FINISHED]" in l for l in log) - f - s
+print(f"{max(p, 0)} passed, {f} failed" + (f", {s} skipped" if s else ""))
+sys.exit(1 if f else 0)
 PY
-exit $rc
