@@ -82,7 +82,7 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter), "#N" touches its push or button labelled with string N, "Close" closes it, any other step is a method
+        /// OnLetter, OnArrow for '↑' '↓'), "#N" touches its push or button labelled with string N (not when disabled), "Close" closes it, any other step is a method
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
@@ -217,7 +217,8 @@ namespace Albeno.Tests.PosTill
             {
                 foreach (char c in step.Substring(1))
                 {
-                    if (c == '.' || c == ',') Call(form, "OnDecimal");
+                    if (c == '↑' || c == '↓') Call(form, "OnArrow", c == '↑' ? Keys.Up : Keys.Down);
+                    else if (c == '.' || c == ',') Call(form, "OnDecimal");
                     else if (char.IsLetter(c)) Call(form, "OnLetter", c);
                     else Call(form, "OnDigit", c);
                 }
@@ -230,6 +231,8 @@ namespace Albeno.Tests.PosTill
             {
                 // The dialog's push or button labelled with this string (its Ptr), touched.
                 Control control = Controls(form).First(c => (c as Albeno.Pos.UI.Controls.Push)?.Ptr.ToString() == step.Substring(1) || (c as Albeno.Pos.UI.Controls.Button)?.Ptr.ToString() == step.Substring(1));
+                // A disabled one does not answer a touch.
+                if (!control.Enabled) throw new InvalidOperationException(step + " is disabled");
                 if (control is Albeno.Pos.UI.Controls.Push push) push.Pushed = true;
                 else ((EventHandler)control.GetType().GetField("Clicked", F).GetValue(control))(control, EventArgs.Empty);
             }
@@ -270,6 +273,11 @@ namespace Albeno.Tests.PosTill
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && !open.ContainsKey(f)).ToList())
             {
                 open[form] = DateTime.Now.AddSeconds(20);
+                // A dialog only hidden when it closes (the additional buttons) gets its next answer when shown again.
+                Form shown = form;
+                EventHandler hidden = null;
+                hidden = delegate { if (!shown.Visible) { open.Remove(shown); shown.VisibleChanged -= hidden; } };
+                form.VisibleChanged += hidden;
                 string name = form.GetType().Name;
                 lock (seen) seen.Add(name + ": " + Texts(form));
                 string[] steps = null;

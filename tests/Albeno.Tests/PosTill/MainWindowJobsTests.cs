@@ -1,0 +1,209 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// The receipt's and the session's own jobs in the main window, through its additional buttons where the cashier finds
+    /// them: hold and recall, reset, a discount on a line, the drawer, cash in and out, the end of the session, the X and Z
+    /// reports with the day's end, and local mode through the supervisor dialog.
+    /// </summary>
+    [Collection("PosTill")]
+    public class MainWindowJobsTests
+    {
+        readonly TillFixture fixture;
+
+        public MainWindowJobsTests(TillFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        /// <summary>The additional button labelled with string N touched (refused while it is disabled).</summary>
+        static void Additional(Window till, int label)
+        {
+            till.Answer("AdditionalButtons", "#" + label);
+            till.Press("buttonAdditional_Clicked");
+        }
+
+        /// <summary>Reset voids every line; the voided receipt is then closed with nothing to pay.</summary>
+        static void Reset(Window till)
+        {
+            till.Answer("Permit", "buttonOk_Clicked");
+            Additional(till, 54);
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("receiptsMaster.AddsLive"));
+            Assert.Equal(0m, decimal.Parse(till.Read("receiptsMaster.Receipt.Total"), CultureInfo.InvariantCulture));
+            Assert.Equal("False", till.Read("buttonCash.Enabled"));
+            till.Press("buttonCash_Clicked");
+            till.Type("\n\n");
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+        }
+
+        [Fact]
+        public void AHeldReceiptIsRecalledOntoTheEmptyOneAndResetDropsIt()
+        {
+            Window till = fixture.LogOn();
+            // Nothing to hold or drop yet.
+            Additional(till, 51);
+            Assert.Contains(till.Thrown(), s => s.Contains("#51 is disabled"));
+            Assert.Contains(till.Unexpected(), s => s.StartsWith("AdditionalButtons still open"));
+            till.Type("1001\n1002\n");
+            Additional(till, 51);
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("1", till.Read("receiptsMaster.Holds"));
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+
+            Additional(till, 51);
+            Assert.Equal("0", till.Read("receiptsMaster.Holds"));
+            Assert.Equal("204.99", till.Read("receiptsMaster.Receipt.Total"));
+            Reset(till);
+            TillFixture.Quiet(till.Unexpected());
+        }
+
+        [Fact]
+        public void ADiscountLowersTheLine()
+        {
+            Window till = fixture.LogOn();
+            Assert.Equal("False", till.Read("buttonDiscount.Enabled"));
+            till.Type("1001\n");
+            Assert.Equal("True", till.Read("buttonDiscount.Enabled"));
+            till.Answer("DiscountDialog", "=10", "OnEnter");
+            till.Press("buttonDiscount_Clicked");
+            Assert.Equal("58.50", till.Read("receiptsMaster.Receipt.Total"));
+            TillFixture.Quiet(till.Unexpected());
+            Reset(till);
+        }
+
+        [Fact]
+        public void TheDrawerOpensAndItsOpeningIsLogged()
+        {
+            Window till = fixture.LogOn();
+            int logged = fixture.Rows("pos_OtvaranjeFijokeLog").Count, sent = fixture.Printer.Received.Length;
+            // The demo's layout opens it from the main window (the additional one is another layout's).
+            Assert.Equal("True", till.Read("buttonDrawer.Enabled"));
+            till.Press("buttonDrawer_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            var log = fixture.Rows("pos_OtvaranjeFijokeLog");
+            Assert.Equal(logged + 1, log.Count);
+            Assert.Equal(1, (int)log.Last()[2]);
+            Assert.True(fixture.Printer.Received.Length > sent);
+        }
+
+        /// <summary>The receipt paid in cash: its number as saved.</summary>
+        long Sell(Window till, string codes, string amount)
+        {
+            till.Type(codes);
+            till.Press("buttonCash_Clicked");
+            till.Type(amount + "\n\n");
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            return (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3];
+        }
+
+        /// <summary>The deposit kind at this row of the list (0 in, 1 out) with this amount.</summary>
+        void Deposit(Window till, int row, string amount)
+        {
+            till.Answer("Deposits", "=" + new string('↓', row) + amount, "OnEnter");
+            Additional(till, 50);
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+        }
+
+        [Fact]
+        public void CashGoesInAndOutOfTheDrawer()
+        {
+            Window till = fixture.LogOn();
+            int kept = fixture.Rows("pos_StanjeKase").Count;
+            Deposit(till, 0, "500");
+            Deposit(till, 1, "200");
+            var rows = fixture.Rows("pos_StanjeKase");
+            Assert.Equal(kept + 2, rows.Count);
+            Assert.Equal(500m, (decimal)rows[kept][3]);
+            Assert.Equal(-200m, (decimal)rows[kept + 1][3]);
+            Assert.Contains("DEPOZIT ULAZ", fixture.Printer.Text);
+            Assert.Contains("DEPOZIT IZLAZ", fixture.Printer.Text);
+        }
+
+        /// <summary>A report from the log-on page (Reports, 1111's password for the right, the report, confirmed): its TOTAL line.</summary>
+        decimal Report(Window till, string report)
+        {
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Rights", "=1111", "OnEnter");
+            till.Answer("Reports", report, "buttonEnd_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Press("buttonReports_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            string total = fixture.Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
+            return decimal.Parse(total, new CultureInfo("sr-Latn-RS"));
+        }
+
+        /// <summary>The clerk's session ended from the additional buttons (its X report and the question answered).</summary>
+        void EndSession(Window till)
+        {
+            till.Answer("Permit", "buttonOk_Clicked");
+            // No replication agent runs here: the on-demand transfer to the server is reported as failed.
+            till.Answer("Message", "Close");
+            Additional(till, 52);
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("Ptr"));
+        }
+
+        [Fact]
+        public void TheSessionEndsAndTheZReportClearsTheDay()
+        {
+            Window till = fixture.LogOn();
+            Sell(till, "1001\n", "65");
+            EndSession(till);
+            Assert.DoesNotContain(fixture.Rows("pos_PrijavaRada"), s => s[7].Type == Newtonsoft.Json.Linq.JTokenType.Null);
+
+            decimal day = Report(till, "OnX");
+            Assert.True(day >= 65m, day.ToString());
+            int ends = fixture.Rows("pos_KrajDana").Count;
+            till.Answer("Message", "Close");
+            Assert.Equal(day, Report(till, "OnZ"));
+            Assert.Equal(ends + 1, fixture.Rows("pos_KrajDana").Count);
+
+            // The next X finds nothing sold since the Z.
+            till.Answer("Rights", "=1111", "OnEnter");
+            till.Answer("Reports", "OnX", "buttonEnd_Clicked");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("Message", "Close");
+            till.Press("buttonReports_Clicked");
+            Assert.Contains(till.Seen(), s => s.StartsWith("Message:") && s.Contains("Invalid generating report"));
+            TillFixture.Quiet(till.Unexpected());
+        }
+
+        /// <summary>The day's password for local mode (LocalPasswordCalculator): the weekday's letter and the digit sums of day, month, year.</summary>
+        static string LocalPassword()
+        {
+            DateTime today = DateTime.Today;
+            Func<int, int> sum = n => n.ToString(CultureInfo.InvariantCulture).Sum(c => c - '0');
+            return "PUSCPSN"[((int)today.DayOfWeek + 6) % 7] + string.Concat(sum(today.Day), sum(today.Month), sum(today.Year));
+        }
+
+        [Fact]
+        public void LocalModeIsGrantedTo1111AndRefusedTo2222UntilTheSessionEnds()
+        {
+            Window till = fixture.LogOff();
+            till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
+            till.Answer("Message", "Close");
+            till.Press("buttonLocal_Clicked");
+            Assert.DoesNotContain(till.Seen(), s => s.StartsWith("TextDialog:"));
+            Assert.Equal("True", till.Read("buttonLocal.Enabled"));
+
+            till.Answer("Rights", "=1111", "OnEnter");
+            till.Answer("TextDialog", "=" + LocalPassword(), "OnEnter");
+            till.Answer("Message", "Close");
+            till.Press("buttonLocal_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            Assert.Equal("False", till.Read("buttonLocal.Enabled"));
+
+            EndSession(fixture.LogOn());
+            Assert.Equal("True", till.Read("buttonLocal.Enabled"));
+        }
+    }
+}
