@@ -29,7 +29,7 @@ namespace Albeno.Tests.PosTill
         public readonly BarcodeReader Reader;
         AppDomain domain;
         Window window;
-        bool touch;
+        bool touch, eft;
 
         public TillFixture()
         {
@@ -55,22 +55,23 @@ namespace Albeno.Tests.PosTill
             Reader.Start();
         }
 
-        /// <summary>The till's window, in keyboard mode (the demo setup) or touch mode.</summary>
-        public Window Till(bool touch = false)
+        /// <summary>The till's window, in keyboard mode (the demo setup) or touch mode; eft: the setup with the card terminal.</summary>
+        public Window Till(bool touch = false, bool eft = false)
         {
-            if (window != null && !window.Ended && this.touch == touch) return window;
+            if (window != null && !window.Ended && this.touch == touch && this.eft == eft) return window;
             Close();
             this.touch = touch;
+            this.eft = eft;
             domain = AppDomain.CreateDomain("till", null, AppDomain.CurrentDomain.SetupInformation);
             window = (Window)domain.CreateInstanceAndUnwrap(typeof(Window).Assembly.FullName, typeof(Window).FullName);
-            window.Start(touch);
+            window.Start(touch, eft);
             return window;
         }
 
         /// <summary>The till with a clerk logged on (password typed and Enter, as the cashier does), unless one already is.</summary>
-        public Window LogOn(bool touch = false, string password = "1111")
+        public Window LogOn(bool touch = false, string password = "1111", bool eft = false)
         {
-            Window till = Till(touch);
+            Window till = Till(touch, eft);
             if (till.Read("Ptr") == "0")
             {
                 till.Type(password + "\n");

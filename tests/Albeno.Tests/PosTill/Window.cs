@@ -33,8 +33,9 @@ namespace Albeno.Tests.PosTill
 
         public override object InitializeLifetimeService() => null;
 
-        /// <summary>Starts the till (touch: the setup's mode set to TouchScreen) and returns once its window runs.</summary>
-        public void Start(bool touch)
+        /// <summary>Starts the till (touch: the setup's mode set to TouchScreen; eft: the setup with a card terminal,
+        /// Albeno.Pos.eft.setup) and returns once its window runs.</summary>
+        public void Start(bool touch, bool eft = false)
         {
             var running = new ManualResetEvent(false);
             Exception failed = null;
@@ -49,7 +50,10 @@ namespace Albeno.Tests.PosTill
                     timer.Start();
                     Answer("InputPin", "=1234", "Authenticate");
                     Answer("Message", "Close");
+                    string setup = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Albeno.Pos.setup"), demo = System.IO.File.ReadAllText(setup);
+                    if (eft) System.IO.File.Copy(setup.Replace(".setup", ".eft.setup"), setup, true);
                     IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Get();
+                    System.IO.File.WriteAllText(setup, demo);
                     if (touch) configuration.Mode = PosModeType.TouchScreen;
                     master = new Master(configuration);
                     if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
@@ -58,6 +62,8 @@ namespace Albeno.Tests.PosTill
                     object reader = Field(master, "readerPrimary");
                     error = (Errors)reader.GetType().GetMethod("Start").Invoke(reader, new object[] { new Serials.Port((uint)configuration.ReaderPrimary.Port, (uint)configuration.ReaderPrimary.BaudRate) });
                     if (error != null) throw new InvalidOperationException("reader: " + error.Message);
+                    // The card terminal that Start's failure path disconnected, connected again.
+                    ((IPosTerminal)Field(master, "posTerminal"))?.Connect();
                     ReceiptObjectsFactory.Initialize(master.Fiscal, configuration.Printer as IThermalPrinterSerialConfiguration);
                     lock (answers) answers.Clear();
                     Take(seen);

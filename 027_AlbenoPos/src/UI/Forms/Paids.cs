@@ -2318,7 +2318,9 @@ namespace Albeno.Pos.UI.Forms
                             if (!(authNumber == null || cardNumber == null || authNumber.ToUpper() == "RUČNO!"))
                             {
                                 decimal price = new decimal(-1) * anchorItem.Total;
-                                AuthorizationReponse voidPrevious = PosTerminalVoidLastManager.VoidLast(this.posTerminal, authNumber, cardNumber, Converter.Convert2Int(cardNumber), anchorItem.Total);
+                                // The terminal finds the sale by the transaction number it gave it (ePay by its invoice number).
+                                string transactionNumber = anchorItem.EftTransactionDataReceived?.TransactionNumber;
+                                AuthorizationReponse voidPrevious = PosTerminalVoidLastManager.VoidLast(this.posTerminal, authNumber, transactionNumber, Converter.Convert2Int(transactionNumber), anchorItem.Total);
 
                                 bool RejectTransaction = voidPrevious != null && !EftPaymentProtocolExceptionMessageParser.RejectTransaction(voidPrevious.TransactionFlag);
 
