@@ -50,10 +50,11 @@ namespace Albeno.Tests.PosTill
                     timer.Start();
                     Answer("InputPin", "=1234", "Authenticate");
                     Answer("Message", "Close");
+                    // The setup variant is read in the setup's place (the manager reads that one name), which then has the demo setup back.
                     string setup = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Albeno.Pos.setup"), demo = System.IO.File.ReadAllText(setup);
                     if (eft) System.IO.File.Copy(setup.Replace(".setup", ".eft.setup"), setup, true);
                     IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Get();
-                    System.IO.File.WriteAllText(setup, demo);
+                    if (eft) System.IO.File.WriteAllText(setup, demo);
                     if (touch) configuration.Mode = PosModeType.TouchScreen;
                     master = new Master(configuration);
                     if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
@@ -88,7 +89,7 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter), "#N" touches its push or button labelled with string N, "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
+        /// OnLetter; OnKeyPress on a plain form), "#N" touches its push or button labelled with string N, "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
@@ -227,7 +228,12 @@ namespace Albeno.Tests.PosTill
 
         static void Step(Form form, string step)
         {
-            if (step.StartsWith("="))
+            if (step.StartsWith("=") && !(form is Base))
+            {
+                // A plain form (the card dialog CardsAlter) takes the characters as key presses.
+                foreach (char c in step.Substring(1)) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
+            }
+            else if (step.StartsWith("="))
             {
                 foreach (char c in step.Substring(1))
                 {
