@@ -58,6 +58,8 @@ namespace Albeno.Tests.PosTill
                     object reader = Field(master, "readerPrimary");
                     error = (Errors)reader.GetType().GetMethod("Start").Invoke(reader, new object[] { new Serials.Port((uint)configuration.ReaderPrimary.Port, (uint)configuration.ReaderPrimary.BaudRate) });
                     if (error != null) throw new InvalidOperationException("reader: " + error.Message);
+                    // The card terminal that Start's failure path disconnected, connected again.
+                    ((IPosTerminal)Field(master, "posTerminal"))?.Connect();
                     ReceiptObjectsFactory.Initialize(master.Fiscal, configuration.Printer as IThermalPrinterSerialConfiguration);
                     lock (answers) answers.Clear();
                     Take(seen);
@@ -99,7 +101,7 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter, OnArrow for '↑' '↓'), "#N" touches its push or button labelled with string N (not when disabled), "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
+        /// OnLetter, OnArrow for '↑' '↓'; OnKeyPress on a plain form), "#N" touches its push or button labelled with string N (not when disabled), "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
@@ -289,7 +291,12 @@ namespace Albeno.Tests.PosTill
 
         static void Step(Form form, string step)
         {
-            if (step.StartsWith("="))
+            if (step.StartsWith("=") && !(form is Base))
+            {
+                // A plain form (the card dialog CardsAlter) takes the characters as key presses.
+                foreach (char c in step.Substring(1)) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
+            }
+            else if (step.StartsWith("="))
             {
                 foreach (char c in step.Substring(1))
                 {
