@@ -82,7 +82,7 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter), "#N" touches its push or button labelled with string N, "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
+        /// OnLetter), "'TEXT" as key presses (OnKeyPress), "#N" touches its push or button labelled with string N, "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
@@ -229,6 +229,11 @@ namespace Albeno.Tests.PosTill
                     else if (char.IsLetter(c)) Call(form, "OnLetter", c);
                     else Call(form, "OnDigit", c);
                 }
+            }
+            else if (step.StartsWith("'"))
+            {
+                // Typed as key presses, for a dialog that keeps what its keys type (UbpPayeeList's slip).
+                foreach (char c in step.Substring(1)) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
             }
             else if (step == "Up" || step == "Down")
             {

@@ -323,10 +323,11 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
-        /// Utility bill payment (the button shows while the static item EnableUtilityBillPayment is set; nothing reads
-        /// its value): the cashier picks the payee and scans its slip (UbpPayeeList, also from the QR reader). The payees
-        /// are the six the list knows by id (1 to 6, see UbpPayeeList.GetPayeeBarCodeType); the payer helper holds every
-        /// payee's slip data, so it is asked for no single payee (NONE).
+        /// Utility bill payment (the button shows while the static item EnableUtilityBillPayment is set; its value is the
+        /// HUB3 host's address:port, UbpServerDataConfiguration): the cashier picks the payee and scans its slip (UbpPayeeList,
+        /// also from the QR reader). The payees are the six the list knows by id (1 to 6, see UbpPayeeList.GetPayeeBarCodeType);
+        /// the payer helper holds every payee's slip data, so it is asked for no single payee (NONE). A slip read is paid as
+        /// a session of one order (PayHUB3Slip).
         /// </summary>
         internal void buttonHUB3_Clicked(object sender, EventArgs e)
         {
@@ -344,6 +345,52 @@ namespace Albeno.Pos.UI.Forms
             using (UbpPayeeList form = new UbpPayeeList(payees, Strings.List[708], string.Empty, readerQR, ubpPayerHelper))
             {
                 form.ShowDialog(this);
+                if (form.UbpPayee != null && form.UbpPayee.IznosOriginal > 0.0M)
+                {
+                    PayHUB3Slip(form.UbpPayee, ubpPayerHelper);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The slip read becomes the one order of a new HUB3 session under the till's ZID (sp_GetZID): the order is stored
+        /// (sp_InsertSesijaNalog), checked and the session authorized by the HUB3 host (each answer stored with
+        /// sp_UpdateSesijaNalog), and the confirmation printed; the first error stops it and is shown.
+        /// </summary>
+        private void PayHUB3Slip(IPayeePaymentSlipBuilder slip, Albeno.Pos.SCO.UbpPayerHelper ubpPayerHelper)
+        {
+            HUB3Data data = new HUB3Data(ubpPayerHelper, new LogOnPosFactory().CreateUBP(host, slip.BarCode));
+            string[] values = { "SRB2D000", "RSD", slip.Iznos, string.Empty, string.Empty, string.Empty, slip.Naziv_primalac, slip.Ulica_i_broj_primalac, slip.Ptt_i_mesto_primalac, slip.Racun_ili_iban_primalac, slip.Model_primalac, slip.Poziv_na_broj_primalac, slip.Sifra_namene_primalac, slip.Opis_placanja_primalac };
+            for (int i = 0; i < values.Length; i++)
+            {
+                data.SetValues(i + 1, values[i] ?? string.Empty, 0);
+            }
+            HUB3Session session = new HUB3Session(host.GetZID(string.Empty, host.ConnectionString));
+            HUB3Account account = new HUB3Account(1, data, new HUB3AccountReceived(session.ZID.ZID, HUB3Protocol.responceCodeOk, string.Empty, 0.0M, 0.0M, HUB3ResponceTransactionType.CheckAccount));
+            session.HUB3AccountCollection.Add(account);
+            Albeno.Pos.SCO.UbpServerDataConfiguration server = new Albeno.Pos.SCO.UbpServerDataConfiguration(host.User.Point.StaticItems.GetString(StaticItemType.EnableUtilityBillPayment));
+            Errors errors = Host.InsertSesijaNalog(host.User.Point.Sector.Id, host.PosNumber, session, host.User.Ptr, host.ConnectionString, host.User.Session.Id);
+            if (errors == null)
+            {
+                errors = HUB3Protocol.HUB3AccountChecker(account, session.ZID.ZID, host, server.ADDRESS, server.PORT);
+            }
+            if (errors == null)
+            {
+                errors = HUB3Protocol.HUB3SessionAuthorization(session, host, server.ADDRESS, server.PORT);
+            }
+            if (errors == null)
+            {
+                HUB3NonFiscalBuilder builder = new HUB3NonFiscalBuilder();
+                System.Collections.Specialized.StringCollection print = builder.FormatHeader(session, host.User.Point.Name, host.User.Name, host, session.ZID.OznakaFirme + session.ZID.OznakaLokacije + session.ZID.OznakaKase);
+                foreach (string line in builder.FormatFooter(session))
+                {
+                    print.Add(line);
+                }
+                errors = fiscal.PrintNonFiscalReceipt(null, print);
+            }
+            if (errors != null)
+            {
+                Message.Show(this, Strings.List[0], Strings.List[708], errors.Message);
             }
         }
 
