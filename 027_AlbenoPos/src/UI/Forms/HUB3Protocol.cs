@@ -159,10 +159,9 @@ namespace Albeno.Pos.UI.Forms
 
             XDocument doc = new XDocument() ;
 
-            // The raw reply is passed through StringToXmlCleaner before parsing. A reply that
-            // still is not well-formed XML makes XDocument.Load throw, and the exception is not
-            // caught here.
-            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message.StringToXmlCleaner()) ;
+            // The reply is parsed as it came; a reply that is not well-formed XML makes XDocument.Load
+            // throw, and the exception is not caught here.
+            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message) ;
             doc = XDocument.Load(txr);
 
             XMLER.ErrorReceivedCollection errorFromXml = XMLER.ErrorReceivedFromXml(doc);
@@ -205,7 +204,7 @@ namespace Albeno.Pos.UI.Forms
 
             XDocument doc = new XDocument();
 
-            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message.StringToXmlCleaner());
+            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message);
             doc = XDocument.Load(txr);
 
             XMLER.ErrorReceivedCollection errorFromXml = XMLER.ErrorReceivedFromXml(doc);
@@ -247,7 +246,7 @@ namespace Albeno.Pos.UI.Forms
 
             XDocument doc = new XDocument();
 
-            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message.StringToXmlCleaner());
+            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message);
             doc = XDocument.Load(txr);
 
             XMLER.ErrorReceivedCollection errorFromXml = XMLER.ErrorReceivedFromXml(doc);
@@ -292,7 +291,7 @@ namespace Albeno.Pos.UI.Forms
 
             XDocument doc = new XDocument();
 
-            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message.StringToXmlCleaner());
+            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message);
             doc = XDocument.Load(txr);
 
             XMLER.ErrorReceivedCollection errorFromXml = XMLER.ErrorReceivedFromXml(doc);
@@ -334,7 +333,7 @@ namespace Albeno.Pos.UI.Forms
 
             XDocument doc = new XDocument();
 
-            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message.StringToXmlCleaner());
+            System.IO.TextReader txr = new System.IO.StringReader(errorsValidation.Message);
             doc = XDocument.Load(txr);
 
             XMLER.ErrorReceivedCollection errorFromXml = XMLER.ErrorReceivedFromXml( doc );
