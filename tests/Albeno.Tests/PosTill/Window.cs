@@ -291,19 +291,14 @@ namespace Albeno.Tests.PosTill
 
         static void Step(Form form, string step)
         {
-            if (step.StartsWith("=") && !(form is Base))
-            {
-                // A plain form (the card dialog CardsAlter) takes the characters as key presses.
-                foreach (char c in step.Substring(1)) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
-            }
-            else if (step.StartsWith("="))
+            if (step.StartsWith("="))
             {
                 foreach (char c in step.Substring(1))
                 {
                     if (c == '↑' || c == '↓') Call(form, "OnArrow", c == '↑' ? Keys.Up : Keys.Down);
                     else if (c == '.' || c == ',') Call(form, "OnDecimal");
                     else if (char.IsLetter(c)) Call(form, "OnLetter", c);
-                    // A plain form (KposCard) takes its keys as a window does: characters, and Enter as a command key.
+                    // A plain form (KposCard, CardsAlter) takes its keys as a window does: characters, and Enter as a command key.
                     else if (c == '\n') Call(form, "ProcessCmdKey", new System.Windows.Forms.Message { Msg = 256 }, Keys.Return);
                     else if (form.GetType().GetMethod("OnDigit", F) == null) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
                     else Call(form, "OnDigit", c);
