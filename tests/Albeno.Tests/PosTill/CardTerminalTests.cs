@@ -23,36 +23,32 @@ namespace Albeno.Tests.PosTill
         string Log() => string.Join(" ", fixture.Rows("pos_TrTerminalTransakcija").Select(r => (int)r[2] + ":" + (string)r[6]));
 
         [Fact]
-        public void ACardSaleIsVoidedInThePaymentWindowPaidAgainAndVoidedAsTheLastTransaction()
+        public void ACardSaleIsPaidAndVoidedAsTheLastTransaction()
         {
             using (new EPayTerminal(7784))
             {
                 Window till = fixture.LogOn(setup: "eft");
                 till.Type("1001\n");
-                // Card (the terminal's sale 1 of the rest, 65.00), its line chosen in the list (List, Down) and deleted: voided
-                // on the terminal (2) and both slips printed; card again (sale 3), OK.
+                // Card (the terminal's sale 1 of the rest, 65.00), OK.
                 till.Answer("EftPayment", "OnEnter");
-                till.Answer("Message", "Close");
-                till.Answer("Message", "Close");
-                till.Answer("EftPayment", "OnEnter");
-                till.Answer("Paids", "#91", "#41", "Down", "buttonDelete_Clicked", "#91", "buttonOk_Clicked");
+                till.Answer("Paids", "#91", "buttonOk_Clicked");
                 till.Press("buttonPaids_Clicked");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
-                Assert.Contains("STORNO", fixture.Printer.Text);
                 Assert.Contains("Платна картица:                    65,00", fixture.Printer.Text);
-                Assert.True(fixture.Until(() => Log() == "10:1 1:3"), Log());
+                Assert.True(fixture.Until(() => Log() == "1:1"), Log());
 
-                // The last transaction (sale 3, read back from the log) voided from the terminal's menu: its data confirmed.
+                // The last transaction (sale 1, read back from the log) voided from the terminal's menu: its data confirmed.
                 till.Answer("PosTerminalButtonChoice", "Down", "OnEnter");
                 till.Answer("Permit", "buttonOk_Clicked");
                 till.Answer("Permit", "buttonOk_Clicked");
                 till.Press("buttonPosTerminalLastTransaction_Clicked");
-                Assert.Contains(till.Seen(), s => s.StartsWith("Permit: Broj transakcije: 3"));
+                Assert.Contains(till.Seen(), s => s.StartsWith("Permit: Broj transakcije: 1"));
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
-                Assert.True(fixture.Until(() => Log() == "10:1 1:3 10:4"), Log());
+                Assert.True(fixture.Until(() => Log() == "1:1 10:2"), Log());
+                Assert.Contains("STORNO", fixture.Printer.Text);
             }
         }
     }

@@ -322,6 +322,7 @@ namespace Albeno.Tests.PosTill
                 // The dialog's push or button labelled with this string (its Ptr), touched.
                 Control control = Controls(form).First(c => (c as Albeno.Pos.UI.Controls.Push)?.Ptr.ToString() == step.Substring(1) || (c as Albeno.Pos.UI.Controls.Button)?.Ptr.ToString() == step.Substring(1));
                 // A disabled one does not answer a touch.
+                if (!control.Enabled) Application.DoEvents();
                 if (!control.Enabled) throw new InvalidOperationException(step + " is disabled");
                 if (control is Albeno.Pos.UI.Controls.Push push) push.Pushed = true;
                 else ((EventHandler)control.GetType().GetField("Clicked", F).GetValue(control))(control, EventArgs.Empty);
