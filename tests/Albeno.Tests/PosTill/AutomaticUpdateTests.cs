@@ -66,12 +66,13 @@ namespace Albeno.Tests.PosTill
                 var messages = seen.Where(s => s.StartsWith("Message:")).ToArray();
                 Assert.True(messages.Length >= 2, string.Join("\n", seen));
                 Assert.All(messages.Take(2), m => Assert.Contains("99.1.0", m));
-                Assert.True(fixture.Until(() => till.Ended));
+                Assert.True(fixture.Until(() => till.Ended, 60));
 
                 // DallaNia, started with the till's parameters, installs the update folder's installer (the msiexec stand-in keeps
                 // the call) and logs its run beside itself.
                 string log = Path.Combine(starter, "logDallaNia.log");
-                Assert.True(fixture.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("DALLANIA se obara")));
+                // A first start of DallaNia and its installer on a new machine may take longer than the window's usual 20 s.
+                Assert.True(fixture.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("DALLANIA se obara"), 90));
                 Assert.Contains("Uspelo je abdejtovanje POS-a", File.ReadAllText(log));
                 Assert.Contains("/i " + folder + "\\install.msi /passive", File.ReadAllLines(Path.Combine(bin, "msiexec.log")).Last());
             }

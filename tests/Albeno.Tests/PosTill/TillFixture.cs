@@ -172,10 +172,10 @@ namespace Albeno.Tests.PosTill
             return (JArray)JObject.Parse(File.ReadAllText(centralLive))[table]["rows"];
         }
 
-        /// <summary>Waits (up to 20 s) until the condition holds, letting the window work meanwhile.</summary>
-        public bool Until(Func<bool> condition)
+        /// <summary>Waits (up to the seconds given, 20 s unless said) until the condition holds, letting the window work meanwhile.</summary>
+        public bool Until(Func<bool> condition, int seconds = 20)
         {
-            for (DateTime end = DateTime.Now.AddSeconds(20); DateTime.Now < end; Thread.Sleep(200))
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
             {
                 try
                 {
