@@ -2175,8 +2175,7 @@ namespace Albeno.Pos.UI.Controls
                 switch (keys)
                 {
                     case Keys.Down:
-                        // Items[current + 1] throws past the end instead of returning null. The
-                        // null check never ends the movement.
+                        // The movement stops at the last line.
                         if (current + 1 < this.receipt.Items.Count)
                         {
                             current++;
