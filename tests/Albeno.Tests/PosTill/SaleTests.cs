@@ -1,3 +1,4 @@
+using Albeno.Pos.Hosts;
 using System.Linq;
 using Xunit;
 
@@ -51,6 +52,17 @@ namespace Albeno.Tests.PosTill
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
             PayCash(till, "400");
+        }
+
+        [Fact]
+        public void OnlyTheLettersTheSectorListsAreTypedAtThePrompt()
+        {
+            string typed = (string)fixture.Run((till, port) =>
+            {
+                till.Type("1A2B");
+                return till.Read("promptMaster.Buffer");
+            }, 0, (StaticItemType.SpecialCharactersOnPrompt, StaticItemDataType.String, "A"));
+            Assert.Equal("1A2", typed);
         }
 
         [Fact]

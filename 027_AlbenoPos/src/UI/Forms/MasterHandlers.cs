@@ -124,6 +124,14 @@ namespace Albeno.Pos.UI.Forms
             return true;
         }
 
+        /// <summary>
+        /// A letter reaches the prompt only when the sector lists it (static item SpecialCharactersOnPrompt, read at log-on).
+        /// </summary>
+        protected override bool OnLetter(char letter)
+        {
+            return Ptr == 0 ? base.OnLetter(letter) : specials.OnExecute(letter);
+        }
+
         protected override bool OnEnter()
         {
             Keypad.OnEnter();
