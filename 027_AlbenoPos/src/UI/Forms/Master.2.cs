@@ -285,7 +285,7 @@ namespace Albeno.Pos.UI.Forms
                     Albeno.Pos.FiscalTransactionState fiscalState = new Albeno.Pos.FiscalTransactionState();
                     DraftFault(fiscal.FaultLimit, ref fiscalState);
 
-                    if (ReceiptClose(receiptsStatistics, null) != ReceiptCloseResultType.isOk)
+                    if (ReceiptClose(receiptsStatistics, receiptsMaster.Draft()) != ReceiptCloseResultType.isOk)
                     {
                       throw new Exception("FP-Close() Failed.");
                     }
