@@ -100,7 +100,9 @@ namespace StandIns.SqlServer
                     var reply = new byte[text.Length + 3];
                     reply[0] = 0x05; reply[1] = (byte)text.Length; reply[2] = (byte)(text.Length >> 8);
                     text.CopyTo(reply, 3);
-                    browser.Send(reply, reply.Length, from);
+                    // Stop() may close the browser between its receive and its reply.
+                    try { browser.Send(reply, reply.Length, from); }
+                    catch (Exception) { return; }
                 }
             }) { IsBackground = true, Name = "sql-browser" }.Start();
         }
