@@ -167,6 +167,8 @@ namespace StandIns.Services
                 line(centre(s));
             line("Касир:" + ((string)req["cashier"] ?? "").PadLeft(34));
             line("ЕСИР број:" + ((string)req["invoiceNumber"] ?? "").PadLeft(30));
+            if (req["buyerId"] != null)
+                line("ИД купца:" + ((string)req["buyerId"]).PadLeft(31));
             line(("-------" + (transactionType == "Refund" ? "РЕФУНДАЦИЈА" : "ПРОДАЈА") + "-------").PadRight(40, '-'));
             line("Артикли");
             line(new string('=', 40));

@@ -26,6 +26,14 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonDeposit_Clicked");
         }
 
+        /// <summary>A bill of item 1001 begun after the deposit; how much the printer had printed before it.</summary>
+        int Bill(Window till)
+        {
+            Deposit(till);
+            till.Type("1001\n");
+            return fixture.Printer.Text.Length;
+        }
+
         static void Quiet(Window till)
         {
             TillFixture.Quiet(till.Unexpected());
@@ -178,6 +186,44 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonCash_Clicked");
             till.Type("100\n\n");
             Quiet(till);
+        }
+
+        [Fact]
+        public void AnEmbassyBillIsFinishedWithItsDocumentKeptOnTheBackOffice()
+        {
+            Window till = fixture.LogOn();
+            int printed = Bill(till);
+            till.Answer("AdditionalButtons", "#732");
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("Partners", "=SKOLA", "OnEnter", "buttonOk_Clicked");
+            till.Answer("PredefinedListTextBoxInput", "=123456", "buttonSales_Clicked");
+            till.Answer("PredefinedListTextBoxInput", "Down", "=ZP1", "buttonSales_Clicked");
+            till.Answer("Paids", "=100", "OnEnter", "buttonOk_Clicked");
+            till.Press("buttonAdditional_Clicked");
+            Quiet(till);
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            JToken document = Document(4);
+            Assert.Equal(2, (int)document[5]);
+            Assert.Equal("~^31:123456~#11:ZP1", (string)document[9]);
+            Assert.Equal(1001, (int)Items(document).Single()[2]);
+            Assert.Contains("AMBASADA", fixture.Printer.Text.Substring(printed));
+        }
+
+        [Fact]
+        public void ACashAccountBillCarriesThePartnersTaxNumberToTheFiscalService()
+        {
+            Window till = fixture.LogOn();
+            int printed = Bill(till);
+            till.Answer("AdditionalButtons", "#579");
+            till.Answer("Permit", "buttonCancel_Clicked");
+            till.Answer("CashAccountBuyersIdButtonChoice", "OnEnter");
+            till.Answer("Partners", "=SKOLA", "OnEnter", "buttonOk_Clicked");
+            till.Answer("PredefinedListBuyerIdHelper", "buttonSales_Clicked");
+            till.Press("buttonAdditional_Clicked");
+            till.Press("buttonCash_Clicked");
+            till.Type("100\n\n");
+            Quiet(till);
+            Assert.Contains("ИД купца:" + "10:100000003".PadLeft(31), fixture.Printer.Text.Substring(printed));
         }
     }
 }

@@ -24,6 +24,7 @@ namespace Albeno.Pos.UI.Forms
         }
 
         private IList<ButtonGroupInfo> groups;
+        private bool waiting;
 
         public void Initialize(IList<ButtonGroupInfo> groups)
         {
@@ -39,8 +40,11 @@ namespace Albeno.Pos.UI.Forms
                     push.Bounds = new Rectangle(column * PushWidth, row * PushHeight, PushWidth, PushHeight);
                     push.PushChanged += delegate(object sender, EventArgs e)
                     {
-                        if (!push.Pushed)
+                        // Only a touch on the form shown runs a handler, once: the main window pushes the button of a mode
+                        // that is on (embassy, cash account) to show it, and a touch on it then turns the mode off.
+                        if (!waiting)
                             return;
+                        waiting = false;
                         push.Pushed = false;
                         Close();
                         info.Handler(sender, e);
@@ -86,6 +90,12 @@ namespace Albeno.Pos.UI.Forms
             if (Owner != null)
                 Location = new Point(Owner.Right - Width, Owner.Bottom - Height);
             base.OnShown(e);
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            waiting = Visible;
+            base.OnVisibleChanged(e);
         }
     }
 }

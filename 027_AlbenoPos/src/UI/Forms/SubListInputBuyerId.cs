@@ -54,6 +54,7 @@ namespace Albeno.Pos.UI.Forms
 
             // Diplomatic and embassy types offer only the diplomatic ID (31).
             if (type == InvoiceRequestValidatorType.ValidationForDiplomaticWhichNeedDiplomaticBuyerIdBuyerCostCenterId
+                || type == InvoiceRequestValidatorType.Embassies
                 || type == InvoiceRequestValidatorType.ValidationForEmbassyWhichNeedBuyerIdBuyerCostCenterId)
             {
                 this.getPRedefinedList.Add(31, "BROJ DIPLOMATSKE LEGITIMACIJE");

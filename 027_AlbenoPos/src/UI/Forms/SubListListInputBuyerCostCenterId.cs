@@ -36,6 +36,7 @@ namespace Albeno.Pos.UI.Forms
             // The cost-center keys 10 to 40 belong to their own list, so they do not share meaning
             // with the buyer ID codes of the same number.
             if (type == InvoiceRequestValidatorType.ValidationForDiplomaticWhichNeedDiplomaticBuyerIdBuyerCostCenterId
+                || type == InvoiceRequestValidatorType.Embassies
                 || type == InvoiceRequestValidatorType.ValidationForEmbassyWhichNeedBuyerIdBuyerCostCenterId)
             {
                 this.getPRedefinedList.Add(10, "Broj ZPPPDV");
