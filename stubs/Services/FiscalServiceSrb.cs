@@ -167,6 +167,11 @@ namespace StandIns.Services
                 line(centre(s));
             line("Касир:" + ((string)req["cashier"] ?? "").PadLeft(34));
             line("ЕСИР број:" + ((string)req["invoiceNumber"] ?? "").PadLeft(30));
+            if (req["referentDocumentNumber"] != null)
+            {
+                line("Реф. број:" + ((string)req["referentDocumentNumber"]).PadLeft(30));
+                line("Реф. време:" + ((DateTime)req["referentDocumentDT"]).ToString("dd.MM.yyyy. HH:mm:ss").PadLeft(29));
+            }
             line(("-------" + (transactionType == "Refund" ? "РЕФУНДАЦИЈА" : "ПРОДАЈА") + "-------").PadRight(40, '-'));
             line("Артикли");
             line(new string('=', 40));

@@ -103,6 +103,40 @@ namespace Albeno.Tests.PosTill
             return (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3];
         }
 
+        [Fact]
+        public void TheLastReceiptIsCopiedFromTheJournal()
+        {
+            Window till = fixture.LogOn();
+            Sell(till, "1001\n", "65");
+            var original = fixture.Rows("esir_Zurnal").Last();
+            int printed = fixture.Printer.Text.Length;
+            // Typed as the receipt shows it (its PFR number), then printed (Alt+F7 or the Print button).
+            till.Answer("Journal", "'" + (string)original[3], "OnEnter", "btnPrintSelect_Clicked", "OnEscape");
+            Additional(till, 291);
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            var copy = fixture.Rows("esir_Zurnal").Last();
+            Assert.Equal("CS", (string)copy[11]);
+            Assert.Contains("\"referentDocumentNumber\":\"" + original[3] + "\"", (string)copy[7]);
+            string slip = fixture.Printer.Text.Substring(printed);
+            Assert.Contains("ОВО НИЈЕ ФИСКАЛНИ РАЧУН", slip);
+            Assert.Contains("Реф. број:" + ((string)original[3]).PadLeft(30), slip);
+            Assert.Contains("Hleb beli 500g", slip);
+        }
+
+        [Fact]
+        public void ACoverIsChosenFromTheDepositsAlone()
+        {
+            Window till = fixture.LogOn();
+            Assert.Equal("True", till.Read("buttonSearchCovers.Enabled"));
+            // "L" is in every seeded item's name; the first one listed is taken.
+            till.Answer("Search", "=L", "OnEnter", "OnEnter");
+            till.Press("buttonSearch2_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            Assert.Equal("15.00", till.Read("receiptsMaster.Receipt.Total"));
+            Reset(till);
+        }
+
         /// <summary>The deposit kind at this row of the list (0 in, 1 out) with this amount.</summary>
         void Deposit(Window till, int row, string amount)
         {

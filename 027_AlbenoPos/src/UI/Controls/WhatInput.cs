@@ -37,6 +37,14 @@ namespace Albeno.Pos.UI.Controls
             set { markerLength = value; Invalidate(); }
         }
 
+        /// <summary>
+        /// A packet here is a character the dialog's own keys type ('-', '/', '\'): it is added to the text.
+        /// </summary>
+        public override bool OnPacket(string packet)
+        {
+            return packet != null && Add(packet);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
