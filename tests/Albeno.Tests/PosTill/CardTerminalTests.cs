@@ -19,8 +19,35 @@ namespace Albeno.Tests.PosTill
             this.fixture = fixture;
         }
 
-        /// <summary>The terminal's log: transaction id (1 sale, 10 void) and the terminal's transaction number, in order.</summary>
-        string Log() => string.Join(" ", fixture.Rows("pos_TrTerminalTransakcija").Select(r => (int)r[2] + ":" + (string)r[6]));
+        /// <summary>The terminal's log from its row given on: transaction id (1 sale, 10 void) and the terminal's transaction number, in order.</summary>
+        string Log(int from) => string.Join(" ", fixture.Rows("pos_TrTerminalTransakcija").Skip(from).Select(r => (int)r[2] + ":" + (string)r[6]));
+
+        [Fact]
+        public void ACardPaymentIsVoidedInThePaymentWindowAndTheReceiptPaidInCash()
+        {
+            using (new EPayTerminal(7784))
+            {
+                Window till = fixture.LogOn(setup: "eft");
+                till.Type("1001\n");
+                int logged = fixture.Rows("pos_TrTerminalTransakcija").Count, saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count, printed = fixture.Printer.Text.Length;
+                // Card (the terminal's sale 1 of the rest, 65.00); its line chosen in the list (List, Down) and deleted: voided on
+                // the terminal by the sale's number (logged as the void of 1), both slips printed; the rest paid in cash, OK.
+                till.Answer("EftPayment", "OnEnter");
+                till.Answer("Message", "Close");
+                till.Answer("Message", "Close");
+                till.Answer("Paids", "#91", "#41", "Down", "buttonDelete_Clicked", "#90", "=65", "OnEnter", "buttonOk_Clicked");
+                till.Press("buttonPaids_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                Assert.True(fixture.Until(() => Log(logged) == "10:1"), Log(logged));
+                Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+                Assert.Equal(65m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+                string slips = fixture.Printer.Text.Substring(printed);
+                Assert.Contains("STORNO", slips);
+                Assert.DoesNotContain("Платна картица", slips);
+            }
+        }
 
         [Fact]
         public void ACardSaleIsPaidAndVoidedAsTheLastTransaction()
@@ -29,6 +56,7 @@ namespace Albeno.Tests.PosTill
             {
                 Window till = fixture.LogOn(setup: "eft");
                 till.Type("1001\n");
+                int logged = fixture.Rows("pos_TrTerminalTransakcija").Count;
                 // Card (the terminal's sale 1 of the rest, 65.00), OK.
                 till.Answer("EftPayment", "OnEnter");
                 till.Answer("Paids", "#91", "buttonOk_Clicked");
@@ -37,7 +65,7 @@ namespace Albeno.Tests.PosTill
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
                 Assert.Contains("Платна картица:                    65,00", fixture.Printer.Text);
-                Assert.True(fixture.Until(() => Log() == "1:1"), Log());
+                Assert.True(fixture.Until(() => Log(logged) == "1:1"), Log(logged));
 
                 // The last transaction (sale 1, read back from the log) voided from the terminal's menu: its data confirmed.
                 till.Answer("PosTerminalButtonChoice", "Down", "OnEnter");
@@ -47,7 +75,7 @@ namespace Albeno.Tests.PosTill
                 Assert.Contains(till.Seen(), s => s.StartsWith("Permit: Broj transakcije: 1"));
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
-                Assert.True(fixture.Until(() => Log() == "1:1 10:2"), Log());
+                Assert.True(fixture.Until(() => Log(logged) == "1:1 10:2"), Log(logged));
                 Assert.Contains("STORNO", fixture.Printer.Text);
             }
         }

@@ -82,10 +82,13 @@ namespace Albeno.Pos.UI.Controls
             return total;
         }
 
+        /// <summary>
+        /// The payment added is the current one: the payment window's list push is enabled while a payment is current.
+        /// </summary>
         public void Add(Payment payment)
         {
             list.Add(payment);
-            Select(-1);
+            Select(list.Count - 1);
         }
 
         /// <summary>
