@@ -1,9 +1,10 @@
 // Stand-in, not part of the product: the Ingenico/Bull PIN pad that 015 Albeno.IngenicoBull talks
 // to over a serial line through 002 ECR_API, on a socat pty (link COMn). Frames are STX, message,
 // ETX, XOR checksum; every whole frame is answered with ACK. It answers login, logout, authorisation
-// (sale, installments, cash back), void of an approved transaction, last transaction data and close
-// day with the card totals it has kept, and sends PIN entry and processing status events during an
-// authorisation.
+// (sale, installments, cash back), void of an approved transaction, activation of a gift card (type 51,
+// the card's number and expiry as track 1, "PAN=YYMM": the card keeps the amount it is activated with,
+// a second activation is declined), last transaction data and close day with the card totals it has
+// kept, and sends PIN entry and processing status events during an authorisation.
 // Usage: StandIns.Devices.exe BullPinPad COM3 [declined amount in hundredths]
 using System;
 using System.Collections.Generic;
@@ -37,6 +38,9 @@ namespace StandIns.Devices
         private uint transactionNumber;
         private ushort batchNumber = 1;
 
+        /// <summary>Gift cards activated, by number: the amount (hundredths) each was activated with.</summary>
+        public Dictionary<string, ulong> GiftCards { get; private set; }
+
         /// <summary>An authorisation of this amount (hundredths) is refused.</summary>
         public ulong DeclinedAmount { get; set; }
 
@@ -55,6 +59,7 @@ namespace StandIns.Devices
             Acknowledges = true;
             Answers = true;
             Logins = new List<string>();
+            GiftCards = new Dictionary<string, ulong>();
             pty = new SocatPty(this.link);
             new Thread(Serve) { IsBackground = true }.Start();
         }
@@ -167,6 +172,18 @@ namespace StandIns.Devices
                 else batch.Add(transaction = new Transaction { Number = number, Amount = sale.Amount, Code = sale.Code, Void = true });
             }
             else if (amount == DeclinedAmount) flag = "04";
+            else if (type == "51")
+            {
+                // A gift card is activated once, with the amount loaded on it; it is no card payment of the batch.
+                string card = fields[7].Split('=')[0];
+                if (card == "" || GiftCards.ContainsKey(card)) flag = "04";
+                else
+                {
+                    GiftCards[card] = amount;
+                    transactionNumber++;
+                    transaction = new Transaction { Number = transactionNumber, Amount = amount, Code = "G" + transactionNumber.ToString("00000") };
+                }
+            }
             else
             {
                 transactionNumber++;
@@ -184,7 +201,7 @@ namespace StandIns.Devices
             return type + flag + transaction.Number.ToString("000000") + batchNumber.ToString("0000") + DateTime.Now.ToString("ddMMyyHHmmss") +
                 (char)FS + string.Join(((char)FS).ToString(), "1", transaction.Amount.ToString(), "", "+2", "941", "C", "************1234",
                 "****", "", "", "01", flag == "02" ? transaction.Code : "", "", Tid,
-                "000000000123456", "VISA", type == "10" ? "STORNO" : "PRODAJA", "RSD", "PRODAVNICA", "ULICA 1", "", "", display,
+                "000000000123456", "VISA", type == "10" ? "STORNO" : type == "51" ? "AKTIVACIJA" : "PRODAJA", "RSD", "PRODAVNICA", "ULICA 1", "", "", display,
                 "", "", "", "", "", "", "", "A0000000031010", "VISA DEBIT");
         }
     }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using StandIns.Devices;
 using Xunit;
@@ -7,7 +8,9 @@ namespace Albeno.Tests.PosTill
     /// <summary>
     /// Card payments through the card terminal (the setup with the ePay terminal, Albeno.Pos.eft.setup, and its stand-in on
     /// 7784) from the main window: the payment window's card sale, its void there, and the terminal's last transaction
-    /// voided from its button (PosTerminalLastTransaction); each is logged in pos_TrTerminalTransakcija.
+    /// voided from its button (PosTerminalLastTransaction); each is logged in pos_TrTerminalTransakcija. A gift card
+    /// (EnableGiftCard) is activated on the Ingenico/Bull PIN pad (Albeno.Pos.Bull.setup, its stand-in on COM3), the one
+    /// terminal whose driver activates gift cards.
     /// </summary>
     [Collection("PosTill")]
     public class CardTerminalTests
@@ -77,6 +80,35 @@ namespace Albeno.Tests.PosTill
                 TillFixture.Quiet(till.Thrown());
                 Assert.True(fixture.Until(() => Log(logged) == "1:1 10:2"), Log(logged));
                 Assert.Contains("STORNO", fixture.Printer.Text);
+            }
+        }
+
+        [Fact]
+        public void AGiftCardIsActivatedOnTheTerminalAndSoldOnTheReceipt()
+        {
+            using (var pad = new BullPinPad(Path.Combine(Directory.GetCurrentDirectory(), "COM3")))
+            {
+                Window till = fixture.LogOn(setup: "Bull");
+                int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
+                // Another amount (the list's last entry), 500, sold: the card's bar code (serial, number 0000123, valid from 12/26)
+                // read, the card activated on the terminal until 12/31; the gift card item (static item 5626: 9001) on the receipt
+                // for 500.
+                till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
+                till.Answer("GiftCard", "Down", "Down", "Down", "=500", "buttonSales_Clicked");
+                till.Press("buttonGiftCard_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal(50000ul, pad.GiftCards["0000123"]);
+                Assert.Equal("1", till.Read("receiptsMaster.Receipt.Items.Count"));
+                Assert.Equal("500.00", till.Read("receiptsMaster.Receipt.Total"));
+
+                till.Answer("Paids", "#90", "=500", "OnEnter", "buttonOk_Clicked");
+                till.Press("buttonPaids_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+                Assert.Equal(500m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+                Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 500m);
             }
         }
     }

@@ -58,8 +58,22 @@ namespace Albeno.Tests.PosTill
                     object reader = Field(master, "readerPrimary");
                     error = (Errors)reader.GetType().GetMethod("Start").Invoke(reader, new object[] { new Serials.Port((uint)configuration.ReaderPrimary.Port, (uint)configuration.ReaderPrimary.BaudRate) });
                     if (error != null) throw new InvalidOperationException("reader: " + error.Message);
-                    // The card terminal that Start's failure path disconnected, connected again.
-                    ((IPosTerminal)Field(master, "posTerminal"))?.Connect();
+                    // The card terminal that Start's failure path disconnected, connected again (the Bull pad's disconnect ends on
+                    // its own thread, within a moment: until then its connect fails, and leaves the port open).
+                    var terminal = (IPosTerminal)Field(master, "posTerminal");
+                    for (int attempt = 0; terminal != null; attempt++)
+                    {
+                        try
+                        {
+                            terminal.Connect();
+                            break;
+                        }
+                        catch (Exception) when (attempt < 20)
+                        {
+                            terminal.Disconnect();
+                            Thread.Sleep(100);
+                        }
+                    }
                     ReceiptObjectsFactory.Initialize(master.Fiscal, configuration.Printer as IThermalPrinterSerialConfiguration);
                     lock (answers) answers.Clear();
                     Take(seen);
