@@ -90,25 +90,25 @@ namespace Albeno.Tests.PosTill
             {
                 Window till = fixture.LogOn(setup: "Bull");
                 int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
-                // Another amount (the list's last entry), 500, sold: the card's bar code (serial, number 0000123, valid from 12/26)
-                // read, the card activated on the terminal until 12/31; the gift card item (static item 5626: 9001) on the receipt
-                // for 500.
+                // The first amount (2000) sold: the card's bar code (serial, number 0000123, valid from 12/26) read, the card
+                // activated on the terminal until 12/31; the gift card item (static item 5626: 9001) on the receipt for 2000, which
+                // the bill's discount (10 % from 1000) leaves out.
                 till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
-                till.Answer("GiftCard", "Down", "Down", "Down", "=500", "buttonSales_Clicked");
+                till.Answer("GiftCard", "buttonSales_Clicked");
                 till.Press("buttonGiftCard_Clicked");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
-                Assert.Equal(50000ul, pad.GiftCards["0000123"]);
+                Assert.Equal(200000ul, pad.GiftCards["0000123"]);
                 Assert.Equal("1", till.Read("receiptsMaster.Receipt.Items.Count"));
-                Assert.Equal("500.00", till.Read("receiptsMaster.Receipt.Total"));
+                Assert.Equal("2000.00", till.Read("receiptsMaster.Receipt.Total"));
 
-                till.Answer("Paids", "#90", "=500", "OnEnter", "buttonOk_Clicked");
+                till.Answer("Paids", "#90", "=2000", "OnEnter", "buttonOk_Clicked");
                 till.Press("buttonPaids_Clicked");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
-                Assert.Equal(500m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
-                Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 500m);
+                Assert.Equal(2000m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+                Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 2000m);
             }
         }
     }
