@@ -109,6 +109,16 @@ namespace Albeno.Tests.PosTill
                 Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
                 Assert.Equal(2000m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
                 Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 2000m);
+
+                // The same card again: the terminal declines it, the till says so and puts no line on the receipt.
+                till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
+                till.Answer("GiftCard", "buttonSales_Clicked");
+                till.Answer("Message", "Close");
+                till.Press("buttonGiftCard_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                Assert.Contains(till.Seen(), s => s.StartsWith("Message:") && s.Contains("ODBIJENO"));
+                Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                Assert.Equal(200000ul, pad.GiftCards["0000123"]);
             }
         }
     }
