@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using StandIns.Devices;
 using Xunit;
@@ -7,7 +8,9 @@ namespace Albeno.Tests.PosTill
     /// <summary>
     /// Card payments through the card terminal (the setup with the ePay terminal, Albeno.Pos.eft.setup, and its stand-in on
     /// 7784) from the main window: the payment window's card sale, its void there, and the terminal's last transaction
-    /// voided from its button (PosTerminalLastTransaction); each is logged in pos_TrTerminalTransakcija.
+    /// voided from its button (PosTerminalLastTransaction); each is logged in pos_TrTerminalTransakcija. A gift card
+    /// (EnableGiftCard) is activated on the Ingenico/Bull PIN pad (Albeno.Pos.Bull.setup, its stand-in on COM3), the one
+    /// terminal whose driver activates gift cards.
     /// </summary>
     [Collection("PosTill")]
     public class CardTerminalTests
@@ -19,8 +22,35 @@ namespace Albeno.Tests.PosTill
             this.fixture = fixture;
         }
 
-        /// <summary>The terminal's log: transaction id (1 sale, 10 void) and the terminal's transaction number, in order.</summary>
-        string Log() => string.Join(" ", fixture.Rows("pos_TrTerminalTransakcija").Select(r => (int)r[2] + ":" + (string)r[6]));
+        /// <summary>The terminal's log from its row given on: transaction id (1 sale, 10 void) and the terminal's transaction number, in order.</summary>
+        string Log(int from) => string.Join(" ", fixture.Rows("pos_TrTerminalTransakcija").Skip(from).Select(r => (int)r[2] + ":" + (string)r[6]));
+
+        [Fact]
+        public void ACardPaymentIsVoidedInThePaymentWindowAndTheReceiptPaidInCash()
+        {
+            using (new EPayTerminal(7784))
+            {
+                Window till = fixture.LogOn(setup: "eft");
+                till.Type("1001\n");
+                int logged = fixture.Rows("pos_TrTerminalTransakcija").Count, saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count, printed = fixture.Printer.Text.Length;
+                // Card (the terminal's sale 1 of the rest, 65.00); its line chosen in the list (List, Down) and deleted: voided on
+                // the terminal by the sale's number (logged as the void of 1), both slips printed; the rest paid in cash, OK.
+                till.Answer("EftPayment", "OnEnter");
+                till.Answer("Message", "Close");
+                till.Answer("Message", "Close");
+                till.Answer("Paids", "#91", "#41", "Down", "buttonDelete_Clicked", "#90", "=65", "OnEnter", "buttonOk_Clicked");
+                till.Press("buttonPaids_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                Assert.True(fixture.Until(() => Log(logged) == "10:1"), Log(logged));
+                Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+                Assert.Equal(65m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+                string slips = fixture.Printer.Text.Substring(printed);
+                Assert.Contains("STORNO", slips);
+                Assert.DoesNotContain("Платна картица", slips);
+            }
+        }
 
         [Fact]
         public void ACardSaleIsPaidAndVoidedAsTheLastTransaction()
@@ -29,6 +59,7 @@ namespace Albeno.Tests.PosTill
             {
                 Window till = fixture.LogOn(setup: "eft");
                 till.Type("1001\n");
+                int logged = fixture.Rows("pos_TrTerminalTransakcija").Count;
                 // Card (the terminal's sale 1 of the rest, 65.00), OK.
                 till.Answer("EftPayment", "OnEnter");
                 till.Answer("Paids", "#91", "buttonOk_Clicked");
@@ -37,7 +68,7 @@ namespace Albeno.Tests.PosTill
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
                 Assert.Contains("Платна картица:                    65,00", fixture.Printer.Text);
-                Assert.True(fixture.Until(() => Log() == "1:1"), Log());
+                Assert.True(fixture.Until(() => Log(logged) == "1:1"), Log(logged));
 
                 // The last transaction (sale 1, read back from the log) voided from the terminal's menu: its data confirmed.
                 till.Answer("PosTerminalButtonChoice", "Down", "OnEnter");
@@ -47,8 +78,47 @@ namespace Albeno.Tests.PosTill
                 Assert.Contains(till.Seen(), s => s.StartsWith("Permit: Broj transakcije: 1"));
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
-                Assert.True(fixture.Until(() => Log() == "1:1 10:2"), Log());
+                Assert.True(fixture.Until(() => Log(logged) == "1:1 10:2"), Log(logged));
                 Assert.Contains("STORNO", fixture.Printer.Text);
+            }
+        }
+
+        [Fact]
+        public void AGiftCardIsActivatedOnTheTerminalAndSoldOnTheReceipt()
+        {
+            using (var pad = new BullPinPad(Path.Combine(Directory.GetCurrentDirectory(), "COM3")))
+            {
+                Window till = fixture.LogOn(setup: "Bull");
+                int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
+                // The first amount (2000) sold: the card's bar code (serial, number 0000123, valid from 12/26) read, the card
+                // activated on the terminal until 12/31; the gift card item (static item 5626: 9001) on the receipt for 2000, which
+                // the bill's discount (10 % from 1000) leaves out.
+                till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
+                till.Answer("GiftCard", "buttonSales_Clicked");
+                till.Press("buttonGiftCard_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal(200000ul, pad.GiftCards["0000123"]);
+                Assert.Equal("1", till.Read("receiptsMaster.Receipt.Items.Count"));
+                Assert.Equal("2000.00", till.Read("receiptsMaster.Receipt.Total"));
+
+                till.Answer("Paids", "#90", "=2000", "OnEnter", "buttonOk_Clicked");
+                till.Press("buttonPaids_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+                Assert.Equal(2000m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
+                Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 2000m);
+
+                // The same card again: the terminal declines it, the till says so and puts no line on the receipt.
+                till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
+                till.Answer("GiftCard", "buttonSales_Clicked");
+                till.Answer("Message", "Close");
+                till.Press("buttonGiftCard_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                Assert.Contains(till.Seen(), s => s.StartsWith("Message:") && s.Contains("ODBIJENO"));
+                Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                Assert.Equal(200000ul, pad.GiftCards["0000123"]);
             }
         }
     }
