@@ -75,10 +75,12 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(65m, (decimal)payment[5]);
         }
 
+        /// <summary>A person's pro-forma is saved, then brought back by its number (on the touch screen: the search's keypads are
+        /// hidden in keyboard mode) and paid by web credit with the rest in cash as a fiscal bill.</summary>
         [Fact]
-        public void AProFormaForAPersonIsSavedOnTheBackOffice()
+        public void AProFormaForAPersonIsSavedOnTheBackOfficeAndBroughtBackToBePaidAsAFiscalBill()
         {
-            Window till = fixture.LogOn();
+            Window till = fixture.LogOn(true);
             Deposit(till);
             till.Type("1002\n");
             till.Answer("Permit", "buttonSpecial_Clicked");
@@ -91,6 +93,21 @@ namespace Albeno.Tests.PosTill
             Assert.Equal("MARKO,BULEVAR,BEOGRAD,NAPOMENA", (string)proForma[9]);
             Assert.Equal(139.99m, (decimal)Items(proForma).Single()[9]);
             Assert.False((bool)proForma[16]);
+
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Permit", "buttonSpecial_Clicked");
+            till.Answer("Persons", "=" + (long)proForma[0], "OnEnter");
+            till.Answer("PersonsBasket", "buttonOk_Clicked");
+            till.Answer("PaidsWebCredit", "=100", "OnEnter", "OnEnter");
+            till.Answer("Paids", "=50", "OnEnter", "buttonOk_Clicked");
+            till.Press("buttonInvoice_Clicked");
+            Quiet(till);
+            Assert.True((bool)fixture.CentralRows("pos_Dokument").First(d => (long)d[0] == (long)proForma[0])[16]);
+            long receipt = (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[0];
+            var payments = fixture.Rows("pos_DnevniRacunFinTransakcija").Where(p => (long)p[1] == receipt).ToList();
+            Assert.Equal(100m, (decimal)payments.Single(p => (int)p[2] == 12)[5]);
+            Assert.Equal(39.99m, payments.Where(p => (int)p[2] == 1).Sum(p => (decimal)p[5]));
+            Assert.True(fixture.Until(() => fixture.Printer.Text.Substring(printed).Contains("100,00")));
         }
 
         [Fact]
