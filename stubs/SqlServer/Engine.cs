@@ -218,6 +218,8 @@ namespace StandIns.SqlServer
                 result.Wrote |= s.Verb != "select";
                 if (rows.Count == 0 && s.Else != null)
                 {
+                    // else 'text': the procedure raises that error (a card that the back office does not know).
+                    if (s.Else.StartsWith("'")) throw new SqlError(50000, (string)Value(s.Else, vars));
                     result.Status = Convert.ToInt32(Value(s.Else, vars), CultureInfo.InvariantCulture);
                     return false;
                 }

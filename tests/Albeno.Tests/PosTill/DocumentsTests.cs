@@ -54,6 +54,49 @@ namespace Albeno.Tests.PosTill
             Assert.Single(fixture.Rows("pos_GratisArtikalIzdat"));
         }
 
+        /// <summary>The back office's setting of the loyalty customer's sign-in for the till (pos_KasaPodaci.DaLiSeKoristiLoyaltyPrijavaKupca),
+        /// which shows the promo coupon button.</summary>
+        void LoyaltySignIn(bool used) => fixture.ChangeData(false, tables =>
+        {
+            JToken till = tables.Descendants().OfType<JProperty>().First(p => p.Name == "pos_KasaPodaci").Value;
+            int column = till["columns"].Select(c => ((string)c).Split(' ')[0]).ToList().IndexOf("DaLiSeKoristiLoyaltyPrijavaKupca");
+            foreach (JToken row in till["rows"])
+                if (row is JObject) row["DaLiSeKoristiLoyaltyPrijavaKupca"] = used; else row[column] = used;
+        });
+
+        [Fact]
+        public void APromoCouponIsKeptForTheLoyaltyCardSignedIn()
+        {
+            LoyaltySignIn(true);
+            try
+            {
+                Window till = fixture.LogOn();
+                // The button's Visible (Master.15.cs) is the sign-in setting as the log-on read it.
+                Assert.Equal("True", till.Read("host.User.Point.UseLoyalty"));
+                int kept = fixture.Rows("pos_KarticaPromoKupon").Count;
+                till.Answer("AdditionalButtons", "#560");
+                till.Answer("CardDialog", "=1000009", "OnEnter");
+                till.Answer("TextDialog", "=20261214", "OnEnter");
+                till.Press("buttonAdditional_Clicked");
+                Quiet(till);
+                var coupon = fixture.Rows("pos_KarticaPromoKupon").Skip(kept).Single();
+                Assert.Equal("1000009", (string)coupon[3]);
+                Assert.Equal("20261214", (string)coupon[4]);
+
+                // A card that passes its check digit but that the back office does not know (sp_posProveriBrojKarticeLoyalty).
+                till.Answer("CardDialog", "=79927398713", "OnEnter");
+                till.Answer("Message", "Close");
+                till.Press("buttonPromotionalCoupon_Clicked");
+                Assert.Contains(till.Seen(), s => s.StartsWith("Message:") && s.Contains("ne postoji"));
+                Quiet(till);
+                Assert.Equal(kept + 1, fixture.Rows("pos_KarticaPromoKupon").Count);
+            }
+            finally
+            {
+                LoyaltySignIn(false);
+            }
+        }
+
         [Fact]
         public void APartnerIsChosenForTheBillWhichIsPaidByTransferAndKeptOnTheBackOffice()
         {
