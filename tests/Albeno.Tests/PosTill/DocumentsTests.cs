@@ -145,8 +145,12 @@ namespace Albeno.Tests.PosTill
             till.Answer("Paids", "=50", "OnEnter", "buttonOk_Clicked");
             till.Press("buttonInvoice_Clicked");
             Quiet(till);
-            Assert.True((bool)fixture.CentralRows("pos_Dokument").First(d => (long)d[0] == (long)proForma[0])[16]);
-            long receipt = (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[0];
+            // The pro-forma closed as printed (sp_PosProfakturaFizLiceKraj) with the GUID of the receipt saved for it.
+            JToken closed = fixture.CentralRows("pos_Dokument").First(d => (long)d[0] == (long)proForma[0]);
+            JToken saved = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            Assert.True((bool)closed[16]);
+            Assert.Equal((string)saved[1], (string)closed[13]);
+            long receipt = (long)saved[0];
             var payments = fixture.Rows("pos_DnevniRacunFinTransakcija").Where(p => (long)p[1] == receipt).ToList();
             Assert.Equal(100m, (decimal)payments.Single(p => (int)p[2] == 12)[5]);
             Assert.Equal(39.99m, payments.Where(p => (int)p[2] == 1).Sum(p => (decimal)p[5]));
