@@ -62,6 +62,49 @@ namespace Albeno.Tests.PosTill
             Assert.Single(fixture.Rows("pos_GratisArtikalIzdat"));
         }
 
+        /// <summary>The back office's setting of the loyalty customer's sign-in for the till (pos_KasaPodaci.DaLiSeKoristiLoyaltyPrijavaKupca),
+        /// which shows the promo coupon button.</summary>
+        void LoyaltySignIn(bool used) => fixture.ChangeData(false, tables =>
+        {
+            JToken till = tables.Descendants().OfType<JProperty>().First(p => p.Name == "pos_KasaPodaci").Value;
+            int column = till["columns"].Select(c => ((string)c).Split(' ')[0]).ToList().IndexOf("DaLiSeKoristiLoyaltyPrijavaKupca");
+            foreach (JToken row in till["rows"])
+                if (row is JObject) row["DaLiSeKoristiLoyaltyPrijavaKupca"] = used; else row[column] = used;
+        });
+
+        [Fact]
+        public void APromoCouponIsKeptForTheLoyaltyCardSignedIn()
+        {
+            LoyaltySignIn(true);
+            try
+            {
+                Window till = fixture.LogOn();
+                // The button's Visible (Master.15.cs) is the sign-in setting as the log-on read it.
+                Assert.Equal("True", till.Read("host.User.Point.UseLoyalty"));
+                int kept = fixture.Rows("pos_KarticaPromoKupon").Count;
+                till.Answer("AdditionalButtons", "#560");
+                till.Answer("CardDialog", "=1000009", "OnEnter");
+                till.Answer("TextDialog", "=20261214", "OnEnter");
+                till.Press("buttonAdditional_Clicked");
+                Quiet(till);
+                var coupon = fixture.Rows("pos_KarticaPromoKupon").Skip(kept).Single();
+                Assert.Equal("1000009", (string)coupon[3]);
+                Assert.Equal("20261214", (string)coupon[4]);
+
+                // A card that passes its check digit but that the back office does not know (sp_posProveriBrojKarticeLoyalty).
+                till.Answer("CardDialog", "=79927398713", "OnEnter");
+                till.Answer("Message", "Close");
+                till.Press("buttonPromotionalCoupon_Clicked");
+                Assert.Contains(till.Seen(), s => s.StartsWith("Message:") && s.Contains("ne postoji"));
+                Quiet(till);
+                Assert.Equal(kept + 1, fixture.Rows("pos_KarticaPromoKupon").Count);
+            }
+            finally
+            {
+                LoyaltySignIn(false);
+            }
+        }
+
         [Fact]
         public void APartnerIsChosenForTheBillWhichIsPaidByTransferAndKeptOnTheBackOffice()
         {
@@ -83,10 +126,12 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(65m, (decimal)payment[5]);
         }
 
+        /// <summary>A person's pro-forma is saved, then brought back by its number (on the touch screen: the search's keypads are
+        /// hidden in keyboard mode) and paid by web credit with the rest in cash as a fiscal bill.</summary>
         [Fact]
-        public void AProFormaForAPersonIsSavedOnTheBackOffice()
+        public void AProFormaForAPersonIsSavedOnTheBackOfficeAndBroughtBackToBePaidAsAFiscalBill()
         {
-            Window till = fixture.LogOn();
+            Window till = fixture.LogOn(true);
             Deposit(till);
             till.Type("1002\n");
             till.Answer("Permit", "buttonSpecial_Clicked");
@@ -99,6 +144,25 @@ namespace Albeno.Tests.PosTill
             Assert.Equal("MARKO,BULEVAR,BEOGRAD,NAPOMENA", (string)proForma[9]);
             Assert.Equal(139.99m, (decimal)Items(proForma).Single()[9]);
             Assert.False((bool)proForma[16]);
+
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Permit", "buttonSpecial_Clicked");
+            till.Answer("Persons", "=" + (long)proForma[0], "OnEnter");
+            till.Answer("PersonsBasket", "buttonOk_Clicked");
+            till.Answer("PaidsWebCredit", "=100", "OnEnter", "OnEnter");
+            till.Answer("Paids", "=50", "OnEnter", "buttonOk_Clicked");
+            till.Press("buttonInvoice_Clicked");
+            Quiet(till);
+            // The pro-forma closed as printed (sp_PosProfakturaFizLiceKraj) with the GUID of the receipt saved for it.
+            JToken closed = fixture.CentralRows("pos_Dokument").First(d => (long)d[0] == (long)proForma[0]);
+            JToken saved = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            Assert.True((bool)closed[16]);
+            Assert.Equal((string)saved[1], (string)closed[13]);
+            long receipt = (long)saved[0];
+            var payments = fixture.Rows("pos_DnevniRacunFinTransakcija").Where(p => (long)p[1] == receipt).ToList();
+            Assert.Equal(100m, (decimal)payments.Single(p => (int)p[2] == 12)[5]);
+            Assert.Equal(39.99m, payments.Where(p => (int)p[2] == 1).Sum(p => (decimal)p[5]));
+            Assert.True(fixture.Until(() => fixture.Printer.Text.Substring(printed).Contains("100,00")));
         }
 
         [Fact]
