@@ -33,9 +33,10 @@ namespace Albeno.Pos.UI.Forms
         /// </summary>
         private void Populate()
         {
-            // Domestic buyer and discount types offer the tax number (10) and the personal number
-            // of a domestic person (11).
+            // Domestic buyer and discount types, and the refund of a regular receipt, offer the tax
+            // number (10) and the personal number of a domestic person (11).
             if (type == InvoiceRequestValidatorType.CommonValidationForDomesticCustomerWhichNeedBuyerId
+                || type == InvoiceRequestValidatorType.RegularInvoice
                 || type == InvoiceRequestValidatorType.ValidationForSubsidyWhichNeedEmbassyBuyerIdBuyerCostCenterId
                 || type == InvoiceRequestValidatorType.ValidationForVipWhichNeedBuyerId
                 || type == InvoiceRequestValidatorType.ValidationForVipWhichNeedEmbassyBuyerIdBuyerCostCenterId

@@ -1,0 +1,89 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// Refunds by receipt in the main window (the additional buttons Back and BackSplit, the sector's return type 3): a
+    /// receipt paid earlier is looked up by its number, the returned counts typed in the list, the buyer's tax number
+    /// given, and the refund signed by the fiscal service as a refund of that receipt, printed and saved linked to it.
+    /// </summary>
+    [Collection("PosTill")]
+    public class RefundTests
+    {
+        readonly TillFixture fixture;
+        string[] seen;
+
+        public RefundTests(TillFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        /// <summary>Bread and milk (204.99) paid in cash: the saved receipt's header.</summary>
+        JArray Sale(Window till)
+        {
+            till.Type("1001\n1002\n");
+            till.Press("buttonCash_Clicked");
+            till.Type("204.99\n\n");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            return (JArray)fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+        }
+
+        /// <summary>The additional button labelled with string N opens the refund of this receipt; the list gets these steps,
+        /// then F11 (OnYes), the amount confirmed and the buyer's tax number typed.</summary>
+        void Refund(Window till, int label, JArray receipt, params string[] list)
+        {
+            till.Answer("AdditionalButtons", "#" + label);
+            till.Answer("Backs", new[] { "=" + receipt[3], "OnEnter" }.Concat(list).Concat(new[] { "OnYes" }).ToArray());
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("PredefinedListTextBoxInput", "=101010101", "OnEnter");
+            till.Press("buttonAdditional_Clicked");
+            seen = till.Seen();
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+        }
+
+        [Fact]
+        public void TwoItemsOfASavedReceiptAreRefundedSignedAsItsRefundPrintedAndSavedLinkedToIt()
+        {
+            Window till = fixture.LogOn();
+            JArray sale = Sale(till);
+            int printed = fixture.Printer.Text.Length;
+            Refund(till, 124, sale, "=1", "OnEnter", "=1", "OnEnter");
+
+            var refund = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            Assert.Equal(-204.99m, (decimal)refund[7]);
+            Assert.Equal((string)sale[1], (string)refund[12]);
+            var lines = fixture.Rows("pos_DnevniRacunStavka").Where(l => (long)l[1] == (long)refund[0]).ToList();
+            Assert.Equal(new[] { 1001, 1002 }, lines.Select(l => (int)l[3]));
+            Assert.All(lines, l => Assert.Equal(-1m, (decimal)l[6]));
+            Assert.Equal(-204.99m, fixture.Rows("pos_DnevniRacunFinTransakcija").Where(p => (long)p[1] == (long)refund[0]).Sum(p => (decimal)p[5]));
+            var original = fixture.Rows("esir_Zurnal").First(j => (string)j[2] == (string)sale[1]);
+            // The refund (not its copy) refers to the original's number.
+            var journal = fixture.Rows("esir_Zurnal").Last(j => ((string)j[7]).Contains("\"invoiceType\":\"Normal\",\"transactionType\":\"Refund\""));
+            Assert.Contains("\"referentDocumentNumber\":\"" + original[3] + "\"", (string)journal[7]);
+            string slip = fixture.Printer.Text.Substring(printed);
+            Assert.Contains("РЕФУНДАЦИЈА", slip);
+            Assert.Contains("34,17", slip);
+            Assert.Contains("204,99", slip);
+        }
+
+        [Fact]
+        public void ASplitRefundRefundsTheWholeReceiptOfWhichOneItemIsReturned()
+        {
+            Window till = fixture.LogOn();
+            JArray sale = Sale(till);
+            // Bread returned, milk kept: the whole receipt is refunded, the kept milk goes on the new receipt's draft.
+            Refund(till, 195, sale, "=1", "OnEnter", "OnEnter");
+            Assert.Contains(seen, s => s.StartsWith("Permit: 65.00"));
+
+            var refund = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            Assert.Equal(-204.99m, (decimal)refund[7]);
+            Assert.Equal((string)sale[1], (string)refund[12]);
+            Assert.Equal(2, fixture.Rows("pos_DnevniRacunStavka").Count(l => (long)l[1] == (long)refund[0] && (decimal)l[6] == -1m));
+            Assert.Contains("РЕФУНДАЦИЈА", fixture.Printer.Text);
+        }
+    }
+}
