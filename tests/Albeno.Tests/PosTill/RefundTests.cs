@@ -71,19 +71,23 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
-        public void ASplitRefundRefundsTheWholeReceiptOfWhichOneItemIsReturned()
+        public void ASplitRefundRefundsTheWholeReceiptAndSellsTheKeptItemsOnANewOne()
         {
             Window till = fixture.LogOn();
             JArray sale = Sale(till);
-            // Bread returned, milk kept: the whole receipt is refunded, the kept milk goes on the new receipt's draft.
+            // Bread returned, milk kept: the whole receipt is refunded and the milk sold again on a new receipt.
             Refund(till, 195, sale, "=1", "OnEnter", "OnEnter");
             Assert.Contains(seen, s => s.StartsWith("Permit: 65.00"));
 
-            var refund = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            var headers = fixture.Rows("pos_DnevniRacunZaglavlje").SkipWhile(h => (string)h[1] != (string)sale[1]).ToList();
+            Assert.Equal(3, headers.Count);
+            JToken refund = headers[1], kept = headers[2];
             Assert.Equal(-204.99m, (decimal)refund[7]);
             Assert.Equal((string)sale[1], (string)refund[12]);
             Assert.Equal(2, fixture.Rows("pos_DnevniRacunStavka").Count(l => (long)l[1] == (long)refund[0] && (decimal)l[6] == -1m));
-            Assert.Contains("РЕФУНДАЦИЈА", fixture.Printer.Text);
+            Assert.Equal(139.99m, (decimal)kept[7]);
+            Assert.Equal(1002, (int)fixture.Rows("pos_DnevniRacunStavka").Single(l => (long)l[1] == (long)kept[0])[3]);
+            Assert.Equal(139.99m, (decimal)fixture.Rows("esir_Zurnal").Single(j => (string)j[2] == (string)kept[1])[5]);
         }
     }
 }

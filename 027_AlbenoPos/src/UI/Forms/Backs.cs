@@ -510,7 +510,9 @@ namespace Albeno.Pos.UI.Forms
                     ReceiptsStatistics statisticsNew = new ReceiptsStatistics();
                     statisticsNew.ReceiptCreated = DateTime.Now;
 
-                    errors = ReceiptOnBacks(statisticsNew, backsNew, draft.Payments, new ReceiptOnBacksNew(), draft);
+                    errors = fiscal.NoVoidItemOnFiscal
+                        ? ReceiptOnBacks(statisticsNew, backsNew, draft.Payments, new ReceiptOnBacksNew(), draft)
+                        : NewReceiptOnLine(statisticsNew, draft);
                     if (errors != null)
                     {
                         Message.Show(this, Strings.List[2], Strings.List[227], errors.Message);
@@ -605,6 +607,32 @@ namespace Albeno.Pos.UI.Forms
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The split refund's new receipt on an e-fiscal device, where ReceiptOnBacksNew leaves the
+        /// printer alone (NoVoidItemOnFiscal is false): the kept items signed as a sale, as the
+        /// main window signs one, the draft saved before its payments and the signature kept under
+        /// its GUID.
+        /// </summary>
+        private Errors NewReceiptOnLine(ReceiptsStatistics statistics, Draft draft)
+        {
+            Errors errors = fiscal.OpenFiscalReceipt(statistics, fiscal.User, host.PosNumber);
+            for (int i = 0; errors == null && i < draft.Items.Count; i++)
+            {
+                errors = fiscal.RegisterReceiptItem(draft.Records[i], draft.Items[i].Count, draft.Records[i].Price, 0);
+            }
+            errors = errors ?? host.Draft(draft, false, false, null);
+            foreach (Payment payment in draft.Payments)
+            {
+                errors = errors ?? fiscal.RegisterPayment(payment, payment.Total);
+            }
+            if (errors != null)
+            {
+                return errors;
+            }
+            statistics.PK_GUID_RECEIPT = draft.GuidHeaderReceipt;
+            return fiscal.CloseFiscalReceipt(statistics);
         }
 
         #endregion
