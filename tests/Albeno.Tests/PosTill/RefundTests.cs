@@ -88,6 +88,7 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(139.99m, (decimal)kept[7]);
             Assert.Equal(1002, (int)fixture.Rows("pos_DnevniRacunStavka").Single(l => (long)l[1] == (long)kept[0])[3]);
             Assert.Equal(139.99m, (decimal)fixture.Rows("esir_Zurnal").Single(j => (string)j[2] == (string)kept[1])[5]);
+            Assert.Contains(fixture.Rows("pos_RacunZaglavljePovratVeza"), v => (string)v[0] == (string)kept[1] && (string)v[1] == (string)refund[1]);
         }
     }
 }
