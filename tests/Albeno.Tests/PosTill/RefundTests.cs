@@ -71,6 +71,28 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
+        public void ARefundLeavesOnlyTheRestReturnableAndAReceiptRefundedInFullNothing()
+        {
+            Window till = fixture.LogOn();
+            JArray sale = Sale(till);
+            // The bread returned, then the list holds only the milk (its first row), then nothing.
+            Refund(till, 124, sale, "=1", "OnEnter");
+            Refund(till, 124, sale, "=1", "OnEnter");
+            var refunds = fixture.Rows("pos_DnevniRacunZaglavlje").SkipWhile(h => (string)h[1] != (string)sale[1]).Skip(1).ToList();
+            Assert.Equal(new[] { 1001, 1002 }, refunds.Select(r => (int)fixture.Rows("pos_DnevniRacunStavka").Single(l => (long)l[1] == (long)r[0])[3]));
+
+            // Another sale's cash in the drawer (without, the till refuses any refund), then the first receipt again.
+            Sale(till);
+            till.Answer("AdditionalButtons", "#124");
+            till.Answer("Message", "Close");
+            till.Answer("Backs", "=" + sale[3], "OnEnter", "Close");
+            till.Press("buttonAdditional_Clicked");
+            Assert.Contains(till.Seen(), s => s.StartsWith("Message: Receipt doesn’t contain items that can be returned"));
+            Assert.Empty(till.Unexpected());
+            Assert.Equal(refunds.Count + 1, fixture.Rows("pos_DnevniRacunZaglavlje").SkipWhile(h => (string)h[1] != (string)sale[1]).Count() - 1);
+        }
+
+        [Fact]
         public void ASplitRefundRefundsTheWholeReceiptAndSellsTheKeptItemsOnANewOne()
         {
             Window till = fixture.LogOn();
