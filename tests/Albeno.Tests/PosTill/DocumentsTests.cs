@@ -259,7 +259,8 @@ namespace Albeno.Tests.PosTill
             int printed = Bill(till);
             till.Answer("AdditionalButtons", "#732");
             till.Answer("Permit", "buttonOk_Clicked");
-            till.Answer("Partners", "=SKOLA", "OnEnter", "buttonOk_Clicked");
+            // Only the partners exempt from VAT are offered: the embassy, not SKOLA, which the search would list first.
+            till.Answer("Partners", "=OLA", "OnEnter", "buttonOk_Clicked");
             till.Answer("PredefinedListTextBoxInput", "=123456", "buttonSales_Clicked");
             till.Answer("PredefinedListTextBoxInput", "Down", "=ZP1", "buttonSales_Clicked");
             till.Answer("Paids", "=100", "OnEnter", "buttonOk_Clicked");
@@ -267,10 +268,14 @@ namespace Albeno.Tests.PosTill
             Quiet(till);
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
             JToken document = Document(4);
-            Assert.Equal(2, (int)document[5]);
+            Assert.Equal(4, (int)document[5]);
             Assert.Equal("~^31:123456~#11:ZP1", (string)document[9]);
             Assert.Equal(1001, (int)Items(document).Single()[2]);
-            Assert.Contains("AMBASADA", fixture.Printer.Text.Substring(printed));
+            string slip = fixture.Printer.Text.Substring(printed);
+            Assert.Contains("AMBASADA", slip);
+            // The exempt partner's bill is signed with the item net of its 20 % tax under the tax-free label.
+            Assert.Contains("Hleb beli 500g (Г)", slip);
+            Assert.Contains("Укупан износ:" + "54,17".PadLeft(27), slip);
         }
 
         [Fact]
