@@ -26,18 +26,19 @@ namespace Albeno.Pos.UI.Forms
         private IList<ButtonGroupInfo> groups;
         private bool waiting;
 
+        /// <summary>
+        /// A push a button, of the push's size; OnShown places the ones shown.
+        /// </summary>
         public void Initialize(IList<ButtonGroupInfo> groups)
         {
             this.groups = groups;
-            int columns = 0;
-            for (int row = 0; row < groups.Count; row++)
+            foreach (ButtonGroupInfo group in groups)
             {
-                int column = 0;
-                foreach (ButtonInfo info in groups[row].ButtonMap.Values)
+                foreach (ButtonInfo info in group.ButtonMap.Values)
                 {
                     Push push = new Push();
                     push.Ptr = info.Ptr;
-                    push.Bounds = new Rectangle(column * PushWidth, row * PushHeight, PushWidth, PushHeight);
+                    push.Size = new Size(PushWidth, PushHeight);
                     push.PushChanged += delegate(object sender, EventArgs e)
                     {
                         // Only a touch on the form shown runs a handler, once: the main window pushes the button of a mode
@@ -50,13 +51,9 @@ namespace Albeno.Pos.UI.Forms
                         info.Handler(sender, e);
                     };
                     info.Push = push;
-                    info.Position = new Coordinate(column, row);
                     Controls.Add(push);
-                    column++;
                 }
-                columns = Math.Max(columns, column);
             }
-            ClientSize = new Size(columns * PushWidth, groups.Count * PushHeight);
         }
 
         /// <summary>
