@@ -283,23 +283,17 @@ namespace StandIns.SqlServer
         /// a number, null, now, today or newid.</summary>
         private static object Value(string token, Dictionary<string, object> vars)
         {
-            // a+b: the sum of numbers (the next receipt number: @BrojRacuna+1); null if any is.
-            if (token.IndexOf('+') > 0 && !token.StartsWith("'"))
+            // a+b (the next receipt number: @BrojRacuna+1) and a*b*... (a line's value: @Kolicina*@ProdajnaCena): the sum of
+            // terms, each the product of its factors; null if any is.
+            foreach (char op in "+*")
             {
-                var terms = token.Split('+').Select(term => Value(term, vars)).ToList();
-                return terms.Contains(null) ? null : (object)terms.Sum(term => Convert.ToDecimal(term, CultureInfo.InvariantCulture));
-            }
-            // a*b*...: the product of numbers (a line's value: @Kolicina*@ProdajnaCena); null if any is.
-            if (token.IndexOf('*') > 0 && !token.StartsWith("'"))
-            {
-                decimal product = 1m;
-                foreach (var factor in token.Split('*'))
+                if (token.IndexOf(op) > 0 && !token.StartsWith("'"))
                 {
-                    var f = Value(factor, vars);
-                    if (f == null) return null;
-                    product *= Convert.ToDecimal(f, CultureInfo.InvariantCulture);
+                    var terms = token.Split(op).Select(term => Value(term, vars)).ToList();
+                    if (terms.Contains(null)) return null;
+                    var numbers = terms.Select(term => Convert.ToDecimal(term, CultureInfo.InvariantCulture));
+                    return op == '+' ? numbers.Sum() : numbers.Aggregate((x, y) => x * y);
                 }
-                return product;
             }
             if (token.StartsWith("@")) return vars.TryGetValue(token, out var v) ? v : null;
             if (token.StartsWith("'")) return token.Substring(1, token.Length - 2);
