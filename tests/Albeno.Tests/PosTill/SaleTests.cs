@@ -126,7 +126,8 @@ namespace Albeno.Tests.PosTill
             till.Answer("Rights", "=1111", "OnEnter");
             till.Answer("Reports", "OnX", "buttonEnd_Clicked");
             till.Answer("Permit", "buttonOk_Clicked");
-            till.Press("buttonReports_Clicked");
+            // Alt+R on the log-on page without touch.
+            till.Type("^R");
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
             Assert.True(fixture.Until(() => fixture.Printer.Text.Substring(printed).Contains("TOTAL:")));
@@ -145,7 +146,7 @@ namespace Albeno.Tests.PosTill
             // Clerk 2222 lacks the right to the reports.
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
             till.Answer("Message", "Close");
-            till.Press("buttonReports_Clicked");
+            till.Type("^R");
             Assert.DoesNotContain(till.Seen(), s => s.StartsWith("Reports:"));
 
             // A sale with a voided line adds what was paid for.
@@ -191,10 +192,12 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void TheClerkLogsOffFromTheAdditionalButtonsAndEndStopsTheTill()
         {
+            // Alt+O opens Other; Up from none lights the last button that takes a touch, and Log off is the sixth from the end
+            // on an empty receipt.
             Window till = fixture.LogOn();
-            till.Answer("AdditionalButtons", "#527");
+            till.Answer("AdditionalButtons", "Up", "Up", "Up", "Up", "Up", "Up", "OnEnter");
             till.Answer("Permit", "buttonOk_Clicked");
-            till.Press("buttonAdditional_Clicked");
+            till.Type("^O");
             Assert.True(fixture.Until(() => till.Read("Ptr") == "0"));
             TillFixture.Quiet(till.Unexpected());
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using Albeno.Pos.UI.Controls;
+using Albeno.Pos.UI.Graphics;
 
 namespace Albeno.Pos.UI.Forms
 {
@@ -25,6 +26,7 @@ namespace Albeno.Pos.UI.Forms
 
         private IList<ButtonGroupInfo> groups;
         private bool waiting;
+        private Push current;
 
         /// <summary>
         /// A push a button, of the push's size; OnShown places the ones shown.
@@ -92,7 +94,44 @@ namespace Albeno.Pos.UI.Forms
         protected override void OnVisibleChanged(EventArgs e)
         {
             waiting = Visible;
+            if (current != null)
+            {
+                current.BackColor = Colors.KhakiLight;
+                current = null;
+            }
             base.OnVisibleChanged(e);
+        }
+
+        /// <summary>
+        /// On the keyboard, as the dialogs' lists take it: the arrows step through the buttons that take a touch (the
+        /// current one lit), Enter touches it and Escape closes the form.
+        /// </summary>
+        protected override bool OnArrow(Keys keys)
+        {
+            List<Push> shown = groups.SelectMany(group => group.ButtonMap.Values).Select(info => info.Push).Where(push => push.Visible && push.Enabled).ToList();
+            if (shown.Count > 0)
+            {
+                int at = shown.IndexOf(current);
+                at = keys == Keys.Up || keys == Keys.Left ? (at < 1 ? shown.Count : at) - 1 : (at + 1) % shown.Count;
+                if (current != null)
+                    current.BackColor = Colors.KhakiLight;
+                current = shown[at];
+                current.BackColor = Colors.OrangeLight;
+            }
+            return true;
+        }
+
+        protected override bool OnEnter()
+        {
+            if (current != null)
+                current.Pushed = true;
+            return true;
+        }
+
+        protected override bool OnEscape()
+        {
+            Close();
+            return true;
         }
     }
 }

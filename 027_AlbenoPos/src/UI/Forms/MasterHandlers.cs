@@ -171,12 +171,21 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
-        /// Without touch the keypad hides with the buttons beside it; their keys are the payment dialog's (Paids): Alt+X
-        /// cash, Alt+L the list, Alt+D void, each while its button would take a touch.
+        /// Without touch the keypads hide with the buttons beside them; their keys are operator keys, as the payment
+        /// dialog's (Paids): Alt+X cash, Alt+L the list, Alt+D void, Alt+O Other, each while its button would take a touch,
+        /// and Alt+R the reports on the log-on page (the Reports dialog takes the keyboard without touch).
         /// </summary>
         protected override bool OnOperator(Keys keys)
         {
-            if (Ptr == 1 && keys == Keys.X && buttonCash.Enabled)
+            if (Ptr == 0 && keys == Keys.R)
+            {
+                buttonReports_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.O)
+            {
+                buttonAdditional_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.X && buttonCash.Enabled)
             {
                 buttonCash_Clicked(null, null);
             }
