@@ -161,20 +161,6 @@ namespace Albeno.Tests.PosTill
             Assert.Contains("DEPOZIT IZLAZ", fixture.Printer.Text);
         }
 
-        /// <summary>A report from the log-on page (Reports, 1111's password for the right, the report, confirmed): its TOTAL line.</summary>
-        decimal Report(Window till, string report)
-        {
-            int printed = fixture.Printer.Text.Length;
-            till.Answer("Rights", "=1111", "OnEnter");
-            till.Answer("Reports", report, "buttonEnd_Clicked");
-            till.Answer("Permit", "buttonOk_Clicked");
-            till.Press("buttonReports_Clicked");
-            TillFixture.Quiet(till.Unexpected());
-            TillFixture.Quiet(till.Thrown());
-            string total = fixture.Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
-            return decimal.Parse(total, new CultureInfo("sr-Latn-RS"));
-        }
-
         /// <summary>The clerk's session ended from the additional buttons (its X report and the question answered).</summary>
         void EndSession(Window till)
         {
@@ -194,11 +180,11 @@ namespace Albeno.Tests.PosTill
             EndSession(till);
             Assert.DoesNotContain(fixture.Rows("pos_PrijavaRada"), s => s[7].Type == Newtonsoft.Json.Linq.JTokenType.Null);
 
-            decimal day = Report(till, "OnX");
+            decimal day = fixture.Report(till, "OnX");
             Assert.True(day >= 65m, day.ToString());
             int ends = fixture.Rows("pos_KrajDana").Count;
             till.Answer("Message", "Close");
-            Assert.Equal(day, Report(till, "OnZ"));
+            Assert.Equal(day, fixture.Report(till, "OnZ"));
             Assert.Equal(ends + 1, fixture.Rows("pos_KrajDana").Count);
 
             // The next X finds nothing sold since the Z.

@@ -119,22 +119,6 @@ namespace Albeno.Tests.PosTill
             Assert.Equal((long)header[3] + 1, (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3]);
         }
 
-        /// <summary>The X report from the log-on page (Reports, a clerk's password for the right, X, confirmed): its TOTAL line.</summary>
-        decimal XReport(Window till)
-        {
-            int printed = fixture.Printer.Text.Length;
-            till.Answer("Rights", "=1111", "OnEnter");
-            till.Answer("Reports", "OnX", "buttonEnd_Clicked");
-            till.Answer("Permit", "buttonOk_Clicked");
-            // Alt+R on the log-on page without touch.
-            till.Type("^R");
-            TillFixture.Quiet(till.Unexpected());
-            TillFixture.Quiet(till.Thrown());
-            Assert.True(fixture.Until(() => fixture.Printer.Text.Substring(printed).Contains("TOTAL:")));
-            string total = fixture.Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
-            return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
-        }
-
         [Fact]
         public void TheXReportNeedsTheRightAndPrintsTheDaysTotals()
         {
@@ -150,14 +134,14 @@ namespace Albeno.Tests.PosTill
             Assert.DoesNotContain(till.Seen(), s => s.StartsWith("Reports:"));
 
             // A sale with a voided line adds what was paid for.
-            decimal before = XReport(till);
+            decimal before = fixture.Report(till, "OnX");
             till = fixture.LogOn();
             till.Type("1001\n1002\n");
             till.Set("pushReceiptList.Pushed", true);
             till.Press("buttonDelete_Clicked");
             till.Set("pushReceiptList.Pushed", false);
             PayCash(till, "100");
-            Assert.Equal(before + 65m, XReport(fixture.LogOff()));
+            Assert.Equal(before + 65m, fixture.Report(fixture.LogOff(), "OnX"));
         }
 
         [Fact]
