@@ -92,22 +92,12 @@ namespace Albeno.Tests.PosTill
             Assert.True(fixture.Printer.Received.Length > sent);
         }
 
-        /// <summary>The receipt paid in cash: its number as saved.</summary>
-        long Sell(Window till, string codes, string amount)
-        {
-            till.Type(codes);
-            till.Press("buttonCash_Clicked");
-            till.Type(amount + "\n\n");
-            TillFixture.Quiet(till.Thrown());
-            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
-            return (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3];
-        }
-
         [Fact]
         public void TheLastReceiptIsCopiedFromTheJournal()
         {
             Window till = fixture.LogOn();
-            Sell(till, "1001\n", "65");
+            till.Type("1001\n");
+            fixture.PayCash(till, "65");
             var original = fixture.Rows("esir_Zurnal").Last();
             int printed = fixture.Printer.Text.Length;
             // Typed as the receipt shows it (its PFR number), then printed (Alt+F7 or the Print button).
@@ -176,7 +166,8 @@ namespace Albeno.Tests.PosTill
         public void TheSessionEndsAndTheZReportClearsTheDay()
         {
             Window till = fixture.LogOn();
-            Sell(till, "1001\n", "65");
+            till.Type("1001\n");
+            fixture.PayCash(till, "65");
             EndSession(till);
             Assert.DoesNotContain(fixture.Rows("pos_PrijavaRada"), s => s[7].Type == Newtonsoft.Json.Linq.JTokenType.Null);
 

@@ -24,11 +24,7 @@ namespace Albeno.Tests.PosTill
         JArray Sale(Window till)
         {
             till.Type("1001\n1002\n");
-            till.Press("buttonCash_Clicked");
-            till.Type("204.99\n\n");
-            TillFixture.Quiet(till.Unexpected());
-            TillFixture.Quiet(till.Thrown());
-            return (JArray)fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            return fixture.PayCash(till, "204.99");
         }
 
         /// <summary>The additional button labelled with string N opens the refund of this receipt; the list gets these steps,

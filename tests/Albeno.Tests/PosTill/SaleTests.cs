@@ -21,17 +21,6 @@ namespace Albeno.Tests.PosTill
 
         string Total(Window till) => till.Read("receiptsMaster.Receipt.Total");
 
-        /// <summary>The receipt paid in cash with this amount typed (Cash, the amount, Enter twice) and shown empty again.</summary>
-        void PayCash(Window till, string amount)
-        {
-            till.Press("buttonCash_Clicked");
-            // Enter shows the change, a second Enter closes the receipt.
-            till.Type(amount + "\n\n");
-            TillFixture.Quiet(till.Unexpected());
-            TillFixture.Quiet(till.Thrown());
-            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
-        }
-
         [Fact]
         public void ItemsAreEnteredByCodeByTheReaderAndWithAQuantityAndAnUnknownCodeIsRefused()
         {
@@ -51,7 +40,7 @@ namespace Albeno.Tests.PosTill
             Assert.Equal("399.99", Total(till));
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
-            PayCash(till, "400");
+            fixture.PayCash(till, "400");
         }
 
         [Fact]
@@ -80,7 +69,7 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonPrice_Clicked");
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
-            PayCash(till, "204.99");
+            fixture.PayCash(till, "204.99");
         }
 
         [Fact]
@@ -95,7 +84,7 @@ namespace Albeno.Tests.PosTill
             till.Set("pushReceiptList.Pushed", false);
             Assert.Equal("139.99", Total(till));
             TillFixture.Quiet(till.Thrown());
-            PayCash(till, "139.99");
+            fixture.PayCash(till, "139.99");
         }
 
         [Fact]
@@ -104,7 +93,7 @@ namespace Albeno.Tests.PosTill
             Window till = fixture.LogOn();
             int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
             till.Type("1001\n1002\n");
-            PayCash(till, "600");
+            fixture.PayCash(till, "600");
 
             var header = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
             Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
@@ -115,7 +104,7 @@ namespace Albeno.Tests.PosTill
 
             // The next receipt is numbered on from this one.
             till.Type("1001\n");
-            PayCash(till, "65");
+            fixture.PayCash(till, "65");
             Assert.Equal((long)header[3] + 1, (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[3]);
         }
 
@@ -125,7 +114,7 @@ namespace Albeno.Tests.PosTill
             // A sale of the day first: the X report refuses a day without one.
             Window till = fixture.LogOn();
             till.Type("1001\n");
-            PayCash(till, "65");
+            fixture.PayCash(till, "65");
             till = fixture.LogOff();
             // Clerk 2222 lacks the right to the reports.
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
@@ -140,7 +129,7 @@ namespace Albeno.Tests.PosTill
             till.Set("pushReceiptList.Pushed", true);
             till.Press("buttonDelete_Clicked");
             till.Set("pushReceiptList.Pushed", false);
-            PayCash(till, "100");
+            fixture.PayCash(till, "100");
             Assert.Equal(before + 65m, fixture.Report(fixture.LogOff(), "OnX"));
         }
 

@@ -160,6 +160,19 @@ namespace Albeno.Tests.PosTill
             Assert.True(list.Length == 0, string.Join("\n", list));
         }
 
+        /// <summary>The receipt paid in cash with this amount typed (Cash, the amount, Enter twice) and shown empty again: its
+        /// header as saved.</summary>
+        public JArray PayCash(Window till, string amount)
+        {
+            till.Press("buttonCash_Clicked");
+            // Enter shows the change, a second Enter closes the receipt.
+            till.Type(amount + "\n\n");
+            Quiet(till.Unexpected());
+            Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            return (JArray)Rows("pos_DnevniRacunZaglavlje").Last();
+        }
+
         /// <summary>A report from the log-on page (Alt+R, 1111's password for the right, the report, confirmed): its TOTAL line.</summary>
         public decimal Report(Window till, string report)
         {
