@@ -146,7 +146,7 @@ namespace Albeno.Pos.UI
                 "DEPOSIT LIST",	//115
 				"    CASH REGISTER           FREE        ",	//116
 				"    CASH REGISTER      NOT IN FUNCTION  ", //117
-				"ITEMS NUMBER   AMOUNT", //118
+				"ITEMS NUMBER  AMOUNT", //118
 				"VOID    ", //119
 				"     ALL ITEMS      |       VOIDED       ", //120
 				"Irregular Item amount",	//121
