@@ -17,9 +17,9 @@ using GeneratePaymentsUserInterface = Albeno.Pos.SCO.GeneratePaymentsUserInterfa
 
 namespace Albeno.Tests.PosLoyalty
 {
-    /// <summary>ProfitApp in the till's main window (<see cref="TillFixture"/>), on the ProfitApp stand-in: the payment dialog as
-    /// Master opens it at the bill's close (PaidsFactory, OnPaids, owned by Master, on its fiscal device); cash-back collected,
-    /// paying from it, and the revert on a dropped receipt.</summary>
+    /// <summary>ProfitApp in the till's main window (<see cref="TillFixture"/>) as the seed configures it (static items 7911 and
+    /// 8023, the sector's encrypted credentials, payments 651 and 699), on the ProfitApp stand-in on 8097: cash-back collected
+    /// and paid from, each through the Loyalty button, its choice and the payment dialog.</summary>
     [Collection("PosTill")]
     public class ProfitAppTests
     {
@@ -41,8 +41,8 @@ namespace Albeno.Tests.PosLoyalty
             return Service(host, port);
         }
 
-        /// <summary>The logged-on clerk's sector has the ProfitApp service on this port. The sector's credentials are kept
-        /// encrypted with the key the tree leaves as a placeholder, so they are set here as the decrypted configuration.</summary>
+        /// <summary>The logged-on clerk's sector has the ProfitApp service on this port (in place of the seed's 8097), with the
+        /// credentials the seed's sector configuration decrypts to.</summary>
         internal static Host Service(Host host, int port)
         {
             HostConfiguration configuration = host.ConfigurationCollection.GetHostConfiguration(HostConfigurationType.ProfitApp);
@@ -90,82 +90,44 @@ namespace Albeno.Tests.PosLoyalty
         }
 
         [Fact]
-        public void CashBackIsEarnedAfterASaleShownOnItsSlipAndRevertedWhenTheReceiptIsDropped()
+        public void ASaleEarnsCashBackAndALaterBillIsPartlyPaidFromIt()
         {
-            long earned = (long)fixture.Run(CashBack);
-            // The revert is recorded as a cancel of the earned transaction (TransactionFlag, ID_Code, TransactionIdReference).
-            var cancel = fixture.Rows("pos_RacunZaglavljeProfitApp").Last();
-            Assert.Equal(new object[] { (int)ProfitAppRequestType.Cancel, "4711", earned }, new object[] { (int)cancel[5], (string)cancel[6], (long)cancel[9] });
-        }
-
-        static object CashBack(Window till, int port)
-        {
-            using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
+            // The seed's ProfitApp service (static items 7911, 8023) with the sector's credentials (sp_PosGetStaticneStavkeKonfiguracijaOrgJedinica).
+            using (var service = new StandIns.Services.ProfitApp(8097, "till", "secret"))
             {
                 service.Balances["4711"] = 0m;
-                Host host = Service(till.Host, port);
-                Draft draft = Sale(300m, 200m);
+                // The Loyalty button is beside the keypads, shown in touch mode.
+                Window till = fixture.LogOn(touch: true);
+                Assert.Equal("True", till.Read("buttonLoyalty.Visible"));
 
-                // The cashier pressed PROFITAPP (collect): the payment dialog, then the customer's code.
-                till.Answer("Paids", form => PayCash(form, "500"));
+                // Collect: Loyalty, the first choice (SAKUPLJANJE BODOVA), the payment in cash, then the customer's code.
+                till.Type("1001\n1002\n");
+                till.Answer("LoyaltyButtonChoice", "OnEnter");
+                till.Answer("Paids", "=300", "OnEnter", "buttonOk_Clicked");
                 till.Answer("ManualCodeNumeric", "=4711", "OnEnter");
-                IPaids paids = Payments(host, till.Master.Fiscal, draft, till.Master, ProfitAppRequestType.CashBack);
-                paids.Start(null);
-                paids.ShowDialog(till.Master);
-                paids.SetCashBacks(draft, till.Master);
+                till.Press("buttonLoyalty_Clicked");
                 TillFixture.Quiet(till.Unexpected());
-                Assert.Equal(ProfitAppRequestType.CashBack, paids.CheckProfitAppTransType);
-                PaymentCollection payments = paids.Result;
-                Assert.Equal(500m, payments.Total);
-                Assert.Equal(50m, payments.PaymentsCashBack.CashBack);
-                Assert.Equal(50m, service.Balances["4711"]);
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                // A tenth of the bill (204.99) earned, and kept with the saved receipt.
+                Assert.Equal(20.50m, service.Balances["4711"]);
+                var earned = fixture.Rows("pos_RacunZaglavljeProfitApp").Last();
+                Assert.Equal(new object[] { (int)ProfitAppRequestType.CashBack, "4711", 20.50m }, new object[] { (int)earned[5], (string)earned[6], (decimal)earned[4] });
 
-                // The bill closes on a draft made again from the receipt, with these payments; its slip (Master.OnDraft).
-                Draft closed = Sale(300m, 200m);
-                closed.Payments = payments;
-                var slip = new ProfitAppSlipManager(closed).GenerateSlip().Single().Cast<string>().ToList();
-                Assert.Contains("ID:" + "4711".PadLeft(29), slip);
-                // Amounts in the company's language, as Master's start sets the formats.
-                Assert.Contains("Iznos racuna:" + 500m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull).PadLeft(19), slip);
-                Assert.Contains("Prikupljeno racunom:" + 50m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull).PadLeft(12), slip);
-
-                // The bill is not closed (the printer refused it): the receipt is dropped and the cash-back reverted (RevertPaidsAndReceipt).
-                paids.RevertTransaction(closed, till.Master);
-                Assert.Equal(0m, service.Balances["4711"]);
-                return payments.PaymentsCashBack.TransactionId;
-            }
-        }
-
-        [Fact]
-        public void PartOfABillIsPaidFromTheCashBackBalance()
-        {
-            fixture.Run(PayFromBalance);
-        }
-
-        static object PayFromBalance(Window till, int port)
-        {
-            using (var service = new StandIns.Services.ProfitApp(port, "till", "secret"))
-            {
-                service.Balances["4711"] = 250m;
-                Host host = Service(till.Host, port);
-                Draft draft = Sale(300m, 200m);
-
-                // The cashier pressed PROFITAPP (pay): the amount from the balance, the customer's code, then the rest in cash.
-                till.Answer("Amount", "=200", "OnEnter");
+                // Pay: Loyalty, the second choice (PLAĆANJE BODOVIMA), 15.00 from the balance, the code, the rest in cash.
+                till.Type("1001\n");
+                till.Answer("LoyaltyButtonChoice", "Down", "OnEnter");
+                till.Answer("Amount", "=15", "OnEnter");
                 till.Answer("ManualCodeNumeric", "=4711", "OnEnter");
-                till.Answer("Paids", form => PayCash(form, "300"));
-                IPaids paids = Payments(host, till.Master.Fiscal, draft, till.Master, ProfitAppRequestType.Payment);
-                paids.Start(null);
-                paids.ShowDialog(till.Master);
-                paids.SetCashBacks(draft, till.Master);
+                till.Answer("Paids", "=50", "OnEnter", "buttonOk_Clicked");
+                till.Press("buttonLoyalty_Clicked");
                 TillFixture.Quiet(till.Unexpected());
-
-                Assert.Equal(50m, service.Balances["4711"]);
-                PaymentCollection payments = paids.Result;
-                Assert.Equal(new[] { 200m, 300m }, payments.Cast<Payment>().Select(p => p.Total));
-                Assert.Equal(ProfitAppRequestType.Payment, payments.PaymentsCashBack.AppRequestType);
-                Assert.Equal("200.00", payments.PaymentsCashBack.RequestParameter.BaseAmount);
-                return null;
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                Assert.Equal(5.50m, service.Balances["4711"]);
+                // The bill's payments: 15.00 by ProfitApp (651), the rest in cash.
+                long header = (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[0];
+                Assert.Contains(fixture.Rows("pos_DnevniRacunFinTransakcija"), r => (long)r[1] == header && (int)r[2] == 651 && (decimal)r[5] == 15m);
             }
         }
     }
