@@ -2,7 +2,8 @@
 // product: the paths 034 IxdaTia.TelmeTec.InitializePaths sets. It knows the cards it is started with,
 // each with the offer/coupon codes it may redeem, and keeps what it is sent:
 //   POST accountInfo                points from the transactions sent for the card so far
-//   POST transaction                records a sale; it earns 1 point for each whole 100 of its amount
+//   POST transaction                records a sale; it earns 1 point for each whole 100 of its amount; the reserved coupon
+//                                  items it names (couponRedemptionItemId of authorizationTransactionId) are used
 //   POST redeemOffer | couponRedemption          reserves the card's free codes (item status 50 = OK)
 //   PUT  redeemOffer|couponRedemption/{id}/confirm   uses the reserved items listed by id
 //   PUT  redeemOffer|couponRedemption/{request code}/cancel   frees what that request reserved
@@ -177,6 +178,9 @@ namespace StandIns.Services
             if (card == null || !accounts.TryGetValue(card, out var account)) return Error("CARD_NOT_FOUND", card);
             decimal amount = (decimal?)transaction["amount"] ?? (transaction["transactionItems"] ?? new JArray()).Sum(i => (decimal?)i["amount"] ?? 0);
             decimal points = Math.Floor(amount / 100);
+            // The card's coupons the sale used, named by their redemption and item: used.
+            foreach (var item in (transaction["transactionItems"] ?? new JArray()).Where(i => ((long?)i["couponRedemptionItemId"] ?? 0) > 0))
+                Confirm((string)item["authorizationTransactionId"], new JArray(item["couponRedemptionItemId"]));
             account.Amounts.Add(amount);
             account.Points.Add(points);
             return new

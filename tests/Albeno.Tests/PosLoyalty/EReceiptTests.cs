@@ -53,7 +53,7 @@ namespace Albeno.Tests.PosLoyalty
             {
                 string folder = Path.Combine(Path.GetTempPath(), "vreceipt-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
-                using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000001"))
+                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000001"))
                 {
                     ILoyaltyCardValidator validator = CardHoldersSale(till, "9000001", SuperCardOfferTests.Validator(till));
                     Draft draft = till.CloseBill();
@@ -83,16 +83,13 @@ namespace Albeno.Tests.PosLoyalty
         {
             SuperCardOfferTests.SuperCardTill(fixture, (till, port) =>
             {
-                using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000002"))
+                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000002"))
                 {
                     // The holder of card 9000002 takes the receipts digitally; the sector sends its e-receipts to SuperCard.
                     service.DigitalReceipts.Add("9000002");
                     // The validator Master's log-on makes for a printer other than the ESIR's (TMSRB takes the e-receipt from the
-                    // signed receipt's journal), with the credentials as they decrypt (and the card numbers, as for Master's own).
-                    SuperCardOfferTests.Validator(till);
+                    // signed receipt's journal).
                     var superCard = (LoyaltySuperCardValidator)new LoyaltyCardValidatorFactory(till.Master, till.Host, new PosConfigurationManagerFactory().Create().Create().Printer, false, till.Get<Shortcuts>("shortcutsMaster")).Create(Albeno.Pos.Hosts.LoyaltyCardType.SuperCard);
-                    superCard.Configuration.ApiUser = "pos";
-                    superCard.Configuration.ApiPassword = "secret";
                     ILoyaltyCardValidator validator = CardHoldersSale(till, "9000002", superCard);
                     Draft draft = till.CloseBill();
                     till.Answer("Paids", form => ProfitAppTests.PayCash(form, "204.99"));

@@ -36,7 +36,7 @@ namespace Albeno.Tests.PosLoyalty
         }
 
         /// <summary>The steps on a till of a SuperCard sector with self-scan (static items 4405, 7590, 7591, 7140).</summary>
-        private void SelfScanTill(string password, Func<Window, int, object> steps) => SuperCardOfferTests.SuperCardTill(fixture, steps,
+        private void SelfScanTill(string password, Func<Window, int, object> steps) => SuperCardOfferTests.SuperCardTill(fixture, steps, false,
             (StaticItemType.EnableSelfScan, StaticItemDataType.Integer, "1"),
             (StaticItemType.VirtualBasketUserName, StaticItemDataType.String, "mpc"),
             (StaticItemType.VirtualBasketPassword, StaticItemDataType.String, password),
@@ -76,7 +76,7 @@ namespace Albeno.Tests.PosLoyalty
             SelfScanTill("mpc-pass", (till, port) =>
             {
                 using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
-                using (var superCard = new SuperCard(port, "pos", "secret", "9000003"))
+                using (var superCard = new SuperCard(port, "till", "secret", "9000003"))
                 {
                     fraud.Put(77, "9000003",
                         new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 },
@@ -117,10 +117,9 @@ namespace Albeno.Tests.PosLoyalty
             SelfScanTill("mpc-pass", (till, port) =>
             {
                 using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
-                using (var superCard = new SuperCard(port, "pos", "secret", "9000003"))
+                using (var superCard = new SuperCard(port, "till", "secret", "9000003"))
                 {
                     fraud.Put(78, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 3, price = 6500 });
-                    SuperCardOfferTests.Validator(till);
                     var proxy = TakeOver(till, 78, out IScanQRCode scan);
                     Assert.Null(proxy.CloseShopping());
                     // The basket's preview: the cashier confirms the partial check.
@@ -143,11 +142,10 @@ namespace Albeno.Tests.PosLoyalty
             SelfScanTill("wrong", (till, port) =>
             {
                 using (var fraud = new FraudService(FraudPort, "mpc", "mpc-pass") { RescanPercent = 50 })
-                using (var superCard = new SuperCard(port, "pos", "secret", "9000003"))
+                using (var superCard = new SuperCard(port, "till", "secret", "9000003"))
                 {
                     fraud.Put(79, "9000003", new FraudService.Item() { barcode = "8600000000017", internalCode = "1001", name = "Hleb beli 500g", quantity = 1, price = 6500 });
                     fraud.Put(80, "9000003", new FraudService.Item() { barcode = "8600000000024", internalCode = "1002", name = "Mleko 1l", quantity = 2.5m, price = 13999 });
-                    SuperCardOfferTests.Validator(till);
                     // The fraud service refuses the till's credentials; the cashier gives up the retry.
                     var proxy = TakeOver(till, 79, out IScanQRCode scan);
                     Assert.Null(proxy.CloseShopping());

@@ -16,7 +16,8 @@ namespace Albeno.Tests.PosLoyalty
     /// coupon bill discount with on-line authorisation) taken by the coupon form (BarcodeCoupons, as Master makes it), redeemed
     /// by Master.RedeemOfferCheck and, once the bill is closed without a loyalty customer, confirmed by Master.OnSetTransaction;
     /// and a card holder's money paid at the close through the receipt modifiers (SuperCardRedemptionReceiptModifier,
-    /// SuperCardPaymentFactory's dialog), given back when the bill is dropped.
+    /// SuperCardPaymentFactory's dialog), given back when the bill is dropped. From the window itself (issue 43): a card signed in
+    /// through the Loyalty button and the card dialog, its coupon redeemed and part of the bill paid from it at Cash.
     /// </summary>
     [Collection("PosTill")]
     public class SuperCardOfferTests
@@ -28,21 +29,14 @@ namespace Albeno.Tests.PosLoyalty
             this.fixture = fixture;
         }
 
-        /// <summary>The steps on a till of a SuperCard sector whose service is on the port they get (and these other settings).</summary>
-        internal static object SuperCardTill(TillFixture fixture, Func<Window, int, object> steps, params (StaticItemType, StaticItemDataType, string)[] settings) =>
-            fixture.Run(steps, 1, new[] { (StaticItemType.LoyaltyServicePath, StaticItemDataType.String, "http://127.0.0.1:{port}/"), (StaticItemType.LoyaltyCardWebTimeout, StaticItemDataType.Integer, "5") }.Concat(settings).ToArray());
+        /// <summary>The steps on a till of a SuperCard sector (in touch mode when asked) whose service is on the port they get (and
+        /// these other settings); the seed gives it the credentials (static items 5407/5408, encrypted, for the user till and the
+        /// password secret) and the card numbers the card dialog takes (the log-on's REGEX_LOYALTY_PROMPT).</summary>
+        internal static object SuperCardTill(TillFixture fixture, Func<Window, int, object> steps, bool touch = false, params (StaticItemType, StaticItemDataType, string)[] settings) =>
+            fixture.Run(steps, touch, 1, new[] { (StaticItemType.LoyaltyServicePath, StaticItemDataType.String, "http://127.0.0.1:{port}/"), (StaticItemType.LoyaltyCardWebTimeout, StaticItemDataType.Integer, "5") }.Concat(settings).ToArray());
 
-        /// <summary>The SuperCard validator Master's log-on made. The sector's SuperCard credentials are kept encrypted with the key
-        /// the tree leaves as a placeholder: they are set here as they decrypt; and the card numbers the card dialog takes (the
-        /// log-on's REGEX_LOYALTY_PROMPT).</summary>
-        internal static ILoyaltyCardValidator Validator(Window till)
-        {
-            var validator = till.Get<LoyaltySuperCardValidator>("loyaltyCardValidator");
-            validator.Configuration.ApiUser = "pos";
-            validator.Configuration.ApiPassword = "secret";
-            till.Host.User.Point.RegexLoyaltyRegisterPrompt = new System.Collections.Generic.List<string> { "^9[0-9]{6}$" };
-            return validator;
-        }
+        /// <summary>The SuperCard validator Master's log-on made.</summary>
+        internal static ILoyaltyCardValidator Validator(Window till) => till.Get<LoyaltySuperCardValidator>("loyaltyCardValidator");
 
         /// <summary>A coupon of discount 000006: serial, not unique, 10 %, valid today, no minimal amount.</summary>
         static string Coupon(string serial) => "9" + serial + "0" + "10" + "000006" + DateTime.Today.ToString("ddMMyy") + "0000" + "7";
@@ -55,6 +49,51 @@ namespace Albeno.Tests.PosLoyalty
             Assert.Equal(string.Empty, coupons.OnEnterSCO(coupon));
         }
 
+        /// <summary>The cashier of a SuperCard till in touch mode signs the customer's card in with the Loyalty button; at Cash the
+        /// card's coupon is redeemed and part of the bill paid from the card.</summary>
+        [Fact]
+        public void ACardSignedInOnTheReceiptHasItsCouponRedeemedAndPaysPartOfTheBill()
+        {
+            SuperCardTill(fixture, (till, port) =>
+            {
+                string coupon = Coupon("0000005");
+                // The card holds a coupon of discount 000006 and 120.00 on its balance.
+                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000005:" + coupon))
+                {
+                    service.Balances["9000005"] = 120m;
+                    // Loyalty, its first choice (VELSAREN), the card typed in the card dialog: signed in on the receipt.
+                    Assert.Equal("True", till.Read("buttonLoyalty.Visible"));
+                    till.Type("2*1002\n");
+                    till.Answer("LoyaltyButtonChoice", "OnEnter");
+                    till.Answer("CardDialog", "=9000005", "OnEnter");
+                    till.Press("buttonLoyalty_Clicked");
+                    Assert.Equal("9000005", till.Read("receiptsMaster.LoyaltyCustomerIdentifier"));
+
+                    // Cash: the card's coupon is put on the bill and redeemed (10 % of 279.98), the cashier is told, 50.00 is
+                    // paid from the card and the rest in cash.
+                    till.Answer("MessageAlert", "Close");
+                    till.Answer("SuperCardPayment", "=50", "OnEnter");
+                    till.Press("buttonCash_Clicked");
+                    Assert.Equal("reserved", service.CodeState("9000005", coupon));
+                    Assert.Equal(70m, service.Balances["9000005"]);
+                    till.Type("300\n\n");
+                    Assert.Contains(till.Seen(), s => s.StartsWith("MessageAlert: SuperCard kupon 10%"));
+                    TillFixture.Quiet(till.Unexpected());
+                    TillFixture.Quiet(till.Thrown());
+                    Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                    // The sale sent for the card uses the coupon.
+                    Assert.Equal("used", service.CodeState("9000005", coupon));
+                    return null;
+                }
+            }, touch: true);
+            // The bill: 279.98 less the coupon's 28.00 and the card's 50.00, paid 300.00 in cash; the coupon and the card's
+            // payment kept with it.
+            var header = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            Assert.Equal(201.98m, (decimal)header[7]);
+            Assert.Contains(fixture.Rows("pos_RacunBarkodPopustIskoriscen"), r => (long)r[0] == (long)header[0] && ((string)r[1]).StartsWith("90000005"));
+            Assert.Contains(fixture.Rows("pos_RacunPlacanjeBodovima"), r => (long)r[0] == (long)header[0] && (string)r[1] == "9000005" && (decimal)r[2] == 50m);
+        }
+
         [Fact]
         public void OnLineCouponIsRedeemedAtTheBillsCloseAndConfirmedAfterIt()
         {
@@ -62,9 +101,8 @@ namespace Albeno.Tests.PosLoyalty
             {
                 string coupon = Coupon("0000001");
                 // The coupon is one of no card (a paper coupon), the customer shows no SuperCard.
-                using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", ":" + coupon))
+                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", ":" + coupon))
                 {
-                    Validator(till);
                     SaleWithCoupon(till, coupon);
 
                     // The bill's close: the on-line coupons redeemed (reserved) at the service, then the discounts.
@@ -94,9 +132,8 @@ namespace Albeno.Tests.PosLoyalty
             SuperCardTill(fixture, (till, port) =>
             {
                 // The service knows no such coupon.
-                using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", ":" + Coupon("0000002")))
+                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", ":" + Coupon("0000002")))
                 {
-                    Validator(till);
                     string coupon = Coupon("0000003");
                     SaleWithCoupon(till, coupon);
 
@@ -117,7 +154,7 @@ namespace Albeno.Tests.PosLoyalty
         {
             SuperCardTill(fixture, (till, port) =>
             {
-                using (var service = new StandIns.Services.SuperCard(port, "pos", "secret", "9000004"))
+                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000004"))
                 {
                     service.Balances["9000004"] = 120m;
                     // The customer's SuperCard, typed in the card dialog, activates the receipt modifiers (Master.ActivateLoyalty)

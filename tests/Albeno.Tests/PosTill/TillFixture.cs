@@ -102,7 +102,10 @@ namespace Albeno.Tests.PosTill
         /// (pos_KasaPodaci.KoristimTipLoyaltyWeb, 1: SuperCard); "{port}" in a value is a free port, which the steps get for their
         /// service. After the steps the till ends, the settings are as they were and the receipt left open is dropped (the
         /// recovery log, pos_RacunLog, as it was).</summary>
-        internal object Run(Func<Window, int, object> steps, int loyaltyWeb = 0, params (StaticItemType type, StaticItemDataType dataType, string value)[] items)
+        internal object Run(Func<Window, int, object> steps, int loyaltyWeb = 0, params (StaticItemType type, StaticItemDataType dataType, string value)[] items) => Run(steps, false, loyaltyWeb, items);
+
+        /// <summary>As above, on a till in touch mode (the buttons beside the keypads shown) when touch is set.</summary>
+        internal object Run(Func<Window, int, object> steps, bool touch, int loyaltyWeb, params (StaticItemType type, StaticItemDataType dataType, string value)[] items)
         {
             string[] kept = { "pos_StaticneStavke", "pos_KasaPodaci", "pos_RacunLog" };
             JToken[] saved = null;
@@ -126,7 +129,7 @@ namespace Albeno.Tests.PosTill
             });
             try
             {
-                return LogOn().Run(steps, port);
+                return LogOn(touch).Run(steps, port);
             }
             finally
             {
