@@ -58,9 +58,8 @@ namespace Albeno.Tests.PosLoyalty
             {
                 string coupon = Coupon("0000005");
                 // The card holds a coupon of discount 000006 and 120.00 on its balance.
-                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000005:" + coupon))
+                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000005=120:" + coupon))
                 {
-                    service.Balances["9000005"] = 120m;
                     // Loyalty, its first choice (VELSAREN), the card typed in the card dialog: signed in on the receipt.
                     Assert.Equal("True", till.Read("buttonLoyalty.Visible"));
                     till.Type("2*1002\n");
@@ -92,6 +91,27 @@ namespace Albeno.Tests.PosLoyalty
             Assert.Equal(201.98m, (decimal)header[7]);
             Assert.Contains(fixture.Rows("pos_RacunBarkodPopustIskoriscen"), r => (long)r[0] == (long)header[0] && ((string)r[1]).StartsWith("90000005"));
             Assert.Contains(fixture.Rows("pos_RacunPlacanjeBodovima"), r => (long)r[0] == (long)header[0] && (string)r[1] == "9000005" && (decimal)r[2] == 50m);
+        }
+
+        /// <summary>A number the till's card pattern does not take is refused in the card dialog, though the service knows it.</summary>
+        [Fact]
+        public void ANumberNotOfTheCardPatternIsNotSignedIn()
+        {
+            SuperCardTill(fixture, (till, port) =>
+            {
+                using (new StandIns.Services.SuperCard(port, "till", "secret", "8000005"))
+                {
+                    till.Type("1002\n");
+                    till.Answer("LoyaltyButtonChoice", "OnEnter");
+                    till.Answer("CardDialog", "=8000005", "OnEnter");
+                    till.Answer("MessageAlert", "Close");
+                    till.Press("buttonLoyalty_Clicked");
+                    Assert.Contains(till.Seen(), s => s.StartsWith("MessageAlert:") && s.ToUpper().Contains("SUPER KARTICE"));
+                    TillFixture.Quiet(till.Unexpected());
+                    Assert.Equal("", till.Read("receiptsMaster.LoyaltyCustomerIdentifier"));
+                    return null;
+                }
+            }, touch: true);
         }
 
         [Fact]
