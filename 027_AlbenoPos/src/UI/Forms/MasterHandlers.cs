@@ -252,7 +252,8 @@ namespace Albeno.Pos.UI.Forms
         /// The receipt's buttons work once it has a line; void works on the selected line. Hold parks a receipt with lines
         /// and recalls a held one onto an empty receipt, for a clerk with the hold right (6) read at log-on; Reset drops the
         /// receipt for one with the void right (4); Discount (on the selected line while the list is on, else on the
-        /// receipt), Coupons, Partner (where the log-on showed it) and Display work on a receipt with lines.
+        /// receipt), Coupons, Partner (where the log-on showed it), Display, Administrative ban and Export to document work
+        /// on a receipt with lines, and so does Forced discount for a clerk with its right (26).
         /// </summary>
         private void receiptsMaster_CurrentChanged(object sender, EventArgs e)
         {
@@ -265,6 +266,9 @@ namespace Albeno.Pos.UI.Forms
             buttonsController.GetButton(AdditionalButtonType.Coupons).Enabled = lines;
             buttonsController.GetButton(AdditionalButtonType.Partner).Enabled = partner && lines;
             buttonsController.GetButton(AdditionalButtonType.Display).Enabled = lines;
+            buttonsController.GetButton(AdditionalButtonType.ForcedDiscountItems).Enabled = rightForcedDiscountItems && lines;
+            buttonsController.GetButton(AdditionalButtonType.AdministrativeBan).Enabled = lines;
+            buttonsController.GetButton(AdditionalButtonType.ExportItemsToDocument).Enabled = lines;
         }
 
         private void receiptsMaster_EnabledChanged(object sender, EventArgs e)
