@@ -35,7 +35,7 @@ namespace Albeno.Tests.PosTill
             TillFixture.Quiet(till.Thrown());
             Assert.Equal("0", till.Read("receiptsMaster.AddsLive"));
             Assert.Equal(0m, decimal.Parse(till.Read("receiptsMaster.Receipt.Total"), CultureInfo.InvariantCulture));
-            Assert.Equal("False", till.Read("buttonCash.Enabled"));
+            Assert.Equal("True", till.Read("buttonCash.Enabled"));
             till.Press("buttonCash_Clicked");
             till.Type("\n\n");
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));

@@ -258,7 +258,9 @@ namespace Albeno.Pos.UI.Forms
         private void receiptsMaster_CurrentChanged(object sender, EventArgs e)
         {
             bool lines = receiptsMaster.AddsLive > 0;
-            buttonPayments.Enabled = buttonCash.Enabled = pushReceiptList.Enabled = lines;
+            buttonPayments.Enabled = pushReceiptList.Enabled = lines;
+            // Cash also closes a receipt whose lines are all voided (buttonCash_Clicked, Master.10.cs).
+            buttonCash.Enabled = lines || receiptsMaster.Receipt.Items.Count > 0;
             buttonVoid.Enabled = lines && receiptsMaster.Enabled && receiptsMaster.Current != -1;
             buttonDiscount.Enabled = lines && host.Kpos2 == null;
             buttonsController.GetButton(AdditionalButtonType.Hold).Enabled = rightHolds && (lines || receiptsMaster.Holds > 0);
