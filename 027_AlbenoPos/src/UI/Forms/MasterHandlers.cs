@@ -271,6 +271,8 @@ namespace Albeno.Pos.UI.Forms
             buttonsController.GetButton(AdditionalButtonType.ForcedDiscountItems).Enabled = rightForcedDiscountItems && lines;
             buttonsController.GetButton(AdditionalButtonType.AdministrativeBan).Enabled = lines;
             buttonsController.GetButton(AdditionalButtonType.ExportItemsToDocument).Enabled = lines;
+            // An imported order's card keeps Kpos import off (buttonKposImport_Clicked) until the card or its receipt is gone.
+            buttonsController.GetButton(AdditionalButtonType.KposImport).Enabled = receiptsMaster.Receipt.Kpos2 == null || receiptsMaster.Receipt.Kpos2.Stick == null;
         }
 
         private void receiptsMaster_EnabledChanged(object sender, EventArgs e)
