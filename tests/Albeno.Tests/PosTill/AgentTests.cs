@@ -33,11 +33,7 @@ namespace Albeno.Tests.PosTill
                 Assert.Equal(new byte[] { 1, 0 }, AgentFixture.Ask(1, 1));
                 till.Type("1003\n");
                 Assert.Equal("49.99", till.Read("receiptsMaster.Receipt.Total"));
-                till.Press("buttonCash_Clicked");
-                till.Type("50\n\n");
-                TillFixture.Quiet(till.Unexpected());
-                TillFixture.Quiet(till.Thrown());
-                var header = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+                var header = fixture.PayCash(till, "50");
                 Assert.Equal(49.99m, (decimal)header[7]);
 
                 Assert.Equal(new byte[] { 5, 0 }, AgentFixture.Ask(5, 1));

@@ -10,7 +10,7 @@ namespace Albeno.Tests.PosTill
     /// 7784) from the main window: the payment window's card sale, its void there, and the terminal's last transaction
     /// voided from its button (PosTerminalLastTransaction); each is logged in pos_TrTerminalTransakcija. A gift card
     /// (EnableGiftCard) is activated on the Ingenico/Bull PIN pad (Albeno.Pos.Bull.setup, its stand-in on COM3), the one
-    /// terminal whose driver activates gift cards.
+    /// terminal whose driver activates gift cards. Payments is on the touch screen (keyboard mode hides it).
     /// </summary>
     [Collection("PosTill")]
     public class CardTerminalTests
@@ -30,7 +30,7 @@ namespace Albeno.Tests.PosTill
         {
             using (new EPayTerminal(7784))
             {
-                Window till = fixture.LogOn(setup: "eft");
+                Window till = fixture.LogOn(true, setup: "eft");
                 till.Type("1001\n");
                 int logged = fixture.Rows("pos_TrTerminalTransakcija").Count, saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count, printed = fixture.Printer.Text.Length;
                 // Card (the terminal's sale 1 of the rest, 65.00); its line chosen in the list (List, Down) and deleted: voided on
@@ -57,7 +57,7 @@ namespace Albeno.Tests.PosTill
         {
             using (new EPayTerminal(7784))
             {
-                Window till = fixture.LogOn(setup: "eft");
+                Window till = fixture.LogOn(true, setup: "eft");
                 till.Type("1001\n");
                 int logged = fixture.Rows("pos_TrTerminalTransakcija").Count;
                 // Card (the terminal's sale 1 of the rest, 65.00), OK.
@@ -88,7 +88,7 @@ namespace Albeno.Tests.PosTill
         {
             using (var pad = new BullPinPad(Path.Combine(Directory.GetCurrentDirectory(), "COM3")))
             {
-                Window till = fixture.LogOn(setup: "Bull");
+                Window till = fixture.LogOn(true, setup: "Bull");
                 int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
                 // The first amount (2000) sold: the card's bar code (serial, number 0000123, valid from 12/26) read, the card
                 // activated on the terminal until 12/31; the gift card item (static item 5626: 9001) on the receipt for 2000, which

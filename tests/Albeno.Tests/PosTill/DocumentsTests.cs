@@ -85,7 +85,7 @@ namespace Albeno.Tests.PosTill
                 till.Answer("AdditionalButtons", "#560");
                 till.Answer("CardDialog", "=1000009", "OnEnter");
                 till.Answer("TextDialog", "=20261214", "OnEnter");
-                till.Press("buttonAdditional_Clicked");
+                TillFixture.Other(till);
                 Quiet(till);
                 var coupon = fixture.Rows("pos_KarticaPromoKupon").Skip(kept).Single();
                 Assert.Equal("1000009", (string)coupon[3]);
@@ -214,9 +214,7 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonDocument_Clicked");
             Quiet(till);
             Assert.Equal("195.00", till.Read("receiptsMaster.Receipt.Total"));
-            till.Press("buttonCash_Clicked");
-            till.Type("200\n\n");
-            Quiet(till);
+            fixture.PayCash(till, "200");
         }
 
         [Fact]
@@ -247,9 +245,7 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonForcedDiscountItems_Clicked");
             Quiet(till);
             Assert.Equal("58.50", till.Read("receiptsMaster.Receipt.Total"));
-            till.Press("buttonCash_Clicked");
-            till.Type("100\n\n");
-            Quiet(till);
+            fixture.PayCash(till, "100");
         }
 
         [Fact]
@@ -264,7 +260,7 @@ namespace Albeno.Tests.PosTill
             till.Answer("PredefinedListTextBoxInput", "=123456", "buttonSales_Clicked");
             till.Answer("PredefinedListTextBoxInput", "Down", "=ZP1", "buttonSales_Clicked");
             till.Answer("Paids", "=100", "OnEnter", "buttonOk_Clicked");
-            till.Press("buttonAdditional_Clicked");
+            TillFixture.Other(till);
             Quiet(till);
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
             JToken document = Document(4);
@@ -288,10 +284,8 @@ namespace Albeno.Tests.PosTill
             till.Answer("CashAccountBuyersIdButtonChoice", "OnEnter");
             till.Answer("Partners", "=SKOLA", "OnEnter", "buttonOk_Clicked");
             till.Answer("PredefinedListBuyerIdHelper", "buttonSales_Clicked");
-            till.Press("buttonAdditional_Clicked");
-            till.Press("buttonCash_Clicked");
-            till.Type("100\n\n");
-            Quiet(till);
+            TillFixture.Other(till);
+            fixture.PayCash(till, "100");
             Assert.Contains("ИД купца:" + "10:100000003".PadLeft(31), fixture.Printer.Text.Substring(printed));
         }
     }

@@ -26,11 +26,7 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonExternalLoyalty_Clicked");
             Assert.Equal("70012345", till.Read("receiptsMaster.Receipt.ExternalLoyaltyIdentifier"));
 
-            till.Press("buttonCash_Clicked");
-            till.Type("65\n\n");
-            TillFixture.Quiet(till.Unexpected());
-            TillFixture.Quiet(till.Thrown());
-            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            fixture.PayCash(till, "65");
             // The saved receipt's additional data (receipt id, external card) and the next receipt without the card.
             var saved = fixture.Rows("pos_DnevniRacunDodatniPodatak").Last();
             Assert.Equal((long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[0], (long)saved[1]);

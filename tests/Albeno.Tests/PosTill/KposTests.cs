@@ -7,7 +7,7 @@ namespace Albeno.Tests.PosTill
     /// <summary>
     /// Kpos2 at the till of the Kpos setup variant (Master.buttonKposStatus_Clicked, buttonKposImport_Clicked): the
     /// customer's card and its turnover, and an order imported onto the receipt, from the back office's kpos tables, and
-    /// paid (in full or with the card's credit as a discount).
+    /// paid (in full or with the card's credit as a discount) from Payments, on the touch screen (keyboard mode hides it).
     /// </summary>
     [Collection("PosTill")]
     public class KposTests
@@ -37,7 +37,7 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void AnOrderIsImportedOntoTheReceiptPaidAndClosedInTheBackOffice()
         {
-            Window till = fixture.LogOn(setup: "Kpos");
+            Window till = fixture.LogOn(true, setup: "Kpos");
             int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
             till.Answer("KposCard", "=700123\n");
             till.Answer("Kpos2Select", "=500017", "OnEnter");
@@ -68,7 +68,7 @@ namespace Albeno.Tests.PosTill
         {
             // Order 18 (279.98) for the card whose turnover (25,000.00 and more, 5 %) earns a credit above the order's amount:
             // the order gets the setup's highest discount (kpos off, 90 %), the credit's share used is the discount's 20-fold.
-            Window till = fixture.LogOn(setup: "Kpos");
+            Window till = fixture.LogOn(true, setup: "Kpos");
             int printed = fixture.Printer.Text.Length;
             till.Answer("KposCard", "=700123\n");
             till.Answer("Kpos2Select", "=500018", "OnEnter");

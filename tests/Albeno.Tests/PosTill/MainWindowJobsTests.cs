@@ -24,7 +24,7 @@ namespace Albeno.Tests.PosTill
         static void Additional(Window till, int label)
         {
             till.Answer("AdditionalButtons", "#" + label);
-            till.Press("buttonAdditional_Clicked");
+            TillFixture.Other(till);
         }
 
         /// <summary>Reset voids every line; the voided receipt is then closed with nothing to pay.</summary>
@@ -36,7 +36,7 @@ namespace Albeno.Tests.PosTill
             Assert.Equal("0", till.Read("receiptsMaster.AddsLive"));
             Assert.Equal(0m, decimal.Parse(till.Read("receiptsMaster.Receipt.Total"), CultureInfo.InvariantCulture));
             Assert.Equal("True", till.Read("buttonCash.Enabled"));
-            till.Press("buttonCash_Clicked");
+            TillFixture.Cash(till);
             till.Type("\n\n");
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
         }
@@ -65,7 +65,8 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void ADiscountLowersTheLine()
         {
-            Window till = fixture.LogOn();
+            // Discount is on the touch screen (keyboard mode hides it).
+            Window till = fixture.LogOn(true);
             Assert.Equal("False", till.Read("buttonDiscount.Enabled"));
             till.Type("1001\n");
             Assert.Equal("True", till.Read("buttonDiscount.Enabled"));
@@ -79,9 +80,9 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void TheDrawerOpensAndItsOpeningIsLogged()
         {
-            Window till = fixture.LogOn();
+            Window till = fixture.LogOn(true);
             int logged = fixture.Rows("pos_OtvaranjeFijokeLog").Count, sent = fixture.Printer.Received.Length;
-            // The demo's layout opens it from the main window (the additional one is another layout's).
+            // The demo's layout opens it from the main window's touch screen (the additional one is another layout's).
             Assert.Equal("True", till.Read("buttonDrawer.Enabled"));
             till.Press("buttonDrawer_Clicked");
             TillFixture.Quiet(till.Unexpected());
@@ -117,7 +118,7 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void ACoverIsChosenFromTheDepositsAlone()
         {
-            Window till = fixture.LogOn();
+            Window till = fixture.LogOn(true);
             Assert.Equal("True", till.Read("buttonSearchCovers.Enabled"));
             // "L" is in every seeded item's name; the first one listed is taken.
             till.Answer("Search", "=L", "OnEnter", "OnEnter");
@@ -183,7 +184,7 @@ namespace Albeno.Tests.PosTill
             till.Answer("Reports", "OnX", "buttonEnd_Clicked");
             till.Answer("Permit", "buttonOk_Clicked");
             till.Answer("Message", "Close");
-            till.Press("buttonReports_Clicked");
+            till.Type("^R");
             Assert.Contains(till.Seen(), s => s.StartsWith("Message:") && s.Contains("Invalid generating report"));
             TillFixture.Quiet(till.Unexpected());
         }
@@ -199,7 +200,8 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void LocalModeIsGrantedTo1111AndRefusedTo2222UntilTheSessionEnds()
         {
-            Window till = fixture.LogOff();
+            // Local is on the log-on page's touch screen.
+            Window till = fixture.LogOff(true);
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
             till.Answer("Message", "Close");
             till.Press("buttonLocal_Clicked");
@@ -213,7 +215,7 @@ namespace Albeno.Tests.PosTill
             TillFixture.Quiet(till.Unexpected());
             Assert.Equal("False", till.Read("buttonLocal.Enabled"));
 
-            EndSession(fixture.LogOn());
+            EndSession(fixture.LogOn(true));
             Assert.Equal("True", till.Read("buttonLocal.Enabled"));
         }
     }

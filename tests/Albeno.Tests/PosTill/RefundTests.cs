@@ -35,7 +35,7 @@ namespace Albeno.Tests.PosTill
             till.Answer("Backs", new[] { "=" + receipt[3], "OnEnter" }.Concat(list).Concat(new[] { "OnYes" }).ToArray());
             till.Answer("Permit", "buttonOk_Clicked");
             till.Answer("PredefinedListTextBoxInput", "=101010101", "OnEnter");
-            till.Press("buttonAdditional_Clicked");
+            TillFixture.Other(till);
             seen = till.Seen();
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
@@ -82,7 +82,7 @@ namespace Albeno.Tests.PosTill
             till.Answer("AdditionalButtons", "#124");
             till.Answer("Message", "Close");
             till.Answer("Backs", "=" + sale[3], "OnEnter", "Close");
-            till.Press("buttonAdditional_Clicked");
+            TillFixture.Other(till);
             Assert.Contains(till.Seen(), s => s.StartsWith("Message: Receipt doesn’t contain items that can be returned"));
             Assert.Empty(till.Unexpected());
             Assert.Equal(refunds.Count + 1, fixture.Rows("pos_DnevniRacunZaglavlje").SkipWhile(h => (string)h[1] != (string)sale[1]).Count() - 1);

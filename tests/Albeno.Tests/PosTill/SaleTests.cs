@@ -57,7 +57,8 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void ItemsAreTakenFromTheSearchAndAShortcutAndThePriceIsChecked()
         {
-            Window till = fixture.LogOn();
+            // Search is on the touch screen (keyboard mode hides it).
+            Window till = fixture.LogOn(true);
             till.Answer("Search", "=HLEB", "OnEnter", "OnEnter");
             till.Press("buttonSearch1_Clicked");
             Assert.Equal("65.00", Total(till));
@@ -75,7 +76,8 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void TheLineChosenInTheListIsVoided()
         {
-            Window till = fixture.LogOn();
+            // List and Void touched (on the keyboard: OnTheKeyboardAloneTheCashierVoidsAndPays).
+            Window till = fixture.LogOn(true);
             till.Type("1001\n1002\n");
             Assert.Equal("204.99", Total(till));
             till.Set("pushReceiptList.Pushed", true);
@@ -125,10 +127,7 @@ namespace Albeno.Tests.PosTill
             // A sale with a voided line adds what was paid for.
             decimal before = fixture.Report(till, "OnX");
             till = fixture.LogOn();
-            till.Type("1001\n1002\n");
-            till.Set("pushReceiptList.Pushed", true);
-            till.Press("buttonDelete_Clicked");
-            till.Set("pushReceiptList.Pushed", false);
+            till.Type("1001\n1002\n^L^D^L");
             fixture.PayCash(till, "100");
             Assert.Equal(before + 65m, fixture.Report(fixture.LogOff(), "OnX"));
         }

@@ -1,4 +1,6 @@
 using System.Linq;
+using Albeno.Pos.Hosts;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Albeno.Tests.PosTill
@@ -7,7 +9,7 @@ namespace Albeno.Tests.PosTill
     /// A self-scanned basket taken over in the main window (Master.SelfScan_Clicked): the customer's loyalty card
     /// identified, the basket's header and items read from the back office's self-scan tables (SCO/SCO.cs), the items
     /// put on the receipt; a basket given up is open again; at the paid receipt's close the basket is handed back (sp_InsertSelfScanTransactionOut) and
-    /// cannot be taken over again.
+    /// cannot be taken over again. The back office shows the button (static item EnableSelfScan 1) for the test.
     /// </summary>
     [Collection("PosTill")]
     public class SelfScanTests
@@ -19,8 +21,24 @@ namespace Albeno.Tests.PosTill
             this.fixture = fixture;
         }
 
+        void SelfScanShown(string value) => fixture.ChangeData(false, tables => ((JArray)tables.Descendants().OfType<JProperty>()
+            .First(p => p.Name == "pos_StaticneStavke").Value["rows"]).First(r => (int)r[0] == (int)StaticItemType.EnableSelfScan)[2] = value);
+
         [Fact]
         public void ABasketIsTakenOverByTheCustomersCardGivenUpTakenOverAgainPaidAndHandedBack()
+        {
+            SelfScanShown("1");
+            try
+            {
+                TakenOverGivenUpPaidAndHandedBack();
+            }
+            finally
+            {
+                SelfScanShown("0");
+            }
+        }
+
+        void TakenOverGivenUpPaidAndHandedBack()
         {
             Window till = fixture.LogOn();
             till.Answer("CardDialog", "=1000009", "OnEnter");
@@ -37,10 +55,7 @@ namespace Albeno.Tests.PosTill
             till.Press("SelfScan_Clicked");
             Assert.Equal("204.99", till.Read("receiptsMaster.Receipt.Total"));
 
-            till.Press("buttonCash_Clicked");
-            till.Type("205\n\n");
-            TillFixture.Quiet(till.Unexpected());
-            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            fixture.PayCash(till, "205");
             var handedBack = fixture.Rows("ss_ScanOut", central: true).Last();
             Assert.Equal(1L, (long)handedBack[4]);
             Assert.Equal("1000009", (string)fixture.Rows("pos_RacunBod").Last()[1]);

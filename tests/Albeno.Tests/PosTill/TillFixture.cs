@@ -18,7 +18,7 @@ namespace Albeno.Tests.PosTill
     /// the slip printer on COM1 and the bar-code reader on COM2 in the working folder. ESIR initialises once a process, so
     /// the till runs in an application domain of its own, one for the collection; a test that ends it (End) or wants the
     /// other mode gets a new one. Usage: <c>Window till = fixture.LogOn();</c> then <c>till.Type("101\n")</c>,
-    /// <c>till.Press("buttonCash_Clicked")</c>, <c>till.Answer("Message", "Close")</c>, <c>till.Read("receiptsMaster.Receipt.Total")</c>,
+    /// <c>till.Press("buttonPrice_Clicked")</c>, <c>till.Answer("Message", "Close")</c>, <c>till.Read("receiptsMaster.Receipt.Total")</c>,
     /// <c>fixture.Reader.Send(code)</c>, <c>fixture.Printer.Text</c>, <c>fixture.Rows("pos_DnevniRacunZaglavlje")</c>.
     /// </summary>
     public sealed class TillFixture : IDisposable
@@ -160,11 +160,23 @@ namespace Albeno.Tests.PosTill
             Assert.True(list.Length == 0, string.Join("\n", list));
         }
 
+        /// <summary>Cash touched on the touch screen, Alt+X on the keyboard (keyboard mode hides the button).</summary>
+        public static void Cash(Window till)
+        {
+            if (till.Read("buttonCash.Visible") == "True") till.Press("buttonCash_Clicked"); else till.Type("^X");
+        }
+
+        /// <summary>Other (the additional buttons) touched on the touch screen, Alt+O on the keyboard.</summary>
+        public static void Other(Window till)
+        {
+            if (till.Read("buttonAdditional.Visible") == "True") till.Press("buttonAdditional_Clicked"); else till.Type("^O");
+        }
+
         /// <summary>The receipt paid in cash with this amount typed (Cash, the amount, Enter twice) and shown empty again: its
         /// header as saved.</summary>
         public JArray PayCash(Window till, string amount)
         {
-            till.Press("buttonCash_Clicked");
+            Cash(till);
             // Enter shows the change, a second Enter closes the receipt.
             till.Type(amount + "\n\n");
             Quiet(till.Unexpected());

@@ -49,9 +49,10 @@ namespace Albeno.Tests.PosTill
         public void AGiftCardNotYetSoldIsPaidInCashAndSold()
         {
             // A gift card sold (buttonGiftVoucher_Clicked): its number checked through the service, paid in the payment window
-            // into the cash gift deposit of log-on set 27 (payment 1), its slip printed (twice) and its status set to sold.
+            // into the cash gift deposit of log-on set 27 (payment 1), its slip printed (twice) and its status set to sold. The
+            // payment window's Cash is touched (keyboard mode hides it).
             Service.Value.DoCallBack(StartService);
-            Window till = fixture.LogOn();
+            Window till = fixture.LogOn(true);
             int printed = fixture.Printer.Text.Length;
             till.Answer("TextDialog", "=2000000000031", "OnEnter");
             till.Answer("Paids", "#90", "=2000", "OnEnter", "buttonOk_Clicked");

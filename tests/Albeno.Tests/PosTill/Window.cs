@@ -203,10 +203,51 @@ namespace Albeno.Tests.PosTill
             });
         }
 
-        /// <summary>A handler of the window (buttonCash_Clicked …) or another of its methods, with no arguments.</summary>
+        /// <summary>A handler of the window (buttonCash_Clicked …), pressed as the cashier presses it: it fails unless a button
+        /// wired to it is shown on the page shown and enabled (a control of the window whose event is the handler, or a button
+        /// of the additional buttons' form, which the main window shows, with Other at hand); or another of its methods (OnEnd …),
+        /// with no arguments.</summary>
         public void Press(string handler)
         {
-            On(() => Step(master, handler));
+            On(() =>
+            {
+                if (typeof(Master).GetMethods(F).Any(m => m.Name == handler && m.GetParameters().Length == 2 && m.GetParameters()[1].ParameterType == typeof(EventArgs))
+                    && !Pressable(handler))
+                    throw new InvalidOperationException("no button wired to " + handler + " is shown and enabled");
+                Step(master, handler);
+            });
+        }
+
+        bool Pressable(string handler)
+        {
+            if (Controls(master).Any(c => Wired(c, handler) && c.Visible && c.Enabled && OnPageShown(c))) return true;
+            // Other (Alt+O on the keyboard, Ptr 1) shows the additional buttons' form with the buttons the main window shows
+            // (Mono keeps a control's own Visible, the form hidden, in is_visible).
+            var buttons = ((System.Collections.IEnumerable)Member(Member(master, "buttonsController"), "groups")).Cast<object>()
+                .SelectMany(group => ((System.Collections.IDictionary)Member(group, "ButtonMap")).Values.Cast<object>());
+            return buttons.Any(b => ((Delegate)Member(b, "Handler")).Method.Name == handler && Member(b, "Push") is Control push
+                    && (bool)typeof(Control).GetField("is_visible", F).GetValue(push) && push.Enabled)
+                && (handler != "buttonAdditional_Clicked" && Pressable("buttonAdditional_Clicked") || !Albeno.Pos.UI.Forms.Base.Touch && master.Ptr == 1);
+        }
+
+        /// <summary>A control's event (Clicked, PushChanged) calls this handler of the window.</summary>
+        bool Wired(Control control, string handler)
+        {
+            for (Type type = control.GetType(); type != typeof(Control); type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(F | BindingFlags.DeclaredOnly).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                    if (((Delegate)field.GetValue(control))?.GetInvocationList().Any(d => d.Target == master && d.Method.Name == handler) == true)
+                        return true;
+            return false;
+        }
+
+        /// <summary>The control is on the page in front (the log-on page, or the receipt's panels): at its middle, the window's
+        /// first shown child is the one it is on.</summary>
+        bool OnPageShown(Control control)
+        {
+            var middle = new System.Drawing.Point(control.Width / 2, control.Height / 2);
+            for (; control.Parent != master; control = control.Parent) middle.Offset(control.Location);
+            middle.Offset(control.Location);
+            return master.Controls.Cast<Control>().FirstOrDefault(c => c.Visible && c.Bounds.Contains(middle)) == control;
         }
 
         /// <summary>A value of the window, by a path of fields and properties from Master (receiptsMaster.Receipt.Total).</summary>
@@ -335,9 +376,9 @@ namespace Albeno.Tests.PosTill
             {
                 // The dialog's push or button labelled with this string (its Ptr), touched.
                 Control control = Controls(form).First(c => (c as Albeno.Pos.UI.Controls.Push)?.Ptr.ToString() == step.Substring(1) || (c as Albeno.Pos.UI.Controls.Button)?.Ptr.ToString() == step.Substring(1));
-                // A disabled one does not answer a touch.
+                // A hidden or disabled one does not answer a touch.
                 if (!control.Enabled) Application.DoEvents();
-                if (!control.Enabled) throw new InvalidOperationException(step + " is disabled");
+                if (!control.Visible || !control.Enabled) throw new InvalidOperationException(step + (control.Visible ? " is disabled" : " is hidden"));
                 if (control is Albeno.Pos.UI.Controls.Push push) push.Pushed = true;
                 else ((EventHandler)control.GetType().GetField("Clicked", F).GetValue(control))(control, EventArgs.Empty);
             }
