@@ -56,10 +56,9 @@ namespace Albeno.Tests.PosTill
                 till.Seen();
                 till.Answer("Message", "Close");
                 till.Answer("Message", "Close");
-                // The log-on closes the window when DallaNia has started and goes on (no return after Close, as its comment
-                // says), so what it does next may meet the closed window.
-                Exception thrown = Record.Exception(() => till.Type("1111\n"));
-                Assert.True(thrown == null || (thrown.InnerException ?? thrown) is ObjectDisposedException, Convert.ToString(thrown));
+                // The log-on closes the window once DallaNia has started, and the rest of it does not run on the closed window.
+                till.Type("1111\n");
+                TillFixture.Quiet(till.Thrown());
 
                 // The offer of the new version, then the word that it is being installed; the window closes for DallaNia.
                 var seen = till.Seen();

@@ -41,6 +41,7 @@ namespace Albeno.Pos.UI.Forms
 				if (!update.AutomaticUpdate(this))
 				{
 					this.Close();
+					return;
 				}
 			}
 
