@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -38,14 +39,13 @@ namespace Albeno.Tests.PosStart
             return (string)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
-        [Fact]
-        public void StartRunsToTheLicenceCheckAndStopsThere()
+        /// <summary>These steps with the stand-ins on the addresses the demo setup names: the central SQL stand-in, the fiscal
+        /// service, the slip printer on COM1 and the bar-code reader on COM2.</summary>
+        private static void WithStandIns(Action steps)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             string live = Path.Combine(Path.GetTempPath(), "posstart-" + Guid.NewGuid().ToString("N") + ".json");
             var central = new StandIns.SqlServer.SqlServer(1533, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
-            // ESIR_API initialises once a process and the PosData collection's Esir fixture has done so: the till starts in a domain of its own.
-            AppDomain domain = AppDomain.CreateDomain("till", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
                 using (var service = new FiscalServiceSrb(8088))
@@ -54,14 +54,7 @@ namespace Albeno.Tests.PosStart
                 {
                     printer.Start();
                     reader.Start();
-                    var till = (Till)domain.CreateInstanceAndUnwrap(typeof(Till).Assembly.FullName, typeof(Till).FullName);
-                    Assert.False(till.Start());
-
-                    // Before the licence: the company's language set the strings, the setup wrote the version,
-                    // the demo's printer type made TmSrb, initialised at the fiscal service with the demo PIN.
-                    Assert.Equal(till.Licence, till.Messages.Last());
-                    Assert.Equal(typeof(TmSrb).FullName, till.Fiscal);
-                    Assert.Contains("pos.version", database.Tables());
+                    steps();
                 }
             }
             finally
@@ -72,6 +65,45 @@ namespace Albeno.Tests.PosStart
             }
         }
 
+        [Fact]
+        public void StartRunsToTheLicenceCheckAndStopsThere()
+        {
+            WithStandIns(() =>
+            {
+                // ESIR_API initialises once a process and the PosData collection's Esir fixture has done so: the till starts in a domain of its own.
+                AppDomain domain = AppDomain.CreateDomain("till", null, AppDomain.CurrentDomain.SetupInformation);
+                var till = (Till)domain.CreateInstanceAndUnwrap(typeof(Till).Assembly.FullName, typeof(Till).FullName);
+                Assert.False(till.Start());
+
+                // Before the licence: the company's language set the strings, the setup wrote the version,
+                // the demo's printer type made TmSrb, initialised at the fiscal service with the demo PIN.
+                Assert.Equal(till.Licence, till.Messages.Last());
+                Assert.Equal(typeof(TmSrb).FullName, till.Fiscal);
+                Assert.Contains("pos.version", database.Tables());
+            });
+        }
+
+        [Fact]
+        public void AWrongPinEndsTheTillsProcess()
+        {
+            WithStandIns(() =>
+            {
+                // The start ends the process after a wrong PIN (Environment.Exit), so it runs in a process of its own (Mono's C# shell
+                // running this test's Till in a domain based here): it ends within seconds, without Start returning (which would print).
+                string code = $"var d = AppDomain.CreateDomain(\\\"till\\\", null, new AppDomainSetup {{ ApplicationBase = \\\"{AppDomain.CurrentDomain.BaseDirectory}\\\" }}); "
+                    + $"((Albeno.Tests.PosStart.PosStartTests.Till)d.CreateInstanceAndUnwrap(\\\"Albeno.Tests\\\", \\\"{typeof(Till).FullName}\\\")).Start(\\\"9999\\\");";
+                var info = new ProcessStartInfo("csharp", $"-r:{typeof(Till).Assembly.Location} -e \"{code}\"") { UseShellExecute = false, RedirectStandardOutput = true };
+                using (Process process = Process.Start(info))
+                {
+                    bool ended = process.WaitForExit(30000);
+                    if (!ended) process.Kill();
+                    Assert.True(ended, "the till still runs 30 s after the wrong PIN");
+                    Assert.Equal(0, process.ExitCode);
+                    Assert.Equal("", process.StandardOutput.ReadToEnd());
+                }
+            });
+        }
+
         /// <summary>Program.Main's start of the till, in the domain the test makes for it.</summary>
         public sealed class Till : MarshalByRefObject
         {
@@ -79,7 +111,7 @@ namespace Albeno.Tests.PosStart
             public string Licence;
             public string Fiscal;
 
-            public bool Start()
+            public bool Start(string pin = "1234")
             {
                 var messages = new List<string>();
                 // The start's modal windows, answered as the cashier does: the demo PIN, and each message clicked away.
@@ -95,7 +127,7 @@ namespace Albeno.Tests.PosStart
                         }
                         else if (form is InputPin && form.Visible)
                         {
-                            foreach (char digit in "1234")
+                            foreach (char digit in pin)
                                 form.GetType().GetMethod("OnDigit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { digit });
                             form.GetType().GetMethod("Authenticate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
                         }

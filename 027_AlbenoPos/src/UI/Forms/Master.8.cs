@@ -327,6 +327,7 @@ namespace Albeno.Pos.UI.Forms
                                         Message.Show(this, Strings.List[0], Strings.List[18], thermalPrinterSerialConfiguratorErrors.Message);
                                         // A validation failure ends the whole process, so the
                                         // return after it is not reached.
+                                        StopDevices();
                                         Environment.Exit(0);
                                         return false;
                                     }
