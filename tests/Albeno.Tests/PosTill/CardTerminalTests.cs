@@ -60,10 +60,10 @@ namespace Albeno.Tests.PosTill
                 Window till = fixture.LogOn(setup: "eft");
                 till.Type("1001\n");
                 int logged = fixture.Rows("pos_TrTerminalTransakcija").Count;
-                // Card (the terminal's sale 1 of the rest, 65.00), OK.
+                // Payments (Alt+P), card (Alt+C: the terminal's sale 1 of the rest, 65.00), OK (Alt+Y).
                 till.Answer("EftPayment", "OnEnter");
-                till.Answer("Paids", "#91", "buttonOk_Clicked");
-                till.Press("buttonPaids_Clicked");
+                till.Answer("Paids", "^C", "^Y");
+                till.Type("^P");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));

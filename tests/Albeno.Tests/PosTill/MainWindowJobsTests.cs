@@ -70,7 +70,7 @@ namespace Albeno.Tests.PosTill
             till.Type("1001\n");
             Assert.Equal("True", till.Read("buttonDiscount.Enabled"));
             till.Answer("DiscountDialog", "=10", "OnEnter");
-            till.Press("buttonDiscount_Clicked");
+            till.Type("^T");
             Assert.Equal("58.50", till.Read("receiptsMaster.Receipt.Total"));
             TillFixture.Quiet(till.Unexpected());
             Reset(till);
@@ -81,9 +81,9 @@ namespace Albeno.Tests.PosTill
         {
             Window till = fixture.LogOn();
             int logged = fixture.Rows("pos_OtvaranjeFijokeLog").Count, sent = fixture.Printer.Received.Length;
-            // The demo's layout opens it from the main window (the additional one is another layout's).
+            // The demo's layout opens it from the main window, by Alt+W without touch (the additional one is another layout's).
             Assert.Equal("True", till.Read("buttonDrawer.Enabled"));
-            till.Press("buttonDrawer_Clicked");
+            till.Type("^W");
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
             var log = fixture.Rows("pos_OtvaranjeFijokeLog");
@@ -121,7 +121,7 @@ namespace Albeno.Tests.PosTill
             Assert.Equal("True", till.Read("buttonSearchCovers.Enabled"));
             // "L" is in every seeded item's name; the first one listed is taken.
             till.Answer("Search", "=L", "OnEnter", "OnEnter");
-            till.Press("buttonSearch2_Clicked");
+            till.Type("^E");
             TillFixture.Quiet(till.Unexpected());
             Assert.Equal("15.00", till.Read("receiptsMaster.Receipt.Total"));
             Reset(till);
@@ -188,6 +188,20 @@ namespace Albeno.Tests.PosTill
             TillFixture.Quiet(till.Unexpected());
         }
 
+        [Fact]
+        public void ThePricesAndTheLpfrInfoOpenFromTheLogOnPage()
+        {
+            Window till = fixture.LogOff();
+            till.Answer("Prices", "OnEscape");
+            till.Answer("LpfrInfo", "Close");
+            till.Type("^P^I");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            var seen = till.Seen();
+            Assert.Contains(seen, s => s.StartsWith("Prices:"));
+            Assert.Contains(seen, s => s.StartsWith("LpfrInfo:"));
+        }
+
         /// <summary>The day's password for local mode (LocalPasswordCalculator): the weekday's letter and the digit sums of day, month, year.</summary>
         static string LocalPassword()
         {
@@ -202,14 +216,14 @@ namespace Albeno.Tests.PosTill
             Window till = fixture.LogOff();
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
             till.Answer("Message", "Close");
-            till.Press("buttonLocal_Clicked");
+            till.Type("^L");
             Assert.DoesNotContain(till.Seen(), s => s.StartsWith("TextDialog:"));
             Assert.Equal("True", till.Read("buttonLocal.Enabled"));
 
             till.Answer("Rights", "=1111", "OnEnter");
             till.Answer("TextDialog", "=" + LocalPassword(), "OnEnter");
             till.Answer("Message", "Close");
-            till.Press("buttonLocal_Clicked");
+            till.Type("^L");
             TillFixture.Quiet(till.Unexpected());
             Assert.Equal("False", till.Read("buttonLocal.Enabled"));
 

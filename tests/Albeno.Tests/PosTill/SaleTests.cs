@@ -59,7 +59,7 @@ namespace Albeno.Tests.PosTill
         {
             Window till = fixture.LogOn();
             till.Answer("Search", "=HLEB", "OnEnter", "OnEnter");
-            till.Press("buttonSearch1_Clicked");
+            till.Type("^I");
             Assert.Equal("65.00", Total(till));
             // The log-on's shortcuts: the second group (Mlecni), its first shortcut touched (below the tags' 60 px).
             till.Set("groupsMaster.Current", 1);

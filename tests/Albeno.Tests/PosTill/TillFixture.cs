@@ -160,11 +160,11 @@ namespace Albeno.Tests.PosTill
             Assert.True(list.Length == 0, string.Join("\n", list));
         }
 
-        /// <summary>The receipt paid in cash with this amount typed (Cash, the amount, Enter twice) and shown empty again: its
+        /// <summary>The receipt paid in cash with this amount typed (Alt+X cash, the amount, Enter twice) and shown empty again: its
         /// header as saved.</summary>
         public JArray PayCash(Window till, string amount)
         {
-            till.Press("buttonCash_Clicked");
+            till.Type("^X");
             // Enter shows the change, a second Enter closes the receipt.
             till.Type(amount + "\n\n");
             Quiet(till.Unexpected());

@@ -115,7 +115,7 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter, OnArrow for '↑' '↓'; OnKeyPress on a plain form), "'TEXT" as key presses (OnKeyPress), "#N" touches its push or button labelled with string N (not when disabled), "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
+        /// OnLetter, OnArrow for '↑' '↓'; OnKeyPress on a plain form), "'TEXT" as key presses (OnKeyPress), "^X" Alt and that letter, "#N" touches its push or button labelled with string N (not when disabled), "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
@@ -322,6 +322,10 @@ namespace Albeno.Tests.PosTill
             {
                 // Typed as key presses, for a dialog that keeps what its keys type (UbpPayeeList's slip).
                 foreach (char c in step.Substring(1)) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
+            }
+            else if (step.StartsWith("^"))
+            {
+                Call(form, "OnOperator", (Keys)step[1]);
             }
             else if (step == "Up" || step == "Down")
             {

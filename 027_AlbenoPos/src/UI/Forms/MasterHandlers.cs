@@ -172,8 +172,10 @@ namespace Albeno.Pos.UI.Forms
 
         /// <summary>
         /// Without touch the keypads hide with the buttons beside them; their keys are operator keys, as the payment
-        /// dialog's (Paids): Alt+X cash, Alt+L the list, Alt+D void, Alt+O Other, each while its button would take a touch,
-        /// and Alt+R the reports on the log-on page (the Reports dialog takes the keyboard without touch).
+        /// dialog's (Paids): Alt+X cash, Alt+L the list, Alt+D void, Alt+O Other, Alt+I items, Alt+E deposit (the cover
+        /// search), Alt+P payments, Alt+T discount, Alt+W drawer, Alt+Y loyalty, each while its button would take a touch,
+        /// and on the log-on page Alt+R the reports (the Reports dialog takes the keyboard without touch), Alt+P prices,
+        /// Alt+L local mode and Alt+I the L-PFR info.
         /// </summary>
         protected override bool OnOperator(Keys keys)
         {
@@ -196,6 +198,42 @@ namespace Albeno.Pos.UI.Forms
             else if (Ptr == 1 && keys == Keys.D && buttonVoid.Enabled)
             {
                 buttonDelete_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.I && buttonSearchTradeItems.Enabled)
+            {
+                buttonSearch1_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.E && buttonSearchCovers.Enabled)
+            {
+                buttonSearch2_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.P && buttonPayments.Enabled)
+            {
+                buttonPaids_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.T && buttonDiscount.Enabled)
+            {
+                buttonDiscount_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.W && buttonDrawer.Enabled)
+            {
+                buttonDrawer_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.Y && buttonLoyalty.Enabled)
+            {
+                buttonLoyalty_Clicked(null, null);
+            }
+            else if (Ptr == 0 && keys == Keys.P && buttonPricesStart.Enabled)
+            {
+                buttonPricesStart_Clicked(null, null);
+            }
+            else if (Ptr == 0 && keys == Keys.L && buttonLocal.Enabled)
+            {
+                buttonLocal_Clicked(null, null);
+            }
+            else if (Ptr == 0 && keys == Keys.I && buttonLpfrInfo.Enabled)
+            {
+                buttonLpfrInfo_Clicked(null, null);
             }
             return true;
         }
