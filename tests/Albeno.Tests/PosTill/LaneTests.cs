@@ -48,7 +48,7 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
-        public void ALaneSignsOnSellsTwoItemsIsRefusedAChangedCardAmountTakesCashAndTheReceiptIsSaved()
+        public void ALaneSignsOnSellsTwoItemsIsRefusedAnUnknownCodeAndAChangedCardAmountTakesALoyaltyCardAndCashAndTheReceiptIsSaved()
         {
             Window till = fixture.LogOff(setup: "Sco");
             NcrLane lane = null;
@@ -70,6 +70,13 @@ namespace Albeno.Tests.PosTill
                 var first = Replies(lane, "Totals");
                 Assert.Equal(new[] { "StartTransaction", "ItemSold", "Totals" }, first.Select(r => r.MessageName()));
                 Assert.Equal("6500", first[1].GetFieldData("Price", ""));
+
+                // A code that is no item and no loyalty card (sp_posProveriBrojKarticeLoyaltySCO looks it up) is refused, and
+                // a known card signs in on the lane.
+                lane.Send(Message("Item", Field("UPC", "8600000000994")));
+                Assert.Equal("8600000000994", Replies(lane, "ItemException").Last().GetFieldData("UPC", ""));
+                lane.Send(Message("Item", Field("UPC", "1000001")));
+                Assert.Equal(new[] { "LoyaltyCard", "Totals" }, Replies(lane, "Totals").Select(r => r.MessageName()));
 
                 lane.Send(Message("Item", Field("UPC", "8600000000024")));
                 var totals = Replies(lane, "Totals").Last();

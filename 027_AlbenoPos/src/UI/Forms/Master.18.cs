@@ -923,7 +923,9 @@ namespace Albeno.Pos.UI.Forms
         public void loyaltySCO_2(string idCard)
         {
             receiptsMaster.LoyaltyCustomerIdentifier = idCard;
-            ActivateLoyalty(loyaltyCardValidator.CardNumber);
+            // A SuperCard or GarraNor validator holds the card it identified; the other sectors' lane cards are checked by
+            // their number (CheckLoyaltyCardNumberSCO) and leave the validator without one.
+            ActivateLoyalty(loyaltyCardValidator.CardNumber ?? idCard);
             buttonLoyalty.Ptr = 427;
         }
 
