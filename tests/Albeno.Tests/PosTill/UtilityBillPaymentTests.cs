@@ -56,6 +56,8 @@ namespace Albeno.Tests.PosTill
                     Assert.Contains("JKP Infostan tehnologije", slip);
                     // The amount with the host's fee (1 %, at least 30.00).
                     Assert.True(slip.Contains("153,45") || slip.Contains("153.45"), slip);
+                    // The order keeps the fee it was sent.
+                    Assert.Equal(30m, (decimal)fixture.Rows("pos_SesijaNalog").Skip(orders).Single()[17]);
                 }
             }
             finally

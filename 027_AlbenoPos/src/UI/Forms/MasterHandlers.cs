@@ -379,8 +379,8 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
-        /// The slip read becomes the one order of a new HUB3 session under the till's ZID (sp_GetZID): the order is stored
-        /// (sp_InsertSesijaNalog), checked and the session authorized by the HUB3 host (each answer stored with
+        /// The slip read becomes the one order of a new HUB3 session under the till's ZID (sp_GetZID): the order is checked
+        /// by the HUB3 host, stored with its status and fee (sp_InsertSesijaNalog), the session authorized (stored with
         /// sp_UpdateSesijaNalog), and the confirmation printed; the first error stops it and is shown.
         /// </summary>
         private void PayHUB3Slip(IPayeePaymentSlipBuilder slip, Albeno.Pos.SCO.UbpPayerHelper ubpPayerHelper)
@@ -395,10 +395,11 @@ namespace Albeno.Pos.UI.Forms
             HUB3Account account = new HUB3Account(1, data, new HUB3AccountReceived(session.ZID.ZID, HUB3Protocol.responceCodeOk, string.Empty, 0.0M, 0.0M, HUB3ResponceTransactionType.CheckAccount));
             session.HUB3AccountCollection.Add(account);
             Albeno.Pos.SCO.UbpServerDataConfiguration server = new Albeno.Pos.SCO.UbpServerDataConfiguration(host.User.Point.StaticItems.GetString(StaticItemType.EnableUtilityBillPayment));
-            Errors errors = Host.InsertSesijaNalog(host.User.Point.Sector.Id, host.PosNumber, session, host.User.Ptr, host.ConnectionString, host.User.Session.Id);
+            // Checked before it is stored: sp_InsertSesijaNalog takes the order's status and fee from the host's answer.
+            Errors errors = HUB3Protocol.HUB3AccountChecker(account, session.ZID.ZID, host, server.ADDRESS, server.PORT);
             if (errors == null)
             {
-                errors = HUB3Protocol.HUB3AccountChecker(account, session.ZID.ZID, host, server.ADDRESS, server.PORT);
+                errors = Host.InsertSesijaNalog(host.User.Point.Sector.Id, host.PosNumber, session, host.User.Ptr, host.ConnectionString, host.User.Session.Id);
             }
             if (errors == null)
             {
