@@ -184,7 +184,9 @@ namespace Albeno.Tests.PosTill
         public void TheDocumentsListedForTheTillArePrintedAsFiscalBillsOnce()
         {
             Window till = fixture.LogOn();
-            Directory.CreateDirectory("ImportDokumenti");
+            string archive = Path.Combine("ImportDokumenti", "Archive");
+            Directory.CreateDirectory(archive);
+            int archived = Directory.GetFiles(archive).Length;
             File.WriteAllText(Path.Combine("ImportDokumenti", "DocumentsPos.txt"), "1\n");
             till.Answer("Permit", "buttonOk_Clicked");
             till.Answer("MessageAlert", "Close");
@@ -193,6 +195,16 @@ namespace Albeno.Tests.PosTill
             Quiet(till);
             Assert.True((bool)fixture.CentralRows("pos_Dokument").First(d => (int)d[0] == 1)[16]);
             Assert.False(File.Exists(Path.Combine("ImportDokumenti", "DocumentsPos.txt")));
+            Assert.Equal(archived + 1, Directory.GetFiles(archive, "*_DocumentsPos.txt").Length);
+
+            // The list archived, a second run finds none and prints nothing.
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("Message", "Close");
+            till.Press("buttonFiscalPrintImportedDocuments_Clicked");
+            Assert.Contains(till.Seen(), s => s.Contains("(DocumentsPos.txt)"));
+            Quiet(till);
+            Assert.Equal(printed, fixture.Printer.Text.Length);
         }
 
         [Fact]
