@@ -13,8 +13,14 @@
 // once paid (its items go to the day's totals per tax group), 0x4C "T" tells the open receipt ("<open>,<items>,<total
 // cents>,<paid cents>"), 0x6B "R<ptr>" reads one PLU. X and Z reports answer with the day's totals of tax groups
 // 1 to 5 (ReportTotals; Groups: the group letters, as the printer prints them); a Z clears them.
+// 0x2B "<line 0-9><text>" sets a header line and 0x66 "<operator>,<password>,<name>" an operator's name, both printed
+// at the top of each receipt (the operator's as "Operator <name>"); 0x6A opens the drawer (Drawer counts the openings);
+// 0x21 clears and 0x64 sets the customer display's text (Display).
+// A frame starts afresh at each 01 (bytes before it, e.g. a probe's GS I 1, are dropped).
+// 0x61 tells the rates ("<rate 1>,...,<rate 9>"). The Macedonian model (country MK): diagnostic info "FX1 x.xxMK …" with
+// the serial in field 5, 0x61 with the used rates only, groups A B C D and then the Cyrillic À Á Â Ã (items marked "@").
 // Printed lists what the printer printed (receipts, reports and document lines).
-// Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL]   (e.g. COM1 DT000001; Enter ends it)
+// Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL [COUNTRY]]   (e.g. COM1 DT000001, COM3 DT000001 MK; Enter ends it)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,6 +43,8 @@ namespace StandIns.Devices
         int zReports, documents, next;
         bool documentOpen, receiptOpen;
         int receipts, fiscalReceipts;
+        string receiptOperator;
+        readonly Dictionary<string, string> operators = new Dictionary<string, string>();
         decimal paid;
         readonly List<KeyValuePair<char, decimal>> sold = new List<KeyValuePair<char, decimal>>();
         readonly Dictionary<char, decimal> day = new Dictionary<char, decimal>();
@@ -44,16 +52,20 @@ namespace StandIns.Devices
         public string Owner = "DEMO PREDUZECE D.O.O.";
         public string Serial;
         public string DiagnosticInfo;
+        public readonly bool Macedonian;
         public decimal[] Rates = { 20m, 10m, 0m, 0m, 0m, 0m, 0m, 0m, 0m };
         public bool[] Used = { true, true, true, false, false, false, false, false, false };
         public int Capacity = 1000;
         public string Groups = "\u00C0\u00C3\u00C4\u0080\u00C5\u00C6\u00C8\u00A3\u00CA";
         public readonly List<string> Printed = new List<string>();
+        public readonly string[] Headers = new string[10];
+        public int Drawer;
+        public string Display = string.Empty;
         public string ReportTotals { get; private set; }
 
         public static int Run(string[] args)
         {
-            using (var printer = new FiscalPrinter(args.Length > 0 ? args[0] : "COM1", args.Length > 1 ? args[1] : "DT000001"))
+            using (var printer = new FiscalPrinter(args.Length > 0 ? args[0] : "COM1", args.Length > 1 ? args[1] : "DT000001", args.Length > 2 ? args[2] : "SR"))
             {
                 Console.WriteLine("Fiscal printer " + printer.Serial + " on " + (args.Length > 0 ? args[0] : "COM1") + "; Enter ends it.");
                 Console.ReadLine();
@@ -61,10 +73,12 @@ namespace StandIns.Devices
             return 0;
         }
 
-        public FiscalPrinter(string link, string serial)
+        public FiscalPrinter(string link, string serial, string country = "SR")
         {
             Serial = serial;
-            DiagnosticInfo = "1.50SR 01Jan26 1200,FFFF,00000000,SR," + serial;
+            Macedonian = country == "MK";
+            DiagnosticInfo = Macedonian ? "FX1 1.50MK 01Jan26 1200,FFFF,00000000,MK,FM000001," + serial : "1.50SR 01Jan26 1200,FFFF,00000000,SR," + serial;
+            if (Macedonian) Groups = "ABCD\u00C0\u00C1\u00C2\u00C3";
             pty = new SocatPty(link);
             new Thread(() => Serve(pty.Input, pty.Output)) { IsBackground = true }.Start();
         }
@@ -82,7 +96,8 @@ namespace StandIns.Devices
                 int b;
                 while ((b = input.ReadByte()) != -1)
                 {
-                    if (frame.Count == 0 && b != SOH) continue;
+                    if (b == SOH) frame.Clear();
+                    else if (frame.Count == 0) continue;
                     frame.Add((byte)b);
                     if (b != ETX) continue;
                     byte[] request = frame.ToArray();
@@ -138,6 +153,23 @@ namespace StandIns.Devices
             {
                 case 0x4A: return string.Empty;
                 case 0x53: return "1," + string.Concat(Used.Select(u => u ? "1" : "0")) + "," + string.Join(",", Rates.Select(r => r.ToString("0.00", CultureInfo.InvariantCulture)));
+                case 0x61: return string.Join(",", Rates.Where((r, i) => Used[i] || !Macedonian).Select(r => r.ToString("0.00", CultureInfo.InvariantCulture)));
+                case 0x2B:
+                    if (data.Length == 0 || !char.IsDigit(data[0])) return null;
+                    Headers[data[0] - '0'] = data.Substring(1);
+                    return string.Empty;
+                case 0x66:
+                    string[] user = data.Split(new[] { ',' }, 3);
+                    if (user.Length < 3) return null;
+                    operators[user[0]] = user[2];
+                    return string.Empty;
+                case 0x6A:
+                    Drawer++;
+                    return string.Empty;
+                case 0x21:
+                case 0x64:
+                    Display = cmd == 0x21 ? string.Empty : data;
+                    return string.Empty;
                 case 0x63: return Owner.PadRight(10);
                 case 0x5A: return DiagnosticInfo;
                 case 0x3E: return (DateTime.Now + clock).ToString("dd-MM-yy HH:mm:ss", CultureInfo.InvariantCulture);
@@ -155,6 +187,7 @@ namespace StandIns.Devices
                 case 0x30:
                     if (receiptOpen || documentOpen) return null;
                     receiptOpen = true;
+                    receiptOperator = data.Split(',', ';')[0];
                     sold.Clear();
                     paid = 0;
                     return Counters();
@@ -173,6 +206,8 @@ namespace StandIns.Devices
                     receipts++;
                     fiscalReceipts++;
                     receiptOpen = false;
+                    Printed.AddRange(Headers.Where(h => !string.IsNullOrEmpty(h)));
+                    if (operators.TryGetValue(receiptOperator, out string name)) Printed.Add("Operator " + name);
                     Printed.Add("Receipt " + fiscalReceipts + " " + Total().ToString("0.00", CultureInfo.InvariantCulture));
                     return Counters();
                 case 0x4C:

@@ -62,7 +62,8 @@ namespace Albeno.Tests.PosTill
             Assert.Contains("\"referentDocumentNumber\":\"" + original[3] + "\"", (string)journal[7]);
             string slip = fixture.Printer.Text.Substring(printed);
             Assert.Contains("РЕФУНДАЦИЈА", slip);
-            Assert.Contains("34,17", slip);
+            // The tax of the bread's 20 % (10,83) and the milk's 10 % (12,73).
+            Assert.Contains("23,56", slip);
             Assert.Contains("204,99", slip);
         }
 

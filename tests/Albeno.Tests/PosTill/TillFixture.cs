@@ -177,15 +177,22 @@ namespace Albeno.Tests.PosTill
         public decimal Report(Window till, string report)
         {
             int printed = Printer.Text.Length;
+            AskReport(till, report);
+            Assert.True(Until(() => Printer.Text.Substring(printed).Contains("TOTAL:")));
+            string total = Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
+            return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
+        }
+
+        /// <summary>A report asked for from the log-on page (Alt+R, 1111's password for the right, the report, confirmed), with
+        /// nothing unexpected.</summary>
+        public static void AskReport(Window till, string report)
+        {
             till.Answer("Rights", "=1111", "OnEnter");
             till.Answer("Reports", report, "buttonEnd_Clicked");
             till.Answer("Permit", "buttonOk_Clicked");
             till.Type("^R");
             Quiet(till.Unexpected());
             Quiet(till.Thrown());
-            Assert.True(Until(() => Printer.Text.Substring(printed).Contains("TOTAL:")));
-            string total = Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
-            return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
         }
 
         /// <summary>A table of the local (or the central) SQL stand-in as it last wrote it.</summary>

@@ -53,7 +53,9 @@ namespace Albeno.Tests.PosTill
                     if (touch) configuration.Mode = PosModeType.TouchScreen;
                     master = new Master(configuration);
                     if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
-                    Errors error = master.Fiscal.Start(null);
+                    // A fiscal printer gets its port, as Master.8.cs gives it; the thermal printers start with none.
+                    var printer = configuration.Printer as IFiscalPrinterConfiguration;
+                    Errors error = master.Fiscal.Start(printer == null || configuration.Printer is IThermalPrinterSerialConfiguration ? null : new Serials.Port((uint)printer.Port, (uint)printer.BaudRate));
                     if (error != null) throw new InvalidOperationException("fiscal: " + error.Message);
                     object reader = Field(master, "readerPrimary");
                     error = (Errors)reader.GetType().GetMethod("Start").Invoke(reader, new object[] { new Serials.Port((uint)configuration.ReaderPrimary.Port, (uint)configuration.ReaderPrimary.BaudRate) });
