@@ -2,8 +2,8 @@
 // IIISService that ZenmeZa.AlbenoFiscalHelper calls over BasicHttpBinding), not part of the product.
 // A plain HttpListener reads the SOAP envelope and answers RegisterENU (TCR code), RegisterCashDeposit
 // (FCDC) and RegisterInvoice (IKOF as an MD5 of the invoice's fields, JIKR as a GUID made from a
-// hash, a verification URL and a counter). An invoice before the day's cash deposit of its TCR is
-// refused, as the real service does. Any other operation gets a SOAP fault.
+// hash, a verification URL and a counter). An invoice before the day's cash deposit (DEP, not a
+// withdrawal) of its TCR is refused, as the real service does. Any other operation gets a SOAP fault.
 // Start: StandIns.Services.exe FiscalServiceMne [port]   (port 7110 by default; the till's service
 // path is then http://127.0.0.1:7110/IISService.svc)
 using System;
@@ -66,7 +66,9 @@ namespace StandIns.Services
             else if (operation == "RegisterCashDeposit")
             {
                 string tcr = Value(req, "CashDeposit", "TCRCode");
-                deposits.Add(tcr + "|" + DateTime.Parse(Value(req, "CashDeposit", "ChangeDateTime")).Date.ToString("yyyy-MM-dd"));
+                // The day's initial deposit is a deposit (DEP); a withdrawal (WIT) registers none.
+                if (Value(req, "CashDeposit", "Operation") == "DEP")
+                    deposits.Add(tcr + "|" + DateTime.Parse(Value(req, "CashDeposit", "ChangeDateTime")).Date.ToString("yyyy-MM-dd"));
                 result.Add(Pair("FCDC", Guid(tcr + Value(req, "CashDeposit", "CashAmt") + counter)));
             }
             else if (operation == "RegisterInvoice")

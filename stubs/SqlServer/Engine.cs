@@ -191,7 +191,7 @@ namespace StandIns.SqlServer
                 switch (s.Verb)
                 {
                     case "select":
-                        if (s.Return != null) result.Items.Add(Select(table, rows, s.Return));
+                        if (s.Return != null) result.Items.Add(Select(table, rows, s.Return, vars));
                         break;
                     case "delete":
                         table.Rows.RemoveAll(rows.Contains);
@@ -229,7 +229,7 @@ namespace StandIns.SqlServer
             return true;
         }
 
-        private static ResultSet Select(Table table, List<object[]> rows, List<KeyValuePair<string, string>> columns)
+        private static ResultSet Select(Table table, List<object[]> rows, List<KeyValuePair<string, string>> columns, Dictionary<string, object> vars)
         {
             var set = new ResultSet();
             // max(C), sum(C) and count(C) aggregate the selected rows, grouped by the plain columns beside them.
@@ -241,7 +241,7 @@ namespace StandIns.SqlServer
             foreach (var c in columns)
             {
                 string col = column(c.Key);
-                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, IsNow(col) ? SqlType.Parse("datetime") : isCount(c.Key) ? SqlType.Parse("int") : table.Columns[table.Index(col)].Type));
+                set.Columns.Add(new KeyValuePair<string, SqlType>(c.Value, IsNow(col) ? SqlType.Parse("datetime") : isCount(c.Key) ? SqlType.Parse("int") : IsValue(col) ? TypeOf(Value(col, vars)) : table.Columns[table.Index(col)].Type));
             }
             if (aggregate)
             {
@@ -263,10 +263,16 @@ namespace StandIns.SqlServer
             }
             else
             {
-                foreach (var r in rows) set.Rows.Add(columns.Select(c => IsNow(c.Key) ? now : r[table.Index(c.Key)]).ToArray());
+                foreach (var r in rows) set.Rows.Add(columns.Select(c => IsNow(c.Key) ? now : IsValue(c.Key) ? Value(c.Key, vars) : r[table.Index(c.Key)]).ToArray());
             }
             return set;
         }
+
+        // A returned @variable or number is that value on each row, in the type the caller sent it (a number in the map: decimal).
+        private static bool IsValue(string column) => column.StartsWith("@") || char.IsDigit(column[0]);
+
+        private static SqlType TypeOf(object v) => SqlType.Parse(v is int ? "int" : v is long ? "bigint" : v is short ? "smallint" : v is decimal ? "decimal(18,2)"
+            : v is DateTime ? "datetime" : v is Guid ? "uniqueidentifier" : "nvarchar");
 
         private static bool IsNow(string column) => column.Equals("now", StringComparison.OrdinalIgnoreCase);
 

@@ -14,10 +14,10 @@ namespace Albeno.Tests.PosDevices
     /// </summary>
     public class FpFLINKbhrsTests
     {
-        [Fact]
-        public void FpFLINKbhrsPrintsATwoItemCashReceiptAndAnXReportWithItsTotals()
+        /// <summary>The steps run with the F-Link stand-in on the driver's folder (F-Link beside the program, Application.StartupPath),
+        /// made afresh: what it printed (its Journal.txt).</summary>
+        internal static string WithFLink(Action steps)
         {
-            // The driver's folder: F-Link beside the program (Application.StartupPath).
             string folder = Path.Combine(Application.StartupPath, "F-Link");
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
@@ -26,6 +26,22 @@ namespace Albeno.Tests.PosDevices
             try
             {
                 flink.StandardOutput.ReadLine();
+                steps();
+                return File.ReadAllText(Path.Combine(folder, "Journal.txt"));
+            }
+            finally
+            {
+                flink.Kill();
+                flink.WaitForExit();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void FpFLINKbhrsPrintsATwoItemCashReceiptAndAnXReportWithItsTotals()
+        {
+            string journal = WithFLink(() =>
+            {
                 // Master.Start, for a fiscal printer of the setup.
                 IFiscal fiscal = Fiscals.Get("fpflinkbhrs", new PrinterErrorFlagNull(), new FiscalInitializator(), null);
                 Assert.IsType<FpFLINKbhrs>(fiscal);
@@ -51,18 +67,11 @@ namespace Albeno.Tests.PosDevices
                 Assert.Null(fiscal.CloseFiscalReceipt(statistics));
 
                 Assert.Null(fiscal.PrintXReport(false));
-                string journal = File.ReadAllText(Path.Combine(folder, "Journal.txt"));
-                Assert.Contains("UKUPNO 4.60\nGOTOVINA 5.00\nKUSUR 0.40\n", journal);
-                Assert.Contains("X IZVJESTAJ\nT1 17.00% 4.60 PDV 0.67\nT2 0.00% 0.00 PDV 0.00\nUKUPNO 4.60\nRACUNA 1 ", journal);
-                Assert.DoesNotContain("Duvan", journal);
                 fiscal.Stop();
-            }
-            finally
-            {
-                flink.Kill();
-                flink.WaitForExit();
-                Directory.Delete(folder, true);
-            }
+            });
+            Assert.Contains("UKUPNO 4.60\nGOTOVINA 5.00\nKUSUR 0.40\n", journal);
+            Assert.Contains("X IZVJESTAJ\nT1 17.00% 4.60 PDV 0.67\nT2 0.00% 0.00 PDV 0.00\nUKUPNO 4.60\nRACUNA 1 ", journal);
+            Assert.DoesNotContain("Duvan", journal);
         }
     }
 }

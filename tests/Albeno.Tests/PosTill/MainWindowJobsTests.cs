@@ -21,7 +21,7 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>The additional button labelled with string N touched (refused while it is disabled).</summary>
-        static void Additional(Window till, int label)
+        internal static void Additional(Window till, int label)
         {
             till.Answer("AdditionalButtons", "#" + label);
             till.Press("buttonAdditional_Clicked");
@@ -152,7 +152,7 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>The clerk's session ended from the additional buttons (its X report and the question answered).</summary>
-        void EndSession(Window till)
+        internal static void EndSession(Window till)
         {
             till.Answer("Permit", "buttonOk_Clicked");
             // No replication agent runs here: the on-demand transfer to the server is reported as failed.

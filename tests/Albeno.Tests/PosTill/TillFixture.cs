@@ -173,16 +173,22 @@ namespace Albeno.Tests.PosTill
             return (JArray)Rows("pos_DnevniRacunZaglavlje").Last();
         }
 
-        /// <summary>A report from the log-on page (Alt+R, 1111's password for the right, the report, confirmed): its TOTAL line.</summary>
-        public decimal Report(Window till, string report)
+        /// <summary>A report from the log-on page (Alt+R, 1111's password for the right, the report, confirmed).</summary>
+        public static void PrintReport(Window till, string report)
         {
-            int printed = Printer.Text.Length;
             till.Answer("Rights", "=1111", "OnEnter");
             till.Answer("Reports", report, "buttonEnd_Clicked");
             till.Answer("Permit", "buttonOk_Clicked");
             till.Type("^R");
             Quiet(till.Unexpected());
             Quiet(till.Thrown());
+        }
+
+        /// <summary>A report from the log-on page (<see cref="PrintReport"/>) on the slip printer: its TOTAL line.</summary>
+        public decimal Report(Window till, string report)
+        {
+            int printed = Printer.Text.Length;
+            PrintReport(till, report);
             Assert.True(Until(() => Printer.Text.Substring(printed).Contains("TOTAL:")));
             string total = Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
             return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
