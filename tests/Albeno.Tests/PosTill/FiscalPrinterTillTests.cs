@@ -34,7 +34,7 @@ namespace Albeno.Tests.PosTill
                 fixture.PayCash(till, "205");
                 Assert.Equal("Receipt 1 204.99", printer.Printed.Last());
 
-                TillFixture.AskReport(fixture.LogOff(setup: setup), "OnX");
+                TillFixture.PrintReport(fixture.LogOff(setup: setup), "OnX");
                 Assert.True(fixture.Until(() => printer.Printed.Last() == "X report"), string.Join("\n", printer.Printed));
                 Assert.Equal("65.00,139.99,0.00,0.00,0.00", printer.ReportTotals);
             }

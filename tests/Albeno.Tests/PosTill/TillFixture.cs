@@ -173,19 +173,8 @@ namespace Albeno.Tests.PosTill
             return (JArray)Rows("pos_DnevniRacunZaglavlje").Last();
         }
 
-        /// <summary>A report from the log-on page (Alt+R, 1111's password for the right, the report, confirmed): its TOTAL line.</summary>
-        public decimal Report(Window till, string report)
-        {
-            int printed = Printer.Text.Length;
-            AskReport(till, report);
-            Assert.True(Until(() => Printer.Text.Substring(printed).Contains("TOTAL:")));
-            string total = Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
-            return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
-        }
-
-        /// <summary>A report asked for from the log-on page (Alt+R, 1111's password for the right, the report, confirmed), with
-        /// nothing unexpected.</summary>
-        public static void AskReport(Window till, string report)
+        /// <summary>A report from the log-on page (Alt+R, 1111's password for the right, the report, confirmed).</summary>
+        public static void PrintReport(Window till, string report)
         {
             till.Answer("Rights", "=1111", "OnEnter");
             till.Answer("Reports", report, "buttonEnd_Clicked");
@@ -193,6 +182,16 @@ namespace Albeno.Tests.PosTill
             till.Type("^R");
             Quiet(till.Unexpected());
             Quiet(till.Thrown());
+        }
+
+        /// <summary>A report from the log-on page (<see cref="PrintReport"/>) on the slip printer: its TOTAL line.</summary>
+        public decimal Report(Window till, string report)
+        {
+            int printed = Printer.Text.Length;
+            PrintReport(till, report);
+            Assert.True(Until(() => Printer.Text.Substring(printed).Contains("TOTAL:")));
+            string total = Printer.Text.Substring(printed).Split('\n').Single(l => l.StartsWith("TOTAL:")).Substring(6).Trim();
+            return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
         }
 
         /// <summary>A table of the local (or the central) SQL stand-in as it last wrote it.</summary>
