@@ -109,6 +109,8 @@ namespace Albeno.Tests.PosTill
                 Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
                 Assert.Equal(2000m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
                 Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 2000m);
+                // Signed under its own rate (А, 0 %).
+                Assert.Contains("Poklon kartica (А)", (string)fixture.Rows("esir_Zurnal").Last()[6]);
 
                 // The same card again: the terminal declines it, the till says so and puts no line on the receipt.
                 till.Answer("TextDialog", "=6087435000012312267", "OnEnter");

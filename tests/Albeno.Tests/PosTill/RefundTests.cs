@@ -62,7 +62,7 @@ namespace Albeno.Tests.PosTill
             Assert.Contains("\"referentDocumentNumber\":\"" + original[3] + "\"", (string)journal[7]);
             string slip = fixture.Printer.Text.Substring(printed);
             Assert.Contains("РЕФУНДАЦИЈА", slip);
-            Assert.Contains("34,17", slip);
+            Assert.Contains("23,56", slip);
             Assert.Contains("204,99", slip);
         }
 

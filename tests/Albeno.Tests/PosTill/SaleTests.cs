@@ -101,6 +101,12 @@ namespace Albeno.Tests.PosTill
             var journal = fixture.Rows("esir_Zurnal").Last();
             Assert.Equal(204.99m, (decimal)journal[5]);
             Assert.Contains("204,99", fixture.Printer.Text);
+            // Each line is signed under its own rate (bread Ђ 20 %, milk Е 10 %), so the signed tax is the saved lines'.
+            string signed = (string)journal[6];
+            Assert.Contains("Hleb beli 500g (Ђ)", signed);
+            Assert.Contains("Mleko 1l (Е)", signed);
+            decimal tax = fixture.Rows("pos_DnevniRacunStavka").Where(l => (long)l[1] == (long)header[0]).Sum(l => (decimal)l[14]);
+            Assert.Contains("Укупан износ пореза:" + tax.ToString("n2", new System.Globalization.CultureInfo("sr-Latn-RS")).PadLeft(20), signed);
 
             // The next receipt is numbered on from this one.
             till.Type("1001\n");
