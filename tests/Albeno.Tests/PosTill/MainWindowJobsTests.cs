@@ -24,21 +24,36 @@ namespace Albeno.Tests.PosTill
         static void Additional(Window till, int label)
         {
             till.Answer("AdditionalButtons", "#" + label);
-            till.Press("buttonAdditional_Clicked");
+            // Its button on a touch screen, Alt+O without touch.
+            if (till.Read("buttonAdditional.Visible") == "True") till.Press("buttonAdditional_Clicked");
+            else till.Type("^O");
         }
 
-        /// <summary>Reset voids every line; the voided receipt is then closed with nothing to pay.</summary>
-        static void Reset(Window till)
+        /// <summary>Reset voids every line; Cash (Alt+X, or its button on a touch screen) then closes the voided receipt with
+        /// nothing to pay, once confirmed: its draft saved with no total, the receipt empty.</summary>
+        void Reset(Window till, bool touch = false)
         {
             till.Answer("Permit", "buttonOk_Clicked");
             Additional(till, 54);
             TillFixture.Quiet(till.Thrown());
             Assert.Equal("0", till.Read("receiptsMaster.AddsLive"));
             Assert.Equal(0m, decimal.Parse(till.Read("receiptsMaster.Receipt.Total"), CultureInfo.InvariantCulture));
-            Assert.Equal("False", till.Read("buttonCash.Enabled"));
-            till.Press("buttonCash_Clicked");
-            till.Type("\n\n");
+            int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
+            till.Answer("Permit", "buttonOk_Clicked");
+            if (touch)
+            {
+                Assert.Equal("True", till.Read("buttonCash.Visible"));
+                Assert.Equal("True", till.Read("buttonCash.Enabled"));
+                till.Press("buttonCash_Clicked");
+            }
+            else
+            {
+                till.Type("^X");
+            }
+            TillFixture.Quiet(till.Unexpected());
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+            Assert.Equal(0m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
         }
 
         [Fact]
@@ -60,6 +75,15 @@ namespace Albeno.Tests.PosTill
             Assert.Equal("204.99", till.Read("receiptsMaster.Receipt.Total"));
             Reset(till);
             TillFixture.Quiet(till.Unexpected());
+        }
+
+        [Fact]
+        public void OnATouchScreenCashClosesAVoidedReceiptAndTheClerkLogsOff()
+        {
+            Window till = fixture.LogOn(touch: true);
+            till.Touch("digitsMaster", "1001\n");
+            Reset(till, touch: true);
+            fixture.LogOff(touch: true);
         }
 
         [Fact]

@@ -252,12 +252,14 @@ namespace Albeno.Pos.UI.Forms
         /// The receipt's buttons work once it has a line; void works on the selected line. Hold parks a receipt with lines
         /// and recalls a held one onto an empty receipt, for a clerk with the hold right (6) read at log-on; Reset drops the
         /// receipt for one with the void right (4); Discount (on the selected line while the list is on, else on the
-        /// receipt), Coupons, Partner (where the log-on showed it) and Display work on a receipt with lines.
+        /// receipt), Coupons, Partner (where the log-on showed it) and Display work on a receipt with lines. Cash also closes
+        /// a receipt whose lines are all voided (buttonCash_Clicked's branch for a receipt with items and no total).
         /// </summary>
         private void receiptsMaster_CurrentChanged(object sender, EventArgs e)
         {
             bool lines = receiptsMaster.AddsLive > 0;
-            buttonPayments.Enabled = buttonCash.Enabled = pushReceiptList.Enabled = lines;
+            buttonPayments.Enabled = pushReceiptList.Enabled = lines;
+            buttonCash.Enabled = receiptsMaster.Receipt.Items.Count > 0;
             buttonVoid.Enabled = lines && receiptsMaster.Enabled && receiptsMaster.Current != -1;
             buttonDiscount.Enabled = lines && host.Kpos2 == null;
             buttonsController.GetButton(AdditionalButtonType.Hold).Enabled = rightHolds && (lines || receiptsMaster.Holds > 0);
