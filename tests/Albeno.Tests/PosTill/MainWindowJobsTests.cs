@@ -87,17 +87,26 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
-        public void ADiscountLowersTheLine()
+        public void ADiscountByAClerkWithoutTheRightLowersTheLineOnceAnotherAuthorisesIt()
         {
-            Window till = fixture.LogOn();
+            // The discount's button is on the touch screen's keypad.
+            Window till = fixture.LogOff(touch: true);
+            till.Touch("digitsStart", "2222\n");
             Assert.Equal("False", till.Read("buttonDiscount.Enabled"));
-            till.Type("1001\n");
+            till.Touch("digitsMaster", "1001\n");
+            Assert.Equal("True", till.Read("buttonDiscount.Visible"));
             Assert.Equal("True", till.Read("buttonDiscount.Enabled"));
+            // 2222's own password is refused (the dialog stays, its text deleted), 1111's grants the discount.
+            till.Answer("Rights", "=2222", "OnEnter", "OnDelete", "OnDelete", "OnDelete", "OnDelete", "=1111", "OnEnter");
+            till.Answer("Message", "Close");
             till.Answer("DiscountDialog", "=10", "OnEnter");
             till.Press("buttonDiscount_Clicked");
+            Assert.Contains(till.Seen(), s => s.StartsWith("Message:"));
             Assert.Equal("58.50", till.Read("receiptsMaster.Receipt.Total"));
             TillFixture.Quiet(till.Unexpected());
-            Reset(till);
+            fixture.PayCash(till, "58.50");
+            // 2222's session ends (a Z report waits for every session's end).
+            EndSession(till);
         }
 
         [Fact]
@@ -176,7 +185,7 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>The clerk's session ended from the additional buttons (its X report and the question answered).</summary>
-        void EndSession(Window till)
+        internal static void EndSession(Window till)
         {
             till.Answer("Permit", "buttonOk_Clicked");
             // No replication agent runs here: the on-demand transfer to the server is reported as failed.
