@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -86,6 +87,26 @@ namespace Albeno.Tests.PosTill
             Assert.Contains(till.Seen(), s => s.StartsWith("Message: Receipt doesn’t contain items that can be returned"));
             Assert.Empty(till.Unexpected());
             Assert.Equal(refunds.Count + 1, fixture.Rows("pos_DnevniRacunZaglavlje").SkipWhile(h => (string)h[1] != (string)sale[1]).Count() - 1);
+        }
+
+        /// <summary>The refund's payment (6) is in the X and the Z report's payments, which then add up to their TOTAL.</summary>
+        [Fact]
+        public void TheReportsPaymentsAddUpToTheirTotalWithARefund()
+        {
+            Window till = fixture.LogOn();
+            Refund(till, 124, Sale(till), "=1", "OnEnter");
+            // The Z report waits for the session's end.
+            MainWindowJobsTests.EndSession(till);
+            // No replication agent runs here: the Z's transfer of the day's end is reported as failed.
+            till.Answer("Message", "Close");
+            foreach (string report in new[] { "OnX", "OnZ" })
+            {
+                int printed = fixture.Printer.Text.Length;
+                decimal total = fixture.Report(till, report);
+                var payments = fixture.Printer.Text.Substring(printed).Split('\n').SkipWhile(l => !l.Contains("VRSTE PLACANJA")).Skip(2).TakeWhile(l => !l.StartsWith("=")).ToList();
+                Assert.Contains(payments, l => l.StartsWith("Povrat:"));
+                Assert.Equal(total, payments.Sum(l => decimal.Parse(l.Substring(l.IndexOf(':') + 1), new CultureInfo("sr-Latn-RS"))));
+            }
         }
 
         [Fact]
