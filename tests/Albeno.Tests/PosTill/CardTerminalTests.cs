@@ -10,7 +10,7 @@ namespace Albeno.Tests.PosTill
     /// 7784) from the main window: the payment window's card sale, its void there, and the terminal's last transaction
     /// voided from its button (PosTerminalLastTransaction); each is logged in pos_TrTerminalTransakcija. A gift card
     /// (EnableGiftCard) is activated on the Ingenico/Bull PIN pad (Albeno.Pos.Bull.setup, its stand-in on COM3), the one
-    /// terminal whose driver activates gift cards. Payments is on the touch screen (keyboard mode hides it).
+    /// terminal whose driver activates gift cards. Payments is touched on the touch screen, or typed (Alt+P) on the keyboard.
     /// </summary>
     [Collection("PosTill")]
     public class CardTerminalTests
@@ -57,13 +57,13 @@ namespace Albeno.Tests.PosTill
         {
             using (new EPayTerminal(7784))
             {
-                Window till = fixture.LogOn(true, setup: "eft");
+                Window till = fixture.LogOn(setup: "eft");
                 till.Type("1001\n");
                 int logged = fixture.Rows("pos_TrTerminalTransakcija").Count;
-                // Card (the terminal's sale 1 of the rest, 65.00), OK.
+                // Payments (Alt+P), card (Alt+C: the terminal's sale 1 of the rest, 65.00), OK (Alt+Y).
                 till.Answer("EftPayment", "OnEnter");
-                till.Answer("Paids", "#91", "buttonOk_Clicked");
-                till.Press("buttonPaids_Clicked");
+                till.Answer("Paids", "^C", "^Y");
+                till.Type("^P");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
@@ -109,6 +109,8 @@ namespace Albeno.Tests.PosTill
                 Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
                 Assert.Equal(2000m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
                 Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 2000m);
+                // Signed under its own rate (А, 0 %).
+                Assert.Contains("Poklon kartica (А)", (string)fixture.Rows("esir_Zurnal").Last()[6]);
 
                 // The same card again: the terminal declines it, the till says so and puts no line on the receipt.
                 till.Answer("TextDialog", "=6087435000012312267", "OnEnter");

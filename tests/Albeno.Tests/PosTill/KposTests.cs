@@ -7,7 +7,7 @@ namespace Albeno.Tests.PosTill
     /// <summary>
     /// Kpos2 at the till of the Kpos setup variant (Master.buttonKposStatus_Clicked, buttonKposImport_Clicked): the
     /// customer's card and its turnover, and an order imported onto the receipt, from the back office's kpos tables, and
-    /// paid (in full or with the card's credit as a discount) from Payments, on the touch screen (keyboard mode hides it).
+    /// paid (in full or with the card's credit as a discount) from Payments, touched on the touch screen.
     /// </summary>
     [Collection("PosTill")]
     public class KposTests

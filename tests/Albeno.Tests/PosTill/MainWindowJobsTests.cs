@@ -21,24 +21,37 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>The additional button labelled with string N touched (refused while it is disabled).</summary>
-        static void Additional(Window till, int label)
+        internal static void Additional(Window till, int label)
         {
             till.Answer("AdditionalButtons", "#" + label);
             TillFixture.Other(till);
         }
 
-        /// <summary>Reset voids every line; the voided receipt is then closed with nothing to pay.</summary>
-        static void Reset(Window till)
+        /// <summary>Reset voids every line; Cash (Alt+X, or its button on a touch screen) then closes the voided receipt with
+        /// nothing to pay, once confirmed: its draft saved with no total, the receipt empty.</summary>
+        void Reset(Window till, bool touch = false)
         {
             till.Answer("Permit", "buttonOk_Clicked");
             Additional(till, 54);
             TillFixture.Quiet(till.Thrown());
             Assert.Equal("0", till.Read("receiptsMaster.AddsLive"));
             Assert.Equal(0m, decimal.Parse(till.Read("receiptsMaster.Receipt.Total"), CultureInfo.InvariantCulture));
-            Assert.Equal("True", till.Read("buttonCash.Enabled"));
-            TillFixture.Cash(till);
-            till.Type("\n\n");
+            int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
+            till.Answer("Permit", "buttonOk_Clicked");
+            if (touch)
+            {
+                Assert.Equal("True", till.Read("buttonCash.Visible"));
+                Assert.Equal("True", till.Read("buttonCash.Enabled"));
+                till.Press("buttonCash_Clicked");
+            }
+            else
+            {
+                till.Type("^X");
+            }
+            TillFixture.Quiet(till.Unexpected());
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
+            Assert.Equal(0m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
         }
 
         [Fact]
@@ -63,28 +76,43 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
-        public void ADiscountLowersTheLine()
+        public void OnATouchScreenCashClosesAVoidedReceiptAndTheClerkLogsOff()
         {
-            // Discount is on the touch screen (keyboard mode hides it).
-            Window till = fixture.LogOn(true);
+            Window till = fixture.LogOn(touch: true);
+            till.Touch("digitsMaster", "1001\n");
+            Reset(till, touch: true);
+            fixture.LogOff(touch: true);
+        }
+
+        [Fact]
+        public void ADiscountByAClerkWithoutTheRightLowersTheLineOnceAnotherAuthorisesIt()
+        {
+            Window till = fixture.LogOff();
+            till.Type("2222\n");
             Assert.Equal("False", till.Read("buttonDiscount.Enabled"));
             till.Type("1001\n");
             Assert.Equal("True", till.Read("buttonDiscount.Enabled"));
+            // 2222's own password is refused (the dialog stays, its text deleted), 1111's grants the discount.
+            till.Answer("Rights", "=2222", "OnEnter", "OnDelete", "OnDelete", "OnDelete", "OnDelete", "=1111", "OnEnter");
+            till.Answer("Message", "Close");
             till.Answer("DiscountDialog", "=10", "OnEnter");
-            till.Press("buttonDiscount_Clicked");
+            till.Type("^T");
+            Assert.Contains(till.Seen(), s => s.StartsWith("Message:"));
             Assert.Equal("58.50", till.Read("receiptsMaster.Receipt.Total"));
             TillFixture.Quiet(till.Unexpected());
-            Reset(till);
+            fixture.PayCash(till, "58.50");
+            // 2222's session ends (a Z report waits for every session's end).
+            EndSession(till);
         }
 
         [Fact]
         public void TheDrawerOpensAndItsOpeningIsLogged()
         {
-            Window till = fixture.LogOn(true);
+            Window till = fixture.LogOn();
             int logged = fixture.Rows("pos_OtvaranjeFijokeLog").Count, sent = fixture.Printer.Received.Length;
-            // The demo's layout opens it from the main window's touch screen (the additional one is another layout's).
+            // The demo's layout opens it from the main window, by Alt+W without touch (the additional one is another layout's).
             Assert.Equal("True", till.Read("buttonDrawer.Enabled"));
-            till.Press("buttonDrawer_Clicked");
+            till.Type("^W");
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
             var log = fixture.Rows("pos_OtvaranjeFijokeLog");
@@ -118,11 +146,11 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void ACoverIsChosenFromTheDepositsAlone()
         {
-            Window till = fixture.LogOn(true);
+            Window till = fixture.LogOn();
             Assert.Equal("True", till.Read("buttonSearchCovers.Enabled"));
             // "L" is in every seeded item's name; the first one listed is taken.
             till.Answer("Search", "=L", "OnEnter", "OnEnter");
-            till.Press("buttonSearch2_Clicked");
+            till.Type("^E");
             TillFixture.Quiet(till.Unexpected());
             Assert.Equal("15.00", till.Read("receiptsMaster.Receipt.Total"));
             Reset(till);
@@ -153,7 +181,7 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>The clerk's session ended from the additional buttons (its X report and the question answered).</summary>
-        void EndSession(Window till)
+        internal static void EndSession(Window till)
         {
             till.Answer("Permit", "buttonOk_Clicked");
             // No replication agent runs here: the on-demand transfer to the server is reported as failed.
@@ -189,6 +217,20 @@ namespace Albeno.Tests.PosTill
             TillFixture.Quiet(till.Unexpected());
         }
 
+        [Fact]
+        public void ThePricesAndTheLpfrInfoOpenFromTheLogOnPage()
+        {
+            Window till = fixture.LogOff();
+            till.Answer("Prices", "OnEscape");
+            till.Answer("LpfrInfo", "Close");
+            till.Type("^P^I");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            var seen = till.Seen();
+            Assert.Contains(seen, s => s.StartsWith("Prices:"));
+            Assert.Contains(seen, s => s.StartsWith("LpfrInfo:"));
+        }
+
         /// <summary>The day's password for local mode (LocalPasswordCalculator): the weekday's letter and the digit sums of day, month, year.</summary>
         static string LocalPassword()
         {
@@ -200,22 +242,21 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void LocalModeIsGrantedTo1111AndRefusedTo2222UntilTheSessionEnds()
         {
-            // Local is on the log-on page's touch screen.
-            Window till = fixture.LogOff(true);
+            Window till = fixture.LogOff();
             till.Answer("Rights", "=2222", "OnEnter", "OnEscape");
             till.Answer("Message", "Close");
-            till.Press("buttonLocal_Clicked");
+            till.Type("^L");
             Assert.DoesNotContain(till.Seen(), s => s.StartsWith("TextDialog:"));
             Assert.Equal("True", till.Read("buttonLocal.Enabled"));
 
             till.Answer("Rights", "=1111", "OnEnter");
             till.Answer("TextDialog", "=" + LocalPassword(), "OnEnter");
             till.Answer("Message", "Close");
-            till.Press("buttonLocal_Clicked");
+            till.Type("^L");
             TillFixture.Quiet(till.Unexpected());
             Assert.Equal("False", till.Read("buttonLocal.Enabled"));
 
-            EndSession(fixture.LogOn(true));
+            EndSession(fixture.LogOn());
             Assert.Equal("True", till.Read("buttonLocal.Enabled"));
         }
     }

@@ -53,7 +53,9 @@ namespace Albeno.Tests.PosTill
                     if (touch) configuration.Mode = PosModeType.TouchScreen;
                     master = new Master(configuration);
                     if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
-                    Errors error = master.Fiscal.Start(null);
+                    // A fiscal printer gets its port, as Master.8.cs gives it; the thermal printers start with none.
+                    var printer = configuration.Printer as IFiscalPrinterConfiguration;
+                    Errors error = master.Fiscal.Start(printer == null || configuration.Printer is IThermalPrinterSerialConfiguration ? null : new Serials.Port((uint)printer.Port, (uint)printer.BaudRate));
                     if (error != null) throw new InvalidOperationException("fiscal: " + error.Message);
                     object reader = Field(master, "readerPrimary");
                     error = (Errors)reader.GetType().GetMethod("Start").Invoke(reader, new object[] { new Serials.Port((uint)configuration.ReaderPrimary.Port, (uint)configuration.ReaderPrimary.BaudRate) });
@@ -115,7 +117,7 @@ namespace Albeno.Tests.PosTill
         public bool Ended => ended;
 
         /// <summary>The next modal dialog of this class gets these steps: "=TEXT" types it (OnDigit, OnDecimal,
-        /// OnLetter, OnArrow for '↑' '↓'; OnKeyPress on a plain form), "'TEXT" as key presses (OnKeyPress), "#N" touches its push or button labelled with string N (not when disabled), "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
+        /// OnLetter, OnArrow for '↑' '↓'; OnKeyPress on a plain form), "'TEXT" as key presses (OnKeyPress), "^X" Alt and that letter, "#N" touches its push or button labelled with string N (not when disabled), "Up"/"Down" are those arrows, "Close" closes it, any other step is a method
         /// of the dialog (a handler gets null, EventArgs.Empty).</summary>
         public void Answer(string dialog, params string[] steps)
         {
@@ -363,6 +365,10 @@ namespace Albeno.Tests.PosTill
             {
                 // Typed as key presses, for a dialog that keeps what its keys type (UbpPayeeList's slip).
                 foreach (char c in step.Substring(1)) Call(form, "OnKeyPress", new KeyPressEventArgs(c));
+            }
+            else if (step.StartsWith("^"))
+            {
+                Call(form, "OnOperator", (Keys)step[1]);
             }
             else if (step == "Up" || step == "Down")
             {
