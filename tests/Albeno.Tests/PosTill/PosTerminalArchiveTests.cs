@@ -30,8 +30,8 @@ namespace Albeno.Tests.PosTill
                 Window till = fixture.LogOn(setup: "eft");
                 till.Type("1001\n");
                 till.Answer("EftPayment", "OnEnter");
-                till.Answer("Paids", "#91", "buttonOk_Clicked");
-                till.Press("buttonPaids_Clicked");
+                till.Answer("Paids", "^C", "^Y");
+                till.Type("^P");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.True(fixture.Until(() => fixture.Rows("pos_TrTerminalTransakcija").Any()));
