@@ -85,7 +85,7 @@ namespace Albeno.Tests.PosTill
                 till.Answer("AdditionalButtons", "#560");
                 till.Answer("CardDialog", "=1000009", "OnEnter");
                 till.Answer("TextDialog", "=20261214", "OnEnter");
-                till.Press("buttonAdditional_Clicked");
+                TillFixture.Other(till);
                 Quiet(till);
                 var coupon = fixture.Rows("pos_KarticaPromoKupon").Skip(kept).Single();
                 Assert.Equal("1000009", (string)coupon[3]);
@@ -184,7 +184,9 @@ namespace Albeno.Tests.PosTill
         public void TheDocumentsListedForTheTillArePrintedAsFiscalBillsOnce()
         {
             Window till = fixture.LogOn();
-            Directory.CreateDirectory("ImportDokumenti");
+            string archive = Path.Combine("ImportDokumenti", "Archive");
+            Directory.CreateDirectory(archive);
+            int archived = Directory.GetFiles(archive).Length;
             File.WriteAllText(Path.Combine("ImportDokumenti", "DocumentsPos.txt"), "1\n");
             till.Answer("Permit", "buttonOk_Clicked");
             till.Answer("MessageAlert", "Close");
@@ -193,6 +195,16 @@ namespace Albeno.Tests.PosTill
             Quiet(till);
             Assert.True((bool)fixture.CentralRows("pos_Dokument").First(d => (int)d[0] == 1)[16]);
             Assert.False(File.Exists(Path.Combine("ImportDokumenti", "DocumentsPos.txt")));
+            Assert.Equal(archived + 1, Directory.GetFiles(archive, "*_DocumentsPos.txt").Length);
+
+            // The list archived, a second run finds none and prints nothing.
+            int printed = fixture.Printer.Text.Length;
+            till.Answer("Permit", "buttonOk_Clicked");
+            till.Answer("Message", "Close");
+            till.Press("buttonFiscalPrintImportedDocuments_Clicked");
+            Assert.Contains(till.Seen(), s => s.Contains("(DocumentsPos.txt)"));
+            Quiet(till);
+            Assert.Equal(printed, fixture.Printer.Text.Length);
         }
 
         [Fact]
@@ -214,9 +226,7 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonDocument_Clicked");
             Quiet(till);
             Assert.Equal("195.00", till.Read("receiptsMaster.Receipt.Total"));
-            till.Press("buttonCash_Clicked");
-            till.Type("200\n\n");
-            Quiet(till);
+            fixture.PayCash(till, "200");
         }
 
         [Fact]
@@ -247,9 +257,7 @@ namespace Albeno.Tests.PosTill
             till.Press("buttonForcedDiscountItems_Clicked");
             Quiet(till);
             Assert.Equal("58.50", till.Read("receiptsMaster.Receipt.Total"));
-            till.Press("buttonCash_Clicked");
-            till.Type("100\n\n");
-            Quiet(till);
+            fixture.PayCash(till, "100");
         }
 
         [Fact]
@@ -264,7 +272,7 @@ namespace Albeno.Tests.PosTill
             till.Answer("PredefinedListTextBoxInput", "=123456", "buttonSales_Clicked");
             till.Answer("PredefinedListTextBoxInput", "Down", "=ZP1", "buttonSales_Clicked");
             till.Answer("Paids", "=100", "OnEnter", "buttonOk_Clicked");
-            till.Press("buttonAdditional_Clicked");
+            TillFixture.Other(till);
             Quiet(till);
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
             JToken document = Document(4);
@@ -288,10 +296,8 @@ namespace Albeno.Tests.PosTill
             till.Answer("CashAccountBuyersIdButtonChoice", "OnEnter");
             till.Answer("Partners", "=SKOLA", "OnEnter", "buttonOk_Clicked");
             till.Answer("PredefinedListBuyerIdHelper", "buttonSales_Clicked");
-            till.Press("buttonAdditional_Clicked");
-            till.Press("buttonCash_Clicked");
-            till.Type("100\n\n");
-            Quiet(till);
+            TillFixture.Other(till);
+            fixture.PayCash(till, "100");
             Assert.Contains("ИД купца:" + "10:100000003".PadLeft(31), fixture.Printer.Text.Substring(printed));
         }
     }
