@@ -23,7 +23,7 @@ namespace Albeno.Tests.PosTill
                 display.Start();
                 Window till = fixture.LogOn(setup: "Display");
                 till.Type("1001\n1002\n");
-                till.Press("buttonCash_Clicked");
+                till.Type("^X");
                 // The company's language is English: its label on the first line, the count and the whole total on the second.
                 Assert.True(fixture.Until(() => display.Lines[0].StartsWith("ITEMS")), string.Join("|", display.Lines));
                 Assert.Equal(new[] { "ITEMS NUMBER  AMOUNT", "2" + "204.99".PadLeft(19) }, display.Lines);
