@@ -416,12 +416,13 @@ namespace Albeno.Tests.PosTill
 
         static IEnumerable<Control> Controls(Control control) => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
-        /// <summary>What a dialog shows: its own text fields (a message's header, text and footer) and its controls' texts.</summary>
+        /// <summary>What a dialog shows: its own text fields and those of the till's forms it is made from (a message's header, text
+        /// and footer; a choice dialog's chosen line) and its controls' texts.</summary>
         static string Texts(Control control)
         {
-            var texts = control is Form
-                ? control.GetType().GetFields(F | BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(control)).ToList()
-                : new List<string>();
+            var texts = new List<string>();
+            for (Type type = control.GetType(); control is Form && type.Assembly != typeof(Form).Assembly; type = type.BaseType)
+                texts.AddRange(type.GetFields(F | BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(control)));
             foreach (Control child in control.Controls)
             {
                 texts.Add(child.Text);
