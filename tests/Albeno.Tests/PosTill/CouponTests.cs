@@ -10,14 +10,14 @@ namespace Albeno.Tests.PosTill
     /// receipt does not reach the minimum of is listed with its reason, End goes back to the receipt, Choose to the payment.
     /// </summary>
     [Collection("PosTill")]
-    public class UnusedCouponTests
+    public class CouponTests
     {
         // Bill coupon (BillDiscountBarcodeParser): 9, serial 0000001, not unique, 5 %, discount 000003, valid to 31.12.29, no minimum of its own.
         const string Coupon = "9000000100500000331122900000";
 
         readonly TillFixture fixture;
 
-        public UnusedCouponTests(TillFixture fixture)
+        public CouponTests(TillFixture fixture)
         {
             this.fixture = fixture;
         }
