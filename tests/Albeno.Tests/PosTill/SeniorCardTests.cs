@@ -1,0 +1,48 @@
+using System.Linq;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// The senior (pensioner) card as the buyer of a cash-account bill (the additional button 579, Permit's OK: the card), its
+    /// status read on the senior card stand-in at the seed's static items 8501-8505 and its token (static item table 8504).
+    /// </summary>
+    [Collection("PosTill")]
+    public class SeniorCardTests
+    {
+        readonly TillFixture fixture;
+
+        public SeniorCardTests(TillFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void ACancelledCardsStatusIsShownAndAnActiveCardIsTheBillsBuyer()
+        {
+            using (var service = new StandIns.Services.SeniorCard(8097, "demo-senior-token"))
+            {
+                service.Cards["54321"] = 2;
+                service.Cards["12345"] = 1;
+                Window till = fixture.LogOn();
+                till.Type("1001\n");
+                int printed = fixture.Printer.Text.Length;
+                foreach (string card in new[] { "54321", "12345" })
+                {
+                    till.Answer("AdditionalButtons", "#579");
+                    till.Answer("Permit", "buttonOk_Clicked");
+                    till.Answer("TextDialog", "=" + card, "OnEnter");
+                    if (card == "54321") till.Answer("MessageAlert", "Close");
+                    till.Press("buttonAdditional_Clicked");
+                }
+                string[] seen = till.Seen();
+                Assert.Single(seen, s => s.StartsWith("MessageAlert:") && s.Contains("Kartica je Ugašena."));
+                till.Press("buttonCash_Clicked");
+                till.Type("100\n\n");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Contains("ИД купца:" + "13:12345".PadLeft(31), fixture.Printer.Text.Substring(printed));
+            }
+        }
+    }
+}
