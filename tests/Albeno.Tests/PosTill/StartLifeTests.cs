@@ -1,0 +1,75 @@
+using System.Linq;
+using Albeno.Pos.Hosts;
+using Xunit;
+
+namespace Albeno.Tests.PosTill
+{
+    /// <summary>
+    /// StartLife in the main window, on the LifeStart stand-in at the sector's StartLife settings (static items 8252-8257, the
+    /// service item 1002): the loyalty button's LIFE START, the card typed and its balance confirmed, the bill paid in cash with
+    /// no top-up, its points sent after the sale and logged; the bread refunded by receipt (additional button 124) takes its
+    /// points back.
+    /// </summary>
+    [Collection("PosTill")]
+    public class StartLifeTests
+    {
+        readonly TillFixture fixture;
+
+        public StartLifeTests(TillFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void PointsOfASaleAreSentAndLoggedAndARefundTakesThemBack()
+        {
+            string number = (string)fixture.Run(SaleAndRefund, 0,
+                (StaticItemType.StartLifeUrl, StaticItemDataType.String, "http://127.0.0.1:{port}"),
+                (StaticItemType.StartLifeUserName, StaticItemDataType.String, "till"),
+                (StaticItemType.StartLifePassword, StaticItemDataType.String, "secret"),
+                (StaticItemType.StartLifeTimeout, StaticItemDataType.Integer, "5"),
+                (StaticItemType.StartLifeIdUsluga, StaticItemDataType.Integer, "1002"),
+                (StaticItemType.StartLifeChainId, StaticItemDataType.String, "7"));
+            string receipt = (string)fixture.Rows("pos_DnevniRacunZaglavlje").Last(h => (string)h[3] == number)[1];
+            var rows = fixture.Rows("pos_RacunZaglavljeStartLife");
+            var sale = rows[rows.Count - 2];
+            var refund = rows.Last();
+            Assert.Equal(new object[] { receipt, "4400", 204.99m, "4400", -65m }, new object[] { (string)sale[1], (string)sale[11], (decimal)sale[13], (string)refund[11], (decimal)refund[13] });
+        }
+
+        static object SaleAndRefund(Window till, int port)
+        {
+            using (var service = new StandIns.Services.LifeStart(port, "till", "secret"))
+            {
+                service.Points["4400"] = 100m;
+                till.Type("1001\n1002\n");
+                till.Answer("ManualCodeNumeric", "=4400", "buttonOk_Clicked");
+                till.Answer("CardInfoStartLife", "buttonOk_Clicked");
+                till.Press("buttonLoyalty_Clicked");
+                Assert.Equal("100", till.Read("cardInfoStartLife.Buffer.LifeAmount").Split('.')[0]);
+
+                string number = till.Read("host.User.Point.Receipt");
+                till.Answer("StartLifePayment", "OnEscape");
+                till.Press("buttonCash_Clicked");
+                till.Type("204.99\n\n");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal(304.99m, service.Points["4400"]);
+
+                // Another receipt's cash in the drawer, then the bread of the first returned.
+                till.Type("1002\n");
+                till.Press("buttonCash_Clicked");
+                till.Type("139.99\n\n");
+                till.Answer("AdditionalButtons", "#124");
+                till.Answer("Backs", "=" + number, "OnEnter", "=1", "OnEnter", "OnYes");
+                till.Answer("Permit", "buttonOk_Clicked");
+                till.Answer("PredefinedListTextBoxInput", "=101010101", "OnEnter");
+                till.Press("buttonAdditional_Clicked");
+                TillFixture.Quiet(till.Unexpected());
+                TillFixture.Quiet(till.Thrown());
+                Assert.Equal(239.99m, service.Points["4400"]);
+                return number;
+            }
+        }
+    }
+}
