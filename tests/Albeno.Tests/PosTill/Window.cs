@@ -339,7 +339,12 @@ namespace Albeno.Tests.PosTill
                 if (!control.Enabled) Application.DoEvents();
                 if (!control.Enabled) throw new InvalidOperationException(step + " is disabled");
                 if (control is Albeno.Pos.UI.Controls.Push push) push.Pushed = true;
-                else ((EventHandler)control.GetType().GetField("Clicked", F).GetValue(control))(control, EventArgs.Empty);
+                else
+                {
+                    // A touch raises the button's Clicked and the control's Click, which some dialogs listen to (InstantPayment's Scan).
+                    ((EventHandler)control.GetType().GetField("Clicked", F).GetValue(control))?.Invoke(control, EventArgs.Empty);
+                    typeof(Control).GetMethod("OnClick", F).Invoke(control, new object[] { EventArgs.Empty });
+                }
             }
             else
             {

@@ -645,7 +645,7 @@ namespace Albeno.Pos.UI.Forms
                     terminalID,
                     merchantID,
                     identifierUnique,
-                    System.Convert.ToDateTime(dateTimeActual),
+                    System.DateTime.ParseExact(dateTimeActual, "dd.MM.yyyy HH:mm:ss.fff", null),
                     transactionID,
                     amount,
                     this.QRCode.Trim());
