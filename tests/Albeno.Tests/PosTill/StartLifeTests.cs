@@ -43,6 +43,8 @@ namespace Albeno.Tests.PosTill
             {
                 service.Points["4400"] = 100m;
                 till.Type("1001\n1002\n");
+                // The seed's ProfitApp puts its two choices before LIFE START.
+                till.Answer("LoyaltyButtonChoice", "Down", "Down", "OnEnter");
                 till.Answer("ManualCodeNumeric", "=4400", "buttonOk_Clicked");
                 till.Answer("CardInfoStartLife", "buttonOk_Clicked");
                 till.Press("buttonLoyalty_Clicked");
