@@ -53,7 +53,8 @@ namespace Albeno.Pos
                     retVal = int.Parse(promet);
                 }
 
-                // An empty value or "1" gives SaveToLocalDB, "2" SaveToDB, "3" SaveAsFile,
+                // An empty value or "1" gives SaveToLocalDB, "2" SaveToDB, "3" SaveAsFile, "4" and
+                // "5" the SuperCard validator's own sending (ForResponceFormat, WhenResponceFormatEmpty),
                 // anything else None.
                 if (promet == "1" || string.IsNullOrEmpty(promet.Trim()))
                 {
@@ -66,6 +67,14 @@ namespace Albeno.Pos
                 else if (promet == "3")
                 {
                     return VReceiptStorageType.SaveAsFile;
+                }
+                else if (promet == "4")
+                {
+                    return VReceiptStorageType.ForResponceFormat;
+                }
+                else if (promet == "5")
+                {
+                    return VReceiptStorageType.WhenResponceFormatEmpty;
                 }
                 else
                 {

@@ -85,40 +85,32 @@ namespace Albeno.Tests.PosLoyalty
             {
                 using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000002"))
                 {
-                    // The holder of card 9000002 takes the receipts digitally; the sector sends its e-receipts to SuperCard.
+                    // The holder of card 9000002 takes the receipts digitally; the seed's sector sends its e-receipts to SuperCard
+                    // (org unit data 6892: 4). Loyalty, its first choice and the card dialog sign the card in; the bill paid in cash.
                     service.DigitalReceipts.Add("9000002");
-                    // The validator Master's log-on makes for a printer other than the ESIR's (TMSRB takes the e-receipt from the
-                    // signed receipt's journal).
-                    var superCard = (LoyaltySuperCardValidator)new LoyaltyCardValidatorFactory(till.Master, till.Host, new PosConfigurationManagerFactory().Create().Create().Printer, false, till.Get<Shortcuts>("shortcutsMaster")).Create(Albeno.Pos.Hosts.LoyaltyCardType.SuperCard);
-                    ILoyaltyCardValidator validator = CardHoldersSale(till, "9000002", superCard);
-                    Draft draft = till.CloseBill();
-                    till.Answer("Paids", form => ProfitAppTests.PayCash(form, "204.99"));
-                    var paids = ProfitAppTests.Payments(till.Host, Fiscals.Get("fp000", null, null, null), draft, till.Master, Albeno.Pos.ProfitApp.ProfitAppRequestType.None);
-                    paids.Start(null);
-                    paids.ShowDialog(till.Master);
-                    // The bill's draft made again from the receipt, with the payments (Master.buttonPaids_Clicked).
-                    draft = till.Receipts.Draft();
-                    draft.Payments = paids.Result;
-                    till.Modifiers.ModifyDraft(Albeno.Pos.Discounts.BillClosingType.Normal, draft);
-
-                    // After the bill (Master.OnSetTransaction, with a loyalty customer): the sale to SuperCard, then its e-receipt.
-                    var configuration = new VReceiptConfiguration { StorageType = VReceiptStorageType.ForResponceFormat, TimeOutMillisec = 5000, ConnectionString = till.Host.ConnectionString };
-                    Assert.True(validator.SetTransaction(draft, null, draft.Items.Total, till.Receipts.Receipt.BigTotal), validator.MessageGUI);
-                    Assert.True(validator.VirtualReceipt(draft, till.Host, configuration, new VReceiptHelper(null)));
+                    till.Type("1001\n1002\n");
+                    till.Answer("LoyaltyButtonChoice", "OnEnter");
+                    till.Answer("CardDialog", "=9000002", "OnEnter");
+                    till.Press("buttonLoyalty_Clicked");
+                    till.Press("buttonCash_Clicked");
+                    till.Type("204.99\n\n");
                     TillFixture.Quiet(till.Unexpected());
+                    TillFixture.Quiet(till.Thrown());
+                    Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
 
                     var archived = service.Archive.Values.Single();
                     Assert.Equal("9000002", (string)archived.Item2["mpay:pan"]);
                     Assert.Equal("204,9900", (string)archived.Item2["mpay:receipt_amount"]);
-                    string pdf = Path.Combine(Path.GetTempPath(), draft.GuidHeaderReceipt + ".pdf");
+                    string pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
                     File.WriteAllBytes(pdf, archived.Item1);
                     string content = PdfText(pdf);
-                    Assert.Contains("HLEB BELI 500G", content);
-                    Assert.Contains(204.99m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), content);
+                    // The signed receipt's journal (TMSRB), as the PDF of the e-receipt.
+                    Assert.Contains("Hleb beli 500g (Ђ)", content);
+                    Assert.Contains("Укупан износ:\n204,99", content);
                     File.Delete(pdf);
                     return null;
                 }
-            });
+            }, touch: true);
         }
     }
 }
