@@ -2,25 +2,19 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Albeno.Pos;
-using Albeno.Pos.Configuration;
-using Albeno.Pos.Devices;
-using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.UI.Controls;
-using Albeno.Pos.UI.Forms;
+using Albeno.Pos.Hosts;
 using Albeno.Tests.PosTill;
 using Newtonsoft.Json.Linq;
-using VR_API.ENUM;
 using Xunit;
 
 namespace Albeno.Tests.PosLoyalty
 {
-    /// <summary>The e-receipt of a SuperCard customer's sale (the card typed in the card dialog of the validator Master's log-on
-    /// makes), in the till's main window of a SuperCard sector (<see cref="SuperCardOfferTests.SuperCardTill"/>), on the SuperCard
-    /// stand-in, as the sector's e-receipt settings say: a PDF in the back office's folder, made after the sale as Master.OnDraft
-    /// makes it (VReceiptGeneratorFactory, on the till's fiscal device) and logged in the till's database; or, for a holder who
-    /// takes digital receipts, sent to the card's archive after the sale's points (Master.OnSetTransaction: SetTransaction,
-    /// VirtualReceipt).</summary>
+    /// <summary>The e-receipt of a SuperCard customer's sale from the till's main window of a SuperCard sector
+    /// (<see cref="SuperCardOfferTests.SuperCardTill"/>, touch mode: the card signed in through Loyalty and the card dialog, the
+    /// bill paid in cash), on the SuperCard stand-in, as the sector's storage type (6892) says: a PDF of the signed receipt's
+    /// journal in the back office's folder, made after the sale (Master.OnDraft: VReceiptGeneratorFactory, TMSRB) and logged in
+    /// the till's database; or, as the seed's sector does, for a holder who takes digital receipts, sent to the card's archive
+    /// after the sale's points (Master.OnSetTransaction: SetTransaction, VirtualReceipt).</summary>
     [Collection("PosTill")]
     public class EReceiptTests
     {
@@ -37,45 +31,55 @@ namespace Albeno.Tests.PosLoyalty
                 return text.StandardOutput.ReadToEnd();
         }
 
-        /// <summary>The customer's SuperCard typed by the cashier in the card dialog, then bread and milk on the receipt.</summary>
-        static ILoyaltyCardValidator CardHoldersSale(Window till, string card, ILoyaltyCardValidator validator)
+        /// <summary>The sector's e-receipt storage type (the back office's org unit data 6892, on the central stand-in; the seed's is 4).</summary>
+        void Storage(string type) => fixture.ChangeData(true, tables =>
+            tables.Descendants().OfType<JProperty>().First(p => p.Name == "OrgJedinicaPodatak").Value["rows"].First(r => (int)r[2] == 6892)[3] = type);
+
+        /// <summary>Bread and milk, the customer's SuperCard signed in (Loyalty, its first choice, the card dialog), paid in cash.</summary>
+        static void CardHoldersSale(Window till, string card)
         {
-            till.Answer("CardDialog", "=" + card, "OnEnter");
-            Assert.True(validator.Identify(), validator.MessageGUI);
             till.Type("1001\n1002\n");
-            return validator;
+            till.Answer("LoyaltyButtonChoice", "OnEnter");
+            till.Answer("CardDialog", "=" + card, "OnEnter");
+            till.Press("buttonLoyalty_Clicked");
+            till.Press("buttonCash_Clicked");
+            till.Type("204.99\n\n");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
         }
 
         [Fact]
         public void SaleOfACardHolderIsMadeIntoAPdfInTheBackOfficeFolder()
         {
-            var made = (string[])SuperCardOfferTests.SuperCardTill(fixture, (till, port) =>
+            string folder = Path.Combine(Path.GetTempPath(), "vreceipt-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            // The sector keeps its e-receipts as PDF files (6892: 3) in the folder of static item VirtualReceiptHDDpath.
+            Storage("3");
+            try
             {
-                string folder = Path.Combine(Path.GetTempPath(), "vreceipt-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(folder);
-                using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000001"))
+                SuperCardOfferTests.SuperCardTill(fixture, (till, port) =>
                 {
-                    ILoyaltyCardValidator validator = CardHoldersSale(till, "9000001", SuperCardOfferTests.Validator(till));
-                    Draft draft = till.CloseBill();
-
-                    var configuration = new VReceiptConfiguration { StorageType = VReceiptStorageType.SaveAsFile, PathHDD = folder, ConnectionString = till.Host.ConnectionString, TimeOutMillisec = 5000 };
-                    new VReceiptGeneratorFactory().Generator(validator, configuration, Fiscals.Get("fp000", null, null, null), null).Generate(draft, till.Host);
-                    TillFixture.Quiet(till.Unexpected());
-
-                    string pdf = Directory.GetFiles(folder).Single();
-                    Assert.StartsWith("PdfR_" + draft.GuidHeaderReceipt, Path.GetFileName(pdf));
-                    string content = PdfText(pdf);
-                    Assert.Contains("HLEB BELI 500G", content);
-                    Assert.Contains("MLEKO 1L", content);
-                    Assert.Contains(204.99m.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), content);
-                    Directory.Delete(folder, true);
-                    return new[] { draft.GuidHeaderReceipt.ToString(), Path.GetFileName(pdf) };
-                }
-            });
-            // Logged in the till's database as saved (sp_SetLayaltyTransactionForRetry: sent, flag -1, the file's path).
-            var logged = fixture.Rows("VReceiptLayaltyTransactionForRetry").Last();
-            Assert.Equal(new object[] { made[0], true, -1 }, new object[] { (string)logged[0], (bool)logged[2], (int)logged[3] });
-            Assert.EndsWith(made[1], ((string)logged[4]).Replace('\\', '/'));
+                    using (new StandIns.Services.SuperCard(port, "till", "secret", "9000001"))
+                        CardHoldersSale(till, "9000001");
+                    return null;
+                }, true, (StaticItemType.VirtualReceiptHDDpath, StaticItemDataType.String, folder));
+                // The signed receipt's journal (TMSRB) as the PDF, logged in the till's database as saved
+                // (sp_SetLayaltyTransactionForRetry: sent, flag -1, the file's path).
+                string pdf = Directory.GetFiles(folder).Single();
+                Assert.StartsWith("PdfR_", Path.GetFileName(pdf));
+                string content = PdfText(pdf);
+                Assert.Contains("Hleb beli 500g (Ђ)", content);
+                Assert.Contains("Укупан износ:\n204,99", content);
+                var logged = fixture.Rows("VReceiptLayaltyTransactionForRetry").Last();
+                Assert.Equal(new object[] { true, -1 }, new object[] { (bool)logged[2], (int)logged[3] });
+                Assert.EndsWith(Path.GetFileName(pdf), ((string)logged[4]).Replace('\\', '/'));
+            }
+            finally
+            {
+                Storage("4");
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
@@ -88,15 +92,7 @@ namespace Albeno.Tests.PosLoyalty
                     // The holder of card 9000002 takes the receipts digitally; the seed's sector sends its e-receipts to SuperCard
                     // (org unit data 6892: 4). Loyalty, its first choice and the card dialog sign the card in; the bill paid in cash.
                     service.DigitalReceipts.Add("9000002");
-                    till.Type("1001\n1002\n");
-                    till.Answer("LoyaltyButtonChoice", "OnEnter");
-                    till.Answer("CardDialog", "=9000002", "OnEnter");
-                    till.Press("buttonLoyalty_Clicked");
-                    till.Press("buttonCash_Clicked");
-                    till.Type("204.99\n\n");
-                    TillFixture.Quiet(till.Unexpected());
-                    TillFixture.Quiet(till.Thrown());
-                    Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                    CardHoldersSale(till, "9000002");
 
                     var archived = service.Archive.Values.Single();
                     Assert.Equal("9000002", (string)archived.Item2["mpay:pan"]);
