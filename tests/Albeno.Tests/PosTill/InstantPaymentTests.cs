@@ -4,7 +4,7 @@ using Xunit;
 namespace Albeno.Tests.PosTill
 {
     /// <summary>
-    /// The instant (QR code) payment from the main window of the demo till: in the payment window, Card and the card list's
+    /// The instant (QR code) payment from the main window of the demo till: in the payment window (Alt+P), Card (Alt+C) and the card list's
     /// instant payment (the seed's payment 650, the till's InstantPlacanjePosTransakcija, its terminal id eft.TID) open its
     /// dialog; the bill's rest and the customer's QR code go to the InstantPayment stand-in at static item 6576 (127.0.0.1:8092).
     /// </summary>
@@ -28,8 +28,8 @@ namespace Albeno.Tests.PosTill
                 int printed = fixture.Printer.Text.Length;
                 // Enter takes the bill's rest (65.00), Scan, then the QR code as the keyboard reader types it.
                 till.Answer("InstantPayment", "OnEnter", "#835", "'QR-CODE-OF-THE-CUSTOMER\r");
-                till.Answer("Paids", "#91", "Down", "buttonOk_Clicked");
-                till.Press("buttonPaids_Clicked");
+                till.Answer("Paids", "^C", "Down", "^Y");
+                till.Type("^P");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));

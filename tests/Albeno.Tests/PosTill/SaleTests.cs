@@ -59,7 +59,7 @@ namespace Albeno.Tests.PosTill
         {
             Window till = fixture.LogOn();
             till.Answer("Search", "=HLEB", "OnEnter", "OnEnter");
-            till.Press("buttonSearch1_Clicked");
+            till.Type("^I");
             Assert.Equal("65.00", Total(till));
             // The log-on's shortcuts: the second group (Mlecni), its first shortcut touched (below the tags' 60 px).
             till.Set("groupsMaster.Current", 1);
@@ -75,7 +75,8 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void TheLineChosenInTheListIsVoided()
         {
-            Window till = fixture.LogOn();
+            // List and Void touched (on the keyboard: OnTheKeyboardAloneTheCashierVoidsAndPays).
+            Window till = fixture.LogOn(true);
             till.Type("1001\n1002\n");
             Assert.Equal("204.99", Total(till));
             till.Set("pushReceiptList.Pushed", true);
@@ -101,6 +102,12 @@ namespace Albeno.Tests.PosTill
             var journal = fixture.Rows("esir_Zurnal").Last();
             Assert.Equal(204.99m, (decimal)journal[5]);
             Assert.Contains("204,99", fixture.Printer.Text);
+            // Each line is signed under its own rate (bread Ђ 20 %, milk Е 10 %), so the signed tax is the saved lines'.
+            string signed = (string)journal[6];
+            Assert.Contains("Hleb beli 500g (Ђ)", signed);
+            Assert.Contains("Mleko 1l (Е)", signed);
+            decimal tax = fixture.Rows("pos_DnevniRacunStavka").Where(l => (long)l[1] == (long)header[0]).Sum(l => (decimal)l[14]);
+            Assert.Contains("Укупан износ пореза:" + tax.ToString("n2", new System.Globalization.CultureInfo("sr-Latn-RS")).PadLeft(20), signed);
 
             // The next receipt is numbered on from this one.
             till.Type("1001\n");
@@ -125,10 +132,7 @@ namespace Albeno.Tests.PosTill
             // A sale with a voided line adds what was paid for.
             decimal before = fixture.Report(till, "OnX");
             till = fixture.LogOn();
-            till.Type("1001\n1002\n");
-            till.Set("pushReceiptList.Pushed", true);
-            till.Press("buttonDelete_Clicked");
-            till.Set("pushReceiptList.Pushed", false);
+            till.Type("1001\n1002\n^L^D^L");
             fixture.PayCash(till, "100");
             Assert.Equal(before + 65m, fixture.Report(fixture.LogOff(), "OnX"));
         }

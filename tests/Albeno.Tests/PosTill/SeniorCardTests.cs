@@ -33,11 +33,11 @@ namespace Albeno.Tests.PosTill
                     till.Answer("Permit", "buttonOk_Clicked");
                     till.Answer("TextDialog", "=" + card, "OnEnter");
                     if (card == "54321") till.Answer("MessageAlert", "Close");
-                    till.Press("buttonAdditional_Clicked");
+                    till.Type("^O");
                 }
                 string[] seen = till.Seen();
                 Assert.Single(seen, s => s.StartsWith("MessageAlert:") && s.Contains("Kartica je Ugašena."));
-                till.Press("buttonCash_Clicked");
+                till.Type("^X");
                 till.Type("100\n\n");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());

@@ -47,12 +47,12 @@ namespace Albeno.Tests.PosTill
                 till.Answer("LoyaltyButtonChoice", "Down", "Down", "OnEnter");
                 till.Answer("ManualCodeNumeric", "=4400", "buttonOk_Clicked");
                 till.Answer("CardInfoStartLife", "buttonOk_Clicked");
-                till.Press("buttonLoyalty_Clicked");
+                till.Type("^Y");
                 Assert.Equal("100", till.Read("cardInfoStartLife.Buffer.LifeAmount").Split('.')[0]);
 
                 string number = till.Read("host.User.Point.Receipt");
                 till.Answer("StartLifePayment", "OnEscape");
-                till.Press("buttonCash_Clicked");
+                till.Type("^X");
                 till.Type("204.99\n\n");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
@@ -60,13 +60,13 @@ namespace Albeno.Tests.PosTill
 
                 // Another receipt's cash in the drawer, then the bread of the first returned.
                 till.Type("1002\n");
-                till.Press("buttonCash_Clicked");
+                till.Type("^X");
                 till.Type("139.99\n\n");
                 till.Answer("AdditionalButtons", "#124");
                 till.Answer("Backs", "=" + number, "OnEnter", "=1", "OnEnter", "OnYes");
                 till.Answer("Permit", "buttonOk_Clicked");
                 till.Answer("PredefinedListTextBoxInput", "=101010101", "OnEnter");
-                till.Press("buttonAdditional_Clicked");
+                till.Type("^O");
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal(239.99m, service.Points["4400"]);

@@ -172,8 +172,10 @@ namespace Albeno.Pos.UI.Forms
 
         /// <summary>
         /// Without touch the keypads hide with the buttons beside them; their keys are operator keys, as the payment
-        /// dialog's (Paids): Alt+X cash, Alt+L the list, Alt+D void, Alt+O Other, each while its button would take a touch,
-        /// and Alt+R the reports on the log-on page (the Reports dialog takes the keyboard without touch).
+        /// dialog's (Paids): Alt+X cash, Alt+L the list, Alt+D void, Alt+O Other, Alt+I items, Alt+E deposit (the cover
+        /// search), Alt+P payments, Alt+T discount, Alt+W drawer, Alt+Y loyalty, each while its button would take a touch,
+        /// and on the log-on page Alt+R the reports (the Reports dialog takes the keyboard without touch), Alt+P prices,
+        /// Alt+L local mode and Alt+I the L-PFR info.
         /// </summary>
         protected override bool OnOperator(Keys keys)
         {
@@ -196,6 +198,42 @@ namespace Albeno.Pos.UI.Forms
             else if (Ptr == 1 && keys == Keys.D && buttonVoid.Enabled)
             {
                 buttonDelete_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.I && buttonSearchTradeItems.Enabled)
+            {
+                buttonSearch1_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.E && buttonSearchCovers.Enabled)
+            {
+                buttonSearch2_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.P && buttonPayments.Enabled)
+            {
+                buttonPaids_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.T && buttonDiscount.Enabled)
+            {
+                buttonDiscount_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.W && buttonDrawer.Enabled)
+            {
+                buttonDrawer_Clicked(null, null);
+            }
+            else if (Ptr == 1 && keys == Keys.Y && buttonLoyalty.Enabled)
+            {
+                buttonLoyalty_Clicked(null, null);
+            }
+            else if (Ptr == 0 && keys == Keys.P && buttonPricesStart.Enabled)
+            {
+                buttonPricesStart_Clicked(null, null);
+            }
+            else if (Ptr == 0 && keys == Keys.L && buttonLocal.Enabled)
+            {
+                buttonLocal_Clicked(null, null);
+            }
+            else if (Ptr == 0 && keys == Keys.I && buttonLpfrInfo.Enabled)
+            {
+                buttonLpfrInfo_Clicked(null, null);
             }
             return true;
         }
@@ -252,12 +290,15 @@ namespace Albeno.Pos.UI.Forms
         /// The receipt's buttons work once it has a line; void works on the selected line. Hold parks a receipt with lines
         /// and recalls a held one onto an empty receipt, for a clerk with the hold right (6) read at log-on; Reset drops the
         /// receipt for one with the void right (4); Discount (on the selected line while the list is on, else on the
-        /// receipt), Coupons, Partner (where the log-on showed it) and Display work on a receipt with lines.
+        /// receipt), Coupons, Partner (where the log-on showed it), Display, Administrative ban and Export to document work
+        /// on a receipt with lines, and so does Forced discount for a clerk with its right (26). Cash also closes a receipt
+        /// whose lines are all voided (buttonCash_Clicked's branch for a receipt with items and no total).
         /// </summary>
         private void receiptsMaster_CurrentChanged(object sender, EventArgs e)
         {
             bool lines = receiptsMaster.AddsLive > 0;
-            buttonPayments.Enabled = buttonCash.Enabled = pushReceiptList.Enabled = lines;
+            buttonPayments.Enabled = pushReceiptList.Enabled = lines;
+            buttonCash.Enabled = receiptsMaster.Receipt.Items.Count > 0;
             buttonVoid.Enabled = lines && receiptsMaster.Enabled && receiptsMaster.Current != -1;
             buttonDiscount.Enabled = lines && host.Kpos2 == null;
             buttonsController.GetButton(AdditionalButtonType.Hold).Enabled = rightHolds && (lines || receiptsMaster.Holds > 0);
@@ -265,6 +306,11 @@ namespace Albeno.Pos.UI.Forms
             buttonsController.GetButton(AdditionalButtonType.Coupons).Enabled = lines;
             buttonsController.GetButton(AdditionalButtonType.Partner).Enabled = partner && lines;
             buttonsController.GetButton(AdditionalButtonType.Display).Enabled = lines;
+            buttonsController.GetButton(AdditionalButtonType.ForcedDiscountItems).Enabled = rightForcedDiscountItems && lines;
+            buttonsController.GetButton(AdditionalButtonType.AdministrativeBan).Enabled = lines;
+            buttonsController.GetButton(AdditionalButtonType.ExportItemsToDocument).Enabled = lines;
+            // An imported order's card keeps Kpos import off (buttonKposImport_Clicked) until the card or its receipt is gone.
+            buttonsController.GetButton(AdditionalButtonType.KposImport).Enabled = receiptsMaster.Receipt.Kpos2 == null || receiptsMaster.Receipt.Kpos2.Stick == null;
         }
 
         private void receiptsMaster_EnabledChanged(object sender, EventArgs e)
@@ -379,8 +425,8 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
-        /// The slip read becomes the one order of a new HUB3 session under the till's ZID (sp_GetZID): the order is stored
-        /// (sp_InsertSesijaNalog), checked and the session authorized by the HUB3 host (each answer stored with
+        /// The slip read becomes the one order of a new HUB3 session under the till's ZID (sp_GetZID): the order is checked
+        /// by the HUB3 host, stored with its status and fee (sp_InsertSesijaNalog), the session authorized (stored with
         /// sp_UpdateSesijaNalog), and the confirmation printed; the first error stops it and is shown.
         /// </summary>
         private void PayHUB3Slip(IPayeePaymentSlipBuilder slip, Albeno.Pos.SCO.UbpPayerHelper ubpPayerHelper)
@@ -395,10 +441,11 @@ namespace Albeno.Pos.UI.Forms
             HUB3Account account = new HUB3Account(1, data, new HUB3AccountReceived(session.ZID.ZID, HUB3Protocol.responceCodeOk, string.Empty, 0.0M, 0.0M, HUB3ResponceTransactionType.CheckAccount));
             session.HUB3AccountCollection.Add(account);
             Albeno.Pos.SCO.UbpServerDataConfiguration server = new Albeno.Pos.SCO.UbpServerDataConfiguration(host.User.Point.StaticItems.GetString(StaticItemType.EnableUtilityBillPayment));
-            Errors errors = Host.InsertSesijaNalog(host.User.Point.Sector.Id, host.PosNumber, session, host.User.Ptr, host.ConnectionString, host.User.Session.Id);
+            // Checked before it is stored: sp_InsertSesijaNalog takes the order's status and fee from the host's answer.
+            Errors errors = HUB3Protocol.HUB3AccountChecker(account, session.ZID.ZID, host, server.ADDRESS, server.PORT);
             if (errors == null)
             {
-                errors = HUB3Protocol.HUB3AccountChecker(account, session.ZID.ZID, host, server.ADDRESS, server.PORT);
+                errors = Host.InsertSesijaNalog(host.User.Point.Sector.Id, host.PosNumber, session, host.User.Ptr, host.ConnectionString, host.User.Session.Id);
             }
             if (errors == null)
             {
