@@ -20,7 +20,7 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void ACancelledCardsStatusIsShownAndAnActiveCardIsTheBillsBuyer()
         {
-            using (var service = new StandIns.Services.SeniorCard(8097, "demo-senior-token"))
+            using (var service = new StandIns.Services.SeniorCard(8098, "demo-senior-token"))
             {
                 service.Cards["54321"] = 2;
                 service.Cards["12345"] = 1;
