@@ -54,7 +54,7 @@ namespace Albeno.Tests.PosLoyalty
                 // No service: the job is reported as not printed (the till shows its message 583).
                 Assert.False(new PrintViaService().TaskPrinter(invoice, configuration));
                 return null;
-            }, 0, (StaticItemType.EnableDocumentPrintingViaWindowsService, StaticItemDataType.String, "1"));
+            }, (StaticItemType.EnableDocumentPrintingViaWindowsService, StaticItemDataType.String, "1"));
         }
 
         [Fact]

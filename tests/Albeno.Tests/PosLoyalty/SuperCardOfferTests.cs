@@ -29,11 +29,12 @@ namespace Albeno.Tests.PosLoyalty
             this.fixture = fixture;
         }
 
-        /// <summary>The steps on a till of a SuperCard sector (in touch mode when asked) whose service is on the port they get (and
-        /// these other settings); the seed gives it the credentials (static items 5407/5408, encrypted, for the user till and the
-        /// password secret) and the card numbers the card dialog takes (the log-on's REGEX_LOYALTY_PROMPT).</summary>
+        /// <summary>The steps on the shipped SuperCard till (setup variant SuperCard: till 2, KoristimTipLoyaltyWeb 1; in touch mode when
+        /// asked) whose service is on the port they get (static item 6150 is global and the internal card service's too, so the
+        /// test points it there; and these other settings); the seed gives it the credentials (static items 5407/5408, encrypted,
+        /// for the user till and the password secret) and the card numbers the card dialog takes (the log-on's REGEX_LOYALTY_PROMPT).</summary>
         internal static object SuperCardTill(TillFixture fixture, Func<Window, int, object> steps, bool touch = false, params (StaticItemType, StaticItemDataType, string)[] settings) =>
-            fixture.Run(steps, touch, 1, new[] { (StaticItemType.LoyaltyServicePath, StaticItemDataType.String, "http://127.0.0.1:{port}/"), (StaticItemType.LoyaltyCardWebTimeout, StaticItemDataType.Integer, "5") }.Concat(settings).ToArray());
+            fixture.Run(steps, touch, "SuperCard", new[] { (StaticItemType.LoyaltyServicePath, StaticItemDataType.String, "http://127.0.0.1:{port}/"), (StaticItemType.LoyaltyCardWebTimeout, StaticItemDataType.Integer, "5") }.Concat(settings).ToArray());
 
         /// <summary>The SuperCard validator Master's log-on made.</summary>
         internal static ILoyaltyCardValidator Validator(Window till) => till.Get<LoyaltySuperCardValidator>("loyaltyCardValidator");

@@ -50,7 +50,7 @@ namespace Albeno.Tests.PosTill
             {
                 till.Type("1A2B");
                 return till.Read("promptMaster.Buffer");
-            }, 0, (StaticItemType.SpecialCharactersOnPrompt, StaticItemDataType.String, "A"));
+            }, (StaticItemType.SpecialCharactersOnPrompt, StaticItemDataType.String, "A"));
             Assert.Equal("1A2", typed);
         }
 

@@ -23,7 +23,7 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void PointsOfASaleAreSentAndLoggedAndARefundTakesThemBack()
         {
-            string number = (string)fixture.Run(SaleAndRefund, 0,
+            string number = (string)fixture.Run(SaleAndRefund,
                 (StaticItemType.StartLifeUrl, StaticItemDataType.String, "http://127.0.0.1:{port}"),
                 (StaticItemType.StartLifeUserName, StaticItemDataType.String, "till"),
                 (StaticItemType.StartLifePassword, StaticItemDataType.String, "secret"),

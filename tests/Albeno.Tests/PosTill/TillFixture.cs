@@ -98,14 +98,14 @@ namespace Albeno.Tests.PosTill
         }
 
         /// <summary>A test's steps run in the till's domain (<see cref="Window.Run"/>) on a till logged on afresh with the sector's
-        /// settings as the back office sets them in the local stand-in: its static items and its web loyalty type
-        /// (pos_KasaPodaci.KoristimTipLoyaltyWeb, 1: SuperCard); "{port}" in a value is a free port, which the steps get for their
-        /// service. After the steps the till ends, the settings are as they were and the receipt left open is dropped (the
+        /// settings as the back office sets them in the local stand-in: its static items; "{port}" in a value is a free port, which
+        /// the steps get for their service. After the steps the till ends, the settings are as they were and the receipt left open is dropped (the
         /// recovery log, pos_RacunLog, as it was).</summary>
-        internal object Run(Func<Window, int, object> steps, int loyaltyWeb = 0, params (StaticItemType type, StaticItemDataType dataType, string value)[] items) => Run(steps, false, loyaltyWeb, items);
+        internal object Run(Func<Window, int, object> steps, params (StaticItemType type, StaticItemDataType dataType, string value)[] items) => Run(steps, false, null, items);
 
-        /// <summary>As above, on a till in touch mode (the buttons beside the keypads shown) when touch is set.</summary>
-        internal object Run(Func<Window, int, object> steps, bool touch, int loyaltyWeb, params (StaticItemType type, StaticItemDataType dataType, string value)[] items)
+        /// <summary>As above, on a till in touch mode (the buttons beside the keypads shown) when touch is set, of this setup variant
+        /// (<see cref="Till"/>) when one is named.</summary>
+        internal object Run(Func<Window, int, object> steps, bool touch, string setup, params (StaticItemType type, StaticItemDataType dataType, string value)[] items)
         {
             string[] kept = { "pos_StaticneStavke", "pos_KasaPodaci", "pos_RacunLog" };
             JToken[] saved = null;
@@ -121,15 +121,10 @@ namespace Albeno.Tests.PosTill
                     row[1] = (int)item.dataType;
                     row[2] = item.value.Replace("{port}", port.ToString());
                 }
-                // The seed's rows are objects, the live file's arrays.
-                JToken till = Table(tables, "pos_KasaPodaci");
-                int column = till["columns"].Select(c => ((string)c).Split(' ')[0]).ToList().IndexOf("KoristimTipLoyaltyWeb");
-                foreach (var row in till["rows"])
-                    if (row is JObject) row["KoristimTipLoyaltyWeb"] = loyaltyWeb; else row[column] = loyaltyWeb;
             });
             try
             {
-                return LogOn(touch).Run(steps, port);
+                return LogOn(touch, setup: setup).Run(steps, port);
             }
             finally
             {
