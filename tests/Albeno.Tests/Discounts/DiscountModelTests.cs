@@ -31,11 +31,13 @@ namespace Albeno.Tests.Discounts
         private readonly ReceiptModifiersManager manager;
         private readonly Reports reports = new Reports();
 
-        /// <summary>The messages a discount shows the cashier (Master.Report), by discount.</summary>
-        private sealed class Reports : IDiscountReporter
+        /// <summary>The messages a discount shows the cashier (Master.Report), by discount; no StartLife card on the bill
+        /// (Master.AskForBuffer with no card given).</summary>
+        private sealed class Reports : IDiscountReporter, IGetBufferDiscountPerformer
         {
             public readonly System.Collections.Generic.Dictionary<int, string> Shown = new System.Collections.Generic.Dictionary<int, string>();
             public void Report(int ptr, string message) { Shown[ptr] = message; }
+            public IGetBufferDiscountPerformerParameter AskForBuffer() => StringBufferParametersConverter.Convert(null);
         }
 
         public DiscountModelTests(PosDatabase database)
@@ -43,7 +45,7 @@ namespace Albeno.Tests.Discounts
             // Host for till 1 as PosDatabase.NewHost makes it, with the main window's discount messages (IDiscountReporter).
             IPosConfiguration configuration = new PosConfigurationManagerFactory().Create().Create();
             configuration.PosNumber = 1;
-            host = new Host(configuration, null, reports, null, null, null);
+            host = new Host(configuration, null, reports, null, null, reports);
             Assert.Null(host.GetStaticItems());
             Setup.Initialize(host.ConnectionString);
             Assert.Null(host.Logon("1111", 0));

@@ -1,12 +1,11 @@
 using System.Linq;
-using Albeno.Pos.Hosts;
 using Xunit;
 
 namespace Albeno.Tests.PosTill
 {
     /// <summary>
-    /// StartLife in the main window, on the LifeStart stand-in at the sector's StartLife settings (static items 8252-8257, the
-    /// service item 1002): the loyalty button's LIFE START, the card typed and its balance confirmed, the bill paid in cash with
+    /// StartLife in the main window of the demo till, on the LifeStart stand-in at 127.0.0.1:8099 as the seed's static items
+    /// 8252-8257 name it (the service item 1002): the loyalty button's LIFE START, the card typed and its balance confirmed, the bill paid in cash with
     /// no top-up, its points sent after the sale and logged; the bread refunded by receipt (additional button 124) takes its
     /// points back.
     /// </summary>
@@ -23,13 +22,7 @@ namespace Albeno.Tests.PosTill
         [Fact]
         public void PointsOfASaleAreSentAndLoggedAndARefundTakesThemBack()
         {
-            string number = (string)fixture.Run(SaleAndRefund,
-                (StaticItemType.StartLifeUrl, StaticItemDataType.String, "http://127.0.0.1:{port}"),
-                (StaticItemType.StartLifeUserName, StaticItemDataType.String, "till"),
-                (StaticItemType.StartLifePassword, StaticItemDataType.String, "secret"),
-                (StaticItemType.StartLifeTimeout, StaticItemDataType.Integer, "5"),
-                (StaticItemType.StartLifeIdUsluga, StaticItemDataType.Integer, "1002"),
-                (StaticItemType.StartLifeChainId, StaticItemDataType.String, "7"));
+            string number = SaleAndRefund(fixture.LogOn());
             string receipt = (string)fixture.Rows("pos_DnevniRacunZaglavlje").Last(h => (string)h[3] == number)[1];
             var rows = fixture.Rows("pos_RacunZaglavljeStartLife");
             var sale = rows[rows.Count - 2];
@@ -37,9 +30,9 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(new object[] { receipt, "4400", 204.99m, "4400", -65m }, new object[] { (string)sale[1], (string)sale[11], (decimal)sale[13], (string)refund[11], (decimal)refund[13] });
         }
 
-        static object SaleAndRefund(Window till, int port)
+        static string SaleAndRefund(Window till)
         {
-            using (var service = new StandIns.Services.LifeStart(port, "till", "secret"))
+            using (var service = new StandIns.Services.LifeStart(8099, "till", "secret"))
             {
                 service.Points["4400"] = 100m;
                 till.Type("1001\n1002\n");
