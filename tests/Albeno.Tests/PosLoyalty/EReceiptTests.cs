@@ -33,7 +33,7 @@ namespace Albeno.Tests.PosLoyalty
 
         /// <summary>The sector's e-receipt storage type (the back office's org unit data 6892, on the central stand-in; the seed's is 4).</summary>
         void Storage(string type) => fixture.ChangeData(true, tables =>
-            tables.Descendants().OfType<JProperty>().First(p => p.Name == "OrgJedinicaPodatak").Value["rows"].First(r => (int)r[2] == 6892)[3] = type);
+            TillFixture.Table(tables, "OrgJedinicaPodatak")["rows"].First(r => (int)r[2] == 6892)[3] = type);
 
         /// <summary>Bread and milk, the customer's SuperCard signed in (Loyalty, its first choice, the card dialog), paid in cash.</summary>
         static void CardHoldersSale(Window till, string card)

@@ -29,7 +29,7 @@ namespace Albeno.Tests.PosTill
 
         /// <summary>A value of the row whose column keyColumn holds key, in a table of the stand-in's data (its seed or its live file).</summary>
         static Action<JObject> Set(string table, int keyColumn, int key, int column, string value) =>
-            tables => tables.Descendants().OfType<JProperty>().First(p => p.Name == table).Value["rows"].First(r => (int)r[keyColumn] == key)[column] = value;
+            tables => TillFixture.Table(tables, table)["rows"].First(r => (int)r[keyColumn] == key)[column] = value;
 
         [Fact]
         public void ANewerVersionIsOfferedAtLogOnAndDallaNiaStartsWithTheTillsParameters()

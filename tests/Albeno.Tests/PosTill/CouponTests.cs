@@ -34,7 +34,7 @@ namespace Albeno.Tests.PosTill
         /// <summary>A column of the row whose key column holds key (the seed's rows are objects, the live file's arrays).</summary>
         static void Set(JObject tables, string name, string keyColumn, int key, string column, JToken value)
         {
-            JToken table = tables.Descendants().OfType<JProperty>().First(p => p.Name == name).Value;
+            JToken table = TillFixture.Table(tables, name);
             var columns = table["columns"].Select(c => ((string)c).Split(' ')[0]).ToList();
             JToken row = table["rows"].First(r => (int)(r is JObject ? r[keyColumn] : r[columns.IndexOf(keyColumn)]) == key);
             if (row is JObject) row[column] = value; else row[columns.IndexOf(column)] = value;

@@ -66,7 +66,7 @@ namespace Albeno.Tests.PosTill
         /// which shows the promo coupon button.</summary>
         void LoyaltySignIn(bool used) => fixture.ChangeData(false, tables =>
         {
-            JToken till = tables.Descendants().OfType<JProperty>().First(p => p.Name == "pos_KasaPodaci").Value;
+            JToken till = TillFixture.Table(tables, "pos_KasaPodaci");
             int column = till["columns"].Select(c => ((string)c).Split(' ')[0]).ToList().IndexOf("DaLiSeKoristiLoyaltyPrijavaKupca");
             foreach (JToken row in till["rows"])
                 if (row is JObject) row["DaLiSeKoristiLoyaltyPrijavaKupca"] = used; else row[column] = used;

@@ -29,7 +29,7 @@ namespace Albeno.Tests.PosTill
 
         /// <summary>Reset voids every line; Cash (Alt+X, or its button on a touch screen) then closes the voided receipt with
         /// nothing to pay, once confirmed: its draft saved with no total, the receipt empty.</summary>
-        void Reset(Window till, bool touch = false)
+        void Reset(Window till)
         {
             till.Answer("Permit", "buttonOk_Clicked");
             Additional(till, 54);
@@ -38,16 +38,8 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(0m, decimal.Parse(till.Read("receiptsMaster.Receipt.Total"), CultureInfo.InvariantCulture));
             int saved = fixture.Rows("pos_DnevniRacunZaglavlje").Count;
             till.Answer("Permit", "buttonOk_Clicked");
-            if (touch)
-            {
-                Assert.Equal("True", till.Read("buttonCash.Visible"));
-                Assert.Equal("True", till.Read("buttonCash.Enabled"));
-                till.Press("buttonCash_Clicked");
-            }
-            else
-            {
-                till.Type("^X");
-            }
+            // Pressed only while shown and enabled (Window.Press).
+            TillFixture.Cash(till);
             TillFixture.Quiet(till.Unexpected());
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
             Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
@@ -80,7 +72,9 @@ namespace Albeno.Tests.PosTill
         {
             Window till = fixture.LogOn(touch: true);
             till.Touch("digitsMaster", "1001\n");
-            Reset(till, touch: true);
+            // Reset then touches Cash, shown on the touch screen.
+            Assert.Equal("True", till.Read("buttonCash.Visible"));
+            Reset(till);
             fixture.LogOff(touch: true);
         }
 

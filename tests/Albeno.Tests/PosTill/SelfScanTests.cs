@@ -21,8 +21,7 @@ namespace Albeno.Tests.PosTill
             this.fixture = fixture;
         }
 
-        void SelfScanShown(string value) => fixture.ChangeData(false, tables => ((JArray)tables.Descendants().OfType<JProperty>()
-            .First(p => p.Name == "pos_StaticneStavke").Value["rows"]).First(r => (int)r[0] == (int)StaticItemType.EnableSelfScan)[2] = value);
+        void SelfScanShown(string value) => fixture.ChangeData(false, tables => ((JArray)TillFixture.Table(tables, "pos_StaticneStavke")["rows"]).First(r => (int)r[0] == (int)StaticItemType.EnableSelfScan)[2] = value);
 
         [Fact]
         public void ABasketIsTakenOverByTheCustomersCardGivenUpTakenOverAgainPaidAndHandedBack()

@@ -29,18 +29,14 @@ namespace Albeno.Tests.PosTill
                 int printed = fixture.Printer.Text.Length;
                 foreach (string card in new[] { "54321", "12345" })
                 {
-                    till.Answer("AdditionalButtons", "#579");
                     till.Answer("Permit", "buttonOk_Clicked");
                     till.Answer("TextDialog", "=" + card, "OnEnter");
                     if (card == "54321") till.Answer("MessageAlert", "Close");
-                    till.Type("^O");
+                    MainWindowJobsTests.Additional(till, 579);
                 }
                 string[] seen = till.Seen();
                 Assert.Single(seen, s => s.StartsWith("MessageAlert:") && s.Contains("Kartica je Ugašena."));
-                till.Type("^X");
-                till.Type("100\n\n");
-                TillFixture.Quiet(till.Unexpected());
-                TillFixture.Quiet(till.Thrown());
+                fixture.PayCash(till, "100");
                 Assert.Contains("ИД купца:" + "13:12345".PadLeft(31), fixture.Printer.Text.Substring(printed));
             }
         }

@@ -30,7 +30,7 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(new object[] { receipt, "4400", 204.99m, "4400", -65m }, new object[] { (string)sale[1], (string)sale[11], (decimal)sale[13], (string)refund[11], (decimal)refund[13] });
         }
 
-        static string SaleAndRefund(Window till)
+        string SaleAndRefund(Window till)
         {
             using (var service = new StandIns.Services.LifeStart(8099, "till", "secret"))
             {
@@ -45,21 +45,16 @@ namespace Albeno.Tests.PosTill
 
                 string number = till.Read("host.User.Point.Receipt");
                 till.Answer("StartLifePayment", "OnEscape");
-                till.Type("^X");
-                till.Type("204.99\n\n");
-                TillFixture.Quiet(till.Unexpected());
-                TillFixture.Quiet(till.Thrown());
+                fixture.PayCash(till, "204.99");
                 Assert.Equal(304.99m, service.Points["4400"]);
 
                 // Another receipt's cash in the drawer, then the bread of the first returned.
                 till.Type("1002\n");
-                till.Type("^X");
-                till.Type("139.99\n\n");
-                till.Answer("AdditionalButtons", "#124");
+                fixture.PayCash(till, "139.99");
                 till.Answer("Backs", "=" + number, "OnEnter", "=1", "OnEnter", "OnYes");
                 till.Answer("Permit", "buttonOk_Clicked");
                 till.Answer("PredefinedListTextBoxInput", "=101010101", "OnEnter");
-                till.Type("^O");
+                MainWindowJobsTests.Additional(till, 124);
                 TillFixture.Quiet(till.Unexpected());
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal(239.99m, service.Points["4400"]);

@@ -135,7 +135,7 @@ namespace Albeno.Tests.PosTill
             }
         }
 
-        static JToken Table(JObject tables, string name) => tables.Descendants().OfType<JProperty>().First(p => p.Name == name).Value;
+        internal static JToken Table(JObject tables, string name) => tables.Descendants().OfType<JProperty>().First(p => p.Name == name).Value;
 
         /// <summary>The data of the local (or the central) stand-in changed, with the till ended: the stand-in starts again on what
         /// its live file holds, changed, and the next till reads it.</summary>
