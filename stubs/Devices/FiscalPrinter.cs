@@ -19,7 +19,7 @@
 // A frame starts afresh at each 01 (bytes before it, e.g. a probe's GS I 1, are dropped).
 // 0x61 tells the rates ("<rate 1>,...,<rate 9>"). The Macedonian model (country MK): diagnostic info "FX1 x.xxMK …" with
 // the serial in field 5, 0x61 with the used rates only, groups A B C D and then the Cyrillic À Á Â Ã (items marked "@").
-// Printed lists what the printer printed (receipts, reports and document lines).
+// Printed lists what the printer printed (receipts, reports and document lines); each goes to its console as it prints.
 // Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL [COUNTRY]]   (e.g. COM1 DT000001, COM3 DT000001 MK; Enter ends it)
 using System;
 using System.Collections.Generic;
@@ -129,7 +129,9 @@ namespace StandIns.Devices
             bool error = false;
             lock (sync)
             {
+                int printed = Printed.Count;
                 answer = Execute(cmd, data);
+                foreach (string line in Printed.Skip(printed)) Console.WriteLine(line);
                 if (answer == null) { error = true; answer = string.Empty; }
             }
             var body = new List<byte> { 0, seq, cmd };
