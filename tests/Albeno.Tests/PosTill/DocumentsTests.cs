@@ -165,15 +165,60 @@ namespace Albeno.Tests.PosTill
             Assert.True(fixture.Until(() => fixture.Printer.Text.Substring(printed).Contains("100,00")));
         }
 
-        [Fact]
-        public void AnAdministrativeBanIsKeptForTheEmployeeAndTheBillPaidWithIt()
+        /// <summary>The bill's items (1002 added) kept as an administrative ban for employee ANA, the bill paid with it.</summary>
+        static void Ban(Window till)
         {
-            Window till = fixture.LogOn(true);
             till.Type("1002\n");
             till.Answer("Employees", "=ANA", "OnEnter", "OnEnter");
             till.Answer("Permit", "buttonOk_Clicked");
             till.Press("buttonAdministrativeBan_Clicked");
             Quiet(till);
+        }
+
+        /// <summary>The bill finished as an embassy's (Other, the embassy bill's button), for the VAT-exempt partner AMBASADA.</summary>
+        static void Embassy(Window till)
+        {
+            till.Answer("AdditionalButtons", "#732");
+            till.Answer("Permit", "buttonOk_Clicked");
+            // Only the partners exempt from VAT are offered: the embassy, not SKOLA, which the search would list first.
+            till.Answer("Partners", "=OLA", "OnEnter", "buttonOk_Clicked");
+            till.Answer("PredefinedListTextBoxInput", "=123456", "buttonSales_Clicked");
+            till.Answer("PredefinedListTextBoxInput", "Down", "=ZP1", "buttonSales_Clicked");
+            till.Answer("Paids", "=100", "OnEnter", "buttonOk_Clicked");
+            TillFixture.Other(till);
+            Quiet(till);
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+        }
+
+        /// <summary>After a cash sale, an embassy bill (its exempt tax paid as 652) and a ban (payment 9) the X and the Z report
+        /// list each payment under its own name, and their payments add up to TOTAL.</summary>
+        [Fact]
+        public void TheReportsListTheEmbassyBillsAndTheBansPaymentsByName()
+        {
+            Window till = fixture.LogOn(true);
+            Bill(till);
+            fixture.PayCash(till, "65");
+            till.Type("1001\n");
+            Embassy(till);
+            Ban(till);
+            MainWindowJobsTests.EndSession(till);
+            // No replication agent runs here: the Z's transfer of the day's end is reported as failed.
+            till.Answer("Message", "Close");
+            foreach (string report in new[] { "OnX", "OnZ" })
+            {
+                var names = fixture.ReportPayments(till, report).Select(l => l.Substring(0, l.IndexOf(':'))).ToList();
+                Assert.Equal(names.Distinct(), names);
+                Assert.Contains("Gotovina", names);
+                Assert.Contains("Oslobodjenje od PDV", names);
+                Assert.Contains("Administrativna zabrana", names);
+            }
+        }
+
+        [Fact]
+        public void AnAdministrativeBanIsKeptForTheEmployeeAndTheBillPaidWithIt()
+        {
+            Window till = fixture.LogOn(true);
+            Ban(till);
             JToken ban = Document(3);
             Assert.Equal(2, (int)ban[6]);
             Assert.Equal(1002, (int)Items(ban).Single()[2]);
@@ -265,16 +310,7 @@ namespace Albeno.Tests.PosTill
         {
             Window till = fixture.LogOn();
             int printed = Bill(till);
-            till.Answer("AdditionalButtons", "#732");
-            till.Answer("Permit", "buttonOk_Clicked");
-            // Only the partners exempt from VAT are offered: the embassy, not SKOLA, which the search would list first.
-            till.Answer("Partners", "=OLA", "OnEnter", "buttonOk_Clicked");
-            till.Answer("PredefinedListTextBoxInput", "=123456", "buttonSales_Clicked");
-            till.Answer("PredefinedListTextBoxInput", "Down", "=ZP1", "buttonSales_Clicked");
-            till.Answer("Paids", "=100", "OnEnter", "buttonOk_Clicked");
-            TillFixture.Other(till);
-            Quiet(till);
-            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            Embassy(till);
             JToken document = Document(4);
             Assert.Equal(4, (int)document[5]);
             Assert.Equal("~^31:123456~#11:ZP1", (string)document[9]);

@@ -215,14 +215,36 @@ namespace Albeno.Tests.PosTill
         public void ThePricesAndTheLpfrInfoOpenFromTheLogOnPage()
         {
             Window till = fixture.LogOff();
-            till.Answer("Prices", "OnEscape");
+            // Before anyone logs on the price check asks for company 0: the item of any company; an unknown code is refused.
+            till.Answer("Message", "Close");
+            Assert.Equal("Mleko 1l 139.99 | Hleb beli 500g 65.00 | none", (string)till.Run(Prices, 0));
             till.Answer("LpfrInfo", "Close");
-            till.Type("^P^I");
+            till.Type("^I");
             TillFixture.Quiet(till.Unexpected());
             TillFixture.Quiet(till.Thrown());
             var seen = till.Seen();
             Assert.Contains(seen, s => s.StartsWith("Prices:"));
+            Assert.Single(seen, s => s.StartsWith("Message:"));
             Assert.Contains(seen, s => s.StartsWith("LpfrInfo:"));
+        }
+
+        /// <summary>Prices (Alt+P) with the milk's bar code, the bread's code and an unknown code: what it shows for each.</summary>
+        static object Prices(Window till, int port)
+        {
+            var shown = new System.Collections.Generic.List<string>();
+            till.Answer("Prices", form =>
+            {
+                var price = Window.Controls(form).OfType<Albeno.Pos.UI.Controls.Price>().Single();
+                foreach (string code in new[] { "8600000000024", "1001", "4711" })
+                {
+                    Window.Steps(form, "=" + code, "OnEnter");
+                    var record = (Albeno.Pos.ReceiptRecord)Window.Member(price, "_Record");
+                    shown.Add(record == null ? "none" : record.Fiscal.NameItemScreenDisplay + " " + record.Price.ToString("0.00", CultureInfo.InvariantCulture));
+                }
+                Window.Steps(form, "OnEscape");
+            });
+            till.Type("^P");
+            return string.Join(" | ", shown);
         }
 
         /// <summary>The day's password for local mode (LocalPasswordCalculator): the weekday's letter and the digit sums of day, month, year.</summary>

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -72,7 +71,10 @@ namespace Albeno.Tests.PosTill
         public void ARefundLeavesOnlyTheRestReturnableAndAReceiptRefundedInFullNothing()
         {
             Window till = fixture.LogOn();
-            JArray sale = Sale(till);
+            // Bread and milk sold, and three more milks voided from the list (saved as +3 and -3), which are not returnable.
+            till.Type("1001\n1002\n3*1002\n^L^D^L");
+            JArray sale = fixture.PayCash(till, "204.99");
+            Assert.Equal(-3m, (decimal)fixture.Rows("pos_DnevniRacunStavka").Last()[6]);
             // The bread returned, then the list holds only the milk (its first row), then nothing.
             Refund(till, 124, sale, "=1", "OnEnter");
             Refund(till, 124, sale, "=1", "OnEnter");
@@ -101,13 +103,7 @@ namespace Albeno.Tests.PosTill
             // No replication agent runs here: the Z's transfer of the day's end is reported as failed.
             till.Answer("Message", "Close");
             foreach (string report in new[] { "OnX", "OnZ" })
-            {
-                int printed = fixture.Printer.Text.Length;
-                decimal total = fixture.Report(till, report);
-                var payments = fixture.Printer.Text.Substring(printed).Split('\n').SkipWhile(l => !l.Contains("VRSTE PLACANJA")).Skip(2).TakeWhile(l => !l.StartsWith("=")).ToList();
-                Assert.Contains(payments, l => l.StartsWith("Povrat:"));
-                Assert.Equal(total, payments.Sum(l => decimal.Parse(l.Substring(l.IndexOf(':') + 1), new CultureInfo("sr-Latn-RS"))));
-            }
+                Assert.Contains(fixture.ReportPayments(till, report), l => l.StartsWith("Povrat:"));
         }
 
         [Fact]

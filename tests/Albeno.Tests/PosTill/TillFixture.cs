@@ -204,6 +204,16 @@ namespace Albeno.Tests.PosTill
             return decimal.Parse(total, new System.Globalization.CultureInfo("sr-Latn-RS"));
         }
 
+        /// <summary>A report (<see cref="Report"/>) whose payments add up to its TOTAL: its payment lines ("Gotovina: 65,00").</summary>
+        public string[] ReportPayments(Window till, string report)
+        {
+            int printed = Printer.Text.Length;
+            decimal total = Report(till, report);
+            var payments = Printer.Text.Substring(printed).Split('\n').SkipWhile(l => !l.Contains("VRSTE PLACANJA")).Skip(2).TakeWhile(l => !l.StartsWith("=")).ToArray();
+            Assert.Equal(total, payments.Sum(l => decimal.Parse(l.Substring(l.IndexOf(':') + 1), new System.Globalization.CultureInfo("sr-Latn-RS"))));
+            return payments;
+        }
+
         /// <summary>A table of the local (or the central) SQL stand-in as it last wrote it.</summary>
         public JArray Rows(string table, bool central = false)
         {

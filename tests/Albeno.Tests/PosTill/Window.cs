@@ -334,7 +334,7 @@ namespace Albeno.Tests.PosTill
 
         static object Field(object target, string name) => target.GetType().GetField(name, F).GetValue(target);
 
-        static object Member(object target, string name)
+        internal static object Member(object target, string name)
         {
             for (Type type = target.GetType(); type != null; type = type.BaseType)
             {
@@ -460,7 +460,7 @@ namespace Albeno.Tests.PosTill
             foreach (Form gone in open.Keys.Where(f => f.IsDisposed).ToList()) open.Remove(gone);
         }
 
-        static IEnumerable<Control> Controls(Control control) => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+        internal static IEnumerable<Control> Controls(Control control) => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
         /// <summary>What a dialog shows: its own text fields and those of the till's forms it is made from (a message's header, text
         /// and footer; a choice dialog's chosen line) and its controls' texts.</summary>
