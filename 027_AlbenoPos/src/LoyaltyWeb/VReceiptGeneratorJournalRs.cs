@@ -13,8 +13,8 @@ using VRObjectClient = VR_API.CLASS_OBJECT.VReceiptConfiguration;
 namespace Albeno.Pos.LoyaltyWeb
 {  
     /// <summary>
-    /// Builds a PDF copy of a completed fiscal sale by re-registering its recovered fiscal data as
-    /// a new sale invoice, capturing the journal text and verification QR code, and attaching
+    /// Builds a PDF copy of a completed fiscal sale by registering its recovered fiscal data as
+    /// a copy invoice, capturing the journal text and verification QR code, and attaching
     /// card-payment slips.
     /// </summary>
     class VReceiptGeneratorJournalRs : IVReceiptGenerator
@@ -75,14 +75,14 @@ namespace Albeno.Pos.LoyaltyWeb
                 if (invoiceFiscalizationRequest != null)
                 {                   
                     // Invoice number, referenced journal number and its date come from the helper
-                    // rather than the payload, and a fresh GUID is used so the re-registration is
-                    // a distinct request.
+                    // rather than the payload, and a fresh GUID is used so the copy is a distinct
+                    // request.
                     IInvoiceFiscalizationRequestParameters parameters = new InvoiceFiscalizationRequestAll(
                         invoiceFiscalizationRequest.buyerCostCenterId,
                         invoiceFiscalizationRequest.buyerId,
                         invoiceFiscalizationRequest.dateAndTimeOfIssue,
                         receiptJournal.InvoiceNo,
-                        Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal,
+                        Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.Copy,
                         invoiceFiscalizationRequest.transactionType,
                         receiptJournal.JikrDokumentReference,
                         receiptJournal.DateTimeReference,

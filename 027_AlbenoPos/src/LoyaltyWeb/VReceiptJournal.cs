@@ -64,7 +64,7 @@ namespace Albeno.Pos.LoyaltyWeb
                         invoiceFiscalizationRequest.buyerId,
                         invoiceFiscalizationRequest.dateAndTimeOfIssue,
                         receiptJournal.InvoiceNo,
-                        Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal,
+                        Albeno.Fiscal.Srb.InvoiceFiscalizationRequest.InvoiceTypeEnum.Copy,
                         invoiceFiscalizationRequest.transactionType,
                         receiptJournal.JikrDokumentReference,
                         receiptJournal.DateTimeReference,

@@ -49,6 +49,25 @@ namespace Albeno.Tests.PosLoyalty
             Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
         }
 
+        /// <summary>The X report's total on the SuperCard till (0 before the day's first sale, which the report refuses).</summary>
+        decimal X()
+        {
+            Window till = fixture.LogOff(setup: "SuperCard");
+            return fixture.Rows("pos_DnevniRacunStavka").Any(l => l[22].Type == JTokenType.Null) ? fixture.Report(till, "OnX") : 0m;
+        }
+
+        /// <summary>The fiscal service signed the last bill (204.99) once as a sale and then its copy for the e-receipt, no second
+        /// sale (its answers in the till's journal after the first journaled ones), and the X report counts the bill once.</summary>
+        void SignedOnceWithACopy(int journaled, decimal x)
+        {
+            var bill = fixture.Rows("pos_DnevniRacunZaglavlje").Last();
+            var signed = fixture.Rows("esir_Zurnal").Skip(journaled).ToList();
+            Assert.Equal(new[] { "NS", "CS" }, signed.Select(j => (string)j[11]));
+            Assert.Equal((string)bill[1], (string)signed[0][2]);
+            Assert.Contains("\"referentDocumentNumber\":\"" + signed[0][3] + "\"", (string)signed[1][7]);
+            Assert.Equal(x + 204.99m, X());
+        }
+
         [Fact]
         public void SaleOfACardHolderIsMadeIntoAPdfInTheBackOfficeFolder()
         {
@@ -58,22 +77,26 @@ namespace Albeno.Tests.PosLoyalty
             Storage("3");
             try
             {
+                decimal x = X();
+                int journaled = fixture.Rows("esir_Zurnal").Count;
                 SuperCardOfferTests.SuperCardTill(fixture, (till, port) =>
                 {
                     using (new StandIns.Services.SuperCard(port, "till", "secret", "9000001"))
                         CardHoldersSale(till, "9000001");
                     return null;
                 }, true, (StaticItemType.VirtualReceiptHDDpath, StaticItemDataType.String, folder));
-                // The signed receipt's journal (TMSRB) as the PDF, logged in the till's database as saved
+                // The journal of the receipt's copy, signed for it (TMSRB), as the PDF, logged in the till's database as saved
                 // (sp_SetLayaltyTransactionForRetry: sent, flag -1, the file's path).
                 string pdf = Directory.GetFiles(folder).Single();
                 Assert.StartsWith("PdfR_", Path.GetFileName(pdf));
                 string content = PdfText(pdf);
                 Assert.Contains("Hleb beli 500g (Ђ)", content);
                 Assert.Contains("Укупан износ:\n204,99", content);
+                Assert.Contains("ОВО НИЈЕ ФИСКАЛНИ РАЧУН", content);
                 var logged = fixture.Rows("VReceiptLayaltyTransactionForRetry").Last();
                 Assert.Equal(new object[] { true, -1 }, new object[] { (bool)logged[2], (int)logged[3] });
                 Assert.EndsWith(Path.GetFileName(pdf), ((string)logged[4]).Replace('\\', '/'));
+                SignedOnceWithACopy(journaled, x);
             }
             finally
             {
@@ -85,6 +108,8 @@ namespace Albeno.Tests.PosLoyalty
         [Fact]
         public void SaleOfADigitalReceiptHolderIsSentToTheCardsArchive()
         {
+            decimal x = X();
+            int journaled = fixture.Rows("esir_Zurnal").Count;
             SuperCardOfferTests.SuperCardTill(fixture, (till, port) =>
             {
                 using (var service = new StandIns.Services.SuperCard(port, "till", "secret", "9000002"))
@@ -100,13 +125,15 @@ namespace Albeno.Tests.PosLoyalty
                     string pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
                     File.WriteAllBytes(pdf, archived.Item1);
                     string content = PdfText(pdf);
-                    // The signed receipt's journal (TMSRB), as the PDF of the e-receipt.
+                    // The journal of the receipt's copy, signed for it (TMSRB), as the PDF of the e-receipt.
                     Assert.Contains("Hleb beli 500g (Ђ)", content);
                     Assert.Contains("Укупан износ:\n204,99", content);
+                    Assert.Contains("ОВО НИЈЕ ФИСКАЛНИ РАЧУН", content);
                     File.Delete(pdf);
                     return null;
                 }
             }, touch: true);
+            SignedOnceWithACopy(journaled, x);
         }
     }
 }
