@@ -4,7 +4,7 @@
 // joined by "|", ending with an API key it issued) and keeps a points balance per card that
 // LYT_SETPOINTS changes by the request's totalamount. Answer codes as the client reads them:
 // 0 OK, 4 invalid data, 5 access error.
-// Run: StandIns.Services.exe LifeStart PORT USER PASSWORD
+// Run: StandIns.Services.exe LifeStart PORT USER PASSWORD [CARD=POINTS ...]
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -88,7 +88,13 @@ namespace StandIns.Services
 
         public static int Run(string[] args)
         {
-            return Host(new LifeStart(int.Parse(args[0]), args[1], args[2]), "LifeStart service");
+            var service = new LifeStart(int.Parse(args[0]), args[1], args[2]);
+            for (int i = 3; i < args.Length; i++)
+            {
+                var pair = args[i].Split('=');
+                service.Points[pair[0]] = decimal.Parse(pair[1], CultureInfo.InvariantCulture);
+            }
+            return Host(service, "LifeStart service");
         }
     }
 }

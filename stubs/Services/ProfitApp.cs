@@ -3,7 +3,7 @@
 // (restricted/api/2.0/transactions/cashback: a tenth of the cashback groups' amounts), payment from
 // the card's balance (.../payment: refused with 400 beyond the balance) and revert of a cashback
 // (.../revert-cashback). Balances are kept per card code; amounts are read with a decimal point.
-// Run: StandIns.Services.exe ProfitApp PORT USER PASSWORD
+// Run: StandIns.Services.exe ProfitApp PORT USER PASSWORD [CARD=BALANCE ...]
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -111,7 +111,13 @@ namespace StandIns.Services
 
         public static int Run(string[] args)
         {
-            return Host(new ProfitApp(int.Parse(args[0]), args[1], args[2]), "ProfitApp service");
+            var service = new ProfitApp(int.Parse(args[0]), args[1], args[2]);
+            for (int i = 3; i < args.Length; i++)
+            {
+                var pair = args[i].Split('=');
+                service.Balances[pair[0]] = decimal.Parse(pair[1], CultureInfo.InvariantCulture);
+            }
+            return Host(service, "ProfitApp service");
         }
     }
 }

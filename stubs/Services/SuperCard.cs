@@ -13,8 +13,9 @@
 //   PUT  payment/{request code}/cancel   gives a payment back to the balance
 //   POST archiveDocument           the card holders' digital receipts: each document's file must be base64 of a PDF;
 //                                  kept by document id with its metadata
-// A card listed in DigitalReceipts wants its receipts digitally (digitalReceipt in account info and transaction).
-// Run: StandIns.Services.exe SuperCard PORT USER PASSWORD CARD[=BALANCE][:CODE,CODE...] ...
+// A card listed in DigitalReceipts wants its receipts digitally (digitalReceipt in account info and transaction);
+// a card given as @CARD is listed there.
+// Run: StandIns.Services.exe SuperCard PORT USER PASSWORD [@]CARD[=BALANCE][:CODE,CODE...] ...
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,7 +59,8 @@ namespace StandIns.Services
             authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
             foreach (string card in cards)
             {
-                string[] parts = card.Split(':'), name = parts[0].Split('=');
+                string[] parts = card.TrimStart('@').Split(':'), name = parts[0].Split('=');
+                if (card.StartsWith("@")) DigitalReceipts.Add(name[0]);
                 var account = accounts[name[0]] = new Account();
                 if (name.Length > 1) Balances[name[0]] = decimal.Parse(name[1], System.Globalization.CultureInfo.InvariantCulture);
                 foreach (string code in parts.Length > 1 ? parts[1].Split(',') : new string[0]) account.Codes[code] = "free";
