@@ -16,7 +16,7 @@ namespace Albeno.Tests.PosTill
     /// The till's main window in the domain the fixture makes for it, begun behind the licence check as TILL.md says:
     /// Master made as Program.Main makes it, Start() run to its licence check (the PIN and the start's messages
     /// answered), then what Start's failure path undid put back (fiscal started on its port, the reader on COM2,
-    /// ReceiptObjectsFactory initialised), then Application.Run(master) on a thread of its own. The test drives
+    /// the card terminal and the scale where the setup has them, ReceiptObjectsFactory initialised), then Application.Run(master) on a thread of its own. The test drives
     /// Master's own handlers and keys on that thread; every modal dialog is answered from the script the test gave
     /// (<see cref="Answer"/>), or noted in <see cref="Unexpected"/> and closed.
     /// </summary>
@@ -76,6 +76,8 @@ namespace Albeno.Tests.PosTill
                             Thread.Sleep(100);
                         }
                     }
+                    // The scale (Digi980) that Start's failure path stopped, started again on its port as Master.8.cs starts it.
+                    ((Albeno.Pos.Devices.Scales.Scale)Field(master, "scale"))?.Start();
                     ReceiptObjectsFactory.Initialize(master.Fiscal, configuration.Printer as IThermalPrinterSerialConfiguration);
                     lock (answers) answers.Clear();
                     Take(seen);
