@@ -281,7 +281,10 @@ namespace StandIns.SqlServer
             foreach (var v in values)
             {
                 int c = table.Index(v.Key);
-                row[c] = table.Columns[c].Type.Coerce(Value(v.Value, vars));
+                SqlType type = table.Columns[c].Type;
+                object value = type.Coerce(Value(v.Value, vars));
+                // A decimal column keeps its scale's places, rounded as SQL Server stores a value there (1.235 × 149.90 in decimal(18,2): 185.13).
+                row[c] = value is decimal d && type.Token == 0x6A ? Math.Round(d, type.Scale, MidpointRounding.AwayFromZero) : value;
             }
         }
 

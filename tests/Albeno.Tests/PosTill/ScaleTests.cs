@@ -12,8 +12,8 @@ namespace Albeno.Tests.PosTill
     /// The seed's weighed item 1004 (Sir gauda, 149.90 per kg) sold from a scale: on the Digi DS-980 of the setup variant
     /// Albeno.Pos.Digi980.setup (the Digi980Scale stand-in on COM7) Multiply on an empty entry takes its weight; on the CS300
     /// checkout scale of Albeno.Pos.Cs300.setup (the Cs300Scale stand-in on COM5) the item entered is weighed there. The line
-    /// is the weight times the price, saved with the weight as its quantity and the price per kg; a zero weight is refused and
-    /// adds nothing.
+    /// is the weight times the price, saved with the weight as its quantity, the price per kg and that value; a zero weight
+    /// is refused and adds nothing.
     /// </summary>
     [Collection("PosTill")]
     public class ScaleTests
@@ -61,6 +61,7 @@ namespace Albeno.Tests.PosTill
                 var line = Line(fixture.PayCash(till, "187.38"), 1004);
                 Assert.Equal(1.25m, (decimal)line[6]);
                 Assert.Equal(149.90m, (decimal)line[7]);
+                Assert.Equal(187.38m, (decimal)line[13]);
             }
         }
 
@@ -90,6 +91,7 @@ namespace Albeno.Tests.PosTill
                 var header = fixture.PayCash(till, "250.13");
                 Assert.Equal(1.235m, (decimal)Line(header, 1004)[6]);
                 Assert.Equal(149.90m, (decimal)Line(header, 1004)[7]);
+                Assert.Equal(185.13m, (decimal)Line(header, 1004)[13]);
                 Assert.Equal(1m, (decimal)Line(header, 1001)[6]);
             }
         }
