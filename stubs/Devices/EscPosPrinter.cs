@@ -2,11 +2,12 @@
 // prints the fiscal slip on), on a socat pty. It keeps every byte it is sent (Received) and shows the
 // text as code page 1251. It answers the requests a driver reads back: DLE EOT n (real-time status)
 // with 0x12, "online, no error", and GS I n (printer id) with its model id; everything else, QR
-// commands (GS ( k) and cuts (GS V) included, is only recorded. Each text line it prints goes to its console as it
+// commands (GS ( k) and cuts (GS V) included, is only recorded. Run from its command line, each text line it prints goes to its console as it
 // comes, without the commands (ESC, GS, DLE and their parameters) and without what ESC = 2 sends to the display.
 // Usage: StandIns.Devices.exe EscPosPrinter LINK   (e.g. COM5; Enter ends it)
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using System.Threading;
 
@@ -20,6 +21,7 @@ namespace StandIns.Devices
         readonly List<byte> received = new List<byte>();
         readonly List<byte> line = new List<byte>(), command = new List<byte>();
         bool display;
+        TextWriter echo = TextWriter.Null;
         SocatPty pty;
 
         public EscPosPrinter(string link)
@@ -31,6 +33,7 @@ namespace StandIns.Devices
         {
             using (var printer = new EscPosPrinter(args.Length > 0 ? args[0] : "COM5"))
             {
+                printer.echo = Console.Out;
                 printer.Start();
                 Console.WriteLine("ESC/POS printer on " + printer.link + "; Enter ends it.");
                 Console.ReadLine();
@@ -97,7 +100,7 @@ namespace StandIns.Devices
             }
             else if (b == 0x0A)
             {
-                Console.WriteLine(Encoding.GetEncoding(1251).GetString(line.ToArray()));
+                echo.WriteLine(Encoding.GetEncoding(1251).GetString(line.ToArray()));
                 line.Clear();
             }
             else if (b >= 0x20 && !display) line.Add(b);

@@ -19,7 +19,7 @@
 // A frame starts afresh at each 01 (bytes before it, e.g. a probe's GS I 1, are dropped).
 // 0x61 tells the rates ("<rate 1>,...,<rate 9>"). The Macedonian model (country MK): diagnostic info "FX1 x.xxMK …" with
 // the serial in field 5, 0x61 with the used rates only, groups A B C D and then the Cyrillic À Á Â Ã (items marked "@").
-// Printed lists what the printer printed (receipts, reports and document lines); each goes to its console as it prints.
+// Printed lists what the printer printed (receipts, reports and document lines); run from its command line, each goes to its console as it prints.
 // Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL [COUNTRY]]   (e.g. COM1 DT000001, COM3 DT000001 MK; Enter ends it)
 using System;
 using System.Collections.Generic;
@@ -62,11 +62,13 @@ namespace StandIns.Devices
         public int Drawer;
         public string Display = string.Empty;
         public string ReportTotals { get; private set; }
+        TextWriter echo = TextWriter.Null;
 
         public static int Run(string[] args)
         {
             using (var printer = new FiscalPrinter(args.Length > 0 ? args[0] : "COM1", args.Length > 1 ? args[1] : "DT000001", args.Length > 2 ? args[2] : "SR"))
             {
+                printer.echo = Console.Out;
                 Console.WriteLine("Fiscal printer " + printer.Serial + " on " + (args.Length > 0 ? args[0] : "COM1") + "; Enter ends it.");
                 Console.ReadLine();
             }
@@ -131,7 +133,7 @@ namespace StandIns.Devices
             {
                 int printed = Printed.Count;
                 answer = Execute(cmd, data);
-                foreach (string line in Printed.Skip(printed)) Console.WriteLine(line);
+                foreach (string line in Printed.Skip(printed)) echo.WriteLine(line);
                 if (answer == null) { error = true; answer = string.Empty; }
             }
             var body = new List<byte> { 0, seq, cmd };
