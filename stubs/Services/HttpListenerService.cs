@@ -1,6 +1,7 @@
 // Shared by the HTTP stand-ins in this folder, not part of the product: an HttpListener on a
 // loopback port that hands each request to the stand-in's Answer, one at a time.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -34,6 +35,16 @@ namespace StandIns.Services
                 Thread.Sleep(Timeout.Infinite);
             }
             return 0;
+        }
+
+        // The cards a stand-in is given on its command line, each CARD=VALUE (its status, balance or points).
+        protected static void TakeCards<T>(IDictionary<string, T> cards, string[] args, int from, Func<string, T> value)
+        {
+            for (int i = from; i < args.Length; i++)
+            {
+                var pair = args[i].Split('=');
+                cards[pair[0]] = value(pair[1]);
+            }
         }
 
         public void Dispose()

@@ -89,11 +89,7 @@ namespace StandIns.Services
         public static int Run(string[] args)
         {
             var service = new LifeStart(int.Parse(args[0]), args[1], args[2]);
-            for (int i = 3; i < args.Length; i++)
-            {
-                var pair = args[i].Split('=');
-                service.Points[pair[0]] = decimal.Parse(pair[1], CultureInfo.InvariantCulture);
-            }
+            TakeCards(service.Points, args, 3, s => decimal.Parse(s, CultureInfo.InvariantCulture));
             return Host(service, "LifeStart service");
         }
     }

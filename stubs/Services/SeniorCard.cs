@@ -38,11 +38,7 @@ namespace StandIns.Services
         public static int Run(string[] args)
         {
             var service = new SeniorCard(int.Parse(args[0]), args[1]);
-            for (int i = 2; i < args.Length; i++)
-            {
-                var pair = args[i].Split('=');
-                service.Cards[pair[0]] = int.Parse(pair[1]);
-            }
+            TakeCards(service.Cards, args, 2, int.Parse);
             return Host(service, "senior card service");
         }
     }

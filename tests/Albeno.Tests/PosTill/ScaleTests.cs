@@ -89,9 +89,10 @@ namespace Albeno.Tests.PosTill
                 TillFixture.Quiet(till.Thrown());
 
                 var header = fixture.PayCash(till, "250.13");
-                Assert.Equal(1.235m, (decimal)Line(header, 1004)[6]);
-                Assert.Equal(149.90m, (decimal)Line(header, 1004)[7]);
-                Assert.Equal(185.13m, (decimal)Line(header, 1004)[13]);
+                var line = Line(header, 1004);
+                Assert.Equal(1.235m, (decimal)line[6]);
+                Assert.Equal(149.90m, (decimal)line[7]);
+                Assert.Equal(185.13m, (decimal)line[13]);
                 Assert.Equal(1m, (decimal)Line(header, 1001)[6]);
             }
         }
