@@ -125,9 +125,10 @@ namespace Albeno.Tests.PosLoyalty
                 TillFixture.Quiet(till.Thrown());
                 Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
                 Assert.Equal(5.50m, service.Balances["4711"]);
-                // The bill's payments: 15.00 by ProfitApp (651), the rest in cash.
+                // The bill's payments: 15.00 by ProfitApp (651), the rest in cash, saved and signed (ProfitApp under Other).
                 long header = (long)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[0];
                 Assert.Contains(fixture.Rows("pos_DnevniRacunFinTransakcija"), r => (long)r[1] == header && (int)r[2] == 651 && (decimal)r[5] == 15m);
+                Assert.Equal(new[] { "Друго безготовинско плаћање: 15,00", "Готовина: 50,00" }, fixture.SignedPayments());
             }
         }
     }

@@ -116,6 +116,20 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
+        public void ABillPaidPartlyByCardIsSignedWithTheCardUnderCard()
+        {
+            Window till = fixture.LogOn();
+            till.Type("1001\n1002\n");
+            // Payments (Alt+P), Card (Alt+C: the first of the list, Platna kartica, payment 3) 100, Cash (Alt+X) the rest, OK (Alt+Y).
+            till.Answer("Paids", "^C", "=100", "OnEnter", "^X", "=104.99", "OnEnter", "^Y");
+            till.Type("^P");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+            Assert.Equal(new[] { "Платна картица: 100,00", "Готовина: 104,99" }, fixture.SignedPayments());
+        }
+
+        [Fact]
         public void TheXReportNeedsTheRightAndPrintsTheDaysTotals()
         {
             // A sale of the day first: the X report refuses a day without one.

@@ -210,8 +210,21 @@ namespace Albeno.Tests.PosTill
             int printed = Printer.Text.Length;
             decimal total = Report(till, report);
             var payments = Printer.Text.Substring(printed).Split('\n').SkipWhile(l => !l.Contains("VRSTE PLACANJA")).Skip(2).TakeWhile(l => !l.StartsWith("=")).ToArray();
-            Assert.Equal(total, payments.Sum(l => decimal.Parse(l.Substring(l.IndexOf(':') + 1), new System.Globalization.CultureInfo("sr-Latn-RS"))));
+            Assert.Equal(total, payments.Sum(Amount));
             return payments;
+        }
+
+        /// <summary>The amount of a printed line ("Gotovina: 65,00").</summary>
+        static decimal Amount(string line) => decimal.Parse(line.Substring(line.IndexOf(':') + 1), new System.Globalization.CultureInfo("sr-Latn-RS"));
+
+        /// <summary>The receipt the fiscal service signed last (esir_Zurnal), whose payments add up to its total: its payment
+        /// lines ("Готовина: 65,00").</summary>
+        public string[] SignedPayments()
+        {
+            var lines = ((string)Rows("esir_Zurnal").Last()[6]).Split(new[] { "\r\n" }, StringSplitOptions.None).SkipWhile(l => !l.StartsWith("Укупан износ:"));
+            var payments = lines.Skip(1).TakeWhile(l => !l.StartsWith("=")).ToArray();
+            Assert.Equal(Amount(lines.First()), payments.Sum(Amount));
+            return payments.Select(l => System.Text.RegularExpressions.Regex.Replace(l, " +", " ")).ToArray();
         }
 
         /// <summary>A table of the local (or the central) SQL stand-in as it last wrote it.</summary>
