@@ -69,7 +69,7 @@ namespace StandIns.Services
         }
 
         /// <summary>What became of a card's code: free, reserved or used (null when the card does not have it).</summary>
-        /// <summary>The money on each card that may pay a bill (account summary balance.amount).</summary>
+        /// <summary>The money on each card that may pay a bill (account summary balance.amount and its one regular account item).</summary>
         public Dictionary<string, decimal> Balances { get; } = new Dictionary<string, decimal>();
 
         private readonly Dictionary<string, Tuple<string, decimal>> payments = new Dictionary<string, Tuple<string, decimal>>();
@@ -134,11 +134,15 @@ namespace StandIns.Services
         private object Summary(Account account)
         {
             string card = accounts.First(a => a.Value == account).Key;
+            decimal amount = Balances.TryGetValue(card, out var balance) ? balance : 0m;
+            DateTime validTo = DateTime.Today.AddYears(1);
+            // The balance is also the card's one balance item: a regular account (type 1), to be used by the balance's date.
+            var item = new { paymentAccount = new { paymentAccountType = new { paymentAccountTypeId = 1 }, redeemValidTo = validTo.ToString("dd.MM.yyyy HH:mm:ss"), discountPercentage = 0 }, amount };
             return new
             {
                 points = new { collectedPoints = account.Points.Sum(), redeemedPoints = 0, currentPoints = account.Points.Sum() },
                 analytics = new { amountSpent = account.Amounts.Sum() },
-                balance = new { amount = Balances.TryGetValue(card, out var balance) ? balance : 0m, discountAmount = 0m, validTo = DateTime.Today.AddYears(1).ToString("dd.MM.yyyy") }
+                balance = new { amount, discountAmount = 0m, validTo = validTo.ToString("dd.MM.yyyy"), accountBalanceItems = new[] { item } }
             };
         }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Albeno.Pos;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
+using Albeno.Pos.ProfitApp;
 using Albeno.Pos.SCO;
 using Albeno.Pos.UI.Forms;
 using Albeno.Tests.PosTill;
@@ -70,10 +71,18 @@ namespace Albeno.Tests.PosLoyalty
                     Assert.Equal("9000005", till.Read("receiptsMaster.LoyaltyCustomerIdentifier"));
 
                     // Cash: the card's coupon is put on the bill and redeemed (10 % of 279.98), the cashier is told, 50.00 is
-                    // paid from the card and the rest in cash.
+                    // paid from the card and the rest in cash; before it, the payment dialog's box of regular points shows the
+                    // card's money and its date (what its painter draws there).
+                    PaymentAccountSuperCard regular = null;
                     till.Answer("MessageAlert", "Close");
-                    till.Answer("SuperCardPayment", "=50", "OnEnter");
+                    till.Answer("SuperCardPayment", form =>
+                    {
+                        var manager = (IPaymentAccountCardInfoManager)Window.Member(Window.Member(form, "painter"), "manager");
+                        regular = manager.GetBalanceByDate(new PaymentAccountCardInfoConditionMulty(PaymentAccountConditionParameter.RegularAccount)).Right;
+                        Window.Steps(form, "=50", "OnEnter");
+                    });
                     till.Press("buttonCash_Clicked");
+                    Assert.Equal(Tuple.Create<decimal?, DateTime?>(120m, DateTime.Today.AddYears(1)), Tuple.Create(regular?.Amount, regular?.ValidTo));
                     Assert.Equal("reserved", service.CodeState("9000005", coupon));
                     Assert.Equal(70m, service.Balances["9000005"]);
                     till.Type("300\n\n");
