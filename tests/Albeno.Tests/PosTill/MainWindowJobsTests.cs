@@ -100,6 +100,25 @@ namespace Albeno.Tests.PosTill
         }
 
         [Fact]
+        public void ADiscountOnTheLinePickedInTheListLowersThatLineAlone()
+        {
+            Window till = fixture.LogOn();
+            // Alt+L, Up (the bread lit), Alt+T with 10 %: the window, repainted behind the dialog, stays.
+            till.Answer("DiscountDialog", "=10", "OnEnter");
+            till.Type("1001\n1002\n^L↑^T");
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal("True", till.Read("Visible"));
+            Assert.Equal("198.49", till.Read("receiptsMaster.Receipt.Total"));
+            till.Type("^L");
+            fixture.PayCash(till, "200");
+            // Signed with the bread's lowered price, the milk's as it was.
+            string signed = (string)fixture.Rows("esir_Zurnal").Last()[6];
+            Assert.Contains("Hleb beli 500g (Ђ)\n         58,50", signed);
+            Assert.Contains("Mleko 1l (Е)\n        139,99", signed);
+            Assert.Contains("198,49", signed);
+        }
+
+        [Fact]
         public void TheDrawerOpensAndItsOpeningIsLogged()
         {
             Window till = fixture.LogOn();

@@ -2408,12 +2408,15 @@ namespace Albeno.Pos.UI.Controls
 
         protected override void OnEnabledChanged(EventArgs e)
         {
-            if (manual)
+            // The form's Enabled reaches here too (Mono's ShowDialog turns its owner off and on again): the list's
+            // selection changes only when IS_Enabled does.
+            if (manual || IS_Enabled == isEnabledSaved)
             {
                 base.OnEnabledChanged(e);
             }
             else
             {
+                isEnabledSaved = IS_Enabled;
                 // Entering selection mode saves the add-mode selection and shows the page holding
                 // it. Leaving restores the saved values.
                 if (IS_Enabled)
@@ -2767,7 +2770,7 @@ namespace Albeno.Pos.UI.Controls
             float align = height - 1, width = Width - 2, translate = 0;
             X = Width - 30;
             e.Graphics.Clear(Colors.Gray);
-            if (Enabled)
+            if (IS_Enabled)
             {
                 e.Graphics.FillRectangle(leader > 0 ? Brushes.Green : Brushes.GreenLight, 1f, 1f, width, 40f);
                 if (receipt.Items.Count > 0)
@@ -3304,7 +3307,7 @@ namespace Albeno.Pos.UI.Controls
             Invalidate();
         }
         
-        private bool isEnabled;
+        private bool isEnabled, isEnabledSaved;
         public bool IS_Enabled
         {
             get
