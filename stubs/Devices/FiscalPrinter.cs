@@ -19,7 +19,8 @@
 // A frame starts afresh at each 01 (bytes before it, e.g. a probe's GS I 1, are dropped).
 // 0x61 tells the rates ("<rate 1>,...,<rate 9>"). The Macedonian model (country MK): diagnostic info "FX1 x.xxMK …" with
 // the serial in field 5, 0x61 with the used rates only, groups A B C D and then the Cyrillic À Á Â Ã (items marked "@").
-// Printed lists what the printer printed (receipts, reports and document lines); run from its command line, each goes to its console as it prints.
+// Printed lists what the printer printed (receipts, reports and document lines); run from its command line, each goes to its console as it prints,
+// a receipt followed by its sold lines (name, quantity x price = amount, group) and payments, a report by its totals.
 // Usage: StandIns.Devices.exe FiscalPrinter LINK [SERIAL [COUNTRY]]   (e.g. COM1 DT000001, COM3 DT000001 MK; Enter ends it)
 using System;
 using System.Collections.Generic;
@@ -63,6 +64,8 @@ namespace StandIns.Devices
         public string Display = string.Empty;
         public string ReportTotals { get; private set; }
         TextWriter echo = TextWriter.Null;
+        // Shown on the console after the next printed lines: a receipt's sold lines and payments, a report's totals.
+        readonly List<string> shown = new List<string>();
 
         public static int Run(string[] args)
         {
@@ -133,7 +136,7 @@ namespace StandIns.Devices
             {
                 int printed = Printed.Count;
                 answer = Execute(cmd, data);
-                foreach (string line in Printed.Skip(printed)) echo.WriteLine(line);
+                if (Printed.Count > printed) { foreach (string line in Printed.Skip(printed).Concat(shown)) echo.WriteLine(line); shown.Clear(); }
                 if (answer == null) { error = true; answer = string.Empty; }
             }
             var body = new List<byte> { 0, seq, cmd };
@@ -186,6 +189,7 @@ namespace StandIns.Devices
                     string totals = string.Join(",", Groups.Take(5).Select(g => (day.TryGetValue(g, out decimal t) ? t : 0m).ToString("0.00", CultureInfo.InvariantCulture)));
                     Printed.Add(z ? "Z report " + zReports : "X report");
                     ReportTotals = totals;
+                    shown.Add("Totals " + totals);
                     if (z) day.Clear();
                     return zReports.ToString("0000") + "," + totals;
                 case 0x30:
@@ -203,6 +207,7 @@ namespace StandIns.Devices
                     if (!receiptOpen || sold.Count == 0 || data.Length < 2 || !decimal.TryParse(data.Substring(1), NumberStyles.Number, CultureInfo.InvariantCulture, out amount)) return null;
                     paid += amount;
                     decimal due = Total() - paid;
+                    shown.Add("Payment " + data[0] + " " + amount.ToString("0.00", CultureInfo.InvariantCulture) + (due > 0 ? ", due " : ", change ") + Math.Abs(due).ToString("0.00", CultureInfo.InvariantCulture));
                     return due > 0 ? "D" + due.ToString("0.00", CultureInfo.InvariantCulture) : "R" + (-due).ToString("0.00", CultureInfo.InvariantCulture);
                 case 0x38:
                     if (!receiptOpen || paid < Total()) return null;
@@ -252,12 +257,11 @@ namespace StandIns.Devices
             string[] ptrQuantity = parts[0].Split('*');
             string record;
             if (!records.TryGetValue(int.Parse(ptrQuantity[0], CultureInfo.InvariantCulture), out record)) return null;
-            string[] fields = record.Split(',');
+            string[] fields = record.Split(new[] { ',' }, 4);
             decimal price = decimal.Parse(parts.Length > 1 ? parts[1] : fields[1], CultureInfo.InvariantCulture);
             decimal quantity = ptrQuantity.Length > 1 ? decimal.Parse(ptrQuantity[1], CultureInfo.InvariantCulture) : 1m;
             decimal amount = Math.Round(price * quantity, 2, MidpointRounding.AwayFromZero) * (back ? -1 : 1);
-            sold.Add(new KeyValuePair<char, decimal>(fields[0][0], amount));
-            return "P," + amount.ToString("0.00", CultureInfo.InvariantCulture);
+            return Sold(fields[3], fields[0][0], quantity, price, amount);
         }
 
         // A sale of an item the printer does not keep: "<code> <name> TAB <group><+|-><price>[*qty]".
@@ -269,7 +273,14 @@ namespace StandIns.Devices
             decimal price = decimal.Parse(priceQuantity[0], CultureInfo.InvariantCulture);
             decimal quantity = priceQuantity.Length > 1 ? decimal.Parse(priceQuantity[1], CultureInfo.InvariantCulture) : 1m;
             decimal amount = Math.Round(price * quantity, 2, MidpointRounding.AwayFromZero) * (data[tab + 2] == '-' ? -1 : 1);
-            sold.Add(new KeyValuePair<char, decimal>(data[tab + 1], amount));
+            return Sold(data.Substring(0, tab), data[tab + 1], quantity, price, amount);
+        }
+
+        // A sold line: counted in the receipt's total and kept to be shown after the receipt.
+        string Sold(string name, char group, decimal quantity, decimal price, decimal amount)
+        {
+            sold.Add(new KeyValuePair<char, decimal>(group, amount));
+            shown.Add(name + " " + quantity.ToString(CultureInfo.InvariantCulture) + " x " + price.ToString("0.00", CultureInfo.InvariantCulture) + " = " + amount.ToString("0.00", CultureInfo.InvariantCulture) + " " + group);
             return "P," + amount.ToString("0.00", CultureInfo.InvariantCulture);
         }
 
