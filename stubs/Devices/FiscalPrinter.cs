@@ -5,7 +5,8 @@
 // command), byte 2 bit 3/bit 5 an open receipt/document, byte 5 bit 3 "fiscalized".
 // Commands: 0x4A status; 0x53 tax rates ("1,<used flags>,<rate 1>,...,<rate 9>"); 0x63 owner (header line); 0x5A
 // diagnostic info (DiagnosticInfo: version, checksum, switches, country, serial); 0x3D set / 0x3E read the clock
-// (dd-MM-yy HH:mm:ss); 0x45 reports ("0..." Z: the day's report number goes up; "1"/"2" X); 0x6B PLU records
+// (dd-MM-yy HH:mm:ss); 0x45 reports ("0..." Z: the day's report number goes up; "1"/"2" X; on the Macedonian model "2"/"3"
+// X and any other a Z); 0x44 the Z reports still free in the fiscal memory (1830 less those made); 0x6B PLU records
 // (I info "name length,capacity,count"; P/p program "<tariff><ptr>,<price>,<name>"; D<ptr> or DA delete; F/N first/next
 // found "P,ptr,tariff,price,0,name" or "F"); 0x6F PLU report; 0x26/0x2A/0x27 open/print/close a non-fiscal document.
 // Fiscal receipts: 0x30 opens one (answer "<all receipts>,<fiscal receipts>"), 0x34 sells a programmed PLU
@@ -184,7 +185,7 @@ namespace StandIns.Devices
                     clock = DateTime.ParseExact(data.Trim(), "dd-MM-yy HH:mm:ss", CultureInfo.InvariantCulture) - DateTime.Now;
                     return string.Empty;
                 case 0x45:
-                    bool z = data.StartsWith("0");
+                    bool z = Macedonian ? data != "2" && data != "3" : data.StartsWith("0");
                     if (z) zReports++;
                     string totals = string.Join(",", Groups.Take(5).Select(g => (day.TryGetValue(g, out decimal t) ? t : 0m).ToString("0.00", CultureInfo.InvariantCulture)));
                     Printed.Add(z ? "Z report " + zReports : "X report");
@@ -192,6 +193,7 @@ namespace StandIns.Devices
                     shown.Add("Totals " + totals);
                     if (z) day.Clear();
                     return zReports.ToString("0000") + "," + totals;
+                case 0x44: return (1830 - zReports).ToString(CultureInfo.InvariantCulture);
                 case 0x30:
                     if (receiptOpen || documentOpen) return null;
                     receiptOpen = true;
