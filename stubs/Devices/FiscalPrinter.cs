@@ -12,8 +12,9 @@
 // Fiscal receipts: 0x30 opens one (answer "<all receipts>,<fiscal receipts>"), 0x34 sells a programmed PLU
 // ("S[-]<ptr>[*qty][#price]") or an item it does not keep ("<code> <name> TAB <group><+|-><price>[*qty]"), 0x35 takes a payment ("<type><amount>", answer D<still due> or R<change>), 0x38 closes it
 // once paid (its items go to the day's totals per tax group), 0x4C "T" tells the open receipt ("<open>,<items>,<total
-// cents>,<paid cents>"), 0x6B "R<ptr>" reads one PLU. X and Z reports answer with the day's totals of tax groups
-// 1 to 5 (ReportTotals; Groups: the group letters, as the printer prints them); a Z clears them.
+// cents>,<paid cents>"), 0x6B "R<ptr>" reads one PLU. X and Z reports answer "<number>,<day's total>,<each group's
+// total>" in hundredths (the Macedonian model without the day's total) and keep the day's totals of tax groups 1 to 5
+// (ReportTotals; Groups: the group letters, as the printer prints them); a Z clears them.
 // 0x2B "<line 0-9><text>" sets a header line and 0x66 "<operator>,<password>,<name>" an operator's name, both printed
 // at the top of each receipt (the operator's as "Operator <name>"); 0x6A opens the drawer (Drawer counts the openings);
 // 0x21 clears and 0x64 sets the customer display's text (Display).
@@ -187,12 +188,13 @@ namespace StandIns.Devices
                 case 0x45:
                     bool z = Macedonian ? data != "2" && data != "3" : data.StartsWith("0");
                     if (z) zReports++;
-                    string totals = string.Join(",", Groups.Take(5).Select(g => (day.TryGetValue(g, out decimal t) ? t : 0m).ToString("0.00", CultureInfo.InvariantCulture)));
+                    decimal[] sums = Groups.Select(g => day.TryGetValue(g, out decimal t) ? t : 0m).ToArray();
+                    string totals = string.Join(",", sums.Take(5).Select(t => t.ToString("0.00", CultureInfo.InvariantCulture)));
                     Printed.Add(z ? "Z report " + zReports : "X report");
                     ReportTotals = totals;
                     shown.Add("Totals " + totals);
                     if (z) day.Clear();
-                    return zReports.ToString("0000") + "," + totals;
+                    return zReports.ToString("0000") + (Macedonian ? "" : "," + (long)(sums.Sum() * 100)) + "," + string.Join(",", sums.Select(t => (long)(t * 100)));
                 case 0x44: return (1830 - zReports).ToString(CultureInfo.InvariantCulture);
                 case 0x30:
                     if (receiptOpen || documentOpen) return null;

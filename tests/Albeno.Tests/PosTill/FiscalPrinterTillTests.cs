@@ -39,5 +39,26 @@ namespace Albeno.Tests.PosTill
                 Assert.Equal("65.00,139.99,0.00,0.00,0.00", printer.ReportTotals);
             }
         }
+
+        /// <summary>After the session's end the Z report logs the day's total of each tax group it read from the printer.</summary>
+        [Theory]
+        [InlineData("fp600", "SR")]
+        [InlineData("fx1300mk", "MK")]
+        public void TheZReportLogsTheDaysTotalOfEachTaxGroup(string setup, string country)
+        {
+            using (var printer = new FiscalPrinter(Path.Combine(Directory.GetCurrentDirectory(), "COM3"), "DT000001", country))
+            {
+                Window till = fixture.LogOn(setup: setup);
+                till.Type("1001\n1002\n");
+                fixture.PayCash(till, "205");
+                MainWindowJobsTests.EndSession(till);
+                // No replication agent runs here: the Z's transfer of the day's end is reported as failed.
+                till.Answer("Message", "Close");
+                TillFixture.PrintReport(till, "OnZ");
+                Assert.True(fixture.Until(() => printer.Printed.Last().StartsWith("Z report")), string.Join("\n", printer.Printed));
+                string header = (string)fixture.Rows("pos_IzvestajFiskalLog").Last()[0];
+                Assert.Equal(new[] { 65.00m, 139.99m }, fixture.Rows("pos_IzvestajFiskalLogStavke").Where(r => (string)r[0] == header).Select(r => (decimal)r[4]));
+            }
+        }
     }
 }
