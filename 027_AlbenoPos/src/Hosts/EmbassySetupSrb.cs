@@ -50,7 +50,7 @@ namespace Albeno.Pos.Hosts
             string identificationNumber2 = string.Empty;
 
             Permit permit = new Permit("Oslodođenje od poreza", "", true);
-            permit.CustomButtonText(733, 908);
+            permit.CustomButtonText(908, 733);
             permit.EnableSpecial(632);
             permit.StartPosition = FormStartPosition.CenterScreen;
             permit.ShowDialog(owner);

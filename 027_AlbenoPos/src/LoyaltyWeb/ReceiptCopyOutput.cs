@@ -171,7 +171,7 @@ namespace Albeno.Pos.LoyaltyWeb
             // buyer tax ID.
             var permit = new Albeno.Pos.UI.Forms.Permit("Izaberite opciju", String.Empty, true);
             permit.EnableSpecial(632);
-            permit.CustomButtonText(947, 579);
+            permit.CustomButtonText(579, 947);
             permit.StartPosition = FormStartPosition.CenterScreen;
             permit.ShowDialog(owner);
             ThreeStateResultType result = permit.Result;

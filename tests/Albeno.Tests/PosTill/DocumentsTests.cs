@@ -179,7 +179,8 @@ namespace Albeno.Tests.PosTill
         static void Embassy(Window till)
         {
             till.Answer("AdditionalButtons", "#732");
-            till.Answer("Permit", "buttonOk_Clicked");
+            // The choice's button captioned as the embassy (733).
+            till.Answer("Permit", "#733");
             // Only the partners exempt from VAT are offered: the embassy, not SKOLA, which the search would list first.
             till.Answer("Partners", "=OLA", "OnEnter", "buttonOk_Clicked");
             till.Answer("PredefinedListTextBoxInput", "=123456", "buttonSales_Clicked");

@@ -4,7 +4,7 @@ using Xunit;
 namespace Albeno.Tests.PosTill
 {
     /// <summary>
-    /// The senior (pensioner) card as the buyer of a cash-account bill (the additional button 579, Permit's OK: the card), its
+    /// The senior (pensioner) card as the buyer of a cash-account bill (the additional button 579, Permit's OK captioned 947: the card), its
     /// status read on the senior card stand-in at the seed's static items 8501-8505 and its token (static item table 8504).
     /// </summary>
     [Collection("PosTill")]
@@ -29,7 +29,8 @@ namespace Albeno.Tests.PosTill
                 int printed = fixture.Printer.Text.Length;
                 foreach (string card in new[] { "54321", "12345" })
                 {
-                    till.Answer("Permit", "buttonOk_Clicked");
+                    // The choice's button captioned as the retiree card (947).
+                    till.Answer("Permit", "#947");
                     till.Answer("TextDialog", "=" + card, "OnEnter");
                     if (card == "54321") till.Answer("MessageAlert", "Close");
                     MainWindowJobsTests.Additional(till, 579);
