@@ -43,16 +43,20 @@ kill $watchdog 2>/dev/null
 set -e
 python3 - "$out/results.xml" "$out/run.log" <<'PY'
 import os, sys, xml.etree.ElementTree as ET
+log = open(sys.argv[2], errors="replace").read().splitlines() if os.path.exists(sys.argv[2]) else []
 if os.path.exists(sys.argv[1]):
     r = ET.parse(sys.argv[1]).getroot()
     p = sum(int(a.get("passed", 0)) for a in r.iter("assembly"))
     f = sum(int(a.get("failed", 0)) + int(a.get("errors", 0) or 0) for a in r.iter("assembly"))
     s = sum(int(a.get("skipped", 0)) for a in r.iter("assembly"))
 else:
-    log = open(sys.argv[2], errors="replace").read().splitlines() if os.path.exists(sys.argv[2]) else []
     f = sum("[FAIL]" in l for l in log) + (0 if any(l.startswith("  Finished:") for l in log) else 1)
     s = sum("[SKIP]" in l for l in log)
     p = sum("[FINISHED]" in l for l in log) - f - s
 print(f"{max(p, 0)} passed, {f} failed" + (f", {s} skipped" if s else ""))
+# The failed tests again, each with the first lines of its message, so that the end of the output names them.
+for i, l in enumerate(log):
+    if "[FAIL]" in l:
+        print("\n".join(log[i:i + 6]))
 sys.exit(1 if f else 0)
 PY

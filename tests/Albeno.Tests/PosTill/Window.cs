@@ -457,6 +457,9 @@ namespace Albeno.Tests.PosTill
                     {
                         lock (errors) errors.Add(name + " answer: " + e);
                     }
+                    // Answered before its X window was mapped, a dialog hides with no VisibleChanged (Mono's X11 driver): one
+                    // hidden by its answer is not open any more, and its next showing gets the next answer.
+                    if (!form.Visible) open.Remove(form);
                 }));
             }
             foreach (Form gone in open.Keys.Where(f => f.IsDisposed).ToList()) open.Remove(gone);
