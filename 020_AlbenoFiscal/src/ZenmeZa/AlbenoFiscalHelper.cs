@@ -306,6 +306,25 @@ namespace ZenmeZa
         private static EndpointAddress myEndpoint { get; set; }
 
         /// <summary>
+        /// Makes a service call with no synchronization context on the calling thread. Under Mono
+        /// the HTTP request can post part of a blocking call's reply to that context; a window's
+        /// thread waits in the call and never runs it, so the call would wait out its timeout.
+        /// </summary>
+        private static T WithoutSynchronizationContext<T>(Func<T> call)
+        {
+            System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+
+        /// <summary>
         /// Registers a TCR using the cash certificate. A failure that was not reported as
         /// InternalServerError is queued for retry as operation type 0, subtype 0.
         /// </summary>
@@ -327,7 +346,7 @@ namespace ZenmeZa
                 }
 
                 register = FiscalHelper.GetRegisterTCRRequest(IssuerTIN, BusinessUnitCode, TCRIntID, SoftwareCode, MaintainerCode, SendDateTime, ValidFrom, ValidTo, TypeOfDevice);
-                result = client.RegisterENU(Timeout, TestMode, CertificateSNCash, register);
+                result = WithoutSynchronizationContext(() => client.RegisterENU(Timeout, TestMode, CertificateSNCash, register));
                 if (!result.IsOK)
                 {
 
@@ -381,7 +400,7 @@ namespace ZenmeZa
                 }
 
                 register = FiscalHelper.GetRegisterTCRRequest(IssuerTIN, BusinessUnitCode, TCRIntID, SoftwareCode, MaintainerCode, SendDateTime, ValidFrom, ValidTo, TypeOfDevice);
-                result = client.RegisterENU(Timeout, TestMode, CertificateSNCash, register);
+                result = WithoutSynchronizationContext(() => client.RegisterENU(Timeout, TestMode, CertificateSNCash, register));
                 if (!result.IsOK)
                 {
 
@@ -434,7 +453,7 @@ namespace ZenmeZa
                     return result;
                 }
                 registration = FiscalHelper.GetCashDepositRequest(IssuerTIN, SendDateTime, CashAmount, ChangeDateTime, TCRCode, Operation, SubseqDelivType);
-                result = client.RegisterCashDeposit(Timeout, TestMode, CertificateSNCash, registration);
+                result = WithoutSynchronizationContext(() => client.RegisterCashDeposit(Timeout, TestMode, CertificateSNCash, registration));
                 if (!result.IsOK)
                 {
                     // When the service returned ExportData, the request to queue is rebuilt from
@@ -527,7 +546,7 @@ namespace ZenmeZa
                     return result;
                 }
                 registration = FiscalHelper.GetCashDepositRequest(IssuerTIN, SendDateTime, CashAmount, ChangeDateTime, TCRCode, Operation, SubseqDelivType);
-                result = client.RegisterCashDeposit(Timeout, TestMode, CertificateSNCash, registration);
+                result = WithoutSynchronizationContext(() => client.RegisterCashDeposit(Timeout, TestMode, CertificateSNCash, registration));
                 if (!result.IsOK)
                 {
                     if (!string.IsNullOrEmpty(result.ExportData))
@@ -692,7 +711,7 @@ namespace ZenmeZa
 
                 // The certificate is chosen by the built request's TypeOfInv, not by the
                 // TypeOfInvoice argument.
-                result = client.RegisterInvoice(Timeout, TestMode, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? CertificateSNCash : CertificateSNNonCash, registration);
+                result = WithoutSynchronizationContext(() => client.RegisterInvoice(Timeout, TestMode, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? CertificateSNCash : CertificateSNNonCash, registration));
 
                 // A QR code is built locally only when the service returned a verification URL but
                 // no QR. Encoding errors are swallowed so that a QR problem never turns a
@@ -982,7 +1001,7 @@ namespace ZenmeZa
                     return result;
                 }
 
-                result = client.RegisterInvoice(Timeout, TestMode, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? CertificateSNCash : CertificateSNNonCash, registration);
+                result = WithoutSynchronizationContext(() => client.RegisterInvoice(Timeout, TestMode, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? CertificateSNCash : CertificateSNNonCash, registration));
 
                 try
                 {
@@ -1074,7 +1093,7 @@ namespace ZenmeZa
                     return result;
                 }
 
-                result = client.TestCertificate(CertificateSN);
+                result = WithoutSynchronizationContext(() => client.TestCertificate(CertificateSN));
 
                 if (!result.IsOK)
                 {
@@ -1119,7 +1138,7 @@ namespace ZenmeZa
                     return result;
                 }
 
-                result = client.CalculateIKOF(CertificateSN, IssuerTIN, DateTimeCreated, InvoiceNumber, BusinessUnitCode, TCRCode, SoftwareCode, TotalPrice);
+                result = WithoutSynchronizationContext(() => client.CalculateIKOF(CertificateSN, IssuerTIN, DateTimeCreated, InvoiceNumber, BusinessUnitCode, TCRCode, SoftwareCode, TotalPrice));
 
                 if (!result.IsOK)
                 {
@@ -1216,7 +1235,7 @@ namespace ZenmeZa
                     return result;
                 }
 
-                result = client.RegisterInvoiceFromPayload(Timeout, TestMode, CertificateSNNonCash, payload);
+                result = WithoutSynchronizationContext(() => client.RegisterInvoiceFromPayload(Timeout, TestMode, CertificateSNNonCash, payload));
 
                 try
                 {
@@ -1504,7 +1523,7 @@ namespace ZenmeZa
 
                 // The certificate is chosen by TypeOfInv as in registration. Item0 uses the cash
                 // certificate and every other type uses the non-cash one.
-                result = client.PrepareExportInvoice(Timeout, TestMode, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? CertificateSNCash : CertificateSNNonCash, registration);
+                result = WithoutSynchronizationContext(() => client.PrepareExportInvoice(Timeout, TestMode, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? CertificateSNCash : CertificateSNNonCash, registration));
               
                 return result;
             }

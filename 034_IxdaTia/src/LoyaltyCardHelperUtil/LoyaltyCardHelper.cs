@@ -90,6 +90,25 @@ namespace LoyaltyCardHelperUtil
             InternalCardOnly = true;
         }
 
+        /// <summary>
+        /// Makes a service call with no synchronization context on the calling thread. Under Mono
+        /// the HTTP request can post part of a blocking call's reply to that context; a window's
+        /// thread waits in the call and never runs it, so the call would wait out its timeout.
+        /// </summary>
+        static private T WithoutSynchronizationContext<T>(Func<T> call)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+
         static public LoyaltyCardInfo GetCardInfo(string searchCard, int fk_orgjed)
         {
             LoyaltyCardInfo retVal = new LoyaltyCardInfo();
@@ -105,7 +124,7 @@ namespace LoyaltyCardHelperUtil
                     return retVal;
                 }
 
-                retVal = client.GetCardInfo2(SifraPreduzeca, JezikId, searchCard, fk_orgjed);
+                retVal = WithoutSynchronizationContext(() => client.GetCardInfo2(SifraPreduzeca, JezikId, searchCard, fk_orgjed));
                 // A negative ResultCode marks a service-side failure; it is reported as 503 so
                 // callers treat it the same way as a transport exception.
                 if (retVal.ResultCode < 0) retVal.httpStatusCode = HttpStatusCode.ServiceUnavailable;
@@ -144,11 +163,11 @@ namespace LoyaltyCardHelperUtil
 
                 if (!InternalCardOnly)
                 {
-                    retVal = client.GetSetVoucherInfo2(SifraPreduzeca, JezikId, voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive);
+                    retVal = WithoutSynchronizationContext(() => client.GetSetVoucherInfo2(SifraPreduzeca, JezikId, voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive));
                 }
                 else
                 {
-                    retVal = client.GetSetVoucherInfoLite2(SifraPreduzeca, JezikId, voucher, voucherStatus, fk_oj, brojkase, fk_kasir, revertToActive);
+                    retVal = WithoutSynchronizationContext(() => client.GetSetVoucherInfoLite2(SifraPreduzeca, JezikId, voucher, voucherStatus, fk_oj, brojkase, fk_kasir, revertToActive));
                 }
 
                 client.Close();
@@ -214,7 +233,7 @@ namespace LoyaltyCardHelperUtil
                     return retVal;
                 }
 
-                retVal = client.SetTransaction2(SifraPreduzeca, JezikId, sto);
+                retVal = WithoutSynchronizationContext(() => client.SetTransaction2(SifraPreduzeca, JezikId, sto));
                 client.Close();
 
                 if (retVal.ResultCode < 0)

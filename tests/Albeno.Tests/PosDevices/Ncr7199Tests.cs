@@ -61,12 +61,6 @@ namespace Albeno.Tests.PosDevices
                 IOnLineFiscalize fiscalOnLine = new OnLineFiscalizeFactory(company.TaxRates).Create(configuration.Printer, host, fiscalizeConfiguration);
                 IFiscal fiscal = new ThermalPrinterFactory().Create(configuration, host, fiscalOnLine);
                 RoundDecimalsConfiguration.Initialization(RoundDecimals.OnLineFiscalization);
-                // Under Mono a window made on a thread (here the deposit's Wait form) makes WinForms the thread's
-                // synchronization context, and Mono's HttpWebRequest at times posts the service's reply to it: this thread,
-                // blocked in the WCF call and no window's thread, never runs it, and the deposit waited out its 5 s.
-                SynchronizationContext context = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(null);
-                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
                 try
                 {
                     Assert.IsType<NCR7199>(fiscal);
@@ -118,8 +112,6 @@ namespace Albeno.Tests.PosDevices
                 {
                     // The rounding is the process's: the till sets it once for good, a test gives it back.
                     RoundDecimalsConfiguration.Initialization(RoundDecimals.Default);
-                    System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = true;
-                    SynchronizationContext.SetSynchronizationContext(context);
                 }
             }
         }
