@@ -12,11 +12,11 @@ namespace Albeno.Pos.LoyaltyWeb
             item.PersistDiscount = true;
             item.OriginOff = discountOrigin;
             item.DiscountId = discountId;
-            // Example: price 200 and amount 50 give 75 percent. A zero price throws
+            // Example: price 200 and amount 50 give 25 percent. A zero price throws
             // DivideByZeroException.
-            item.DiscountPercent = 100 - (100 * discountValue / item.Price);
-            item.Off = 100 - (100 * discountValue / item.Price);
-            item.Fiscal.DiscountPercent = 100 - (100 * discountValue / item.Price);
+            item.DiscountPercent = 100 * discountValue / item.Price;
+            item.Off = 100 * discountValue / item.Price;
+            item.Fiscal.DiscountPercent = 100 * discountValue / item.Price;
             item.Fiscal.Price = item.Price - discountValue;
 
             return discountValue;
