@@ -335,11 +335,17 @@ namespace Albeno.Pos.UI.Forms
                 {
                     // A trailing comma means no decimal digits, so "I:RSD1500," becomes "150000"
                     // minor units. Otherwise the comma is dropped, so "I:RSD1500,50" becomes
-                    // "150050". This assumes exactly two decimals.
+                    // "150050". A single decimal digit gets a trailing zero, so "I:RSD1500,5" also
+                    // becomes "150050".
                     if (part.EndsWith(","))
                     {
                         iznos = part.Replace("I:RSD", "").Replace(",", "00");
                         iznosOriginal = part.Replace("I:RSD", "").Replace(",", "00");
+                    }
+                    else if (part[part.Length - 2] == ',')
+                    {
+                        iznos = part.Replace("I:RSD", "").Replace(",", "") + "0";
+                        iznosOriginal = part.Replace("I:RSD", "").Replace(",", "") + "0";
                     }
                     else
                     {
@@ -639,6 +645,11 @@ namespace Albeno.Pos.UI.Forms
                     {
                         iznos = part.Replace("I:RSD", "").Replace(",", "00");
                         iznosOriginal = part.Replace("I:RSD", "").Replace(",", "00");
+                    }
+                    else if (part[part.Length - 2] == ',')
+                    {
+                        iznos = part.Replace("I:RSD", "").Replace(",", "") + "0";
+                        iznosOriginal = part.Replace("I:RSD", "").Replace(",", "") + "0";
                     }
                     else
                     {
