@@ -136,6 +136,7 @@ namespace Albeno.Pos.UI.Forms
 						Albeno.Pos.Devices.Errors err1_1 = ModifyDraft(preDraft, Albeno.Pos.Discounts.BillClosingType.Normal);
 						OnLogger.OnDebugLog("#DEBUG# ModifyDraft method finished. Result >> " + (err1_1 == null ? "no error" : Strings.List[894] + ": " + err1_1.Message));
 						if(err1_1 != null) {
+							receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 							// Code 207 is handled apart from other errors. Its message gets the
 							// "#MSG207#" suffix instead of the Strings.List[894] prefix, so the
 							// caller can tell it from a plain draft failure.
@@ -159,6 +160,7 @@ namespace Albeno.Pos.UI.Forms
 						OnLogger.OnDebugLog(string.Format("#DEBUG# Calling Paids for finalizing payments... preDraft.Items.Total :{0} ... receiptModifiersManager.IsActive = {1}, IS_MANUAL = {2}", preDraft.Items.Total, receiptModifiersManager.IsActive, IS_MANUAL_PERFORM_PAYMENT));
 						Paids paids = new Paids (host, posTerminal, fiscal, preDraft.Items.Total, deposit, fiscal.PaidBorder, fiscal.PaidHeader, receiptModifiersManager.IsActive, paymenttype, IS_MANUAL_PERFORM_PAYMENT);
 						if(paids.ERROR_SCO.Length > 0) {
+							receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 							return(paids.ERROR_SCO);
 						}
 					
@@ -176,7 +178,7 @@ namespace Albeno.Pos.UI.Forms
 					
 						// Only card payments from the earlier Paids are carried into the new
 						// result. Other payment types in paidser are ignored here.
-						if(paidser != null && paidser.Result != null) {
+						if(paidser != null && paidser.Result != null && paids.Result != null) {
 							OnLogger.OnDebugLog("#DEBUG# paidser != null && paidser.Result != null");
 							foreach (Payment payment in paidser.Result)
 							{
@@ -199,6 +201,7 @@ namespace Albeno.Pos.UI.Forms
 							if(err2 != null)
 							{
 								OnLogger.OnDebugLog("#DEBUG# checkPrice!=null ERROR:" + Strings.List[894] + ": " + err2.Message);
+								receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 								if (err2.Ptr != 207)
 								{
 									return Strings.List[894] + ": " + err2.Message;
@@ -335,6 +338,7 @@ namespace Albeno.Pos.UI.Forms
 									} else {
 										paids.ERROR_SCO = (err1_1.Message + "#MSG207#");
 									}
+									receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 									return(paids);
 								}
 								if(!CheckUnusedBarcodesSCO(preDraft)) {
