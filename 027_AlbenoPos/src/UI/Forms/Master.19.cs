@@ -47,7 +47,8 @@ namespace Albeno.Pos.UI.Forms
                     if ((host.User.Point.Sector.Gratis == null) || !Gratis())
                     {
                         // Receipt modifiers are applied before any draft is built. The deposit
-                        // failure, failed close and cancelled payment paths reverse them.
+                        // failure, failed draft check, payment setup error, failed close and
+                        // cancelled payment paths reverse them.
                         receiptModifiersManager.ModifyReceipt(BillClosingType.Normal, receiptsMaster.Receipt);
                         string resultLoyalty = string.Empty;
                         OnLogger.OnDebugLog("#DEBUG# receiptModifiersManager.ModifyReceipt finished");
@@ -71,6 +72,7 @@ namespace Albeno.Pos.UI.Forms
 
                                 if (checkPrice1 != null)
                                 {
+                                    receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                     // Code 207 keeps its own message and gets the "#MSG207#"
                                     // marker. Every other code gets the Strings.List[894] prefix.
                                     if (checkPrice1.Ptr != 207) return Strings.List[894] + ": " + checkPrice1.Message;
@@ -99,6 +101,7 @@ namespace Albeno.Pos.UI.Forms
                                 // construction, and that text is returned unchanged.
                                 if (paids.ERROR_SCO.Length > 0)
                                 {
+                                    receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                     return paids.ERROR_SCO;
                                 }
 
@@ -115,10 +118,10 @@ namespace Albeno.Pos.UI.Forms
 
                                 // Only Card entries from an earlier Paids in paidser are copied
                                 // into this payment's result; other tender types are ignored. A
-                                // null paidser or a null Result copies nothing.
+                                // null paidser or a null Result on either side copies nothing.
                                 if (paidser != null)
                                 {
-                                    if (paidser.Result != null)
+                                    if (paidser.Result != null && paids.Result != null)
                                     {
                                         OnLogger.OnDebugLog("#DEBUG# paidser != null && paidser.Result != null");
                                         foreach (Payment payment in paidser.Result)
@@ -149,6 +152,7 @@ namespace Albeno.Pos.UI.Forms
                                     if (errors != null)
                                     {
                                         OnLogger.OnDebugLog("#DEBUG# checkPrice!=null ERROR:" + Strings.List[894] + ": " + errors.Message);
+                                        receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                         if (errors.Ptr != 207) return Strings.List[894] + ": " + errors.Message;
                                         return errors.Message + "#MSG207#";
                                     }
@@ -305,6 +309,7 @@ namespace Albeno.Pos.UI.Forms
                                         pPaids.ERROR_SCO = Strings.List[894] + ": " + checkPrice1.Message;
                                     else
                                         pPaids.ERROR_SCO = checkPrice1.Message + "#MSG207#";
+                                    receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                     return pPaids;
                                 }
 
