@@ -92,7 +92,7 @@ namespace Albeno.Pos.UI.Forms
                                 // characters, then the draft total with two decimals
                                 // right-justified in 10 characters. For example, 5 items with 1
                                 // deleted show as "4" followed by nine spaces.
-                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", (object)Strings.List[118], (object)(this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString((IFormatProvider)Albeno.Pos.Formats.Digits.Local), (object)preDraft1.Items.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
+                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
 
                                 OnLogger.OnDebugLog(string.Format("#DEBUG# Calling Paids for finalizing payments... preDraft.Items.Total :{0} ... receiptModifiersManager.IsActive = {1}, IS_MANUAL = {2}", preDraft1.Items.Total, receiptModifiersManager.IsActive, IS_MANUAL_PERFORM_PAYMENT));
                                 Paids paids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive, paymenttype, IS_MANUAL_PERFORM_PAYMENT);
@@ -107,13 +107,13 @@ namespace Albeno.Pos.UI.Forms
 
                                 // buffer points at the payment form while ShowSco runs and is set
                                 // back to this form before Refresh.
-                                this.buffer = (Base)paids;
+                                this.buffer = paids;
                                 OnLogger.OnDebugLog("#DEBUG# paids.Start(null)");
                                 paids.Start(null);
                                 OnLogger.OnDebugLog("#DEBUG# paids.ShowSco(this)");
                                 paids.ShowSco(this);
 
-                                this.buffer = (Base)this;
+                                this.buffer = this;
                                 this.Refresh();
 
                                 // Only Card entries from an earlier Paids in paidser are copied
@@ -242,7 +242,7 @@ namespace Albeno.Pos.UI.Forms
                                     this.fiscal.Display(new string(' ', 40));
                                     this.receiptModifiersManager.ReverseReceipt(this.receiptsMaster.Receipt);
                                     this.Refresh();
-                                    this.pointItems = (IList<PointItem>)null;
+                                    this.pointItems = null;
                                     this.pointItemsCouponDiscount.Clear();
                                     this.ResetBillDiscountChoice();
                                 }
@@ -319,7 +319,7 @@ namespace Albeno.Pos.UI.Forms
                                 {
                                     this.unusedBarcodesChecked = false;
                                 }
-                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", (object)Strings.List[118], (object)(this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString((IFormatProvider)Albeno.Pos.Formats.Digits.Local), (object)preDraft1.Items.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
+                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
 
                                 pPaids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader,
                                     this.receiptModifiersManager.IsActive, paymenttype, ManualEntry, 0);
@@ -387,7 +387,7 @@ namespace Albeno.Pos.UI.Forms
                                 {
                                     this.unusedBarcodesChecked = false;
                                 }
-                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", (object)Strings.List[118], (object)(this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString((IFormatProvider)Albeno.Pos.Formats.Digits.Local), (object)preDraft1.Items.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
+                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
 
                                 pPaids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive, paymenttype,301,ean);
                             }
@@ -440,16 +440,16 @@ namespace Albeno.Pos.UI.Forms
                                 this.unusedBarcodesChecked = false;
                                 return Strings.List[547];
                             }
-                            this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", (object)Strings.List[118], (object)(this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString((IFormatProvider)Albeno.Pos.Formats.Digits.Local), (object)preDraft1.Items.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
+                            this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
                             Paids paids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive,paymenttype);
                             if (paids.ERROR_SCO.Length > 0)
                             {
                                 return paids.ERROR_SCO;
                             }
-                            this.buffer = (Base)paids;
+                            this.buffer = paids;
                             paids.Start((Payment)null);
-                            paids.ShowSco((Base)this);
-                            this.buffer = (Base)this;
+                            paids.ShowSco(this);
+                            this.buffer = this;
                             this.Refresh();
                             PaymentCollection result1 = paids.Result;
                             if (result1 != null)
@@ -494,7 +494,7 @@ namespace Albeno.Pos.UI.Forms
                                 this.fiscal.Display(new string(' ', 40));
                                 this.receiptModifiersManager.ReverseReceipt(this.receiptsMaster.Receipt);
                                 this.Refresh();
-                                this.pointItems = (IList<PointItem>)null;
+                                this.pointItems = null;
                                 this.pointItemsCouponDiscount.Clear();
                                 this.ResetBillDiscountChoice();
                             }
