@@ -17,7 +17,7 @@ namespace Albeno.Tests.PosLoyalty
     /// coupon bill discount with on-line authorisation) taken by the coupon form (BarcodeCoupons, as Master makes it), redeemed
     /// by Master.RedeemOfferCheck and, once the bill is closed without a loyalty customer, confirmed by Master.OnSetTransaction;
     /// and a card holder's money paid at the close through the receipt modifiers (SuperCardRedemptionReceiptModifier,
-    /// SuperCardPaymentFactory's dialog), given back when the bill is dropped. From the window itself (issue 43): a card signed in
+    /// SuperCardPaymentFactory's dialog), given back when the bill is dropped. From the window itself: a card signed in
     /// through the Loyalty button and the card dialog, its coupon redeemed and part of the bill paid from it at Cash.
     /// </summary>
     [Collection("PosTill")]

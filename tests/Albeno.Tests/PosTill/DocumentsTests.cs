@@ -6,7 +6,7 @@ using Xunit;
 namespace Albeno.Tests.PosTill
 {
     /// <summary>
-    /// The additional buttons for documents, partners and free items in the main window (issue 33): what each keeps on the
+    /// The additional buttons for documents, partners and free items in the main window: what each keeps on the
     /// back office (the central SQL stand-in) and on the till, and the bills they print through the fiscal service.
     /// </summary>
     [Collection("PosTill")]
