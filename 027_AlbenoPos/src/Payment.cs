@@ -19,7 +19,7 @@ namespace Albeno.Pos
         public Hosts.Deposit DepositOutOnCashBack = null;//dodatak za cash on cashback; depozit izlaz u slučaju isplate keša aerokeš-om (depozit se pravi tom promenljivom)
 
 		/// <summary>
-		/// A payment's group code (ZbirnaSifra) as the last-bill reading switches on it (Host.GetLastBill, Host.14.cs); defined nowhere
+		/// A payment's group code (ZbirnaSifra) as the last-bill reading switches on it (Host.GetLastBill, Host.FiscalReportsAndLogs.cs); defined nowhere
 		/// in the sources, written from that caller: 1 is cash and 2 is cheque as everywhere else the code reads ZbirnaSifra,
 		/// the prepaid card's code is not known and 3 (the card group of the SQL stand-in's data) is assumed.
 		/// </summary>

@@ -10,7 +10,7 @@ using Albeno.Pos.UI.Forms;
 
 namespace Albeno.Pos.Hosts
 {
-    // Host's best-before discounts of scales items, apart from Host.7.cs: they fill the items of the
+    // Host's best-before discounts of scales items, apart from Host.DraftHeaderAndPayments.cs: they fill the items of the
     // discount dialog (ItemBasic, UI/Forms/Discount.cs), so they join the build with it.
     partial class Host
     {

@@ -79,7 +79,7 @@ namespace Albeno.Tests.PosTill
             try
             {
                 Window till = fixture.LogOn();
-                // The button's Visible (Master.15.cs) is the sign-in setting as the log-on read it.
+                // The button's Visible (Master.PasswordStartLogon.cs) is the sign-in setting as the log-on read it.
                 Assert.Equal("True", till.Read("host.User.Point.UseLoyalty"));
                 int kept = fixture.Rows("pos_KarticaPromoKupon").Count;
                 till.Answer("AdditionalButtons", "#560");

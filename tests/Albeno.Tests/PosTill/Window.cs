@@ -53,7 +53,7 @@ namespace Albeno.Tests.PosTill
                     if (touch) configuration.Mode = PosModeType.TouchScreen;
                     master = new Master(configuration);
                     if (master.Start()) throw new InvalidOperationException("the licence check let the till start");
-                    // A fiscal printer gets its port, as Master.8.cs gives it; the thermal printers start with none.
+                    // A fiscal printer gets its port, as Master.StartupAndWposSposImport.cs gives it; the thermal printers start with none.
                     var printer = configuration.Printer as IFiscalPrinterConfiguration;
                     Errors error = master.Fiscal.Start(printer == null || configuration.Printer is IThermalPrinterSerialConfiguration ? null : new Serials.Port((uint)printer.Port, (uint)printer.BaudRate));
                     if (error != null) throw new InvalidOperationException("fiscal: " + error.Message);
@@ -76,7 +76,7 @@ namespace Albeno.Tests.PosTill
                             Thread.Sleep(100);
                         }
                     }
-                    // The scale (Digi980) that Start's failure path stopped, started again on its port as Master.8.cs starts it.
+                    // The scale (Digi980) that Start's failure path stopped, started again on its port as Master.StartupAndWposSposImport.cs starts it.
                     ((Albeno.Pos.Devices.Scales.Scale)Field(master, "scale"))?.Start();
                     ReceiptObjectsFactory.Initialize(master.Fiscal, configuration.Printer as IThermalPrinterSerialConfiguration);
                     lock (answers) answers.Clear();

@@ -33,7 +33,7 @@ namespace Albeno.Pos.UI.Forms {
 
         private readonly IPosConfiguration posConfiguration;
         private readonly Tariffs tariffs = new Tariffs();
-#if DUPLICATE // buffer is built from Master.2.cs
+#if DUPLICATE // buffer is built from Master.Kpos2BillAndCardServerPayment.cs
         /// <summary>
         /// This receives input. It points at the payment dialog's buffer while that dialog is open,
         /// and at this form otherwise.
@@ -48,11 +48,11 @@ namespace Albeno.Pos.UI.Forms {
         private IVReceiptConfiguration VReceiptConfiguration = new VReceiptConfiguration();
         private IPrintViaServiceConfiguration printViaServiceConfiguration = new PrintViaServiceConfigurationNone();
         private ILogOnPos logOnPos = new LogOnPosNone();
-#if DUPLICATE // backsReturnedGoods is built from Master.2.cs
+#if DUPLICATE // backsReturnedGoods is built from Master.Kpos2BillAndCardServerPayment.cs
         private SetBacksReturnedGoods backsReturnedGoods = new SetBacksReturnedGoods();
 #endif
         private IOnLineFiscalizeConfiguration onLineFiscalizeConfiguration = new OnLineFiscalizeConfigurationNone();
-#if DUPLICATE // partnerProxy is built from Master.2.cs
+#if DUPLICATE // partnerProxy is built from Master.Kpos2BillAndCardServerPayment.cs
         private PartnersProxy partnerProxy = new PartnersProxy();
 #endif
         private ESIR_API.Hosts.IServer serverEsir = new HostDummy();
@@ -62,12 +62,12 @@ namespace Albeno.Pos.UI.Forms {
         private IExternalAppConfigurator externalAppSetup = new NonExternalAppConfigurator();
         private PromptMasterBufferValidator promptMasterBufferValidator = new PromptMasterBufferValidator();
         private IButtonLayoutHelper buttonLayoutHelper = new ButtonLayoutHelperInit();
-#if DUPLICATE // rejectedOnlineCoupons is built from Master.21.cs
+#if DUPLICATE // rejectedOnlineCoupons is built from Master.ScoListenerAndLoyaltyCoupons.cs
         private readonly HashSet<string> rejectedOnlineCoupons = new HashSet<string>();
 #endif
         private IPromptOnSpecial specials = new MasterPromptOnDefault();
         
-#if DUPLICATE // host is built from Master.2.cs
+#if DUPLICATE // host is built from Master.Kpos2BillAndCardServerPayment.cs
         private readonly Host host;
 #endif
         private bool partner;
@@ -76,20 +76,20 @@ namespace Albeno.Pos.UI.Forms {
         private bool rightDelete;
         private bool rightHolds;
         private bool rightForcedDiscountItems;
-#if DUPLICATE // fiscal is built from Master.2.cs
+#if DUPLICATE // fiscal is built from Master.Kpos2BillAndCardServerPayment.cs
         private IFiscal fiscal;
 #endif
-#if DUPLICATE // posTerminal is built from Master.2.cs
+#if DUPLICATE // posTerminal is built from Master.Kpos2BillAndCardServerPayment.cs
         private IPosTerminal posTerminal;
 #endif
         private Albeno.Pos.Devices.Scales.Scale scale;
-#if DUPLICATE // receiptModifiersManager is built from Master.2.cs
+#if DUPLICATE // receiptModifiersManager is built from Master.Kpos2BillAndCardServerPayment.cs
         private readonly ReceiptModifiersManager receiptModifiersManager;
 #endif
         private Albeno.Ixnenor.Cs300.Core.BizerbaCs300 checkoutScale;
         private bool shutdownAfterPayment;
         private string agentIp;
-#if DUPLICATE // loyaltyCardValidator is built from Master.2.cs
+#if DUPLICATE // loyaltyCardValidator is built from Master.Kpos2BillAndCardServerPayment.cs
         private ILoyaltyCardValidator loyaltyCardValidator;      
 #endif
         private readonly ILoyaltyCardValidator externalLoyaltyCardValidator;
@@ -100,11 +100,11 @@ namespace Albeno.Pos.UI.Forms {
         private LabelAlertFrame labDisplayChange;
         private EmbassiesNonFiscalModelConfiguration embassiesNonFiscalModel;
         private IExceptionalItemsOnReceipt giftCardExceptionalItemsOnReceipt;
-#if DUPLICATE // ILoyaltySuperCardRedeemOffer is built from Master.2.cs
+#if DUPLICATE // ILoyaltySuperCardRedeemOffer is built from Master.Kpos2BillAndCardServerPayment.cs
         private LoyaltyWeb.ILoyaltySuperCardRedeemOffer ILoyaltySuperCardRedeemOffer;
 #endif
         private ICardForm cardFormInfo;
-#if DUPLICATE // secondaryDisplay is built from Master.2.cs
+#if DUPLICATE // secondaryDisplay is built from Master.Kpos2BillAndCardServerPayment.cs
         private ISecondaryDisplay secondaryDisplay;
 #endif
         private IClerkAnalytics ClerkAnalytics;
@@ -120,18 +120,18 @@ namespace Albeno.Pos.UI.Forms {
 
         private ManualChoiceParameters billDiscountChoice;
         private GetBufferParameters getStringBufferParameters;
-#if DUPLICATE // getCountDiscountParameters is built from Master.2.cs
+#if DUPLICATE // getCountDiscountParameters is built from Master.Kpos2BillAndCardServerPayment.cs
         private GetCountDiscountParameters getCountDiscountParameters;
 #endif
         private LabelAlertFrame labDisplayInfo;
         private ProfitAppRequestType profitAppHelper;
         private bool onFirstEnd = false;
         private CompanyData company;
-#if DUPLICATE // unusedBarcodesChecked is built from Master.2.cs
+#if DUPLICATE // unusedBarcodesChecked is built from Master.Kpos2BillAndCardServerPayment.cs
         private bool unusedBarcodesChecked;
 #endif
         private bool unusedBarcodeChoice;
-#if DUPLICATE // cardsServerResult is built from Master.2.cs
+#if DUPLICATE // cardsServerResult is built from Master.Kpos2BillAndCardServerPayment.cs
         private ICardsServerResult cardsServerResult;
 #endif
         private LogOnPosShortCutInput logShortCutInput;
@@ -154,17 +154,17 @@ namespace Albeno.Pos.UI.Forms {
 		private bool IS_VOID_TRANSACTION;
         private bool isPreparePaymentSCO = false;
 		private ResponceSendFiskalAuthdata ResponceaddItemData = new ResponceSendFiskalAuthdata();
-#if DUPLICATE // ncrDepth is built from Master.21.cs
+#if DUPLICATE // ncrDepth is built from Master.ScoListenerAndLoyaltyCoupons.cs
         private int ncrDepth;
 #endif
         private byte[] lastTotalsMessageBytes;
         private bool resendTotalsAfterTenderException;
-#if DUPLICATE // ncrScoItemCollection is built from Master.21.cs
+#if DUPLICATE // ncrScoItemCollection is built from Master.ScoListenerAndLoyaltyCoupons.cs
         private NcrScoItemCollection ncrScoItemCollection = new NcrScoItemCollection();
 #endif
         private MITAVEL.ScoListener ScoListener;
         private bool ncrFramingLogged = false;
-#if DUPLICATE // lastTotalsExpectedCardAmounts is built from Master.21.cs
+#if DUPLICATE // lastTotalsExpectedCardAmounts is built from Master.ScoListenerAndLoyaltyCoupons.cs
         private List<int> lastTotalsExpectedCardAmounts = new List<int>();        
 #endif
 		private NcrPeriodicalReport NcrPeriodicalReport = new NcrPeriodicalReport();
@@ -175,7 +175,7 @@ namespace Albeno.Pos.UI.Forms {
         private int PORT_POSEVENTS;
         private int PORT_CANCELPOSEVENTS;
         System.Net.IPEndPoint[] ipPoints;
-#if DUPLICATE // nwStream is built from Master.21.cs
+#if DUPLICATE // nwStream is built from Master.ScoListenerAndLoyaltyCoupons.cs
         System.Net.Sockets.NetworkStream[] nwStream;
 #endif
         System.Net.Sockets.TcpListener TcpServerListenerMAIN = null;
@@ -183,7 +183,7 @@ namespace Albeno.Pos.UI.Forms {
 		System.Net.Sockets.TcpListener TcpServerListenerPOSEVENTS = null;
         System.Net.Sockets.TcpClient TcpClientListenerMAIN = null;
         System.Net.Sockets.TcpClient TcpClientListenerCANCEL = null;        
-#if DUPLICATE // TcpClientListenerPOSEVENTS is built from Master.21.cs
+#if DUPLICATE // TcpClientListenerPOSEVENTS is built from Master.ScoListenerAndLoyaltyCoupons.cs
 		System.Net.Sockets.TcpClient TcpClientListenerPOSEVENTS = null;
 #endif
         System.Net.IPEndPoint ipPointMain;
@@ -220,7 +220,7 @@ namespace Albeno.Pos.UI.Forms {
         private TextEntry _TextEntryCoupon = new TextEntry();
         private MessageJSON messageCoupon = new MessageJSON();
         private System.Threading.SynchronizationContext syncContext = null;
-#if DUPLICATE // transactionCollectionSCO is built from Master.21.cs
+#if DUPLICATE // transactionCollectionSCO is built from Master.ScoListenerAndLoyaltyCoupons.cs
         private TransactionCollectionSCO transactionCollectionSCO;
 #endif
 
@@ -234,11 +234,11 @@ namespace Albeno.Pos.UI.Forms {
         private Albeno.Pos.UI.Controls.TextInput textInputStart;
         private Albeno.Pos.UI.Controls.Digits digitsStart;
         private Albeno.Pos.UI.Controls.Groups groupsMaster;
-#if DUPLICATE // shortcutsMaster is built from Master.2.cs
+#if DUPLICATE // shortcutsMaster is built from Master.Kpos2BillAndCardServerPayment.cs
         private Albeno.Pos.UI.Controls.Shortcuts shortcutsMaster;
 #endif
         private System.Windows.Forms.Panel holderMaster;
-#if DUPLICATE // receiptsMaster is built from Master.2.cs
+#if DUPLICATE // receiptsMaster is built from Master.Kpos2BillAndCardServerPayment.cs
         private Albeno.Pos.UI.Controls.Receipts receiptsMaster;
 #endif
         private Albeno.Pos.UI.Controls.Prompt promptMaster;

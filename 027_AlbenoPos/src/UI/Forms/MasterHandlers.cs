@@ -10,7 +10,7 @@ using Albeno.Pos.UI.Controls;
 namespace Albeno.Pos.UI.Forms
 {
     /// <summary>
-    /// The main window's handlers that MasterUI.cs, Master.8.cs (readers) and AdditionalButtonsController wire (item
+    /// The main window's handlers that MasterUI.cs, Master.StartupAndWposSposImport.cs (readers) and AdditionalButtonsController wire (item
     /// entry from the prompt, the bar-code readers and the shortcuts, the receipt list's events, additional buttons),
     /// and the discount modifiers' calls back into the window (IDiscountReporter, IDiscountPointItemsExtension).
     /// </summary>

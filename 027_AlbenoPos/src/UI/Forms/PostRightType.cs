@@ -2,7 +2,7 @@ namespace Albeno.Pos.UI.Forms
 {
     /// <summary>
     /// User rights Master checks by name: r121 lets the cashier take another partner's pro-forma
-    /// invoices (right 25, as the same check in Master.10.2.cs reads it).
+    /// invoices (right 25, as the same check in Master.ProFormaInvoice.Repeat.cs reads it).
     /// </summary>
     internal static class PostRightType
     {

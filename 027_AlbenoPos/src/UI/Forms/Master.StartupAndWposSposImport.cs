@@ -27,7 +27,7 @@ namespace Albeno.Pos.UI.Forms
 
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
-#if DUPLICATE // Fiscal is built from Master.16.cs
+#if DUPLICATE // Fiscal is built from Master.GiftCardAndSelfScanButtons.cs
         /// <summary>
         /// Fiscal.
         /// </summary>

@@ -28,7 +28,7 @@ namespace Albeno.Pos.UI.Forms
 	{
         #region SCO
 
-#if DUPLICATE // AddItemSCO is built from Master.18.cs
+#if DUPLICATE // AddItemSCO is built from Master.ScoLaneOperations.cs
         private string AddItemSCO(string barkod, decimal countAdd, out Albeno.Pos.SCO.ItemDetails addItem, out Albeno.Pos.SCO.getItemsDetailsResponceData getItemsDetailsResponceData, out ReceiptRecord record, out ReceiptItem receiptItem)
         {
             int sifra = (int)Albeno.Pos.Devices.Fiscals.BarCode.EAN_13_PLU;
@@ -161,7 +161,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // InsertItemSCO is built from Master.18.cs
+#if DUPLICATE // InsertItemSCO is built from Master.ScoLaneOperations.cs
         private string InsertItemSCO(decimal countAdd, ReceiptRecord record, ReceiptItem receiptItem, short pair)
         {
             getItemsDetailsResponceData = new Albeno.Pos.SCO.getItemsDetailsResponceData();
@@ -205,7 +205,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // VoidItemSCO is built from Master.18.cs
+#if DUPLICATE // VoidItemSCO is built from Master.ScoLaneOperations.cs
         public string VoidItemSCO(string barkod, string amount)
         {
             string greska = string.Empty;
@@ -403,7 +403,7 @@ namespace Albeno.Pos.UI.Forms
             return greska;
         }
 
-#if DUPLICATE // AddItemCountSCO is built from Master.18.cs
+#if DUPLICATE // AddItemCountSCO is built from Master.ScoLaneOperations.cs
         private string AddItemCountSCO(string barkod, decimal count, out Albeno.Pos.SCO.getItemsDetailsResponceData getItemsDetailsResponceData)
         {
             int ptr = 0;
@@ -430,7 +430,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // SessionOffSCO is built from Master.18.cs
+#if DUPLICATE // SessionOffSCO is built from Master.ScoLaneOperations.cs
         public string SessionOffSCO()
         {
             string error = string.Empty;
@@ -546,7 +546,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // ValidateFiscalCommandsSCO is built from Master.18.cs
+#if DUPLICATE // ValidateFiscalCommandsSCO is built from Master.ScoLaneOperations.cs
         public string ValidateFiscalCommandsSCO(string credentials)
         {
             string error = string.Empty;
@@ -555,7 +555,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // ValidateFiscalSCO is built from Master.18.cs
+#if DUPLICATE // ValidateFiscalSCO is built from Master.ScoLaneOperations.cs
         public string ValidateFiscalSCO(string credentials, string commandFiscal, string dateFrom, string dateTo)
         {
             string greska = string.Empty;
@@ -611,7 +611,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // LogonSCO is built from Master.18.cs
+#if DUPLICATE // LogonSCO is built from Master.ScoLaneOperations.cs
         public string LogonSCO(string password)
         {
             string retval = string.Empty;
@@ -632,7 +632,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // OnGetItemsSCO is built from Master.18.cs
+#if DUPLICATE // OnGetItemsSCO is built from Master.ScoLaneOperations.cs
         private string OnGetItemsSCO(decimal Storno, string barkod, out Albeno.Pos.SCO.ItemEntry[] itementry, out decimal totalOriginal, out Albeno.Pos.SCO.TextEntry[] textentry)
         {
 
@@ -843,7 +843,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // GetItemsSCO is built from Master.18.cs
+#if DUPLICATE // GetItemsSCO is built from Master.ScoLaneOperations.cs
         private string GetItemsSCO(decimal Storno, string barkod, out Albeno.Pos.SCO.ItemEntry[] itementry, out decimal totalOriginal, out Albeno.Pos.SCO.TextEntry[] textentry)
         {
             var retVal = OnGetItemsSCO(Storno, barkod, out itementry, out totalOriginal, out textentry);
@@ -863,7 +863,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // CashPaySCO_AAA is built from Master.18.cs
+#if DUPLICATE // CashPaySCO_AAA is built from Master.ScoLaneOperations.cs
         private void CashPaySCO_AAA(string sss)
         {
             try
@@ -918,7 +918,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // VoidBillSCO_AAA is built from Master.18.cs
+#if DUPLICATE // VoidBillSCO_AAA is built from Master.ScoLaneOperations.cs
         private void VoidBillSCO_AAA()
         {
             try
@@ -937,7 +937,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // RegisterLoyaltyCardId is built from Master.18.cs
+#if DUPLICATE // RegisterLoyaltyCardId is built from Master.ScoLaneOperations.cs
         public void RegisterLoyaltyCardId(string idCard, int buttonId)
         {
             RemoveLoyaltyCardValidatorCoupons();
@@ -949,7 +949,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // SetBottomRightTags is built from Master.18.cs
+#if DUPLICATE // SetBottomRightTags is built from Master.ScoLaneOperations.cs
         public void SetBottomRightTags(IReceiptFiscalStringHelper receiptStringHelper, string tagString)
         {
             if(receiptStringHelper is ReceiptFiscalParameterPibManual)
@@ -968,7 +968,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // ResetBottomRightTags is built from Master.18.cs
+#if DUPLICATE // ResetBottomRightTags is built from Master.ScoLaneOperations.cs
         public void ResetBottomRightTags()
         {
             this.flagCashAccount.ResetFlagCashAccount();
@@ -976,7 +976,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // loyaltySCO_1 is built from Master.18.cs
+#if DUPLICATE // loyaltySCO_1 is built from Master.ScoLaneOperations.cs
         public void loyaltySCO_1()
         {
 
@@ -985,7 +985,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // loyaltySCO_2 is built from Master.18.cs
+#if DUPLICATE // loyaltySCO_2 is built from Master.ScoLaneOperations.cs
         public void loyaltySCO_2(string idCard)
         {
             receiptsMaster.LoyaltyCustomerIdentifier = idCard;
@@ -996,7 +996,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // loyaltySCO is built from Master.18.cs
+#if DUPLICATE // loyaltySCO is built from Master.ScoLaneOperations.cs
         public string loyaltySCO(IScanInputOnPromptSpecial idCard)
         {
             string greska = string.Empty;

@@ -11,7 +11,7 @@ using Albeno.Pos.SCO;
 
 namespace Albeno.Pos.Hosts
 {
-    // Host's barcode receipt modifiers, apart from Host.14.cs: they build the discount modifiers over the
+    // Host's barcode receipt modifiers, apart from Host.FiscalReportsAndLogs.cs: they build the discount modifiers over the
     // receipt control Receipts (UI layer), so they join the build with the discounts and the UI.
     partial class Host
     {

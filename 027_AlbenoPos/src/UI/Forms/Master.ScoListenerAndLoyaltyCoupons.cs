@@ -29,33 +29,33 @@ namespace Albeno.Pos.UI.Forms
 {
     partial class Master
     {
-#if DUPLICATE // buffer is built from Master.2.cs
+#if DUPLICATE // buffer is built from Master.Kpos2BillAndCardServerPayment.cs
         Albeno.Pos.UI.Forms.Base buffer = null;
 #endif
-#if DUPLICATE // fiscal is built from Master.2.cs
+#if DUPLICATE // fiscal is built from Master.Kpos2BillAndCardServerPayment.cs
         Albeno.Pos.Devices.IFiscal fiscal;
 #endif
-#if DUPLICATE // host is built from Master.2.cs
+#if DUPLICATE // host is built from Master.Kpos2BillAndCardServerPayment.cs
         readonly Host host;
 #endif
-#if DUPLICATE // receiptModifiersManager is built from Master.2.cs
+#if DUPLICATE // receiptModifiersManager is built from Master.Kpos2BillAndCardServerPayment.cs
         readonly Albeno.Pos.Discounts.ReceiptModifiersManager receiptModifiersManager;
 #endif
-#if DUPLICATE // loyaltyCardValidator is built from Master.2.cs
+#if DUPLICATE // loyaltyCardValidator is built from Master.Kpos2BillAndCardServerPayment.cs
         ILoyaltyCardValidator loyaltyCardValidator;
 #endif
-#if DUPLICATE // secondaryDisplay is built from Master.2.cs
+#if DUPLICATE // secondaryDisplay is built from Master.Kpos2BillAndCardServerPayment.cs
         ISecondaryDisplay secondaryDisplay;
 #endif
         /*************************************************************************** BEG NCR SCO SERIALPORT *************************************/
         int ncrDepth = 0;
-#if DUPLICATE // PORT_MAIN and PORT_CANCEL are built from Master.cs (Master.23.cs sets them from the setup)
+#if DUPLICATE // PORT_MAIN and PORT_CANCEL are built from Master.cs (Master.NcrScoServerStartupAndTotals.cs sets them from the setup)
         int PORT_MAIN = Statup.PortMain;
         int PORT_CANCEL = Statup.PortCancel;
 #endif
         NetworkStream[] nwStream = null;
         System.Net.Sockets.TcpClient TcpClientListenerPOSEVENTS;
-#if DUPLICATE // Fiscal is built from Master.16.cs
+#if DUPLICATE // Fiscal is built from Master.GiftCardAndSelfScanButtons.cs
         public Albeno.Pos.Devices.IFiscal Fiscal
         {
             get { return fiscal; }

@@ -17,7 +17,7 @@ using Object=System.Object;
 
 namespace Albeno.Pos.Hosts
 {
-    // Host's receipt-modifier factory, apart from Host.12.cs: it builds the discount modifiers over the
+    // Host's receipt-modifier factory, apart from Host.RightsSessoffAndChecks.cs: it builds the discount modifiers over the
     // receipt control Receipts (UI layer), so it joins the build with the discounts and the UI.
     partial class Host
     {

@@ -45,7 +45,7 @@ namespace Albeno.Pos.UI.Forms
     public Albeno.Pos.UI.Forms.Base Buffer { get { return buffer; } set { buffer = value; } }
 
     Albeno.Pos.Devices.IFiscal fiscal;
-#if DUPLICATE // Fiscal is built from Master.16.cs
+#if DUPLICATE // Fiscal is built from Master.GiftCardAndSelfScanButtons.cs
     public Albeno.Pos.Devices.IFiscal Fiscal {get { return fiscal; }}
 #endif
 

@@ -42,7 +42,7 @@ namespace Albeno.Pos.UI.Forms
     internal partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
         #region NCR processNCR
-#if DUPLICATE // processNCR is built from Master.21.cs (it hands each message to processNCRCore, Master.22.cs)
+#if DUPLICATE // processNCR is built from Master.ScoListenerAndLoyaltyCoupons.cs (it hands each message to processNCRCore, Master.NcrScoMessageProcessing.cs)
         public void processNCR(NetworkStream stream, string message, TcpClient tcpClient)
         {
             try

@@ -456,7 +456,7 @@ namespace Albeno.Pos.UI.Forms
       return num;
     }
 
-#if DUPLICATE // CheckUnusedBarcodesSCO is built from Master.18.2.cs
+#if DUPLICATE // CheckUnusedBarcodesSCO is built from Master.ScoUnusedBarcodesCheck.cs
     /// <summary>
     /// No unused barcodes always passes. Otherwise the choice is made once and kept in
     /// unusedBarcodesChecked and unusedBarcodeChoice; later calls reuse it, and each call with a

@@ -21,7 +21,7 @@ namespace Albeno.Pos.UI.Forms
     ///
     partial class Master : Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
-#if DUPLICATE // buttonForcedDiscountItems_Clicked is built from Master.17.cs
+#if DUPLICATE // buttonForcedDiscountItems_Clicked is built from Master.ForcedDiscountAndScoHelpers.cs
         /// <summary>
         /// Forsirani popust
         /// </summary>
@@ -257,7 +257,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // RemoveControl is built from Master.17.cs
+#if DUPLICATE // RemoveControl is built from Master.ForcedDiscountAndScoHelpers.cs
         /// <summary>
         /// Socvaranja vracanje bufera i ostalih dizajnerskih expressions
         /// </summary>
@@ -291,7 +291,7 @@ namespace Albeno.Pos.UI.Forms
 
         }
 #endif
-#if DUPLICATE // CoverSCO is built from Master.17.cs
+#if DUPLICATE // CoverSCO is built from Master.ForcedDiscountAndScoHelpers.cs
         /// <summary>
         /// Checks the whole receipt at once. Returns an empty string when packaging covers every
         /// packaged record, otherwise the "not enough packaging" text with the first failing item's
@@ -356,7 +356,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // OnCoverCheckSCO is built from Master.17.cs
+#if DUPLICATE // OnCoverCheckSCO is built from Master.ForcedDiscountAndScoHelpers.cs
         /// <summary>
         /// Checks one record before xCount more units are added. Returns empty, or the "not enough
         /// packaging" text, using the same flag test as CoverSCO.
@@ -393,7 +393,7 @@ namespace Albeno.Pos.UI.Forms
             return coverMessage;
         }
 #endif
-#if DUPLICATE // OnRecord_SCO is built from Master.17.cs
+#if DUPLICATE // OnRecord_SCO is built from Master.ForcedDiscountAndScoHelpers.cs
         private int OnRecord_SCO(ReceiptRecord record, ReceiptItem receiptItem, decimal count, bool canAccumulate)
         {
             // Result codes: 0 means added, 704 means receiptsMaster rejected it, and
@@ -577,7 +577,7 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 
-#if DUPLICATE // passwordStartSCO is built from Master.17.cs
+#if DUPLICATE // passwordStartSCO is built from Master.ForcedDiscountAndScoHelpers.cs
         private string passwordStartSCO(string password)
         {
             Errors errors = host.Logon(password, 0);
@@ -824,7 +824,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // MESSAGE_SHOW is built from Master.17.cs
+#if DUPLICATE // MESSAGE_SHOW is built from Master.ForcedDiscountAndScoHelpers.cs
         public void MESSAGE_SHOW(string xmessage) { Message.Show(this, "HEADER SCO", xmessage, string.Empty); }
 #endif
     }

@@ -20,7 +20,7 @@ using log4net;
 
 namespace Albeno.Pos.Hosts
 {
-  // Host's utility bill payment calls, apart from Host.15.cs: they take the payment session
+  // Host's utility bill payment calls, apart from Host.Hub3SessionsAndLogs.cs: they take the payment session
   // (HUB3Session) and payer (UbpPayerHelper) of the bill payment screens, so they join the build with them.
   internal partial class Host
   {

@@ -25,7 +25,7 @@ namespace Albeno.Pos.UI.Forms
     internal partial class Master : Albeno.Pos.UI.Forms.Base, IManualBillDiscountPerformer, IDiscountReporter, IDiscountPointItemsExtension, IGetCountDiscountPerformer, IGetBufferDiscountPerformer
     {
         #region Interface: IDocumentOnReceipt
-#if DUPLICATE // buttonDocument_Clicked is built from Master.10.cs
+#if DUPLICATE // buttonDocument_Clicked is built from Master.DocumentCardCashDepositButtons.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonDocument_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -77,7 +77,7 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 #endif
-#if DUPLICATE // WebShop is built from Master.10.cs
+#if DUPLICATE // WebShop is built from Master.DocumentCardCashDepositButtons.cs
         private void WebShop(string documentCode)
         {
             IList<long> billOnLines = new List<long>();
@@ -202,7 +202,7 @@ namespace Albeno.Pos.UI.Forms
             ReceiptDraftBuilder(Albeno.Pos.Discounts.BillClosingType.NormalPreview);
         }
 #endif
-#if DUPLICATE // ImportGenericDocument is built from Master.10.cs
+#if DUPLICATE // ImportGenericDocument is built from Master.DocumentCardCashDepositButtons.cs
         /// <summary>
         /// Imports a generic document.
         /// </summary>
@@ -270,7 +270,7 @@ namespace Albeno.Pos.UI.Forms
 #endif
         #endregion
         #region Interface: IPartnersPerformer IDiscountItemExtension
-#if DUPLICATE // buttonCard_Clicked is built from Master.10.cs
+#if DUPLICATE // buttonCard_Clicked is built from Master.DocumentCardCashDepositButtons.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonCard_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -362,7 +362,7 @@ namespace Albeno.Pos.UI.Forms
 #endif
         #endregion
         #region Checking Unused Barcodes
-#if DUPLICATE // CheckUnusedBarcodes is built from Master.10.cs
+#if DUPLICATE // CheckUnusedBarcodes is built from Master.DocumentCardCashDepositButtons.cs
         private bool CheckUnusedBarcodes(Draft draft)
         {
             if (draft.UnusedBarcodes.Count == 0)
@@ -383,7 +383,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // RedeemOfferCheck is built from Master.10.cs
+#if DUPLICATE // RedeemOfferCheck is built from Master.DocumentCardCashDepositButtons.cs
         private void RedeemOfferCheck()
         {
             // The redeem check runs at most twice. It stops early on no response, on a failed
@@ -420,7 +420,7 @@ namespace Albeno.Pos.UI.Forms
     
         #endregion
 
-#if DUPLICATE // AddPackages is built from Master.10.cs
+#if DUPLICATE // AddPackages is built from Master.DocumentCardCashDepositButtons.cs
         private void AddPackages()
         {
             IList<Albeno.Pos.UI.Forms.CoverItems> covers = packaging.GetCovers(receiptsMaster.Receipt.Items);
@@ -442,7 +442,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 
-#if DUPLICATE // RemovePackages is built from Master.10.cs
+#if DUPLICATE // RemovePackages is built from Master.DocumentCardCashDepositButtons.cs
         private void RemovePackages()
         {
             // Automatic deposit removal applies only when packaging is the dialog kind. Otherwise
@@ -467,7 +467,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
 #region Interface: ICashInsert
-#if DUPLICATE // buttonCash_Clicked is built from Master.10.cs
+#if DUPLICATE // buttonCash_Clicked is built from Master.DocumentCardCashDepositButtons.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonCash_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -647,7 +647,7 @@ namespace Albeno.Pos.UI.Forms
         }
 #endif
         #endregion
-#if DUPLICATE // OnDeactivateCoupon is built from Master.10.cs
+#if DUPLICATE // OnDeactivateCoupon is built from Master.DocumentCardCashDepositButtons.cs
         /// <summary>
         /// OnDeactivateCoupon
         /// </summary>
@@ -665,7 +665,7 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 #endif
-#if DUPLICATE // RefreshLogCoupon is built from Master.10.cs
+#if DUPLICATE // RefreshLogCoupon is built from Master.DocumentCardCashDepositButtons.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.RefreshLogCoupon
         /// </summary>
@@ -680,7 +680,7 @@ namespace Albeno.Pos.UI.Forms
             }
         }
 #endif
-#if DUPLICATE // buttonDelete_Clicked is built from Master.10.cs
+#if DUPLICATE // buttonDelete_Clicked is built from Master.DocumentCardCashDepositButtons.cs
         /// <summary>
         /// Albeno.Pos.UI.Forms.Master.buttonDelete_Clicked(System.Object,System.EventArgs)
         /// </summary>
@@ -761,7 +761,7 @@ namespace Albeno.Pos.UI.Forms
 #endif
 
 
-#if DUPLICATE // buttonDeposit_Clicked is built from Master.10.cs
+#if DUPLICATE // buttonDeposit_Clicked is built from Master.DocumentCardCashDepositButtons.cs
         public void buttonDeposit_Clicked(object sender, EventArgs e)
         {
             Albeno.Pos.Devices.IOnLineDepositUpdate onLine = Albeno.Pos.Devices.OnLineDepositUpdateFactory.Create(host, fiscal, this);
