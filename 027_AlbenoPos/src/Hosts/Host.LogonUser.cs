@@ -1020,20 +1020,14 @@ namespace Albeno.Pos.Hosts
 			StaticItemsStringBuilderCollection stringBuilderCollection = new StaticItemsStringBuilderCollection();
 			int count = 0;
 
-			// Rows must be grouped by FK_STAT_ITEM_TAB. When the last row starts a new group, the
-			// previous group is stored without it, and the final group is stored with that value
-			// once.
+			// Rows must be grouped by FK_STAT_ITEM_TAB. Each group is stored when the next one
+			// begins, and the last one after the loop.
 			foreach (DataRow dr in ds.Tables[26].Rows)
 			{
 				count++;
 
 				if(type_call != (StaticItemTable)dr["FK_STAT_ITEM_TAB"])
 				{
-					if(count == ds.Tables[26].Rows.Count && type_call == StaticItemTable.Null)
-					{
-						helper.AddValue((string)dr["CONFIG_VALUE"]);
-					}
-
 					if (type_call != StaticItemTable.Null)
 					{
 						stringBuilderCollection.Add(type_call, helper);
