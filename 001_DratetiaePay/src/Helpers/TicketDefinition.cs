@@ -230,6 +230,29 @@ namespace Dratetia.ePay.Helpers
             public int? BarcodeScale { get; set; }
             public int? BarcodeHeight { get; set; }
 
+            private static string EscapeJson(string s)
+            {
+                StringBuilder e = new StringBuilder(s.Length);
+                foreach (char c in s)
+                {
+                    switch (c)
+                    {
+                        case '"': e.Append("\\\""); break;
+                        case '\\': e.Append("\\\\"); break;
+                        case '\n': e.Append("\\n"); break;
+                        case '\r': e.Append("\\r"); break;
+                        case '\t': e.Append("\\t"); break;
+                        default:
+                            if (c < ' ')
+                                e.AppendFormat("\\u{0:x4}", (int)c);
+                            else
+                                e.Append(c);
+                            break;
+                    }
+                }
+                return e.ToString();
+            }
+
 
             /// <summary>
             /// Only set properties are written. Each is followed by a comma, and the last comma is
@@ -241,7 +264,7 @@ namespace Dratetia.ePay.Helpers
                 StringBuilder b=new StringBuilder();
                 b.Append("{");
                 if (Text != null)
-                    b.AppendFormat("\"txt\":\"{0}\",", Text);
+                    b.AppendFormat("\"txt\":\"{0}\",", EscapeJson(Text));
                 if (Font != null)
                     b.AppendFormat("\"font\":{0},", (int)Font);
                 if (Layout != null)
