@@ -16,12 +16,11 @@ namespace Dratetia.ePay.Messages.Internal
         {
             // The final amount is field four, the language field eight and the reference field
             // eleven. Two empty fields end the message.
-            return string.Format(
-                    string.Format("{0}|019|||{1}||||{2}|||{3}||",
+            return string.Format("{0}|019|||{1}||||{2}|||{3}||",
                         TerminalName,
                         FinalAmount,
                         TerminalLanguage,
-                        OriginalReferenceNumber));
+                        OriginalReferenceNumber);
         }
     }
 }

@@ -15,15 +15,13 @@ namespace Dratetia.ePay.Messages.Internal
 
         public string Encode()
         {
-            // The reference number goes in field twelve and the payload in field fourteen. The
-            // result is then passed through string.Format a second time.
-            return string.Format(
-                string.Format("{0}|011||{1}|||||{2}|||{3}||{4}",
+            // The reference number goes in field twelve and the payload in field fourteen.
+            return string.Format("{0}|011||{1}|||||{2}|||{3}||{4}",
                                 TerminalName,
                                 Amount,
                                 TerminalLanguage,
                                 OriginalReferenceNumber,
-                                CustomEcrPayload));
+                                CustomEcrPayload);
         }
     }
 }
