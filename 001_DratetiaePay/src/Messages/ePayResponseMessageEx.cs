@@ -39,10 +39,15 @@ namespace Dratetia.ePay.Messages
         public ePayTransactionResponse(IePayResponse rsp)
             : base(rsp)
         {
-            // A reply that is neither an error nor a transaction reply leaves TransactionDetails
-            // null. ToString would then throw.
+            // A reply that is neither an error nor a transaction reply becomes a synthetic error
+            // with code -2, as in the confirm and reject wrappers.
             if (rsp is ePayTrRsp)
                 TransactionDetails = rsp as ePayTrRsp;
+            else if (rsp != null && !HasErrorOccured)
+            {
+                ErrorMessage = new ePayErrorMsg(-2, null);
+                Logger.Warning(_name, "Unknown response received from ePay. Type: {0}.", rsp.GetType());
+            }
         }
 
         public override string ToString()
