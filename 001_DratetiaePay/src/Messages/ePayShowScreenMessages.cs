@@ -28,8 +28,8 @@ namespace Dratetia.ePay.Messages
         public TextLayout? Layout { get; set; }
 
         /// <summary>
-        /// Builds JSON by hand without escaping, so a quote or backslash in Text produces invalid
-        /// JSON. Only fields that are set are emitted. Each field is written with a trailing comma,
+        /// Builds JSON by hand, escaping backslashes and quotes in Text. Only fields that are set
+        /// are emitted. Each field is written with a trailing comma,
         /// and the last comma is stripped before the closing brace.
         /// </summary>
         internal string ToJson()
@@ -38,7 +38,7 @@ namespace Dratetia.ePay.Messages
             sb.Append("{");
 
             if (Text != null)
-                sb.AppendFormat("\"txt\":\"{0}\",", Text);
+                sb.AppendFormat("\"txt\":\"{0}\",", Text.Replace("\\", "\\\\").Replace("\"", "\\\""));
 
             if (Font.HasValue)
                 sb.AppendFormat("\"font\":{0},", (int)Font.Value);
@@ -67,8 +67,8 @@ namespace Dratetia.ePay.Messages
         public bool? Inverse { get; set; }
 
         /// <summary>
-        /// Uses the same optional-field pattern as Title. Text is embedded unescaped, and Inverse
-        /// is written as a JSON boolean only when set.
+        /// Uses the same optional-field pattern as Title. Text is embedded with backslashes and
+        /// quotes escaped, and Inverse is written as a JSON boolean only when set.
         /// </summary>
         internal string ToJson()
         {
@@ -76,7 +76,7 @@ namespace Dratetia.ePay.Messages
             sb.Append("{");
 
             if (Text != null)
-                sb.AppendFormat("\"txt\":\"{0}\",", Text);
+                sb.AppendFormat("\"txt\":\"{0}\",", Text.Replace("\\", "\\\\").Replace("\"", "\\\""));
 
             if (Font.HasValue)
                 sb.AppendFormat("\"font\":{0},", (int)Font.Value);
@@ -146,8 +146,8 @@ namespace Dratetia.ePay.Messages
 
         public string Value { get; set; }
         /// <summary>
-        /// Value is written even when null, which gives "txt":"" because a null format argument
-        /// renders as empty.
+        /// Value is written even when null, which gives "txt":"" because a null value is written
+        /// as empty.
         /// </summary>
         internal string ToJson()
         {
@@ -155,7 +155,7 @@ namespace Dratetia.ePay.Messages
             sb.Append("{");
 
             sb.AppendFormat("\"id\":{0},", FieldId);
-            sb.AppendFormat("\"txt\":\"{0}\",", Value);
+            sb.AppendFormat("\"txt\":\"{0}\",", (Value ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\""));
 
             if (sb[sb.Length - 1] == ',')
                 sb.Remove(sb.Length - 1, 1);
@@ -181,7 +181,7 @@ namespace Dratetia.ePay.Messages
             sb.Append("{");
 
             // Text is always written, and a null Text becomes an empty string.
-            sb.AppendFormat("\"txt\":\"{0}\",", Text);
+            sb.AppendFormat("\"txt\":\"{0}\",", (Text ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\""));
 
             if (Selectable.HasValue)
                 sb.AppendFormat("\"selectable\":{0},", Selectable.Value ? "true" : "false");
