@@ -433,7 +433,11 @@ namespace Dratetia.ePay
             if (_verboseLogging)
                 Logger.Info(_name, "Sending {0}: {1}", dataToSend.Length, BitConverter.ToString(dataToSend));
 
-            int bytesSent = _socket.Send(dataToSend);
+            Socket socket = _socket;
+            if (socket == null)
+                return false;
+
+            int bytesSent = socket.Send(dataToSend);
 
             if (bytesSent != dataToSend.Length)
             {
