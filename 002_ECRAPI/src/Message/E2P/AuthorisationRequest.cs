@@ -153,7 +153,7 @@ namespace ECR_API.Message.E2P
             {
                 throw new ECRMessageArgumentException("Amount Exponent should be a number between -99 and 99.");
             }
-            if (AmountCurrency.HasValue && (AmountCurrency < 100 || AmountCurrency > 999))
+            if (AmountCurrency.HasValue && (AmountCurrency < 1 || AmountCurrency > 999))
             {
                 throw new ECRMessageArgumentException("Amount Currency should be a three digit positive number.");
             }
