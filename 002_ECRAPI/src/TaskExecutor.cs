@@ -87,7 +87,14 @@ namespace ECR_API
                     }
                     if (task != null)
                     {
-                        task.Run();
+                        try
+                        {
+                            task.Run();
+                        }
+                        catch (Exception)
+                        {
+                            // A failing task must not end the loop; later queued tasks still run.
+                        }
                     }
                 }
             });
