@@ -46,7 +46,7 @@ namespace ECR
         public static string GetExecutingDirectoryName()
         {
             Uri location = new Uri(Assembly.GetEntryAssembly().GetName().CodeBase);
-            return new FileInfo(location.AbsolutePath).Directory.FullName;
+            return new FileInfo(location.LocalPath).Directory.FullName;
         }
 
         private static bool readConfig(string cfgFileName)
