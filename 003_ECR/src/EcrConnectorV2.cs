@@ -47,9 +47,8 @@ namespace ECR
 			}
 			catch (Exception)
 			{
-				// comPort is still null when the constructor throws, so this line throws
-				// NullReferenceException.
-				comPort.Dispose();
+				// comPort may still be null when the constructor throws.
+				if (comPort != null) comPort.Dispose();
 				comPort = null;
 				return ResponseCodes.COM_UNAVAILABLE;
 			}
@@ -86,7 +85,7 @@ namespace ECR
 			}
 			catch (Exception)
 			{
-				comPort.Dispose();
+				if (comPort != null) comPort.Dispose();
 				comPort = null;
 				return ResponseCodes.COM_UNAVAILABLE;
 			}
@@ -121,7 +120,7 @@ namespace ECR
 			}
 			catch (Exception)
 			{
-				comPort.Dispose();
+				if (comPort != null) comPort.Dispose();
 				comPort = null;
 				return ResponseCodes.COM_UNAVAILABLE;
 			}
