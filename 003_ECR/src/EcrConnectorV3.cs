@@ -54,7 +54,7 @@ namespace ECR
         /// <summary>
         /// Returns all sent and received data 
         /// </summary>
-        public event EcrConnectorRawdataHandler EcrConnectorRawdataEvent;
+        public event EcrConnectorRawdataHandler EcrConnectorRawdataEvent = delegate { };
         public delegate void EcrConnectorRawdataHandler(EcrPort.DataDirection direction, Byte[] rawdata);
 
 
@@ -101,7 +101,7 @@ namespace ECR
             }
             catch (Exception)
             {
-                comPort.Dispose();
+                comPort?.Dispose();
                 comPort = null;
                 return ResponseCodes.COM_UNAVAILABLE;
             }
@@ -129,7 +129,7 @@ namespace ECR
             }
             catch (Exception)
             {
-                comPort.Dispose();
+                comPort?.Dispose();
                 comPort = null;
                 return ResponseCodes.COM_UNAVAILABLE;
             }
@@ -155,8 +155,8 @@ namespace ECR
             }
             catch (Exception)
             {
-                comPort.Dispose();
-                comPort = null;
+                comPortTcp?.Dispose();
+                comPortTcp = null;
                 return ResponseCodes.COM_UNAVAILABLE;
             }
 
@@ -177,8 +177,8 @@ namespace ECR
             }
             catch (Exception)
             {
-                comPort.Dispose();
-                comPort = null;
+                comPortTcp?.Dispose();
+                comPortTcp = null;
                 return ResponseCodes.COM_UNAVAILABLE;
             }
 
@@ -196,6 +196,7 @@ namespace ECR
             // release the first wait.
             progress = new AutoResetEvent(false);
             timeout = false;
+            terminalResponseCount = 1;
 
             // Cancel and hold state is cleared here because these fields are static and outlive
             // the previous call.
@@ -568,6 +569,7 @@ namespace ECR
 
             progress = new AutoResetEvent(false);
             timeout = false;
+            terminalResponseCount = 1;
 
             HoldMessageCode = null;
             CancelTransactionFlag = 0;
@@ -666,8 +668,7 @@ namespace ECR
 
                 if (!timeout && TcpConnector.readResult != null && COMChars.ACK.Equals(progressResult))
                 {
-                    // This block is handled like the serial read loop. The exception is function
-                    // messages: they have no branch here and are treated as a final reply.
+                    // This block is handled like the serial read loop.
                     bool restartAfterCancel = false;
                     POS2ECRMessage_10V3 poS2ECR_10 = null;
 
@@ -826,6 +827,17 @@ namespace ECR
                                 comPort = null;
 
                                 return ResponseCodes.TRANSACTION_CANCELED;
+                            }
+                            else if (fromPoS.isFunctionMessage())
+                            {
+                                if (EcrConnectorFunctionMessageReceived != null)
+                                {
+                                    POS2ECRMessage_32V3 poS2ECR_32 = (POS2ECRMessage_32V3)fromPoS;
+                                    EcrConnectorFunctionMessageReceived(poS2ECR_32.identifier, poS2ECR_32.code, poS2ECR_32.displayMessage);
+                                }
+                                comPort.closePort();
+                                comPort = null;
+                                return ResponseCodes.SUCCESS;
                             }
                             else //positive response
                             {
