@@ -320,8 +320,7 @@ namespace ECR
         public static int DoTransactionV2(string TerminalId, string SeqNumber, string TransactionType, string PrinterFlag, string CashierId, ref string TransactionNumber, ref int TransactionAmount1, string AmountCurrency, ref string AuthorizationCode, string InputLabel, string InsurancePolicyNumber, ref string InstallmentsNumber, ref string TransactionFlag, ref string BatchNumber, ref string TransactionDate, ref string TransactionTime, ref string CardDataSource, ref string CardNumber, ref string TidNumber, ref string MidNumber, ref string CompanyName, ref string EmvData, ref string SignatureLine, ref string AcquirerName, ref string DebitTransactionCount, ref string DebitTransactionAmount, ref string RefundTransactionCount, ref string RefundTransactionAmount, ref string MoreMessages, ref string FullResponseCode, ref string TransactionStatus, ref string SpdhTerminalTotals, ref string SpdhHostTotals, ref string PINBlock, ref string CardholderName)
         {
             // The fields are copied into a local TransParams that is passed by ref to the
-            // connector. The outputs are not copied back into these ref parameters, so the
-            // caller's variables keep their input values.
+            // connector. After the call, the outputs are copied back into the ref parameters.
             TransParams tp = new TransParams();
             tp.TerminalId = TerminalId;
             tp.SeqNumber = SeqNumber;
@@ -362,7 +361,35 @@ namespace ECR
             {
                 EcrConnectorV2 ecrConn = new EcrConnectorV2();
                 ecrConn.EcrConnectorMessageReceived += new EcrConnectorV2.EcrConnectorMessageHandler(EcrConnectorMessageReceived);
-                return ecrConn.DoTransaction(ref tp);
+                int res = ecrConn.DoTransaction(ref tp);
+                TransactionNumber = tp.TransactionNumber;
+                TransactionAmount1 = tp.TransactionAmount1;
+                AuthorizationCode = tp.AuthorizationCode;
+                InstallmentsNumber = tp.InstallmentsNumber;
+                TransactionFlag = tp.TransactionFlag;
+                BatchNumber = tp.BatchNumber;
+                TransactionDate = tp.TransactionDate;
+                TransactionTime = tp.TransactionTime;
+                CardDataSource = tp.CardDataSource;
+                CardNumber = tp.CardNumber;
+                TidNumber = tp.TidNumber;
+                MidNumber = tp.MidNumber;
+                CompanyName = tp.CompanyName;
+                EmvData = tp.EmvData;
+                SignatureLine = tp.SignatureLine;
+                AcquirerName = tp.AcquirerName;
+                DebitTransactionCount = tp.DebitTransactionCount;
+                DebitTransactionAmount = tp.DebitTransactionAmount;
+                RefundTransactionCount = tp.RefundTransactionCount;
+                RefundTransactionAmount = tp.RefundTransactionAmount;
+                MoreMessages = tp.MoreMessages;
+                FullResponseCode = tp.FullResponseCode;
+                TransactionStatus = tp.TransactionStatus;
+                SpdhTerminalTotals = tp.SpdhTerminalTotals;
+                SpdhHostTotals = tp.SpdhHostTotals;
+                PINBlock = tp.PINBlock;
+                CardholderName = tp.CardholderName;
+                return res;
             }
             catch (Exception)
             {
