@@ -19,14 +19,14 @@ namespace ECR
     {
         #region Private Members
         static SerialPort SP = new SerialPort();
-        static EcrMessage ReceivedEcrMessage = null;
+        static volatile EcrMessage ReceivedEcrMessage = null;
         static System.Timers.Timer T1 = new System.Timers.Timer();
         static System.Timers.Timer T2 = new System.Timers.Timer();
         public static bool ComPortIsOpen = false;
-        static bool AckReceived = false;
-        static bool NackReceived = false;
-        static bool AckTimeOut = false;
-        static bool FuncTimeOut = false;
+        static volatile bool AckReceived = false;
+        static volatile bool NackReceived = false;
+        static volatile bool AckTimeOut = false;
+        static volatile bool FuncTimeOut = false;
         static bool invalidInput = false;
         static bool configFound = false;
 
@@ -117,7 +117,7 @@ namespace ECR
             }
 
             // A 500 ms read timeout bounds each ReadByte/ReadLine in MessageReceived. A silent
-            // terminal then throws on the event thread instead of blocking it forever.
+            // terminal then ends the read with a timeout instead of blocking it forever.
             SP.ReadTimeout = 500;
             // ETX (0x03) is the line terminator, so ReadLine returns the message body between STX
             // and ETX, and the LRC byte follows.
@@ -144,6 +144,10 @@ namespace ECR
             byte[] ACK = new byte[] { (byte)0x06 };
             byte[] NAK = new byte[] { (byte)0x15 };
 
+            try
+            {
+            do
+            {
             firstChar = SP.ReadByte();
             switch (firstChar)
             {
@@ -164,8 +168,8 @@ namespace ECR
                         int c = 0;
                         // Slot 0 is the STX time. Bytes fill slots 1..511, and the LRC time goes
                         // one past the ETX slot. A body that reaches 511 bytes without ETX makes
-                        // that last index 512, outside the array.
-                        int[] clk = new int[512];
+                        // that last index 513, the final slot.
+                        int[] clk = new int[514];
                         DateTime startTime = DateTime.Now;
                         System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
                         stopwatch.Start();
@@ -217,6 +221,12 @@ namespace ECR
                         if (enableLoggingBool) EcrLog.WriteAckNack("15", true, LogMessageType.NAK, detailedLoggingBool);
                     }
                     break;
+            }
+            } while (SP.BytesToRead > 0);
+            }
+            catch (TimeoutException)
+            {
+                //incomplete message; the resend or the function timeout of the waiter handles it
             }
         }
         #endregion
