@@ -24,10 +24,11 @@ namespace ECR
 			
 			var lrc = received[received.Length - 1];
 			var checkLRC = new char[received.Length - 1];
-			Array.Copy(received, 1, checkLRC, 0, received.Length - 1);
+			// From STX on: LRC.calculate cancels its first char. The port drops ETX, so it is put back.
+			Array.Copy(received, 0, checkLRC, 0, received.Length - 1);
 			var lrcCalc = LRC.calculate(checkLRC);
 			
-			pos2ECRMessage_.valid = true;
+			pos2ECRMessage_.valid = lrc == (lrcCalc ^ COMChars.ETX);
 			return pos2ECRMessage_;
 		}
 
@@ -54,7 +55,7 @@ namespace ECR
 
 		public override bool isValid()
 		{
-			return true;
+			return valid;
 		}
 
 		public override bool isHold()
