@@ -24,11 +24,13 @@ namespace ECR
 
             char[] temp = new char[received.Length - 1];
 
-            System.Array.Copy(received, 1, temp, 0, received.Length - 1);
+            // From STX on: LRC.calculate cancels its first char, so the LRC covers the bytes after STX
+            // through ETX.
+            System.Array.Copy(received, 0, temp, 0, received.Length - 1);
 
             char calculated_LRC = LRC.calculate(temp);
             
-            message.valid = true;
+            message.valid = (received_LRC == calculated_LRC);
             return message;
         }
 
@@ -58,7 +60,8 @@ namespace ECR
             //data[9] contain message that should be displayed - from 9th element to the end of String
             identifier = charData[1].ToString() + charData[2].ToString();
             displayMessage = text.Substring(9, text.Length - 9);
-            code = tokens[1];
+            int etxIndex = tokens[1].IndexOf('\u0003');
+            code = etxIndex >= 0 ? tokens[1].Substring(0, etxIndex) : tokens[1];
         }
 
         /*
@@ -76,7 +79,7 @@ namespace ECR
          */
         public override bool isValid()
         {
-            return true;
+            return valid;
         }
 
         public override bool isHold()
