@@ -23,10 +23,12 @@ namespace ECR
             pos2Message.receivedChars = received;
             char lrc = received[received.Length - 1];
             char[] lrcInput = new char[received.Length - 1];
-            Array.Copy(received, 1, lrcInput, 0, received.Length - 1);
+            // From STX on: LRC.calculate cancels its first char, so the LRC covers the bytes after STX
+            // through ETX.
+            Array.Copy(received, 0, lrcInput, 0, received.Length - 1);
 
             char computedLrc = LRC.calculate(lrcInput);
-            pos2Message.valid = true;
+            pos2Message.valid = (lrc == computedLrc);
 
             return pos2Message;
         }
@@ -63,7 +65,7 @@ namespace ECR
 
         public override bool isValid()
         {
-            return true;
+            return valid;
         }
 
         public override bool isHold()
