@@ -22,10 +22,12 @@ namespace ECR
             pos2Message.receivedChars = received;
             char lrc = received[received.Length - 1];
             char[] lrcInput = new char[received.Length - 1];
-            Array.Copy(received, 1, lrcInput, 0, received.Length - 1);
+            // From STX on: LRC.calculate cancels its first char, so the LRC covers the bytes after STX
+            // through ETX.
+            Array.Copy(received, 0, lrcInput, 0, received.Length - 1);
 
             char computedLrc = LRC.calculate(lrcInput);
-            pos2Message.valid = true;
+            pos2Message.valid = computedLrc == lrc;
 
             return pos2Message;
         }
@@ -61,7 +63,7 @@ namespace ECR
 
         public override bool isValid()
         {
-            return true;
+            return valid;
         }
 
         public override bool isHold()
