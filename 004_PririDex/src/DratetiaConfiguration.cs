@@ -44,7 +44,7 @@ namespace PririDex
         /// <summary>
         /// If an automatic reversal operation is interrupted, attempt to resolve the transaction after POS restart
         /// </summary>
-        internal bool ResolveWaitingConfirmation { get; set; }
+        public bool ResolveWaitingConfirmation { get; set; }
 
         /// <summary>
         /// Delayed transaction confirmation has been postponed until the next transaction sales process.
