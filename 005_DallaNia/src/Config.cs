@@ -296,7 +296,7 @@ namespace DallaNia
                             abdejtujeSeBaza2 = false;
                         }                        
 
-                        sqlLokal.postavi(instancebo, instance, user, password, till, oj, abdejtujeSeBaza2);
+                        sqlLokal.postavi(instancebo, instance, user, password, oj, till, abdejtujeSeBaza2);
 
                         procitanSqlLokal = false;
                     }
@@ -325,7 +325,7 @@ namespace DallaNia
                     {
                         // Uses the current node's name, so the InstallationList node itself is
                         // skipped and adds no entry.
-                        if (xReader.Name.CompareTo("Installation") == 0)
+                        if ((xReader.NodeType == XmlNodeType.Element) && (xReader.Name.CompareTo("Installation") == 0))
                         {
                             String path = prevediNullStrNaPrazanStr(xReader.GetAttribute("path"));
                             String type = prevediNullStrNaPrazanStr(xReader.GetAttribute("type"));
