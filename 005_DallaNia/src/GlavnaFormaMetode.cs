@@ -453,12 +453,14 @@ namespace DallaNia
 
         /// <summary>
         /// Polling loop that runs on its own thread. Each pass sleeps zadrskaPoruke ms, advances at
-        /// most one stage, then calls itself again. It ends only in a branch that calls
+        /// most one stage, then starts the next pass. It ends only in a branch that calls
         /// Environment.Exit. The first pass starts the installer thread. Later passes copy new
         /// installer log text, then start the restart, then report and exit.
         /// </summary>
         private void cekalicaZaObaranje()
         {
+            while (true)
+            {
             Thread.Sleep(zadrskaPoruke);
 
             if (pokrenutoInstaliranje == false)
@@ -571,6 +573,10 @@ namespace DallaNia
                     // zavrsenoPokretanje instead of re-entering this block.
                     pokrenutoPokretanje = true;
                 }
+                else
+                {
+                    oboriAplikaciju(true);
+                }
             }
             else if (zavrsenoPokretanje == true)
             {
@@ -597,8 +603,7 @@ namespace DallaNia
 
                 oboriAplikaciju(true);
             }
-
-            cekalicaZaObaranje();
+            }
         }
 
         /// <summary>
