@@ -43,11 +43,15 @@ namespace DallaNia
         // This is required when UserName is set; with shell execute on, Start throws.
         installer.StartInfo.UseShellExecute = false;
         installer.Start();
-        // A process that exits in time counts as success, whatever msiexec's exit code is. On
-        // timeout it is killed and false is returned.
+        // A process that exits in time counts as success only if msiexec reports success
+        // (0, or 3010 when a reboot is required). On timeout it is killed and false is returned.
         if (!installer.WaitForExit(maxVremeZaInstalacijuMSI))
         {
           installer.Kill();
+          return false;
+        }
+        if (installer.ExitCode != 0 && installer.ExitCode != 3010)
+        {
           return false;
         }
       }
