@@ -26,19 +26,17 @@ namespace DallaNia
         /// </summary>
         public RegistryKey napraviPotkljuceve()
         {
-            MessageBox.Show("A1");
             // Write access to this HKLM key normally needs an elevated process. Without it,
             // OpenSubKey throws a SecurityException.
             RegistryKey key = Registry.LocalMachine.OpenSubKey(keySystem, true);
-            MessageBox.Show("A2");
             if (key == null)
             {
                 MessageBox.Show("Kljuc je NULL");
+                return null;
             }
             // CreateSubKey also opens the subkey if it already exists, so repeated calls do not
             // fail.
             RegistryKey key1 = key.CreateSubKey(keyProba);
-            MessageBox.Show("A3");
             return key1;
         }
     }
