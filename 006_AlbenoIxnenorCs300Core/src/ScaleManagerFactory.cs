@@ -43,7 +43,7 @@ namespace Albeno.Ixnenor.Cs300.Core
 
                 communicator = factory.Create(serialPortConfiguration, builder);
 
-                manager = new ScaleManager(
+                ScaleManager created = new ScaleManager(
                     new UnitValidator(), 
                     new Crc16(), 
                     new BitwiseRotator(),
@@ -51,9 +51,10 @@ namespace Albeno.Ixnenor.Cs300.Core
                     communicator, 
                     new ResponseDeserializer(new ErrorMapper()));
 
-                // The port opens only after the manager is built. An exception from Connect leaves
-                // manager set, so a retry returns the unconnected manager.
+                // The port opens only after the manager is built. The manager is cached only once
+                // Connect succeeds, so a retry connects again.
                 communicator.Connect();
+                manager = created;
             }
 
             return manager;
