@@ -1162,6 +1162,8 @@ namespace SYVEREL.Common
                         while (!inflater.IsFinished)
                         {
                             int count = inflater.Inflate(outputBuffer);
+                            if (count == 0 && inflater.IsNeedingInput)
+                                return null;
                             writer.Write(outputBuffer, 0, count);
                         }
                     }
