@@ -290,15 +290,15 @@ namespace Albeno.IngenicoBull
 
                 if (parameters[ParameterAmount] != null)
                 {
-                    // Turns the decimal amount into minor units with a fixed factor of 100,
-                    // ignoring the exponent setting; 12.34 becomes 1234, and 12.345 is cut down to
+                    // Turns the decimal amount into minor units using the configured exponent;
+                    // with exponent 2, 12.34 becomes 1234, and 12.345 is cut down to
                     // 1234.
-                    request.TransactionAmount1 = (ulong) ((decimal) parameters[ParameterAmount]*100);
+                    request.TransactionAmount1 = (ulong) ((decimal) parameters[ParameterAmount]*GetAmountScale());
                 }
 
                 if (parameters[ParameterSecondaryAmountCashBack] != null)
                 {
-                    request.TransactionAmount2 = (ulong)((decimal)parameters[ParameterSecondaryAmountCashBack] * 100);
+                    request.TransactionAmount2 = (ulong)((decimal)parameters[ParameterSecondaryAmountCashBack] * GetAmountScale());
                 }
 
                 if (parameters[ParameterInstallments] != null)
@@ -450,6 +450,19 @@ namespace Albeno.IngenicoBull
         private string GetInfo()
         {
             return string.Format("IS{0:d2}", parameters[ParameterInstallments]);
+        }
+
+        /// <summary>
+        /// Returns ten raised to the configured amount exponent.
+        /// </summary>
+        private decimal GetAmountScale()
+        {
+            decimal scale = 1;
+            for (int i = 0; i < amountExponent; i++)
+            {
+                scale *= 10;
+            }
+            return scale;
         }
 
         #endregion
