@@ -514,11 +514,11 @@ namespace Albeno.IngenicoBull
             // set authorization request parameters
             authorization.AddParameter("TerminalId", (ushort)0);
             authorization.AddParameter("SourceId", (ushort)0);
-            // Installments is not set here, so it holds whatever the previous authorization
-            // request set.
+            // Installments is sent as null, since a replenishment has no installments.
             authorization.AddParameter("SequenceNumber", sequenceGenerator.Next());
             authorization.AddParameter("AuthorizationType", AuthorizationType.Replenishment);
             authorization.AddParameter("Amount", amount);
+            authorization.AddParameter("Installments", null);
             authorization.AddParameter("AuthorizationCode", null);
             authorization.AddParameter("TransactionNumber", null);
 
@@ -572,9 +572,10 @@ namespace Albeno.IngenicoBull
             authorization.AddParameter("TerminalId", (ushort)0);
             authorization.AddParameter("SourceId", (ushort)0);
             authorization.AddParameter("SequenceNumber", sequenceGenerator.Next());
-            // Installments is not set here either, so it holds the previous request's value.
+            // Installments is sent as null here as well.
             authorization.AddParameter("AuthorizationType", AuthorizationType.Replenishment);
             authorization.AddParameter("Amount", amount);
+            authorization.AddParameter("Installments", null);
             authorization.AddParameter("AuthorizationCode", null);
             authorization.AddParameter("TransactionNumber", null);
             authorization.AddParameter("AmountExponent", amountExponent);
@@ -622,7 +623,7 @@ namespace Albeno.IngenicoBull
         public IAuthorizationResponse Activate(string pan, string expiry, decimal amount)
         {
             if (Logger.Log.IsInfoEnabled)
-                Logger.Log.InfoFormat("Authorizing activation, PAN = {0}, expiry = {1}", pan, expiry);
+                Logger.Log.InfoFormat("Authorizing activation, amount = {0}", amount);
 
             // set authorization request parameters
             authorization.AddParameter("TerminalId", (ushort)0);
@@ -637,10 +638,11 @@ namespace Albeno.IngenicoBull
             // source is marked ManualEntry.
             authorization.AddParameter("PrimaryAccountNumber", pan);
             authorization.AddParameter("Expiry", expiry);
-            // AmountExponent and AmountCurrency are not set here, so they keep the values from the
-            // previous request; PrimaryAccountNumber, Expiry and CardDataSource are set only here
-            // and are not cleared by the other methods.
+            // AmountExponent and AmountCurrency are sent as null; PrimaryAccountNumber, Expiry and
+            // CardDataSource are set only here and are not cleared by the other methods.
             authorization.AddParameter("CardDataSource", CardDataSourceField.ManualEntry);
+            authorization.AddParameter("AmountExponent", null);
+            authorization.AddParameter("AmountCurrency", null);
 
             authorization.AddParameter("SecondaryAmountCashBack", null);
 
