@@ -557,8 +557,8 @@ namespace Albeno.Konfigurator
 			{
 				try
 				{
-					fileNameWithPath = openFileDialog1.FileName ;
 					UcitajXMLFajl(openFileDialog1.FileName);
+					fileNameWithPath = openFileDialog1.FileName ;
 				}
 				catch (Exception ex)
 				{
@@ -571,15 +571,17 @@ namespace Albeno.Konfigurator
 		{
 			try
 			{
-				fileNameWithPath = nazivFajla;
 				tbNazivKljuca.Text=string.Empty;
 				tbVrednostKljuca.Text=string.Empty;
 				tbNapomena.Text=string.Empty;
-				xmlConfig.PreserveWhitespace=true;
-				xmlConfig.XmlResolver=null;
-				xmlConfig.Load(nazivFajla);
+				XmlDocument noviDoc = new XmlDocument();
+				noviDoc.PreserveWhitespace=true;
+				noviDoc.XmlResolver=null;
+				noviDoc.Load(nazivFajla);
+				UcitajXMLConfiguraciju(noviDoc);
+				xmlConfig = noviDoc;
+				fileNameWithPath = nazivFajla;
 				sbHelp.Text = nazivFajla;
-				UcitajXMLConfiguraciju(xmlConfig);
 				if (spisakKljuceva.Items.Count>0)
 					spisakKljuceva.SelectedIndex=0;
 				
@@ -902,8 +904,15 @@ namespace Albeno.Konfigurator
 		{
 			MenuItem mi = sender as MenuItem;
 			// The menu item's text is the full path of the file, so it can be loaded directly;
-			// errors from UcitajXMLFajl are not caught here.
-			UcitajXMLFajl(mi.Text);
+			// errors from UcitajXMLFajl are shown in an error dialog.
+			try
+			{
+				UcitajXMLFajl(mi.Text);
+			}
+			catch (Exception ex)
+			{
+				PorukaDlg.PrikaziGresku(new Exception("Greška u učitavanju konfiguracionog fajla",ex));
+			}
 		}
 		private void menuItem_ClickLokacija(object sender, System.EventArgs e)
 		{

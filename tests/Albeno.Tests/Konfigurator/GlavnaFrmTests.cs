@@ -71,6 +71,22 @@ namespace Albeno.Tests.Konfigurator
         }
 
         [Fact]
+        public void AFileThatFailsToLoadIsReportedAndSaveLeavesItAsItWas()
+        {
+            string good = Path.Combine(dir, "Hubie.exe.config");
+            string broken = Path.Combine(dir, "Pos.exe.config");
+            File.WriteAllText(good, "<configuration><appSettings><add key=\"HelpName\" value=\"Hubie.chm\" /></appSettings></configuration>");
+            File.WriteAllText(broken, "<configuration><appSettings><add key=\"HelpName\" value=\"Pos.chm\" /></appSettings>");
+            Call("menuItem_Click", new MenuItem(good));
+
+            Call("menuItem_Click", new MenuItem(broken));
+            Call("btnSnimi_Click");
+
+            Assert.Equal(new[] { "Greška", "Poruka" }, dialogs);
+            Assert.Equal("<configuration><appSettings><add key=\"HelpName\" value=\"Pos.chm\" /></appSettings>", File.ReadAllText(broken));
+        }
+
+        [Fact]
         public void ServerListShowsTheRunningSqlServerAndItsChoiceGoesIntoDBConnStr()
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
