@@ -33,7 +33,7 @@ namespace Albeno.Pos.Agent
             // checks from overlapping.
             lock (this.lockObject)
             {
-                if (this.CheckDatabase())
+                if (!this.started && this.CheckDatabase())
                 {
                     Logger.Log.Info("Database has ben found. Triggering DatabaseReady event.");
                     this.OnDatabaseReady();
