@@ -42,7 +42,7 @@ namespace Albeno.Pos.Agent
 					for (int i = 0; i < brojParimetara; i++)
 					{
 						SqlParameter param = cmd.Parameters.Add(vrednost[i, 0].ToString(), VratiVrednostParametra(vrednost[i, 1]));
-						param.Value = vrednost[i, 1];
+						param.Value = vrednost[i, 1] ?? DBNull.Value;
 					}
 
 					cmd.ExecuteNonQuery();
