@@ -390,6 +390,8 @@ namespace Albeno.Fiscal.Srb
 
                         // With 32-column paper the journal is rebuilt locally at width 32. This
                         // applies only when the request asked for a textual representation ("0").
+                        try
+                        {
                         if (PaperSize == PaperSizeEnum.Size32 && request2.options["omitTextualRepresentation"] == "0")
                         {
                             retVal3.journal = CreateJournal(32, request2, retVal3, language, payedInAdvance, vatInAdvance, tobePayed);
@@ -517,13 +519,16 @@ namespace Albeno.Fiscal.Srb
                                 retVal3.journal = CreateJournal(40, request2, retVal3, language, payedInAdvance, vatInAdvance, tobePayed);
                             }
                         }
+                        }
+                        catch
+                        { }
                     }
                     return retVal3;
                 }
 
                 // For non-OK replies the body is read as the error response. The status and retry
                 // flag come from the transport.
-                var retVal = JsonConvert.DeserializeObject<InvoiceFiscalizationResponsePos>(content, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
+                var retVal = JsonConvert.DeserializeObject<InvoiceFiscalizationResponsePos>(content, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat }) ?? new InvoiceFiscalizationResponsePos();
                 retVal.httpStatusCode = res.StatusCode;
                 retVal.ErrorExceptionStatus = res.GetWebExceptionStatus();
                 retVal.Retry = res.IsTransient(true);
