@@ -102,7 +102,7 @@ namespace Albeno.Fiscal.Srb
             RestClient client = new RestClient(syverelPath);
             client.Timeout = (Timeout * 1000);
 
-            var request = new RestRequest(BHEsirSettingsPath, Method.GET);
+            var request = new RestRequest(BHEsirSettingsPath, Method.POST);
             request.AddHeader("content-type", "application/json");
 
             if (TipServisa == SDCType.SYVEREL)
@@ -530,7 +530,7 @@ namespace Albeno.Fiscal.Srb
             // This yields "api/invoices/search" on the same template used for single invoices.
             _path = string.Format(_path, "search");
 
-            var request = new RestRequest(_path, Method.GET);
+            var request = new RestRequest(_path, Method.POST);
             request.AddHeader("content-type", "application/json");
 
             if (TipServisa == SDCType.SYVEREL)
@@ -634,7 +634,7 @@ namespace Albeno.Fiscal.Srb
             RestClient client = new RestClient(syverelPath);
             client.Timeout = (Timeout * 1000);
 
-            var request = new RestRequest(BHEsirDirectPrintPath, Method.GET);
+            var request = new RestRequest(BHEsirDirectPrintPath, Method.POST);
             request.AddHeader("content-type", "application/json");
 
             if (TipServisa == SDCType.SYVEREL)
