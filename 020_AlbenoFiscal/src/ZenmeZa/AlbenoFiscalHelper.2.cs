@@ -507,9 +507,12 @@ namespace ZenmeZa
             }
             catch (Exception ex)
             {
-                request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
-                request.Header.SubseqDelivTypeSpecified = true;
-                request.Signature = null;
+                if (request != null)
+                {
+                    request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
+                    request.Header.SubseqDelivTypeSpecified = true;
+                    request.Signature = null;
+                }
 
                 retVal.ErrorMessage = ex.Message;
                 retVal.ErrorCode = "-1";
@@ -584,9 +587,12 @@ namespace ZenmeZa
             }
             catch (Exception ex)
             {
-                request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
-                request.Header.SubseqDelivTypeSpecified = true;
-                request.Signature = null;
+                if (request != null)
+                {
+                    request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
+                    request.Header.SubseqDelivTypeSpecified = true;
+                    request.Signature = null;
+                }
 
                 retVal.ErrorMessage = ex.Message;
                 retVal.ErrorCode = "-1";
@@ -757,9 +763,12 @@ namespace ZenmeZa
             }
             catch (Exception ex)
             {
-                request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
-                request.Header.SubseqDelivTypeSpecified = true;
-                request.Signature = null;
+                if (request != null)
+                {
+                    request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
+                    request.Header.SubseqDelivTypeSpecified = true;
+                    request.Signature = null;
+                }
 
                 retVal.ErrorMessage = ex.Message;
                 retVal.ErrorCode = "-1";
@@ -768,7 +777,14 @@ namespace ZenmeZa
             }
             finally
             {
-                client.Close();
+                try
+                {
+                    client.Close();
+                }
+                catch
+                {
+                    client.Abort();
+                }
             }
         }
 
@@ -837,21 +853,21 @@ namespace ZenmeZa
                 return retVal;
             }
 
-            if (items.Where(p => string.IsNullOrEmpty(p.C) || p.C.Length == 0 || p.C.Length > 50).FirstOrDefault() != null)
+            if (items != null && items.Where(p => string.IsNullOrEmpty(p.C) || p.C.Length == 0 || p.C.Length > 50).FirstOrDefault() != null)
             {
                 retVal.ErrorMessage = string.Format(format, "Sifra/barkod artikla");
                 retVal.httpStatusCode = HttpStatusCode.InternalServerError;
                 return retVal;
             }
 
-            if (items.Where(p => string.IsNullOrEmpty(p.N) || p.N.Length == 0 || p.N.Length > 50).FirstOrDefault() != null)
+            if (items != null && items.Where(p => string.IsNullOrEmpty(p.N) || p.N.Length == 0 || p.N.Length > 50).FirstOrDefault() != null)
             {
                 retVal.ErrorMessage = string.Format(format, "Naziv artikla");
                 retVal.httpStatusCode = HttpStatusCode.InternalServerError;
                 return retVal;
             }
 
-            if (items.Where(p => string.IsNullOrEmpty(p.U) || p.U.Length == 0 || p.U.Length > 50).FirstOrDefault() != null)
+            if (items != null && items.Where(p => string.IsNullOrEmpty(p.U) || p.U.Length == 0 || p.U.Length > 50).FirstOrDefault() != null)
             {
                 retVal.ErrorMessage = string.Format(format, "Jedinica mere artikla");
                 retVal.httpStatusCode = HttpStatusCode.InternalServerError;
@@ -1037,9 +1053,12 @@ namespace ZenmeZa
             }
             catch (Exception ex)
             {
-                request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
-                request.Header.SubseqDelivTypeSpecified = true;
-                request.Signature = null;
+                if (request != null)
+                {
+                    request.Header.SubseqDelivType = SubseqDelivTypeSType.ADVANCE;
+                    request.Header.SubseqDelivTypeSpecified = true;
+                    request.Signature = null;
+                }
 
                 retVal.ErrorMessage = ex.Message;
                 retVal.ErrorCode = "-1";
