@@ -506,9 +506,12 @@ namespace ZenmeZa
             }
             catch (Exception exc)
             {
-                registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
-                registration.Header.SubseqDelivTypeSpecified = true;
-                registration.Signature = null;
+                if (registration != null)
+                {
+                    registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
+                    registration.Header.SubseqDelivTypeSpecified = true;
+                    registration.Signature = null;
+                }
                 result.ErrorMessage = exc.Message;
                 result.ErrorCode = "-1";
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
@@ -588,9 +591,12 @@ namespace ZenmeZa
             }
             catch (Exception exc)
             {
-                registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
-                registration.Header.SubseqDelivTypeSpecified = true;
-                registration.Signature = null;
+                if (registration != null)
+                {
+                    registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
+                    registration.Header.SubseqDelivTypeSpecified = true;
+                    registration.Signature = null;
+                }
                 result.ErrorMessage = exc.Message;
                 result.ErrorCode = "-1";
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
@@ -777,9 +783,12 @@ namespace ZenmeZa
             }
             catch (Exception exc)
             {
-                registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
-                registration.Header.SubseqDelivTypeSpecified = true;
-                registration.Signature = null;
+                if (registration != null)
+                {
+                    registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
+                    registration.Header.SubseqDelivTypeSpecified = true;
+                    registration.Signature = null;
+                }
                 result.ErrorMessage = exc.Message;
                 result.ErrorCode = "-1";
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
@@ -787,13 +796,20 @@ namespace ZenmeZa
             }
             finally
             {
-                client.Close();
+                try
+                {
+                    client.Close();
+                }
+                catch
+                {
+                    client.Abort();
+                }
             }
         }
 
         /// <summary>
         /// Checks stop at the first failure, and the message reports only that one. A null items
-        /// array passes the first two checks.
+        /// array passes every check.
         /// </summary>
         private static OperationResultRegisterInvoice Validate(string maintainerCode,
                                       string softwareCode,
@@ -841,17 +857,17 @@ namespace ZenmeZa
                 result.ErrorMessage = string.Format(polje, "KOD operatera");
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
             }
-            else if (items.Where(p => string.IsNullOrEmpty(p.C) || p.C.Length > 50).FirstOrDefault() != null)
+            else if (items != null && items.Where(p => string.IsNullOrEmpty(p.C) || p.C.Length > 50).FirstOrDefault() != null)
             {
                 result.ErrorMessage = string.Format(polje, "Sifra/barkod artikla");
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
             }
-            else if (items.Where(p => string.IsNullOrEmpty(p.N) || p.N.Length > 50).FirstOrDefault() != null)
+            else if (items != null && items.Where(p => string.IsNullOrEmpty(p.N) || p.N.Length > 50).FirstOrDefault() != null)
             {
                 result.ErrorMessage = string.Format(polje, "Naziv artikla");
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
             }
-            else if (items.Where(p => string.IsNullOrEmpty(p.U) || p.U.Length > 50).FirstOrDefault() != null)
+            else if (items != null && items.Where(p => string.IsNullOrEmpty(p.U) || p.U.Length > 50).FirstOrDefault() != null)
             {
                 result.ErrorMessage = string.Format(polje, "Jedinica mere artikla");
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
@@ -1061,9 +1077,12 @@ namespace ZenmeZa
             }
             catch (Exception exc)
             {
-                registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
-                registration.Header.SubseqDelivTypeSpecified = true;
-                registration.Signature = null;
+                if (registration != null)
+                {
+                    registration.Header.SubseqDelivType = SubseqDelivTypeSType.BUFF;
+                    registration.Header.SubseqDelivTypeSpecified = true;
+                    registration.Signature = null;
+                }
                 result.ErrorMessage = exc.Message;
                 result.ErrorCode = "-1";
                 result.httpStatusCode = HttpStatusCode.InternalServerError;
