@@ -56,8 +56,8 @@ namespace Albeno.HypercomAsseco
             this.responseValidator.Validate(this.responseConverter.Convert(senderResponse));
             this.transactionFlagValidator.Validate(this.flagConverter.Convert(adapter.TransactionFlag));
             
-            // If building the response throws, the exception is swallowed and ResponseValue stays
-            // null even though the terminal accepted the void.
+            // If building the response throws, the exception is passed on to the caller, because
+            // ResponseValue stays null even though the terminal accepted the void.
             try
             {
                 IAuthorisationResponseManager responseManager = new AuthorisationResponseManager();
@@ -65,7 +65,7 @@ namespace Albeno.HypercomAsseco
             }
             catch
             {
-                // do nothing
+                throw;
             }
         }
     }
