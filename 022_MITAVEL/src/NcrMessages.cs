@@ -300,7 +300,7 @@ public class NcrMessages
             msg.BeginMessageB2("TenderVoided");
             msg.StringField("TenderType", tenderExceptionData.TenderType);
             msg.StringField("Amount", tenderExceptionData.Amount);
-            msg.IntegerField("Description", tenderExceptionData.Message);
+            msg.StringField("Description", tenderExceptionData.Message);
             msg.IntegerField("ExceptionId", tenderExceptionData.ExceptionId.ToString());
             msg.StringField("Message.1", tenderExceptionData.Message);
             msg.EndMessage();
