@@ -80,9 +80,8 @@ namespace MITAVEL
         {
             try
             {
-                // A new Thread is a foreground thread by default, so while it waits in
-                // AcceptTcpClient it keeps the process running.
                 Thread listenerMainThread = new Thread(() => ListenerMain(this.ScoUtilListenerStream));
+                listenerMainThread.IsBackground = true;
                 listenerMainThread.Start();
 
                 // Stated means only that the thread was started; no terminal has connected yet at

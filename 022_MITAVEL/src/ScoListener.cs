@@ -193,6 +193,7 @@ namespace MITAVEL
                 // This thread owns the accept and read loop. Events are raised on it, not on the
                 // caller's thread.
                 ScoUtilListenerThread = new System.Threading.Thread(() => ListenerMain(this.ScoUtilListenerStream));
+                ScoUtilListenerThread.IsBackground = true;
                 ScoUtilListenerThread.Start();
                 // Set as soon as the thread starts, before the socket is bound or a client
                 // accepted. A bind failure shows up only later, as Broken.
