@@ -33,7 +33,7 @@ namespace Albeno.Pos.Configurator.Devices
 
 		/// <summary>
 		/// Converts text from the printer's character set to Unicode. Codes 0xC0..0xD8 and
-		/// 0xE0..0xE8 shift up by 0x350 into Cyrillic; for example, 0xC0 becomes U+0410. Printable
+		/// 0xE0..0xF8 shift up by 0x350 into Cyrillic; for example, 0xC0 becomes U+0410. Printable
 		/// ASCII passes through, and anything unmapped becomes '?'. Null or empty input yields an
 		/// empty string.
 		/// </summary>
@@ -46,7 +46,7 @@ namespace Albeno.Pos.Configurator.Devices
 					code = c;
 					if (code >= 32 && code < 0x007F) {
 						str += c;
-					} else if ((code >= 0x00c0 && code < 0x00d9) || (code >= 0x00e0 && code < 0x00e9)) {
+					} else if ((code >= 0x00c0 && code < 0x00d9) || (code >= 0x00e0 && code < 0x00f9)) {
 						str += (char)(code + 0x0350);
 					} else {
 						switch (code) {
@@ -282,7 +282,7 @@ namespace Albeno.Pos.Configurator.Devices
 		char Tariffs (byte tariff)
 		{
 			switch (tariff) {
-			case 1: return 'A';
+			case 1: return 'À';
 			case 2: return 'Å';
 			case 3: return '£';
 			case 4: return 'Ê';
