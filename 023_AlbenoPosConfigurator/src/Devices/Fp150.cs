@@ -40,7 +40,7 @@ internal class Fp150 : IFiscal {
         foreach (Char chr in buffer) {
           ascii = chr;
           if (ascii >= 32 && ascii < 127) result += chr;
-          else if (ascii >= 192 && ascii < 217 || ascii >= 224 && ascii < 233) result += (Char)(ascii + 848);
+          else if (ascii >= 192 && ascii < 217 || ascii >= 224 && ascii < 249) result += (Char)(ascii + 848);
           else switch (ascii) {
             case 220: result += 'Ć'; break;
             case 252: result += 'ć'; break;
