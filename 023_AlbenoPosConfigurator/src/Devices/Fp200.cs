@@ -60,7 +60,7 @@ namespace Albeno.Pos.Configurator.Devices
 
         /// <summary>
         /// Converts printer text back to local characters, the reverse of the three-argument Maps.
-        /// Printable ASCII passes through. Codes 192..216 and 224..232 shift up by 848 into
+        /// Printable ASCII passes through. Codes 192..216 and 224..248 shift up by 848 into
         /// Cyrillic, for example 192 + 848 = 1040. Anything unmapped becomes '?'. Null or empty
         /// input gives an empty string.
         /// </summary>
@@ -77,7 +77,7 @@ namespace Albeno.Pos.Configurator.Devices
                     value = (Int32) @char;
 
                     if (value >= 32 && value < 127) result += @char;
-                    else if (value >= 192 && value < 217 || value >= 224 && value < 233) result += (Char) (value + 848);
+                    else if (value >= 192 && value < 217 || value >= 224 && value < 249) result += (Char) (value + 848);
                     else
                     {
                         switch (value)

@@ -47,10 +47,10 @@ namespace Albeno.Pos.Configurator.Devices
                         }
 
                         if ((k >= 0x00C0 && k < 0x00D9) ||
-                            (k >= 0x00E0 && k < 0x00E9))
+                            (k >= 0x00E0 && k < 0x00F9))
                         {
-                            // Adding 848 (0x350) moves 0xC0..0xD8 to 0x410..0x428 and 0xE0..0xE8
-                            // to 0x430..0x438. This is the reverse of the shift in Maps(string,
+                            // Adding 848 (0x350) moves 0xC0..0xD8 to 0x410..0x428 and 0xE0..0xF8
+                            // to 0x430..0x448. This is the reverse of the shift in Maps(string,
                             // int, bool).
                             nl += (char)(k + 848);
                             continue;

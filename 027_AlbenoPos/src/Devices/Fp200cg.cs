@@ -49,7 +49,7 @@ namespace Albeno.Pos.Devices
 
         /// <summary>
         /// Converts single-byte text from the printer to Unicode. Printable ASCII passes through
-        /// unchanged. Codes 192-216 and 224-232 move up by 848 into the Cyrillic block, so 192
+        /// unchanged. Codes 192-216 and 224-248 move up by 848 into the Cyrillic block, so 192
         /// becomes 1040 ('А'). The listed codes become Latin letters with caron or stroke, and
         /// anything else becomes '?'. Null or empty input gives an empty string.
         /// </summary>
@@ -64,7 +64,7 @@ namespace Albeno.Pos.Devices
                     number = character;
                     if (number >= 32 && number < 127)
                         signal += character;
-                    else if (number >= 192 && number < 217 || number >= 224 && number < 233)
+                    else if (number >= 192 && number < 217 || number >= 224 && number < 249)
                         signal += (char)(number + 848);
 
                     else
