@@ -93,7 +93,7 @@ namespace Albeno.Pos.Configurator.Devices
                     {
                         str = str + ch;
                     }
-                    else if ((((int)num >= 0xc0) && ((int)num <= 0xd8)) || (((int)num >= 0xe0) && ((int)num <= 0xe8)))
+                    else if ((((int)num >= 0xc0) && ((int)num <= 0xd8)) || (((int)num >= 0xe0) && ((int)num <= 0xf8)))
                     {
                         str = str + ((char)(num + 0x350));
                     }

@@ -243,7 +243,7 @@ namespace Albeno.Pos.Devices
                         str = str + ch;
                         continue;
                     }
-                    if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xe9)))
+                    if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xf9)))
                     {
                         // Inverse of the 0x350 shift in the writing maps: 0xC0 becomes U+0410 and
                         // 0xE0 becomes U+0430.
