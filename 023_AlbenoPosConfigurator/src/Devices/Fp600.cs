@@ -62,12 +62,12 @@ namespace Albeno.Pos.Configurator.Devices
             foreach (char c in buffer)
             {
                code = (ushort)c;
-               // Codes 192..216 and 224..232 are shifted by 848 into the Cyrillic block. Example:
+               // Codes 192..216 and 224..248 are shifted by 848 into the Cyrillic block. Example:
                // 192 + 848 = 1040, 'А'. Only 25 letters of each case fall in this range. The rest
                // are listed one by one below.
                if ((code >= 32) && (code < 127))
                   result += c;
-               else if (((code >= 192) && (code < 217)) || ((code >= 224) && (code < 233)))
+               else if (((code >= 192) && (code < 217)) || ((code >= 224) && (code < 249)))
                   result += (char)(code + 848);
                else
                {
