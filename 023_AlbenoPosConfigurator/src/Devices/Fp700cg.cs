@@ -69,7 +69,7 @@ namespace Albeno.Pos.Configurator.Devices
 		public User User { get { return _User; } }
 
 		/// <summary>
-		/// Turns device text into Unicode: 192 to 216 and 224 to 232 move up by 848 into Cyrillic
+		/// Turns device text into Unicode: 192 to 216 and 224 to 248 move up by 848 into Cyrillic
 		/// (192 becomes 1040), a few codes map to Latin letters with diacritics, and the rest
 		/// become '?'.
 		/// </summary>
@@ -87,7 +87,7 @@ namespace Albeno.Pos.Configurator.Devices
 						info_result += item;
 						continue;
 					}
-					if ((info_ch >= 192 && info_ch < 217) || (info_ch >= 224 && info_ch < 233))
+					if ((info_ch >= 192 && info_ch < 217) || (info_ch >= 224 && info_ch < 249))
 					{
 						info_result += (char)(info_ch + 848);
 						continue;
