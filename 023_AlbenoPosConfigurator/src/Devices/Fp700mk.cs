@@ -162,7 +162,7 @@ namespace Albeno.Pos.Configurator.Devices
 
         /// <summary>
         /// Maps decodes printer text to Unicode. Printable ASCII passes through unchanged.
-        /// 0xC0..0xD8 and 0xE0..0xE8 shift up by 0x350 into Cyrillic, so 0xC0 becomes U+0410. The
+        /// 0xC0..0xD8 and 0xE0..0xF8 shift up by 0x350 into Cyrillic, so 0xC0 becomes U+0410. The
         /// listed bytes map to Latin and Serbian letters, and anything else becomes '?'. Null or
         /// empty input returns an empty string.
         /// </summary>
@@ -180,7 +180,7 @@ namespace Albeno.Pos.Configurator.Devices
                         str = str + chr;
                         continue;
                     }
-                    if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xe9)))
+                    if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xf9)))
                     {
                         str = str + ((char)(num + 0x350));
                         continue;
