@@ -26,7 +26,7 @@ namespace Albeno.Pos.Configurator.Devices
                 {
                     i = c;
                     if (i >= 32 && i < 127) s += c;
-                    else if ((i >= 0xc0 && i < 0xd9) || (i >= 0xe0 && i < 0xe9)) s += (char)(i + 0x350);
+                    else if ((i >= 0xc0 && i < 0xd9) || (i >= 0xe0 && i < 0xf9)) s += (char)(i + 0x350);
                     else switch (i)
                         {
                             case 0xc6: s += '\x0106'; break;
