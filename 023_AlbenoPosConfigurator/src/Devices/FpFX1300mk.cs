@@ -238,7 +238,7 @@ Maps(string buffer)
             {
                 result += ch;
             }
-            else if (map >= 0xC0 && map < 0xD9 || map >= 0xE0 && map < 0xE9)
+            else if (map >= 0xC0 && map < 0xD9 || map >= 0xE0 && map < 0xF9)
             {
                 result += (char)(map + 0x350);
             }

@@ -225,7 +225,7 @@ namespace Albeno.Pos.Devices
             data += c;
             continue;
           }
-          if (i >= 192 && i < 217 || i >= 224 && i < 233)
+          if (i >= 192 && i < 217 || i >= 224 && i < 249)
           {
             data += (char)(i + 848);
             continue;
