@@ -25,7 +25,7 @@ namespace Albeno.Pos.Configurator.Devices
         public byte[] _Writer = new byte[213];
 
         /// <summary>
-        /// Converts a device string to Unicode: the byte ranges 192..216 and 224..232 move up by
+        /// Converts a device string to Unicode: the byte ranges 192..216 and 224..248 move up by
         /// 848 into Cyrillic (192 becomes 1040), a fixed table supplies the Latin letters with
         /// carons and strokes, and other non-ASCII bytes become '?'.
         /// </summary>
@@ -43,7 +43,7 @@ namespace Albeno.Pos.Configurator.Devices
                         result += item;
                         continue;
                     }
-                    if ((num >= 192 && num < 217) || (num >= 224 && num < 233))
+                    if ((num >= 192 && num < 217) || (num >= 224 && num < 249))
                     {
                         result += (char)(num + 848);
                         continue;

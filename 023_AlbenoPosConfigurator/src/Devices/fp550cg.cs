@@ -54,9 +54,9 @@ namespace Albeno.Pos.Configurator.Devices
                     {
                         str = str + ch;
                     }
-                    else if (((num >= 0xC0) && (num < 0xd9)) || ((num >= 0xE0) && (num < 0xe9)))
+                    else if (((num >= 0xC0) && (num < 0xd9)) || ((num >= 0xE0) && (num < 0xf9)))
                     {
-                        // Bytes 0xC0..0xD8 and 0xE0..0xE8 are shifted up by 0x350: 0xC0 becomes
+                        // Bytes 0xC0..0xD8 and 0xE0..0xF8 are shifted up by 0x350: 0xC0 becomes
                         // U+0410. The range test runs before the switch, so bytes inside these
                         // ranges always take this path.
                         str = str + ((char)(num + 0x350));
