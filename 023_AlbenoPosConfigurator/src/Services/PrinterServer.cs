@@ -31,6 +31,7 @@ namespace Albeno.Pos.Configurator.Services
 
 				Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 				socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, 5000);
+				socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 5000);
 
 				IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(ip), port);
 				socket.Connect(endPoint);

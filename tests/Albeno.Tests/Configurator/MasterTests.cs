@@ -240,5 +240,19 @@ namespace Albeno.Tests.Configurator
             Assert.Contains("No Setup", shown[0]);
             Assert.StartsWith("DatabaseChoice|", shown[1]);
         }
+
+        [Fact]
+        public void WindowsServiceCheckGivesUpOnAServiceThatNeverAnswers()
+        {
+            var service = new TcpListener(IPAddress.Loopback, 0);
+            service.Start();
+            bool? status = null;
+            var check = new Thread(() => status = Albeno.Pos.Configurator.Services.PrinterServer.TaskV3Item("127.0.0.1", ((IPEndPoint)service.LocalEndpoint).Port));
+            check.Start();
+            using (service.AcceptTcpClient())
+                Assert.True(check.Join(15000), "TaskV3Item still waits for the answer");
+            service.Stop();
+            Assert.False(status);
+        }
     }
 }
