@@ -154,11 +154,6 @@ namespace Albeno.Fiscal
             // caller's objects are changed even when null is returned.
             try
             {
-                // The IsReverseCharge argument is always replaced with false here, so the request
-                // always carries false, and it is always marked as specified.
-                IsReverseCharge = false;
-
-
                 // Payment and fee amounts use 2 decimals, while item and same-tax amounts below
                 // use 4.
                 if (PayMethods != null && PayMethods.Length > 0)

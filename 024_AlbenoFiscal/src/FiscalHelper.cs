@@ -235,7 +235,6 @@ namespace Albeno.Fiscal
             // element inside one of the arrays.
             try
             {
-                IsReverseCharge = false;
                 // Rounding writes into the caller's objects. The passed arrays and CorrectiveInv
                 // are modified in place and then attached to the request as they are. Null or
                 // empty arrays pass through unchanged.
