@@ -149,18 +149,19 @@ namespace ESIR_API
         }
 
         /// <summary>
-        /// Events are turned off while one file is processed so renames made meanwhile are not
-        /// raised. If OpenFiles or a subscriber throws, raising stays off.
+        /// Files are processed one at a time under a lock, so renames made meanwhile are still
+        /// raised and wait their turn instead of being dropped.
         /// </summary>
         private void watcher_Renamed(object sender, RenamedEventArgs e)
         {
-            watcher.EnableRaisingEvents = false;
-            INotificatorHelper notificator = OpenFiles(e.FullPath, e.Name);
-            if (bf != null)
+            lock (watcher)
             {
-                bf(new FileWatcherEventArgs(notificator));
+                INotificatorHelper notificator = OpenFiles(e.FullPath, e.Name);
+                if (bf != null)
+                {
+                    bf(new FileWatcherEventArgs(notificator));
+                }
             }
-            watcher.EnableRaisingEvents = true;
         }
 
         /// <summary>
