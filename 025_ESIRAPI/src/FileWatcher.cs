@@ -136,18 +136,19 @@ namespace ESIR_API
         }
 
         /// <summary>
-        /// Raising is turned off while one file is processed, so an overlapping event cannot reuse
-        /// the shared log header and register. Renames that happen while it is off raise no event.
+        /// Files are processed one at a time under a lock, so an overlapping event cannot reuse
+        /// the shared log header and register. Renames made meanwhile are still raised and wait.
         /// </summary>
         private void watcher_Renamed(object sender, RenamedEventArgs e)
         {
-            watcher.EnableRaisingEvents = false;
-            INotificatorHelper notificator = this.OpenFiles(e.FullPath, e.Name);
-            if (n != null)
+            lock (watcher)
             {
-                n(new FileWatcherEventArgs(notificator));
+                INotificatorHelper notificator = this.OpenFiles(e.FullPath, e.Name);
+                if (n != null)
+                {
+                    n(new FileWatcherEventArgs(notificator));
+                }
             }
-            watcher.EnableRaisingEvents = true;
         }
 
         /// <summary>

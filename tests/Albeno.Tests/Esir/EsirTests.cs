@@ -195,5 +195,31 @@ namespace Albeno.Tests.Esir
             Assert.Equal(65.5m, fx.Journal("[1-40]", true, out item).Single().ReceiptTotal);
             Directory.Delete(path, true);
         }
+
+        [Fact]
+        public void FileWatcherFiscalizesAnInvoiceDroppedWhileTheFirstIsBeingFiscalized()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "esir-watch-" + Guid.NewGuid().ToString("N")) + "/";
+            var watcher = new FileWatcher(path, fx.SqlHost, new WatcherFileConfiguration());
+            Action<string> drop = number =>
+            {
+                File.WriteAllText(path + "Fiscal/sale" + number + ".tmp", "{\"invoiceType\":0,\"transactionType\":0,\"invoiceNumber\":\"[1-" + number + "]\",\"cashier\":\"Marko\","
+                    + "\"items\":[{\"name\":\"Hleb\",\"quantity\":1,\"unitPrice\":65.5,\"totalAmount\":65.5,\"labels\":[\"Е\"]}],"
+                    + "\"payment\":[{\"amount\":65.5,\"paymentType\":1}]}");
+                File.Move(path + "Fiscal/sale" + number + ".tmp", path + "Fiscal/sale" + number + ".json");
+            };
+            // The second invoice comes while the watcher still tells of the first.
+            int told = 0;
+            watcher.OnFileWatcherNotificatorEvent += args => { if (++told == 1) drop("42"); };
+            drop("41");
+
+            string result = path + "Done/sale42_Result.json";
+            for (int i = 0; i < 200 && !File.Exists(result); i++) Thread.Sleep(50);
+            GC.KeepAlive(watcher);
+            Assert.True(File.Exists(result));
+            JournalListItem item;
+            Assert.Equal(65.5m, fx.Journal("[1-42]", true, out item).Single().ReceiptTotal);
+            Directory.Delete(path, true);
+        }
     }
 }
