@@ -10,6 +10,7 @@ namespace ESIR_API
 
         private FileWatcherLogType fileWatcherLog;
         private String message;
+        private DateTime created = DateTime.Now;
 
 
 
@@ -46,9 +47,9 @@ namespace ESIR_API
         /// </summary>
         internal String DateTimeLog
         {
-            // Evaluated on every read rather than stored, so the stamp is the time the entry is
-            // rendered, not when it was created. Example: 05.03.2024 14:07:09.042.
-            get { return DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff"); }
+            // Stored when the entry is created, so the stamp is the creation time, not the time
+            // the entry is rendered. Example: 05.03.2024 14:07:09.042.
+            get { return created.ToString("dd.MM.yyyy HH:mm:ss.fff"); }
         }
 
         /// <summary>

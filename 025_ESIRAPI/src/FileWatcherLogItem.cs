@@ -6,6 +6,7 @@ namespace ESIR_API
     {
         FileWatcherLogType fileWatcherLog;
         string message;
+        DateTime created = DateTime.Now;
 
         internal FileWatcherLogItem(FileWatcherLogType fileWatcherLog, string message)
         {
@@ -25,7 +26,7 @@ namespace ESIR_API
 
         internal string DateTimeLog
         {
-            get { return DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff"); }
+            get { return created.ToString("dd.MM.yyyy HH:mm:ss.fff"); }
         }
 
         public override string ToString()
