@@ -406,7 +406,7 @@ namespace ESIR_API.Fiscals
                 // Without model state, only a plain error message can be reported; if that is
                 // empty too, the loop below throws on the null and the catch reports a parsing
                 // failure.
-                if ((resp.ModelState == null) && !string.IsNullOrEmpty(resp.errorMessage))
+                if ((resp.ModelState == null || resp.ModelState.Count == 0) && !string.IsNullOrEmpty(resp.errorMessage))
                 {
                     return new Errors(resp.errorMessage, errorType);
                 }

@@ -293,7 +293,7 @@ namespace ESIR_API.Fiscals
         }
 
         /// <summary>
-        /// errorMessage is used only when ModelState is null. If both are missing, the Count access
+        /// errorMessage is used only when ModelState is null or empty. If both are missing, the Count access
         /// throws and the catch block builds the message.
         /// </summary>
         private Errors InvoiceErrorCheck(InvoiceFiscalizationResponsePos resp, ErrorType errorType)
@@ -301,7 +301,7 @@ namespace ESIR_API.Fiscals
             string message = string.Empty;
             try
             {
-                if (resp.ModelState == null && !string.IsNullOrEmpty(resp.errorMessage))
+                if ((resp.ModelState == null || resp.ModelState.Count == 0) && !string.IsNullOrEmpty(resp.errorMessage))
                     return new Errors(resp.errorMessage, errorType);
 
                 var propertyCount = resp.ModelState.Count;
