@@ -33,19 +33,19 @@ namespace ESIR_API.Fiscals
             buffer = buffer.Replace(_payload, string.Empty);
 
             string payload = buffer.Substring(0, buffer.IndexOf(_ikof));
-            buffer = buffer.Replace(payload, string.Empty);
+            buffer = buffer.Substring(payload.Length);
             buffer = buffer.Replace(_ikof, string.Empty);
 
             string ikof = buffer.Substring(0, buffer.IndexOf(_verificationQRCode));
-            buffer = buffer.Replace(ikof, string.Empty);
+            buffer = buffer.Substring(ikof.Length);
             buffer = buffer.Replace(_verificationQRCode, string.Empty);
 
             string verificationQRCode = buffer.Substring(0, buffer.IndexOf(_invoiceNo));
-            buffer = buffer.Replace(verificationQRCode, string.Empty);
+            buffer = buffer.Substring(verificationQRCode.Length);
             buffer = buffer.Replace(_invoiceNo, string.Empty);
 
             string invoiceNo = buffer.Substring(0, buffer.IndexOf(_invoiceExtension));
-            buffer = buffer.Replace(invoiceNo, string.Empty);
+            buffer = buffer.Substring(invoiceNo.Length);
             buffer = buffer.Replace(_invoiceExtension, string.Empty);
 
             // Whatever remains after the last marker is the extension, possibly empty.

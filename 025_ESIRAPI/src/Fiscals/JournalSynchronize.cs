@@ -36,19 +36,19 @@ namespace ESIR_API.Fiscals
             // Each field is removed from the front of the buffer, so the next field always starts
             // at index 0.
             string payload = buffer.Substring(0, buffer.IndexOf(_ikof, StringComparison.CurrentCulture));
-            buffer = buffer.Replace(payload, string.Empty);
+            buffer = buffer.Substring(payload.Length);
             buffer = buffer.Replace(_ikof, string.Empty);
 
             string ikof = buffer.Substring(0, buffer.IndexOf(_verificationQRCode, StringComparison.CurrentCulture));
-            buffer = buffer.Replace(ikof, string.Empty);
+            buffer = buffer.Substring(ikof.Length);
             buffer = buffer.Replace(_verificationQRCode, string.Empty);
 
             string verificationQRCode = buffer.Substring(0, buffer.IndexOf(_invoiceNo, StringComparison.CurrentCulture));
-            buffer = buffer.Replace(verificationQRCode, string.Empty);
+            buffer = buffer.Substring(verificationQRCode.Length);
             buffer = buffer.Replace(_invoiceNo, string.Empty);
 
             string invoiceNo = buffer.Substring(0, buffer.IndexOf(_invoiceExtension, StringComparison.CurrentCulture));
-            buffer = buffer.Replace(invoiceNo, string.Empty);
+            buffer = buffer.Substring(invoiceNo.Length);
             buffer = buffer.Replace(_invoiceExtension, string.Empty);
 
 
