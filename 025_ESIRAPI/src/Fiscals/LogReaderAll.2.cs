@@ -33,6 +33,7 @@ namespace ESIR_API.Fiscals
             try
             {
                 foreach (string file in Directory.EnumerateFiles(folder, ext))
+                try
                 {
                     string readText = File.ReadAllText(file);
                     IDictionary<string, string> response = logSynchronize.Parser(readText);
@@ -82,10 +83,14 @@ namespace ESIR_API.Fiscals
                     else
                     { error = error + "Datoteka: " + file + Environment.NewLine; }
                 }
+                catch (Exception e)
+                {
+                    error = error + "Datoteka: " + file + " exception : " + (e.InnerException ?? e).Message + Environment.NewLine;
+                }
             }
             catch (Exception e)
             {
-                error = error + "exception : " + e.InnerException + Environment.NewLine;
+                error = error + "exception : " + (e.InnerException ?? e).Message + Environment.NewLine;
             }
 
             if (string.IsNullOrEmpty(error))

@@ -32,6 +32,7 @@ namespace ESIR_API.Fiscals
             try
             {
                 foreach (string file in Directory.EnumerateFiles(pathFolder, ext))
+                try
                 {
                     string input = File.ReadAllText(file);
 
@@ -76,10 +77,14 @@ namespace ESIR_API.Fiscals
                         err = err + "Datoteka: " + file + Environment.NewLine;
                     }
                 }
+                catch (Exception ex)
+                {
+                    err = err + "Datoteka: " + file + " exception : " + (ex.InnerException ?? ex).Message + Environment.NewLine;
+                }
             }
             catch (Exception ex)
             {
-                err = err + "exception : " + ex.InnerException + Environment.NewLine;
+                err = err + "exception : " + (ex.InnerException ?? ex).Message + Environment.NewLine;
             }
 
             if (string.IsNullOrEmpty(err))
