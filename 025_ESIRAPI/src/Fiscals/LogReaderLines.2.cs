@@ -39,6 +39,8 @@ namespace ESIR_API.Fiscals
                 {
                     if (File.Exists(file))
                     {
+                        try
+                        {
                         concatResponse.Clear();
                         using (StreamReader sr = new StreamReader(file))
                         {
@@ -46,8 +48,8 @@ namespace ESIR_API.Fiscals
                             while ((line = sr.ReadLine()) != null)
                             {
                                 IDictionary<string, string> keyValuePair = logSynchronize.Parser(line);
-                                // A key repeated in a file makes Add throw, which ends the whole
-                                // run through the outer catch. Only the first pair of each parsed
+                                // A key repeated in a file makes Add throw, which ends processing
+                                // of that file only. Only the first pair of each parsed
                                 // line is kept.
                                 concatResponse.Add(keyValuePair.First());
                             }
@@ -77,7 +79,7 @@ namespace ESIR_API.Fiscals
                                 Guid.TryParse(value.ToString(), out Id_RacunaIliSesije);
 
                             // int.Parse, short.Parse and Convert.ToDateTime throw on bad values,
-                            // and that also stops processing of all remaining files.
+                            // and that stops processing of this file only.
                             if (tag == "fk_OrgJedinica")
                                 fk_OrgJedinica = int.Parse(value.ToString());
 
@@ -101,6 +103,11 @@ namespace ESIR_API.Fiscals
                         else
                         {
                             error = error + "Datoteka: " + file + Environment.NewLine;
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            error = error + "Datoteka: " + file + " exception : " + ex.Message + Environment.NewLine;
                         }
                     }
                 }
