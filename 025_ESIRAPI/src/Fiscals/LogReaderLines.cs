@@ -39,6 +39,8 @@ namespace ESIR_API.Fiscals
                 {
                     if (File.Exists(file))
                     {
+                        try
+                        {
                         // Cleared per file so that values from the previous file never leak into
                         // this one.
                         inputMain.Clear();
@@ -63,7 +65,7 @@ namespace ESIR_API.Fiscals
                         short fk_PoslovniProstor = 0;
 
                         // int.Parse, short.Parse and Convert.ToDateTime throw on malformed values.
-                        // That ends the whole pass through the catch below.
+                        // That skips only this file through the catch below.
                         foreach (string o in inputMain.Keys)
                         {
                             var p = inputMain[o];
@@ -92,6 +94,11 @@ namespace ESIR_API.Fiscals
                         else
                         {
                             err = err + "Datoteka: " + file + Environment.NewLine;
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            err = err + "Datoteka: " + file + " exception : " + ex.Message + Environment.NewLine;
                         }
                     }
                 }
