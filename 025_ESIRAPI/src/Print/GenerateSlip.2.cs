@@ -101,7 +101,7 @@ namespace ESIR_API.Print
                     format = new Formatter(lastLine.Length / 2, lastLine.Length);
                 // Centers the footer under the last line; for example a 40-character last line and
                 // a 20-character footer give a pad of 10.
-                int pad = (lastLine.Length - footerLine.Length) / 2;
+                int pad = Math.Max(0, (lastLine.Length - footerLine.Length) / 2);
                 builder.Append(PrintEmpty(1));
                 builder.Append(format.AlignRightRightColumn(new string(' ', pad) + footerLine));
             }
@@ -125,9 +125,15 @@ namespace ESIR_API.Print
             // and lastLine stays empty.
             if (lines.Length > 0 && !String.IsNullOrEmpty(lines[0]))
             {
-                // The count includes the trailing empty entry after the final newline, so the line
-                // at index linesCount is taken as the last text line.
-                int linesCount = lines.Length - 1;
+                // Counts the lines the loop below prints, up to the last non-empty one, so that
+                // line is taken as the last text line.
+                int last = lines.Length - 1;
+                while (last > 0 && lines[last].Length == 0)
+                    last--;
+                int linesCount = 0;
+                for (int k = 0; k <= last; k++)
+                    if (!string.IsNullOrEmpty(PadStringMargin() + lines[k]))
+                        linesCount++;
                 int i = 0;
                 foreach (var line in lines)
                 {
