@@ -155,7 +155,19 @@ namespace ESIR_API.Print
             string[] journalLines = data.Split(new string[]{EOL, END, NL}, StringSplitOptions.None);
             if (journalLines.Length > 0 && !string.IsNullOrEmpty(journalLines[0]))
             {
-                int max = journalLines.Length - 1;
+                int last = journalLines.Length - 1;
+                while (last > 0 && string.IsNullOrEmpty(journalLines[last]))
+                {
+                    last--;
+                }
+                int max = 0;
+                for (int i = 0; i <= last; i++)
+                {
+                    if (!string.IsNullOrEmpty(PadStringMargin() + journalLines[i]))
+                    {
+                        max++;
+                    }
+                }
 
                 int j = 0;
                 foreach (string journalLine in journalLines)
@@ -165,7 +177,7 @@ namespace ESIR_API.Print
                     if (!string.IsNullOrEmpty(PadStringMargin() + journalLine))
                     {
                         j++;
-                        // The line reached when the count equals Length−1 goes to lastLine, and
+                        // The last non-empty line goes to lastLine, and
                         // any lines after it are not used. Example: "A\r\nB\r\nC\r\n" splits into
                         // 4 parts, giving a journal of A and B and a lastLine of C.
                         if (j == max)
