@@ -314,10 +314,9 @@ namespace Albeno.Pos {
             }
 
             foreach (var item in draftItem.DraftItemDiscountLog) {
-                // The log loop checks DiscountId on the item itself, not on the log entry, and
-                // each match replaces appliedAmount rather than adding to it, so only the last
-                // matching entry counts.
-                if (item.OriginOff == (int)discountType && draftItem.DiscountId == idDiscount) {
+                // The log loop checks DiscountId on each log entry. A matching entry holds the
+                // price before this discount, so it replaces the item's cumulative amount.
+                if (item.OriginOff == (int)discountType && item.DiscountId == idDiscount) {
                     appliedAmount = Decimal.Round(item.OriginalPrice * item.Count, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero)
                                         - Decimal.Round(item.Fiscal.Price * item.Count, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
                 }
