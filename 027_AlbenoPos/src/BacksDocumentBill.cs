@@ -201,9 +201,22 @@ namespace Albeno.Pos
                     statistics.PartnerInfoOnDocument = refundDocumentBillEmbassiesHelper.PartnerInfo;
                     statistics.ReceiptFiscalParameter = refundDocumentBillEmbassiesHelper.FiscalParameter;
 
-                    // The result is overwritten below without being checked; printer faults
-                    // surface through OnLineFiscalsErrorCheck on statistics instead.
+                    // A fiscal receipt failure stops the refund before the server confirmation;
+                    // online printer faults surface through OnLineFiscalsErrorCheck on statistics.
                     errors = VoidReceiptOnBacks(statistics, _backs, new ReceiptOnBacksVoided(), owner);
+
+                    if (errors != null)
+                    {
+                        Logger.Log.Debug("BacksManagerDocumentBill.Generate() VoidReceiptOnBacks [Error] ==> " + errors.Message);
+
+                        Message.Show(
+                            owner,
+                            UI.Strings.List[2],
+                            "Greška prilikom obrade povrata sa Backoffice-a",
+                            errors.Message);
+
+                        return;
+                    }
 
                     OnLineFiscalsErrorCheck fiscalsErrorCheck = new OnLineFiscalsErrorCheck(statistics);
 
@@ -406,12 +419,12 @@ namespace Albeno.Pos
 
 
                                         cardRefund = null;
+                                        printerTags = null;
                                     }
                                     else
                                     {
                                         // A non-null printerTags signals failure to the block
-                                        // below; success leaves it null... unless Print ran, which
-                                        // also set it.
+                                        // below; success leaves it null.
                                         printerTags = new StringCollection();
                                         Logger.Log.Debug(string.Format("BacksManagerDocumentBill.Generate() host.Carder.Insert ==> ERROR: {0}", carderErrors));
                                     }
@@ -425,8 +438,7 @@ namespace Albeno.Pos
                                     printerTags = new StringCollection();
                                 }
 
-                                // Runs after a successful credit too, since printerTags was filled
-                                // for the slip; the appended lines then follow the slip lines.
+                                // Runs only when the card could not be read or credited.
                                 if (printerTags != null)
                                 {
                                     Message.Show(
