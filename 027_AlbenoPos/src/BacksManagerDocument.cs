@@ -32,6 +32,12 @@ namespace Albeno.Pos
             BacksDocumentsSelect select = new BacksDocumentsSelect(host.User.Point.Sector.BacksDocumentBo);
             string documentType = select.GetDocument();
 
+            if (documentType == null)
+            {
+                Logger.Log.Debug("Document type selection aborted.");
+                return null;
+            }
+
             Search.ResultCollection results = new Search.ResultCollection();
             Wait wait = new Wait(string.Empty);
             // The assignment replaces the Wait built on the line above, so only the shown one is
