@@ -106,10 +106,10 @@ namespace Albeno.Pos
 					// split into a whole part and a fraction part.
 					if(Fiscals.Count(item.Count).Length > 5)
 					{
-						// With a quantity below one the whole part is zero, so a zero-quantity
-						// line is still added.
-						draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count1,   item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date)); 
-						draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count2,		 item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date));
+						// With a quantity below one the whole part is zero, so only parts
+						// that are not zero are added.
+						if(count1 != 0) draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count1,   item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date)); 
+						if(count2 != 0) draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count2,		 item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date));
 					}
 					else
 					{

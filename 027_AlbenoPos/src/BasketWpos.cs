@@ -118,8 +118,9 @@ namespace Albeno.Pos
 					// shorter quantities stay as one line.
 					if(Fiscals.Count(item.Count).Length > 5)
 					{
-						draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count1,   item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date)); 
-						draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count2,		 item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date));
+						// Only parts that are not zero are added.
+						if(count1 != 0) draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count1,   item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date)); 
+						if(count2 != 0) draft.Items.Add(new DraftItem (item.Ptr, item.Fiscal.Copy(), count2,		 item.Price, item.Off, 0, item.Tariff, item.Flags, date, 0, date));
 					}
 					else
 					{
