@@ -149,15 +149,15 @@ namespace Albeno.Pos
 
             OnLogger.OnDebugLog("Preparing cashier transaction report.");
             StringCollection result = new StringCollection();
-            // The indexes match TransactionReport's layout: 0 to 2 are the header and 5 and 6 are
+            // The indexes match TransactionReport's layout: 0 to 2 are the header and 3 and 4 are
             // the two GUID parts; changing that layout breaks this copy.
             result.Add(report[0]);
             result.Add(report[1]);
             result.Add(report[2]);
             result.Add(Strings.List[193]);
             result.Add(Strings.List[185]);
-            result.Add(report[5]);
-            result.Add(report[6]);
+            result.Add(report[3]);
+            result.Add(report[4]);
             result.Add(string.Empty);
             result.Add(string.Format("{0,-15}{1,15}", Strings.List[192], (payments.Limit + payments.Payments).ToString("N2", Formats.Digits.LocalFull)));
             result.Add(string.Empty);
