@@ -83,6 +83,10 @@ namespace Albeno.Pos
         {
             // Compares by value. Equals and GetHashCode are not overridden, so Equals and hashed
             // collections still use reference identity.
+            if (Object.ReferenceEquals(first, second))
+                return true;
+            if (Object.ReferenceEquals(first, null) || Object.ReferenceEquals(second, null))
+                return false;
             return first.X == second.X && first.Y == second.Y;
         }
 
