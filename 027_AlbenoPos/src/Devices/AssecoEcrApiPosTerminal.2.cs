@@ -96,7 +96,7 @@ namespace Albeno.Pos.Devices {
 
         /// <summary>
         /// Worker for both totals calls. Every exit must end in Set or Throw, otherwise the waiting
-        /// caller stays blocked; only the two terminal exception types are caught here.
+        /// caller stays blocked; any other exception is handed back as a terminal failure.
         /// </summary>
         private void CurrentIssuerTotalsThread(object parameters) {
             try {
@@ -112,6 +112,8 @@ namespace Albeno.Pos.Devices {
             } catch (Albeno.HypercomAsseco.PosTerminalTransactionRejectionException e) {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Current Issuer Totals - on close day has been rejected.", e));
             } catch (Albeno.HypercomAsseco.PosTerminalException e) {
+                synchronizationManager.Throw(new PosTerminalException("Current Issuer Totals - on close day has failed.", e));
+            } catch (Exception e) {
                 synchronizationManager.Throw(new PosTerminalException("Current Issuer Totals - on close day has failed.", e));
             }
         }
@@ -130,8 +132,8 @@ namespace Albeno.Pos.Devices {
         }
 
         /// <summary>
-        /// Worker for CloseDay. The same rule applies: it must finish with Set or Throw, and any
-        /// other exception type leaves the caller waiting.
+        /// Worker for CloseDay. The same rule applies: it must finish with Set or Throw, so any
+        /// other exception is handed back as a terminal failure.
         /// </summary>
         private void CloseDayThread(object parameters) {
             try {
@@ -143,6 +145,8 @@ namespace Albeno.Pos.Devices {
             } catch (Albeno.HypercomAsseco.PosTerminalTransactionRejectionException e) {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Close day has been rejected.", e));
             } catch (Albeno.HypercomAsseco.PosTerminalException e) {
+                synchronizationManager.Throw(new PosTerminalException("Close day has failed.", e));
+            } catch (Exception e) {
                 synchronizationManager.Throw(new PosTerminalException("Close day has failed.", e));
             }
         }
@@ -204,6 +208,8 @@ namespace Albeno.Pos.Devices {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Authorization has been rejected.", e));
             } catch (Albeno.HypercomAsseco.PosTerminalException e) {
                 synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem", e));
+            } catch (Exception e) {
+                synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem", e));
             }
         }
 
@@ -236,6 +242,8 @@ namespace Albeno.Pos.Devices {
             } catch (Albeno.HypercomAsseco.PosTerminalTransactionRejectionException e) {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Transaction rejected.", e));
             } catch (Albeno.HypercomAsseco.PosTerminalException e) {
+                synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem.", e));
+            } catch (Exception e) {
                 synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem.", e));
             }
         }

@@ -110,6 +110,8 @@ namespace Albeno.Pos.Devices {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Current Issuer Totals - on close day has been rejected.", e));
             } catch(Albeno.HypercomAsseco.PosTerminalException e) {
                 synchronizationManager.Throw(new PosTerminalException("Current Issuer Totals - on close day has failed.", e));
+            } catch(Exception e) {
+                synchronizationManager.Throw(new PosTerminalException("Current Issuer Totals - on close day has failed.", e));
             }
         }
 
@@ -138,6 +140,8 @@ namespace Albeno.Pos.Devices {
             } catch(PosTerminalTransactionRejectionException e) {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Close day has been rejected.", e));
             } catch(Albeno.HypercomAsseco.PosTerminalException e) {
+                synchronizationManager.Throw(new PosTerminalException("Close day has failed.", e));
+            } catch(Exception e) {
                 synchronizationManager.Throw(new PosTerminalException("Close day has failed.", e));
             }
         }
@@ -191,6 +195,8 @@ namespace Albeno.Pos.Devices {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Authorization has been rejected.", e));
             } catch(Albeno.HypercomAsseco.PosTerminalException e) {
                 synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem", e));
+            } catch(Exception e) {
+                synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem", e));
             }
         }
 
@@ -220,6 +226,8 @@ namespace Albeno.Pos.Devices {
             } catch(PosTerminalTransactionRejectionException e) {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Transaction rejected.", e));
             } catch(Albeno.HypercomAsseco.PosTerminalException e) {
+                synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem.", e));
+            } catch(Exception e) {
                 synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem.", e));
             }
         }
@@ -254,6 +262,8 @@ namespace Albeno.Pos.Devices {
             } catch(PosTerminalTransactionRejectionException e) {
                 synchronizationManager.Throw(new PosTerminalTransactionRejectedException("Authorization (CashBack Sale + Cash) has been rejected.", e));
             } catch(Albeno.HypercomAsseco.PosTerminalException e) {
+                synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem (CashBack Sale + Cash)", e));
+            } catch(Exception e) {
                 synchronizationManager.Throw(new PosTerminalException("Generic Asseco problem (CashBack Sale + Cash)", e));
             }
         }
