@@ -61,12 +61,12 @@ namespace Albeno.Commons.Communication
                     {
                         // An empty delimiter marks the end of the whole buffer as a split point,
                         // so every Append releases everything received so far.
-                        this.receivedDelimiterPositions.Add(index + this.received.Count, delimiter);
+                        this.receivedDelimiterPositions[index + this.received.Count] = delimiter;
                         index = NOT_FOUND_POSITION;
                         continue;
                     }
 
-                    this.receivedDelimiterPositions.Add(index + delimiter.Length, delimiter);
+                    this.receivedDelimiterPositions[index + delimiter.Length] = delimiter;
                     // The next search starts after the current match, so one delimiter occurrence
                     // is never counted twice.
                     index = finder.IndexOf(this.received.ToArray(), delimiter, index + delimiter.Length);
