@@ -24,7 +24,7 @@ namespace Albeno.Pos.Devices
             {
                 string result = string.Empty;
                 var flag = int.Parse(_flag.ToString());
-                var binValue = Convert.ToString(flag, 2);
+                var binValue = Convert.ToString(flag, 2).PadLeft(8, '0');
                 var len = binValue.Length;
                 for (var i = 0; i < len; i++)
                 {
