@@ -23,10 +23,10 @@ namespace Albeno.Pos.Devices
             try
             {
                 var flag = int.Parse(_flag.ToString());
-                // The binary text has no leading zeros. Substring(7 - i) therefore reads bit i
-                // only when the text is eight digits long. Example: 136 gives "10001000", and i =
+                // The binary text is padded with leading zeros to eight digits, so Substring(7 - i)
+                // reads bit i. Example: 136 gives "10001000", and i =
                 // 3 reads index 4, which is '1', so NoDisplay is reported.
-                var binValue = Convert.ToString(flag, 2);
+                var binValue = Convert.ToString(flag, 2).PadLeft(8, '0');
                 var len = binValue.Length;
                 var result = string.Empty;
                 for (var i = 0; i < len; i++)
