@@ -152,7 +152,7 @@ namespace Albeno.Pos.Devices
         return new Errors(25);
       if ((this._Flags[0] & 0x20) == 0)
       {
-        string[] parser = new string(this._Parser, 0, (int)144).Split(new char[] { ',' });
+        string[] parser = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
         // The rates are keyed 1 to 6, matching the order of the nett amounts read after the
         // report.
         rates.Add(new ReportFiscalTaxRates((decimal)0, Albeno.Pos.SCO.Converter.Convert2Decimal(parser[0]), 1));
@@ -176,7 +176,7 @@ namespace Albeno.Pos.Devices
         return new Errors((this._Flags[2] & 1) != 0 ? 30 : 0x1f);
       if ((this._Flags[0] & 0x20) == 0)
       {
-        string[] parts = new string(this._Parser, 0, (int)0x90).Split(new char[] { ',' });
+        string[] parts = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
         result.ReportNumber = Albeno.Pos.SCO.Converter.Convert2Int(parts[0]);
         // Amounts arrive in hundredths, so "123456" gives 1234.56.
         result.Total = (((decimal)Albeno.Pos.SCO.Converter.Convert2Long(parts[1])) / 100M);
@@ -231,7 +231,7 @@ namespace Albeno.Pos.Devices
         return new Albeno.Pos.Errors(25);
       if ((this._Flags[0] & 0x20) == 0)
       {
-        string[] parts = new string(this._Parser, 0, (int)0x90).Split(new char[] { ',' });
+        string[] parts = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
         // The first field is the number of free report slots.
         result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(parts[0]);
         return null;
@@ -1256,14 +1256,14 @@ namespace Albeno.Pos.Devices
       if (!this.Started)
       {
         // Port numbers run from 1 to SerialPortCommunicatorUtil.ComPortMaxValue. The device name
-        // is "COM" followed by the number.
+        // is "\\.\COM" followed by the number.
         if (port == null || port.PortNumber < 1 || port.PortNumber > SerialPortCommunicatorUtil.ComPortMaxValue)
           return new Errors(0);
         // Share mode 0 opens the port exclusively. FILE_FLAG_OVERLAPPED is needed because Read and
         // Write pass OVERLAPPED structures and wait on their events.
         this._Port =
             Serials.CreateFile(
-                "COM" + port.PortNumber.ToString(),
+                "\\\\.\\COM" + port.PortNumber.ToString(),
                 Serials.GENERIC_READ | Serials.GENERIC_WRITE,
                 0,
                 IntPtr.Zero,
@@ -2042,12 +2042,12 @@ namespace Albeno.Pos.Devices
         foreach (char c in buffer)
         {
           int code = c;
-          // Printable ASCII passes through unchanged. Device codes 192–216 and 224–232 move up by
+          // Printable ASCII passes through unchanged. Device codes 192–216 and 224–248 move up by
           // 848 into the Cyrillic block, so 192 becomes U+0410. Any other code goes through the
           // switch, and unlisted codes become '?'.
           if (code >= 32 && code < 127)
             result += c;
-          else if ((code >= 192 && code < 217) || (code >= 224 && code < 233))
+          else if ((code >= 192 && code < 217) || (code >= 224 && code < 249))
             result += (char)(code + 848);
           else
           {
