@@ -293,6 +293,7 @@ namespace Albeno.Pos.Devices
                     if (payment.GetPayment.Id != 652)
                     {
                         var payMount = payment.Amount;
+                        PaymentVoucherList = GetPaymentVoucherList(payment.GetPayment);
 
                         // A cash payment, or any payment on a DEF_QTY_AMT corrective receipt,
                         // takes whatever total is still open instead of its own amount, and zeroes
