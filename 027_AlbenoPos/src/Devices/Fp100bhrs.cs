@@ -71,7 +71,7 @@ namespace Albeno.Pos.Devices
 		}
 
 		/// <summary>
-		/// Converts reply text from the device code page to Unicode. Codes 192..216 and 224..232
+		/// Converts reply text from the device code page to Unicode. Codes 192..216 and 224..248
 		/// shift up by 848 into Cyrillic, e.g. 192 + 848 = 1040. The switch covers the other
 		/// letters, and anything else becomes '?'. Null or empty input gives an empty string.
 		/// </summary>
@@ -88,7 +88,7 @@ namespace Albeno.Pos.Devices
 					{
 						text += c;
 					}
-					else if ((num >= 192 && num < 217) || (num >= 224 && num < 233))
+					else if ((num >= 192 && num < 217) || (num >= 224 && num < 249))
 					{
 						text += (char) (num + 848);
 					}
@@ -1509,7 +1509,7 @@ namespace Albeno.Pos.Devices
 				}
 				// 0xC0000000 is read plus write access, 3 is OPEN_EXISTING and 0x40000000 is
 				// FILE_FLAG_OVERLAPPED. Share mode 0 gives this process sole use of the port.
-				_Port = Serials.CreateFile("COM" + port.PortNumber, 3221225472u, 0u, IntPtr.Zero, 3u, 1073741824u, IntPtr.Zero);
+				_Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber, 3221225472u, 0u, IntPtr.Zero, 3u, 1073741824u, IntPtr.Zero);
 				// -1 is INVALID_HANDLE_VALUE.
 				if (_Port.ToInt32() != -1)
 				{
