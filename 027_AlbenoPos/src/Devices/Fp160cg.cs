@@ -69,7 +69,7 @@ namespace Albeno.Pos.Devices
             // sent.
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[0]), 1));
                 reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[1]), 2));
                 reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[2]), 3));
@@ -103,7 +103,7 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray2 = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 result.ReportNumber = Albeno.Pos.SCO.Converter.Convert2Int(strArray2[0]);
                 // Amounts arrive in hundredths: "12345" becomes 123.45.
                 result.Total = ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[1])) / 100M;
@@ -163,7 +163,7 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(strArray[0]);
                 return null;
             }
@@ -1900,7 +1900,7 @@ namespace Albeno.Pos.Devices
                 {
                     return new Errors(0);
                 }
-                this._Port = Serials.CreateFile("COM" + port.PortNumber, 0xC0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                this._Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber, 0xC0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
                 // -1 is INVALID_HANDLE_VALUE.
                 if (this._Port.ToInt32() != -1)
                 {
