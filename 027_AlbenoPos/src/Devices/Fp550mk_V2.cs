@@ -162,10 +162,10 @@ namespace Albeno.Pos.Devices
              */
             if ((_Flags[0] & 0x20) == 0)
             {
-                // Only the first 144 characters of the data buffer are split, and nine fields are
+                // Only the _Parse characters of the reply are split, and nine fields are
                 // expected. Fewer fields throw an exception, and nothing catches it in this
                 // method.
-                String[] split = new String(_Parser, 0, 144).Split(',');
+                String[] split = new String(_Parser, 0, (int)_Parse).Split(',');
                 reportFiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(split[0]), 1));
                 reportFiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(split[1]), 2));
                 reportFiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(split[2]), 3));
@@ -207,7 +207,7 @@ namespace Albeno.Pos.Devices
                 /*
                  * Preuzimamo broj izvestaja i ukupan promet. 
                  */
-                String[] split2 = new String(_Parser, 0, 144).Split(',');
+                String[] split2 = new String(_Parser, 0, (int)_Parse).Split(',');
                 result.ReportNumber = Converter.Convert2Int(split2[0]);
                 // Amounts come back as integer hundredths. For example, "123456" is read as
                 // 1234.56.
@@ -269,7 +269,7 @@ namespace Albeno.Pos.Devices
                 /*
                  * Izvlacim preostali prostor za izvestaje.
                  */
-                String[] split = new String(_Parser, 0, 144).Split(',');
+                String[] split = new String(_Parser, 0, (int)_Parse).Split(',');
                 result.ReportsFreeSpace = Converter.Convert2Int(split[0]);
                 return null;
             }
@@ -671,8 +671,8 @@ namespace Albeno.Pos.Devices
         }
 
         /// <summary>
-        /// Sends _Writer and stores the reply in _Reader. It repeats the send for as long as the
-        /// communicator returns null, so it only returns once some reply has arrived.
+        /// Sends _Writer and stores the reply in _Reader. When the communicator returns null,
+        /// _Reader stays null and Reader reports the missing reply.
         /// </summary>
         protected Boolean Write()
         {
@@ -691,7 +691,7 @@ namespace Albeno.Pos.Devices
                 }
 
                 if (_Reader == null)
-                    retry = true;
+                    retry = false;
                 else
                     retry = false;
             }
@@ -1250,13 +1250,13 @@ namespace Albeno.Pos.Devices
 
             string i_cas = amount.ToString(Albeno.Pos.Formats.Digits.Neutral);
             string temp;
-            // With additional text present, entries 0 and 2 are used, so the list needs at least
-            // three entries. Each is cut to 30 characters with commas turned into dots.
+            // With additional text present, entries 0 and 2 are used, entry 2 only when the list
+            // has it. Each is cut to 30 characters with commas turned into dots.
             if (additionalInfoNonFiscalTextList != null && additionalInfoNonFiscalTextList.Count > 0)
             {               
                 temp = additionalInfoNonFiscalTextList[0];
                 dis = Maps(temp, 30, true);
-                temp = additionalInfoNonFiscalTextList[2];
+                temp = additionalInfoNonFiscalTextList.Count > 2 ? additionalInfoNonFiscalTextList[2] : null;
                 dis2 =Maps(temp, 30, true);
             }
             string buffer = string.Format(dis + (dis2 == string.Empty ? "" : s + dis2) + s2 + pam + pred_p + i_cas);

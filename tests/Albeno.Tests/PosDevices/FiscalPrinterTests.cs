@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using Albeno.Pos;
 using Albeno.Pos.Devices;
 using StandIns.Devices;
@@ -66,6 +67,27 @@ namespace Albeno.Tests.PosDevices
                     Assert.Null(fiscal.PrintXReport(false));
                     Assert.Equal(new[] { "Receipt 1 150.00", "X report" }, printer.Printed);
                     Assert.Equal("100.00,50.00,0.00,0.00,0.00", printer.ReportTotals);
+                }
+                finally
+                {
+                    fiscal.Stop();
+                }
+            }
+        }
+
+        /// <summary>A printer that never answers: the command ends with an error instead of sending again for ever.</summary>
+        [Fact]
+        public void Fp550mkV2AnswersAnErrorWhenThePrinterDoesNotReply()
+        {
+            using (new SocatPty(Path.Combine(Directory.GetCurrentDirectory(), "COM8")))
+            {
+                var fiscal = new Fp550mk_V2();
+                Assert.Null(fiscal.Start(new Serials.Port(8, 9600)));
+                try
+                {
+                    var status = Task.Run(() => fiscal.Status());
+                    Assert.True(status.Wait(30000));
+                    Assert.NotNull(status.Result);
                 }
                 finally
                 {
