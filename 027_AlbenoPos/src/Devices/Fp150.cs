@@ -119,9 +119,9 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                // The first 144 chars of _Parser are split on commas, and fields 0..8 are the
+                // The first _Parse chars of _Parser are split on commas, and fields 0..8 are the
                 // rates of groups 1..9.
-                string[] strArray = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
 
                 reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[0]), 1));
                 reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[1]), 2));
@@ -158,7 +158,7 @@ namespace Albeno.Pos.Devices
             {
                 // Field 0 is the report number, field 1 the total and fields 2..10 the totals of
                 // groups 1..9, all amounts in hundredths: "12345" becomes 123.45.
-                string[] strArray2 = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 result.ReportNumber = Albeno.Pos.SCO.Converter.Convert2Int(strArray2[0]);
                 result.Total = Albeno.Pos.SCO.Converter.Convert2Long(strArray2[1]) / 100M;
                 // Any exception while the group totals are filled is swallowed and null is still
@@ -221,7 +221,7 @@ namespace Albeno.Pos.Devices
             if ((this._Flags[0] & 0x20) == 0)
             {
                 // Field 0 of the reply to command 0x44 goes to ReportsFreeSpace.
-                string[] strArray = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(strArray[0]);
                 return null;
             }

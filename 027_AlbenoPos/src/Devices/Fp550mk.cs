@@ -133,9 +133,9 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                // Only the first 144 chars are split. Fields 0–2 are the three tax rates, keyed
+                // Only the first _Parse chars are split. Fields 0–2 are the three tax rates, keyed
                 // 1–3 in the collection.
-                string[] strArray = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
 
                 fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(strArray[0]), 1));
                 fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(strArray[1]), 2));
@@ -164,7 +164,7 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray2 = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 // Amounts arrive in hundredths, so field 1 of "x,12345,..." gives a total of
                 // 123.45.
                 result.Total = ((decimal)Converter.Convert2Long(strArray2[1])) / new decimal(100);
@@ -216,7 +216,7 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 result.ReportsFreeSpace = Converter.Convert2Int(strArray[0]);
                 return null;
             }

@@ -120,7 +120,7 @@ namespace Albeno.Pos.Devices
 
         /// <summary>
         /// Converts text read from the printer to .NET strings. Chars 32-126 pass through. 192-216
-        /// and 224-232 shift up by 848, so 192 becomes 1040. A fixed set of other codes map to
+        /// and 224-248 shift up by 848, so 192 becomes 1040. A fixed set of other codes map to
         /// single letters. Anything else, control chars included, becomes '?'. Null or empty input
         /// gives an empty string.
         /// </summary>
@@ -138,7 +138,7 @@ namespace Albeno.Pos.Devices
                         value = value + item;
                         continue;
                     }
-                    if (((ascii >= 192) && (ascii < 217)) || ((ascii >= 224) && (ascii < 233)))
+                    if (((ascii >= 192) && (ascii < 217)) || ((ascii >= 224) && (ascii < 249)))
                     {
                         value = value + (char)(ascii + 848);
                         continue;
@@ -2198,19 +2198,22 @@ namespace Albeno.Pos.Devices
                 return new Errors(0x10 + 0x09);
             if ((_Flags[0x00] & 0x20) == 0x00)
             {
-                // A fixed 144 chars (9 x 16) are taken from _Parser whatever _Parse is. The first
-                // nine comma fields become rates 1-9.
-                var data = new string(_Parser, 0, 9 * 16).Split(',');
+                // The first _Parse chars are taken from _Parser. The first nine comma fields
+                // become rates 1-9; with fewer fields ftc stays empty.
+                var data = new string(_Parser, 0, (int)_Parse).Split(',');
 
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[0]), 1));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[1]), 2));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[2]), 3));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[3]), 4));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[4]), 5));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[5]), 6));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[6]), 7));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[7]), 8));
-                ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[8]), 9));
+                if (data.Length > 8)
+                {
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[0]), 1));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[1]), 2));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[2]), 3));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[3]), 4));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[4]), 5));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[5]), 6));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[6]), 7));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[7]), 8));
+                    ftc.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(data[8]), 9));
+                }
             }
 
             for (int f = 0; f < 6; f++)
@@ -2227,7 +2230,7 @@ namespace Albeno.Pos.Devices
                 return new Errors((_Flags[0x02] & 0x01) != 0x00 ? 0x10 + 0x0e : 0x10 + 0x0f);
             if ((_Flags[0x00] & 0x20) == 0x00)
             {
-                var data = new string(_Parser, 0, 9 * 16).Split(',');
+                var data = new string(_Parser, 0, (int)_Parse).Split(',');
 
                 // Field 0 is the report number and field 1 the total in hundredths. Fields 2-10
                 // are the totals for rates 1-9, also in hundredths, so 123456 becomes 1234.56.
@@ -2288,7 +2291,7 @@ namespace Albeno.Pos.Devices
                 return new Errors(0x10 + 0x09);
             if ((_Flags[0x00] & 0x20) == 0x00)
             {
-                var data = new string(_Parser, 0, 9 * 16).Split(',');
+                var data = new string(_Parser, 0, (int)_Parse).Split(',');
                 result.ReportsFreeSpace = Converter.Convert2Int(data[0]);
                 return null;
             }
@@ -2332,7 +2335,7 @@ namespace Albeno.Pos.Devices
                 // Opens with read/write access, no sharing, existing device only, and the
                 // overlapped flag 0x40000000. Read and Write depend on that flag because they pass
                 // OVERLAPPED structures.
-                _Port = Serials.CreateFile("COM" + port.PortNumber.ToString(), 0x80000000u | (uint)0x40000000L, 0x00, IntPtr.Zero,
+                _Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber.ToString(), 0x80000000u | (uint)0x40000000L, 0x00, IntPtr.Zero,
                     0x03, 0x00000000 | 0x40000000, IntPtr.Zero);
                 // -1 is the invalid-handle result of CreateFile.
                 if (_Port.ToInt32() != -1)

@@ -117,7 +117,7 @@ namespace Albeno.Pos.Devices
 		    // comma-separated tax rates.
 		    if ((this._Flags[0] & 0x20) == 0)
 		    {
-		        string[] split = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+		        string[] split = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
 		        try
 		        {
 		            reportTaxRatesCollection.Add(new ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(split[0]), 1));
@@ -154,7 +154,7 @@ namespace Albeno.Pos.Devices
 		    }
 		    if ((this._Flags[0] & 0x20) == 0)
 		    {
-		        string[] strArray2 = new string(this._Parser, 0, 0x90).Split(new char[] { ',' });
+		        string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
 		        result.Total = 1;
 		        try
 		        {
@@ -199,7 +199,7 @@ namespace Albeno.Pos.Devices
       }
       if ((_Flags[0] & 0x20) == 0x00)
       {
-        string[] buffer = new string(_Parser, 0, 144).Split(new char[] { ',' });
+        string[] buffer = new string(_Parser, 0, (int)_Parse).Split(new char[] { ',' });
         result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(buffer[0]);
         return null;
       }
