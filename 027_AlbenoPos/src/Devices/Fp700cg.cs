@@ -37,7 +37,7 @@ namespace Albeno.Pos.Devices
 					}
 					else
 					{
-						if (num >= 192 && num < 217 || num >= 224 && num < 233)
+						if (num >= 192 && num < 217 || num >= 224 && num < 249)
 						{
                             // 848 is added, so code 192 becomes 1040. Maps2 subtracts the same
                             // offset when sending.
@@ -700,7 +700,7 @@ namespace Albeno.Pos.Devices
 			{
 				// Rates arrive as eight comma-separated fields for slots 1..8. This parse is not
 				// inside a try, so a reply with fewer fields throws out of the method.
-				var taxParse = new string(this._Parser, 0, 144).Split(',');
+				var taxParse = new string(this._Parser, 0, (int)this._Parse).Split(',');
 				taxRates.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(taxParse[0]), 1));
 				taxRates.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(taxParse[1]), 2));
 				taxRates.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(taxParse[2]), 3));
@@ -736,7 +736,7 @@ namespace Albeno.Pos.Devices
 
 			if ((this._Flags[0] & 32) == 0)
 			{
-				var globalInfoParse = new string(this._Parser, 0, 144).Split(',');
+				var globalInfoParse = new string(this._Parser, 0, (int)this._Parse).Split(',');
 				result.ReportNumber = Converter.Convert2Int(globalInfoParse[0]);
 				// Amounts arrive in hundredths: "12345" gives 123.45.
 				result.Total = (decimal)Converter.Convert2Long(globalInfoParse[1]) / 100;
@@ -804,7 +804,7 @@ namespace Albeno.Pos.Devices
 			}
 			if ((this._Flags[0] & 32) == 0)
 			{
-                var globalInfoParse = new string(this._Parser, 0, 144).Split(',');
+                var globalInfoParse = new string(this._Parser, 0, (int)this._Parse).Split(',');
                 result.ReportsFreeSpace = Converter.Convert2Int(globalInfoParse[0]);
                 return null;
 			}
@@ -1993,7 +1993,7 @@ namespace Albeno.Pos.Devices
 				{
 					return new Errors(0);
 				}
-				this._Port = Serials.CreateFile("COM" + port.PortNumber.ToString(), 3221225472U, 0U, IntPtr.Zero, 3U, 1073741824U, IntPtr.Zero);
+				this._Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber.ToString(), 3221225472U, 0U, IntPtr.Zero, 3U, 1073741824U, IntPtr.Zero);
 				if (this._Port.ToInt32() != -1)
 				{
 					Serials.SetupComm(this._Port, 1024U, 1024U);
