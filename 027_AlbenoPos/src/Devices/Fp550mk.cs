@@ -1368,12 +1368,12 @@ namespace Albeno.Pos.Devices
             {
                 if (this.additionalInfoNonFiscalTextList.Count > 0)
                 {
-                    // Entries 0 and 2 are read, so a non-empty list needs at least three entries.
+                    // Entries 0 and 2 are read, entry 2 only when the list has it.
                     // Both texts are cut to 32 chars with commas turned into dots.
                     string desc1Raw = this.additionalInfoNonFiscalTextList[0];
                     desc1 = this.Maps(desc1Raw, 32,true);
 
-                    string desc2Raw = this.additionalInfoNonFiscalTextList[2];
+                    string desc2Raw = this.additionalInfoNonFiscalTextList.Count > 2 ? this.additionalInfoNonFiscalTextList[2] : string.Empty;
                     desc2 = this.Maps(desc2Raw, 32,true);                                                                           
                 }
             }            

@@ -176,8 +176,8 @@ namespace Albeno.Pos.Devices
 		/// <summary>
 		/// Turns the printer's single-byte text back into Unicode, reversing the table in
 		/// Maps(string, int, bool). Printable ASCII 32–126 passes through. Codes 192–216 and
-		/// 224–232 are raised by 0x350 (848), so 192 becomes 1040. Only 224–232 are shifted in the
-		/// second range, so codes from 233 up become '?' unless the switch lists them. Control
+		/// 224–248 are raised by 0x350 (848), so 192 becomes 1040. Codes from 249 up become '?'
+		/// unless the switch lists them. Control
 		/// characters also become '?'. Null or empty input gives an empty string, and there is no
 		/// length limit.
 		/// </summary>
@@ -194,7 +194,7 @@ namespace Albeno.Pos.Devices
 						result += Char; 
                     else
 					{ 
-                        if (((Code >= 192) && (Code < 217)) || ((Code >= 224) && (Code < 233)))
+                        if (((Code >= 192) && (Code < 217)) || ((Code >= 224) && (Code < 249)))
 						result += (char)(Code + 0x350);
 					else
 					{ 
@@ -1275,7 +1275,7 @@ namespace Albeno.Pos.Devices
             {
                 string line = additionalInfoNonFiscalTextList[0];
                 additionalInfo1 = Maps(line, 32, true);
-                line = additionalInfoNonFiscalTextList[2];
+                line = additionalInfoNonFiscalTextList.Count > 2 ? additionalInfoNonFiscalTextList[2] : string.Empty;
                 additionalInfo2 = Maps(line, 32, true);
             }
             // The '\n' and '\t' separators are added after mapping, because Maps would turn them
@@ -1977,7 +1977,7 @@ namespace Albeno.Pos.Devices
                 }
                 // 0xC0000000 asks for read and write access, and 3 opens an existing device only.
                 // 0x40000000 requests overlapped I/O, which Read and Write rely on.
-                _Port = Serials.CreateFile("COM" + port.PortNumber.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                _Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
                 // -1 is the invalid handle value returned when the port can't be opened.
                 if (_Port.ToInt32() != -1)
                 {

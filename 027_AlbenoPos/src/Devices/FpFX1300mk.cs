@@ -1276,14 +1276,13 @@ namespace Albeno.Pos.Devices
       char c = (char)10;
       char c2 = (char)9;
 
-      // Index 2 is read whenever the list is non-empty, so a list with only one or two entries
-      // throws.
+      // Index 2 is read only when the list has it; otherwise the terminal text is empty.
       if (additionalInfoNonFiscalTextList != null && additionalInfoNonFiscalTextList.Count > 0)
       {
         string voucherRecord = additionalInfoNonFiscalTextList[0];
         str = Maps(voucherRecord, 30, true);
 
-        string terminalRecord = additionalInfoNonFiscalTextList[2];
+        string terminalRecord = additionalInfoNonFiscalTextList.Count > 2 ? additionalInfoNonFiscalTextList[2] : string.Empty;
         str2 = Maps(terminalRecord, 30, true);
       }
       // Payment content is voucher text, a line feed, terminal text, a tab, the payment type
