@@ -679,7 +679,7 @@ namespace Albeno.Pos.Configurator.Devices
 				// 0xC0000000 requests read and write access, 3 is OPEN_EXISTING, and 0x40000000 is
 				// FILE_FLAG_OVERLAPPED. Overlapped mode is required by the event-based Read and
 				// Write.
-				_Port = Serials.CreateFile ("COM" + port.Ptr.ToString (),
+				_Port = Serials.CreateFile ("\\\\.\\COM" + port.Ptr.ToString (),
 				                            0xC0000000u,
 				                            0u, IntPtr.Zero,
 				                            3u,

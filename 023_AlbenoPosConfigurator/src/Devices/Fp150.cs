@@ -530,7 +530,7 @@ internal class Fp150 : IFiscal {
       if (!Started) {
         // Only port numbers 1 to comPortMaxValue are accepted.
         if (port == null || port.Ptr < 1 || port.Ptr > PortBindableItem.comPortMaxValue) return new Errors(0);
-        _Port = Serials.CreateFile("COM" + port.Ptr.ToString(), Serials.GENERIC_READ | Serials.GENERIC_WRITE, 0, IntPtr.Zero, Serials.OPEN_EXISTING, Serials.FILE_FLAG_OVERLAPPED, IntPtr.Zero);
+        _Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(), Serials.GENERIC_READ | Serials.GENERIC_WRITE, 0, IntPtr.Zero, Serials.OPEN_EXISTING, Serials.FILE_FLAG_OVERLAPPED, IntPtr.Zero);
         if (_Port.ToInt32() != -1) {
           Serials.SetupComm(_Port, 1024, 1024);
           Serials.DCB dcb = new Serials.DCB();

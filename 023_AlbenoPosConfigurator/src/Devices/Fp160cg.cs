@@ -945,7 +945,7 @@ namespace Albeno.Pos.Configurator.Devices
 
                 // Opens the port for read and write access, with no sharing, as an existing
                 // device, in overlapped mode, which Read and Write depend on.
-                _Port = Serials.CreateFile("COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                _Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
                 // CreateFile returns INVALID_HANDLE_VALUE (-1) on failure.
                 if (_Port.ToInt32() != -1)
                 {

@@ -911,7 +911,7 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 if (port != null && port.Ptr >= 1 && port.Ptr <= PortBindableItem.comPortMaxValue)
                 {
-                    _Port = Serials.CreateFile("COM" + port.Ptr.ToString(),
+                    _Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(),
 
                     Serials.GENERIC_READ | Serials.GENERIC_WRITE,
                     0,

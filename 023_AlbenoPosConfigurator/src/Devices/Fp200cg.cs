@@ -1212,7 +1212,7 @@ namespace Albeno.Pos.Configurator.Devices
 
                 // The port is opened with GENERIC_READ|GENERIC_WRITE, no sharing, OPEN_EXISTING
                 // and FILE_FLAG_OVERLAPPED. Read and Write depend on the overlapped flag.
-                _Port = Serials.CreateFile("COM" + port.Ptr.ToString(), 0xC0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                _Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(), 0xC0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
 
                 // -1 is INVALID_HANDLE_VALUE.
                 if (_Port.ToInt32() != -1)

@@ -890,7 +890,7 @@ namespace Albeno.Pos.Configurator.Devices
                 // The port is opened for read and write, with OPEN_EXISTING and
                 // FILE_FLAG_OVERLAPPED. The overlapped flag is required because Read and Write
                 // pass OVERLAPPED structures bound to the events set in the constructor.
-                this._Port = Serials.CreateFile(@"COM" + port.Ptr, 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                this._Port = Serials.CreateFile(@"\\.\COM" + port.Ptr, 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
                 // CreateFile signals failure with INVALID_HANDLE_VALUE (-1). On failure, the
                 // handle is reset to zero below so Started stays false.
                 if (((IntPtr)this._Port).ToInt32() != -1L)

@@ -1189,7 +1189,7 @@ namespace Albeno.Pos.Configurator.Devices
             if ((port == null) || (port.Ptr < 1) || (port.Ptr > PortBindableItem.comPortMaxValue))
                return new Errors(0);
 
-            _Port = Serials.CreateFile("COM" + port.Ptr.ToString(),
+            _Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(),
                                        Serials.GENERIC_READ | Serials.GENERIC_WRITE,
                                        Serials.NO_SHARE,
                                        IntPtr.Zero,

@@ -1010,7 +1010,7 @@ namespace Albeno.Pos.Configurator.Devices
 				}
 				// The port is opened for read and write, with no sharing, as an existing device,
 				// in overlapped mode, which Read and Write rely on.
-				_Port = Serials.CreateFile("COM" + port.Ptr, 3221225472U, 0U, IntPtr.Zero, 3U, 1073741824U, IntPtr.Zero);
+				_Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr, 3221225472U, 0U, IntPtr.Zero, 3U, 1073741824U, IntPtr.Zero);
 				if (_Port.ToInt32() != -1)
 				{
 					Serials.SetupComm(_Port, 1024U, 1024U);

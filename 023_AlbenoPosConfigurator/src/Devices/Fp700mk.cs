@@ -1335,7 +1335,7 @@ namespace Albeno.Pos.Configurator.Devices
                 {
                     return new Errors(0);
                 }
-                this._Port = Serials.CreateFile("COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                this._Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
                 if (this._Port.ToInt32() != -1)
                 {
                     // Input and output buffers are 1024 bytes each, well above the largest frame.

@@ -539,7 +539,7 @@ namespace Albeno.Pos.Configurator.Devices
 
                 // Opens the port for read and write, without sharing, for overlapped I/O, which
                 // Read and Write depend on.
-                _Port = Serials.CreateFile("COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 0x3, 0x40000000, IntPtr.Zero);
+                _Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 0x3, 0x40000000, IntPtr.Zero);
                 if (_Port.ToInt32() != -1)
                 {
                     Serials.SetupComm(_Port, 0x400, 0x400);

@@ -1230,7 +1230,7 @@ Start(Serials.Port port)
 
         // The device is opened for read and write with no sharing, as an existing device, in
         // overlapped mode. Overlapped mode is what Read and Write rely on.
-        this._Port = Serials.CreateFile("COM" + port.Ptr.ToString(),    // lpFileName
+        this._Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(),    // lpFileName
                                 0xC0000000,                             // dwDesiredAccess
                                 0,                                      // dwShareMode
                                 IntPtr.Zero,                            // lpSecurityAttributes

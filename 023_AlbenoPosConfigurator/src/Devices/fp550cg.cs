@@ -1035,7 +1035,7 @@ namespace Albeno.Pos.Configurator.Devices
                 // 0xC0000000 requests read and write access, 3 is OPEN_EXISTING, and 0x40000000 is
                 // FILE_FLAG_OVERLAPPED. Read and Write depend on that flag to wait on their
                 // events.
-                this._Port = Serials.CreateFile("COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                this._Port = Serials.CreateFile("\\\\.\\COM" + port.Ptr.ToString(), 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
                 if (this._Port.ToInt32() != -1)
                 {
                     Serials.DCB lpDCB;

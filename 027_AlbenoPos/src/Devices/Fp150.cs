@@ -2251,7 +2251,7 @@ namespace Albeno.Pos.Devices
                 }
                 // Win32 CreateFile with read and write access, no sharing, open-existing, and the
                 // overlapped flag that Read and Write rely on.
-                this._Port = Serials.CreateFile("COM" + port.PortNumber.ToString(), 0xC0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+                this._Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber.ToString(), 0xC0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
                 // -1 is the Win32 invalid-handle value.
                 if (this._Port.ToInt32() != -1)
                 {

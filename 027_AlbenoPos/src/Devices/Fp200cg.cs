@@ -1509,7 +1509,7 @@ namespace Albeno.Pos.Devices
                 // Asks for read and write access (0xC0000000) with no sharing, opens an existing
                 // device only, and uses overlapped mode (0x40000000). Read and Write depend on
                 // overlapped mode because they wait for pending I/O.
-                _Port = Serials.CreateFile("COM" + port.PortNumber, 3221225472u, 0u, IntPtr.Zero, 3u, 1073741824u, IntPtr.Zero);
+                _Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber, 3221225472u, 0u, IntPtr.Zero, 3u, 1073741824u, IntPtr.Zero);
                 // -1 is the invalid handle value returned when the port cannot be opened.
                 if (((IntPtr)this._Port).ToInt32() != -1)
                 {

@@ -1979,7 +1979,7 @@ namespace Albeno.Pos.Devices
                 return new Errors(0);
             }
 
-            this._Port = Serials.CreateFile("COM" + port.PortNumber, 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
+            this._Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber, 0xc0000000, 0, IntPtr.Zero, 3, 0x40000000, IntPtr.Zero);
 
 
             // -1 is INVALID_HANDLE_VALUE.

@@ -44,9 +44,9 @@ namespace Albeno.Pos.Devices
 		#region -- Maps --
 
 		/// <summary>
-		/// Converts device text back to Unicode. Codes 192..216 and 224..232 shift up by 848, so
+		/// Converts device text back to Unicode. Codes 192..216 and 224..248 shift up by 848, so
 		/// 192 becomes 1040 (U+0410). Listed codes map to single letters, and anything else becomes
-		/// '?'. Lowercase codes above 232 come back only if listed.
+		/// '?'. Codes above 248 come back only if listed.
 		/// </summary>
 		private string Maps(string buffer)
 		{
@@ -61,7 +61,7 @@ namespace Albeno.Pos.Devices
 					{
 						text += j;
 					}
-					else if ((i >= 192 && i < 217) || (i >= 224 && i < 233))
+					else if ((i >= 192 && i < 217) || (i >= 224 && i < 249))
 					{
 						text += (char)(i + 848);
 					}
@@ -1390,7 +1390,7 @@ namespace Albeno.Pos.Devices
 				}
 				// Opened for read and write, unshared, existing device only, with the overlapped
 				// flag that Read and Write depend on.
-				_Port = Serials.CreateFile("COM" + port.PortNumber.ToString(), 3221225472U, 0U, (IntPtr)0, 3U, 1073741824U, (IntPtr)0);
+				_Port = Serials.CreateFile("\\\\.\\COM" + port.PortNumber.ToString(), 3221225472U, 0U, (IntPtr)0, 3U, 1073741824U, (IntPtr)0);
 				// -1 is INVALID_HANDLE_VALUE.
 				if (_Port.ToInt32() != -1)
 				{

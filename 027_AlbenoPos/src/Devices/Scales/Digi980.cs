@@ -56,7 +56,7 @@ namespace Albeno.Pos.Devices.Scales
                 {
                     return;
                 }
-                this._Port = Serials.CreateFile(string.Concat("COM", this.configuration.Port), 3221225472u, (uint)0, IntPtr.Zero, (uint)3, (uint)1073741824, IntPtr.Zero);
+                this._Port = Serials.CreateFile(string.Concat("\\\\.\\COM", this.configuration.Port), 3221225472u, (uint)0, IntPtr.Zero, (uint)3, (uint)1073741824, IntPtr.Zero);
                 // On any failure below, the handle is closed and the port reset, so a retry can
                 // call Start again.
                 if (this._Port.ToInt32() != -1)
