@@ -160,6 +160,7 @@ namespace Albeno.Pos.Devices
 							{
 								reader.Close(); return new Errors(buffer);
 							}
+							break;
 						}
 						catch(IOException)
 						{
@@ -186,7 +187,7 @@ namespace Albeno.Pos.Devices
 				if(i >= 32 && i < 127)
 					value += c;
 				else
-				if((i >= 192 && i < 217) || (i >= 224 && i < 233))
+				if((i >= 192 && i < 217) || (i >= 224 && i < 249))
 					value += (char)(i+0x350);
 				else
 				{
