@@ -47,7 +47,10 @@ namespace Albeno.Pos.Devices
             {
                 companyData = host.GetCompany;
                 if (companyData == null)
+                {
+                    companyData = new CompanyData();
                     host.GetCompanyData(host.PosNumber, companyData);
+                }
             }
             catch (Exception ex)
             {
