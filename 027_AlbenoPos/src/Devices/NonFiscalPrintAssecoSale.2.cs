@@ -50,7 +50,10 @@ namespace Albeno.Pos.Devices
             {
                 company = host.GetCompany;
                 if (company == null)
+                {
+                    company = new CompanyData();
                     host.GetCompanyData(host.PosNumber, company);
+                }
             }
             catch (Exception ex)
             {
