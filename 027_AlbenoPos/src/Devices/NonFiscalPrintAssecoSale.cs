@@ -52,8 +52,10 @@ namespace Albeno.Pos.Devices {
             Albeno.Pos.Hosts.CompanyData cd;
             try {
                 cd = host.GetCompany;
-                if(cd == null)
+                if(cd == null) {
+                    cd = new Albeno.Pos.Hosts.CompanyData();
                     host.GetCompanyData(host.PosNumber, cd);
+                }
             } catch(Exception ex) {
                 cd = new Albeno.Pos.Hosts.CompanyData();
                 cd.Name = string.Empty;
