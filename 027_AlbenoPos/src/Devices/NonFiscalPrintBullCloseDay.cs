@@ -116,6 +116,11 @@ namespace Albeno.Pos.Devices
                 company = host.GetCompany;
                 if (company == null)
                 {
+                    company = new CompanyData();
+                    company.Name = string.Empty;
+                    company.DepartmentName = string.Empty;
+                    company.DepartmentAddress = string.Empty;
+                    company.DepartmentCity = string.Empty;
                     host.GetCompanyData(host.PosNumber, company);
                 }
             }
