@@ -24,7 +24,7 @@ namespace Albeno.Pos.Devices
             // The left column is half the paper width, with integer division. A width of 42 gives
             // 21.
             this.format = new Albeno.Pos.Devices.ThermalPrinter.Formatter(width / 2, width);
-            this.printSingleSlip = new PrintSingleSlipPosTerminal(host).OnlyOneCopy(response.ECRProtocolType, response.SignatureLine == "1");
+            this.printSingleSlip = response != null && new PrintSingleSlipPosTerminal(host).OnlyOneCopy(response.ECRProtocolType, response.SignatureLine == "1");
         }
 
         /// <summary>
@@ -76,6 +76,8 @@ namespace Albeno.Pos.Devices
                 company = host.GetCompany;
                 if (company == null)
                 {
+                    company = new CompanyData();
+                    company.InitEmpty();
                     host.GetCompanyData(host.PosNumber, company);
                 }
             }
