@@ -29,7 +29,7 @@ namespace Albeno.Pos.Devices
             // Worked out once per receipt, so every later call to PrintSlip for this response uses
             // the same one-copy decision. It depends on the terminal's protocol type and on
             // whether the terminal asked for a signature line.
-            this.printSingleSlip = new PrintSingleSlipPosTerminal(host).OnlyOneCopy(response.ECRProtocolType, response.SignatureLine == "1");
+            this.printSingleSlip = response != null && new PrintSingleSlipPosTerminal(host).OnlyOneCopy(response.ECRProtocolType, response.SignatureLine == "1");
         }
 
         /// <summary>
@@ -102,6 +102,8 @@ namespace Albeno.Pos.Devices
                 company = host.GetCompany;
                 if (company == null)
                 {
+                    company = new CompanyData();
+                    company.InitEmpty();
                     host.GetCompanyData(host.PosNumber, company);
                 }
             }
