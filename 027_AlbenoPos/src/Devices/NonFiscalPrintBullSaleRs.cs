@@ -27,7 +27,7 @@ namespace Albeno.Pos.Devices
             this.format = new Albeno.Pos.Devices.ThermalPrinter.Formatter(width / 2, width);
             // Decided once per receipt from the terminal protocol and the signature flag, so every
             // copy request follows the same rule.
-            this.printSingleSlip = new PrintSingleSlipPosTerminal(host).OnlyOneCopy(response.ECRProtocolType, response.SignatureLine == "1");
+            this.printSingleSlip = response != null && new PrintSingleSlipPosTerminal(host).OnlyOneCopy(response.ECRProtocolType, response.SignatureLine == "1");
         }
 
         private bool ResponseApproved()
@@ -95,6 +95,8 @@ namespace Albeno.Pos.Devices
                 company = host.GetCompany;
                 if (company == null)
                 {
+                    company = new CompanyData();
+                    company.InitEmpty();
                     host.GetCompanyData(host.PosNumber, company);
                 }
             }
