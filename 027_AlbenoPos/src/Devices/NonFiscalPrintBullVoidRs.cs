@@ -27,7 +27,7 @@ namespace Albeno.Pos.Devices
             this.format = new ThermalPrinter.Formatter(width / 2, width);
             // Decided once per instance: when the configured protocol matches this response's
             // protocol, only the first copy is printed.
-            this.printSingleSlip = new PrintSingleSlipPosTerminal(this.host).OnlyOneCopy(this.response.ECRProtocolType, false);
+            this.printSingleSlip = this.response != null && new PrintSingleSlipPosTerminal(this.host).OnlyOneCopy(this.response.ECRProtocolType, false);
         }
 
         /// <summary>
@@ -81,10 +81,12 @@ namespace Albeno.Pos.Devices
             try
             {
                 compData = host.GetCompany;
-                // When the host has no cached company data, it is requested here, but compData
-                // stays null in this method.
+                // When the host has no cached company data, it is requested here into an empty
+                // record.
                 if (compData == null)
                 {
+                    compData = new CompanyData();
+                    compData.InitEmpty();
                     host.GetCompanyData(host.PosNumber, compData);
                 }
             }
