@@ -153,7 +153,7 @@ namespace Albeno.Pos.Devices
                     }
                 }
             }
-            else
+            else if (!checkResetDepositOut && !resetDepositOut)
             {
                 // With no positive cash, the register balance is used as the deposit amount.
                 Deposit = statusCash.StanjeKase;
