@@ -242,6 +242,8 @@ namespace Albeno.Pos.Devices
                 if (seq == -9)
                 {
                     OnLogger.OnDebugLog("Getting eft.sequence flag, Seq equals null.");
+                    w.Hide();
+                    w.Close();
                     MessageAlert.Show(owner, "Nema podataka o transakcijama, štampa kopije nije moguće.");
                     return;
                 }
