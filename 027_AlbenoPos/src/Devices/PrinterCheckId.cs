@@ -68,7 +68,7 @@ namespace Albeno.Pos.Devices
             try
             {
                 byte[] buffer = new byte[_serialPort.BytesToRead];
-                Int32 dataRead = _serialPort.Read(buffer, 0, _serialPort.BytesToRead);
+                Int32 dataRead = _serialPort.Read(buffer, 0, buffer.Length);
                 if (dataRead > 0)
                 {
                     foreach (byte item in buffer)
