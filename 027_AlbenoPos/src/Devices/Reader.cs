@@ -186,6 +186,10 @@ namespace Albeno.Pos.Devices
 						{
 							Serials.GetOverlappedResult(_Port,ref _Overlapped,ref read,true);
 						}
+						else
+						{
+							break;
+						}
 					}
 
 					
