@@ -23,9 +23,9 @@ namespace Albeno.Pos.Devices
             get { return buffer; }
         }
         /// <summary>
-        /// Trims trailing delimiter bytes as characters. Each pass starts again from buffer, so
-        /// only the last delimiter byte takes effect. Example: delimiter {13,10} with "123\r\n"
-        /// gives "123\r".
+        /// Trims trailing delimiter bytes as characters. All delimiter bytes are trimmed together.
+        /// Example: delimiter {13,10} with "123\r\n"
+        /// gives "123".
         /// </summary>
         public string BufferTrim
         {
@@ -34,10 +34,13 @@ namespace Albeno.Pos.Devices
                 string pom = buffer;
                 if (delimiter != null)
                 {
+                    char[] chars = new char[delimiter.Length];
+                    int i = 0;
                     foreach (var item in delimiter)
                     {
-                        pom = buffer.TrimEnd(new char[] { (char)(item) });
+                        chars[i++] = (char)(item);
                     }
+                    pom = buffer.TrimEnd(chars);
                 }
 
                 return pom;
