@@ -46,9 +46,13 @@ namespace Albeno.Pos.Devices
                 {
                     ReceiptFiscalParameterLoyaltyCardWrapper receiptFiscalParameterWrapper = new ReceiptFiscalParameterLoyaltyCardWrapper(partnerInfoOnDocument.TAX_ID.ToString(), owner, fiscal);
                     IReceiptFiscalStringHelper helper = receiptFiscalParameterWrapper.ReceiptFiscalStringHelper;
+                    // The helper can be null if the device is not TmSrb, and then the result is
+                    // null.
+                    if (helper == null)
+                    {
+                        return null;
+                    }
                     Logger.Log.Debug("return new ReceiptFiscalParameter(parameterHelper) OK");
-                    // The helper can be null if the device is not TmSrb, and it is passed on as it
-                    // is.
                     return new ReceiptFiscalParameter(helper);
                 }
             }
