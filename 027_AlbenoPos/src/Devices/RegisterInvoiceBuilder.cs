@@ -214,8 +214,8 @@ namespace Albeno.Pos.Devices
 
         /// <summary>
         /// Items, pay methods and same taxes must have been set before this call; a null array here
-        /// throws on ToArray. The adapter maps a null service result to ServiceUnavailable, but the
-        /// later field reads still dereference vsInvoice.
+        /// throws on ToArray. The adapter maps a null service result to ServiceUnavailable, and the
+        /// result is then returned without the invoice fields.
         /// </summary>
         public RegisterReceiptResult Execute()
         {
@@ -225,6 +225,8 @@ namespace Albeno.Pos.Devices
             // not from the error text.
             IAdapterRegisterResultType gfire = new AdapterRegisterResultType(new AdapterFiscOnLineRegisterInvoice(vsInvoice));
             registerReceiptResult.FiscalResult = gfire.ResultType;
+            if (vsInvoice == null)
+                return registerReceiptResult;
 
             registerReceiptResult.IKOF = vsInvoice.IKOF;
             registerReceiptResult.JIKR = vsInvoice.JIKR;
