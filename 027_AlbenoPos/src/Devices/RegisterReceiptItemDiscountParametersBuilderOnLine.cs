@@ -40,8 +40,8 @@ namespace Albeno.Pos.Devices
                             decimal.Round((tradeItem.OriginalPrice) * quantity, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero)
                 )));
             builder.Append(formatter.EmptyLines(1));
-            // Example: price 8 against original 10 gives 20. A zero original price throws.
-            decimal discountPercentage = (100 - (tradeItem.Price * 100 / tradeItem.OriginalPrice));
+            // Example: price 8 against original 10 gives 20. A zero original price gives no percentage line.
+            decimal discountPercentage = tradeItem.OriginalPrice != 0 ? (100 - (tradeItem.Price * 100 / tradeItem.OriginalPrice)) : 0;
             // A markup gives a negative percentage and is still printed.
             if(discountPercentage != 0)
             {
