@@ -43,7 +43,7 @@ namespace Albeno.Pos.Devices
                 stringBuilder.Append(";");
                 // A positive discount gets a leading minus, so a markup is sent with no sign.
                 stringBuilder.Append((discount > 0 ? "-" : string.Empty));
-                stringBuilder.Append(discount.ToString(Formats.Digits.Neutral));
+                stringBuilder.Append(Math.Abs(discount).ToString(Formats.Digits.Neutral));
             }
             return stringBuilder.ToString();
         }
