@@ -29,9 +29,9 @@ namespace Albeno.Pos.Devices
 
             builder.Append(formatter.EmptyLines(1));
 
-            // The percentage is against the original price, so a zero original price throws
-            // DivideByZeroException.
-            decimal discountPercentage = (100 - (tradeItem.Price * 100 / tradeItem.OriginalPrice));
+            // The percentage is against the original price, so a zero original price gives
+            // no percentage.
+            decimal discountPercentage = tradeItem.OriginalPrice == 0 ? 0 : (100 - (tradeItem.Price * 100 / tradeItem.OriginalPrice));
             decimal priceBeforeRedemption = tradeItem.OriginalPrice;
             // A redemption that changed the price makes the line show the original price before
             // redemption.
