@@ -176,8 +176,12 @@ namespace Albeno.Pos.Devices.Scales
                 {
                     uint num = (uint)0;
                     this._Event.Reset();
-                    if (!Serials.ReadFile(this._Port, this._Buffer, (uint)1, ref num, ref this._Overlapped) && Marshal.GetLastWin32Error() == 997)
+                    if (!Serials.ReadFile(this._Port, this._Buffer, (uint)1, ref num, ref this._Overlapped))
                     {
+                        if (Marshal.GetLastWin32Error() != 997)
+                        {
+                            return;
+                        }
                         Serials.GetOverlappedResult(this._Port, ref this._Overlapped, ref num, true);
                     }
                     if (num == 1)
