@@ -131,23 +131,24 @@ namespace Albeno.Pos.Devices
             byte[] readBuffer = new byte[255];
             int numberOfBytes = this.port.Read(readBuffer, 0, 255);
 
-            // When not in QR mode, non-digit bytes are squeezed out to the front of the buffer.
-            // numberOfBytes is not reduced, so the tail still holds the original bytes. Example:
-            // "1a2" read gives "122".
+            // When not in QR mode, the digits and control bytes (such as the end mark) read are
+            // squeezed out to the front of the buffer, and numberOfBytes is reduced to the bytes
+            // kept. Example: "1a2\r" read gives "12\r".
             if (!IsQR)
             {
                 int pom = 0;
                 byte[] arrayPom = new byte[readBuffer.Length];
 
-                foreach (var item in readBuffer)
+                foreach (var item in readBuffer.Take(numberOfBytes))
                 {
-                    if (char.IsDigit((char)item))
+                    if (char.IsDigit((char)item) || char.IsControl((char)item))
                     {
                         arrayPom[pom++] = item;
                     }
                 }
 
                 Array.Copy(arrayPom, readBuffer, pom);
+                numberOfBytes = pom;
             }
 
             if (Logger.Log.IsDebugEnabled)

@@ -62,6 +62,10 @@ namespace Albeno.Tests.PosDevices
                 Assert.Null(reader.Start(new Serials.Port(3, 9600), new byte[] { 0x0D }));
                 try
                 {
+                    device.Send("86-0012");
+                    Assert.True(codes.TryTake(out ReaderEventArgs code, 5000));
+                    Assert.Equal("860012", code.BufferTrim);
+
                     reader.IsQR = true;
                     device.Send("https://suf.example/v?vl=A1b2");
                     Assert.True(codes.TryTake(out ReaderEventArgs qr, 5000));
