@@ -145,9 +145,9 @@ namespace Albeno.Commons.Communication
             }
 
             Logger.Log.Debug("Waiting for receiving thread to complete reading operation.");
-            // Blocks until the previous message has been taken by Receive(), so a new message
-            // cannot overwrite one that has not been read yet.
-            this.messageReceivedWaitHandle.WaitOne();
+            // Waits, at most the configured timeout, for the previous message to be taken by
+            // Receive(), so a new message does not at once overwrite one that has not been read yet.
+            this.messageReceivedWaitHandle.WaitOne(this.configuration.Timeout);
 
             lock (this.synchronizationObject)
             {
@@ -209,6 +209,17 @@ namespace Albeno.Commons.Communication
         /// </summary>
         public byte[] Send(byte[] bytes)
         {
+            lock (this.synchronizationObject)
+            {
+                if (this.received != null)
+                {
+                    this.received = null;
+                    this.messageReceivedWaitHandle.Set();
+                }
+
+                this.receiveWaitHandle.Reset();
+            }
+
             this.SendOnly(bytes);
 
             return this.Receive();
