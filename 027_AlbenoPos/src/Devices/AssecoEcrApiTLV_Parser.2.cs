@@ -98,6 +98,9 @@ namespace Albeno.Pos.Devices {
         /// </summary>
         public string Parsed(string input) {
             try {
+                if (input.IndexOf(tag) < 0) {
+                    return input;
+                }
                 int ind1 = input.IndexOf(tag) + tag.Length;
                 try {
                     // the two length characters after the tag are skipped

@@ -17,6 +17,9 @@ namespace Albeno.Pos.Devices {
         public string Parsed(string input) {
             try {
                 int n0 = input.IndexOf(this.tag);
+                if (n0 < 0) {
+                    return input;
+                }
                 int len = this.tag.Length;
 
                 int index = n0 + len;
