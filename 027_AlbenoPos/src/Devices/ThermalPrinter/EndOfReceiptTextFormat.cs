@@ -81,7 +81,7 @@ namespace Albeno.Pos.Devices.ThermalPrinter
             }
             else
             {
-                this.builder.Add(new string(' ', this.formatter.PaperWidth));
+                this.builder.Add(this.formatter.AlignLeftLeftColumn(buffer));
             }
         }
 
