@@ -65,8 +65,10 @@ namespace Albeno.Pos.Devices
             esirConfiguration.Host = "(local)";
             esirConfiguration.ServicePath = ((IThermalPrinterSerialConfiguration)posConfiguration.Printer).FiskalizationService;
             esirConfiguration.PaperSize = paperWidth == ThermalPrinterPaperWidth.Size57 ? AlbenoFiscalHelperSrb.PaperSizeEnum.Size32 : AlbenoFiscalHelperSrb.PaperSizeEnum.Size42;
-            // Handlers are added on every call and never removed, so calling this more than once
-            // will prompt and alert once per subscription.
+            // Handlers are removed before being added, so calling this more than once keeps a
+            // single subscription per instance.
+            ESIR_API.Configuration.OnPinRequiredEvent -= new ESIR_API.PinRequiredDelegate(this.ConfigurationEsir_OnOnPinRequiredEvent);
+            ESIR_API.Configuration.OnMessageReceived -= new ESIR_API.OnMessageReceivedHandler(this.ConfigurationEsir_OnMessageReceived);
             ESIR_API.Configuration.OnPinRequiredEvent += new ESIR_API.PinRequiredDelegate(this.ConfigurationEsir_OnOnPinRequiredEvent);
             ESIR_API.Configuration.OnMessageReceived += new ESIR_API.OnMessageReceivedHandler(this.ConfigurationEsir_OnMessageReceived);
 
