@@ -170,10 +170,10 @@ namespace Albeno.Pos.Devices
             try
             {
                 display.Clear();
-                // Input shorter than 20 characters throws here and is reported as an unavailable
-                // display, the same as a device failure.
-                display.ShowLine(1, buffer.Substring(0, 20));
-                display.ShowLine(2, buffer.Substring(20, buffer.Length - 20));
+                // Input shorter than 20 characters is shown on the first line and leaves the
+                // second line empty.
+                display.ShowLine(1, buffer.Substring(0, Math.Min(20, buffer.Length)));
+                display.ShowLine(2, buffer.Substring(Math.Min(20, buffer.Length)));
 
                 return null;
             }
@@ -993,13 +993,21 @@ namespace Albeno.Pos.Devices
 
                 string c = item.Content.Trim();
                 byte[] bb = System.Text.Encoding.ASCII.GetBytes(c);
-                // Half as many bytes as digits, because set C carries two digits per byte.
-                byte[] bbToPrint = new byte[bb.Length / 2];
+                // Half as many bytes as digits, because set C carries two digits per byte; an odd
+                // last digit takes three more bytes for the "{B" switch and the digit itself.
+                byte[] bbToPrint = new byte[bb.Length / 2 + (bb.Length % 2) * 3];
                 for (int i = 0, j = 0; i < bb.Length; i = i + 2)
                 {
                     // Packs each pair of ASCII digits into one byte for Code128 set C, e.g. "0123"
-                    // becomes bytes 1 and 23. The content must be all digits; an odd count leaves
-                    // the last digit unpaired and reads past the end of the array.
+                    // becomes bytes 1 and 23. The content must be all digits; with an odd count
+                    // the last digit is sent in set B.
+                    if (i + 1 == bb.Length)
+                    {
+                        bbToPrint[j++] = (byte)'{';
+                        bbToPrint[j++] = (byte)'B';
+                        bbToPrint[j++] = bb[i];
+                        break;
+                    }
                     bbToPrint[j++] = (byte)(((bb[i] - 48) * 10) + (bb[i + 1] - 48));
                 }
 

@@ -54,5 +54,20 @@ namespace Albeno.Tests.PosDevices
             Assert.Equal(cuts + 1, esir.Cuts(cuts + 1));
             Assert.Contains(statistics.InvoiceResponse.Journal.Split('\n')[0].TrimEnd('\r'), esir.Printer.Text);
         }
+
+        [Fact]
+        public void GateCodeOfAnOddNumberOfDigitsIsPrintedAndCut()
+        {
+            Host host = ProfitAppTests.Till(database, 0);
+            var printer = (IThermalPrinterSerialConfiguration)new PosConfigurationManagerFactory().Create().CreatePrinter("TMSRB");
+            printer.PaperWidth = ThermalPrinterPaperWidth.Size80;
+            IFiscal fiscal = new TmSrb(new FiscalInitializator(host, printer), esir.Server);
+            Assert.Null(fiscal.Start(new Serials.Port(0, 9600)));
+            int cuts = esir.Cuts(0);
+
+            // The self-checkout gate's code (FiscalWriterScoPassCodeFactory), here of five digits.
+            Assert.Null(fiscal.PrintFiscalWriter(new[] { new FiscalWriterHelper(new[] { FiscalWriterHelperCommands.BarCodeCommand }, "12345") }));
+            Assert.Equal(cuts + 1, esir.Cuts(cuts + 1));
+        }
     }
 }
