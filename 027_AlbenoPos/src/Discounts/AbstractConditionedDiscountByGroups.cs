@@ -156,7 +156,7 @@ namespace Albeno.Pos.Discounts
 		{
 			// Origin 11 qualifies only for application items under the two apply-on-application
 			// modes; the zero percent exception applies to any item.
-			return ((item.OriginOff == 11) && ((condition == false && discount.Application == ConditionedDiscountByGroupsApplicationType.ApplyOnApplication) || (condition == false && discount.Application == ConditionedDiscountByGroupsApplicationType.ApplyOnApplicationAllQuantity))) || DiscountExceptionManager.AllowDiscountOnRegularDiscountZeroPercent(item);
+			return ((item.OriginOff == 11) && ((condition == true && discount.Application == ConditionedDiscountByGroupsApplicationType.ApplyOnApplication) || (condition == true && discount.Application == ConditionedDiscountByGroupsApplicationType.ApplyOnApplicationAllQuantity))) || DiscountExceptionManager.AllowDiscountOnRegularDiscountZeroPercent(item);
 		}
 
 		private void AddReport(Draft draft, decimal appliedAmount) 
