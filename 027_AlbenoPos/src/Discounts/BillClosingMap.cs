@@ -39,9 +39,9 @@ namespace Albeno.Pos.Discounts
             DiscountType discountType;
             foreach (var data in configuratedList)
             {
-                // TryParse failure leaves closeType at its default value, so an unknown name is
-                // silently put under that type rather than rejected.
-                Enum.TryParse(data.BillClosingTypeMap, out closeType);
+                // An unknown closing type name is rejected like an unknown discount name.
+                if (!Enum.TryParse(data.BillClosingTypeMap, out closeType))
+                    throw new Exception("OnBillClosingMap configuration not valid!!!");
                 try
                 {
                     // An empty discount name maps to DiscountType.Null, which acts as a marker for
