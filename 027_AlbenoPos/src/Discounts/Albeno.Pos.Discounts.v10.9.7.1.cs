@@ -113,9 +113,8 @@ namespace Albeno.Pos.Discounts {
                 billDiscountBarcode.Date = DateTime.ParseExact(input.Substring(17, 6),
                                                           "ddMMyy", CultureInfo.InvariantCulture);
                 billDiscountBarcode.MinimalAmount = Convert.ToDecimal(input.Substring(23, 4));
-                // Convert.ToInt32 on a char returns its character code, not the digit value, so a
-                // trailing '7' gives 55.
-                billDiscountBarcode.ControlDigit = Convert.ToInt32(input[27]);
+                // The digit's value, not its character code, so a trailing '7' gives 7.
+                billDiscountBarcode.ControlDigit = (int)char.GetNumericValue(input[27]);
 
             } catch (FormatException formatException)
             {

@@ -42,9 +42,8 @@ namespace Albeno.Pos.Discounts
                 // Invariant culture so the date parses the same regardless of the terminal locale.
                 barcode.Date = DateTime.ParseExact(input.Substring(17, 6), "ddMMyy", CultureInfo.InvariantCulture);
                 barcode.MinimalAmount = Convert.ToDecimal(input.Substring(23, 4));
-                // Convert.ToInt32 on a char returns its character code, not its digit value; '7'
-                // gives 55.
-                barcode.ControlDigit = Convert.ToInt32(input[27]);
+                // The digit's value, not its character code: '7' gives 7.
+                barcode.ControlDigit = (int)char.GetNumericValue(input[27]);
             }
             catch (FormatException fe)
             {
