@@ -31,8 +31,8 @@ namespace Albeno.Pos.Discounts
 				barcode.DiscountId = input.Substring(11, 6);
 				barcode.Date = DateTime.ParseExact(input.Substring(17, 6), "ddMMyy", CultureInfo.InvariantCulture);
 				barcode.MinimalAmount = Convert.ToDecimal(input.Substring(23, 4));
-				// Convert.ToInt32 on a char returns its character code, not its digit value.
-				barcode.ControlDigit = Convert.ToInt32(input[27]);
+				// The digit's value, not its character code.
+				barcode.ControlDigit = (int)char.GetNumericValue(input[27]);
 			}
 			catch (FormatException ex)
 			{
