@@ -151,14 +151,19 @@ namespace Albeno.Pos.Discounts
 				}
 			}
 
+			IList<ConditionedDiscountGroup> seenGroups = new List<ConditionedDiscountGroup>();
 			foreach (ConditionedDiscountByGroupsApplicationItem item in items)
 			{
 				ConditionedDiscountGroup group = GetGroup(item.DraftItem.Ptr);
 				// Within a group, only the first (cheapest) item keeps its quantity, so the same
 				// pack is not counted twice.
-				if (group != null && item != items[0])
+				if (group != null && seenGroups.Contains(group))
 				{
 					item.ApplicationQuantity = 0;
+				}
+				else if (group != null)
+				{
+					seenGroups.Add(group);
 				}
 			}
 		}
