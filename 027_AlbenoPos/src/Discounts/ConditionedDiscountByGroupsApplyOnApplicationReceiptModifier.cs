@@ -111,14 +111,19 @@ namespace Albeno.Pos.Discounts
 					applicationItem.ApplicationQuantity = applicationItem.Application.Quantity*quota;
 				}
 			}
+			bool sharedQuotaKept = false;
 			foreach (ConditionedDiscountByGroupsApplicationItem applicationItem in items)
 			{
 				ConditionedDiscountGroup group = GetGroup(applicationItem.DraftItem.Ptr);
-				// Only the first item in the list keeps its quota when it is also a condition
-				// item. Every other such item drops to 0, so the shared quota is counted once.
-				if (group != null && applicationItem != items[0]) 
+				// Only the first item in the list that is also a condition item keeps its quota.
+				// Every other such item drops to 0, so the shared quota is counted once.
+				if (group != null)
 				{
-					applicationItem.ApplicationQuantity = 0;
+					if (sharedQuotaKept)
+					{
+						applicationItem.ApplicationQuantity = 0;
+					}
+					sharedQuotaKept = true;
 				}
 			}
 		}
