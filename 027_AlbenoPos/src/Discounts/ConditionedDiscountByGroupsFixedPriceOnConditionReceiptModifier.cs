@@ -107,9 +107,9 @@ namespace Albeno.Pos.Discounts
                                 item.AddDaftItemDiscountLog(item, currectOriginalPrice, string.Empty);
                             }
 
-                            // The count is truncated, so a fractional remainder stays in the
-                            // quota.
-                            quantitySum -= (int)item.Count;
+                            // A fractional count is rounded up, so each line uses at least one
+                            // whole unit of the quota.
+                            quantitySum -= (int)System.Math.Ceiling(item.Count);
                         }
 
                         if (quantitySum == 0)

@@ -63,9 +63,9 @@ namespace Albeno.Pos.Discounts
           else
           {
             discountValue += decimal.Round(applicator.Apply(item, (int)Discount, discount.Id, discount.Percent, true) * item.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
-            // Subtracting the truncated count assumes whole-unit lines; a fractional count leaves
-            // the remainder nonzero.
-            quantityTotal -= (int)item.Count;
+            // A fractional count is rounded up, so each line uses at least one whole unit of the
+            // remaining quantity.
+            quantityTotal -= (int)Math.Ceiling(item.Count);
           }
 
           // Stops once the group quantity is used up, so lines beyond it keep their price.
