@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Albeno.Pos.Devices.ThermalPrinter;
 using Albeno.Pos.Hosts;
@@ -109,6 +110,7 @@ namespace Albeno.Pos.Discounts
         Logger.Log.DebugFormat("Applying conditioned discount {0} times.", count);
 
       DraftItem newItem = null;
+      List<DraftItem> newItems = new List<DraftItem>();
       decimal discountValue = 0;
 
       foreach (DraftItem item in draft.Items)
@@ -138,6 +140,7 @@ namespace Albeno.Pos.Discounts
               newItem = item.Copy();
               host.SetFiscalTradeItemPlu(newItem.Fiscal, newItem.Ptr);
               newItem.Count = appliedCount * discount.Quantity;
+              newItems.Add(newItem);
 
               if (newItem.OriginOff != 0)
               {
@@ -226,13 +229,15 @@ namespace Albeno.Pos.Discounts
                 item.AddDaftItemDiscountLog(item, originalPrice, string.Empty);
               }
             }
+
+            count -= (int)appliedCount;
           }
         }
       }
 
       // dodajemo popusceni item u draft
-      if (newItem != null)
-        draft.Items.Add(newItem);
+      foreach (DraftItem addedItem in newItems)
+        draft.Items.Add(addedItem);
 
       // The total is rebuilt from every line rather than adjusted, so splits and price changes are
       // all reflected.

@@ -161,6 +161,24 @@ namespace Albeno.Tests.Discounts
         }
 
         [Fact]
+        public void ConditionedDiscountGoesToAsManyPairsAsItsConditionAllowsOverSeveralLines()
+        {
+            // Each 1002 lets one pair of 1001 go at half price (ConditionedDiscountReceiptModifier as Host makes it for a
+            // conditioned sale); the seed's till 1 keeps each recorded 1001 on its own line.
+            var discount = new ConditionedDiscount(6, 1001, 2m, ConditionedDiscountApplicationType.Percent, 50m, false);
+            discount.ConditionalTradeItems.Add(new ConditionedDiscountCondition(1002, 1m));
+            Add(1002, 2);
+            Add(1001, 3);
+            Add(1001, 3);
+            Add(1001, 3);
+            Draft draft = receipts.Draft();
+            new ConditionedDiscountReceiptModifier(discount, host).ModifyDraft(BillClosingType.Normal, draft);
+
+            Assert.Equal(9m, draft.Items.Cast<DraftItem>().Where(item => item.Ptr == 1001).Sum(item => item.Count));
+            Assert.Equal(279.98m + 5 * 65m + 2 * 2 * 32.5m, draft.Items.Total);
+        }
+
+        [Fact]
         public void LoyaltyBillDiscountAppliesOnlyWhileACardOfItsSeriesIsActive()
         {
             Add(1002, 2);
