@@ -56,7 +56,7 @@ namespace Albeno.Pos.Discounts
         {
             if (discount.ItemGroupByValue)
             {
-                var subTotalItemGroup = GetAmount(draft);
+                var subTotalItemGroup = discount.AdditionalCondition != null ? GetAmount(draft) : 0m;
 
                 // The amount range is tested against the sum of the listed items, not the basket
                 // total; both bounds are inclusive.
@@ -440,9 +440,11 @@ namespace Albeno.Pos.Discounts
             if (totalAmountControl > 0)
             {
                 // The amount-only mode earns one point per whole MinimalAmount. Example: 25.90
-                // with a minimum of 10 gives 2. A minimum below 1 throws here, and that is not
-                // caught.
-                pointsValue += (int) totalAmountControl / (int) discount.AdditionalCondition.MinimalAmount;
+                // with a minimum of 10 gives 2. A minimum below 1 earns no points.
+                if ((int) discount.AdditionalCondition.MinimalAmount > 0)
+                {
+                    pointsValue += (int) totalAmountControl / (int) discount.AdditionalCondition.MinimalAmount;
+                }
             }
 
             // In amount-only mode the text is still added even when no points are earned.
@@ -495,7 +497,10 @@ namespace Albeno.Pos.Discounts
 
             if (totalAmountControl > 0)
             {
-                pointsValue += (int)totalAmountControl / (int)discount.AdditionalCondition.MinimalAmount;
+                if ((int)discount.AdditionalCondition.MinimalAmount > 0)
+                {
+                    pointsValue += (int)totalAmountControl / (int)discount.AdditionalCondition.MinimalAmount;
+                }
             }
 
             if (pointsValue == 0 && !amountValueControlOnly)
