@@ -62,7 +62,7 @@ namespace Albeno.Pos.Discounts
             if (discount.ItemGroupByValue)
             {
 
-                decimal subTotal = GetAmount(draft);
+                decimal subTotal = discount.AdditionalCondition != null ? GetAmount(draft) : 0;
                 if (discount.AdditionalCondition != null && CheckLoyalty() &&
                       subTotal >= discount.AmountRange.Minimum &&
                       subTotal <= discount.AmountRange.Maximum)
@@ -381,7 +381,7 @@ namespace Albeno.Pos.Discounts
             }
             // One point per whole MinimalAmount of the listed items' value: 250 against 100 gives
             // 2.
-            if (amount > 0)
+            if (amount > 0 && (int)discount.AdditionalCondition.MinimalAmount > 0)
                 points += (int)amount / (int)discount.AdditionalCondition.MinimalAmount;
 
             // In value-only mode the text is emitted even with 0 points; otherwise 0 points emit
@@ -426,7 +426,7 @@ namespace Albeno.Pos.Discounts
                     { }     
                 }
             }
-            if (amount > 0)
+            if (amount > 0 && (int)discount.AdditionalCondition.MinimalAmount > 0)
                 points += (int)amount / (int)discount.AdditionalCondition.MinimalAmount;
 
             if (points == 0 && !hasAmountValueControlOnly)
