@@ -178,13 +178,24 @@ namespace Albeno.Pos.Discounts
                 documents.Add(Strings.List[529]);
                 documents.Add(Strings.List[530]);
                 documents.Add(string.Empty);
+                int itemLines = 0;
                 foreach (DraftItem draftItem in draft.Items)
                 {
                     if (draftItem.Count < 0)
                     {
-                        // A line with a negative count drops the last slip line added so far. If
-                        // it appears first, this removes the blank separator.
-                        documents.RemoveAt(documents.Count - 1);
+                        // A line with a negative count for a listed item drops the last item line
+                        // added so far, if there is one.
+                        bool listed = false;
+                        foreach (TradeItem item in discount.TradeItems)
+                        {
+                            if (draftItem.Ptr == item.Id)
+                                listed = true;
+                        }
+                        if (listed && itemLines > 0)
+                        {
+                            documents.RemoveAt(documents.Count - 1);
+                            itemLines--;
+                        }
                     }
                     else
                         foreach (TradeItem item in discount.TradeItems)
@@ -194,6 +205,7 @@ namespace Albeno.Pos.Discounts
                                 // Name is cut to 19 characters. The amount is the line saving,
                                 // (Price - Fiscal.Price) * Count.
                                 documents.Add(string.Format(cultureInfo, "{0,-19}  {1,9:#.00}", Truncate(draftItem.Fiscal.Name, 19), draftItem.Price * draftItem.Count - draftItem.Fiscal.Price * draftItem.Count));
+                                itemLines++;
                             }
                         }
                 }
