@@ -136,16 +136,21 @@ namespace Albeno.Pos.Discounts
         public void ReverseReceipt(Receipt receipt)
         {
             ReverseReceipt(global, receipt);
+            Errors globalError = ErrorOccurred;
             ReverseReceipt(modifiers, receipt);
+            if (ErrorOccurred == null)
+            {
+                ErrorOccurred = globalError;
+            }
         }
 
         public Errors ErrorOccurred { get; private set; }
 
         public void ReverseReceipt(IEnumerable<IReceiptModifier> modifiers, Receipt receipt)
         {
-            // Cleared on each call. Because ReverseReceipt runs the global list and then the
-            // per-receipt list, only the error from the last call survives, and a later card error
-            // overwrites an earlier one.
+            // Cleared on each call. ReverseReceipt runs the global list and then the per-receipt
+            // list, keeping the global error when the per-receipt list reports none, and a later
+            // card error overwrites an earlier one.
             ErrorOccurred = null;
 
             foreach (IReceiptModifier modifier in modifiers)
