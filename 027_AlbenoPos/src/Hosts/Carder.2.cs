@@ -602,8 +602,7 @@ namespace Albeno.Pos.Hosts
 				request = "Exception on RefundOnError log parametar";
 			}
 
-			// Read outside any try, so a null currentReservation throws from here to the caller.
-			CarderLogger carderLogger = new CarderLogger(host, receiptGuid, currentReservation.CardId);
+			CarderLogger carderLogger = new CarderLogger(host, receiptGuid, currentReservation != null ? currentReservation.CardId : 0);
 
 			try
 			{

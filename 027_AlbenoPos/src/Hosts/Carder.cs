@@ -565,7 +565,7 @@ namespace Albeno.Pos.Hosts
                 request = "Exception on RefundOnError log parametar";
             }
 
-            CarderLogger carderLogger = new CarderLogger(host, receiptGuid, currentReservation.CardId);
+            CarderLogger carderLogger = new CarderLogger(host, receiptGuid, currentReservation != null ? currentReservation.CardId : 0);
             try
             {
                 Service.Timeout = 5000;
