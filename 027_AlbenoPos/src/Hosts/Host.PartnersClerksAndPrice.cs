@@ -617,7 +617,7 @@ namespace Albeno.Pos.Hosts
                             // offers and series gathered so far and still adds them to the record.
                             try
                             {
-                                foreach (DataRow dataRow3 in ds.Tables[4].Rows)
+                                foreach (DataRow dataRow3 in ds.Tables[2].Rows)
                                 {
                                     foreach (var kv in loyaltyDict)
                                     {
