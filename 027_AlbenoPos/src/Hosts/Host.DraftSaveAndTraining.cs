@@ -586,7 +586,11 @@ namespace Albeno.Pos.Hosts
                         }
 
                         //Added for cancelBacks with ProfitApp
-                        sp_posInsertRacunZaglavljeProfitApp(command, draft);
+                        Errors profitAppErrors = sp_posInsertRacunZaglavljeProfitApp(command, draft);
+                        if (profitAppErrors != null)
+                        {
+                            throw new Exception(profitAppErrors.Message);
+                        }
                     }
 
                     if (draft.Loyalty.IsActive)
@@ -670,8 +674,13 @@ namespace Albeno.Pos.Hosts
                 this.Carder.Cancel();
             }
             this.Stop();
-            // Error 83 covers every failure. needsStop is still true when a transaction was opened
+            // A ProfitApp cancel error with a status flag is returned as is. Error 83 covers every
+            // other failure. needsStop is still true when a transaction was opened
             // but its rollback did not complete.
+            if (errors != null && (errors.Ptr == -35 || errors.Ptr == -36))
+            {
+                return errors;
+            }
             return new Errors(83, needsStop);
         }
 
