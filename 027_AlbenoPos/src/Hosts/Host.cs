@@ -590,7 +590,7 @@ namespace Albeno.Pos.Hosts
                 decimal roundDifference = Math.Round(backs.Total, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero) - Math.Round(totalCalculated, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
                 if (roundDifference != 0)
                 {
-                    BackRoundDifference(command, backs, DateTime.Now, roundDifference);
+                    BackRoundDifference(command, backs, DateTime.Now, -roundDifference);
                 }
             }
             catch (Exception ex)
