@@ -839,7 +839,7 @@ namespace Albeno.Pos.Hosts
 
                     foreach (DataRow row in r.Tables[0].Rows)
                     {
-                        results.Add(new Search.Result(int.Parse(row[0].ToString()), int.Parse(row[1].ToString()), row[2].ToString(), bool.Parse(row[1].ToString()) ? "*" : ""));
+                        results.Add(new Search.Result(int.Parse(row[0].ToString()), int.Parse(row[1].ToString()), row[2].ToString(), bool.Parse(row[3].ToString()) ? "*" : ""));
                     }
 
                     return (results.Count > 0 ? null : new Errors(70));
@@ -3073,7 +3073,7 @@ namespace Albeno.Pos.Hosts
                     return (results.Count > 0 ? null : new Errors(70));
                 }
             }
-            catch (SqlException sqlEx)
+            catch (Exception sqlEx)
             {
                 error = new Errors(sqlEx.Message);
             }
