@@ -885,7 +885,7 @@ namespace Albeno.Pos.Hosts {
 
 					foreach (DataRow record in results_dataset.Tables[0].Rows) {
 						results.Add(new Search.Result(int.Parse(record[0].ToString()), int.Parse(record[1].ToString()), record[2].ToString(),
-							bool.Parse(record[1].ToString()) ? "*" : ""));
+							bool.Parse(record[3].ToString()) ? "*" : ""));
 					}
 
 					// An empty result set is reported as NO_MATCH_FOUND, not as success.
@@ -935,6 +935,7 @@ namespace Albeno.Pos.Hosts {
 				}
 
 				errors = new Errors(error);
+				errors.Ptr = ptr;
 
 				if (errors.Ptr == Errors.SUCCESS) {
 					results.Clear();
@@ -996,6 +997,7 @@ namespace Albeno.Pos.Hosts {
 				}
 
 				errors = new Errors(error);
+				errors.Ptr = ptr;
 
 				if (errors.Ptr == Errors.SUCCESS) {
 					if (results.Tables.Count > 0 && results.Tables[0].Rows.Count > 0) {
@@ -1055,6 +1057,7 @@ namespace Albeno.Pos.Hosts {
 				}
 
 				errors = new Errors(error);
+				errors.Ptr = ptr;
 
 				if (errors.Ptr == Errors.SUCCESS) {
                     return null; //errors
