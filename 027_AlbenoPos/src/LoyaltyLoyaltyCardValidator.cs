@@ -54,6 +54,7 @@ namespace Albeno.Pos
                 if (host.CheckBlockedLoyaltyCardNumber(number))
                 {
                     UI.Forms.Message.Show(owner, UI.Strings.List[2], UI.Strings.List[421], UI.Strings.List[508]);
+                    return false;
                 }
 
                 return validated;
