@@ -378,7 +378,8 @@ namespace Albeno.Pos
                                                 Fonts.Regular8);
             wait.StartUp();
 
-
+            try
+            {
             Albeno.Pos.PaymentCollection payments = draft.Payments;
             
 
@@ -441,10 +442,18 @@ namespace Albeno.Pos
                                                                              ItemsProductInputArray.ToArray(),
                                                                              draft.Ptr,
                                                                              total);
-
-            wait.SpeedUp();
-            wait.Hide();
-            wait.Close();
+            }
+            catch (Exception ex)
+            {
+                this.cardSetTransactionResponce = null;
+                Albeno.Pos.Logger.Log.InfoFormat("Error on loyalty Super card LoyaltyCardSetTransaction call: {0} {1}", cardNumber, ex.Message);
+            }
+            finally
+            {
+                wait.SpeedUp();
+                wait.Hide();
+                wait.Close();
+            }
 
 
             if (this.cardSetTransactionResponce == null)
@@ -1651,7 +1660,7 @@ namespace Albeno.Pos
                     // A status of -20999 still counts as identified, even though the service
                     // reported an error with HTTP 200. The purchase goes on with the card attached
                     // and the description shown to the user.
-                    if (this.cardInfoResponce.Status.statusId == -20999)
+                    if (this.cardInfoResponce.Status != null && this.cardInfoResponce.Status.statusId == -20999)
                     {
                         return true;
                     }
@@ -1712,7 +1721,7 @@ namespace Albeno.Pos
                 // The QR data from the scan goes with the request. The scan is logged only after
                 // the call returns without an exception.
                 IxdaTia.TelmeTec.ResponseAccountInfo Responce = IxdaTia.TelmeTec.Account_Info(tbApiUser, tbApiPassword,
-                                                                                                               parser.Buffer, tbTransactionCode, false, parser.QR_DATA, null);
+                                                                                                               this.cardNumber, tbTransactionCode, false, parser.QR_DATA, null);
                 this.logOnPos.LoyaltyScan(0, parser.Buffer);
 
 
@@ -2021,6 +2030,9 @@ namespace Albeno.Pos
             this.logOnPos.ActionLog("[START GENERISANJE VIRTUELNOG RACUNA]", 70, ILogOnPosType.MLP_GENERATE_VRECEIPT_PDF_START);
 
             Wait w2 = Wait.Show("GENERISANJE VIRTUELNOG RAČUNA U TOKU...");
+            IxdaTia.TelmeTec.ResponseSetVirtualReceiptBill Responce = null;
+            try
+            {
 
 
             PDFVReceiptAdditionalInfo additionalInfo = new PDFVReceiptAdditionalInfo();
@@ -2115,15 +2127,21 @@ namespace Albeno.Pos
             // Error details are requested only for the ForResponceFormat storage type.
             bool includeErrorDetails = VReceiptConfiguration.StorageType == VReceiptStorageType.ForResponceFormat;
 
-            IxdaTia.TelmeTec.ResponseSetVirtualReceiptBill Responce = IxdaTia.TelmeTec.SET_VIRTUAL_RECEIPT_BILL(this.configuration.ApiUser, this.configuration.ApiPassword, Items, includeErrorDetails);
+            Responce = IxdaTia.TelmeTec.SET_VIRTUAL_RECEIPT_BILL(this.configuration.ApiUser, this.configuration.ApiPassword, Items, includeErrorDetails);
+            }
+            catch (Exception ex)
+            {
+                Albeno.Pos.Logger.Log.InfoFormat("Error on virtual receipt: {0}", ex.Message);
+            }
+            finally
+            {
+                w2.Hide();
+                w2.Close();
+            }
 
-
-            w2.Hide();
-            w2.Close();
-
-            // Only the service's OK flag is returned. The PDF result's own error state is not
-            // checked here.
-            bool resultOperation = Responce.IsOK;
+            // Only the service's OK flag is returned, or false when there is no response. The PDF
+            // result's own error state is not checked here.
+            bool resultOperation = Responce != null && Responce.IsOK;
 
 
             this.logOnPos.ActionLog("[STOP SLANJE VIRTUELNOG RACUNA KA MPC]", 73, ILogOnPosType.MLP_SEND_VRECEIPT_PDF_STOP);
