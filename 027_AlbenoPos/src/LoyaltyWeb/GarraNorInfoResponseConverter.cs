@@ -34,9 +34,8 @@ namespace Albeno.Pos.LoyaltyWeb
             toResponce.CardStatus = GetLoyaltyCardInfoStatusType(responce.CardStatus);
             toResponce.Customer = new LoyaltyCardInfoResponceCustomer() { Name = (responce.Customer != null) ? responce.Customer.Name : string.Empty, 
                 PhoneNumber = (responce.Customer != null) ? responce.Customer.PhoneNumber : string.Empty}; 
-            // Vouchers is not null-checked here; a null list throws in
-            // GetLoyaltyCardInfoResponceVoucher.
-            toResponce.Vouchers = GetLoyaltyCardInfoResponceVoucher(responce.Vouchers);
+            // A null voucher list becomes an empty list.
+            toResponce.Vouchers = (responce.Vouchers != null) ? GetLoyaltyCardInfoResponceVoucher(responce.Vouchers) : new List<ILoyaltyCardInfoResponceVoucher>();
             toResponce.VoucherStat = new LoyaltyCardInfoResponceVoucherStatistics() { AvailableForIssue = (responce.VoucherStat != null) ? responce.VoucherStat.AvailableForIssue : 0, 
                 Issued = (responce.VoucherStat != null) ? responce.VoucherStat.Issued : 0,
                 Total = (responce.VoucherStat != null) ? responce.VoucherStat.Total : 0,
