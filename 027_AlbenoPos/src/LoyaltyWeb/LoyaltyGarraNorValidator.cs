@@ -134,6 +134,7 @@ namespace Albeno.Pos.LoyaltyWeb {
             // as 5.
             WaitProgress wp = WaitProgress.Show(Strings.List[817], p, configuration.TimeOutMillisec / 1000, 0, 100, new Point(365, 5), new Point(132, 5), Fonts.Bold8, Fonts.Regular8);
             wp.StartUp();
+            try {
             //GUI
             PaymentCollection payments = draft.Payments;
             decimal plativUkupno = 0;
@@ -162,11 +163,17 @@ namespace Albeno.Pos.LoyaltyWeb {
             // The result replaces the card info response, so after posting LoyaltyCardInfoResponse
             // holds the transaction reply, not the original card lookup.
             cardInfoResponce = LoyaltyCardSetTransaction(SetTransactionOnLine);
-
+            }
+            catch (Exception ex) {
+                Logger.Log.InfoFormat("Error on loyalty Lantario card LoyaltyCardSetTransaction call: {0} {1}", l_cardNumber, ex.Message);
+                return false;
+            }
+            finally {
             //GUI
             wp.SpeedUp();
             wp.Hide();
             wp.Close();
+            }
 
             if (cardInfoResponce == null) {
                 if (Logger.Log.IsInfoEnabled) {
@@ -397,7 +404,7 @@ namespace Albeno.Pos.LoyaltyWeb {
                     messageGUI = errorMessage.Length > 0 ? errorMessage.ToUpper() : string.Format("{0} {1}", Strings.List[769], cardNo);
                     Logger.Log.InfoFormat(messageGUI + ": {0}", cardNo);
 
-                    if (cardInfoResponce.Status.statusId == -20999) {
+                    if (cardInfoResponce.Status != null && cardInfoResponce.Status.statusId == -20999) {
                         return true;
                     }
                     return false;
