@@ -275,38 +275,38 @@ namespace Albeno.Pos.LoyaltyWeb
                 {
                     error = (string.IsNullOrEmpty(cardNumber) ? ERROR_200_NOCARD : ERROR_200 + descriptionerror);
 
-                    Logger.Log.InfoFormat(error + ": {0} (ili pogrešni ulazni parametri; valuta, šifarnici)", cardNumber);
-                    return new ErrorsValidation(string.Format(error + ": {0} (ili pogrešni ulazni parametri; valuta, šifarnici)", cardNumber), false);
+                    Logger.Log.InfoFormat("{0}: {1} (ili pogrešni ulazni parametri; valuta, šifarnici)", error, cardNumber);
+                    return new ErrorsValidation(string.Format("{0}: {1} (ili pogrešni ulazni parametri; valuta, šifarnici)", error, cardNumber), false);
                 }
                 else if (responce.httpStatusCode == HttpStatusCode.Unauthorized)
                 {
                     error = ERROR_401 + descriptionerror;
 
-                    Logger.Log.InfoFormat(error + ": {0}", cardNumber);
-                    return new ErrorsValidation(string.Format(error + ": {0} ", cardNumber), false);
+                    Logger.Log.InfoFormat("{0}: {1}", error, cardNumber);
+                    return new ErrorsValidation(string.Format("{0}: {1} ", error, cardNumber), false);
                 }
                 else if (responce.httpStatusCode == HttpStatusCode.InternalServerError)
                 {
                     error = ERROR_500 + descriptionerror;
 
-                    Logger.Log.InfoFormat(error + ": {0}", cardNumber);
-                    return new ErrorsValidation(string.Format(error + ": {0} ", cardNumber), false);
+                    Logger.Log.InfoFormat("{0}: {1}", error, cardNumber);
+                    return new ErrorsValidation(string.Format("{0}: {1} ", error, cardNumber), false);
 
                 }
                 else if (responce.httpStatusCode == HttpStatusCode.RequestTimeout)
                 {
                     error = ERROR_408 + descriptionerror;
 
-                    Logger.Log.InfoFormat(error + ": {0}", cardNumber);
-                    return new ErrorsValidation(string.Format(error + ": {0} ", cardNumber), true);
+                    Logger.Log.InfoFormat("{0}: {1}", error, cardNumber);
+                    return new ErrorsValidation(string.Format("{0}: {1} ", error, cardNumber), true);
 
                 }
                 else if (responce.httpStatusCode == HttpStatusCode.ServiceUnavailable)
                 {
                     error = ERROR_503 + descriptionerror;
                     
-                    Logger.Log.InfoFormat(error + ": {0}", cardNumber);
-                    return new ErrorsValidation(string.Format(error + ": {0} ", cardNumber), false);
+                    Logger.Log.InfoFormat("{0}: {1}", error, cardNumber);
+                    return new ErrorsValidation(string.Format("{0}: {1} ", error, cardNumber), false);
 
                 }
 
