@@ -103,13 +103,19 @@ namespace Albeno.Pos.LoyaltyWeb
                     // avoid duplicate handlers on later calls.
                     ESIR_API.Configuration.OnPrintJournalEvent += new PinRequiredDelegate(Configuration_OnPrintJournalEvent);
                     ErrorInvoiceResponse response = ESIR_API.Configuration.Fiscalize(parameters, invoiceRegister);
-                    // An error is only logged; processing continues and reads InvoiceResponse
-                    // below.
+                    // An error is logged; processing continues and reads InvoiceResponse
+                    // below when one was returned.
                     if (response.Error != null)
                     {
                         OnLogger.OnErrorLog("GENETARING RECEIPT COPY FOR VRECEIPT >> " + response.Error.Message);
                     }
                     ESIR_API.Configuration.OnPrintJournalEvent -= new PinRequiredDelegate(Configuration_OnPrintJournalEvent);
+                    if (response.InvoiceResponse == null)
+                    {
+                        waitForm.Hide();
+                        waitForm.Close();
+                        return;
+                    }
                     string qr = response.InvoiceResponse.VerificationQRCode;
                 
                     GenerateReceiptStringCollection ReceiptStringCollection = new GenerateReceiptStringCollection();
