@@ -107,9 +107,9 @@ namespace Albeno.Pos.ProfitApp
             PaymentAccountSuperCard paymentAccountCardInfoLeft = null;
             PaymentAccountSuperCard paymentAccountSuperCardRigth = null;
 
-            // Reaching AccountSummary.balance is not guarded; only a missing item list is checked
+            // A missing account summary, balance section or item list is checked
             // before the try block.
-            if (this.cardResponce.AccountSummary.balance.accountBalanceItems == null)
+            if (this.cardResponce.AccountSummary == null || this.cardResponce.AccountSummary.balance == null || this.cardResponce.AccountSummary.balance.accountBalanceItems == null)
             {
                 
                 OnLogger.OnInfoLog("cardResponce.AccountSummary.balance.accountBalanceItems is null");
