@@ -354,6 +354,11 @@ namespace Albeno.Pos
             copy.Count = Count;
             copy.Ean = Ean;
             copy.OriginalPrice = OriginalPrice;
+            copy.Cover = Cover;
+            copy.CoverSecondary = CoverSecondary;
+            copy.Tariff = Tariff;
+            copy.CanChangePrice = CanChangePrice;
+            copy.CountKpos2 = CountKpos2;
 
 
             foreach (DiscountParameters dp in LoyaltyDiscounts)
