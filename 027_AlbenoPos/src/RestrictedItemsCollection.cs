@@ -53,6 +53,7 @@ namespace Albeno.Pos
                             this[i].Voided = true;
                             this[i + 1].Voided = true; // lets remove it , so we don't need to check it in next itteration
                             restrict = true;
+                            i++;
                         }
                     }
                 }
