@@ -32,8 +32,8 @@ namespace Albeno.Pos.StartLife
 
         #region Instances
         /// <summary>
-        /// Static, so every instance shares this value and Show returns whatever the last button
-        /// press set, even one from an earlier dialog.
+        /// Static, so every instance shares this value. Show resets it to Cancel before each
+        /// dialog and returns the last button press set in that dialog.
         /// </summary>
         private static DialogResult drResult = DialogResult.OK;
         private LifeStartResponse results;
@@ -337,6 +337,7 @@ namespace Albeno.Pos.StartLife
             // StartPosition is Manual, so the form is centred on the primary screen here rather
             // than over the owner.
             form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
+            CardInfoStartLife.drResult = DialogResult.Cancel;
             form.ShowDialog(owner);
 
             return CardInfoStartLife.drResult;
