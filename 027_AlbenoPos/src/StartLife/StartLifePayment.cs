@@ -80,6 +80,15 @@ namespace Albeno.Pos.StartLife
             }
         }
 
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (SCO.Configuration.JE_SCO == true)
+            {
+                this.buttonEnd_Clicked(null, null);
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -271,6 +280,7 @@ namespace Albeno.Pos.StartLife
                     }
                     break;
                 case Keys.F12:
+                    this.result = 0M;
                     this.Close();
                     break;
             }
