@@ -275,6 +275,7 @@ namespace Albeno.Pos.UI.Controls
                 _Buffer = "";
                 _Total = 0;
                 this.Visible = _Header > 0;
+                Invalidate();
             }
         }
 
