@@ -269,6 +269,7 @@ namespace Albeno.Pos.UI.Controls
                 _Total = 0;
 
                 this.Visible = _Header > 0;
+                Invalidate();
             }
         }
 
