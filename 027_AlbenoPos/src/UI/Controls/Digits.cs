@@ -314,20 +314,20 @@ namespace Albeno.Pos.UI.Controls
 		/// </summary>
 		private int Ptr(Point point)
 		{
-			GraphicsPath region = new GraphicsPath();
-			GraphicsPathIterator iterator = new GraphicsPathIterator(path);
-
-			System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(this.Handle);
-
-			iterator.Rewind();
-
-			for ( int count = 0; count < iterator.SubpathCount; count++ )
+			using ( GraphicsPath region = new GraphicsPath() )
+			using ( GraphicsPathIterator iterator = new GraphicsPathIterator(path) )
+			using ( System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(this.Handle) )
 			{
-				iterator.NextMarker(region);
+				iterator.Rewind();
 
-				if ( region.IsVisible(point, graphics) )
+				for ( int count = 0; count < iterator.SubpathCount; count++ )
 				{
-					return count;
+					iterator.NextMarker(region);
+
+					if ( region.IsVisible(point, graphics) )
+					{
+						return count;
+					}
 				}
 			}
 

@@ -296,17 +296,18 @@ namespace Albeno.Pos.UI.Controls
     {
       // Hit testing walks the subpaths in order and returns the first key whose rectangle holds
       // the point, or -1 on a gap.
-      GraphicsPath path = new GraphicsPath();
-      GraphicsPathIterator iterator = new GraphicsPathIterator(this.path);
-      Graphics graphics = Graphics.FromHwnd(this.Handle);
-
-      iterator.Rewind();
-
-      for (int i = 0; i < iterator.SubpathCount; i++)
+      using (GraphicsPath path = new GraphicsPath())
+      using (GraphicsPathIterator iterator = new GraphicsPathIterator(this.path))
+      using (Graphics graphics = Graphics.FromHwnd(this.Handle))
       {
-        iterator.NextMarker(path);
+        iterator.Rewind();
 
-        if (path.IsVisible(point, graphics)) return i;
+        for (int i = 0; i < iterator.SubpathCount; i++)
+        {
+          iterator.NextMarker(path);
+
+          if (path.IsVisible(point, graphics)) return i;
+        }
       }
 
       return -1;
