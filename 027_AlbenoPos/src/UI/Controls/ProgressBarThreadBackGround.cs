@@ -349,6 +349,9 @@ namespace Albeno.Pos.UI.Controls
                 {
                     System.Threading.Thread.Sleep(this.SleepStep);
 
+                    this.Invoke((MethodInvoker)delegate
+                    {
+
                     // Red threshold uses integer percent of maxValue. Example: 30 * 75 / 100 =
                     // 22.5, so red starts once Percentage exceeds 22.5.
                     if (Percentage > (maxValue * ProcenatRedZone / 100) && !finishedOnTime)
@@ -363,13 +366,17 @@ namespace Albeno.Pos.UI.Controls
                         MessageProgressBar = Strings.List[573];
                         else
                         MessageProgressBar = Strings.List[572];
+                    });
                 }
                 else  
                 { 
+                    this.Invoke((MethodInvoker)delegate
+                    {
                     if (finishedOnTime)
                         MessageProgressBar = Strings.List[574];
                     else
                         MessageProgressBar = Strings.List[575];
+                    });
                 }
             }
         }
