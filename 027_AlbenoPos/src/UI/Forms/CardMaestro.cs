@@ -351,14 +351,15 @@ namespace Albeno.Pos.UI.Forms
         }
 
         /// <summary>
-        /// A single delete clears the whole local copy, while the field may lose only one
-        /// character. The two can then differ until the next separator-free entry.
+        /// A single delete removes the last character of the local copy, as the field may lose
+        /// only one character.
         /// </summary>
         protected override bool OnDelete()
         {
             lettersManual.OnDelete();
 
-            _buffer = string.Empty;
+            if (_buffer.Length > 0)
+                _buffer = _buffer.Substring(0, _buffer.Length - 1);
 
             return true;
         }
