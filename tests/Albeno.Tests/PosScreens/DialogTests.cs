@@ -228,6 +228,20 @@ namespace Albeno.Tests.PosScreens
         }
 
         [Fact]
+        public void TheCouponListOfAReceiptThatEarnsNoneIsEmpty()
+        {
+            // The Coupons button (MasterHandlers.buttonCoupons_Clicked) on a receipt that earns no coupon.
+            When<Coupon>(f =>
+            {
+                using (var bitmap = new System.Drawing.Bitmap(f.Width, f.Height))
+                using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+                    Press(f, "OnPaint", new PaintEventArgs(graphics, f.ClientRectangle));
+                f.Close();
+            });
+            Run(() => Coupon.Show(null, 0, new CouponsDisplayItemCollection()));
+        }
+
+        [Fact]
         public void PopupsShowTheirTexts()
         {
             using (var owner = new Form())

@@ -127,7 +127,7 @@ namespace Albeno.Pos.UI.Forms
 
 			// The header shows the count that was passed in, not displayItems.Count.
 			PaintHeader(e.Graphics, 0, string.Format("{0} - {1}", Strings.List[417], _Count));
-			for (int i = 0; i < pageSize; i++)
+			for (int i = 0; i < pageSize && currentPage * pageSize + i < displayItems.Count; i++)
 			{
 				// Rows start below the header (0–43) and the Previous button (44–87). Ten rows of
 				// 44 end at 528, where Next sits.
