@@ -558,7 +558,6 @@ namespace Albeno.Konfigurator
 				try
 				{
 					UcitajXMLFajl(openFileDialog1.FileName);
-					fileNameWithPath = openFileDialog1.FileName ;
 				}
 				catch (Exception ex)
 				{

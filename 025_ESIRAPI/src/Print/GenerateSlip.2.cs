@@ -125,25 +125,19 @@ namespace ESIR_API.Print
             // and lastLine stays empty.
             if (lines.Length > 0 && !String.IsNullOrEmpty(lines[0]))
             {
-                // Counts the lines the loop below prints, up to the last non-empty one, so that
-                // line is taken as the last text line.
+                // The last non-empty line is taken as the last text line.
                 int last = lines.Length - 1;
                 while (last > 0 && lines[last].Length == 0)
                     last--;
-                int linesCount = 0;
-                for (int k = 0; k <= last; k++)
-                    if (!string.IsNullOrEmpty(PadStringMargin() + lines[k]))
-                        linesCount++;
-                int i = 0;
-                foreach (var line in lines)
+                for (int i = 0; i <= last; i++)
                 {
+                    var line = lines[i];
                     // This is empty only when both the margin and the line are empty.
                     if (string.IsNullOrEmpty(PadStringMargin() + line))
                     {
                         continue;
                     }
-                    i++;                    
-                    if (i == linesCount)
+                    if (i == last)
                     {
                         lastLine = PadStringMargin() + line;
                         break;                        

@@ -160,27 +160,18 @@ namespace ESIR_API.Print
                 {
                     last--;
                 }
-                int max = 0;
-                for (int i = 0; i <= last; i++)
-                {
-                    if (!string.IsNullOrEmpty(PadStringMargin() + journalLines[i]))
-                    {
-                        max++;
-                    }
-                }
 
-                int j = 0;
-                foreach (string journalLine in journalLines)
+                for (int j = 0; j <= last; j++)
                 {
+                    string journalLine = journalLines[j];
                     // The margin is prefixed before the test, so any non-empty margin makes empty
                     // lines count too.
                     if (!string.IsNullOrEmpty(PadStringMargin() + journalLine))
                     {
-                        j++;
                         // The last non-empty line goes to lastLine, and
                         // any lines after it are not used. Example: "A\r\nB\r\nC\r\n" splits into
                         // 4 parts, giving a journal of A and B and a lastLine of C.
-                        if (j == max)
+                        if (j == last)
                         {
                             lastLine = PadStringMargin() + journalLine;
                             break;

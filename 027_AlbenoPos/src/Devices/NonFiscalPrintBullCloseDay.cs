@@ -117,10 +117,7 @@ namespace Albeno.Pos.Devices
                 if (company == null)
                 {
                     company = new CompanyData();
-                    company.Name = string.Empty;
-                    company.DepartmentName = string.Empty;
-                    company.DepartmentAddress = string.Empty;
-                    company.DepartmentCity = string.Empty;
+                    company.InitEmpty();
                     host.GetCompanyData(host.PosNumber, company);
                 }
             }
