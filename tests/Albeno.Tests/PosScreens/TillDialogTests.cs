@@ -82,6 +82,33 @@ namespace Albeno.Tests.PosScreens
             Show(deposits, f => Key(f, Keys.Escape));
         }
 
+        /// <summary>The test printer, with the amounts it is asked to book as deposits (0 reads its status).</summary>
+        private class BookingPrinter : Fp000, IFiscal
+        {
+            internal readonly List<decimal> Booked = new List<decimal>();
+
+            Errors IFiscal.Deposit(Deposit deposit, decimal amount)
+            {
+                Booked.Add(amount);
+                return base.Deposit(deposit, amount);
+            }
+        }
+
+        [Fact]
+        public void ACorrectedOpeningDepositIsTakenOffThePrinterAsOnTheServer()
+        {
+            // The deposit of an on-line fiscalization till with nothing sold yet (OnLineDepositUpdate): the printer's status
+            // (fp000's 100000) is booked off on the server against the out entry and then on the printer, which the message
+            // tells; then the 500 keyed.
+            Host host = Till();
+            var printer = new BookingPrinter();
+            var deposits = new Deposits(host, printer, host.User.Ptr);
+            deposits.StartOnDemand(DepositOnLineType.DepositInCorrection);
+            When<Albeno.Pos.UI.Forms.Message>(f => Key(f, Keys.Escape));
+            Show(deposits, f => { Type(f, "500"); Press(f, "OnEnter"); });
+            Assert.Equal(new[] { 0m, 500m, -100000m }, printer.Booked);
+        }
+
         [Fact]
         public void RefundArchiveAndJournalDialogsShowTheTillsRecords()
         {

@@ -224,7 +224,7 @@ namespace Albeno.Pos.UI.Forms {
                     Errors result = fiscal.Deposit(deposit2, amount);
                     if (result == null) {
                         // In a correction, the full status is first booked on the server, negated,
-                        // against the first Back entry of the sector. If that save fails, -Status
+                        // against the first Back entry of the sector. If that save succeeds, -Status
                         // is booked on the device and the outcome is shown. Processing then goes
                         // on to save the keyed amount either way.
                         if (this.depositOnLineType == DepositOnLineType.DepositInCorrection) {
@@ -234,7 +234,7 @@ namespace Albeno.Pos.UI.Forms {
                                     break;
                                 }
                             }
-                            if (result != null) {
+                            if (result == null) {
                                 result = fiscal.Deposit(deposit2, -this.deposit.Status);
                                 Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[83], Albeno.Pos.UI.Strings.List[result == null ? 113 : 114]);
                             }
