@@ -17,10 +17,12 @@ namespace Albeno.Pos.UI.Forms
             };
             notifier.Text = "Albeno ESIR";
             notifier.Tag = "Albeno ESIR";
-            // The NotifyIcon is disposed right after the balloon is requested, so the tray icon
-            // can vanish before the 3000 ms timeout ends.
+            // The NotifyIcon is disposed once the balloon is closed or clicked, or when the
+            // application exits, so the tray icon stays until the balloon is gone.
+            notifier.BalloonTipClosed += (s, e) => notifier.Dispose();
+            notifier.BalloonTipClicked += (s, e) => notifier.Dispose();
+            Application.ApplicationExit += (s, e) => notifier.Dispose();
             notifier.ShowBalloonTip(3000);
-            notifier.Dispose();
         }
     }
 }
