@@ -263,15 +263,15 @@ namespace Albeno.Pos.UI.Forms
 			measureTextWidth = this.GetWidthMeasurestring(Strings.List[812] + " ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[812] + "   ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(splitSize + 8 + 2, 295, splitSize - padding * 2, 20), Formats.LeftEllipsisWrap);
 			temp = CardVSAvailableForIssue;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 295, splitSize - Width - padding * 2, 20), Formats.LeftEllipsisWrap);
+			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 295, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(Strings.List[813] + "   ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[813] + "   ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(splitSize + 8 + 2, 320, splitSize - padding * 2, 20), Formats.LeftEllipsisWrap);
 			temp = CardVSIssued;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 320, splitSize - Width - padding * 2, 20), Formats.LeftEllipsisWrap);
+			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 320, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(Strings.List[814] + "    ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[814] + "    ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(splitSize + 8 + 2, 345, splitSize - padding * 2, 20), Formats.LeftEllipsisWrap);
 			temp = CardCardVSUsed;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 345, splitSize - Width - padding * 2, 20), Formats.LeftEllipsisWrap);
+			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 345, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
 
 			// Footer bar
 			e.Graphics.FillRectangle(Brushes.GrayLight, 0, Height - 58, Width, 58);
