@@ -549,8 +549,14 @@ namespace Albeno.Pos.UI.Forms
                     return new EftPaymentGiftCardHelper();
                 }
 
-                // Reached with data possibly null. In that case dereferencing data throws, and no
-                // catch block here handles that exception type.
+                // A missing response from the terminal is handled like a terminal error.
+                if (data == null)
+                {
+                    waitProgress.SpeedUp(); waitProgress.Hide(); waitProgress.Close();
+                    Message.Show(this, Strings.List[0], Strings.List[477], Strings.List[501], textAmount.Location);
+                    DialogResult = DialogResult.Abort;
+                    return new EftPaymentGiftCardHelper();
+                }
                 EftTransactionDataReceived eftTransactionDataReceived = new EftTransactionDataReceived
                             (
                             EftTransactionType.Gift,
