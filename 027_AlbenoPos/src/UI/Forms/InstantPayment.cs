@@ -546,7 +546,13 @@ namespace Albeno.Pos.UI.Forms
                 }
                 else
                 {
-                    posLocal = int.Parse(posPomLocal.ToString().Replace(sectorIDLocal.ToString(),""));
+                    string posRestLocal = posPomLocal.ToString().Replace(sectorIDLocal.ToString(),"");
+                    if (posRestLocal.Length == 0)
+                    {
+                        // The number is only repeats of the sector id, so just the leading one is dropped.
+                        posRestLocal = posPomLocal.ToString().Substring(sectorIDLocal.ToString().Length);
+                    }
+                    posLocal = int.Parse(posRestLocal);
                 }
             }         
 
