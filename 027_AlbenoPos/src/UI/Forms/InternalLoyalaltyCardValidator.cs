@@ -81,7 +81,7 @@ namespace Albeno.Pos.UI.Forms
                 Logger.Log.InfoFormat("Ideintfying internal card as loyalty, track = {0}, alterTrack = {1}, manual = {2}, bufferRight = {3}", track, alterTrack, manual, bufferRight);
             }
 
-            if(result.DialogResult == DialogResult.OK)
+            if(result.DialogResult == DialogResult.OK && host.Carder != null)
             {
                 Albeno.Pos.CardsServer.Card card = new Albeno.Pos.CardsServer.Card();
                 Wait wait = Wait.Show(Strings.List[166]);
@@ -234,7 +234,7 @@ namespace Albeno.Pos.UI.Forms
                 Logger.Log.InfoFormat("Ideintfying internal card as loyalty, track = {0}, alterTrack = {1}, manual = {2}, bufferRight = {3}", track, alterTrack, manual, bufferRight);
             }
 
-            if (result.DialogResult == DialogResult.OK)
+            if (result.DialogResult == DialogResult.OK && host.Carder != null)
             {
                 Albeno.Pos.CardsServer.Card card = new Albeno.Pos.CardsServer.Card();
                 Wait wait = Wait.Show(Strings.List[166]);
@@ -309,6 +309,7 @@ namespace Albeno.Pos.UI.Forms
         {
             cardNumber = null;
             owner.Buffer = null;
+            loyaltyDiscounts = new LoyaltyDiscounts();
 
             Guid track = Guid.Empty;
             string alterTrack = parser.Buffer;
@@ -330,8 +331,8 @@ namespace Albeno.Pos.UI.Forms
             {
                 cardNumber = host.Carder.Card.Ptr.ToString(CultureInfo.InvariantCulture);
                 loyaltyDiscounts.LoyaltyPtr = cardNumber;
-                // The discount list is not reset in this method, so new entries are added to
-                // whatever the list already holds.
+                // The discount list is reset at the start of this method, so it holds only
+                // this card's entries.
                 foreach (Albeno.Pos.CardsServer.LoyaltyCardDiscount discount in host.Carder.Card.LoyaltyCardDiscounts)
                 {
                     loyaltyDiscounts.DiscountList.Add(new LoyaltyDiscount { DiscountType = (Pos.Discounts.DiscountType)discount.DiscountType, PtrDiscount = discount.PtrDiscount });
@@ -346,6 +347,7 @@ namespace Albeno.Pos.UI.Forms
                 return string.Empty;
             }
 
+            owner.Buffer = owner;
             return error;
         }
 
