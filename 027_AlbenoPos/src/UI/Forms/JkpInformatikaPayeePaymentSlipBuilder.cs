@@ -78,15 +78,17 @@ namespace Albeno.Pos.UI.Forms
             string InoviceNumber = bc.Trim().Substring(0, bc.Trim().Length - 4);
 
             decimal hu = 0;
+            string digits = SifraRadnik.Trim() + RedBroj.Trim() + InoviceNumber.Trim();
             try
             {
                 // A non-numeric value, or one longer than Int64 allows, falls back to 0, which
                 // gives check number 98.
-                hu = (decimal)Convert.ToInt64(SifraRadnik.Trim() + RedBroj.Trim() + InoviceNumber.Trim());
+                hu = (decimal)Convert.ToInt64(digits);
             }
             catch
             {
                 hu = 0;
+                digits = "0";
             }
 
             int kont = 0;
@@ -112,7 +114,7 @@ namespace Albeno.Pos.UI.Forms
 
             // The check number is not zero-padded, so a value below 10 is a single digit, for
             // example "5-...".
-            PnB = konts + "-" + hu;
+            PnB = konts + "-" + digits;
 
             return PnB;
         }
