@@ -900,10 +900,10 @@ namespace Albeno.Pos.UI.Forms
                         using (MemoryStream memoryStream = new MemoryStream(qrCodeBinaryBase64ByteArray, 0, qrCodeBinaryBase64ByteArray.Length))
                         {
                             image = Image.FromStream(memoryStream, true);
+                            // Copied into a new bitmap because an Image loaded from a stream needs
+                            // that stream kept open, so the copy is made before it is disposed.
+                            pbQrCode.Image = new Bitmap(image, new Size(195, 195));
                         }
-                        // Copied into a new bitmap because an Image loaded from a stream needs
-                        // that stream kept open, and this one is disposed above.
-                        pbQrCode.Image = new Bitmap(image, new Size(195, 195));
                     }
                 }
                 catch
@@ -937,6 +937,10 @@ namespace Albeno.Pos.UI.Forms
             }
             // Rebuilds the original fiscal request from the stored JSON payload; a payload that
             // yields null prints nothing.
+            if (journalListItem == null || string.IsNullOrEmpty(journalListItem.Payload))
+            {
+                return;
+            }
             InvoiceFiscalizationRequest invoiceFiscalizationRequest = JsonConvert.DeserializeObject<InvoiceFiscalizationRequest>
                 (
                     journalListItem.Payload,
