@@ -211,6 +211,10 @@ namespace Albeno.Pos.UI.Forms
             {
                 // If this runs on the UI thread while a tick is blocked in Invoke, the wait only
                 // ends once that Invoke can be served.
+                if (!this.InvokeRequired)
+                {
+                    Application.DoEvents();
+                }
                 System.Threading.Thread.Sleep(10);
             }
 
