@@ -220,6 +220,9 @@ namespace Albeno.Pos.UI.Forms
                         buttonOk_Clicked(null, null);
                         break;
 
+                    case Keys.Escape:
+                        return OnEscape();
+
                     case Keys.Up:
                     case Keys.Down:
                         resultsSearch.OnArrow(keys);
