@@ -319,7 +319,7 @@ namespace Albeno.Pos.UI.Forms
                                 ReverseReceiptLoyaltyCards(receiptsMaster.Receipt);
                                 buttonLoyalty.Ptr = loyaltyButtonChoiceModifier.ButtonPtr;
                             }
-                            if (host.Carder.Alter)
+                            if (host.Carder != null && host.Carder.Alter)
                             {
                                 Albeno.Pos.UI.Forms.CardsAlter cards = Albeno.Pos.UI.Forms.CardsAlter.Show(this, host, Albeno.Pos.UI.Forms.Base.Touch);
                                 Refresh();
@@ -553,6 +553,8 @@ namespace Albeno.Pos.UI.Forms
                                 if (errorsResults != null)
                                 {
                                     Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[894], errorsResults.Message);
+                                    Ptr = 1;
+                                    receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                     return;
                                 }
                                 if (!CheckUnusedBarcodes(draft))

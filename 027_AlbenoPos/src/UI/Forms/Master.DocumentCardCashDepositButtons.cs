@@ -299,6 +299,18 @@ namespace Albeno.Pos.UI.Forms
                 return true;
             }
 
+            long documentNumber;
+            if (!long.TryParse(textDialog.DialogText, out documentNumber))
+            {
+                Message.Show(
+                    this,
+                    Strings.List[0],
+                    Strings.List[456],
+                    Strings.List[693]
+                );
+                return true;
+            }
+
             Wait w = Wait.Show(Strings.List[456]);
 
             // GetDocument fills this with item Ptr mapped to quantity. Each pair becomes one
@@ -311,7 +323,7 @@ namespace Albeno.Pos.UI.Forms
                 dictionary,
                 (int)this.host.User.Point.Sector.Unit.Ptr,
                 genericDocumentChoice.SelectedCode,
-                Convert.ToInt64(textDialog.DialogText)
+                documentNumber
             );
 
             if (errors != null)
@@ -380,7 +392,7 @@ namespace Albeno.Pos.UI.Forms
                         this.buttonLoyalty.Ptr = loyaltyButtonChoiceModifier.ButtonPtr;
                     }
 
-                    if (host.Carder.Alter)
+                    if (host.Carder != null && host.Carder.Alter)
                     {
                         CardsAlter cardsAlter = CardsAlter.Show(this, host, Base.Touch);
                         Refresh();
@@ -656,7 +668,8 @@ namespace Albeno.Pos.UI.Forms
                         return;
                     }
                     // Ptr 3 marks the cash-entry stage. It is set only after PerformPayments has not taken
-                    // over, and is reset to 1 if the unused-barcode check is refused.
+                    // over, and is reset to 1 if the draft modification fails or the unused-barcode
+                    // check is refused.
                     Ptr = 3;
                     Draft draft = receiptsMaster.Draft();
 
@@ -664,6 +677,8 @@ namespace Albeno.Pos.UI.Forms
                     if (bodyModifyError != null)
                     {
                         Message.Show(this, Strings.List[0], Strings.List[894], bodyModifyError.Message);
+                        Ptr = 1;
+                        receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                         return;
                     }
                     if (!this.CheckUnusedBarcodes(draft))
@@ -719,7 +734,7 @@ namespace Albeno.Pos.UI.Forms
                             return;
                         }
                     }
-                    else if (RightsUser(18, Strings.List[194]) == 0)
+                    else if (RightsUser(18, Strings.List[194]) <= 0)
                     {
                         return;
                     }
@@ -747,7 +762,7 @@ namespace Albeno.Pos.UI.Forms
                         return;
                     }
                 }
-                else if (RightsUser(18, Strings.List[194]) == 0)
+                else if (RightsUser(18, Strings.List[194]) <= 0)
                 {
                     return;
                 }
