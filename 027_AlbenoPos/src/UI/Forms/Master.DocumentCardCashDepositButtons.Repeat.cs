@@ -244,12 +244,24 @@ namespace Albeno.Pos.UI.Forms
                             Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[456], Albeno.Pos.UI.Strings.List[458]);
                             return true;
                         }
+                        // DialogText is converted before the wait window opens. The dialog only
+                        // bounds the length, so non-digit or overflowing input is refused here.
+                        long idDocument;
+                        try { idDocument = Convert.ToInt64(idDialogToShow.DialogText); }
+                        catch (FormatException)
+                        {
+                            Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[456], Albeno.Pos.UI.Strings.List[693]);
+                            return true;
+                        }
+                        catch (OverflowException)
+                        {
+                            Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[456], Albeno.Pos.UI.Strings.List[693]);
+                            return true;
+                        }
                         Albeno.Pos.UI.Forms.Wait pleaseWait = Albeno.Pos.UI.Forms.Wait.Show(Albeno.Pos.UI.Strings.List[456]);
                         IDictionary<int, decimal> quantities = new Dictionary<int, decimal>();
                         Albeno.Pos.Search.ResultCollection searchResult = new Albeno.Pos.Search.ResultCollection();
-                        // DialogText is converted without a guard. The dialog only bounds the
-                        // length, so non-digit input throws here.
-                        Errors errorsResults = host.Server.GetDocument(searchResult, quantities, (int)host.User.Point.Sector.Unit.Ptr, dialogToShow.SelectedCode, Convert.ToInt64(idDialogToShow.DialogText));
+                        Errors errorsResults = host.Server.GetDocument(searchResult, quantities, (int)host.User.Point.Sector.Unit.Ptr, dialogToShow.SelectedCode, idDocument);
                         if (errorsResults != null)
                         {
                             pleaseWait.Close();
@@ -313,6 +325,7 @@ namespace Albeno.Pos.UI.Forms
                             if (receiptModifiersManager.IsActive)
                             {
                                 if (false == Permit.Show(this, Albeno.Pos.UI.Strings.List[421], Albeno.Pos.UI.Strings.List[425])) {
+                                  buffer = this;
                                   return;
                                 }
                                 DeactivateLoyalty();

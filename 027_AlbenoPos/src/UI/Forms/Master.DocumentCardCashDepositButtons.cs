@@ -374,8 +374,8 @@ namespace Albeno.Pos.UI.Forms
                 if (receiptsMaster.Receipt.Total > decimal.Zero && (!host.User.Point.Sector.Cover || Cover()) && (host.User.Point.Sector.Gratis == null || !Gratis()))
                 {
                     // buffer is cleared for the duration of the card dialogs and set back to this
-                    // form only when the guarded block completes. Returning at the loyalty
-                    // confirmation leaves it null.
+                    // form when the guarded block completes or returns at the loyalty
+                    // confirmation.
                     this.buffer = null;
 
                     // Only one loyalty source may be active. Switching requires confirmation, then
@@ -385,6 +385,7 @@ namespace Albeno.Pos.UI.Forms
                     {
                         if (!Permit.Show(this, Strings.List[421], Strings.List[425]))
                         {
+                            buffer = this;
                             return;
                         }
                         this.DeactivateLoyalty();
