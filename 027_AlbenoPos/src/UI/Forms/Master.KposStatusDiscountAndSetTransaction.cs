@@ -244,7 +244,8 @@ namespace Albeno.Pos.UI.Forms
             {
                 // Without a loyalty customer the pending redeem offer is confirmed with a null
                 // second argument.
-                ILoyaltySuperCardRedeemOffer.OnConfirmRedeemOffer(ILoyaltySuperCardRedeemOffer.LoyaltyCardRedeemOfferResponse, null);
+                if (ILoyaltySuperCardRedeemOffer != null)
+                    ILoyaltySuperCardRedeemOffer.OnConfirmRedeemOffer(ILoyaltySuperCardRedeemOffer.LoyaltyCardRedeemOfferResponse, null);
             }
 
             if (ILoyaltySuperCardRedeemOffer != null)
