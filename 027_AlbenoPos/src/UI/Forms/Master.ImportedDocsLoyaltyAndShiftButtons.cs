@@ -347,8 +347,11 @@ namespace Albeno.Pos.UI.Forms
                 }
 
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                Albeno.Pos.Logger.Log.Error("Fiscal printing of imported documents failed.", ex);
+                Message.Show(this, Strings.List[0], Strings.List[2], Strings.List[222]);
+            }
         }
 
         public void buttonDisplay_Clicked(object sender, EventArgs e)
@@ -392,6 +395,7 @@ namespace Albeno.Pos.UI.Forms
                     Errors eModify = ModifyDraft(draft, objectType);
                     if (eModify != null)
                     {
+                        receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                         Message.Show(this, Strings.List[0], Strings.List[894], eModify.Message);
                         return;
                     }
