@@ -219,7 +219,10 @@ namespace Albeno.Pos.UI.Forms
                 {
                     // With no loyalty customer identified, the pending redeem offer is still
                     // confirmed with a null second argument.
-                    this.ILoyaltySuperCardRedeemOffer.OnConfirmRedeemOffer(this.ILoyaltySuperCardRedeemOffer.LoyaltyCardRedeemOfferResponse, null);
+                    if (this.ILoyaltySuperCardRedeemOffer != null)
+                    {
+                        this.ILoyaltySuperCardRedeemOffer.OnConfirmRedeemOffer(this.ILoyaltySuperCardRedeemOffer.LoyaltyCardRedeemOfferResponse, null);
+                    }
                 }
 
                 // The redeem offer is deactivated after every sale on this path, with or without a
