@@ -114,6 +114,7 @@ namespace Albeno.Pos.UI.Forms
 			if (errors != null)
 			{
 				Message.Show(this, Strings.List[0], Strings.List[894], errors.Message);
+                receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 				return;
 			}
 			Albeno.Pos.Basket basket = null;
@@ -264,6 +265,7 @@ namespace Albeno.Pos.UI.Forms
 			if (!CheckUnusedBarcodes(draft))
 			{
 				unusedBarcodesChecked = false;
+                receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 				return;
 			}
 		    Logger.Log.Debug("Closing bill.");
@@ -706,7 +708,7 @@ namespace Albeno.Pos.UI.Forms
 	                                if (errors != null)
 	                                {
 	                                    Message.Show(this, Strings.List[0], Strings.List[83],
-	                                                 Strings.List[(errors = fiscal.Deposit(depositStatus, dateAllowedFromInouts)) == null
+	                                                 Strings.List[(errors = fiscal.Deposit(depositStatus, -dateAllowedFromInouts)) == null
 	                                                                  ? 113
 	                                                                  : 114]);
 	                                }
