@@ -91,6 +91,7 @@ namespace Albeno.Pos.UI.Forms
 										bool flag8 = errors2 != null;
 										if (flag8)
 										{
+											this.receiptModifiersManager.ReverseReceipt(this.receiptsMaster.Receipt);
 											Message.Show(this, Strings.List[0], Strings.List[894], errors2.Message);
 										}
 										else
@@ -519,6 +520,12 @@ namespace Albeno.Pos.UI.Forms
 									Box box = this.receiptsMaster.Box();
 									box.Bonus = true;
 									box.Bonus0 = num2;
+									Errors errors7 = this.fiscal.Deposit(deposit2, 0m);
+									if (errors7 != null)
+									{
+										Message.Show(this, Strings.List[0], Strings.List[32], errors7.Message);
+										return;
+									}
 									this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Digits.Local), box.Items.Total.ToString("N2", Digits.LocalFull)));
 									Paids paids5 = new Paids(this.host, this.posTerminal, this.fiscal, box.Items.Total, deposit2, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive, GeneratePaymentsUserInterface.GetGeneratePaymentsUserInterface(new Draft(), 0), this.backsReturnedGoods, new PaymentImplemeterNull());
 									this.buffer = paids5;
@@ -672,6 +679,7 @@ namespace Albeno.Pos.UI.Forms
 							bool flag10 = errors != null;
 							if (flag10)
 							{
+								this.receiptModifiersManager.ReverseReceipt(this.receiptsMaster.Receipt);
 								Message.Show(this, Strings.List[0], Strings.List[894], errors.Message);
 							}
 							else
@@ -826,6 +834,7 @@ namespace Albeno.Pos.UI.Forms
 											if (flag26)
 											{
 												this.unusedBarcodesChecked = false;
+												this.receiptModifiersManager.ReverseReceipt(this.receiptsMaster.Receipt);
 											}
 											else
 											{

@@ -78,8 +78,8 @@ namespace Albeno.Pos.UI.Forms
                     RedeemOfferCheck();
 
                     // Applies the receipt modifiers after coupons and redeem offers have been
-                    // chosen. The unused-barcode, deposit-failure and cancelled-payment exits call
-                    // ReverseReceipt to undo this.
+                    // chosen. The draft-modification, unused-barcode, deposit-failure and
+                    // cancelled-payment exits call ReverseReceipt to undo this.
                     receiptModifiersManager.ModifyReceipt(BillClosingType.Normal, receiptsMaster.Receipt);
 
                     OnInitializeBillPromoMessage(PromoMessageOnScreenType.EndOfBill);
@@ -100,6 +100,7 @@ namespace Albeno.Pos.UI.Forms
                             if (error != null)
                             {
                                 Message.Show(this, Strings.List[0], Strings.List[894], error.Message);
+                                receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                 return;
                             }
                             // A rejection here clears the flag so the check runs again on the next
@@ -680,6 +681,12 @@ namespace Albeno.Pos.UI.Forms
                             Box box1 = receiptsMaster.Box();
                             box1.Bonus = true;
                             box1.Bonus0 = total1;
+                            Errors error = fiscal.Deposit(deposit, 0);
+                            if (error != null)
+                            {
+                                Message.Show(this, Strings.List[0], Strings.List[32], error.Message);
+                                return;
+                            }
 
                             fiscal.Display(
                                     String.Format("{0}{1,-10}{2,10}",
