@@ -170,9 +170,9 @@ namespace Albeno.Pos.UI.Forms
             if (receiptsMaster.Adds)
             {
                 // The search right is checked only when the point setting requires it; a level of
-                // zero refuses.
+                // zero or less refuses.
                 if (host.User.Point.StaticItems.GetBoolean(StaticItemType.EnableSearchItemByRights) &&
-                    RightsUser(31, Strings.List[66]) == 0)
+                    RightsUser(31, Strings.List[66]) <= 0)
                 {
                     return;
                 }
@@ -385,11 +385,11 @@ namespace Albeno.Pos.UI.Forms
                                     e = host.SetDeposit(backFromDepositType.Id, ortherRemaind, host.User.Ptr);
                                     if (e != null)
                                     {
-                                        // On a failed server record the same negative amount is
-                                        // sent to the fiscal device again, and the message shown
+                                        // On a failed server record the amount is put back
+                                        // into the fiscal device, and the message shown
                                         // depends on whether that second call succeeds (text 113)
                                         // or fails (text 114).
-                                        Message.Show(this, Strings.List[0], Strings.List[83], Strings.List[(e = fiscal.Deposit(dep, ortherRemaind)) == null ? 113 : 114]);
+                                        Message.Show(this, Strings.List[0], Strings.List[83], Strings.List[(e = fiscal.Deposit(dep, -ortherRemaind)) == null ? 113 : 114]);
                                     }
                                 }
                                 else
