@@ -91,11 +91,11 @@ namespace Albeno.Pos.UI.Forms
     {
       var epAutomaticPosUpdate = new EpAutomaticPosUpdate(host, posConfiguration, company.DepartmentId);
       // The automatic update is skipped on self-checkout (JE_SCO). When the update check returns
-      // false the form is closed. Execution still carries on to the following lines in this call,
-      // because there is no return after Close().
+      // false the form is closed and the rest of this call is skipped.
       if (!Albeno.Pos.SCO.Configuration.JE_SCO && !epAutomaticPosUpdate.AutomaticUpdate(this))
       {
         Close();
+        return;
       }
 
       // Journal tidying and log synchronisation run only for the TmSrb fiscal device. They are
@@ -323,9 +323,9 @@ namespace Albeno.Pos.UI.Forms
       {
         MessageAlert.Show(this, checkErrors.Message);
         
+        if (Base.Touch) holderStart.Visible = digitsStart.Visible = true;
         if (!checkErrors.Reset)
         {
-          if (Base.Touch) holderStart.Visible = digitsStart.Visible = true;
           if (buttonsController.GetButton(AdditionalButtonType.EndSession).Enabled)
           {
             buttonSessoff_Clicked(null, null);
@@ -642,6 +642,7 @@ namespace Albeno.Pos.UI.Forms
         {
           // Any recovery failure shows a plain message box, and the method still reaches the final
           // UI restore below.
+          receiptsMaster.SetAllowReceiptRecoverLog(true);
           MessageBox.Show(Ex.Message);
         }
       }

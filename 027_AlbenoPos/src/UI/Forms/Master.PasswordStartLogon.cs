@@ -299,18 +299,18 @@ namespace Albeno.Pos.UI.Forms
 				Errors errorCheckOldSession = oldSessionCheck.Validate();
 				promptMasterBufferValidator = new PromptMasterBufferValidator(host);
 
-				// A failed old-session check always stops logon. When the error does not ask for a
-				// reset, the keypad is restored and the session is ended, but only if EndSession
+				// A failed old-session check always stops logon. The keypad is restored; when the
+				// error does not ask for a reset, the session is also ended, but only if EndSession
 				// is enabled.
 				if (errorCheckOldSession != null)
 				{
 					MessageAlert.Show(this, errorCheckOldSession.Message);
+					if (Base.Touch)
+					{
+						holderStart.Visible = digitsStart.Visible = true;
+					}
 					if (!errorCheckOldSession.Reset)
 					{
-						if (Base.Touch)
-						{
-							holderStart.Visible = digitsStart.Visible = true;
-						}
 						if (buttonsController.GetButton(AdditionalButtonType.EndSession).Enabled)
 						{
 							buttonSessoff_Clicked(null, null);
@@ -676,6 +676,7 @@ namespace Albeno.Pos.UI.Forms
 					}
 					catch (Exception ex)
 					{
+						receiptsMaster.SetAllowReceiptRecoverLog(true);
 						MessageBox.Show(ex.Message);
 					}
 				}
