@@ -112,7 +112,7 @@ namespace Albeno.Pos.UI.Forms
               num8 = new Decimal(0);
             }
             // The percentage prompt appears only with two or more choices.
-            if (discountForcedConfiguration.ProcentiPopusta.Count > 1)
+            if (discountForcedConfiguration.ProcentiPopusta != null && discountForcedConfiguration.ProcentiPopusta.Count > 1)
             {
               using (ForcedDiscountPercentage discountPercentage1 = new ForcedDiscountPercentage((IEnumerable<DiscountForcedPercentageConfiguration>) discountForcedConfiguration.ProcentiPopusta, Strings.List[620] + " (" + discountForcedConfiguration.RazlogNaziv + ")", receiptItem.Fiscal.NameItemScreenDisplay))
               {
@@ -334,13 +334,13 @@ namespace Albeno.Pos.UI.Forms
           if (Logger.Log.IsDebugEnabled)
             Logger.Log.DebugFormat("Checking packaging for record {0}", (object) xReceiptRecord.Ptr);
           if (record.Cover != null && record.Cover.Ptr == xReceiptRecord.Ptr)
-            num2 += record.Count;
+            num2 += record.Count * record.Cover.Count;
           if (record.Ptr == xReceiptRecord.Ptr)
             num1 += record.Count;
         }
-        // Packaging already on the receipt plus the new count must not exceed the summed count of
-        // records whose Cover points to this Ptr. For example, 3 covering items, 2 packaging
-        // present and 2 added gives 4 > 3, which fails.
+        // Packaging already on the receipt plus the new count must not exceed the packaging units
+        // (count times Cover.Count) of records whose Cover points to this Ptr. For example, 3
+        // covering items of 1 unit each, 2 packaging present and 2 added gives 4 > 3, which fails.
         Decimal num3 = num1 + xCount;
         if (num3 > num2)
           str = Strings.List[232] + "-" + xReceiptRecord.Fiscal.Name;

@@ -141,7 +141,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 CurrentDiscountPercent = 0;
             }
-            if (discountForcedParameters.ProcentiPopusta.Count > 1)
+            if (discountForcedParameters.ProcentiPopusta != null && discountForcedParameters.ProcentiPopusta.Count > 1)
             {
                 using (ForcedDiscountPercentage forcedDiscountPercentage = new ForcedDiscountPercentage(discountForcedParameters.ProcentiPopusta, Strings.List[620] as string + " (" + discountForcedParameters.RazlogNaziv + ")", xReceiptItem.Fiscal.NameItemScreenDisplay))
                 {
@@ -375,10 +375,10 @@ namespace Albeno.Pos.UI.Forms
                 foreach (ReceiptRecord xReceiptRecord1 in receiptsMaster.Receipt.Records)
                 {
                     if (Logger.Log.IsDebugEnabled) Logger.Log.DebugFormat("Checking packaging for record {0}", xReceiptRecord.Ptr);
-                    // Adds up the quantities of records whose cover points at this record, and
-                    // separately the quantity of this record already on the receipt.
+                    // Adds up the packaging units (quantity times cover count) of records whose cover
+                    // points at this record, and separately the quantity of this record already on the receipt.
                     if (xReceiptRecord1.Cover != null && xReceiptRecord1.Cover.Ptr == xReceiptRecord.Ptr)
-                        chechCountPack = chechCountPack + xReceiptRecord1.Count;
+                        chechCountPack = chechCountPack + xReceiptRecord1.Count * xReceiptRecord1.Cover.Count;
 
                     if (xReceiptRecord1.Ptr == xReceiptRecord.Ptr)
                         chechCount = chechCount + xReceiptRecord1.Count;
