@@ -293,7 +293,11 @@ namespace Albeno.Pos.UI.Forms
 
                 if (count > 0)
                 {
-                    AddItemCountSCO(barkodValue, count, out getItemsDetailsResponceData);
+                    string retvalAdd = AddItemCountSCO(barkodValue, count, out getItemsDetailsResponceData);
+                    if (retvalAdd.Length > 0)
+                    {
+                        retval = retvalAdd;
+                    }
                     ModifierSCO();
                 }
             }

@@ -131,7 +131,7 @@ namespace Albeno.Pos.UI.Forms
                 addItem.itemPrice = ((int)(itemPrice));
                 addItem.optionalAmountInfo = ("KG");
                 addItem.referencePricePerUnit = ((int)(referencePricePerUnit));
-                addItem.referenceUnit = (record.Flags == (long)RecordFlags.Weight ? "KG" : "KO");
+                addItem.referenceUnit = ((record.Flags & (long)RecordFlags.Weight) == (long)RecordFlags.Weight ? "KG" : "KO");
 
                 itemPrice = itemPrice / 100;
                 itemPrice = (decimal)(Math.Round(itemPrice, 2)) * 100;
@@ -317,7 +317,11 @@ namespace Albeno.Pos.UI.Forms
 
                 if (countUlaz > 0)
                 {
-                    AddItemCountSCO(barkodS, countUlaz, out getItemsDetailsResponceData);
+                    string greskaAdd = AddItemCountSCO(barkodS, countUlaz, out getItemsDetailsResponceData);
+                    if (greskaAdd.Length > 0)
+                    {
+                        greska = greskaAdd;
+                    }
                     ModifierSCO();
                 }
             }
@@ -735,7 +739,7 @@ namespace Albeno.Pos.UI.Forms
 
                             pom.itemPrice = ((int)(itemPrice));
                             pom.referencePricePerUnit = ((int)(referencePricePerUnit));
-                            pom.referenceUnit = (draft.Items[i].Flags == (long)RecordFlags.Weight ? "KG" : "KO");
+                            pom.referenceUnit = ((draft.Items[i].Flags & (long)RecordFlags.Weight) == (long)RecordFlags.Weight ? "KG" : "KO");
                             pom.isVoidable = true;
 
                             itemPrice = itemPrice / 100;
@@ -764,7 +768,7 @@ namespace Albeno.Pos.UI.Forms
 
                     u.itemPrice = ((int)(itemPrice1));
                     u.referencePricePerUnit = ((int)(referencePricePerUnit1));
-                    u.referenceUnit = (draft.Items[i].Flags == (long)RecordFlags.Weight ? "KG" : "KO");
+                    u.referenceUnit = ((draft.Items[i].Flags & (long)RecordFlags.Weight) == (long)RecordFlags.Weight ? "KG" : "KO");
                     u.isVoidable = true;
 
                     itemPrice1 = itemPrice1 / 100;
