@@ -498,11 +498,13 @@ namespace Albeno.Pos.UI.Forms
       if (errors != null)
       {
         Message.Show(this, Strings.List[0], Strings.List[894], errors.Message);
+        unusedBarcodesChecked = false;
+        receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
         return;
       }
 
       // From here on, every refusal must call ReverseReceipt, because ModifyReceipt has already
-      // changed the receipt. The returns above this point happen before any modification.
+      // changed the receipt. The returns above ModifyReceipt happen before any modification.
       if (!CheckUnusedBarcodes(draft))
       {
         unusedBarcodesChecked = false;

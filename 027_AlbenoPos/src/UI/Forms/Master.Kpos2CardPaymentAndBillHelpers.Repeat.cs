@@ -566,6 +566,8 @@ namespace Albeno.Pos.UI.Forms
                     Strings.List[0],
                     Strings.List[894],
                     err.Message);
+                unusedBarcodesChecked = false;
+                receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                 return;
             }
 
