@@ -52,7 +52,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 countLenghtItems = countLenghtItems + textEntryAddItems.Length;
             }
-            if (messageLoyalty != null && messageLoyalty.untranslatableText != null && messageLoyalty.untranslatableText.Length > 0)
+            if (messageLoyalty != null && messageLoyalty.untranslatableText != null && messageLoyalty.untranslatableText.Length > 0 && (textEntryAddItems == null || Array.IndexOf(textEntryAddItems, this._TextEntryLoyalty) < 0))
             {
                 countLenghtItems = countLenghtItems + 1;
                 // The array grows by one slot to hold the loyalty note after all existing text
@@ -86,7 +86,7 @@ namespace Albeno.Pos.UI.Forms
             // The coupon note is handled after the loyalty note, so it lands after it in the
             // array. Its seqNr also counts the loyalty entry. Example: 3 items and 2 texts give
             // loyalty 6 and coupon 7.
-            if (messageCoupon != null && messageCoupon.untranslatableText != null && messageCoupon.untranslatableText.Length > 0)
+            if (messageCoupon != null && messageCoupon.untranslatableText != null && messageCoupon.untranslatableText.Length > 0 && (textEntryAddItems == null || Array.IndexOf(textEntryAddItems, this._TextEntryCoupon) < 0))
             {
                 countLenghtItems = countLenghtItems + 1;
                 // This array is built from textEntryAddItems after any loyalty note was added, so
@@ -881,11 +881,12 @@ namespace Albeno.Pos.UI.Forms
                 string ERROR_CODE_FINISHED_TRANSACTION = string.Empty;
                 try
                 {
-                    // An exception here is swallowed, and the code then stays empty.
+                    // An exception here is reported as the default failure text.
                     ERROR_CODE_FINISHED_TRANSACTION = PaymentCombineSCONew(this.PaymentTypeAmount, this.paidsSCO);
                 }
                 catch
                 {
+                    ERROR_CODE_FINISHED_TRANSACTION = "Neuspesan kraj izrade racuna";
                 }
                 // An empty code, or one starting with "*", counts as success. That text is kept
                 // for the callback, and tender state is cleared for the next sale.
