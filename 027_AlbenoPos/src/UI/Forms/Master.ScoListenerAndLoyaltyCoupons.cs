@@ -172,18 +172,19 @@ namespace Albeno.Pos.UI.Forms
                             nwStream.Close();
                             IsRunning = false;
                         }
+                        var currentData = returndata;
                         if (portno == PORT_MAIN)
                         {
                             ExecuteSecure(() =>
                             {
-                                processJSONMainPort(nwStream, returndata, TcpClientListener);
+                                processJSONMainPort(nwStream, currentData, TcpClientListener);
                             });
                         }
                         else if (portno == PORT_CANCEL)
                         {
                             ExecuteSecure(() =>
                             {
-                                processJSONCancelPort(nwStream, returndata, TcpClientListener);
+                                processJSONCancelPort(nwStream, currentData, TcpClientListener);
                             });
                         }
 
