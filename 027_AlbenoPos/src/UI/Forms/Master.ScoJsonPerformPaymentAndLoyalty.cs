@@ -202,14 +202,15 @@ namespace Albeno.Pos.UI.Forms
                 string error_CARD = String.Empty;
                 try
                 {
-                    // Any exception from the card call is swallowed, and paidsSCO then keeps
-                    // whatever it held before. The outcome is therefore judged by that object's
-                    // ERROR_SCO, which may come from an earlier attempt.
+                    // An exception from the card call, or a missing result, counts as a failed
+                    // payment, so the outcome never comes from an earlier attempt.
                     paidsSCO = PaymentCardSCO(PaymentTypeAmount,IS_MANUAL_PERFORM_PAYMENT);
+                    error_CARD = paidsSCO.ERROR_SCO;
                 }
-                catch { }
-
-                error_CARD = paidsSCO.ERROR_SCO;
+                catch
+                {
+                    error_CARD = "Placanje karticom nije uspelo.";
+                }
 
                 // An empty error text, or one starting with "*", counts as success. The loyalty
                 // and coupon handlers below use the same convention.
