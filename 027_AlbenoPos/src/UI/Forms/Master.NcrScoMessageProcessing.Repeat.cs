@@ -1260,7 +1260,6 @@ namespace Albeno.Pos.UI.Forms
                             error = ex.Message;
                         }
 
-                        error = string.Empty;
                         Thread.Sleep(3000);
                         ncrS = MITAVEL.NcrMessages.VoidTransactionB2(id, getCleanStringNonDiacritics(error));
                         bytesSent = Albeno.Pos.SCO.NCR_SCO.PrepareBytes(ncrS.GetXML(), "VoidTransaction");

@@ -519,7 +519,7 @@ namespace Albeno.Pos.UI.Forms
                                                                 this.ncrScoItemCollection.Add(new Albeno.Pos.SCO.NcrScoItem(recordgetItemDetails.Barcode, itemPrice, this.receiptItemgetItemDetails.Count, (this.ncrScoItemCollection.Count + 1)));
                                                                 price = itemPrice;
                                                                 itemDescription = MITAVEL.NcrMessages.ConvertUnicodeCharsOver(20, this.ItemDetails.itemDescription);
-                                                                this.bytesSent = new Albeno.Pos.SCO.MessageBuilderNCR().ItemSoldQuantityCover(itemDescription, recordgetItemDetails.Barcode, referencePricePerUnit.ToString(), this.ncrScoItemCollection.Count.ToString(), true, this.recordgetItemDetails.ItemAntiTheftTagSCO, 1);
+                                                                this.bytesSent = new Albeno.Pos.SCO.MessageBuilderNCR().ItemSoldQuantityCover(itemDescription, recordgetItemDetails.Barcode, referencePricePerUnit.ToString(), this.ncrScoItemCollection.Count.ToString(), true, this.recordgetItemDetails.ItemAntiTheftTagSCO, (int)itemScoNCR.KOLICINA);
                                                                 if (stream.CanWrite)
                                                                 {
                                                                     stream.Write(this.bytesSent, 0, this.bytesSent.Length);
@@ -634,10 +634,13 @@ namespace Albeno.Pos.UI.Forms
                     {
                         stream.Write(this.bytesSent, 0, this.bytesSent.Length);
                     }
-                    // This runs after the reply and the totals have been sent, and it runs whether
-                    // or not the receipt item was found above. The lane list is updated by item
+                    // This runs after the reply and the totals have been sent, and only when the
+                    // receipt item was changed above. The lane list is updated by item
                     // number and barcode.
-                    this.ncrScoItemCollection.ModifyQuantity(Albeno.Pos.SCO.Converter.Convert2Int(barCodeItemNo), itemQuantity, barcodeOnScreen);
+                    if (errMsg.Length == 0)
+                    {
+                        this.ncrScoItemCollection.ModifyQuantity(Albeno.Pos.SCO.Converter.Convert2Int(barCodeItemNo), itemQuantity, barcodeOnScreen);
+                    }
                     foreach (ReceiptItem itemRI in this.receiptsMaster.Receipt.Items)
                     {
                         DateTime dt;
@@ -869,19 +872,20 @@ namespace Albeno.Pos.UI.Forms
                     {
                         errMess = exx.Message;
                     }
-                    errMess = string.Empty;
                     msgNCR = MITAVEL.NcrMessages.VoidTransactionB2(transactionId, getCleanStringNonDiacritics(errMess));
                     this.bytesSent = Albeno.Pos.SCO.NCR_SCO.PrepareBytes(msgNCR.GetXML(), "VoidTransaction");
                     if (stream.CanWrite)
                     {
                         stream.Write(this.bytesSent, 0, this.bytesSent.Length);
                     }
-                    // EndTransaction always follows VoidTransaction, including when the id is
-                    // empty.
-                    this.bytesSent = EndTransactionNcrSco(transactionId);
-                    if (stream.CanWrite)
+                    // EndTransaction follows VoidTransaction only when the bill was voided.
+                    if (errMess.Length == 0)
                     {
-                        stream.Write(this.bytesSent, 0, this.bytesSent.Length);
+                        this.bytesSent = EndTransactionNcrSco(transactionId);
+                        if (stream.CanWrite)
+                        {
+                            stream.Write(this.bytesSent, 0, this.bytesSent.Length);
+                        }
                     }
                 }
                 else
@@ -1332,8 +1336,9 @@ namespace Albeno.Pos.UI.Forms
                                     retAutoEndBill = PaymentCombineSCONew(this.ncrScoItemCollection.RemoveEmptyPayments(), ((this.ncrScoItemCollection != null) && (this.ncrScoItemCollection.PAIDS_CARD != null)) ? this.ncrScoItemCollection.PAIDS_CARD : null);
                                     Albeno.Pos.SCO.OnLogger.OnDebugLog(string.Format("#DEBUG# ENDTRANSACTION on leftToPay <= 0...leftToPay = {0}, error = {1}", leftTotalToPay2, retAutoEndBill));
                                 }
-                                catch
+                                catch (Exception exx)
                                 {
+                                    retAutoEndBill = exx.Message;
                                 }
                                 // Only an empty or "*"-prefixed result lets the bill close. Any
                                 // other text takes the payment back out and starts the forced-void
@@ -1545,7 +1550,6 @@ namespace Albeno.Pos.UI.Forms
                                 {
                                     errMess = exx.Message;
                                 }
-                                errMess = string.Empty;
                                 // The 3000 ms wait comes after the bill is voided and before
                                 // VoidTransaction is sent.
                                 Thread.Sleep(3000);
