@@ -432,7 +432,7 @@ namespace Albeno.Pos.UI.Forms
         //NCR
         private void ScoServerStarter()
         {
-            // Any exception, including a bad IP address or a port already in use, is swallowed,
+            // Any exception, including a bad IP address or a port already in use, is logged,
             // and the SCO flag is then not set.
             try
             {
@@ -524,8 +524,9 @@ namespace Albeno.Pos.UI.Forms
 
                 }
             }
-            catch (Exception)
+            catch (Exception err)
             {
+                Logger.Log.Error("SCO server start failed", err);
             }
         }
 

@@ -130,7 +130,7 @@ namespace Albeno.Pos.UI.Forms
             }
             ncrXmlMessage.StringField("TenderType", leftToPay <= 0 ? "Cash" : string.Empty);
             // Ako je skenirana kartica dodaj <Points>, koristeci samo poslednjih 6 karaktera
-            if (ncrScoItemCollection.SUPER_CARD.Length > 0)
+            if (this.ncrScoItemCollection != null && ncrScoItemCollection.SUPER_CARD.Length > 0)
             {
                 ncrXmlMessage.IntegerField("Points", Albeno.Pos.SCO.StringExtension.GetStringTail(ncrScoItemCollection.SUPER_CARD, 6));
             }
@@ -436,8 +436,8 @@ namespace Albeno.Pos.UI.Forms
                             return;
                         }
 
-                        // IPAddress.Parse throws on a malformed AgentIp. The outer catch then ends
-                        // setup silently, possibly with some listeners already started.
+                        // IPAddress.Parse throws on a malformed AgentIp. The outer catch then logs
+                        // the error and ends setup, possibly with some listeners already started.
                         this.ipPointMain = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(this.IP_ADDRESS), this.PORT_MAIN);
                         this.ipPointCancel = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(this.IP_ADDRESS), this.PORT_CANCEL);
                         this.ipPointPosEvents = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(this.IP_ADDRESS), this.PORT_POSEVENTS);
@@ -454,7 +454,7 @@ namespace Albeno.Pos.UI.Forms
                         this.transactionCollectionSCO = new Albeno.Pos.SCO.TransactionCollectionSCO();
 
                         // Start binds the port and throws if it is taken. That error is also
-                        // swallowed by the outer catch.
+                        // logged by the outer catch.
                         TcpServerListenerMAIN = new System.Net.Sockets.TcpListener(this.ipPoints[0]);
                         TcpServerListenerMAIN.Start();
                         byte[] bytesFromDatagram = null;
@@ -485,8 +485,9 @@ namespace Albeno.Pos.UI.Forms
                     }
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception err)
             {
+                Logger.Log.Error("SCO server start failed", err);
             }
         }
 
