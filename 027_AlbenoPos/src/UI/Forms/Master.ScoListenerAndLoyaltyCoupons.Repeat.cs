@@ -170,16 +170,17 @@ namespace Albeno.Pos.UI.Forms
                         animation = false;
                     }
 
+                    string message = returndata;
                     if (portno == PORT_MAIN)
                     {
-                        Action act = () => processJSONMainPort(nwStream, returndata, TcpClientListener);
+                        Action act = () => processJSONMainPort(nwStream, message, TcpClientListener);
                         // The handler is queued on the UI thread, so this thread goes straight
                         // back to reading without waiting for it to finish.
                         ExecuteSecure(act);
                     }
                     else if (portno == PORT_CANCEL)
                     {
-                        Action act = () => processJSONCancelPort(nwStream, returndata, TcpClientListener);
+                        Action act = () => processJSONCancelPort(nwStream, message, TcpClientListener);
                         ExecuteSecure(act);
                     }
 
