@@ -560,8 +560,6 @@ namespace Albeno.Pos.UI.Forms
                         error = ex.Message;
                     }
 
-                    error = string.Empty;
-
                     ncrS = MITAVEL.NcrMessages.VoidTransactionB2(id, getCleanStringNonDiacritics(error));
                     bytesSent = Albeno.Pos.SCO.NCR_SCO.PrepareBytes(ncrS.GetXML(), "VoidTransaction");
 
@@ -570,11 +568,14 @@ namespace Albeno.Pos.UI.Forms
                         stream.Write(bytesSent, 0, bytesSent.Length);
                     }
 
-                    bytesSent = EndTransactionNcrSco(id);
-
-                    if (stream.CanWrite)
+                    if (error.Length == 0)
                     {
-                        stream.Write(bytesSent, 0, bytesSent.Length);
+                        bytesSent = EndTransactionNcrSco(id);
+
+                        if (stream.CanWrite)
+                        {
+                            stream.Write(bytesSent, 0, bytesSent.Length);
+                        }
                     }
 
                     return;
@@ -768,11 +769,12 @@ namespace Albeno.Pos.UI.Forms
 
                             List<Albeno.Pos.SCO.PaymentTypeSCO> payTypesArray = new List<Albeno.Pos.SCO.PaymentTypeSCO>();
                             payTypesArray.Add(new Albeno.Pos.SCO.PaymentTypeSCO(Albeno.Pos.SCO.PaymentsSCO.Card, Albeno.Pos.SCO.Converter.Convert2Int(MissingPayingValue), string.Empty));
-                            Paids paymentsSCO = PaymentCardSCO(payTypesArray, true);
+                            bool cancelReply = xp.GetFieldData("Cancel", "0") == "1";
+                            Paids paymentsSCO = cancelReply ? null : PaymentCardSCO(payTypesArray, true);
 
-                            string paymentCardResult = paymentsSCO.ERROR_SCO;
+                            string paymentCardResult = cancelReply ? string.Empty : paymentsSCO.ERROR_SCO;
                             otherSample = MissingPayingValue.ToString();
-                            if (xp.GetFieldData("Cancel", "0") != "1" && paymentCardResult.Length == 0 || paymentCardResult.StartsWith("*"))
+                            if (!cancelReply && (paymentCardResult.Length == 0 || paymentCardResult.StartsWith("*")))
                             {
                                 // uspesno paid
 
@@ -1034,8 +1036,9 @@ namespace Albeno.Pos.UI.Forms
                                 all2ErrorsPaymentCombine = PaymentCombineSCONew(ncrScoItemCollection.RemoveEmptyPayments(), ncrScoItemCollection != null && ncrScoItemCollection.PAIDS_CARD != null ? ncrScoItemCollection.PAIDS_CARD : null);
                                 OnLogger.OnDebugLog($"#DEBUG# ENDTRANSACTION on leftToPay <= 0...leftToPay = {leftToPayStatic}, error = {all2ErrorsPaymentCombine}");
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                all2ErrorsPaymentCombine = ex.Message;
                             }
                             bool endTransactionOk = all2ErrorsPaymentCombine.Length == 0 || all2ErrorsPaymentCombine.StartsWith("*");
 

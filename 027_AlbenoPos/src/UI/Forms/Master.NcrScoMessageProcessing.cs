@@ -1067,14 +1067,13 @@ namespace Albeno.Pos.UI.Forms
                                     }
                                     List<Albeno.Pos.SCO.PaymentTypeSCO> payments = new List<Albeno.Pos.SCO.PaymentTypeSCO>();
                                     payments.Add(new Albeno.Pos.SCO.PaymentTypeSCO(Albeno.Pos.SCO.PaymentsSCO.Card, Albeno.Pos.SCO.Converter.Convert2Int(amountCash), string.Empty));
-                                    Paids paidCard = PaymentCardSCO(payments, true);
-                                    string errorMessage = paidCard.ERROR_SCO;
+                                    bool cancelReply = ncrParser.GetFieldData("Cancel", "0") == "1";
+                                    Paids paidCard = cancelReply ? null : PaymentCardSCO(payments, true);
+                                    string errorMessage = cancelReply ? string.Empty : paidCard.ERROR_SCO;
                                     amount = amountCash.ToString();
-                                    // A reply with Cancel "1" is refused unless the card result
-                                    // starts with "*". The "*" result is accepted even when Cancel
-                                    // is "1".
-                                    if (((ncrParser.GetFieldData("Cancel", "0") != "1") && (errorMessage.Length == 0))
-                                        || errorMessage.StartsWith("*"))
+                                    // A reply with Cancel "1" is refused without calling the card
+                                    // terminal.
+                                    if (!cancelReply && ((errorMessage.Length == 0) || errorMessage.StartsWith("*")))
                                     {
                                         if (this.ncrScoItemCollection != null)
                                         {
