@@ -139,7 +139,7 @@ namespace Albeno.Pos.UI.Forms
 
             ncrxmlmsg.StringField("TenderType", leftToPay <= 0 ? "Cash" : string.Empty);
 
-            if (ncrScoItemCollection.SUPER_CARD.Length > 0)
+            if (ncrScoItemCollection != null && ncrScoItemCollection.SUPER_CARD.Length > 0)
             {
                 // Points holds only the last 6 characters of the card value.
                 ncrxmlmsg.IntegerField("Points", ncrScoItemCollection.SUPER_CARD.GetStringTail(6));
