@@ -80,6 +80,7 @@ namespace Albeno.Pos.UI.Forms
                     if (errors != null)
                     {
                         Message.Show(this, Strings.List[0], Strings.List[894], errors.Message);
+                        receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                         return;
                     }
 
@@ -106,6 +107,7 @@ namespace Albeno.Pos.UI.Forms
                                 ReverseReceiptLoyaltyCards(receiptsMaster.Receipt);
                                 buttonLoyalty.Ptr = loyaltyButtonChoiceModifier.ButtonPtr;
                             }
+                            receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                             return;
                         }
 
@@ -189,8 +191,8 @@ namespace Albeno.Pos.UI.Forms
                 }
 
                 // This runs when cover is refused, when the copy has no items, or after the bill
-                // path finishes. The early returns inside leave the receipt as modified at the
-                // start.
+                // path finishes. The early returns from the server save on leave the receipt as
+                // modified at the start.
                 receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
             }
         }

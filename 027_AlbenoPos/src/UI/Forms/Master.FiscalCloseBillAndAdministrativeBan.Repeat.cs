@@ -739,6 +739,7 @@ namespace Albeno.Pos.UI.Forms
             if (errors != null)
 			{
 				Albeno.Pos.UI.Forms.Message.Show(this, Albeno.Pos.UI.Masters.Strings.List[0], Albeno.Pos.UI.Masters.Strings.List[894], errors.Message);
+				receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 				return;
 			}
 			else
@@ -755,8 +756,8 @@ namespace Albeno.Pos.UI.Forms
 					ThreeStateResultType result = permit.Result;
 					int paymentTag = host.User.Point.Sector.PaymentMethodsAddministrativeBan.PaymentMethod.Id;
 					// Unless the cashier confirms with Ok, loyalty applied by the modifiers is
-					// undone and the loyalty button is restored. The receipt is reversed at the
-					// end of the method.
+					// undone and the loyalty button is restored. The receipt is reversed before
+					// returning.
 					if (result != ThreeStateResultType.Ok)
 					{
 						if (receiptModifiersManager.IsActive)
@@ -765,6 +766,7 @@ namespace Albeno.Pos.UI.Forms
 							ReverseReceiptLoyaltyCards(receiptsMaster.Receipt);
 							this.buttonLoyalty.Ptr = loyaltyButtonChoiceModifier.ButtonPtr;
 						}
+						receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 						return;
 					}
 					int documentReceiptStore = host.User.Point.Sector.Id;
