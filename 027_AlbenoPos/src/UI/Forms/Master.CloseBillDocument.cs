@@ -577,7 +577,7 @@ namespace Albeno.Pos.UI.Forms
 
             if (host.Reprint && fiscal.FlagPaidReprintDisplay > 0)
             {
-                fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{1,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
+                fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{3,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
                 secondaryDisplay.Display(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
             }
             // Frames the first slip only when it has lines: two header strings and a blank line go
@@ -830,7 +830,7 @@ namespace Albeno.Pos.UI.Forms
 
 			if (host.Reprint && fiscal.FlagPaidReprintDisplay > 0)
 			{
-				fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{1,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
+				fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{3,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
 				secondaryDisplay.Display(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
 			}
 			// Frames the first slip only when it has lines: two header strings and a blank line go

@@ -429,7 +429,7 @@ namespace Albeno.Pos.UI.Forms
                                         // a value. It is shown only when reprint is on and the
                                         // display flag is positive, because that flag is the index
                                         // of the first of the two labels.
-                                        fiscal.Display(String.Format("{0,-10}{1,10}{2,-10}{1,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
+                                        fiscal.Display(String.Format("{0,-10}{1,10}{2,-10}{3,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
                                         secondaryDisplay.Display(String.Empty, String.Empty, String.Empty, String.Empty, String.Empty, String.Empty, String.Empty);
                                     }
 
@@ -676,7 +676,7 @@ namespace Albeno.Pos.UI.Forms
                                     // Bill summary display.
                                     if (host.Reprint && fiscal.FlagPaidReprintDisplay > 0)
                                     {
-                                        fiscal.Display(String.Format("{0,-10}{1,10}{2,-10}{1,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
+                                        fiscal.Display(String.Format("{0,-10}{1,10}{2,-10}{3,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
                                         secondaryDisplay.Display(String.Empty, String.Empty, String.Empty, String.Empty, String.Empty, String.Empty, String.Empty);
 
                                     }
@@ -948,7 +948,7 @@ namespace Albeno.Pos.UI.Forms
                                     // Bill summary display.
                                     if (host.Reprint && fiscal.FlagPaidReprintDisplay > 0)
                                     {
-                                        fiscal.Display(String.Format("{0,-10}{1,10}{2,-10}{1,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
+                                        fiscal.Display(String.Format("{0,-10}{1,10}{2,-10}{3,10}", Strings.List[fiscal.FlagPaidReprintDisplay], fiscalTransactionState.Amount.ToString("N2", Digits.LocalFull), Strings.List[fiscal.FlagPaidReprintDisplay + 1], (fiscalTransactionState.Tender - fiscalTransactionState.Amount).ToString("N2", Digits.LocalFull)));
                                         secondaryDisplay.Display(String.Empty, String.Empty, String.Empty, String.Empty, String.Empty, String.Empty, String.Empty);
 
                                     }
