@@ -317,10 +317,10 @@ namespace Albeno.Pos.UI.Forms
                                 {
                                     if (host.Reprint && (fiscal.FlagPaidReprintDisplay > 0))
                                     {
-                                        // Field {1} appears twice: the amount fills the first line
+                                        // The amount fills the first line
                                         // and the change, tender minus amount, fills the second;
                                         // each half is 20 characters wide.
-                                        fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{1,10}", new object[]
+                                        fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{3,10}", new object[]
                                         {Strings.List[fiscal.FlagPaidReprintDisplay],
                                             state.Amount.ToString("N2", Formats.Digits.LocalFull),
                                             Strings.List[fiscal.FlagPaidReprintDisplay + 1], (state.Tender - state.Amount).ToString("N2", Formats.Digits.LocalFull)}));
@@ -476,7 +476,7 @@ namespace Albeno.Pos.UI.Forms
                                         {
                                             if (host.Reprint && (fiscal.FlagPaidReprintDisplay > 0))
                                             {
-                                                fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{1,10}", new object[]
+                                                fiscal.Display(string.Format("{0,-10}{1,10}{2,-10}{3,10}", new object[]
                                                 {Strings.List[fiscal.FlagPaidReprintDisplay],
                                             state.Amount.ToString("N2", Formats.Digits.LocalFull),
                                             Strings.List[fiscal.FlagPaidReprintDisplay + 1], (state.Tender - state.Amount).ToString("N2", Formats.Digits.LocalFull)}));
