@@ -308,7 +308,7 @@ namespace Albeno.Pos.UI.Forms
 											if (this.fiscal.FlagPaidReprintDisplay > 0)
 											{
 												this.fiscal.Display(string.Format(
-												"{0,-10}{1,10}{2,-10}{1,10}",
+												"{0,-10}{1,10}{2,-10}{3,10}",
 													 Strings.List[this.fiscal.FlagPaidReprintDisplay],
 													 state.Amount.ToString("N2", Digits.LocalFull),
 													 Strings.List[this.fiscal.FlagPaidReprintDisplay + 1],
@@ -761,7 +761,7 @@ namespace Albeno.Pos.UI.Forms
 									if (this.host.Reprint && this.fiscal.FlagPaidReprintDisplay > 0)
 									{
 										this.fiscal.Display(string.Format(
-											"{0,-10}{1,10}{2,-10}{1,10}",
+											"{0,-10}{1,10}{2,-10}{3,10}",
 											Strings.List[this.fiscal.FlagPaidReprintDisplay],
 											state.Amount.ToString("N2", Digits.LocalFull),
 											Strings.List[this.fiscal.FlagPaidReprintDisplay + 1],
@@ -926,7 +926,7 @@ namespace Albeno.Pos.UI.Forms
 									if (this.host.Reprint && this.fiscal.FlagPaidReprintDisplay > 0)
 									{
 										this.fiscal.Display(string.Format(
-											"{0,-10}{1,10}{2,-10}{1,10}",
+											"{0,-10}{1,10}{2,-10}{3,10}",
 											Strings.List[this.fiscal.FlagPaidReprintDisplay],
 											state.Amount.ToString("N2", Digits.LocalFull),
 											Strings.List[this.fiscal.FlagPaidReprintDisplay + 1],
