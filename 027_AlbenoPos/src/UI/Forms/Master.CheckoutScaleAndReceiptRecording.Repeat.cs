@@ -671,6 +671,7 @@ namespace Albeno.Pos.UI.Forms
 
             do
             {
+                manageStatus = false;
                 Albeno.Pos.Devices.FiscalTransactionState state1 = new Albeno.Pos.Devices.FiscalTransactionState();
                 Albeno.Pos.Devices.FiscalTransactionState state2 = new Albeno.Pos.Devices.FiscalTransactionState();
 
