@@ -566,8 +566,8 @@ namespace Albeno.Pos
             }
 
             Errors errors;
-            // Stays true once a pre-state read succeeded, so later passes can compare against
-            // preChecks.
+            // True when the pre-state read of the current pass succeeded, so that pass can compare
+            // against preChecks.
             bool pre = false;
 
             do
@@ -580,6 +580,7 @@ namespace Albeno.Pos
 
                 if (fiscal.StatusOnRecord)
                 {
+                    pre = false;
                     stateErrors = fiscal.GetFiscalTransactionState(preChecks);
 
                     if (stateErrors == null)

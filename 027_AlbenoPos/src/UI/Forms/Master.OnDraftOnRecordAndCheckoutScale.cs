@@ -1142,7 +1142,8 @@ namespace Albeno.Pos.UI.Forms
 
             Errors errors;
 
-            // Set once a snapshot succeeds and not cleared on later passes of the loop.
+            // Set when the snapshot of the current pass succeeds, and cleared at the start of each
+            // pass.
             bool startState = false;
             do
             {
@@ -1154,6 +1155,7 @@ namespace Albeno.Pos.UI.Forms
                 // failure can be checked against what the printer actually took.
                 if (fiscal.StatusOnRecord)
                 {
+                    startState = false;
                     castErrors = fiscal.GetFiscalTransactionState(startedState);
 
                     if (castErrors == null)
