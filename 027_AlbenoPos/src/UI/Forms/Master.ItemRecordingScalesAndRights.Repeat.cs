@@ -235,7 +235,7 @@ namespace Albeno.Pos.UI.Forms
 
                                 if (this.posConfiguration.CheckoutScale != null && this.posConfiguration.CheckoutScale.CheckoutScaleWeighingScale)
                                 {
-                                    if (!this.CheckoutScaleWeight(receiptRecord, receiptItem, promptMaster.Count))
+                                    if (!this.CheckoutScaleWeight(receiptRecord, receiptItem, count))
                                     {
                                         this.digitsMaster.OnReset();
                                         return;
@@ -429,7 +429,7 @@ namespace Albeno.Pos.UI.Forms
         {
             Errors errors = null;
             FiscalTransactionState fiscalTransactionState = new FiscalTransactionState();
-            this.fiscal.GetFiscalTransactionState(fiscalTransactionState);
+            errors = this.fiscal.GetFiscalTransactionState(fiscalTransactionState);
             if (errors == null)
             {
                 if (fiscalTransactionState.Open)

@@ -648,7 +648,7 @@ namespace Albeno.Pos.UI.Forms
 								}
 								if (posConfiguration.CheckoutScale != null && posConfiguration.CheckoutScale.CheckoutScaleWeighingScale)
 								{
-									if (!CheckoutScaleWeight(record, item, promptMaster.Count))
+									if (!CheckoutScaleWeight(record, item, count))
 									{
 										digitsMaster.OnReset();
 										return;
@@ -828,7 +828,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 			Errors error = null;
 			Albeno.Pos.FiscalTransactionState state = new Albeno.Pos.FiscalTransactionState();
-			fiscal.GetFiscalTransactionState(state);
+			error = fiscal.GetFiscalTransactionState(state);
 			if (error == null)
 			{
 				if (state.Open)
