@@ -501,7 +501,7 @@ namespace Albeno.Pos.UI.Forms
 
                     Deposit deposit = new Deposit();
                     // The basket is registered on the server and a zero deposit is taken from the
-                    // fiscal device before payment. Both must succeed, but the server call is not
+                    // fiscal device before payment. Both must succeed, and the server call is
                     // undone when the deposit fails.
                     Errors error = host.Server.BasketWpos(basketWpos, (int)host.User.Point.Sector.Unit.Ptr, (int)host.User.Point.Sector.Ptr, host.Wpos.Sector, host.User.Point.Sector.Unit.Year, host.User.Ptr);
                     Errors errorDeposit = fiscal.Deposit(deposit, 0);
@@ -618,7 +618,8 @@ namespace Albeno.Pos.UI.Forms
                         }
                         else
                         {
-                            // reverse DRAFT not allowed 
+                            if (basketWpos.Ptr2 > 0)
+                                host.Server.BasketWpos(basketWpos.Ptr2, (int)host.User.Point.Sector.Unit.Ptr);
                             Message.Show(this, Strings.List[0], Strings.List[227], Strings.List[32]);
                         }
                     }

@@ -721,6 +721,11 @@ namespace Albeno.Pos.UI.Forms
                             return;
                         }
 
+                        if (basketWpos.Ptr2 > 0)
+                        {
+                            host.Server.BasketWpos(basketWpos.Ptr2, (int)host.User.Point.Sector.Unit.Ptr);
+                        }
+
                         Message.Show(this, Strings.List[0], Strings.List[227], Strings.List[32]);
                         return;
                     }
