@@ -360,6 +360,7 @@ namespace Albeno.Pos.UI.Forms {
                     // the operation stops.
                     if (partners.ResultStatus == Partners.ResultStatusType.AcceptOther && RightsUser(25, Strings.List[570]) == 0)
                     {
+                        w.Close();
                         return;
                     }
                 }
@@ -637,6 +638,7 @@ namespace Albeno.Pos.UI.Forms {
                     if (errors != null)
                     {
                         Message.Show(this, Strings.List[0], Strings.List[894], errors.Message);
+                        receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                         return;
                     }
                     basket = receiptsMaster.Draft2Basket(draft);

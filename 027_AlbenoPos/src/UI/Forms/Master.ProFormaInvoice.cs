@@ -464,6 +464,7 @@ namespace Albeno.Pos.UI.Forms
 						{
 							if (RightsUser(PostRightType.r121, Strings.List[570]) == 0)
 							{
+								wait.Close();
 								return;
 							}
 						}
@@ -806,6 +807,7 @@ namespace Albeno.Pos.UI.Forms
 						if (ed != null)
 						{
 							Message.Show(this, Strings.List[0], Strings.List[894], ed.Message);
+							receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 							return;
 						}
 
