@@ -224,7 +224,7 @@ namespace Albeno.Pos.UI.Forms
                     // When the loyalty status starts with "#", the code is neither goods nor a
                     // card, so the reply reports an unknown item. Any other non-empty status is
                     // reported as a customer card.
-                    if (statusLStatus.StartsWith("#"))
+                    if (statusLStatus.Length == 0 || statusLStatus.StartsWith("#"))
                     {
                         getItemsDetailsResponceData.Result = "IFC_ERROR_ITEM_UNKNOWN";
                     }
