@@ -171,6 +171,7 @@ namespace Albeno.Pos.UI.Forms
 			Message form = new Message(header, message, footer);
 			form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width)/2, (Screen.PrimaryScreen.Bounds.Height - form.Height)/2);
 			form.ShowDialog(owner);
+			form.Dispose();
 		}
 
 
@@ -183,6 +184,7 @@ namespace Albeno.Pos.UI.Forms
 			Message form = new Message(header, message, footer);
 			form.Location = point;
 			form.ShowDialog(owner);
+			form.Dispose();
 		}
 	}
 }

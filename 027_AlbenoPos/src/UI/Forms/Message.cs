@@ -176,6 +176,7 @@ namespace Albeno.Pos.UI.Forms
             // dialog.
             dialog.Location = new Point((Screen.PrimaryScreen.Bounds.Width - dialog.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - dialog.Height) / 2);
             dialog.ShowDialog(owner);
+            dialog.Dispose();
         }
 
         public static void Show(IWin32Window owner, string header, string message, string footer, Point point)
@@ -187,6 +188,7 @@ namespace Albeno.Pos.UI.Forms
 
             Message dialog = new Message(header, message, footer) { Location = point };
             dialog.ShowDialog(owner);
+            dialog.Dispose();
         }
     }
 }
