@@ -272,7 +272,7 @@ namespace Albeno.Pos.UI.Forms
             MessageAlert form = new MessageAlert(message, bojaBackDefault, bojaStatic, bojaFadeIn, bojaFadeOut, font, messageSize, contentAlignment);
             // Center the Alert on the screen
             form.Location = new Point((Screen.PrimaryScreen.Bounds.Width - form.Width) / 2, (Screen.PrimaryScreen.Bounds.Height - form.Height) / 2);
-            form.TopLevel = TopMost;
+            form.TopLevel = true;
             form.TopMost = TopMost;
             SCO.Configuration.CloseWaitWindowsIfAny();
             // Show form
