@@ -1536,8 +1536,8 @@ namespace Albeno.Pos.UI.Forms
                             decimal totalVaucher = 0m;
                             bool exists = false;
                             // Voucher payments of this kind are matched on Id 0x79 (121), the same
-                            // submethod required above. The stamp is compared against the first
-                            // tag buffer of each one to block scanning the same voucher twice.
+                            // submethod required above. The scanned code is compared against the
+                            // first tag buffer of each one to block scanning the same voucher twice.
                             foreach (Payment voucher in this.paidsPaids.List)
                             {
                                 if (voucher.Id == 0x79)
@@ -1545,7 +1545,7 @@ namespace Albeno.Pos.UI.Forms
                                     totalVaucher += voucher.Total;
                                     // Assumes every payment with this Id carries at least one tag.
                                     // The voucher branch below always adds exactly one.
-                                    if (voucher.Tags[0].Buffer.Equals(stamp.ToString(CultureInfo.InvariantCulture)))
+                                    if (voucher.Tags[0].Buffer.Equals(this.silent))
                                     {
                                         exists = true;
                                     }
