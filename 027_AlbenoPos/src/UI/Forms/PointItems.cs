@@ -84,7 +84,7 @@ namespace Albeno.Pos.UI.Forms
             {
                 // -1 means no row is selected, so nothing is removed.
                 if (resultsSearch.Current == -1) return true;
-                draft.PointItems.Remove(draft.PointItems[resultsSearch.Current]);
+                draft.PointItems.Remove(this.ItemAt(resultsSearch.Current));
                 this.RefreshResults();
             }
             else
@@ -224,6 +224,18 @@ namespace Albeno.Pos.UI.Forms
             foreach (PointItem pointItem in draft.PointItems)
             {
                 if (pointItem.Identifier == identifier && pointItem.CouponDiscount == couponDiscount) return pointItem;
+            }
+            return null;
+        }
+
+        private PointItem ItemAt(Int32 index)
+        {
+            // Maps a row index from RefreshResults to the matching entry of this coupon.
+            foreach (PointItem pointItem in draft.PointItems)
+            {
+                if (pointItem.CouponDiscount != couponDiscount) continue;
+                if (index == 0) return pointItem;
+                index--;
             }
             return null;
         }
