@@ -441,8 +441,9 @@ namespace Albeno.Pos.UI.Forms
             if (whatSearch.Buffer.Length > 0)
             {
                 CashBack();
-                // Close runs even when CashBack rejected the input and showed an alert.
-                this.Close();
+                // Close runs only when CashBack accepted the input.
+                if (DialogResult == DialogResult.OK)
+                    this.Close();
             }
         }
 
