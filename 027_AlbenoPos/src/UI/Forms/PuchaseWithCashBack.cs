@@ -128,6 +128,10 @@ namespace Albeno.Pos.UI.Forms {
 
 			digits.OnReset();
 
+			if ( results.Count == 0 ) {
+				return;
+			}
+
 			if ( results[resultsSearch.Current].Ptr > 0) {
 				digits.Visible = false;
 				textAmount.Visible = false;
