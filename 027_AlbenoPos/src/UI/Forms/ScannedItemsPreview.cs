@@ -427,8 +427,8 @@ namespace Albeno.Pos.UI.Forms
 		/// <returns></returns>
 		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message message, Keys keys)
 		{
-			// 256 is WM_KEYDOWN. Every key-down is consumed here, and only F11 and F12 trigger an
-			// action.
+			// 256 is WM_KEYDOWN. Only F11 and F12 are consumed here; other keys go to the base
+			// handling.
 			if (message.Msg == 256)
 			{
 				Keys value = keys;
@@ -438,12 +438,11 @@ namespace Albeno.Pos.UI.Forms
 						// F12 cancels even in the single-button variant, where the cancel button
 						// is hidden.
 						this.buttonCancel_Clicked(null, null);
-						break;
+						return true;
 					case Keys.F11:
 						this.buttonOk_Clicked(null, null);
-						break;
+						return true;
 				}
-				return true;
 			}
 			return base.ProcessCmdKey(ref message, keys);
 		}
