@@ -33,13 +33,15 @@ namespace Albeno.Pos.UI.Forms
                 {
                     // An empty format leaves GetLink empty, but the fiscal numbers are still
                     // generated below.
-                    return;
+                    getLink = string.Empty;
                 }
-
-                // ss is a format string with {0} sector, {1} point and {2} receipt, so
-                // "x/{0}/{1}/{2}" with "A", "3", "17" gives "x/A/3/17". A bad placeholder throws
-                // FormatException, which is caught below.
-                getLink = string.Format(ss, sector, point, receipt);
+                else
+                {
+                    // ss is a format string with {0} sector, {1} point and {2} receipt, so
+                    // "x/{0}/{1}/{2}" with "A", "3", "17" gives "x/A/3/17". A bad placeholder throws
+                    // FormatException, which is caught below.
+                    getLink = string.Format(ss, sector, point, receipt);
+                }
             }
             catch
             {
@@ -63,8 +65,8 @@ namespace Albeno.Pos.UI.Forms
                 fiskalniRedniBroj = 0;
                 fiskalniBrojRacuna = string.Empty;
             }
-            // This is assigned after both try blocks, so it is set even when formatting fails. The
-            // early return above skips it, leaving the None manager in place.
+            // This is assigned after both try blocks, so it is set even when formatting fails or
+            // the format is empty.
             this.parameterHelpManager = parameterHelpManager;
         }
 
