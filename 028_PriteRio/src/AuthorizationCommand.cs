@@ -219,10 +219,14 @@ namespace PriteRio
                 else if (e == null)
                 {
                     Logger.Log.Debug("AuthorizationCommand CommunicatorOnMessageReceived. Reply is NULL >> WARNING << " + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
+                    responseValue = null;
+                    responseStatus = CommandResponseStatusType.Rejected;
                 }
                 else
                 {
                     Logger.Log.Debug("AuthorizationCommand CommunicatorOnMessageReceived. Reply is UNDEFINED & UNHANDLED TYPE: " + e.GetType() + " TIME:" + DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
+                    responseValue = null;
+                    responseStatus = CommandResponseStatusType.Rejected;
                 }
                
                 Logger.Log.Debug("Receiving thread notifies the synchroinzation manager the operation is complete.");
