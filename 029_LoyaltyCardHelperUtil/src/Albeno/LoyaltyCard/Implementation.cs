@@ -1157,10 +1157,10 @@ namespace Albeno.LoyaltyCard
                             }
 
                         }
-                        // On success this path does not copy @retValue into ResultCode, so a
-                        // successful retry returns ResultCode as the built object has it.
-                        // SetTransaction reads @retValue at this point.
+                        // As in SetTransaction, @retValue is copied into ResultCode at this point.
                         connection.Close();
+
+                        loyaltyCardInfo.ResultCode = (int?)command.Parameters["@retValue"].Value ?? 0;
 
                         return loyaltyCardInfo;
 
