@@ -224,10 +224,9 @@ namespace MreznoKopiranjeFajlova
                         imaGreska = true;
                         moze = false;
                         porukaOneuspesnomKopiranju(greskaNaMrezi, imeKompjutera, logFajlUpisPrikaz, porukeInstaliranjeNaMrezi, jezikPoruke, vidljivGUI, zakacenaKonzola);
-                        // This break leaves the loop over computers as well, so the remaining
-                        // selected computers are not copied to; their flags stay true and they get
-                        // no log line.
-                        break;
+                        // This continue moves on to the next selected computer, so the remaining
+                        // selected computers are still copied to and logged.
+                        continue;
                     }
                     if (moze)
                     {
@@ -240,7 +239,7 @@ namespace MreznoKopiranjeFajlova
                             imaGreska = true;
                             moze1 = false;
                             porukaOneuspesnomKopiranju(greskaNaMrezi1, imeKompjutera, logFajlUpisPrikaz, porukeInstaliranjeNaMrezi, jezikPoruke, vidljivGUI, zakacenaKonzola);
-                            break;
+                            continue;
                         }
                         if (moze1)
                         {
