@@ -91,7 +91,6 @@ namespace OpstiPribor
             for (int i = 0; i < niz.Length; i++)
             {
                 spisakFajlovaIFoldera.Add(niz[i]);
-                spisakFajlovaIFoldera.Add(niz[i]);
 
             }
 
