@@ -93,6 +93,7 @@ namespace OpstiPribor
             {
                 // The interval is set on every start, not only in the constructor.
                 timer.Interval = nestandardnoPomeranjeInterval;
+                timer.SynchronizingObject = pbInstaliranjeStatic;
                 timer.Enabled = true;
                 timer.Start();
                 tajmerJePokrenut = true;
