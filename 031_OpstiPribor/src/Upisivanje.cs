@@ -736,12 +736,12 @@ namespace OpstiPribor
             // through upisivanjeULog with jesteZaLogFajl true before this is called. The noviLogl
             // flag is not read here.
             string text = File.ReadAllText(putanjaLogFajl);
-            int pozicijaElevated = text.IndexOf("(UAC-ELEVATED)");
+            int pozicijaElevated = text.IndexOf("(UAC-ELEVATED-TO-");
             int pozicijaCanceled = text.IndexOf("(UAC-CANCELED)");
-            // Appends only when the log text contains the marker "(UAC-ELEVATED)" and does not
+            // Appends only when the log text contains the marker "(UAC-ELEVATED-TO-" and does not
             // contain "(UAC-CANCELED)". The search is ordinal and case-sensitive, so the markers
             // must match exactly. The UAC messages in PorukeInstaliranjeNaMrezi write
-            // "(UAC-ELEVATED-TO-n)", which does not contain "(UAC-ELEVATED)" as a substring.
+            // "(UAC-ELEVATED-TO-n)", which starts with the searched marker.
             if ((pozicijaElevated >= 0) && (pozicijaCanceled < 0))
             {
                 //u txt se sme upisati
