@@ -233,7 +233,7 @@ namespace PosEcrDll
                         if (wait_etx == false && wait_lrc == false)
                         {
                             //to prevent echo from ECR
-                            TimeSpan t = (DateTime.Now - lastcommand.SendTime);
+                            TimeSpan t = lastcommand == null ? TimeSpan.MaxValue : (DateTime.Now - lastcommand.SendTime);
                             // An ACK within 3 seconds of the last send counts as success. A later
                             // ACK is passed to the host as a TimeOutedReply carrying 0x06.
                             if (t.TotalSeconds <= 3)
@@ -247,6 +247,7 @@ namespace PosEcrDll
                             }
 
                             resetState();
+                            ms.Write(readData, i + 1, readData.Length - i - 1);
                             //command sent completed, no error... 
                         }
                         break;
@@ -256,7 +257,7 @@ namespace PosEcrDll
                         {
                             //to prevent echo from ECR
                             Log("nack received");
-                            TimeSpan t = (DateTime.Now - lastcommand.SendTime);
+                            TimeSpan t = lastcommand == null ? TimeSpan.MaxValue : (DateTime.Now - lastcommand.SendTime);
                             if (t.TotalSeconds <= 3)
                             {
                                 // A NAK within 3 seconds resends the same command. Comm.Send
@@ -271,6 +272,7 @@ namespace PosEcrDll
                             // This reset runs after the resend, and Send has already reset once,
                             // so the buffers are cleared twice.
                             resetState();
+                            ms.Write(readData, i + 1, readData.Length - i - 1);
                         }
                         break;
 

@@ -29,6 +29,8 @@ namespace StandIns.Devices
         public decimal? DeclineAmount { get; set; }
         public string Currency { get; set; } = "0941";
         public bool CorruptNextReply { get; set; }
+        // the next good request's ACK goes out in one write with its reply but for the reply's ETX and LRC
+        public bool AckJoinsReply { get; set; }
         public int NaksReceived { get; private set; }
 
         public BankSoftTerminal(string link) { this.link = link; }
@@ -71,7 +73,7 @@ namespace StandIns.Devices
                         wantLrc = inFrame = false;
                         byte[] data = frame.ToArray();
                         bool good = Lrc(data, 1, data.Length) == b && data.Length == 55;
-                        Write(new[] { good ? (byte)0x06 : (byte)0x15 });
+                        if (!good || !AckJoinsReply) Write(new[] { good ? (byte)0x06 : (byte)0x15 });
                         // answered on its own thread, so an ACK the till sends late for the last reply is read first
                         string request = Encoding.ASCII.GetString(data, 1, data.Length - 2);
                         if (good) new Thread(() => Answer(request)) { IsBackground = true }.Start();
@@ -155,6 +157,13 @@ namespace StandIns.Devices
                 CorruptNextReply = false;
                 reply = (byte[])reply.Clone();
                 reply[reply.Length - 1] ^= 0xFF;
+            }
+            if (AckJoinsReply)
+            {
+                AckJoinsReply = false;
+                Write(new byte[] { 0x06 }.Concat(reply.Take(reply.Length - 2)).ToArray());
+                Thread.Sleep(200);
+                reply = reply.Skip(reply.Length - 2).ToArray();
             }
             Write(reply);
         }

@@ -92,6 +92,14 @@ namespace Albeno.Tests.BankSoft
         }
 
         [Fact]
+        public void ReplyReadTogetherWithTheAckIsNotLost()
+        {
+            till.Terminal.AckJoinsReply = true;
+
+            Assert.True(till.Manager.Authorize(4.44m).Approved);
+        }
+
+        [Fact]
         public void DeclinedSaleRaisesAuthorizationFailure()
         {
             till.Terminal.DeclineAmount = 13.13m;
