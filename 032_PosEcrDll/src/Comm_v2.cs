@@ -12,7 +12,7 @@ namespace PosEcrDll
     /// These are the COM source events. The DispIds bind the PosEcr events of the same names to the
     /// client's sinks, so changing an id or a signature breaks clients that are already registered.
     /// </summary>
-    [ComVisible(true), Guid("9192A49A-9BA1-4b5a-96AD-AEACA3626E8D"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComVisible(true), Guid("9192A49A-9BA1-4b5a-96AD-AEACA3626E8D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IPosEcrEvents
     {
         [DispId(1)]
