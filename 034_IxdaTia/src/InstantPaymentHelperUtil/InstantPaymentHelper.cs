@@ -81,8 +81,7 @@ namespace InstantPaymentHelperUtil
           // A service reply whose error_message is SERVER_TIMEOUT queues the transaction identity
           // for retry under operation type 8. DeserializePayload reads type 8 back as
           // PaymentReturnRequest, so the type byte and payload class must change together.
-          if (requestPayResponse.ErrorMessage == "SERVER_TIMEOUT")
-            InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject((object) new InstantPaymentHelper.PaymentReturnRequest()
+          if (requestPayResponse.ErrorMessage == "SERVER_TIMEOUT" && !InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject((object) new InstantPaymentHelper.PaymentReturnRequest()
             {
               CashRegisterID = CashRegisterID,
               MerchantID = MerchantID,
@@ -93,9 +92,10 @@ namespace InstantPaymentHelperUtil
             {
               DefaultValueHandling = DefaultValueHandling.Include,
               DateFormatHandling = DateFormatHandling.IsoDateFormat
-            }), (byte) 8);
-          // This response is returned whether or not the retry insert succeeded. The insert result
-          // is not checked.
+            }), (byte) 8))
+            InstantPaymentHelper.SystemPaymentReturn(TerminalID, MerchantID, CashRegisterID, TransactionDateTime, TransactionID);
+          // This response is returned whether or not the retry insert succeeded. A failed insert
+          // is followed by a direct technical reversal.
           return requestPayResponse;
         }
         catch (AggregateException ex)
@@ -118,7 +118,7 @@ namespace InstantPaymentHelperUtil
             // SERVER_TIMEOUT reply is.
             case "A task was canceled.":
               requestPayResponse.httpStatusCode = HttpStatusCode.RequestTimeout;
-              InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject((object) new InstantPaymentHelper.PaymentReturnRequest()
+              if (!InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject((object) new InstantPaymentHelper.PaymentReturnRequest()
               {
                 CashRegisterID = CashRegisterID,
                 MerchantID = MerchantID,
@@ -129,7 +129,8 @@ namespace InstantPaymentHelperUtil
               {
                 DefaultValueHandling = DefaultValueHandling.Include,
                 DateFormatHandling = DateFormatHandling.IsoDateFormat
-              }), (byte) 8);
+              }), (byte) 8))
+                InstantPaymentHelper.SystemPaymentReturn(TerminalID, MerchantID, CashRegisterID, TransactionDateTime, TransactionID);
               break;
           }
           return requestPayResponse;
