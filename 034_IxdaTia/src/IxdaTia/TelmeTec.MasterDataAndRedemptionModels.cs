@@ -1584,7 +1584,7 @@ namespace IxdaTia
             /// <summary>
             /// se OFFER_REDEMPTION_ITEM
             /// </summary>
-            public COUPON_REDEMPTION_ITEM[] offerRedemptionItems { get; set; }
+            public OFFER_REDEMPTION_ITEM[] offerRedemptionItems { get; set; }
 
         }
         /// <summary>
