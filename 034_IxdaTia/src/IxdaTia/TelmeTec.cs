@@ -297,9 +297,9 @@ namespace IxdaTia
                 HttpStatusCode statusCode = HttpStatusCode.Unused;
                 try
                 {
-                    // The card is placed inside literal braces in the path. For example, card 123
-                    // produces CheckCardPath + "{123}".
-                    HttpResponseMessage webResult = httpClient.GetAsync(CheckCardPath + "{" + card + "}").Result; // Send asynchronous GET request to the given Url
+                    // The card is appended to the path. For example, card 123
+                    // produces CheckCardPath + "123".
+                    HttpResponseMessage webResult = httpClient.GetAsync(CheckCardPath + card).Result; // Send asynchronous GET request to the given Url
                     contentBody = webResult.Content.ReadAsStringAsync().Result;//Debug
                     statusCode = webResult.StatusCode;//Debug
 
