@@ -2086,11 +2086,10 @@ namespace Albeno.Pos
 
             string dataId = this.cardSetTransactionResponce.VirtualReceiptHelper.TransactionCode;
 
-            // The fixed "+02:00" offset and zero milliseconds are appended to local times,
-            // whatever the local offset is.
-            transactionDate = transactionDate + ".000+02:00";
+            // Zero milliseconds and the local offset at each time are appended to local times.
+            transactionDate = transactionDate + ".000" + receiptDate.ToString("zzz");
 
-            transactionTime = transactionTime + ".000+02:00";
+            transactionTime = transactionTime + ".000" + DateTime.Now.ToString("zzz");
 
 
 

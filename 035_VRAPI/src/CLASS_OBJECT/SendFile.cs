@@ -219,10 +219,10 @@ namespace VR_API.CLASS_OBJECT
 
                 string paymentType = VReceiptPaymentDetails.GetPaymentsInfo(receipt.Payments);
 
-                // A fixed ".000+02:00" suffix is appended, whatever the local offset at that time.
-                // Example: 2020-03-01T10:15:00.000+02:00.
-                string receiptCreatedString = receiptCreated.ToString("yyyy-MM-ddTHH:mm:ss") + ".000+02:00";
-                string transactionTimeString = transactionTime + ".000+02:00";
+                // A ".000" suffix and the local offset at that time are appended.
+                // Example: 2020-03-01T10:15:00.000+01:00.
+                string receiptCreatedString = receiptCreated.ToString("yyyy-MM-ddTHH:mm:ss") + ".000" + receiptCreated.ToString("zzz");
+                string transactionTimeString = transactionTime + ".000" + DateTime.Now.ToString("zzz");
 
                 //set new values
                 rootJson.document_id = receipt.AdditionalInfo.GUIDReceipt.ToString();

@@ -138,8 +138,8 @@ namespace VR_API.PDF
                 string payment_info = VReceiptPaymentDetails.GetPaymentsInfo(this.receipt.Payments);
 
                 // DATES
-                receipt_date += ".000+02:00";
-                system_timestamp += ".000+02:00";
+                receipt_date += ".000" + this.receipt.ReceiptInfo.ReceiptDateTime.ToString("zzz", CultureInfo.InvariantCulture);
+                system_timestamp += ".000" + DateTime.Now.ToString("zzz", CultureInfo.InvariantCulture);
 
                 json_root.document_id = this.receipt.AdditionalInfo.TransactionCode;
                 json_root.document_type = "bill";
