@@ -132,10 +132,10 @@ namespace VR_API.PDF
                 VReceiptPaymentDetails = new VReceiptPaymentDetails();
                 string strpayment_type = VReceiptPaymentDetails.GetPaymentsInfo(receipt.Payments);
 
-                // The offset is fixed at +02:00 and does not follow the machine's time zone,
-                // giving for example "2024-01-31T14:05:00.000+02:00".
-                strReceipt_Created += ".000+02:00";
-                strTransfer_Time += ".000+02:00";
+                // The offset follows the machine's time zone for each date,
+                // giving for example "2024-01-31T14:05:00.000+01:00".
+                strReceipt_Created += ".000" + receipt.ReceiptInfo.ReceiptDateTime.ToString("zzz", CultureInfo.InvariantCulture);
+                strTransfer_Time += ".000" + DateTime.Now.ToString("zzz", CultureInfo.InvariantCulture);
 
                 jroot.document_id = receipt.AdditionalInfo.TransactionCode;
                 jroot.document_type = "bill";
