@@ -122,10 +122,10 @@ namespace VR_API.PDF
                 VReceiptPaymentDetails = new CLASS_OBJECT.VReceiptPaymentDetails();
                 string GetPaymentsInfo = VReceiptPaymentDetails.GetPaymentsInfo(receipt.Payments);
 
-                // A fixed +02:00 offset is appended to both local times whatever the actual offset
-                // is. Seconds are padded with ".000" milliseconds.
-                ReceiptDateTime += ".000+02:00";
-                ReceiptDateTimeNow += ".000+02:00";
+                // Each time gets its own UTC offset, taken from the local time zone at that moment.
+                // Seconds are padded with ".000" milliseconds.
+                ReceiptDateTime += ".000" + new DateTimeOffset(receipt.ReceiptInfo.ReceiptDateTime).ToString("zzz");
+                ReceiptDateTimeNow += ".000" + DateTimeOffset.Now.ToString("zzz");
 
                 // Copy values
 
