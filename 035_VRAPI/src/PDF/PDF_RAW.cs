@@ -401,10 +401,10 @@ namespace VR_API.PDF
                 y += Incremental;
                 this.pointer += Incremental;
                 this.rect.Offset(0, Incremental);
-                pay_line = vat.DisplayNear.ToUpper();
+                pay_line = vat.DisplayNear;
 
                 // The VAT label is drawn as RTF, so DisplayNear is read as RTF text rather than
-                // plain text. Upper-casing also applies to any RTF content it holds.
+                // plain text.
                 if (draw)
                     pdf.DrawStringRtf(pay_line, font, Brushes.Black, rect);
 

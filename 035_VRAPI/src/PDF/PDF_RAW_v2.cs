@@ -366,7 +366,7 @@ namespace VR_API.PDF
                 pointer += lineheight;
                 rect.Offset(0, lineheight);
 
-                string vatvalue = item.DisplayNear.ToUpper();
+                string vatvalue = item.DisplayNear;
                 if (draw)
                     pdf.DrawStringRtf(vatvalue, font, Brushes.Black, rect);
                 stringformat = new StringFormat();

@@ -395,7 +395,7 @@ namespace VR_API.PDF
                 pointer += realHeight;
                 rect.Offset(0, realHeight);
 
-                string toPrint = rec.DisplayNear.ToUpper();
+                string toPrint = rec.DisplayNear;
 
 
                 if (draw)

@@ -311,7 +311,7 @@ namespace VR_API.PDF
                 this.rect.Offset(0, pLength);
 
                 // The caption is drawn as RTF, so the text is read as RTF markup, not plain text.
-                captionStr = sc.DisplayNear.ToUpper();
+                captionStr = sc.DisplayNear;
                 if (draw)
                 {
                     this.pdf.DrawStringRtf(captionStr, fontRegular, Brushes.Black, this.rect);

@@ -284,7 +284,7 @@ namespace VR_API.PDF
                 this.pointer += iblock;
                 this.rect.Offset(0, iblock);
 
-                captionStr = sc.DisplayNear.ToUpper();
+                captionStr = sc.DisplayNear;
                 if (draw)
                 {
                     this.pdf.DrawStringRtf(captionStr, this.font, Brushes.Black, this.rect);
