@@ -247,13 +247,7 @@ namespace Albeno.Pos.UI.Forms
                         // DialogText is converted before the wait window opens. The dialog only
                         // bounds the length, so non-digit or overflowing input is refused here.
                         long idDocument;
-                        try { idDocument = Convert.ToInt64(idDialogToShow.DialogText); }
-                        catch (FormatException)
-                        {
-                            Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[456], Albeno.Pos.UI.Strings.List[693]);
-                            return true;
-                        }
-                        catch (OverflowException)
+                        if (!long.TryParse(idDialogToShow.DialogText, out idDocument))
                         {
                             Message.Show(this, Albeno.Pos.UI.Strings.List[0], Albeno.Pos.UI.Strings.List[456], Albeno.Pos.UI.Strings.List[693]);
                             return true;
