@@ -121,74 +121,74 @@ namespace Albeno.Fiscal.Srb
                 language = "sr-Cyrl-BA";
             }
             // Modification for this fiscal: clone entryRequest to request
-            var tmpString = JsonConvert.SerializeObject(entryRequest, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
+            var requestJson = JsonConvert.SerializeObject(entryRequest, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
             // Round-tripping through JSON gives a separate copy. Setting epPrimljenoSredstava and
             // preprocessing then never touch the caller's entryRequest. Members at their default
             // value are dropped on the way out and left at defaults on the way back.
-            var request2 = JsonConvert.DeserializeObject<InvoiceFiscalizationRequest>(tmpString, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
+            var requestCopy = JsonConvert.DeserializeObject<InvoiceFiscalizationRequest>(requestJson, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
 
             #region drugi esir
             String body = "";
             if ( IsBHESIR)
             {
-                var request22 = PreProcessRequestV2(request2, "");
-                var request23 = new InvoiceFiscalizationRequestV2();
-                request23.invoiceRequest = request22;
+                var preparedRequest = PreProcessRequestV2(requestCopy, "");
+                var requestV2 = new InvoiceFiscalizationRequestV2();
+                requestV2.invoiceRequest = preparedRequest;
                 // Advance
-                if (request23.invoiceRequest.invoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.Advance &&
-                    request23.invoiceRequest.transactionType == InvoiceFiscalizationRequest.TransactionTypeEnum.Refund)
+                if (requestV2.invoiceRequest.invoiceType == InvoiceFiscalizationRequest.InvoiceTypeEnum.Advance &&
+                    requestV2.invoiceRequest.transactionType == InvoiceFiscalizationRequest.TransactionTypeEnum.Refund)
                 {
                     // An advance refund is always sent as final, even without advance amounts.
-                    request23.advanceFinal = true;
+                    requestV2.advanceFinal = true;
                 }
                 // Advance settlement fields are sent only when all three amounts are given. The
                 // last advance invoice number and time come from the copied request.
                 if (payedInAdvance != null && vatInAdvance != null && tobePayed != null)
                 {
-                    request23.advanceFinal = true;
-                    request23.advancePaid = payedInAdvance;
-                    request23.advanceTax = vatInAdvance;
-                    request23.advanceLastInvoiceNumber = request2.epLastAdvanceInvoice;
-                    request23.advanceLastInvoiceDateTime = request2.epLastAdvanceInvoiceDT;
+                    requestV2.advanceFinal = true;
+                    requestV2.advancePaid = payedInAdvance;
+                    requestV2.advanceTax = vatInAdvance;
+                    requestV2.advanceLastInvoiceNumber = requestCopy.epLastAdvanceInvoice;
+                    requestV2.advanceLastInvoiceDateTime = requestCopy.epLastAdvanceInvoiceDT;
                 }
                 // The service renders the receipt image rather than printing it.
-                request23.print = false;
-                request23.renderReceiptImage = true;
+                requestV2.print = false;
+                requestV2.renderReceiptImage = true;
                 // "Laser" asks for a PDF invoice layout with no slip sizing. "LaserJournal" asks
                 // for a PDF slip. Any other value asks for a PNG slip, which the OK branch turns
                 // into dots.
                 if (DefaultPrinter == "Laser")
                 {
-                    request23.receiptImageFormat = InvoiceFiscalizationRequestV2.ReceiptImageFormatEnum.Pdf;
-                    request23.receiptLayout = InvoiceFiscalizationRequestV2.ReceiptLayoutFormatEnum.Invoice;
+                    requestV2.receiptImageFormat = InvoiceFiscalizationRequestV2.ReceiptImageFormatEnum.Pdf;
+                    requestV2.receiptLayout = InvoiceFiscalizationRequestV2.ReceiptLayoutFormatEnum.Invoice;
                 }
                 else if (DefaultPrinter == "LaserJournal")
                 {
-                    request23.receiptImageFormat = InvoiceFiscalizationRequestV2.ReceiptImageFormatEnum.Pdf;
-                    request23.receiptLayout = InvoiceFiscalizationRequestV2.ReceiptLayoutFormatEnum.Slip;
+                    requestV2.receiptImageFormat = InvoiceFiscalizationRequestV2.ReceiptImageFormatEnum.Pdf;
+                    requestV2.receiptLayout = InvoiceFiscalizationRequestV2.ReceiptLayoutFormatEnum.Slip;
                     // Size32 paper uses a 386-pixel slip with fonts 23/27. Other sizes use 576
                     // with 25/30.
-                    request23.receiptSlipWidth = PaperSize == PaperSizeEnum.Size32 ? 386 : 576;
-                    request23.receiptSlipFontSizeNormal = PaperSize == PaperSizeEnum.Size32 ? 23 : 25;
-                    request23.receiptSlipFontSizeLarge = PaperSize == PaperSizeEnum.Size32 ? 27 : 30;
+                    requestV2.receiptSlipWidth = PaperSize == PaperSizeEnum.Size32 ? 386 : 576;
+                    requestV2.receiptSlipFontSizeNormal = PaperSize == PaperSizeEnum.Size32 ? 23 : 25;
+                    requestV2.receiptSlipFontSizeLarge = PaperSize == PaperSizeEnum.Size32 ? 27 : 30;
                 }
                 else
                 {
-                    request23.receiptImageFormat = InvoiceFiscalizationRequestV2.ReceiptImageFormatEnum.Png;
-                    request23.receiptLayout = InvoiceFiscalizationRequestV2.ReceiptLayoutFormatEnum.Slip;                    
-                    request23.receiptSlipWidth =  PaperSize == PaperSizeEnum.Size32 ? 386 : 576;
-                    request23.receiptSlipFontSizeNormal = PaperSize == PaperSizeEnum.Size32 ? 23 : 25;
-                    request23.receiptSlipFontSizeLarge = PaperSize == PaperSizeEnum.Size32 ? 27 : 30;
+                    requestV2.receiptImageFormat = InvoiceFiscalizationRequestV2.ReceiptImageFormatEnum.Png;
+                    requestV2.receiptLayout = InvoiceFiscalizationRequestV2.ReceiptLayoutFormatEnum.Slip;                    
+                    requestV2.receiptSlipWidth =  PaperSize == PaperSizeEnum.Size32 ? 386 : 576;
+                    requestV2.receiptSlipFontSizeNormal = PaperSize == PaperSizeEnum.Size32 ? 23 : 25;
+                    requestV2.receiptSlipFontSizeLarge = PaperSize == PaperSizeEnum.Size32 ? 27 : 30;
                 }
-                body = JsonConvert.SerializeObject(request23, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
+                body = JsonConvert.SerializeObject(requestV2, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
             }
             else
             {
                 // The amount received is the sum of all payment amounts, e.g. 500 + 350.50 =
                 // 850.50.
-                request2.epPrimljenoSredstava = request2.payment.Sum(p => p.amount);
-                var request22 = PreProcessRequest(request2, language);
-                body = JsonConvert.SerializeObject(request22, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
+                requestCopy.epPrimljenoSredstava = requestCopy.payment.Sum(p => p.amount);
+                var preparedRequest = PreProcessRequest(requestCopy, language);
+                body = JsonConvert.SerializeObject(preparedRequest, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
             }            
             #endregion
 
@@ -224,25 +224,25 @@ namespace Albeno.Fiscal.Srb
                 // e.g. "<name>->Timed out". Retry comes from IsTransient.
                 if (res.ResponseStatus == ResponseStatus.TimedOut)
                 {
-                    var retVal3 = new InvoiceFiscalizationResponsePos()
+                    var result = new InvoiceFiscalizationResponsePos()
                     {
                         errorMessage = "Timed out",
                         httpStatusCode = HttpStatusCode.RequestTimeout,
                         ErrorExceptionStatus = res.GetWebExceptionStatus()
                     };
-                    retVal3.Retry = res.IsTransient(true);
-                    if (retVal3.ErrorExceptionStatus != null && retVal3.ErrorExceptionStatus != WebExceptionStatus.Success && retVal3.ErrorExceptionStatus.GetWebExceptionStatusName() != null)
+                    result.Retry = res.IsTransient(true);
+                    if (result.ErrorExceptionStatus != null && result.ErrorExceptionStatus != WebExceptionStatus.Success && result.ErrorExceptionStatus.GetWebExceptionStatusName() != null)
                     {
-                        if (retVal3.errorMessage != null)
+                        if (result.errorMessage != null)
                         {
-                            retVal3.errorMessage = retVal3.ErrorExceptionStatus.GetWebExceptionStatusName() + "->" + retVal3.errorMessage;
+                            result.errorMessage = result.ErrorExceptionStatus.GetWebExceptionStatusName() + "->" + result.errorMessage;
                         }
                         else
                         {
-                            retVal3.errorMessage = retVal3.ErrorExceptionStatus.GetWebExceptionStatusName();
+                            result.errorMessage = result.ErrorExceptionStatus.GetWebExceptionStatusName();
                         }
                     }
-                    return retVal3;
+                    return result;
                 }
 
                 // Transport errors with no usable HTTP status are handled here. A timeout message
@@ -253,69 +253,69 @@ namespace Albeno.Fiscal.Srb
                             res.ErrorMessage.StartsWith("The remote name could not be resolved:") ||
                             res.StatusCode == 0))
                 {
-                    var retVal3 = new InvoiceFiscalizationResponsePos();
-                    var tmp3 = res.ErrorException;
-                    if (tmp3 != null)
+                    var result = new InvoiceFiscalizationResponsePos();
+                    var exception = res.ErrorException;
+                    if (exception != null)
                     {
-                        retVal3.errorMessage = tmp3.Message;
-                        while (tmp3.InnerException != null)
+                        result.errorMessage = exception.Message;
+                        while (exception.InnerException != null)
                         {
-                            retVal3.errorMessage += "->" + tmp3.InnerException.Message;
-                            tmp3 = tmp3.InnerException;
+                            result.errorMessage += "->" + exception.InnerException.Message;
+                            exception = exception.InnerException;
                         }
                     }
                     if (res.ErrorMessage == "The operation has timed out")
-                        retVal3.httpStatusCode = HttpStatusCode.RequestTimeout;
+                        result.httpStatusCode = HttpStatusCode.RequestTimeout;
                     else
-                        retVal3.httpStatusCode = HttpStatusCode.ServiceUnavailable;
+                        result.httpStatusCode = HttpStatusCode.ServiceUnavailable;
 
-                    retVal3.ErrorExceptionStatus = res.GetWebExceptionStatus();
-                    retVal3.Retry = res.IsTransient(true);
-                    if (retVal3.ErrorExceptionStatus != null && retVal3.ErrorExceptionStatus != WebExceptionStatus.Success && retVal3.ErrorExceptionStatus.GetWebExceptionStatusName() != null)
+                    result.ErrorExceptionStatus = res.GetWebExceptionStatus();
+                    result.Retry = res.IsTransient(true);
+                    if (result.ErrorExceptionStatus != null && result.ErrorExceptionStatus != WebExceptionStatus.Success && result.ErrorExceptionStatus.GetWebExceptionStatusName() != null)
                     {
-                        if (retVal3.errorMessage != null)
+                        if (result.errorMessage != null)
                         {
-                            retVal3.errorMessage = retVal3.ErrorExceptionStatus.GetWebExceptionStatusName() + "->" + retVal3.errorMessage;
+                            result.errorMessage = result.ErrorExceptionStatus.GetWebExceptionStatusName() + "->" + result.errorMessage;
                         }
                         else
                         {
-                            retVal3.errorMessage = retVal3.ErrorExceptionStatus.GetWebExceptionStatusName();
+                            result.errorMessage = result.ErrorExceptionStatus.GetWebExceptionStatusName();
                         }
                     }
-                    return retVal3;
+                    return result;
                 }
 
                 // An aborted request is reported as 503, with the same message chaining and retry
                 // flag as above.
                 if (res.ResponseStatus == ResponseStatus.Aborted)
                 {
-                    var retVal3 = new InvoiceFiscalizationResponsePos();
-                    var tmp3 = res.ErrorException;
-                    if (tmp3 != null)
+                    var result = new InvoiceFiscalizationResponsePos();
+                    var exception = res.ErrorException;
+                    if (exception != null)
                     {
-                        retVal3.errorMessage = tmp3.Message;
-                        while (tmp3.InnerException != null)
+                        result.errorMessage = exception.Message;
+                        while (exception.InnerException != null)
                         {
-                            retVal3.errorMessage += "->" + tmp3.InnerException.Message;
-                            tmp3 = tmp3.InnerException;
+                            result.errorMessage += "->" + exception.InnerException.Message;
+                            exception = exception.InnerException;
                         }
                     }
-                    retVal3.httpStatusCode = HttpStatusCode.ServiceUnavailable;
+                    result.httpStatusCode = HttpStatusCode.ServiceUnavailable;
 
-                    retVal3.ErrorExceptionStatus = res.GetWebExceptionStatus();
-                    retVal3.Retry = res.IsTransient(true);
-                    if (retVal3.ErrorExceptionStatus != null && retVal3.ErrorExceptionStatus != WebExceptionStatus.Success && retVal3.ErrorExceptionStatus.GetWebExceptionStatusName() != null)
+                    result.ErrorExceptionStatus = res.GetWebExceptionStatus();
+                    result.Retry = res.IsTransient(true);
+                    if (result.ErrorExceptionStatus != null && result.ErrorExceptionStatus != WebExceptionStatus.Success && result.ErrorExceptionStatus.GetWebExceptionStatusName() != null)
                     {
-                        if (retVal3.errorMessage != null)
+                        if (result.errorMessage != null)
                         {
-                            retVal3.errorMessage = retVal3.ErrorExceptionStatus.GetWebExceptionStatusName() + "->" + retVal3.errorMessage;
+                            result.errorMessage = result.ErrorExceptionStatus.GetWebExceptionStatusName() + "->" + result.errorMessage;
                         }
                         else
                         {
-                            retVal3.errorMessage = retVal3.ErrorExceptionStatus.GetWebExceptionStatusName();
+                            result.errorMessage = result.ErrorExceptionStatus.GetWebExceptionStatusName();
                         }
                     }
-                    return retVal3;
+                    return result;
                 }
                 #endregion
 
@@ -323,17 +323,17 @@ namespace Albeno.Fiscal.Srb
                 {
                     // httpStatusCode is overwritten with the real status, whatever the body
                     // contained. The RequestId header from the reply, when present, is copied in.
-                    var retVal3 = JsonConvert.DeserializeObject<InvoiceFiscalizationResponsePos>(content, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
+                    var result = JsonConvert.DeserializeObject<InvoiceFiscalizationResponsePos>(content, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore, DateFormatHandling = DateFormatHandling.IsoDateFormat });
                     if (requestIdInResponse != null)
                     {
-                        retVal3.RequestId = requestIdInResponse.Value.ToString();
+                        result.RequestId = requestIdInResponse.Value.ToString();
                     }
-                    retVal3.httpStatusCode = res.StatusCode;
-                    if (retVal3.IsOK)
+                    result.httpStatusCode = res.StatusCode;
+                    if (result.IsOK)
                     {
                         if (IsBHESIR)
                         {
-                            if (!String.IsNullOrEmpty(retVal3.invoiceImagePngBase64))
+                            if (!String.IsNullOrEmpty(result.invoiceImagePngBase64))
                             {
                                 try
                                 {
@@ -342,7 +342,7 @@ namespace Albeno.Fiscal.Srb
                                     // gives true. Any other colour keeps the BitArray default of
                                     // false. Bits are row-major, so index = row * width + column;
                                     // with width 576, pixel (10, 2) lands at 1162.
-                                    byte[] imageBytes = Convert.FromBase64String(retVal3.invoiceImagePngBase64);
+                                    byte[] imageBytes = Convert.FromBase64String(result.invoiceImagePngBase64);
                                     using (var pngStream = new MemoryStream(imageBytes))
                                     {
                                         using (var image = Image.FromStream(pngStream))
@@ -371,9 +371,9 @@ namespace Albeno.Fiscal.Srb
                                                             cnt++;
                                                         }
                                                     }
-                                                    retVal3.ImageDots = arr;
-                                                    retVal3.ImageHeight = btm.Height;
-                                                    retVal3.ImageWidth = btm.Width;
+                                                    result.ImageDots = arr;
+                                                    result.ImageHeight = btm.Height;
+                                                    result.ImageWidth = btm.Width;
                                                 }
                                             }
                                         }
@@ -385,18 +385,18 @@ namespace Albeno.Fiscal.Srb
                             }
                             // BH ESIR replies return here, before any journal rework, since their
                             // receipt comes as an image.
-                            return retVal3;
+                            return result;
                         }
 
                         // With 32-column paper the journal is rebuilt locally at width 32. This
                         // applies only when the request asked for a textual representation ("0").
                         try
                         {
-                        if (PaperSize == PaperSizeEnum.Size32 && request2.options["omitTextualRepresentation"] == "0")
+                        if (PaperSize == PaperSizeEnum.Size32 && requestCopy.options["omitTextualRepresentation"] == "0")
                         {
-                            retVal3.journal = CreateJournal(32, request2, retVal3, language, payedInAdvance, vatInAdvance, tobePayed);
+                            result.journal = CreateJournal(32, requestCopy, result, language, payedInAdvance, vatInAdvance, tobePayed);
                         }
-                        else if (request2.options["omitTextualRepresentation"] == "0")
+                        else if (requestCopy.options["omitTextualRepresentation"] == "0")
                         {
                             if (language == "sr-Cyrl-RS")
                             {
@@ -406,7 +406,7 @@ namespace Albeno.Fiscal.Srb
                                     // "1.234,50". Each label's length plus the alignment width
                                     // makes 40 characters, e.g. 16 + 24 for the advance line.
                                     var ni = new NumberFormatInfo() { NumberGroupSeparator = ".", NumberDecimalSeparator= "," };
-                                    var lines = retVal3.journal.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+                                    var lines = result.journal.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
                                     // The journal ends with CRLF, so Split leaves a trailing empty
                                     // entry. Dropping it stops AppendLine from adding an extra
                                     // blank line.
@@ -415,22 +415,22 @@ namespace Albeno.Fiscal.Srb
                                         lines.RemoveAt(lines.Count - 1);
                                     }
                                     var sb = new StringBuilder();
-                                    var is0 = false;
+                                    var afterTotalLine = false;
                                     foreach (var l in lines)
                                     {
                                         // The advance lines go right after the total line. The
                                         // remaining-amount line is held until the next "===="
-                                        // separator, and is0 marks that span.
+                                        // separator, and afterTotalLine marks that span.
                                         if (l.StartsWith("Укупан износ:"))
                                         {
-                                            is0 = true;
+                                            afterTotalLine = true;
                                             sb.AppendLine(l);
                                             sb.AppendLine(string.Format(ni,"{0:-16}{1,24:n2}", "Плаћено авансом:", payedInAdvance));
                                             sb.AppendLine(string.Format(ni,"{0:-13}{1,27:n2}", "ПДВ на аванс:", vatInAdvance));
                                         }
-                                        else if (is0 && l.StartsWith("===="))
+                                        else if (afterTotalLine && l.StartsWith("===="))
                                         {
-                                            is0 = false;
+                                            afterTotalLine = false;
                                             sb.AppendLine(string.Format(ni,"{0:-21}{1,19:n2}", "Преостало за плаћање:", tobePayed));
                                             sb.AppendLine(l);
                                         }
@@ -439,11 +439,11 @@ namespace Albeno.Fiscal.Srb
                                             sb.AppendLine(l);
                                         }
                                     }
-                                    retVal3.journal = sb.ToString();
+                                    result.journal = sb.ToString();
                                 }
-                                if (request2.invoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal && request2.invoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Advance)
+                                if (requestCopy.invoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Normal && requestCopy.invoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Advance)
                                 {
-                                    var lines = retVal3.journal.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+                                    var lines = result.journal.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
                                     if (lines != null && lines.Count > 0 && lines[lines.Count - 1] == "")
                                     {
                                         lines.RemoveAt(lines.Count - 1);
@@ -464,42 +464,42 @@ namespace Albeno.Fiscal.Srb
                                             sb.AppendLine(line2);
                                         }
                                     }
-                                    retVal3.journal = sb.ToString();
+                                    result.journal = sb.ToString();
                                 }
                                 // Change is added only when payments exceed totalAmount and the
                                 // three advance amounts are not all supplied. Payments of 1000
                                 // against a total of 850.50 print "150,50". A null sum makes diff
                                 // null and the comparison false.
-                                if (request2.invoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Advance)
+                                if (requestCopy.invoiceType != InvoiceFiscalizationRequest.InvoiceTypeEnum.Advance)
                                 {
-                                    var sum12 = request2.payment.Sum(p => p.amount);
-                                    var sum2 = retVal3.totalAmount;
-                                    var diff = (sum12 == null ? (decimal?)null : sum12 - sum2);
+                                    var paidAmount = requestCopy.payment.Sum(p => p.amount);
+                                    var totalAmount = result.totalAmount;
+                                    var diff = (paidAmount == null ? (decimal?)null : paidAmount - totalAmount);
                                     if (diff > 0)
                                     {
                                         if ( payedInAdvance == null || vatInAdvance==null || tobePayed==null)
                                         {
                                             var ni = new NumberFormatInfo() { NumberGroupSeparator = ".", NumberDecimalSeparator = "," };
-                                            var lines = retVal3.journal.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+                                            var lines = result.journal.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
                                             if (lines != null && lines.Count > 0 && lines[lines.Count - 1] == "")
                                             {
                                                 lines.RemoveAt(lines.Count - 1);
                                             }
                                             var sb = new StringBuilder();
-                                            var is0 = false;
+                                            var afterTotalLine = false;
                                             foreach (var l in lines)
                                             {
                                                 if (l.StartsWith("Укупан износ:"))
                                                 {
-                                                    is0 = true;
+                                                    afterTotalLine = true;
                                                     sb.AppendLine(l);
                                                 }
-                                                else if (is0 && l.StartsWith("===="))
+                                                else if (afterTotalLine && l.StartsWith("===="))
                                                 {
-                                                    is0 = false;
+                                                    afterTotalLine = false;
                                                     // The "Повраћај:" line goes just before the first
                                                     // "====" that follows the total line.
-                                                    sb.AppendLine(string.Format(ni,"{0:-9}{1,31:n2}", "Повраћај:", request2.payment.Sum(p => p.amount) - retVal3.totalAmount));
+                                                    sb.AppendLine(string.Format(ni,"{0:-9}{1,31:n2}", "Повраћај:", requestCopy.payment.Sum(p => p.amount) - result.totalAmount));
                                                     sb.AppendLine(l);
                                                 }
                                                 else
@@ -507,7 +507,7 @@ namespace Albeno.Fiscal.Srb
                                                     sb.AppendLine(l);
                                                 }
                                             }
-                                            retVal3.journal = sb.ToString();
+                                            result.journal = sb.ToString();
                                         }
                                     }
                                 }
@@ -516,14 +516,14 @@ namespace Albeno.Fiscal.Srb
                             {
                                 // For sr-Cyrl-BA, including sr-RS mapped above, the journal is
                                 // rebuilt locally at width 40.
-                                retVal3.journal = CreateJournal(40, request2, retVal3, language, payedInAdvance, vatInAdvance, tobePayed);
+                                result.journal = CreateJournal(40, requestCopy, result, language, payedInAdvance, vatInAdvance, tobePayed);
                             }
                         }
                         }
                         catch
                         { }
                     }
-                    return retVal3;
+                    return result;
                 }
 
                 // For non-OK replies the body is read as the error response. The status and retry
