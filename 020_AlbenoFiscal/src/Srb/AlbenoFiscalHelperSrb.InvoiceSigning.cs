@@ -353,8 +353,7 @@ namespace Albeno.Fiscal.Srb
                                                 using (Bitmap btm = (Bitmap)Image.FromStream(bmpStream))
                                                 {
                                                     int cnt = 0;
-                                                    var tmp2 = btm.Width * btm.Height;
-                                                    BitArray arr = new BitArray(tmp2);
+                                                    BitArray arr = new BitArray(btm.Width * btm.Height);
                                                     for (int i = 0; i < btm.Height; i++)
                                                     {
                                                         for (int j = 0; j < (btm.Width); j++)
