@@ -246,12 +246,12 @@ namespace Albeno.Fiscal.Srb
                 // Non-OK bodies are parsed into the same type, so a server error body in that
                 // shape reaches the caller along with the real status code. A body that is not
                 // JSON throws and ends in the catch below.
-                var result2 = JsonConvert.DeserializeObject<GetStatusResponse>(resp_str, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Include, DateFormatHandling = DateFormatHandling.MicrosoftDateFormat });
-                if (result2 != null)
-                    result2.httpStatusCode = client_ret.StatusCode;
+                var errorResult = JsonConvert.DeserializeObject<GetStatusResponse>(resp_str, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Include, DateFormatHandling = DateFormatHandling.MicrosoftDateFormat });
+                if (errorResult != null)
+                    errorResult.httpStatusCode = client_ret.StatusCode;
                 else
-                    result2 = new GetStatusResponse() { httpStatusCode = client_ret.StatusCode };
-                return result2;
+                    errorResult = new GetStatusResponse() { httpStatusCode = client_ret.StatusCode };
+                return errorResult;
             }
             catch (Exception ex)
             {
@@ -464,12 +464,12 @@ namespace Albeno.Fiscal.Srb
                 }
                 // A non-OK body is returned the same way, as raw text together with the server's
                 // status code.
-                var result2 = new VerifyPINResponse() { VPIN_GSC = resp_str };
-                if (result2 != null)
-                    result2.httpStatusCode = client_ret.StatusCode;
+                var errorResult = new VerifyPINResponse() { VPIN_GSC = resp_str };
+                if (errorResult != null)
+                    errorResult.httpStatusCode = client_ret.StatusCode;
                 else
-                    result2 = new VerifyPINResponse() { httpStatusCode = client_ret.StatusCode };
-                return result2;
+                    errorResult = new VerifyPINResponse() { httpStatusCode = client_ret.StatusCode };
+                return errorResult;
             }
             catch (Exception ex)
             {
