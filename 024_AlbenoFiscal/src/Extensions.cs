@@ -101,11 +101,11 @@ namespace Albeno.Fiscal
                 var ecode = 0;
                 try
                 {
-                    var str = errorMessage.Substring(start + 5, end - start - 5);
+                    var codeText = errorMessage.Substring(start + 5, end - start - 5);
 
                     // "Code=901 RequestUUID" yields "901 ", which parses because trailing spaces
                     // are allowed. Unparsable text leaves ecode at 0.
-                    int.TryParse(str, out ecode);
+                    int.TryParse(codeText, out ecode);
                     if (ecode >= 900)
                     {
                         return true;
