@@ -29,11 +29,11 @@ namespace ESIR_API
             {
                 // Empty entries are dropped, so "10::abc" still gives type 10 and data "abc". Only
                 // the first two parts are used, so "1:a:b" loses "b".
-                string[] array = buffer.Split(new string[] { delimiter }, System.StringSplitOptions.RemoveEmptyEntries);
+                string[] parts = buffer.Split(new string[] { delimiter }, System.StringSplitOptions.RemoveEmptyEntries);
                 // Any integer is accepted as the type, whether or not the enum defines it. A null
                 // buffer, a non-numeric type or a missing data part throws and ends in false.
-                this.buyerIdType = (BuyerIdType)int.Parse(array[0]);
-                this.data = array[1];
+                this.buyerIdType = (BuyerIdType)int.Parse(parts[0]);
+                this.data = parts[1];
                 return true;
             }
             catch

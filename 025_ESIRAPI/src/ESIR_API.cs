@@ -387,7 +387,7 @@ namespace ESIR_API
                 return _errors;
             }
 
-            string tmpErrors = string.Empty;
+            string errorMessages = string.Empty;
 
             foreach (string val in gsList)
             {
@@ -416,7 +416,7 @@ namespace ESIR_API
 
                         if (message.MessageState == LpfrMessagesState.Error)
                         {
-                            tmpErrors += message.Message + Environment.NewLine;
+                            errorMessages += message.Message + Environment.NewLine;
                         }
                     }
                 }
@@ -429,12 +429,12 @@ namespace ESIR_API
             // overridden.
             bool bAllowPinEntryOnInit = AllowPinEntryOnInit(gsList);
 
-            if (string.IsNullOrEmpty(tmpErrors) || bAllowPinEntryOnInit)
+            if (string.IsNullOrEmpty(errorMessages) || bAllowPinEntryOnInit)
             {
                 return _errors;
             }
 
-            return _errors = new Errors(tmpErrors, ErrorType.ServiceAuthentication);
+            return _errors = new Errors(errorMessages, ErrorType.ServiceAuthentication);
         }
 
         /// <summary>
@@ -662,17 +662,17 @@ namespace ESIR_API
         {
             try
             {
-                string tmpInitMessage = string.Empty;
+                string initMessage = string.Empty;
 
                 if (onInitialize.ContainsKey(checkStatus))
                 {
-                    tmpInitMessage = onInitialize[checkStatus];
+                    initMessage = onInitialize[checkStatus];
                 }
 
                 // A type missing from the dictionary, or mapped to an empty message, counts as
                 // success. Only then does TipServisa switch to that type, so a failed call leaves
                 // the previous type in place.
-                Errors _errors = string.IsNullOrEmpty(tmpInitMessage) ? null : new Errors(tmpInitMessage, ErrorType.PFRException);
+                Errors _errors = string.IsNullOrEmpty(initMessage) ? null : new Errors(initMessage, ErrorType.PFRException);
 
                 if (_errors == null)
                 {

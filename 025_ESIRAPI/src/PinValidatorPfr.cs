@@ -31,15 +31,15 @@ namespace ESIR_API
                 return new Errors(Messages.ERR_MSG_PIN_LEN, ErrorType.PinValidation);
             }
 
-            int num = int.Parse(this.buffer);
+            int pinNumber = int.Parse(this.buffer);
             // "-123" is four characters and parses, so it reaches this check and gets the
             // non-negative message.
-            if (num < 0)
+            if (pinNumber < 0)
             {
                 return new Errors(Messages.ERR_MSG_PIN_NONNEGATIVE, ErrorType.PinValidation);
             }
 
-            if (num > 9999)
+            if (pinNumber > 9999)
             {
                 return new Errors(Messages.ERR_MSG_PIN_LEN, ErrorType.PinValidation);
             }

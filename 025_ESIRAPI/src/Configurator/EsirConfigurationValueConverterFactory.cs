@@ -20,11 +20,11 @@ namespace ESIR_API.Configurator
         {
             this.converters = new Dictionary<EsirConfigurationEntryType, object>();
             Int32Converter integer = new Int32Converter();
-            StringConverter str = new StringConverter();
+            StringConverter text = new StringConverter();
             BooleanConverter boolean = new BooleanConverter();
-            this.converters.Add(EsirConfigurationEntryType.host, str);
-            this.converters.Add(EsirConfigurationEntryType.servicePath, str);
-            this.converters.Add(EsirConfigurationEntryType.verifyPin, str);            
+            this.converters.Add(EsirConfigurationEntryType.host, text);
+            this.converters.Add(EsirConfigurationEntryType.servicePath, text);
+            this.converters.Add(EsirConfigurationEntryType.verifyPin, text);            
             this.converters.Add(EsirConfigurationEntryType.port, integer);
             this.converters.Add(EsirConfigurationEntryType.baudRate, integer);
             this.converters.Add(EsirConfigurationEntryType.paperSize, new PaperWidthConverter());

@@ -64,14 +64,14 @@ namespace ESIR_API.Print
         
         public byte[] ToArray()
         {
-            byte[] array = new byte[Length];
+            byte[] joined = new byte[Length];
             int i = 0;
             foreach (byte[] @byte in appends)
             {
-                System.Array.Copy(@byte, 0, array, i, @byte.Length);
+                System.Array.Copy(@byte, 0, joined, i, @byte.Length);
                 i += @byte.Length;
             }
-            return array;
+            return joined;
         }
     }
 }
