@@ -50,8 +50,7 @@ namespace ESIR_API
             try
             {
                 string logFile = string.Empty;
-                var l = this.fileWatcherLog.LogList;
-                foreach (FileWatcherLogItem item in l)
+                foreach (FileWatcherLogItem item in this.fileWatcherLog.LogList)
                 {
                     logFile = logFile + item + Environment.NewLine;
                 }
