@@ -56,8 +56,7 @@ namespace ESIR_API
                 FileInfo f = new FileInfo(logFile);
                 using (StreamWriter w = f.CreateText())
                 {
-                    var l = this.fileWatcherLog.LogList;
-                    foreach (FileWatcherLogItem item in l)
+                    foreach (FileWatcherLogItem item in this.fileWatcherLog.LogList)
                     {
                         w.WriteLine(item.ToString());
                     }
@@ -128,10 +127,10 @@ namespace ESIR_API
         {
             try
             {
-                string f = fileName.Replace(".json", "_Result.json");
-                fileWatcherLog.AddItem(FileWatcherLogType.Info, string.Format(FileWatcherLogTag.GenerateFileResult, "file name " + f));
+                string resultFileName = fileName.Replace(".json", "_Result.json");
+                fileWatcherLog.AddItem(FileWatcherLogType.Info, string.Format(FileWatcherLogTag.GenerateFileResult, "file name " + resultFileName));
                 File.WriteAllText(
-                    string.Format(@"{0}{1}\{2}", path, doneFdr, f), input);
+                    string.Format(@"{0}{1}\{2}", path, doneFdr, resultFileName), input);
                 fileWatcherLog.AddItem(FileWatcherLogType.Info, string.Format(FileWatcherLogTag.GenerateFileResult, "done"));
             }
             catch (Exception ex)
