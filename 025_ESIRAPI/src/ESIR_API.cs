@@ -448,8 +448,8 @@ namespace ESIR_API
             // if GetStatus has only one message, 1300, forces user to insert pek. This is a workaround untile following situation is fixed on LPFR
             foreach (string val in gsList)
             {
-                string sTmp = val.Trim().Replace(@"/", "").Replace("\"", "");
-                if (sTmp == "1300")
+                string statusCode = val.Trim().Replace(@"/", "").Replace("\"", "");
+                if (statusCode == "1300")
                 {
                     bExceptional1300 = true;
                 }
@@ -468,14 +468,14 @@ namespace ESIR_API
 
             foreach (string val in gsList)
             {
-                     string sTmp = val.Trim().Replace(@"/","").Replace("\"","");
+                     string statusCode = val.Trim().Replace(@"/","").Replace("\"","");
 
-                     if (sTmp == "1500") // dvofaktorska autentodikacija aktivna
+                     if (statusCode == "1500") // dvofaktorska autentodikacija aktivna
                      {
                          bTwoFactorAuth = true;
                      }
 
-                     if (sTmp == "2400") // filter aktivan
+                     if (statusCode == "2400") // filter aktivan
                      {
                          b2400 = true;
                      }

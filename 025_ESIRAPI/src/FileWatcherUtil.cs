@@ -14,9 +14,9 @@ namespace ESIR_API
             try
             {
                 if (!path.EndsWith(@"\")) path += @"\";
-                string f = string.Format(@"{0}{1}", path, folder);
-                if (Directory.Exists(f)) return;
-                Directory.CreateDirectory(f);
+                string folderPath = string.Format(@"{0}{1}", path, folder);
+                if (Directory.Exists(folderPath)) return;
+                Directory.CreateDirectory(folderPath);
             }
             catch { }
         }
