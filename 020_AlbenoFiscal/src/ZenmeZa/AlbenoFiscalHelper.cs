@@ -358,7 +358,7 @@ namespace ZenmeZa
                     }
                     else
                     {
-                        bool r = InsertPayloadForRetry(register, 0, 0, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                        InsertPayloadForRetry(register, 0, 0, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                     }
                 }
                 // The retry insert's outcome is not checked, so a failed queue write does not
@@ -410,7 +410,7 @@ namespace ZenmeZa
                     }
                     else
                     {
-                        bool r = InsertPayloadForRetry(register, 0, 0, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                        InsertPayloadForRetry(register, 0, 0, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                     }
                 }
                 return result;
@@ -469,7 +469,7 @@ namespace ZenmeZa
                         {
                             // Cash operations are type 1, with subtype 0 for DEP and 1 for any
                             // other operation.
-                            bool r = InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterCashDepositRequest>(), 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                            InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterCashDepositRequest>(), 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                         }
 
                     }
@@ -497,7 +497,7 @@ namespace ZenmeZa
                         }
                         else
                         {
-                            bool r = InsertPayloadForRetry(registration, 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                            InsertPayloadForRetry(registration, 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                         }
                     }
 
@@ -560,7 +560,7 @@ namespace ZenmeZa
                         }
                         else
                         {
-                            bool r = InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterCashDepositRequest>(), 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                            InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterCashDepositRequest>(), 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                         }
                     }
                     else
@@ -582,7 +582,7 @@ namespace ZenmeZa
                         }
                         else
                         {
-                            bool r = InsertPayloadForRetry(registration, 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                            InsertPayloadForRetry(registration, 1, (byte)(registration.CashDeposit.Operation == CashDepositOperationSType.DEP ? 0 : 1), result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                         }
                     }
 
@@ -747,7 +747,7 @@ namespace ZenmeZa
                         {
                             // ExportData, IKOF and the verification URL are stored with the retry
                             // row so the data already produced for the invoice is kept.
-                            bool r = InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterInvoiceRequest>(), 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
+                            InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterInvoiceRequest>(), 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
                         }
                     }
                     else
@@ -768,7 +768,7 @@ namespace ZenmeZa
                         }
                         else
                         {
-                            bool r = InsertPayloadForRetry(registration, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
+                            InsertPayloadForRetry(registration, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
                         }
                     }
 
@@ -777,7 +777,7 @@ namespace ZenmeZa
                 {
                     // The success row's outcome is not checked, and the result is returned either
                     // way.
-                    bool r = InsertPayloadForSuccess(result, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                    InsertPayloadForSuccess(result, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                 }
                 return result;
             }
@@ -1042,7 +1042,7 @@ namespace ZenmeZa
                         }
                         else
                         {
-                            bool r = InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterInvoiceRequest>(), 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
+                            InsertPayloadForRetry(result.FailedData.XmlDeserializeFromString<RegisterInvoiceRequest>(), 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
                         }
                     }
                     else
@@ -1064,14 +1064,14 @@ namespace ZenmeZa
                         }
                         else
                         {
-                            bool r = InsertPayloadForRetry(registration, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
+                            InsertPayloadForRetry(registration, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, result.ErrorMessage, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase, result.ExportData, result.IKOF, result.Url);
                         }
                     }
 
                 }
                 else
                 {
-                    bool r = InsertPayloadForSuccess(result, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
+                    InsertPayloadForSuccess(result, 2, registration.Invoice.TypeOfInv == InvoiceSType.Item0 ? (byte)0 : (byte)1, ID_RacunaIliSesije, FK_OJ, RadniDan, BrojKase);
                 }
                 return result;
             }
