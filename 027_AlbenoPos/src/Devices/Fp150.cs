@@ -121,17 +121,17 @@ namespace Albeno.Pos.Devices
             {
                 // The first _Parse chars of _Parser are split on commas, and fields 0..8 are the
                 // rates of groups 1..9.
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                string[] rates = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
 
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[0]), 1));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[1]), 2));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[2]), 3));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[3]), 4));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[4]), 5));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[5]), 6));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[6]), 7));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[7]), 8));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[8]), 9));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[0]), 1));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[1]), 2));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[2]), 3));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[3]), 4));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[4]), 5));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[5]), 6));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[6]), 7));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[7]), 8));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[8]), 9));
             }
             for (index = 0; index < 6; index = (byte)(index + 1))
             {
@@ -158,22 +158,22 @@ namespace Albeno.Pos.Devices
             {
                 // Field 0 is the report number, field 1 the total and fields 2..10 the totals of
                 // groups 1..9, all amounts in hundredths: "12345" becomes 123.45.
-                string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                result.ReportNumber = Albeno.Pos.SCO.Converter.Convert2Int(strArray2[0]);
-                result.Total = Albeno.Pos.SCO.Converter.Convert2Long(strArray2[1]) / 100M;
+                string[] totals = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                result.ReportNumber = Albeno.Pos.SCO.Converter.Convert2Int(totals[0]);
+                result.Total = Albeno.Pos.SCO.Converter.Convert2Long(totals[1]) / 100M;
                 // Any exception while the group totals are filled is swallowed and null is still
                 // returned. result may then hold the number and total without all group totals.
                 try
                 {
-                    reportFiscalTaxRatesCollection.UpdateValue(1, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[2]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(2, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[3]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(3, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[4]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(4, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[5]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(5, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[6]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(6, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[7]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(7, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[8]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(8, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[9]) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValue(9, Albeno.Pos.SCO.Converter.Convert2Long(strArray2[10]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(1, Albeno.Pos.SCO.Converter.Convert2Long(totals[2]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(2, Albeno.Pos.SCO.Converter.Convert2Long(totals[3]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(3, Albeno.Pos.SCO.Converter.Convert2Long(totals[4]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(4, Albeno.Pos.SCO.Converter.Convert2Long(totals[5]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(5, Albeno.Pos.SCO.Converter.Convert2Long(totals[6]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(6, Albeno.Pos.SCO.Converter.Convert2Long(totals[7]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(7, Albeno.Pos.SCO.Converter.Convert2Long(totals[8]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(8, Albeno.Pos.SCO.Converter.Convert2Long(totals[9]) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValue(9, Albeno.Pos.SCO.Converter.Convert2Long(totals[10]) / 100M);
                     result.TotalTaxRate1 = reportFiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(1);
                     result.TotalTaxRate2 = reportFiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(2);
                     result.TotalTaxRate3 = reportFiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(3);
@@ -221,8 +221,8 @@ namespace Albeno.Pos.Devices
             if ((this._Flags[0] & 0x20) == 0)
             {
                 // Field 0 of the reply to command 0x44 goes to ReportsFreeSpace.
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(strArray[0]);
+                string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(fields[0]);
                 return null;
             }
             return new Errors((this._Flags[2] & 1) != 0 ? 30 : 0x1f);
@@ -235,128 +235,127 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
-                string str2 = buffer;
-                foreach (char ch in str2)
+                int code = 0;
+                foreach (char ch in buffer)
                 {
-                    num = ch;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = ch;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                     }
-                    else if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xf9)))
+                    else if (((code >= 0xc0) && (code < 0xd9)) || ((code >= 0xe0) && (code < 0xf9)))
                     {
                         // Two runs map by a fixed offset of 0x350: 0xC0..0xD8 become
                         // U+0410..U+0428, and 0xE0..0xF8 become U+0430..U+0448. The remaining
                         // letters are listed one by one in the switch.
-                        str = str + ((char)(num + 0x350));
+                        result = result + ((char)(code + 0x350));
                     }
                     else
                     {
                         // Every case here must have its mirror in Maps(string, int, bool), for
                         // example 0xDC and U+0106. A change made on one side only makes names read
                         // back from the printer differ from the ones written.
-                        switch (num)
+                        switch (code)
                         {
                             case 220:
-                                str = str + 'Ć';
+                                result = result + 'Ć';
                                 break;
 
                             case 252:
-                                str = str + 'ć';
+                                result = result + 'ć';
                                 break;
 
                             case 0xda:
-                                str = str + 'Đ';
+                                result = result + 'Đ';
                                 break;
 
                             case 250:
-                                str = str + 'đ';
+                                result = result + 'đ';
                                 break;
 
                             case 0xdd:
-                                str = str + 'Č';
+                                result = result + 'Č';
                                 break;
 
                             case 253:
-                                str = str + 'č';
+                                result = result + 'č';
                                 break;
 
                             case 0xde:
-                                str = str + 'Š';
+                                result = result + 'Š';
                                 break;
 
                             case 254:
-                                str = str + 'š';
+                                result = result + 'š';
                                 break;
 
                             case 0xdb:
-                                str = str + 'Ž';
+                                result = result + 'Ž';
                                 break;
 
                             case 0xfb:
-                                str = str + 'ž';
+                                result = result + 'ž';
                                 break;
 
                             case 0x80:
-                                str += 'Ђ';
+                                result += 'Ђ';
                                 break;
 
                             case 0xa3:
-                                str += '\u0408';
+                                result += '\u0408';
                                 break;
 
                             case 0x8a:
-                                str += 'Љ';
+                                result += 'Љ';
                                 break;
 
                             case 140:
-                                str += 'Њ';
+                                result += 'Њ';
                                 break;
 
                             case 0x8e:
-                                str += 'Ћ';
+                                result += 'Ћ';
                                 break;
 
                             case 0x8f:
-                                str += 'Џ';
+                                result += 'Џ';
                                 break;
 
                             case 0x90:
-                                str += 'ђ';
+                                result += 'ђ';
                                 break;
 
                             case 0xbc:
-                                str += '\u0458';
+                                result += '\u0458';
                                 break;
 
                             case 0x9a:
-                                str += 'љ';
+                                result += 'љ';
                                 break;
 
                             case 0x9c:
-                                str += 'њ';
+                                result += 'њ';
                                 break;
 
                             case 0x9e:
-                                str += 'ћ';
+                                result += 'ћ';
                                 break;
 
                             case 0x9f:
-                                str = str + 'џ';
+                                result = result + 'џ';
                                 break;
 
                             default:
-                                str = str + '?';
+                                result = result + '?';
                                 break;
                         }
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -367,7 +366,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer, int length, bool point)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (buffer != null)
             {
                 if (point)
@@ -379,126 +378,125 @@ namespace Albeno.Pos.Devices
                 }
                 if (buffer.Length > 0)
                 {
-                    int num = 0;
-                    string str2 = buffer;
-                    foreach (char ch in str2)
+                    int code = 0;
+                    foreach (char ch in buffer)
                     {
-                        num = ch;
+                        code = ch;
 
-                        if ((num >= 0x20) && (num < 0x7f))
+                        if ((code >= 0x20) && (code < 0x7f))
                         {
-                            str = str + ch;
+                            result = result + ch;
                         }
-                        else if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                        else if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                         {
                             // This is the reverse offset: U+0416 - 0x350 = 0xC6.
-                            str = str + ((char)(num - 0x350));
+                            result = result + ((char)(code - 0x350));
                         }
                         else
                         {
-                            switch (num)
+                            switch (code)
                             {
                                 case 0x106:
-                                    str = str + 'Ü';
+                                    result = result + 'Ü';
                                     break;
 
                                 case 0x107:
-                                    str = str + 'ü';
+                                    result = result + 'ü';
                                     break;
 
                                 case 0x10c:
-                                    str = str + 'Ý';
+                                    result = result + 'Ý';
                                     break;
 
                                 case 0x10d:
-                                    str = str + 'ý';
+                                    result = result + 'ý';
                                     break;
 
                                 case 0x110:
-                                    str = str + 'Ú';
+                                    result = result + 'Ú';
                                     break;
 
                                 case 0x111:
-                                    str = str + 'ú';
+                                    result = result + 'ú';
                                     break;
 
                                 case 0x160:
-                                    str = str + 'Þ';
+                                    result = result + 'Þ';
                                     break;
 
                                 case 0x161:
-                                    str = str + 'þ';
+                                    result = result + 'þ';
                                     break;
 
                                 case 0x17d:
-                                    str = str + 'Û';
+                                    result = result + 'Û';
                                     break;
 
                                 case 0x17e:
-                                    str = str + 'û';
+                                    result = result + 'û';
                                     break;
 
                                 case 0x402:
-                                    str = str + '\x0080';
+                                    result = result + '\x0080';
                                     break;
 
                                 case 0x408:
-                                    str = str + '£';
+                                    result = result + '£';
                                     break;
 
                                 case 0x409:
-                                    str = str + '\x008a';
+                                    result = result + '\x008a';
                                     break;
 
                                 case 0x40a:
-                                    str = str + '\x008c';
+                                    result = result + '\x008c';
                                     break;
 
                                 case 0x40b:
-                                    str = str + '\x008e';
+                                    result = result + '\x008e';
                                     break;
 
                                 case 0x40f:
-                                    str = str + '\x008f';
+                                    result = result + '\x008f';
                                     break;
 
                                 case 0x452:
-                                    str = str + '\x0090';
+                                    result = result + '\x0090';
                                     break;
 
                                 case 0x458:
-                                    str = str + '¼';
+                                    result = result + '¼';
                                     break;
 
                                 case 0x459:
-                                    str = str + '\x009a';
+                                    result = result + '\x009a';
                                     break;
 
                                 case 0x45a:
-                                    str = str + '\x009c';
+                                    result = result + '\x009c';
                                     break;
 
                                 case 0x45b:
-                                    str = str + '\x009e';
+                                    result = result + '\x009e';
                                     break;
 
                                 case 0x45f:
-                                    str = str + '\x009f';
+                                    result = result + '\x009f';
                                     break;
 
                                 default:
-                                    str = str + '?';
+                                    result = result + '?';
                                     break;
                             }
                         }
                     }
-                    if ((length > 0) && (str.Length > length))
+                    if ((length > 0) && (result.Length > length))
                     {
-                        str = str.Substring(0, length);
+                        result = result.Substring(0, length);
                     }
                 }
             }
-            return str;
+            return result;
 
         }
 
@@ -509,127 +507,126 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps2(string buffer, int length)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
-                string str2 = buffer;
-                foreach (char ch in str2)
+                int code = 0;
+                foreach (char ch in buffer)
                 {
-                    num = ch;
+                    code = ch;
 
-                    if ((num >= 0x20) && (num < 0x7f))
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                     }
-                    else if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                    else if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                     {
-                        str = str + ((char)(num - 0x350));
+                        result = result + ((char)(code - 0x350));
                     }
                     else
                     {
-                        switch (num)
+                        switch (code)
                         {
                             case 0x106:
-                                str = str + 'C';
+                                result = result + 'C';
                                 break;
 
                             case 0x107:
-                                str = str + 'c';
+                                result = result + 'c';
                                 break;
 
                             case 0x10c:
-                                str = str + 'C';
+                                result = result + 'C';
                                 break;
 
                             case 0x10d:
-                                str = str + 'c';
+                                result = result + 'c';
                                 break;
 
                             case 0x110:
-                                str = str + 'D';
+                                result = result + 'D';
                                 break;
 
                             case 0x111:
-                                str = str + 'd';
+                                result = result + 'd';
                                 break;
 
                             case 0x160:
-                                str += 'S';
+                                result += 'S';
                                 break;
 
                             case 0x161:
-                                str += 's';
+                                result += 's';
                                 break;
 
                             case 0x17d:
-                                str += 'Z';
+                                result += 'Z';
                                 break;
 
                             case 0x17e:
-                                str += 'z';
+                                result += 'z';
                                 break;
 
                             case 0x402:
-                                str = str + '\x0080';
+                                result = result + '\x0080';
                                 break;
 
                             case 0x408:
-                                str = str + '£';
+                                result = result + '£';
                                 break;
 
                             case 0x409:
-                                str = str + '\x008a';
+                                result = result + '\x008a';
                                 break;
 
                             case 0x40a:
-                                str = str + '\x008c';
+                                result = result + '\x008c';
                                 break;
 
                             case 0x40b:
-                                str = str + '\x008e';
+                                result = result + '\x008e';
                                 break;
 
                             case 0x40f:
-                                str = str + '\x008f';
+                                result = result + '\x008f';
                                 break;
 
                             case 0x452:
-                                str = str + '\x0090';
+                                result = result + '\x0090';
                                 break;
 
                             case 0x458:
-                                str = str + '¼';
+                                result = result + '¼';
                                 break;
 
                             case 0x459:
-                                str = str + '\x009a';
+                                result = result + '\x009a';
                                 break;
 
                             case 0x45a:
-                                str = str + '\x009c';
+                                result = result + '\x009c';
                                 break;
 
                             case 0x45b:
-                                str = str + '\x009e';
+                                result = result + '\x009e';
                                 break;
 
                             case 0x45f:
-                                str = str + '\x009f';
+                                result = result + '\x009f';
                                 break;
 
                             default:
-                                str = str + '?';
+                                result = result + '?';
                                 break;
                         }
                     }
                 }
-                if ((length > 0) && (str.Length > length))
+                if ((length > 0) && (result.Length > length))
                 {
-                    str = str.Substring(0, length);
+                    result = result.Substring(0, length);
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -682,11 +679,11 @@ namespace Albeno.Pos.Devices
             }
             else
             {
-                int num2 = Marshal.GetLastWin32Error();
+                int lastError = Marshal.GetLastWin32Error();
                 // 0x3e5 is the Win32 ERROR_IO_PENDING code, meaning the read was queued. After the
                 // wait, GetOverlappedResult is called with bWait false, so a read that has still
                 // not finished reports 0 bytes and counts as a failure.
-                if (num2 == 0x3e5)
+                if (lastError == Serials.ERROR_IO_PENDING)
                 {
                     this._EventRead.WaitOne(wait, false);
                     Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref nNumberOfBytesRead, false);
@@ -703,7 +700,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Reader()
         {
-            byte num = 0;
+            byte naks = 0;
             this._Read = 0;
             while (true)
             {
@@ -713,8 +710,7 @@ namespace Albeno.Pos.Devices
                 {
                     return false;
                 }
-                byte num2 = this._Buffer[0];
-                switch (num2)
+                switch (this._Buffer[0])
                 {
                     case 3:
                         // The 0x03 byte is stored so that Parser finds it at _Read - 1.
@@ -725,8 +721,8 @@ namespace Albeno.Pos.Devices
                     // exchange with false. The resent frame keeps its tag, so the reply still
                     // matches in Parser.
                     case 0x15:
-                        num = (byte)(num + 1);
-                        if ((num < 3) && this.Write(0x2af8))
+                        naks = (byte)(naks + 1);
+                        if ((naks < 3) && this.Write(0x2af8))
                         {
                             this._Read = 0;
                             continue;
@@ -820,10 +816,10 @@ namespace Albeno.Pos.Devices
             }
             else
             {
-                int num2 = Marshal.GetLastWin32Error();
+                int lastError = Marshal.GetLastWin32Error();
                 // As in Read, a queued write is given wait ms. A partial count after that returns
                 // false.
-                if (num2 == 0x3e5)
+                if (lastError == Serials.ERROR_IO_PENDING)
                 {
                     this._EventWrite.WaitOne(wait, false);
                     Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref nNumberOfBytesWritten, false);
@@ -841,8 +837,8 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Writer(byte id, string content)
         {
-            char[] chArray = content.ToCharArray();
-            this._Write = (uint)(10 + chArray.Length);
+            char[] chars = content.ToCharArray();
+            this._Write = (uint)(10 + chars.Length);
             // 0xd6 caps a frame at 213 bytes, which is the size of _Writer, so content may hold at
             // most 203 chars.
             if (this._Write < 0xd6)
@@ -859,12 +855,12 @@ namespace Albeno.Pos.Devices
                 // The length byte is the count from the length byte through the 0x05 separator,
                 // plus 0x20. With no content it is 4 + 0x20 = 0x24; with 203 chars it is 239,
                 // which still fits a byte.
-                byte num = (byte)((this._Write - 6) + 0x20);
+                byte value = (byte)((this._Write - 6) + 0x20);
                 // The checksum is the sum of the length, tag and id bytes, every content byte and
                 // the 0x05 separator. The 0x01 start byte is not included.
-                uint num2 = (uint)(num + this._Tag + id + 5);
+                uint checksum = (uint)(value + this._Tag + id + 5);
                 this._Writer[0] = 1;
-                this._Writer[1] = num;
+                this._Writer[1] = value;
                 this._Writer[2] = this._Tag;
                 this._Writer[3] = id;
                 // The 0x05 and 0x03 bytes are placed before the content loop. The loop only fills
@@ -872,13 +868,13 @@ namespace Albeno.Pos.Devices
                 this._Writer[(long)(this._Write - 6)] = 5;
                 this._Writer[(long)(this._Write - 1)] = 3;
                 int index = 0;
-                while (index < chArray.Length)
+                while (index < chars.Length)
                 {
                     // Each char is cut to its low byte, so content must already be in the
                     // printer's single-byte form. Maps and Maps2 produce that form.
-                    num = (byte)chArray[index];
-                    this._Writer[(long)(index + 4)] = num;
-                    num2 += num;
+                    value = (byte)chars[index];
+                    this._Writer[(long)(index + 4)] = value;
+                    checksum += value;
                     index++;
                 }
                 // Each hex digit is sent as 0x30 plus its value: '0'..'9' stay as they are, and
@@ -886,16 +882,16 @@ namespace Albeno.Pos.Devices
                 // tag 0x20 and id 0x4a sums to 0x24+0x20+0x4a+0x05 = 0x93, sent as 30 30 39 33; a
                 // sum of 0xAB is sent as 30 30 3A 3B. With at most 203 content bytes the sum stays
                 // below 0x10000, so X4 always gives exactly four digits.
-                char[] chArray2 = num2.ToString("X4").ToCharArray();
+                char[] checksumDigits = checksum.ToString("X4").ToCharArray();
                 int position = 0;
-                foreach (char ch in chArray2)
+                foreach (char ch in checksumDigits)
                 {
-                    num = (byte)ch;
+                    value = (byte)ch;
                     if (char.IsLetter(ch))
                     {
-                        num = (byte)(num - 7);
+                        value = (byte)(value - 7);
                     }
-                    this._Writer[(long)(this._Write - 5) + position] = num;
+                    this._Writer[(long)(this._Write - 5) + position] = value;
                     position++;
                 }
                 // 0x2af8 is 11000 ms, the wait allowed for the write to complete.
@@ -966,21 +962,20 @@ namespace Albeno.Pos.Devices
                 {
                     try
                     {
-                        string str = new string(this._Parser, 0, (int)this._Parse);
-                        char[] chArray3 = new char[] { ',' };
+                        string reply = new string(this._Parser, 0, (int)this._Parse);
 
-                        string[] strArray = str.Split(chArray3);
+                        string[] fields = reply.Split(new char[] { ',' });
                         // Field 0 must have at least 6 chars and the reply at least 5 fields.
                         // Otherwise the exception is caught and Errors(0x19) is returned.
-                        detects.Version = strArray[0].Substring(0, 6);
-                        detects.Serial = this.Maps(strArray[4]);
+                        detects.Version = fields[0].Substring(0, 6);
+                        detects.Serial = this.Maps(fields[4]);
 
                         try
                         {
                             // Compare2U upper-cases before comparing, so 0xE0 also matches 0xC0.
                             // When the prefix does not match, the reorder type keeps the value it
                             // had before.
-                            if (strArray[4].Length >= 2 && this.Compare2U(strArray[4][0], 192) && this.Compare2U(strArray[4][1], 163))
+                            if (fields[4].Length >= 2 && this.Compare2U(fields[4][0], 192) && this.Compare2U(fields[4][1], 163))
                             {
                                 this.getDraftItemCollectionReorderType = DraftItemCollectionReorderType.VoidedItemsOnTop;
                             }
@@ -1006,9 +1001,9 @@ namespace Albeno.Pos.Devices
         /// </summary>
         protected bool Compare2U(char buffer, int value)
         {
-            int num = char.ToUpper(buffer);
+            int upper = char.ToUpper(buffer);
 
-            if (num == value)
+            if (upper == value)
             {
                 return true;
             }
@@ -1046,11 +1041,10 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    char[] chArray2 = new char[] { ',' };
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(chArray2);
-                    deposit.Status = decimal.Parse(strArray[1], Albeno.Pos.Formats.Digits.Neutral) / 100M;
-                    deposit.In = decimal.Parse(strArray[2], Albeno.Pos.Formats.Digits.Neutral) / 100M;
-                    deposit.Out = decimal.Parse(strArray[3], Albeno.Pos.Formats.Digits.Neutral) / 100M;
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    deposit.Status = decimal.Parse(fields[1], Albeno.Pos.Formats.Digits.Neutral) / 100M;
+                    deposit.In = decimal.Parse(fields[2], Albeno.Pos.Formats.Digits.Neutral) / 100M;
+                    deposit.Out = decimal.Parse(fields[3], Albeno.Pos.Formats.Digits.Neutral) / 100M;
                     return null;
                 }
                 catch
@@ -1693,18 +1687,17 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    char[] chArray2 = new char[] { ',' };
 
-                    string str = new string(this._Parser, 0, (int)this._Parse);
-                    string[] strArray = str.Split(chArray2);
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
+                    string[] fields = reply.Split(new char[] { ',' });
 
                     // Field 0 starts with '1' when a receipt is open and field 1 is the record
                     // count. Field 2 is the amount and the optional field 3 the tender, both in
                     // hundredths; a missing field 3 gives 0.
-                    state.Open = strArray[0][0] == '1';
-                    state.Records = int.Parse(strArray[1]);
-                    state.Amount = decimal.Parse(strArray[2], Albeno.Pos.Formats.Digits.Neutral) / 100M;
-                    state.Tender = (strArray.Length > 3) ? (decimal.Parse(strArray[3], Albeno.Pos.Formats.Digits.Neutral) / 100M) : 0M;
+                    state.Open = fields[0][0] == '1';
+                    state.Records = int.Parse(fields[1]);
+                    state.Amount = decimal.Parse(fields[2], Albeno.Pos.Formats.Digits.Neutral) / 100M;
+                    state.Tender = (fields.Length > 3) ? (decimal.Parse(fields[3], Albeno.Pos.Formats.Digits.Neutral) / 100M) : 0M;
                     return null;
                 }
                 catch
@@ -1799,14 +1792,13 @@ namespace Albeno.Pos.Devices
                 }
                 try
                 {
-                    char[] chArray2 = new char[] { ',' };
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(chArray2);
-                    tradeItem.Name = this.Maps(strArray[5]);
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    tradeItem.Name = this.Maps(fields[5]);
                     // Item prices here are plain decimals, unlike the totals elsewhere, which are
                     // in hundredths. The name is field 5, mapped back to Unicode, and the tax byte
                     // is the first char of field 2.
-                    tradeItem.Price = decimal.Parse(strArray[3], Albeno.Pos.Formats.Digits.Neutral);
-                    tradeItem.Tariff = this.Tariffs(strArray[2][0]);
+                    tradeItem.Price = decimal.Parse(fields[3], Albeno.Pos.Formats.Digits.Neutral);
+                    tradeItem.Tariff = this.Tariffs(fields[2][0]);
                     return null;
                 }
                 catch
@@ -1895,14 +1887,13 @@ namespace Albeno.Pos.Devices
                 }
                 try
                 {
-                    char[] chArray2 = new char[] { ',' };
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(chArray2);
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                     // Same field layout as the reply GetTradeItem reads, with the item number
                     // taken from field 1.
-                    tradeItem.Ptr = int.Parse(strArray[1], Albeno.Pos.Formats.Digits.Neutral);
-                    tradeItem.Name = this.Maps(strArray[5]);
-                    tradeItem.Price = decimal.Parse(strArray[3], Albeno.Pos.Formats.Digits.Neutral);
-                    tradeItem.Tariff = this.Tariffs(strArray[2][0]);
+                    tradeItem.Ptr = int.Parse(fields[1], Albeno.Pos.Formats.Digits.Neutral);
+                    tradeItem.Name = this.Maps(fields[5]);
+                    tradeItem.Price = decimal.Parse(fields[3], Albeno.Pos.Formats.Digits.Neutral);
+                    tradeItem.Tariff = this.Tariffs(fields[2][0]);
                     return null;
                 }
                 catch
@@ -2029,12 +2020,11 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    char[] chArray2 = new char[] { ',' };
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(chArray2);
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                     // Fields 0..2 must be plain integers, or Errors(0x19) is returned.
-                    tradeItems.Name = int.Parse(strArray[0], Albeno.Pos.Formats.Digits.Neutral);
-                    tradeItems.Capacity = int.Parse(strArray[1], Albeno.Pos.Formats.Digits.Neutral);
-                    tradeItems.Count = int.Parse(strArray[2], Albeno.Pos.Formats.Digits.Neutral);
+                    tradeItems.Name = int.Parse(fields[0], Albeno.Pos.Formats.Digits.Neutral);
+                    tradeItems.Capacity = int.Parse(fields[1], Albeno.Pos.Formats.Digits.Neutral);
+                    tradeItems.Count = int.Parse(fields[2], Albeno.Pos.Formats.Digits.Neutral);
                     return null;
                 }
                 catch
@@ -2390,16 +2380,15 @@ namespace Albeno.Pos.Devices
             }
             try
             {
-                char[] chArray2 = new char[] { ',' };
                 // Field 1 holds one '1' or '0' per group in order, and fields 2 onward hold the
                 // rates. The loop runs to tariffs.Tariff.Length, so the reply must have at least
                 // that many flags and fields, or Errors(0x19) is returned.
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(chArray2);
+                string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 byte index1 = 0;
                 while (index1 < tariffs.Tariff.Length)
                 {
-                    tariffs.Used[index1] = strArray[1][index1] == '1';
-                    tariffs.Tariff[index1] = decimal.Parse(strArray[(index1 + 2)], Albeno.Pos.Formats.Digits.Neutral);
+                    tariffs.Used[index1] = fields[1][index1] == '1';
+                    tariffs.Tariff[index1] = decimal.Parse(fields[(index1 + 2)], Albeno.Pos.Formats.Digits.Neutral);
                     index1 = (byte)(index1 + 1);
                 }
                 return null;
@@ -2511,12 +2500,12 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
                     // Read at fixed positions: day 0..1, month 3..4, year 6..7 counted from 2000,
                     // hour 9..10, minute 12..13, and seconds 15..16 only when the text is longer
                     // than 16 chars. The chars in between are not checked. Any parse or range
                     // failure returns Errors(0x19).
-                    date = new DateTime((0x7d0 + int.Parse(str.Substring(6, 2))), int.Parse(str.Substring(3, 2)), int.Parse(str.Substring(0, 2)), int.Parse(str.Substring(9, 2)), int.Parse(str.Substring(12, 2)), (str.Length > 0x10) ? int.Parse(str.Substring(15, 2)) : 0);
+                    date = new DateTime((0x7d0 + int.Parse(reply.Substring(6, 2))), int.Parse(reply.Substring(3, 2)), int.Parse(reply.Substring(0, 2)), int.Parse(reply.Substring(9, 2)), int.Parse(reply.Substring(12, 2)), (reply.Length > 0x10) ? int.Parse(reply.Substring(15, 2)) : 0);
                     return null;
                 }
                 catch
@@ -3116,10 +3105,10 @@ namespace Albeno.Pos.Devices
                 {
                     return new Errors(0);
                 }
-                int num;
-                for (num = 0; num < 6; num++)
+                int index;
+                for (index = 0; index < 6; index++)
                 {
-                    this._Flags[num] = 0;
+                    this._Flags[index] = 0;
                 }
                 if (!this.Writer(fiscalWriter.IdFirst, fiscalWriter.Content))
                 {
