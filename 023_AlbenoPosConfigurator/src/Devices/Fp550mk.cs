@@ -82,121 +82,121 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private String Maps(String buffer)
         {
-            string str = "";
+            string output = "";
             if (buffer != null && buffer.Length > 0)
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = (int)ch;
-                    if (((int)num >= 32) && ((int)num < 0x7f))
+                    code = ch;
+                    if ((code >= 32) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        output = output + ch;
                     }
-                    else if ((((int)num >= 0xc0) && ((int)num <= 0xd8)) || (((int)num >= 0xe0) && ((int)num <= 0xf8)))
+                    else if (((code >= 0xc0) && (code <= 0xd8)) || ((code >= 0xe0) && (code <= 0xf8)))
                     {
-                        str = str + ((char)(num + 0x350));
+                        output = output + ((char)(code + 0x350));
                     }
                     else
                     {
-                        switch (num)
+                        switch (code)
                         {
                             case 0xdc:
-                                str = str + 'Ć';
+                                output = output + 'Ć';
                                 break;
 
                             case 0xfc:
-                                str = str + 'ć';
+                                output = output + 'ć';
                                 break;
 
                             case 0xda:
-                                str = str + 'Đ';
+                                output = output + 'Đ';
                                 break;
 
                             case 250:
-                                str = str + 'đ';
+                                output = output + 'đ';
                                 break;
 
                             case 0xdd:
-                                str = str + 'Č';
+                                output = output + 'Č';
                                 break;
 
                             case 0xfd:
-                                str = str + 'č';
+                                output = output + 'č';
                                 break;
 
                             case 0xde:
-                                str = str + 'Š';
+                                output = output + 'Š';
                                 break;
 
                             case 0xfe:
-                                str = str + 'š';
+                                output = output + 'š';
                                 break;
 
                             case 0xdb:
-                                str = str + 'Ž';
+                                output = output + 'Ž';
                                 break;
 
                             case 0xfb:
-                                str = str + 'ž';
+                                output = output + 'ž';
                                 break;
 
                             case 0x80:
-                                str = str + 'Ђ';
+                                output = output + 'Ђ';
                                 break;
 
                             case 0xa3:
-                                str = str + 'Ј';
+                                output = output + 'Ј';
                                 break;
 
                             case 0x8a:
-                                str = str + 'Љ';
+                                output = output + 'Љ';
                                 break;
 
                             case 140:
-                                str = str + 'Њ';
+                                output = output + 'Њ';
                                 break;
 
                             case 0x8e:
-                                str = str + 'Ћ';
+                                output = output + 'Ћ';
                                 break;
 
                             case 0x8f:
-                                str = str + 'Џ';
+                                output = output + 'Џ';
                                 break;
 
                             case 0x90:
-                                str = str + 'ђ';
+                                output = output + 'ђ';
                                 break;
 
                             case 0xbc:
-                                str = str + 'ј';
+                                output = output + 'ј';
                                 break;
 
                             case 0x9a:
-                                str = str + 'љ';
+                                output = output + 'љ';
                                 break;
 
                             case 0x9c:
-                                str = str + 'њ';
+                                output = output + 'њ';
                                 break;
 
                             case 0x9e:
-                                str = str + 'ћ';
+                                output = output + 'ћ';
                                 break;
 
                             case 0x9f:
-                                str = str + 'џ';
+                                output = output + 'џ';
                                 break;
 
                             default:
-                                str = str + '?';
+                                output = output + '?';
                                 break;
                         }
                     }
                 }
             }
-            return str;
+            return output;
         }
 
         /// <summary>
@@ -216,21 +216,21 @@ namespace Albeno.Pos.Configurator.Devices
                 }
                 if (buffer.Length > 0)
                 {
-                    int num = 0;
+                    int code = 0;
                     foreach (char ch in buffer)
                     {
-                        num = (int)ch;
-                        if (((int)num >= 32) && ((int)num < 0x7f))
+                        code = ch;
+                        if ((code >= 32) && (code < 0x7f))
                         {
                             output = output + ch;
                         }
-                        else if ((((int)num >= 0x410) && ((int)num <= 0x428)) || (((int)num >= 0x430) && ((int)num <= 0x448)))
+                        else if (((code >= 0x410) && (code <= 0x428)) || ((code >= 0x430) && (code <= 0x448)))
                         {
-                            output = output + ((char)(num - 0x350));
+                            output = output + ((char)(code - 0x350));
                         }
                         else
                         {
-                            switch (num)
+                            switch (code)
                             {
                                 case 0x106:
                                     output = output + 'Ü';
@@ -343,17 +343,17 @@ namespace Albeno.Pos.Configurator.Devices
             String output = String.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = (int)ch;
-                    if ((((int)num >= 0x20) && ((int)num < 0x7f)))
+                    code = ch;
+                    if (((code >= 0x20) && (code < 0x7f)))
                     { output = output + ch; }
-                    else if (((((int)num >= 0x410) && ((int)num <= 0x428))) || (((((int)num >= 0x430) && ((int)num <= 0x448)))))
-                    { output = output + ((char)(num - 0x350)); }
+                    else if ((((code >= 0x410) && (code <= 0x428))) || ((((code >= 0x430) && (code <= 0x448)))))
+                    { output = output + ((char)(code - 0x350)); }
                     else
                     {
-                        switch (num)
+                        switch (code)
                         {
                             case 0x106: { output = output + 'C'; } break;
                             case 0x107: { output = output + 'c'; } break;
@@ -428,7 +428,7 @@ namespace Albeno.Pos.Configurator.Devices
             // 0x3e5 is ERROR_IO_PENDING. The read then waits up to the given milliseconds and
             // takes whatever completed; a wait that runs out leaves count below 1 and reports
             // failure.
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref count, false);
@@ -439,7 +439,7 @@ namespace Albeno.Pos.Configurator.Devices
 
         private Boolean Reader()
         {
-            byte num = 0;
+            byte naks = 0;
             this._Read = 0;
             while (true)
             {
@@ -459,8 +459,8 @@ namespace Albeno.Pos.Configurator.Devices
                     // restart from empty. The third 0x15 in one exchange gives up, so at most two
                     // resends happen.
                     case 0x15:
-                        num = (byte)(num + 1);
-                        if ((num < 3) && this.Write(11000))
+                        naks = (byte)(naks + 1);
+                        if ((naks < 3) && this.Write(11000))
                         {
                             this._Read = 0;
                         }
@@ -572,7 +572,7 @@ namespace Albeno.Pos.Configurator.Devices
             }
             // The same pending-I/O handling as Read applies here. The write only counts as
             // successful if every frame byte went out.
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref count, false);
@@ -583,11 +583,11 @@ namespace Albeno.Pos.Configurator.Devices
 
         private Boolean Writer(Byte id, String content)
         {
-            Char[] chArray = content.ToCharArray();
+            Char[] chars = content.ToCharArray();
             // The frame is the content plus 10 bytes, and it must stay under 214 so the 213-byte
             // write buffer holds it. Content of 204 or more characters is rejected before anything
             // is sent.
-            if ((this._Write = (UInt32)(10 + chArray.Length)) >= 0xd6)
+            if ((this._Write = (UInt32)(10 + chars.Length)) >= 0xd6)
             {
                 return false;
             }
@@ -600,38 +600,38 @@ namespace Albeno.Pos.Configurator.Devices
             }
             // The length byte counts everything up to the 5 marker, offset by 0x20. With empty
             // content, _Write is 10, so this is 4 + 0x20 = 0x24.
-            byte num3 = (byte)((this._Write - 6) + 0x20);
+            byte value = (byte)((this._Write - 6) + 0x20);
             // The checksum sums the length byte, tag, command id, every content byte and the 5
             // marker, masked to 16 bits. The 1 and 3 framing bytes are not included.
-            uint num = (uint)((((num3 + this._Tag) + id) + 5) & 0xffff);
+            uint checksum = (uint)((((value + this._Tag) + id) + 5) & 0xffff);
             this._Writer[0] = 1;
-            this._Writer[1] = num3;
+            this._Writer[1] = value;
             this._Writer[2] = this._Tag;
             this._Writer[3] = id;
             this._Writer[this._Write - 6] = 5;
             this._Writer[this._Write - 1] = 3;
-            for (int i = 0; i < chArray.Length; i++)
+            for (int i = 0; i < chars.Length; i++)
             {
                 // Each character is cast straight to a byte, which keeps only the low 8 bits.
                 // Content must already be mapped to the printer's one-byte code page by one of the
                 // Maps overloads.
-                num3 = (byte)chArray[i];
-                this._Writer[i + 4] = num3;
-                num += num3;
+                value = (byte)chars[i];
+                this._Writer[i + 4] = value;
+                checksum += value;
             }
             // The checksum goes out as four hex digits, with letters shifted down by 7 so every
             // digit falls in 0x30..0x3F. For example, sum 0x01AF becomes "01AF", which is sent as
             // 0x30, 0x31, 0x3A, 0x3F.
-            char[] chArray2 = num.ToString("X4").ToCharArray();
+            char[] checksumDigits = checksum.ToString("X4").ToCharArray();
             for (int j = 0; j < 4; j++)
             {
-                char ch = chArray2[j];
-                num3 = (byte)ch;
+                char ch = checksumDigits[j];
+                value = (byte)ch;
                 if (char.IsLetter(ch))
                 {
-                    num3 = (byte)(num3 - 7);
+                    value = (byte)(value - 7);
                 }
-                this._Writer[this._Write - 5 + j] = num3;
+                this._Writer[this._Write - 5 + j] = value;
             }
 
             return this.Write(11000);
@@ -1061,26 +1061,26 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 try
                 {
-                    string str = new String(_Parser, 0, (Int32)_Parse);
+                    string reply = new String(_Parser, 0, (Int32)_Parse);
                     // The printer's seconds are ignored and set to zero, so the comparison works
                     // to the minute.
-                    date = new DateTime((2000 + int.Parse(str.Substring(6, 2))),
-                                        int.Parse(str.Substring(3, 2)),
-                                        int.Parse(str.Substring(0, 2)),
-                                        int.Parse(str.Substring(9, 2)),
-                                        int.Parse(str.Substring(12, 2)), 0);
+                    date = new DateTime((2000 + int.Parse(reply.Substring(6, 2))),
+                                        int.Parse(reply.Substring(3, 2)),
+                                        int.Parse(reply.Substring(0, 2)),
+                                        int.Parse(reply.Substring(9, 2)),
+                                        int.Parse(reply.Substring(12, 2)), 0);
 
                     var dt = DateTime.Now;
                     // The till time goes through the same text format so both sides lose their
                     // seconds the same way. For example, 14:05:59 on the till and 14:05 on the
                     // printer count as equal.
-                    string str2 = dt.ToString("dd-MM-yy HH:mm");
+                    string tillTime = dt.ToString("dd-MM-yy HH:mm");
 
-                    dt = new DateTime((2000 + int.Parse(str2.Substring(6, 2))),
-                                        int.Parse(str2.Substring(3, 2)),
-                                        int.Parse(str2.Substring(0, 2)),
-                                        int.Parse(str2.Substring(9, 2)),
-                                        int.Parse(str2.Substring(12, 2)), 0);
+                    dt = new DateTime((2000 + int.Parse(tillTime.Substring(6, 2))),
+                                        int.Parse(tillTime.Substring(3, 2)),
+                                        int.Parse(tillTime.Substring(0, 2)),
+                                        int.Parse(tillTime.Substring(9, 2)),
+                                        int.Parse(tillTime.Substring(12, 2)), 0);
 
                     // A mismatch is returned as a text error that asks whether to synchronise. An
                     // unparsable reply gives error 25.
