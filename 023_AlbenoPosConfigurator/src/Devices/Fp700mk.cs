@@ -56,8 +56,8 @@ namespace Albeno.Pos.Configurator.Devices
                 DateTime now = DateTime.Now;
                 // The text is "dd-MM-yy HH:mm:ss". Separators come from the current culture's
                 // formatting of this pattern.
-                string str = now.ToString("dd-MM-yy HH:mm:ss");
-                if (!this.Writer(0x3d, str))
+                string text = now.ToString("dd-MM-yy HH:mm:ss");
+                if (!this.Writer(0x3d, text))
                 {
                     return new Errors(0x19);
                 }
@@ -91,12 +91,12 @@ namespace Albeno.Pos.Configurator.Devices
                 }
                 if (this._Parse > 0)
                 {
-                    string str2 = new string((char[])this._Parser, (int)0, (int)((int)this._Parse));
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
                     // Fields are read by fixed position from "dd-MM-yy HH:mm[:ss]", with the year
                     // taken as 2000 + yy. Seconds are read only when the reply is long enough to
                     // hold them, and are 0 otherwise. A shorter or differently laid out reply
                     // throws, and the catch turns that into error 0x19.
-                    now = new DateTime(0x7d0 + int.Parse(str2.Substring(6, 2)), int.Parse(str2.Substring(3, 2)), int.Parse(str2.Substring(0, 2)), int.Parse(str2.Substring(9, 2)), int.Parse(str2.Substring(12, 2)), (str2.Length > 0x10) ? int.Parse(str2.Substring(15, 2)) : 0);
+                    now = new DateTime(0x7d0 + int.Parse(reply.Substring(6, 2)), int.Parse(reply.Substring(3, 2)), int.Parse(reply.Substring(0, 2)), int.Parse(reply.Substring(9, 2)), int.Parse(reply.Substring(12, 2)), (reply.Length > 0x10) ? int.Parse(reply.Substring(15, 2)) : 0);
                     MessageBox.Show("DateTime on printer set: " + now.ToString());
                 }
                 return null;
@@ -138,13 +138,13 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 try
                 {
-                    string str = new string((char[])this._Parser, (int)0, (int)((int)this._Parse));
-                    date = new DateTime(0x7d0 + int.Parse(str.Substring(6, 2)), int.Parse(str.Substring(3, 2)), int.Parse(str.Substring(0, 2)), int.Parse(str.Substring(9, 2)), int.Parse(str.Substring(12, 2)), 0);
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
+                    date = new DateTime(0x7d0 + int.Parse(reply.Substring(6, 2)), int.Parse(reply.Substring(3, 2)), int.Parse(reply.Substring(0, 2)), int.Parse(reply.Substring(9, 2)), int.Parse(reply.Substring(12, 2)), 0);
                     DateTime now = DateTime.Now;
                     // The PC time goes through the same text round trip, so seconds are dropped on
                     // both sides before the comparison.
-                    string str2 = now.ToString("dd-MM-yy HH:mm");
-                    now = new DateTime(0x7d0 + int.Parse(str2.Substring(6, 2)), int.Parse(str2.Substring(3, 2)), int.Parse(str2.Substring(0, 2)), int.Parse(str2.Substring(9, 2)), int.Parse(str2.Substring(12, 2)), 0);
+                    string tillTime = now.ToString("dd-MM-yy HH:mm");
+                    now = new DateTime(0x7d0 + int.Parse(tillTime.Substring(6, 2)), int.Parse(tillTime.Substring(3, 2)), int.Parse(tillTime.Substring(0, 2)), int.Parse(tillTime.Substring(9, 2)), int.Parse(tillTime.Substring(12, 2)), 0);
                     if (date == now)
                     {
                         return null;
@@ -168,140 +168,140 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private string Maps(string buffer)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char chr in buffer)
                 {
-                    num = chr;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = chr;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + chr;
+                        result = result + chr;
                         continue;
                     }
-                    if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xf9)))
+                    if (((code >= 0xc0) && (code < 0xd9)) || ((code >= 0xe0) && (code < 0xf9)))
                     {
-                        str = str + ((char)(num + 0x350));
+                        result = result + ((char)(code + 0x350));
                         continue;
                     }
-                    switch (num)
+                    switch (code)
                     {
                         case 220:
                             {
-                                str = str + 'Ć';
+                                result = result + 'Ć';
                                 continue;
                             }
                         case 0xfc:
                             {
-                                str = str + 'ć';
+                                result = result + 'ć';
                                 continue;
                             }
                         case 0xda:
                             {
-                                str = str + 'Đ';
+                                result = result + 'Đ';
                                 continue;
                             }
                         case 250:
                             {
-                                str = str + 'đ';
+                                result = result + 'đ';
                                 continue;
                             }
                         case 0xdd:
                             {
-                                str = str + 'Č';
+                                result = result + 'Č';
                                 continue;
                             }
                         case 0xfd:
                             {
-                                str = str + 'č';
+                                result = result + 'č';
                                 continue;
                             }
                         case 0xde:
                             {
-                                str = str + 'Š';
+                                result = result + 'Š';
                                 continue;
                             }
                         case 0xfe:
                             {
-                                str = str + 'š';
+                                result = result + 'š';
                                 continue;
                             }
                         case 0xdb:
                             {
-                                str = str + 'Ž';
+                                result = result + 'Ž';
                                 continue;
                             }
                         case 0xfb:
                             {
-                                str = str + 'ž';
+                                result = result + 'ž';
                                 continue;
                             }
                         case 0x80:
                             {
-                                str = str + 'Ђ';
+                                result = result + 'Ђ';
                                 continue;
                             }
                         case 0xa3:
                             {
-                                str = str + 'Ј';
+                                result = result + 'Ј';
                                 continue;
                             }
                         case 0x8a:
                             {
-                                str = str + 'Љ';
+                                result = result + 'Љ';
                                 continue;
                             }
                         case 140:
                             {
-                                str = str + 'Њ';
+                                result = result + 'Њ';
                                 continue;
                             }
                         case 0x8e:
                             {
-                                str = str + 'Ћ';
+                                result = result + 'Ћ';
                                 continue;
                             }
                         case 0x8f:
                             {
-                                str = str + 'Џ';
+                                result = result + 'Џ';
                                 continue;
                             }
                         case 0x90:
                             {
-                                str = str + 'ђ';
+                                result = result + 'ђ';
                                 continue;
                             }
                         case 0xbc:
                             {
-                                str = str + 'ј';
+                                result = result + 'ј';
                                 continue;
                             }
                         case 0x9a:
                             {
-                                str = str + 'љ';
+                                result = result + 'љ';
                                 continue;
                             }
                         case 0x9c:
                             {
-                                str = str + 'њ';
+                                result = result + 'њ';
                                 continue;
                             }
                         case 0x9e:
                             {
-                                str = str + 'ћ';
+                                result = result + 'ћ';
                                 continue;
                             }
                         case 0x9f:
                             {
-                                str = str + 'џ';
+                                result = result + 'џ';
                                 continue;
                             }
                     }
-                    str = str + '?';
+                    result = result + '?';
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private string Maps(string buffer, int length, bool point)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (buffer != null)
             {
                 if (point)
@@ -320,142 +320,142 @@ namespace Albeno.Pos.Configurator.Devices
                 }
                 if (buffer.Length > 0)
                 {
-                    int num = 0;
+                    int code = 0;
                     foreach (char chr in buffer)
                     {
-                        num = chr;
-                        if ((num >= 0x20) && (num < 0x7f))
+                        code = chr;
+                        if ((code >= 0x20) && (code < 0x7f))
                         {
-                            str = str + chr;
+                            result = result + chr;
                             continue;
                         }
-                        if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                        if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                         {
-                            str = str + ((char)(num - 0x350));
+                            result = result + ((char)(code - 0x350));
                             continue;
                         }
-                        switch (num)
+                        switch (code)
                         {
                             case 0x106:
                                 {
-                                    str = str + 'Ü';
+                                    result = result + 'Ü';
                                     continue;
                                 }
                             case 0x107:
                                 {
-                                    str = str + 'ü';
+                                    result = result + 'ü';
                                     continue;
                                 }
                             case 0x10C:
                                 {
-                                    str = str + 'Ý';
+                                    result = result + 'Ý';
                                     continue;
                                 }
                             case 0x10D:
                                 {
-                                    str = str + 'ý';
+                                    result = result + 'ý';
                                     continue;
                                 }
                             case 0x110:
                                 {
-                                    str = str + 'Ú';
+                                    result = result + 'Ú';
                                     continue;
                                 }
                             case 0x111:
                                 {
-                                    str = str + 'ú';
+                                    result = result + 'ú';
                                     continue;
                                 }
                             case 0x160:
                                 {
-                                    str = str + 'Þ';
+                                    result = result + 'Þ';
                                     continue;
                                 }
                             case 0x161:
                                 {
-                                    str = str + 'þ';
+                                    result = result + 'þ';
                                     continue;
                                 }
                             case 0x17D:
                                 {
-                                    str = str + 'Û';
+                                    result = result + 'Û';
                                     continue;
                                 }
                             case 0x17E:
                                 {
-                                    str = str + 'û';
+                                    result = result + 'û';
                                     continue;
                                 }
                             case 0x402:
                                 {
-                                    str = str + '\x0080';
+                                    result = result + '\x0080';
                                     continue;
                                 }
                             case 0x408:
                                 {
-                                    str = str + '£';
+                                    result = result + '£';
                                     continue;
                                 }
                             case 0x409:
                                 {
-                                    str = str + '\x008A';
+                                    result = result + '\x008A';
                                     continue;
                                 }
                             case 0x40a:
                                 {
-                                    str = str + '\x008C';
+                                    result = result + '\x008C';
                                     continue;
                                 }
                             case 0x40b:
                                 {
-                                    str = str + '\x008E';
+                                    result = result + '\x008E';
                                     continue;
                                 }
                             case 0x40f:
                                 {
-                                    str = str + '\x008F';
+                                    result = result + '\x008F';
                                     continue;
                                 }
                             case 0x452:
                                 {
-                                    str = str + '\x0090';
+                                    result = result + '\x0090';
                                     continue;
                                 }
                             case 0x458:
                                 {
-                                    str = str + '¼';
+                                    result = result + '¼';
                                     continue;
                                 }
                             case 0x459:
                                 {
-                                    str = str + '\x009A';
+                                    result = result + '\x009A';
                                     continue;
                                 }
                             case 0x45a:
                                 {
-                                    str = str + '\x009C';
+                                    result = result + '\x009C';
                                     continue;
                                 }
                             case 0x45b:
                                 {
-                                    str = str + '\x009E';
+                                    result = result + '\x009E';
                                     continue;
                                 }
                             case 0x45f:
                                 {
-                                    str = str + '\x009F';
+                                    result = result + '\x009F';
                                     continue;
                                 }
                         }
-                        str = str + '?';
+                        result = result + '?';
                     }
-                    if ((length > 0) && (str.Length > length))
+                    if ((length > 0) && (result.Length > length))
                     {
-                        str = str.Substring(0, length);
+                        result = result.Substring(0, length);
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -464,136 +464,136 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private string Maps2(string buffer, int length)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char chr in buffer)
                 {
-                    num = chr;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = chr;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + chr;
+                        result = result + chr;
                         continue;
                     }
-                    if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                    if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                     {
-                        str = str + ((char)(num - 0x350));
+                        result = result + ((char)(code - 0x350));
                         continue;
                     }
-                    switch (num)
+                    switch (code)
                     {
                         case 0x106:
                         case 0x10C:
                             {
-                                str = str + 'C';
+                                result = result + 'C';
                                 continue;
                             }
                         case 0x107:
                         case 0x10D:
                             {
-                                str = str + 'c';
+                                result = result + 'c';
                                 continue;
                             }
                         case 0x110:
                             {
-                                str = str + 'D';
+                                result = result + 'D';
                                 continue;
                             }
                         case 0x111:
                             {
-                                str = str + 'd';
+                                result = result + 'd';
                                 continue;
                             }
                         case 0x160:
                             {
-                                str = str + 'S';
+                                result = result + 'S';
                                 continue;
                             }
                         case 0x161:
                             {
-                                str = str + 's';
+                                result = result + 's';
                                 continue;
                             }
                         case 0x17D:
                             {
-                                str = str + 'Z';
+                                result = result + 'Z';
                                 continue;
                             }
                         case 0x17E:
                             {
-                                str = str + 'z';
+                                result = result + 'z';
                                 continue;
                             }
                         case 0x402:
                             {
-                                str = str + '\x0080';
+                                result = result + '\x0080';
                                 continue;
                             }
                         case 0x408:
                             {
-                                str = str + '£';
+                                result = result + '£';
                                 continue;
                             }
                         case 0x409:
                             {
-                                str = str + '\x008A';
+                                result = result + '\x008A';
                                 continue;
                             }
                         case 0x40a:
                             {
-                                str = str + '\x008C';
+                                result = result + '\x008C';
                                 continue;
                             }
                         case 0x40b:
                             {
-                                str = str + '\x008E';
+                                result = result + '\x008E';
                                 continue;
                             }
                         case 0x40f:
                             {
-                                str = str + '\x008F';
+                                result = result + '\x008F';
                                 continue;
                             }
                         case 0x452:
                             {
-                                str = str + '\x0090';
+                                result = result + '\x0090';
                                 continue;
                             }
                         case 0x458:
                             {
-                                str = str + '¼';
+                                result = result + '¼';
                                 continue;
                             }
                         case 0x459:
                             {
-                                str = str + '\x009A';
+                                result = result + '\x009A';
                                 continue;
                             }
                         case 0x45a:
                             {
-                                str = str + '\x009C';
+                                result = result + '\x009C';
                                 continue;
                             }
                         case 0x45b:
                             {
-                                str = str + '\x009E';
+                                result = result + '\x009E';
                                 continue;
                             }
                         case 0x45f:
                             {
-                                str = str + '\x009F';
+                                result = result + '\x009F';
                                 continue;
                             }
                     }
-                    str = str + '?';
+                    result = result + '?';
                 }
-                if ((length > 0) && (str.Length > length))
+                if ((length > 0) && (result.Length > length))
                 {
-                    str = str.Substring(0, length);
+                    result = result.Substring(0, length);
                 }
             }
-            return str;
+            return result;
         }
 
         private bool Parser()
@@ -631,7 +631,7 @@ namespace Albeno.Pos.Configurator.Devices
                 // Error 997 means the overlapped read is still pending. If the wait runs out,
                 // GetOverlappedResult is asked not to block, dword stays 0 and the read counts as
                 // failed.
-                if (lastWin32Error == 997)
+                if (lastWin32Error == Serials.ERROR_IO_PENDING)
                 {
                     this._EventRead.WaitOne(wait, false);
                     Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref dword, false);
@@ -645,7 +645,7 @@ namespace Albeno.Pos.Configurator.Devices
 
         private bool Reader()
         {
-            byte num = 0;
+            byte naks = 0;
             this._Read = 0;
             while (true)
             {
@@ -668,8 +668,8 @@ namespace Albeno.Pos.Configurator.Devices
                     // times.
                     case 0x15:
                         {
-                            num++;
-                            if ((num >= 3) || !this.Write(0x2af8))
+                            naks++;
+                            if ((naks >= 3) || !this.Write(0x2af8))
                             {
                                 return false;
                             }
@@ -797,7 +797,7 @@ namespace Albeno.Pos.Configurator.Devices
             if (!Serials.WriteFile(this._Port, _Writer, this._Write, ref dword, ref this._OverlappedWrite))
             {
                 int lastWin32Error = Marshal.GetLastWin32Error();
-                if (lastWin32Error == 997)
+                if (lastWin32Error == Serials.ERROR_IO_PENDING)
                 {
                     // A pending write is given the same bounded wait as a read. Success requires
                     // that all _Write bytes went out.
@@ -812,10 +812,10 @@ namespace Albeno.Pos.Configurator.Devices
 
         private bool Writer(byte id, string content)
         {
-            char[] chArray = content.ToCharArray();
+            char[] chars = content.ToCharArray();
             // The frame adds 10 bytes of framing to the data: 1, length, tag, command, data, 5,
             // four checksum bytes, 3. Empty content gives a 10-byte frame.
-            this._Write = (uint)(10 + chArray.Length);
+            this._Write = (uint)(10 + chars.Length);
             // The limit keeps the frame inside the 213-byte _Writer, so content can be at most 203
             // characters. Longer content sends nothing and returns false.
             if (this._Write < 214)
@@ -829,41 +829,41 @@ namespace Albeno.Pos.Configurator.Devices
                 }
                 // The length byte counts from the length byte itself up to the data end, plus
                 // 0x20. An empty command gives 4 + 0x20 = 0x24.
-                byte num = (byte)(this._Write - 6 + 0x20);
+                byte value = (byte)(this._Write - 6 + 0x20);
                 // The checksum sums the length byte, tag, command, the 5 separator and every data
                 // byte.
-                uint num2 = (uint)(((num + this._Tag) + id) + 5);
+                uint checksum = (uint)(((value + this._Tag) + id) + 5);
                 this._Writer[0] = 1;
-                this._Writer[1] = num;
+                this._Writer[1] = value;
                 this._Writer[2] = this._Tag;
                 this._Writer[3] = id;
                 this._Writer[this._Write - 6] = 5;
                 this._Writer[this._Write - 1] = 3;
-                for (int i = 0; i < chArray.Length; i++)
+                for (int i = 0; i < chars.Length; i++)
                 {
                     // Each char is cut to its low byte, so content must already be mapped into the
                     // printer's single-byte code page by Maps.
-                    num = (byte)chArray[i];
-                    this._Writer[i + 4] = num;
-                    num2 += num;
+                    value = (byte)chars[i];
+                    this._Writer[i + 4] = value;
+                    checksum += value;
                 }
                 // The checksum is sent as four hex digits. Subtracting 7 from 'A'..'F' turns each
                 // digit into '0' plus its nibble value. For example, a sum of 0x00AB goes out as
                 // '0','0',':',';'. Sums above 0xFFFF would print more than four digits, and only
                 // the first four are sent.
-                char[] chArray2 = num2.ToString("X4").ToCharArray();
+                char[] checksumDigits = checksum.ToString("X4").ToCharArray();
                 int index = 0;
                 while (index < 4)
                 {
-                    char chr = chArray2[index];
-                    num = (byte)chr;
+                    char chr = checksumDigits[index];
+                    value = (byte)chr;
                     if (char.IsLetter(chr))
                     {
-                        num = (byte)(num - 7);
+                        value = (byte)(value - 7);
                     }
                     // The checksum always fills the four bytes between the 5 separator and the
                     // closing 3.
-                    this._Writer[(int)((int)(this._Write - 5)) + index] = num;
+                    this._Writer[(int)(this._Write - 5) + index] = value;
                     index++;
                 }
                 return this.Write(0x2af8);
@@ -927,11 +927,11 @@ namespace Albeno.Pos.Configurator.Devices
                 {
                     try
                     {
-                        string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
+                        string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                         // A field list shorter than 6, or a version field under 6 characters,
                         // throws and ends as error 0x19.
-                        detects.Version = strArray[1].Substring(0, 6);
-                        detects.Serial = this.Maps(strArray[5]);
+                        detects.Version = fields[1].Substring(0, 6);
+                        detects.Serial = this.Maps(fields[5]);
                         return Fiscals.Version(detects.Version, 1.00M, "MK") ? null : new Errors(0x1c);
                     }
                     catch
@@ -1167,12 +1167,12 @@ namespace Albeno.Pos.Configurator.Devices
                 }
                 try
                 {
-                    string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
-                    record.Ptr = int.Parse(strArray[1], Digits.Neutral);
-                    record.Name = this.Maps(strArray[5]);
-                    record.Price = decimal.Parse(strArray[3], Digits.Neutral);
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    record.Ptr = int.Parse(fields[1], Digits.Neutral);
+                    record.Name = this.Maps(fields[5]);
+                    record.Price = decimal.Parse(fields[3], Digits.Neutral);
                     // An unknown tariff character stores 0 rather than failing.
-                    record.Tariff = this.Tariffs(strArray[2][0]);
+                    record.Tariff = this.Tariffs(fields[2][0]);
                     return null;
                 }
                 catch
@@ -1213,10 +1213,10 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 try
                 {
-                    string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
-                    records.Name = int.Parse(strArray[0], Digits.Neutral);
-                    records.Capacity = int.Parse(strArray[1], Digits.Neutral);
-                    records.Count = int.Parse(strArray[2], Digits.Neutral);
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    records.Name = int.Parse(fields[0], Digits.Neutral);
+                    records.Capacity = int.Parse(fields[1], Digits.Neutral);
+                    records.Count = int.Parse(fields[2], Digits.Neutral);
                     return null;
                 }
                 catch
@@ -1450,13 +1450,13 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 // This runs even when _Parse is 0. Split then yields a single empty field, every
                 // slot is skipped, and null is returned.
-                string[] strArray = new string((char[])this._Parser, (int)0, (int)((int)this._Parse)).Split(new char[] { ',' });
+                string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 for (int j = 0; j < tariffs.Tariff.Length; j++)
                 {
                     try
                     {
-                        tariffs.Used[j] = strArray[3][j] == '1';
-                        tariffs.Tariff[j] = decimal.Parse(strArray[j + 4], Digits.Neutral);
+                        tariffs.Used[j] = fields[3][j] == '1';
+                        tariffs.Tariff[j] = decimal.Parse(fields[j + 4], Digits.Neutral);
                     }
                     catch
                     {
