@@ -43,76 +43,76 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private string Maps(string buffer)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = ch;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = ch;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                     }
-                    else if (((num >= 0xC0) && (num < 0xd9)) || ((num >= 0xE0) && (num < 0xf9)))
+                    else if (((code >= 0xC0) && (code < 0xd9)) || ((code >= 0xE0) && (code < 0xf9)))
                     {
                         // Bytes 0xC0..0xD8 and 0xE0..0xF8 are shifted up by 0x350: 0xC0 becomes
                         // U+0410. The range test runs before the switch, so bytes inside these
                         // ranges always take this path.
-                        str = str + ((char)(num + 0x350));
+                        result = result + ((char)(code + 0x350));
                     }
                     else
                     {
-                        switch (num)
+                        switch (code)
                         {
                             case 0x8B:
-                                str = str + 'Š';
+                                result = result + 'Š';
                                 break;
 
                             case 0x8E:
-                                str = str + 'Ž';
+                                result = result + 'Ž';
                                 break;
 
                             case 0x9B:
-                                str = str + 'š';
+                                result = result + 'š';
                                 break;
 
                             case 0x9E:
-                                str = str + 'ž';
+                                result = result + 'ž';
                                 break;
 
                             case 0xC6:
-                                str = str + 'Ć';
+                                result = result + 'Ć';
                                 break;
 
                             case 200:
-                                str = str + 'Č';
+                                result = result + 'Č';
                                 break;
 
                             case 0xD0:
-                                str = str + 'Đ';
+                                result = result + 'Đ';
                                 break;
 
                             case 0xE6:
-                                str = str + 'ć';
+                                result = result + 'ć';
                                 break;
 
                             case 0xE8:
-                                str = str + 'č';
+                                result = result + 'č';
                                 break;
 
                             case 240:
-                                str = str + 'đ';
+                                result = result + 'đ';
                                 break;
 
                             default:
-                                str = str + '?';
+                                result = result + '?';
                                 break;
                         }
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private string Maps(string buffer, int length, bool point)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (buffer != null)
             {
                 if (point)
@@ -131,78 +131,78 @@ namespace Albeno.Pos.Configurator.Devices
                 }
                 if (buffer.Length > 0)
                 {
-                    int num = 0;
+                    int code = 0;
                     foreach (char ch in buffer)
                     {
-                        num = ch;
-                        if ((num >= 0x20) && (num < 0x7f))
+                        code = ch;
+                        if ((code >= 0x20) && (code < 0x7f))
                         {
-                            str = str + ch;
+                            result = result + ch;
                         }
-                        else if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                        else if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                         {
                             // The reverse of the 0x350 shift in Maps(string): U+0410 becomes 0xC0.
-                            str = str + ((char)(num - 0x350));
+                            result = result + ((char)(code - 0x350));
                         }
                         else
                         {
-                            switch (num)
+                            switch (code)
                             {
                                 case 0x106:
-                                    str = str + 'Æ';
+                                    result = result + 'Æ';
                                     break;
 
                                 case 0x107:
-                                    str = str + 'æ';
+                                    result = result + 'æ';
                                     break;
 
                                 case 0x10C:
-                                    str = str + 'È';
+                                    result = result + 'È';
                                     break;
 
                                 case 0x10D:
-                                    str = str + 'è';
+                                    result = result + 'è';
                                     break;
 
                                 case 0x110:
-                                    str = str + 'Ð';
+                                    result = result + 'Ð';
                                     break;
 
                                 case 0x111:
-                                    str = str + 'ð';
+                                    result = result + 'ð';
                                     break;
 
                                 case 0x160:
-                                    str = str + '\x008b';
+                                    result = result + '\x008b';
                                     break;
 
                                 case 0x161:
-                                    str = str + '\x009b';
+                                    result = result + '\x009b';
                                     break;
 
                                 case 0x17D:
-                                    str = str + '\x008e';
+                                    result = result + '\x008e';
                                     break;
 
                                 case 0x17E:
-                                    str = str + '\x009e';
+                                    result = result + '\x009e';
                                     break;
 
                                 default:
-                                    str = str + '?';
+                                    result = result + '?';
                                     break;
                             }
                         }
                     }
                     // Truncation happens after mapping, and every input char maps to exactly one
                     // output char, so the limit counts device characters.
-                    if ((length > 0) && (str.Length > length))
+                    if ((length > 0) && (result.Length > length))
                     {
-                        str = str.Substring(0, length);
+                        result = result.Substring(0, length);
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -210,78 +210,78 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private string Maps2(string buffer, int length)
         {
-            string str = string.Empty;
+            string result = string.Empty;
 
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = ch;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = ch;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                     }
-                    else if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                    else if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                     {
-                        str = str + ((char)(num - 0x350));
+                        result = result + ((char)(code - 0x350));
                     }
                     else
                     {
-                        switch (num)
+                        switch (code)
                         {
                             case 0x106:
-                                str = str + 'Æ';
+                                result = result + 'Æ';
                                 break;
 
                             case 0x107:
-                                str = str + 'æ';
+                                result = result + 'æ';
                                 break;
 
                             case 0x10C:
-                                str = str + 'È';
+                                result = result + 'È';
                                 break;
 
                             case 0x10D:
-                                str = str + 'è';
+                                result = result + 'è';
                                 break;
 
                             case 0x110:
-                                str = str + 'Ð';
+                                result = result + 'Ð';
                                 break;
 
                             case 0x111:
-                                str = str + 'ð';
+                                result = result + 'ð';
                                 break;
 
                             case 0x160:
-                                str = str + '\x008b';
+                                result = result + '\x008b';
                                 break;
 
                             case 0x161:
-                                str = str + '\x009b';
+                                result = result + '\x009b';
                                 break;
 
                             case 0x17D:
-                                str = str + '\x008e';
+                                result = result + '\x008e';
                                 break;
 
                             case 0x17E:
-                                str = str + '\x009e';
+                                result = result + '\x009e';
                                 break;
 
                             default:
-                                str = str + '?';
+                                result = result + '?';
                                 break;
                         }
                     }
                 }
-                if ((length > 0) && (str.Length > length))
+                if ((length > 0) && (result.Length > length))
                 {
-                    str = str.Substring(0, length);
+                    result = result.Substring(0, length);
                 }
             }
-            return str;
+            return result;
         }
 
         private bool Parser()
@@ -326,7 +326,7 @@ namespace Albeno.Pos.Configurator.Devices
             // 0x3E5 is ERROR_IO_PENDING: the read was queued. After the wait the result is fetched
             // without blocking. If the byte has still not arrived, the count stays 0 and this
             // returns false.
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref lpNumberOfBytesRead, false);
@@ -341,7 +341,7 @@ namespace Albeno.Pos.Configurator.Devices
         /// </summary>
         private bool Reader()
         {
-            byte num = 0;
+            byte naks = 0;
             this._Read = 0;
             while (true)
             {
@@ -358,8 +358,8 @@ namespace Albeno.Pos.Configurator.Devices
                     // On a 0x15 byte the whole frame in _Writer is sent again and the partial
                     // reply is thrown away. The third 0x15 fails the exchange.
                     case 0x15:
-                        num = (byte)(num + 1);
-                        if (((num < 3) && this.Write(0x2af8)))
+                        naks = (byte)(naks + 1);
+                        if (((naks < 3) && this.Write(0x2af8)))
                         {
                             this._Read = 0;
                         }
@@ -463,7 +463,7 @@ namespace Albeno.Pos.Configurator.Devices
                 return (lpNumberOfBytesWritten == this._Write);
             }
             // Same pending-I/O handling as Read. A short or timed-out write returns false.
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref lpNumberOfBytesWritten, false);
@@ -474,10 +474,10 @@ namespace Albeno.Pos.Configurator.Devices
 
         private bool Writer(byte id, string content)
         {
-            char[] chArray = content.ToCharArray();
+            char[] chars = content.ToCharArray();
             // Frame layout: 0x01, length, sequence, command, content, 0x05, four checksum bytes,
             // 0x03. That is 10 bytes of framing, so a 5-character content gives _Write = 15.
-            this._Write = (uint)(10 + chArray.Length);
+            this._Write = (uint)(10 + chars.Length);
             // At most 203 content characters fit. That keeps the last index (_Write - 1) within
             // the 213-byte _Writer.
             if (this._Write >= 0xd6)
@@ -493,40 +493,39 @@ namespace Albeno.Pos.Configurator.Devices
             }
             // The length byte counts from the sequence byte through the 0x05 terminator, offset by
             // 0x20. Empty content gives 4 + 0x20 = 0x24.
-            byte num2 = (byte)((this._Write - 6) + 0x20);
+            byte value = (byte)((this._Write - 6) + 0x20);
             // The checksum is the sum of every byte from the length byte up to and including the
             // 0x05 terminator. For empty content, command 0x4A and sequence 0x20 it is 0x24 + 0x20
             // + 0x4A + 0x05 = 0x93.
-            uint num3 = (((num2 + (uint)this._Tag) + id) + 5);
+            uint checksum = (((value + (uint)this._Tag) + id) + 5);
             this._Writer[0] = 1;
-            this._Writer[1] = num2;
+            this._Writer[1] = value;
             this._Writer[2] = this._Tag;
             this._Writer[3] = id;
             this._Writer[this._Write - 6] = 5;
             this._Writer[this._Write - 1] = 3;
-            for (int i = 0; i < chArray.Length; i++)
+            for (int i = 0; i < chars.Length; i++)
             {
                 // Each char is cast straight to a byte, so content must already be mapped into the
                 // printer's single-byte range, as the Maps overloads do.
-                num2 = (byte)chArray[i];
-                this._Writer[i + 4] = num2;
-                num3 += num2;
+                value = (byte)chars[i];
+                this._Writer[i + 4] = value;
+                checksum += value;
             }
             // The checksum goes out as four characters, one per hex nibble. Each letter is moved
             // down by 7 so that every nibble lands in 0x30..0x3F: 'A' (0x41) becomes 0x3A. The sum
             // 0x93 is sent as 30 30 39 33.
-            char[] chArray2 = num3.ToString("X4").ToCharArray();
+            char[] checksumDigits = checksum.ToString("X4").ToCharArray();
             int index = 0;
-            int num9 = 3;
-            while (index <= num9)
+            while (index <= 3)
             {
-                char c = chArray2[index];
-                num2 = (byte)c;
+                char c = checksumDigits[index];
+                value = (byte)c;
                 if (char.IsLetter(c))
                 {
-                    num2 = (byte)(num2 - 7);
+                    value = (byte)(value - 7);
                 }
-                this._Writer[(int)(this._Write - 5) + index] = num2;
+                this._Writer[(int)(this._Write - 5) + index] = value;
                 index++;
             }
             return this.Write(0x2af8);
@@ -596,12 +595,12 @@ namespace Albeno.Pos.Configurator.Devices
                     {
                         try
                         {
-                            string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                            string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                             // Only the first 6 characters of the first field are kept as the
                             // version. The serial is the fifth comma field. A shorter reply throws
                             // and is reported as 0x19.
-                            detects.Version = strArray[0].Substring(0, 6);
-                            detects.Serial = this.Maps(strArray[4]);
+                            detects.Version = fields[0].Substring(0, 6);
+                            detects.Serial = this.Maps(fields[4]);
                             return (Fiscals.Version(detects.Version, 2.1M, "CG") ? null : new Errors(0x1c));
                         }
                         catch
@@ -869,11 +868,11 @@ namespace Albeno.Pos.Configurator.Devices
                 {
                     // Field order in the reply: 1 is the number, 2 is the tax letter, 3 is the
                     // price, 5 is the name. A missing or malformed field is reported as 0x19.
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                    record.Ptr = int.Parse(strArray[1], Formats.Digits.Neutral);
-                    record.Name = this.Maps(strArray[5]);
-                    record.Price = decimal.Parse(strArray[3], Formats.Digits.Neutral);
-                    record.Tariff = this.Tariffs(strArray[2][0]);
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    record.Ptr = int.Parse(fields[1], Formats.Digits.Neutral);
+                    record.Name = this.Maps(fields[5]);
+                    record.Price = decimal.Parse(fields[3], Formats.Digits.Neutral);
+                    record.Tariff = this.Tariffs(fields[2][0]);
                     return null;
                 }
                 catch
@@ -910,11 +909,11 @@ namespace Albeno.Pos.Configurator.Devices
                 }
                 try
                 {
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                     // Fields 0..2 of the "I" reply fill Name, Capacity and Count, in that order.
-                    records.Name = int.Parse(strArray[0], Formats.Digits.Neutral);
-                    records.Capacity = int.Parse(strArray[1], Formats.Digits.Neutral);
-                    records.Count = int.Parse(strArray[2], Formats.Digits.Neutral);
+                    records.Name = int.Parse(fields[0], Formats.Digits.Neutral);
+                    records.Capacity = int.Parse(fields[1], Formats.Digits.Neutral);
+                    records.Count = int.Parse(fields[2], Formats.Digits.Neutral);
                     return null;
                 }
                 catch
@@ -1144,10 +1143,10 @@ namespace Albeno.Pos.Configurator.Devices
                     }
                     // The third comma field holds 8 characters, one per tax group. '1' marks a
                     // group as used. Slot 8 is always cleared.
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                     for (int j = 0; j < 8; j++)
                     {
-                        tariffs.Used[j] = strArray[2][j] == '1';
+                        tariffs.Used[j] = fields[2][j] == '1';
                     }
                     tariffs.Used[8] = false;
                     for (int k = 0; k < 6; k++)
@@ -1170,12 +1169,12 @@ namespace Albeno.Pos.Configurator.Devices
                     {
                         return new Errors(0x1f);
                     }
-                    strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                     // Command 0x61 returns the 8 rates as the first 8 comma fields. Slot 8 is
                     // always zero. Any parse error is reported as 0x19.
                     for (int m = 0; m < 8; m++)
                     {
-                        tariffs.Tariff[m] = decimal.Parse(strArray[m], Formats.Digits.Neutral);
+                        tariffs.Tariff[m] = decimal.Parse(fields[m], Formats.Digits.Neutral);
                     }
                     tariffs.Tariff[8] = new decimal();
                     return null;
