@@ -36,19 +36,19 @@ namespace Albeno.Pos.Configurator.Devices
             if (buffer != null && buffer.Length > 0)
                 foreach (char item in buffer)
                 {
-                    int num = item;
+                    int code = item;
 
-                    if (num >= 32 && num < 127)
+                    if (code >= 32 && code < 127)
                     {
                         result += item;
                         continue;
                     }
-                    if ((num >= 192 && num < 217) || (num >= 224 && num < 249))
+                    if ((code >= 192 && code < 217) || (code >= 224 && code < 249))
                     {
-                        result += (char)(num + 848);
+                        result += (char)(code + 848);
                         continue;
                     }
-                    switch (num)
+                    switch (code)
                     {
                         case 198:
                             result += 'Ć';
@@ -111,19 +111,19 @@ namespace Albeno.Pos.Configurator.Devices
                 {
                     foreach (char item in buffer)
                     {
-                        int num = item;
+                        int code = item;
 
-                        if (num >= 32 && num < 127)
+                        if (code >= 32 && code < 127)
                         {
                             result += item;
                             continue;
                         }
-                        if ((num >= 1040 && num < 1065) || (num >= 1072 && num < 1097))
+                        if ((code >= 1040 && code < 1065) || (code >= 1072 && code < 1097))
                         {
-                            result += (char)(num - 848);
+                            result += (char)(code - 848);
                             continue;
                         }
-                        switch (num)
+                        switch (code)
                         {
                             case 262:
                                 result += (char)198;
@@ -180,19 +180,19 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 foreach (char item in buffer)
                 {
-                    int num = item;
+                    int code = item;
 
-                    if (num >= 32 && num < 127)
+                    if (code >= 32 && code < 127)
                     {
                         result += item;
                         continue;
                     }
-                    if ((num >= 1040 && num < 1065) || (num >= 1072 && num < 1097))
+                    if ((code >= 1040 && code < 1065) || (code >= 1072 && code < 1097))
                     {
-                        result += (char)(num - 848);
+                        result += (char)(code - 848);
                         continue;
                     }
-                    switch (num)
+                    switch (code)
                     {
                         case 262:
                             result += (char)198;
@@ -269,11 +269,11 @@ namespace Albeno.Pos.Configurator.Devices
             if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead))
                 return (read == 1);
 
-            int num = Marshal.GetLastWin32Error();
+            int lastError = Marshal.GetLastWin32Error();
 
             // 997 is ERROR_IO_PENDING: the overlapped read is in progress, so wait for its event
             // and then collect the byte count without blocking again.
-            if (num == 997)
+            if (lastError == Serials.ERROR_IO_PENDING)
             {
                 // The wait result is ignored; a timed-out read leaves read at 0, which reports
                 // failure.
@@ -436,9 +436,9 @@ namespace Albeno.Pos.Configurator.Devices
             if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite))
                 return (write == _Write);
 
-            int num = Marshal.GetLastWin32Error();
+            int lastError = Marshal.GetLastWin32Error();
 
-            if (num == 997)
+            if (lastError == Serials.ERROR_IO_PENDING)
             {
                 // As with reads, a pending write waits on its event, and success means every frame
                 // byte was written.
