@@ -39,45 +39,45 @@ namespace Albeno.Pos.Configurator.Devices
 		/// </summary>
 		string Maps (string buffer)
 		{
-			string str = string.Empty;
+			string result = string.Empty;
 			if (buffer != null && buffer.Length > 0) {
 				uint code = 0u;
 				foreach (char c in buffer) {
 					code = c;
 					if (code >= 32 && code < 0x007F) {
-						str += c;
+						result += c;
 					} else if ((code >= 0x00c0 && code < 0x00d9) || (code >= 0x00e0 && code < 0x00f9)) {
-						str += (char)(code + 0x0350);
+						result += (char)(code + 0x0350);
 					} else {
 						switch (code) {
-						case 0x00dc: str += 'Ć'; break;
-						case 0x00fc: str += 'ć'; break;
-						case 0x00da: str += 'Đ'; break;
-						case 0x00fa: str += 'đ'; break;
-						case 0x00dd: str += 'Č'; break;
-						case 0x00fd: str += 'č'; break;
-						case 0x00de: str += 'Š'; break;
-						case 0x00fe: str += 'š'; break;
-						case 0x00db: str += 'Ž'; break;
-						case 0x00fb: str += 'ž'; break;
-						case 0x0080: str += 'Ђ'; break;
-						case 0x00a3: str += 'Ј'; break;
-						case 0x008a: str += 'Љ'; break;
-						case 0x008c: str += 'Њ'; break;
-						case 0x008e: str += 'Ћ'; break;
-						case 0x008f: str += 'Џ'; break;
-						case 0x0090: str += 'ђ'; break;
-						case 0x00bc: str += 'ј'; break;
-						case 0x009a: str += 'љ'; break;
-						case 0x009c: str += 'њ'; break;
-						case 0x009e: str += 'ћ'; break;
-						case 0x009f: str += 'џ'; break;
-						default: str += '?'; break;
+						case 0x00dc: result += 'Ć'; break;
+						case 0x00fc: result += 'ć'; break;
+						case 0x00da: result += 'Đ'; break;
+						case 0x00fa: result += 'đ'; break;
+						case 0x00dd: result += 'Č'; break;
+						case 0x00fd: result += 'č'; break;
+						case 0x00de: result += 'Š'; break;
+						case 0x00fe: result += 'š'; break;
+						case 0x00db: result += 'Ž'; break;
+						case 0x00fb: result += 'ž'; break;
+						case 0x0080: result += 'Ђ'; break;
+						case 0x00a3: result += 'Ј'; break;
+						case 0x008a: result += 'Љ'; break;
+						case 0x008c: result += 'Њ'; break;
+						case 0x008e: result += 'Ћ'; break;
+						case 0x008f: result += 'Џ'; break;
+						case 0x0090: result += 'ђ'; break;
+						case 0x00bc: result += 'ј'; break;
+						case 0x009a: result += 'љ'; break;
+						case 0x009c: result += 'њ'; break;
+						case 0x009e: result += 'ћ'; break;
+						case 0x009f: result += 'џ'; break;
+						default: result += '?'; break;
 						}
 					}
 				}
 			}
-			return str;
+			return result;
 		}
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace Albeno.Pos.Configurator.Devices
 		/// </summary>
 		string Maps (string buffer, int length, bool point)
 		{
-			string str = string.Empty;
+			string result = string.Empty;
 			if (buffer != null) {
 				if (point) {
 					buffer = buffer.Replace (",", ".");
@@ -97,43 +97,43 @@ namespace Albeno.Pos.Configurator.Devices
 					foreach (char c in buffer) {
 						code = c;
 						if (code >= 32 && code < 0x007F) {
-							str += c;
+							result += c;
 						} else if ((code >= 0x0410 && code < 0x0429) || (code >= 0x0430 && code < 0x0449)) {
-							str += (char)(code - 0x0350);
+							result += (char)(code - 0x0350);
 						} else {
 							switch (code) {
-							case 0x0106: str += 'Ü'; break;
-							case 0x0107: str += 'ü'; break;
-							case 0x0110: str += 'Ú'; break;
-							case 0x0111: str += 'ú'; break;
-							case 0x010c: str += 'Ý'; break;
-							case 0x010d: str += 'ý'; break;
-							case 0x0160: str += 'Þ'; break;
-							case 0x0161: str += 'þ'; break;
-							case 0x017d: str += 'Û'; break;
-							case 0x017e: str += 'û'; break;
-							case 0x0402: str += '\u0080'; break;
-							case 0x0408: str += '£'; break;
-							case 0x0409: str += '\u008a'; break;
-							case 0x040a: str += '\u008c'; break;
-							case 0x040b: str += '\u008e'; break;
-							case 0x040f: str += '\u008f'; break;
-							case 0x0452: str += '\u0090'; break;
-							case 0x0458: str += '¼'; break;
-							case 0x0459: str += '\u009a'; break;
-							case 0x045a: str += '\u009c'; break;
-							case 0x045b: str += '\u009e'; break;
-							case 0x045f: str += '\u009f'; break;
-							default: str += '?'; break;
+							case 0x0106: result += 'Ü'; break;
+							case 0x0107: result += 'ü'; break;
+							case 0x0110: result += 'Ú'; break;
+							case 0x0111: result += 'ú'; break;
+							case 0x010c: result += 'Ý'; break;
+							case 0x010d: result += 'ý'; break;
+							case 0x0160: result += 'Þ'; break;
+							case 0x0161: result += 'þ'; break;
+							case 0x017d: result += 'Û'; break;
+							case 0x017e: result += 'û'; break;
+							case 0x0402: result += '\u0080'; break;
+							case 0x0408: result += '£'; break;
+							case 0x0409: result += '\u008a'; break;
+							case 0x040a: result += '\u008c'; break;
+							case 0x040b: result += '\u008e'; break;
+							case 0x040f: result += '\u008f'; break;
+							case 0x0452: result += '\u0090'; break;
+							case 0x0458: result += '¼'; break;
+							case 0x0459: result += '\u009a'; break;
+							case 0x045a: result += '\u009c'; break;
+							case 0x045b: result += '\u009e'; break;
+							case 0x045f: result += '\u009f'; break;
+							default: result += '?'; break;
 							}
 						}
 					}
-					if (length > 0 && str.Length > length) {
-						str = str.Substring (0, length);
+					if (length > 0 && result.Length > length) {
+						result = result.Substring (0, length);
 					}
 				}
 			}
-			return str;
+			return result;
 		}
 
 		/// <summary>
@@ -142,48 +142,48 @@ namespace Albeno.Pos.Configurator.Devices
 		/// </summary>
 		string Maps2 (string buffer, int length)
 		{
-			string str = string.Empty;
+			string result = string.Empty;
 			if (buffer != null && buffer.Length > 0) {
 				uint code = 0u;
 				foreach (char c in buffer) {
 					code = c;
 					if (code >= 32 && code < 0x007F) {
-						str += c;
+						result += c;
 					} else if ((code >= 0x0410 && code < 0x0429) || (code >= 0x0430 && code < 0x0449)) {
-						str += (char)(code - 0x0350);
+						result += (char)(code - 0x0350);
 					} else {
 						switch (code) {
-						case 0x0106: str += 'C'; break;
-						case 0x0107: str += 'c'; break;
-						case 0x0110: str += 'D'; break;
-						case 0x0111: str += 'd'; break;
-						case 0x010c: str += 'C'; break;
-						case 0x010d: str += 'c'; break;
-						case 0x0160: str += 'S'; break;
-						case 0x0161: str += 's'; break;
-						case 0x017d: str += 'Z'; break;
-						case 0x017e: str += 'z'; break;
-						case 0x0402: str += '\u0080'; break;
-						case 0x0408: str += '£'; break;
-						case 0x0409: str += '\u008a'; break;
-						case 0x040a: str += '\u008c'; break;
-						case 0x040b: str += '\u008e'; break;
-						case 0x040f: str += '\u008f'; break;
-						case 0x0452: str += '\u0090'; break;
-						case 0x0458: str += '¼'; break;
-						case 0x0459: str += '\u009a'; break;
-						case 0x045a: str += '\u009c'; break;
-						case 0x045b: str += '\u009e'; break;
-						case 0x045f: str += '\u009f'; break;
-						default: str += '?'; break;
+						case 0x0106: result += 'C'; break;
+						case 0x0107: result += 'c'; break;
+						case 0x0110: result += 'D'; break;
+						case 0x0111: result += 'd'; break;
+						case 0x010c: result += 'C'; break;
+						case 0x010d: result += 'c'; break;
+						case 0x0160: result += 'S'; break;
+						case 0x0161: result += 's'; break;
+						case 0x017d: result += 'Z'; break;
+						case 0x017e: result += 'z'; break;
+						case 0x0402: result += '\u0080'; break;
+						case 0x0408: result += '£'; break;
+						case 0x0409: result += '\u008a'; break;
+						case 0x040a: result += '\u008c'; break;
+						case 0x040b: result += '\u008e'; break;
+						case 0x040f: result += '\u008f'; break;
+						case 0x0452: result += '\u0090'; break;
+						case 0x0458: result += '¼'; break;
+						case 0x0459: result += '\u009a'; break;
+						case 0x045a: result += '\u009c'; break;
+						case 0x045b: result += '\u009e'; break;
+						case 0x045f: result += '\u009f'; break;
+						default: result += '?'; break;
 						}
 					}
 				}
-				if (length > 0 && str.Length > length) {
-					str = str.Substring (0, length);
+				if (length > 0 && result.Length > length) {
+					result = result.Substring (0, length);
 				}
 			}
-			return str;
+			return result;
 		}
 
 		/// <summary>
@@ -415,11 +415,11 @@ namespace Albeno.Pos.Configurator.Devices
 				}
 				if (_Parse > 0u) {
 					try {
-						string str = new string (_Parser, 0, (int)_Parse);
+						string reply = new string (_Parser, 0, (int)_Parse);
 						// The second reply is comma separated. Its first field starts with a
 						// 6-character version, and field 4 holds the serial. Any missing field
 						// lands in the catch and returns 25.
-						string[] values = str.Split (',');
+						string[] values = reply.Split (',');
 						detects.Version = values[0].Substring (0, 6);
 						detects.Serial = Maps (values[4]);
 						if (!Fiscals.Version (detects.Version, 1.0M, "ÁÕ")) {
@@ -540,9 +540,9 @@ namespace Albeno.Pos.Configurator.Devices
 					return new Errors ((ushort)23u);
 				}
 				try {
-					string str = new string (_Parser, 0, (int)_Parse);
+					string reply = new string (_Parser, 0, (int)_Parse);
 					// Reply fields are number (1), tariff letter (2), price (3) and name (5).
-					string[] values = str.Split (',');
+					string[] values = reply.Split (',');
 					record.Ptr = int.Parse (values[1], Formats.Digits.Neutral);
 					record.Name = Maps (values[5]);
 					record.Price = decimal.Parse (values[3], Formats.Digits.Neutral);
@@ -575,10 +575,10 @@ namespace Albeno.Pos.Configurator.Devices
 			}
 			if (_Parse > 0u) {
 				try {
-					string str = new string (_Parser, 0, (int)_Parse);
+					string reply = new string (_Parser, 0, (int)_Parse);
 					// Reply fields are in order: a value stored as Name, then capacity, then count
 					// of stored articles.
-					string[] values = str.Split (',');
+					string[] values = reply.Split (',');
 					records.Name = int.Parse (values[0], Formats.Digits.Neutral);
 					records.Capacity = int.Parse (values[1], Formats.Digits.Neutral);
 					records.Count = int.Parse (values[2], Formats.Digits.Neutral);
@@ -772,8 +772,8 @@ namespace Albeno.Pos.Configurator.Devices
 				return new Errors ((ushort)((_Flags[2] & 0x01) != 0 ? 30u : 31u));
 			}
 			try {
-				string str = new string (_Parser, 0, (int)_Parse);
-				string[] values = str.Split (',');
+				string reply = new string (_Parser, 0, (int)_Parse);
+				string[] values = reply.Split (',');
 				// Field 1 is a four-character mask, with '1' meaning that tariff is used. Fields
 				// 2..5 hold the four rates. A short reply throws and returns 25.
 				for (i = 0; i < 4; i++) {
