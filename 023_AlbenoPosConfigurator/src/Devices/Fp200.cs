@@ -271,9 +271,9 @@ namespace Albeno.Pos.Configurator.Devices
             if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead)) return read == 1;
             else
             {
-                Int32 e = Marshal.GetLastWin32Error();
+                Int32 lastError = Marshal.GetLastWin32Error();
 
-                if (e == 997)
+                if (lastError == Serials.ERROR_IO_PENDING)
                 {
                     _EventRead.WaitOne(wait, false);
 
@@ -376,9 +376,9 @@ namespace Albeno.Pos.Configurator.Devices
             if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite)) return write == _Write;
             else
             {
-                Int32 e = Marshal.GetLastWin32Error();
+                Int32 lastError = Marshal.GetLastWin32Error();
 
-                if (e == 997)
+                if (lastError == Serials.ERROR_IO_PENDING)
                 {
                     _EventWrite.WaitOne(wait, false);
 
