@@ -341,7 +341,7 @@ namespace Albeno.Pos.Configurator.Devices
             // its event and then reads how many bytes arrived.
             int error = Marshal.GetLastWin32Error();
             
-            if (error == 997)
+            if (error == Serials.ERROR_IO_PENDING)
             {
                 _EventRead.WaitOne(wait, false);
                 
@@ -471,7 +471,7 @@ namespace Albeno.Pos.Configurator.Devices
 
             // 997 is ERROR_IO_PENDING, and the write is finished through the overlapped event in
             // the same way as Read.
-            if (error == 997)
+            if (error == Serials.ERROR_IO_PENDING)
             {
                 _EventWrite.WaitOne(wait, false);
                 

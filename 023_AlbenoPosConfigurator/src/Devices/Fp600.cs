@@ -497,7 +497,7 @@ namespace Albeno.Pos.Configurator.Devices
          // 997 is ERROR_IO_PENDING. The read goes on in the background, so this waits on the event
          // bound to the OVERLAPPED and then collects the byte count. A timeout leaves wrote at 0
          // and returns false.
-         if (error == 997)
+         if (error == Serials.ERROR_IO_PENDING)
          {
             _EventRead.WaitOne(wait, false);
             Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref wrote, false);
@@ -649,7 +649,7 @@ namespace Albeno.Pos.Configurator.Devices
          int error = Marshal.GetLastWin32Error();
          // This is the same pending-I/O handling as in Read. The call counts as successful only if
          // the whole frame was written.
-         if (error == 997)
+         if (error == Serials.ERROR_IO_PENDING)
          {
             _EventWrite.WaitOne(wait, false);
             Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref wrote, false);

@@ -333,7 +333,7 @@ namespace Albeno.Pos.Configurator.Devices
 			// 997 means the overlapped I/O is still pending, so this waits on the event and then
 			// takes whatever count has completed; a timeout leaves the count short and gives
 			// false.
-			if (Marshal.GetLastWin32Error() == 997)
+			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventRead.WaitOne(wait, false);
 				Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref info_read, false);
@@ -451,7 +451,7 @@ namespace Albeno.Pos.Configurator.Devices
 			{
 				return info_write == _Write;
 			}
-			if (Marshal.GetLastWin32Error() == 997)
+			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventWrite.WaitOne(wait, false);
 				Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref info_write, false);

@@ -148,7 +148,7 @@ namespace Albeno.Pos.Configurator.Devices
             // Error 997 means the overlapped I/O is still pending, so the code waits on the event
             // and then takes however many bytes moved. After a timeout that count stays short and
             // the call fails.
-            if (Marshal.GetLastWin32Error() == 997)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 _EventRead.WaitOne(wait, false);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref bytes, false);
@@ -219,7 +219,7 @@ namespace Albeno.Pos.Configurator.Devices
             // An immediate return with success reports the whole frame only if every byte was
             // written.
             if (Serials.WriteFile(_Port, _Writer, _Write, ref bytes, ref _OverlappedWrite)) return (bytes == _Write);
-            if (Marshal.GetLastWin32Error() == 997)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 _EventWrite.WaitOne(wait, false);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref bytes, false);

@@ -471,7 +471,7 @@ Read(int wait)
     {
         return read == 1;
     }
-    else if (Marshal.GetLastWin32Error() == 997)
+    else if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
     {
         // After the wait times out the result is read without blocking, so a read that is still
         // pending leaves read at 0 and counts as failure.
@@ -594,7 +594,7 @@ Write(int wait)
     {
         return write == this._Write;
     }
-    else if (Marshal.GetLastWin32Error() == 997)
+    else if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
     {
         this._EventWrite.WaitOne(wait, false);
 
