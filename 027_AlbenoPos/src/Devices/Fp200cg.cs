@@ -235,8 +235,8 @@ namespace Albeno.Pos.Devices
             if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead))
                 return (read == 1);
 
-            var number = Marshal.GetLastWin32Error();
-            if (number == 997)
+            var lastError = Marshal.GetLastWin32Error();
+            if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventRead.WaitOne(wait, false);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref read, false);
@@ -373,8 +373,8 @@ namespace Albeno.Pos.Devices
             if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite))
                 return (write == _Write);
 
-            var number = Marshal.GetLastWin32Error();
-            if (number == 997)
+            var lastError = Marshal.GetLastWin32Error();
+            if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventWrite.WaitOne(wait, false);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref write, false);

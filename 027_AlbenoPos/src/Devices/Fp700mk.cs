@@ -571,11 +571,11 @@ namespace Albeno.Pos.Devices
                 return (Read == 1);
             }
             
-            int Last = Marshal.GetLastWin32Error();
+            int lastError = Marshal.GetLastWin32Error();
             // 997 is ERROR_IO_PENDING: the read was queued. The code waits on the event bound to
             // _OverlappedRead, then collects the count without blocking. If the byte hasn't come
             // by then, Read stays 0 and the call fails.
-            if (Last == 997)
+            if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventRead.WaitOne(wait, false);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref Read, false);
@@ -722,10 +722,10 @@ namespace Albeno.Pos.Devices
             {
                 return (Written == _Write);
             }
-            int Last = Marshal.GetLastWin32Error();
+            int lastError = Marshal.GetLastWin32Error();
             // 997 is ERROR_IO_PENDING. The code waits on the event bound to _OverlappedWrite, then
             // collects the count without blocking.
-            if (Last == 997)
+            if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventWrite.WaitOne(wait, false);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref Written, false);
