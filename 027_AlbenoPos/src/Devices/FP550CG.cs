@@ -2219,7 +2219,7 @@ namespace Albeno.Pos.Devices
       // wait.
       if (Serials.ReadFile(this._Port, this._Buffer, 1, ref count, ref this._OverlappedRead))
         return count == 1;
-      if (System.Runtime.InteropServices.Marshal.GetLastWin32Error() == 997) // ERROR_IO_PENDING
+      if (System.Runtime.InteropServices.Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING) // ERROR_IO_PENDING
       {
         // The wait result is ignored. GetOverlappedResult is asked not to block, so a read still
         // pending after the timeout leaves count at 0 and returns false.
@@ -2324,7 +2324,7 @@ namespace Albeno.Pos.Devices
       uint count = 0;
       if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref count, ref this._OverlappedWrite))
         return count == this._Write;
-      if (System.Runtime.InteropServices.Marshal.GetLastWin32Error() == 997) // ERROR_IO_PENDING
+      if (System.Runtime.InteropServices.Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING) // ERROR_IO_PENDING
       {
         // As in Read, a write still pending after the wait returns false, because count stays
         // below _Write.

@@ -434,7 +434,7 @@ namespace Albeno.Pos.Devices
 			{
 				return NumberOfBytesRead == 1;
 			}
-			if (Marshal.GetLastWin32Error() == 997)
+			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventRead.WaitOne(wait, false);
 				Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref NumberOfBytesRead, false);
@@ -539,7 +539,7 @@ namespace Albeno.Pos.Devices
 			{
 				return NumberOfBytesWritten == _Write;
 			}
-			if (Marshal.GetLastWin32Error() == 997)
+			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventWrite.WaitOne(wait, false);
 				Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref NumberOfBytesWritten, false);

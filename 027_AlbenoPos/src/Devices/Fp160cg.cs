@@ -458,7 +458,7 @@ namespace Albeno.Pos.Devices
             {
                 return num2 == 1;
             }
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref num2, false);
@@ -634,7 +634,7 @@ namespace Albeno.Pos.Devices
             {
                 return (num == this._Write);
             }
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref num, false);

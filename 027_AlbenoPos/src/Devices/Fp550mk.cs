@@ -694,7 +694,7 @@ namespace Albeno.Pos.Devices
                 return (lpNumberOfBytesRead == 1);
             }
             // 0x3e5 is ERROR_IO_PENDING. Any other failure counts as no byte.
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
                 // bWait is false, so a read still pending after the timeout leaves the count at 0
@@ -836,7 +836,7 @@ namespace Albeno.Pos.Devices
             }
             // As in Read, only ERROR_IO_PENDING leads to a wait, and an incomplete write after the
             // wait returns false.
-            if (Marshal.GetLastWin32Error() == 0x3e5)
+            if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref lpNumberOfBytesWritten, false);

@@ -622,7 +622,7 @@ namespace Albeno.Pos.Devices
                 int error = Marshal.GetLastWin32Error();
                 // 997 means the overlapped read is still pending. After the event wait, the result
                 // is fetched without blocking.
-                if (error == 997)
+                if (error == Serials.ERROR_IO_PENDING)
                 {
                     // The 11 s that Reader passes outlasts the 10 s read timeout set in Start, so
                     // normally the port timeout ends an idle read first.
@@ -759,7 +759,7 @@ namespace Albeno.Pos.Devices
             else
             {
                 int error = Marshal.GetLastWin32Error();
-                if (error == 997)
+                if (error == Serials.ERROR_IO_PENDING)
                 {
                     _EventWrite.WaitOne(wait, false);
                     Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref done, false);

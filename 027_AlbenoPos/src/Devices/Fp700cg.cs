@@ -352,7 +352,7 @@ namespace Albeno.Pos.Devices
 				return num == 1U;
 			}
 			var lastWin32Error = Marshal.GetLastWin32Error();
-			if (lastWin32Error == 997)
+			if (lastWin32Error == Serials.ERROR_IO_PENDING)
 			{
 				this._EventRead.WaitOne(wait, false);
 				Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref num, false);
@@ -530,7 +530,7 @@ namespace Albeno.Pos.Devices
 				return num == this._Write;
 			}
 			var lastWin32Error = Marshal.GetLastWin32Error();
-			if (lastWin32Error == 997)
+			if (lastWin32Error == Serials.ERROR_IO_PENDING)
 			{
 				this._EventWrite.WaitOne(wait, false);
 				Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref num, false);

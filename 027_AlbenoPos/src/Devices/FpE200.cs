@@ -267,7 +267,7 @@ namespace Albeno.Pos.Devices
 			{
 				return _NumberCharactersRead == 1;
 			}
-			if (Marshal.GetLastWin32Error() == 997)
+			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventRead.WaitOne(wait, false);
 				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref _NumberCharactersRead, false);
@@ -371,7 +371,7 @@ namespace Albeno.Pos.Devices
 			{
 				return _NumberCharactersWrite == _Write;
 			}
-			if (Marshal.GetLastWin32Error() == 997)
+			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventWrite.WaitOne(wait, false);
 				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref _NumberCharactersWrite, false);
