@@ -135,11 +135,11 @@ namespace Albeno.Pos.Devices
             {
                 // Only the first _Parse chars are split. Fields 0–2 are the three tax rates, keyed
                 // 1–3 in the collection.
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                string[] rates = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
 
-                fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(strArray[0]), 1));
-                fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(strArray[1]), 2));
-                fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(strArray[2]), 3));
+                fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(rates[0]), 1));
+                fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(rates[1]), 2));
+                fiscalTaxRatesCollection.Add(new ReportFiscalTaxRates(0, Converter.Convert2Decimal(rates[2]), 3));
 
             }
             for (int j = 0; j < 6; j++)
@@ -164,18 +164,18 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                string[] totals = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 // Amounts arrive in hundredths, so field 1 of "x,12345,..." gives a total of
                 // 123.45.
-                result.Total = ((decimal)Converter.Convert2Long(strArray2[1])) / new decimal(100);
+                result.Total = ((decimal)Converter.Convert2Long(totals[1])) / new decimal(100);
 
                 // A parse or lookup failure here is swallowed. Total may already be set while the
                 // per-rate totals are not, and the method still returns null.
                 try
                 {
-                    fiscalTaxRatesCollection.UpdateValue(1, ((decimal)Converter.Convert2Long(strArray2[2])) / new decimal(100));
-                    fiscalTaxRatesCollection.UpdateValue(2, ((decimal)Converter.Convert2Long(strArray2[3])) / new decimal(100));
-                    fiscalTaxRatesCollection.UpdateValue(3, ((decimal)Converter.Convert2Long(strArray2[4])) / new decimal(100));
+                    fiscalTaxRatesCollection.UpdateValue(1, ((decimal)Converter.Convert2Long(totals[2])) / new decimal(100));
+                    fiscalTaxRatesCollection.UpdateValue(2, ((decimal)Converter.Convert2Long(totals[3])) / new decimal(100));
+                    fiscalTaxRatesCollection.UpdateValue(3, ((decimal)Converter.Convert2Long(totals[4])) / new decimal(100));
 
                     result.TotalTaxRate1 = fiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(1);
                     result.TotalTaxRate2 = fiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(2);
@@ -216,8 +216,8 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                result.ReportsFreeSpace = Converter.Convert2Int(strArray[0]);
+                string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                result.ReportsFreeSpace = Converter.Convert2Int(fields[0]);
                 return null;
             }
             return new Errors(((this._Flags[2] & 1) != 0) ? 30 : 0x1f);
@@ -231,134 +231,134 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = ch;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = ch;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                         continue;
                     }
-                    if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xf9)))
+                    if (((code >= 0xc0) && (code < 0xd9)) || ((code >= 0xe0) && (code < 0xf9)))
                     {
                         // Inverse of the 0x350 shift in the writing maps: 0xC0 becomes U+0410 and
                         // 0xE0 becomes U+0430.
-                        str = str + ((char)(num + 0x350));
+                        result = result + ((char)(code + 0x350));
                         continue;
                     }
-                    switch (num)
+                    switch (code)
                     {
                         case 0x80:
-                            str = str + 'Ђ';
+                            result = result + 'Ђ';
                             continue;
 
                         case 0x81:
-                            str = str + 'Ѓ';
+                            result = result + 'Ѓ';
                             continue;
 
                         case 0x8a:
-                            str = str + 'Љ';
+                            result = result + 'Љ';
                             continue;
 
                         case 0x8c:
-                            str = str + 'Њ';
+                            result = result + 'Њ';
                             continue;
 
                         case 0x8d:
-                            str = str + 'Ќ';
+                            result = result + 'Ќ';
                             continue;
 
                         case 0x8e:
-                            str = str + 'Ћ';
+                            result = result + 'Ћ';
                             continue;
 
                         case 0x8f:
-                            str = str + 'Џ';
+                            result = result + 'Џ';
                             continue;
 
                         case 0x90:
-                            str = str + 'ђ';
+                            result = result + 'ђ';
                             continue;
 
                         case 0x9a:
-                            str = str + 'љ';
+                            result = result + 'љ';
                             continue;
 
                         case 0x9c:
-                            str = str + 'њ';
+                            result = result + 'њ';
                             continue;
 
                         case 0x9e:
-                            str = str + 'ћ';
+                            result = result + 'ћ';
                             continue;
 
                         case 0x9f:
-                            str = str + 'џ';
+                            result = result + 'џ';
                             continue;
 
                         case 0xa3:
-                            str = str + 'Ј';
+                            result = result + 'Ј';
                             continue;
 
                         case 0xbc:
-                            str = str + 'ј';
+                            result = result + 'ј';
                             continue;
 
                         case 0xbd:
-                            str = str + 'Ѕ';
+                            result = result + 'Ѕ';
                             continue;
 
                         case 0xdc:
-                            str = str + 'Ć';
+                            result = result + 'Ć';
                             continue;
 
                         case 0xfc:
-                            str = str + 'ć';
+                            result = result + 'ć';
                             continue;
 
                         case 0xda:
-                            str = str + 'Đ';
+                            result = result + 'Đ';
                             continue;
 
                         case 0xfa:
-                            str = str + 'đ';
+                            result = result + 'đ';
                             continue;
 
                         case 0xdd:
-                            str = str + 'Č';
+                            result = result + 'Č';
                             continue;
 
                         case 0xfd:
-                            str = str + 'č';
+                            result = result + 'č';
                             continue;
 
                         case 0xde:
-                            str = str + 'Š';
+                            result = result + 'Š';
                             continue;
 
                         case 0xfe:
-                            str = str + 'š';
+                            result = result + 'š';
                             continue;
 
                         case 0xdb:
-                            str = str + 'Ž';
+                            result = result + 'Ž';
                             continue;
 
                         case 0xfb:
-                            str = str + 'ž';
+                            result = result + 'ž';
                             continue;
 
                         default:
-                            str = str + '?';
+                            result = result + '?';
                             continue;
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -368,7 +368,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer, int length, bool point)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (buffer != null)
             {
                 if (point)
@@ -379,138 +379,138 @@ namespace Albeno.Pos.Devices
                 }
                 if (buffer.Length > 0)
                 {
-                    int num = 0;
+                    int code = 0;
                     foreach (char ch in buffer)
                     {
-                        num = ch;
-                        if ((num >= 0x20) && (num < 0x7f))
+                        code = ch;
+                        if ((code >= 0x20) && (code < 0x7f))
                         {
-                            str = str + ch;
+                            result = result + ch;
                             continue;
                         }
-                        if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                        if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                         {
                             // Moves U+0410.. and U+0430.. down by 0x350 into the 0xC0 and 0xE0
                             // byte blocks, for example U+0410 to 0xC0.
-                            str = str + ((char)(num - 0x350));
+                            result = result + ((char)(code - 0x350));
                             continue;
                         }
-                        switch (num)
+                        switch (code)
                         {
                             case 0x106:
-                                str = str + 'Ü';
+                                result = result + 'Ü';
                                 continue;
 
                             case 0x107:
-                                str = str + 'ü';
+                                result = result + 'ü';
                                 continue;
 
                             case 0x10c:
-                                str = str + 'Ý';
+                                result = result + 'Ý';
                                 continue;
 
                             case 0x10d:
-                                str = str + 'ý';
+                                result = result + 'ý';
                                 continue;
 
                             case 0x110:
-                                str = str + 'Ú';
+                                result = result + 'Ú';
                                 continue;
 
                             case 0x111:
-                                str = str + 'ú';
+                                result = result + 'ú';
                                 continue;
 
                             case 0x160:
-                                str = str + 'Þ';
+                                result = result + 'Þ';
                                 continue;
 
                             case 0x161:
-                                str = str + 'þ';
+                                result = result + 'þ';
                                 continue;
 
                             case 0x17d:
-                                str = str + 'Û';
+                                result = result + 'Û';
                                 continue;
 
                             case 0x17e:
-                                str = str + 'û';
+                                result = result + 'û';
                                 continue;
 
                             case 0x402:
-                                str = str + '\x0080';
+                                result = result + '\x0080';
                                 continue;
 
                             case 0x403:
-                                str = str + '\x0081';
+                                result = result + '\x0081';
                                 continue;
 
                             case 0x405:
-                                str = str + '½';
+                                result = result + '½';
                                 continue;
 
                             case 0x408:
-                                str = str + '£';
+                                result = result + '£';
                                 continue;
 
                             case 0x409:
-                                str = str + '\x008a';
+                                result = result + '\x008a';
                                 continue;
 
                             case 0x40a:
-                                str = str + '\x008c';
+                                result = result + '\x008c';
                                 continue;
 
                             case 0x40b:
-                                str = str + '\x008e';
+                                result = result + '\x008e';
                                 continue;
 
                             case 0x40c:
-                                str = str + '\x008d';
+                                result = result + '\x008d';
                                 continue;
 
                             case 0x40f:
-                                str = str + '\x008f';
+                                result = result + '\x008f';
                                 continue;
 
                             case 0x452:
-                                str = str + '\x0090';
+                                result = result + '\x0090';
                                 continue;
 
                             case 0x458:
-                                str = str + '¼';
+                                result = result + '¼';
                                 continue;
 
                             case 0x459:
-                                str = str + '\x009a';
+                                result = result + '\x009a';
                                 continue;
 
                             case 0x45a:
-                                str = str + '\x009c';
+                                result = result + '\x009c';
                                 continue;
 
                             case 0x45b:
-                                str = str + '\x009e';
+                                result = result + '\x009e';
                                 continue;
 
                             case 0x45f:
-                                str = str + '\x009f';
+                                result = result + '\x009f';
                                 continue;
 
                             default:
-                                str = str + '?';
+                                result = result + '?';
                                 continue;
                         }
                     }
                     // Truncation counts output chars. Each input char yields exactly one, so this
                     // equals cutting the input.
-                    if ((length > 0) && (str.Length > length))
+                    if ((length > 0) && (result.Length > length))
                     {
-                        str = str.Substring(0, length);
+                        result = result.Substring(0, length);
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -520,136 +520,136 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps2(string buffer, int length)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = ch;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = ch;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                         continue;
                     }
-                    if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                    if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                     {
-                        str = str + ((char)(num - 0x350));
+                        result = result + ((char)(code - 0x350));
                         continue;
                     }
-                    switch (num)
+                    switch (code)
                     {
                         case 0x106:
-                            str = str + 'C';
+                            result = result + 'C';
                             continue;
 
                         case 0x107:
-                            str = str + 'c';
+                            result = result + 'c';
                             continue;
 
                         case 0x10c:
-                            str = str + 'C';
+                            result = result + 'C';
                             continue;
 
                         case 0x10d:
-                            str = str + 'c';
+                            result = result + 'c';
                             continue;
 
                         case 0x110:
-                            str = str + 'D';
+                            result = result + 'D';
                             continue;
 
                         case 0x111:
-                            str = str + 'd';
+                            result = result + 'd';
                             continue;
 
                         case 0x160:
-                            str = str + 'S';
+                            result = result + 'S';
                             continue;
 
                         case 0x161:
-                            str = str + 's';
+                            result = result + 's';
                             continue;
 
                         case 0x17d:
-                            str = str + 'Z';
+                            result = result + 'Z';
                             continue;
 
                         case 0x17e:
-                            str = str + 'z';
+                            result = result + 'z';
                             continue;
 
                         case 0x402:
-                            str = str + '\x0080';
+                            result = result + '\x0080';
                             continue;
 
                         case 0x403:
-                            str = str + '\x0081';
+                            result = result + '\x0081';
                             continue;
 
                         case 0x405:
-                            str = str + '½';
+                            result = result + '½';
                             continue;
 
                         case 0x408:
-                            str = str + '£';
+                            result = result + '£';
                             continue;
 
                         case 0x409:
-                            str = str + '\x008a';
+                            result = result + '\x008a';
                             continue;
 
                         case 0x40a:
-                            str = str + '\x008c';
+                            result = result + '\x008c';
                             continue;
 
                         case 0x40b:
-                            str = str + '\x008e';
+                            result = result + '\x008e';
                             continue;
 
                         case 0x40c:
-                            str = str + '\x008d';
+                            result = result + '\x008d';
                             continue;
 
                         case 0x40f:
-                            str = str + '\x008f';
+                            result = result + '\x008f';
                             continue;
 
                         case 0x452:
-                            str = str + '\x0090';
+                            result = result + '\x0090';
                             continue;
 
                         case 0x458:
-                            str = str + '¼';
+                            result = result + '¼';
                             continue;
 
                         case 0x459:
-                            str = str + '\x009a';
+                            result = result + '\x009a';
                             continue;
 
                         case 0x45a:
-                            str = str + '\x009c';
+                            result = result + '\x009c';
                             continue;
 
                         case 0x45b:
-                            str = str + '\x009e';
+                            result = result + '\x009e';
                             continue;
 
                         case 0x45f:
-                            str = str + '\x009f';
+                            result = result + '\x009f';
                             continue;
 
                         default:
-                            str = str + '?';
+                            result = result + '?';
                             continue;
                     }
                 }
-                if ((length > 0) && (str.Length > length))
+                if ((length > 0) && (result.Length > length))
                 {
-                    str = str.Substring(0, length);
+                    result = result.Substring(0, length);
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -711,7 +711,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Reader()
         {
-            byte num = 0;
+            byte naks = 0;
             this._Read = 0;
             do
             {
@@ -719,14 +719,13 @@ namespace Albeno.Pos.Devices
                 {
                     return false;
                 }
-                byte num2 = this._Buffer[0];
-                switch (num2)
+                switch (this._Buffer[0])
                 {
                     // NAK resends the last frame from _Writer and restarts collection. The second
                     // NAK still resends, but the third makes the whole exchange fail.
                     case 21:
-                        num = (byte)(num + 1);
-                        if ((num < 3) && this.Write(0x2af8))
+                        naks = (byte)(naks + 1);
+                        if ((naks < 3) && this.Write(0x2af8))
                         {
                             this._Read = 0;
                             continue;
@@ -852,8 +851,8 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Writer(byte id, string content)
         {
-            char[] chArray = content.ToCharArray();
-            this._Write = (uint)(10 + chArray.Length);
+            char[] chars = content.ToCharArray();
+            this._Write = (uint)(10 + chars.Length);
             if (this._Write < 0xd6)
             {
                 // Tags cycle through 0x20..0x7F so the printer can pair each reply with its
@@ -865,35 +864,35 @@ namespace Albeno.Pos.Devices
                 }
                 // The length byte counts from the length byte itself through the 0x05 (data + 4),
                 // offset by 0x20. For example, 2 data chars give 0x26.
-                byte num = (byte)((this._Write - 6) + 0x20);
+                byte value = (byte)((this._Write - 6) + 0x20);
                 // The checksum is the sum of the length, tag, id, data and 0x05 bytes. With at
                 // most 203 data bytes it stays below 0x10000, so X4 always yields four digits.
-                uint num2 = (uint)num + this._Tag + id + 5;
+                uint checksum = (uint)value + this._Tag + id + 5;
                 this._Writer[0] = 1;
-                this._Writer[1] = num;
+                this._Writer[1] = value;
                 this._Writer[2] = this._Tag;
                 this._Writer[3] = id;
                 this._Writer[this._Write - 6] = 5;
                 this._Writer[this._Write - 1] = 3;
-                for (int i = 0; i < chArray.Length; i++)
+                for (int i = 0; i < chars.Length; i++)
                 {
                     // The cast keeps only the low 8 bits, so content must already be mapped into
                     // the single-byte range.
-                    num = (byte)chArray[i];
-                    this._Writer[i + 4] = num;
-                    num2 += num;
+                    value = (byte)chars[i];
+                    this._Writer[i + 4] = value;
+                    checksum += value;
                 }
                 int index = 0;
-                foreach (char ch in num2.ToString("X4").ToCharArray())
+                foreach (char ch in checksum.ToString("X4").ToCharArray())
                 {
-                    num = (byte)ch;
+                    value = (byte)ch;
                     // Subtracting 7 from 'A'..'F' gives 0x3A..0x3F, so each nibble becomes 0x30
                     // plus its value. For example, a sum of 0x01AF is sent as 0x30 0x31 0x3A 0x3F.
                     if (char.IsLetter(ch))
                     {
-                        num = (byte)(num - 7);
+                        value = (byte)(value - 7);
                     }
-                    this._Writer[this._Write - 5 + index++] = num;
+                    this._Writer[this._Write - 5 + index++] = value;
                 }
                 return this.Write(0x2af8);
             }
@@ -960,12 +959,12 @@ namespace Albeno.Pos.Devices
                 {
                     try
                     {
-                        string str = new string(this._Parser, 0, (int)this._Parse);
-                        string[] strArray = str.Split(new char[] { ',' });
+                        string reply = new string(this._Parser, 0, (int)this._Parse);
+                        string[] fields = reply.Split(new char[] { ',' });
                         // Version is the first 6 chars of field 1 and Serial is field 5. A short
                         // or missing field throws and ends in error 0x19.
-                        detects.Version = strArray[1].Substring(0, 6);
-                        detects.Serial = this.Maps(strArray[5]);
+                        detects.Version = fields[1].Substring(0, 6);
+                        detects.Serial = this.Maps(fields[5]);
                         // A version that fails the check against 1.01 and "MK" returns error 0x1c
                         // rather than null.
                         return Fiscals.Version(detects.Version, (decimal)1.01M, "MK") ? null : new Errors(0x1c);
@@ -1013,11 +1012,11 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
-                    string[] strArray = str.Split(new char[] { ',' });
-                    deposit.Status = decimal.Parse(strArray[1], Digits.Neutral) / 100M;
-                    deposit.In = decimal.Parse(strArray[2], Digits.Neutral) / 100M;
-                    deposit.Out = decimal.Parse(strArray[3], Digits.Neutral) / 100M;
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
+                    string[] fields = reply.Split(new char[] { ',' });
+                    deposit.Status = decimal.Parse(fields[1], Digits.Neutral) / 100M;
+                    deposit.In = decimal.Parse(fields[2], Digits.Neutral) / 100M;
+                    deposit.Out = decimal.Parse(fields[3], Digits.Neutral) / 100M;
                     return null;
                 }
                 catch
@@ -1432,9 +1431,9 @@ namespace Albeno.Pos.Devices
 
             string NaplataKarticomIliChekom = "0";
             string TipKartice = "0";
-            string str0 = NaplataKarticomIliChekom + TipKartice;
+            string content = NaplataKarticomIliChekom + TipKartice;
 
-            if (!this.Writer(0x33, str0))
+            if (!this.Writer(0x33, content))
             {
                 return new Errors(0x19);
             }
@@ -1474,13 +1473,13 @@ namespace Albeno.Pos.Devices
             // tariff letter, "+", price, "*", count.
             string param0 = tradeItem.IdItem + "\n" + this.Maps(tradeItem.Name.TrimEnd(), 20, true);
             char ch0 = '\t';
-            string str2 = tradeItem.ItemTagFiscal;
+            string fiscalTag = tradeItem.ItemTagFiscal;
             char ch1 = this.Tariffs(tradeItem.Tariff);
             string param1 = tradeItem.Price.ToString(Digits.Neutral);
             string param2 = "*" + count.ToString(Digits.Neutral);
             // The assembled text is used as the format string, so a brace in any part makes
             // string.Format throw.
-            string parameter1 = string.Format(param0 + ch0 + str2 + ch1 + operation0 + param1 + param2, new object[0]);
+            string parameter1 = string.Format(param0 + ch0 + fiscalTag + ch1 + operation0 + param1 + param2, new object[0]);
 
             if (!this.Writer(0x34, parameter1))
             {
@@ -1524,9 +1523,9 @@ namespace Albeno.Pos.Devices
 
             string NaplataKarticomIliChekom = "0";
             string TipKartice = "0";
-            string str0 = NaplataKarticomIliChekom + TipKartice;
+            string content = NaplataKarticomIliChekom + TipKartice;
 
-            if (!this.Writer(0x33, str0))
+            if (!this.Writer(0x33, content))
             {
                 return new Errors(0x19);
             }
@@ -1568,11 +1567,11 @@ namespace Albeno.Pos.Devices
 
             string param0 = tradeItem.IdItem + "\n" + this.Maps(tradeItem.Name, 20, true);
             char ch0 = '\t';
-            string str2 = tradeItem.ItemTagFiscal;
+            string fiscalTag = tradeItem.ItemTagFiscal;
             char ch1 = this.Tariffs(tradeItem.Tariff);
             string param1 = tradeItem.Price.ToString(Digits.Neutral);
             string param2 = "*" + quantity.ToString(Digits.Neutral);
-            string parameter1 = string.Format(param0 + ch0 + str2 + ch1 + operation0 + param1 + param2, new object[0]);
+            string parameter1 = string.Format(param0 + ch0 + fiscalTag + ch1 + operation0 + param1 + param2, new object[0]);
 
             if (!this.Writer(0x34, parameter1))
             {
@@ -1625,12 +1624,12 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
-                    string[] strArray = str.Split(new char[] { ',' });
-                    state.Open = strArray[0][0] == '1';
-                    state.Records = int.Parse(strArray[1]);
-                    state.Amount = decimal.Parse(strArray[2], Digits.Neutral) / 100M;
-                    state.Tender = (strArray.Length > 3) ? (decimal.Parse(strArray[3], Digits.Neutral) / 100M) : 0M;
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
+                    string[] fields = reply.Split(new char[] { ',' });
+                    state.Open = fields[0][0] == '1';
+                    state.Records = int.Parse(fields[1]);
+                    state.Amount = decimal.Parse(fields[2], Digits.Neutral) / 100M;
+                    state.Tender = (fields.Length > 3) ? (decimal.Parse(fields[3], Digits.Neutral) / 100M) : 0M;
                     return null;
                 }
                 catch
@@ -1696,14 +1695,14 @@ namespace Albeno.Pos.Devices
                 }
                 try
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
-                    string[] strArray = str.Split(new char[] { ',' });
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
+                    string[] fields = reply.Split(new char[] { ',' });
                     // Fields: 1 is the number, 2 the tariff letter, 3 the price (not scaled), and
                     // 5 the name.
-                    tradeItem.Ptr = int.Parse(strArray[1], Digits.Neutral);
-                    tradeItem.Name = this.Maps(strArray[5]);
-                    tradeItem.Price = decimal.Parse(strArray[3], Digits.Neutral);
-                    tradeItem.Tariff = this.Tariffs(strArray[2][0]);
+                    tradeItem.Ptr = int.Parse(fields[1], Digits.Neutral);
+                    tradeItem.Name = this.Maps(fields[5]);
+                    tradeItem.Price = decimal.Parse(fields[3], Digits.Neutral);
+                    tradeItem.Tariff = this.Tariffs(fields[2][0]);
                     return null;
 
 
@@ -1794,11 +1793,11 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
-                    string[] strArray = str.Split(new char[] { ',' });
-                    tradeItems.Name = int.Parse(strArray[0], Digits.Neutral);
-                    tradeItems.Capacity = int.Parse(strArray[1], Digits.Neutral);
-                    tradeItems.Count = int.Parse(strArray[2], Digits.Neutral);
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
+                    string[] fields = reply.Split(new char[] { ',' });
+                    tradeItems.Name = int.Parse(fields[0], Digits.Neutral);
+                    tradeItems.Capacity = int.Parse(fields[1], Digits.Neutral);
+                    tradeItems.Count = int.Parse(fields[2], Digits.Neutral);
                     return null;
                 }
                 catch
@@ -2103,14 +2102,14 @@ namespace Albeno.Pos.Devices
             }
             try
             {
-                string str = new string(this._Parser, 0, (int)this._Parse);
-                string[] strArray = str.Split(new char[] { ',' });
+                string reply = new string(this._Parser, 0, (int)this._Parse);
+                string[] fields = reply.Split(new char[] { ',' });
                 for (int j = 0; j < tariffs.Tariff.Length; j++)
                 {
                     try
                     {
-                        tariffs.Used[j] = strArray[3][j] == '1';
-                        tariffs.Tariff[j] = decimal.Parse(strArray[j + 4], Digits.Neutral);
+                        tariffs.Used[j] = fields[3][j] == '1';
+                        tariffs.Tariff[j] = decimal.Parse(fields[j + 4], Digits.Neutral);
                     }
                     catch
                     {
@@ -2144,9 +2143,9 @@ namespace Albeno.Pos.Devices
                     this._Flags[index] = 0;
                 }
                 DateTime now = DateTime.Now;
-                string str3 = now.ToString("dd-MM-yy HH:mm:ss");
+                string nowText = now.ToString("dd-MM-yy HH:mm:ss");
 
-                if (!this.Writer(0x3d, str3))
+                if (!this.Writer(0x3d, nowText))
                 {
                     return new Errors(0x19);
                 }
@@ -2183,10 +2182,10 @@ namespace Albeno.Pos.Devices
                 // message. The result is null only when the reply is empty.
                 if (this._Parse > 0)
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
                     // Reply layout "dd-MM-yy HH:mm[:ss]". The two-digit year is taken as
                     // 2000–2099, and seconds are read only when the text is longer than 16 chars.
-                    DateTime time = new DateTime(0x7d0 + int.Parse(str.Substring(6, 2)), int.Parse(str.Substring(3, 2)), int.Parse(str.Substring(0, 2)), int.Parse(str.Substring(9, 2)), int.Parse(str.Substring(12, 2)), (str.Length > 0x10) ? int.Parse(str.Substring(15, 2)) : 0);
+                    DateTime time = new DateTime(0x7d0 + int.Parse(reply.Substring(6, 2)), int.Parse(reply.Substring(3, 2)), int.Parse(reply.Substring(0, 2)), int.Parse(reply.Substring(9, 2)), int.Parse(reply.Substring(12, 2)), (reply.Length > 0x10) ? int.Parse(reply.Substring(15, 2)) : 0);
                     return new Errors(Strings.List[0x2f9] + ": " + time.ToString());
                 }
                 return null;
@@ -2288,13 +2287,13 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
-                    date = new DateTime(0x7d0 + int.Parse(str.Substring(6, 2)), int.Parse(str.Substring(3, 2)), int.Parse(str.Substring(0, 2)), int.Parse(str.Substring(9, 2)), int.Parse(str.Substring(12, 2)), 0);
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
+                    date = new DateTime(0x7d0 + int.Parse(reply.Substring(6, 2)), int.Parse(reply.Substring(3, 2)), int.Parse(reply.Substring(0, 2)), int.Parse(reply.Substring(9, 2)), int.Parse(reply.Substring(12, 2)), 0);
                     DateTime now = DateTime.Now;
                     // Local time goes through the same text form so that seconds and fractions are
                     // dropped before the comparison.
-                    string str2 = now.ToString("dd-MM-yy HH:mm");
-                    now = new DateTime(0x7d0 + int.Parse(str2.Substring(6, 2)), int.Parse(str2.Substring(3, 2)), int.Parse(str2.Substring(0, 2)), int.Parse(str2.Substring(9, 2)), int.Parse(str2.Substring(12, 2)), 0);
+                    string tillTime = now.ToString("dd-MM-yy HH:mm");
+                    now = new DateTime(0x7d0 + int.Parse(tillTime.Substring(6, 2)), int.Parse(tillTime.Substring(3, 2)), int.Parse(tillTime.Substring(0, 2)), int.Parse(tillTime.Substring(9, 2)), int.Parse(tillTime.Substring(12, 2)), 0);
                     if (date != now)
                     {
                         return new Errors(Strings.List[0x2f8] + "\n" + Strings.List[0x2f9] + ": " + date.ToString() + "\n" + Strings.List[0x2fa] + ": " + now.ToString());
@@ -2570,7 +2569,7 @@ namespace Albeno.Pos.Devices
         {
             char ch0 = '\t';
             string param0 = string.Empty;
-            string str2 = string.Empty;
+            string itemText = string.Empty;
 
             string operation0 = "+";
 
@@ -2592,13 +2591,13 @@ namespace Albeno.Pos.Devices
 
             // The item id is cut to 8 chars and followed by a space rather than a line feed, then
             // the name of at most 20 chars.
-            str2 = ((tradeItem.IdItem.Length > 8) ? tradeItem.IdItem.Substring(0, 8) : tradeItem.IdItem) + " " + this.Maps(tradeItem.Name.TrimEnd(), 20, true);
-            string str3 = tradeItem.ItemTagFiscal;
+            itemText = ((tradeItem.IdItem.Length > 8) ? tradeItem.IdItem.Substring(0, 8) : tradeItem.IdItem) + " " + this.Maps(tradeItem.Name.TrimEnd(), 20, true);
+            string fiscalTag = tradeItem.ItemTagFiscal;
             // TariffFiscal is cast to byte, so only values 1–9 yield a tariff letter.
             char ch1 = this.Tariffs((byte)tradeItem.TariffFiscal);
-            string str4 = tradeItem.PriceOff.ToString(Digits.Neutral);
-            string str5 = "*" + tradeItem.Count.ToString(Digits.Neutral);            
-            param0 = string.Format(str2 + ch0 + str3 +  ch1 + operation0 + str4 + str5, new object[0]);           
+            string price = tradeItem.PriceOff.ToString(Digits.Neutral);
+            string count = "*" + tradeItem.Count.ToString(Digits.Neutral);            
+            param0 = string.Format(itemText + ch0 + fiscalTag +  ch1 + operation0 + price + count, new object[0]);           
 
             if (!this.Writer(0x34, param0))
             {
