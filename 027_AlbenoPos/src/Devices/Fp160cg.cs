@@ -69,13 +69,13 @@ namespace Albeno.Pos.Devices
             // sent.
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[0]), 1));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[1]), 2));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[2]), 3));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[3]), 4));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[4]), 5));
-                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(strArray[5]), 6));
+                string[] rates = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[0]), 1));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[1]), 2));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[2]), 3));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[3]), 4));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[4]), 5));
+                reportFiscalTaxRatesCollection.Add(new Albeno.Pos.UI.Forms.ReportFiscalTaxRates(0M, Albeno.Pos.SCO.Converter.Convert2Decimal(rates[5]), 6));
             }
             for (int k = 0; k < 6; k++)
             {
@@ -103,20 +103,20 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                result.ReportNumber = Albeno.Pos.SCO.Converter.Convert2Int(strArray2[0]);
+                string[] totals = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                result.ReportNumber = Albeno.Pos.SCO.Converter.Convert2Int(totals[0]);
                 // Amounts arrive in hundredths: "12345" becomes 123.45.
-                result.Total = ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[1])) / 100M;
+                result.Total = ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[1])) / 100M;
                 // Failures while filling the per-rate totals are swallowed, so ReportNumber and
                 // Total are kept and the method still returns null.
                 try
                 {
-                    reportFiscalTaxRatesCollection.UpdateValueFromNett(1, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[2])) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValueFromNett(2, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[3])) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValueFromNett(3, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[4])) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValueFromNett(4, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[5])) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValueFromNett(5, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[6])) / 100M);
-                    reportFiscalTaxRatesCollection.UpdateValueFromNett(6, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[7])) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValueFromNett(1, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[2])) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValueFromNett(2, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[3])) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValueFromNett(3, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[4])) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValueFromNett(4, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[5])) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValueFromNett(5, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[6])) / 100M);
+                    reportFiscalTaxRatesCollection.UpdateValueFromNett(6, ((decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[7])) / 100M);
                     result.TotalTaxRate1 = reportFiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(1);
                     result.TotalTaxRate2 = reportFiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(2);
                     result.TotalTaxRate3 = reportFiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(3);
@@ -163,8 +163,8 @@ namespace Albeno.Pos.Devices
             }
             if ((this._Flags[0] & 0x20) == 0)
             {
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(strArray[0]);
+                string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                result.ReportsFreeSpace = Albeno.Pos.SCO.Converter.Convert2Int(fields[0]);
                 return null;
             }
             if ((this._Flags[2] & 1) != 0)
@@ -182,70 +182,70 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = ch;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = ch;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                     }
-                    else if (((num >= 0xc0) && (num < 0xd9)) || ((num >= 0xe0) && (num < 0xe9)))
+                    else if (((code >= 0xc0) && (code < 0xd9)) || ((code >= 0xe0) && (code < 0xe9)))
                     {
-                        str = str + ((char)(num + 0x350));
+                        result = result + ((char)(code + 0x350));
                     }
                     else
                     {
-                        switch (num)
+                        switch (code)
                         {
                             case 0x8a:
-                                str = str + 'Š';
+                                result = result + 'Š';
                                 continue;
 
                             case 0x8e:
-                                str = str + 'Ž';
+                                result = result + 'Ž';
                                 continue;
 
                             case 0x9a:
-                                str = str + 'š';
+                                result = result + 'š';
                                 continue;
 
                             case 0x9e:
-                                str = str + 'ž';
+                                result = result + 'ž';
                                 continue;
 
                             case 0xc6:
-                                str = str + 'Ć';
+                                result = result + 'Ć';
                                 continue;
 
                             case 200:
-                                str = str + 'Č';
+                                result = result + 'Č';
                                 continue;
 
                             case 0xd0:
-                                str = str + 'Đ';
+                                result = result + 'Đ';
                                 continue;
 
                             case 230:
-                                str = str + 'ć';
+                                result = result + 'ć';
                                 continue;
 
                             case 0xe8:
-                                str = str + 'č';
+                                result = result + 'č';
                                 continue;
 
                             case 240:
-                                str = str + 'đ';
+                                result = result + 'đ';
                                 continue;
                         }
-                        str = str + '?';
+                        result = result + '?';
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer, int length, bool point)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if (buffer != null)
             {
                 if (point)
@@ -270,73 +270,73 @@ namespace Albeno.Pos.Devices
                 buffer = buffer.Replace("  ", " ");
                 if (buffer.Length > 0)
                 {
-                    int num = 0;
+                    int code = 0;
                     foreach (char ch in buffer)
                     {
-                        num = ch;
-                        if ((num >= 0x20) && (num < 0x7f))
+                        code = ch;
+                        if ((code >= 0x20) && (code < 0x7f))
                         {
-                            str = str + ch;
+                            result = result + ch;
                             continue;
                         }
-                        if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                        if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                         {
-                            str = str + ((char)(num - 0x350));
+                            result = result + ((char)(code - 0x350));
                             continue;
                         }
-                        switch (num)
+                        switch (code)
                         {
                             case 0x106:
-                                str = str + 'Æ';
+                                result = result + 'Æ';
                                 continue;
 
                             case 0x107:
-                                str = str + 'æ';
+                                result = result + 'æ';
                                 continue;
 
                             case 0x10c:
-                                str = str + 'È';
+                                result = result + 'È';
                                 continue;
 
                             case 0x10d:
-                                str = str + 'è';
+                                result = result + 'è';
                                 continue;
 
                             case 0x110:
-                                str = str + 'Ð';
+                                result = result + 'Ð';
                                 continue;
 
                             case 0x111:
-                                str = str + 'ð';
+                                result = result + 'ð';
                                 continue;
 
                             case 0x160:
-                                str = str + '\u008A';
+                                result = result + '\u008A';
                                 continue;
 
                             case 0x161:
-                                str = str + '\u009A';
+                                result = result + '\u009A';
                                 continue;
 
                             case 0x17d:
-                                str = str + '\u008E';
+                                result = result + '\u008E';
                                 continue;
 
                             case 0x17e:
-                                str = str + '\u009E';
+                                result = result + '\u009E';
                                 continue;
                         }
-                        str = str + '?';
+                        result = result + '?';
                     }
                     // The limit counts converted characters, one per character left after the
                     // replacements above; a length of 0 or less means no limit.
-                    if ((length > 0) && (str.Length > length))
+                    if ((length > 0) && (result.Length > length))
                     {
-                        str = str.Substring(0, length);
+                        result = result.Substring(0, length);
                     }
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -345,73 +345,73 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps2(string buffer, int length)
         {
-            string str = string.Empty;
+            string result = string.Empty;
             if ((buffer != null) && (buffer.Length > 0))
             {
-                int num = 0;
+                int code = 0;
                 foreach (char ch in buffer)
                 {
-                    num = ch;
-                    if ((num >= 0x20) && (num < 0x7f))
+                    code = ch;
+                    if ((code >= 0x20) && (code < 0x7f))
                     {
-                        str = str + ch;
+                        result = result + ch;
                         continue;
                     }
-                    if (((num >= 0x410) && (num < 0x429)) || ((num >= 0x430) && (num < 0x449)))
+                    if (((code >= 0x410) && (code < 0x429)) || ((code >= 0x430) && (code < 0x449)))
                     {
-                        str = str + ((char)(num - 0x350));
+                        result = result + ((char)(code - 0x350));
                         continue;
                     }
-                    switch (num)
+                    switch (code)
                     {
                         case 0x106:
-                            str = str + 'Æ';
+                            result = result + 'Æ';
                             continue;
 
                         case 0x107:
-                            str = str + 'æ';
+                            result = result + 'æ';
                             continue;
 
                         case 0x10c:
-                            str = str + 'È';
+                            result = result + 'È';
                             continue;
 
                         case 0x10d:
-                            str = str + 'è';
+                            result = result + 'è';
                             continue;
 
                         case 0x110:
-                            str = str + 'Ð';
+                            result = result + 'Ð';
                             continue;
 
                         case 0x111:
-                            str = str + 'ð';
+                            result = result + 'ð';
                             continue;
 
                         case 0x160:
-                            str = str + '\u008A';
+                            result = result + '\u008A';
                             continue;
 
                         case 0x161:
-                            str = str + '\u009A';
+                            result = result + '\u009A';
                             continue;
 
                         case 0x17d:
-                            str = str + '\u008E';
+                            result = result + '\u008E';
                             continue;
 
                         case 0x17e:
-                            str = str + '\u009E';
+                            result = result + '\u009E';
                             continue;
                     }
-                    str = str + '?';
+                    result = result + '?';
                 }
-                if ((length > 0) && (str.Length > length))
+                if ((length > 0) && (result.Length > length))
                 {
-                    str = str.Substring(0, length);
+                    result = result.Substring(0, length);
                 }
             }
-            return str;
+            return result;
         }
 
         /// <summary>
@@ -453,16 +453,16 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Read(int wait)
         {
-            uint num2 = 0;
-            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref num2, ref this._OverlappedRead))
+            uint bytesRead = 0;
+            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref bytesRead, ref this._OverlappedRead))
             {
-                return num2 == 1;
+                return bytesRead == 1;
             }
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref num2, false);
-                return (num2 == 1);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref bytesRead, false);
+                return (bytesRead == 1);
             }
 
             return false;
@@ -475,7 +475,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Reader()
         {
-            byte num = 0;
+            byte naks = 0;
             this._Read = 0;
             while (true)
             {
@@ -488,8 +488,8 @@ namespace Albeno.Pos.Devices
                         // the third 0x15 fails.
                         case 0x15:
                             {
-                                num = (byte)(num + 1);
-                                if ((num < 3) && this.Write(0x2af8))
+                                naks = (byte)(naks + 1);
+                                if ((naks < 3) && this.Write(0x2af8))
                                 {
                                     this._Read = 0;
                                     continue;
@@ -563,8 +563,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private char Tariffs(byte tariff)
         {
-            byte num = tariff;
-            switch (num)
+            switch (tariff)
             {
                 case 1:
                     return 'A';        
@@ -629,16 +628,16 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Write(int wait)
         {
-            uint num = 0;
-            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref num, ref this._OverlappedWrite))
+            uint bytesWritten = 0;
+            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref bytesWritten, ref this._OverlappedWrite))
             {
-                return (num == this._Write);
+                return (bytesWritten == this._Write);
             }
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref num, false);
-                return (num == this._Write);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref bytesWritten, false);
+                return (bytesWritten == this._Write);
             }
 
             return false;
@@ -652,11 +651,11 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Writer(byte id, string content)
         {
-            char[] chArray = content.ToCharArray();
+            char[] chars = content.ToCharArray();
             // Frame length is data length plus 10 and must stay below 0xd6 to fit the 0xd5-byte
             // _Writer, so at most 203 data characters. A longer request is refused before anything
             // is sent, and the tag is not advanced.
-            if ((this._Write = (uint)(10 + chArray.Length)) >= 0xd6)
+            if ((this._Write = (uint)(10 + chars.Length)) >= 0xd6)
             {
                 return false;
             }
@@ -670,35 +669,35 @@ namespace Albeno.Pos.Devices
             }
             // Length byte is (frame length - 6) + 0x20; with empty data the frame is 10 bytes and
             // this byte is 0x24.
-            byte num = (byte)((this._Write - 6) + 0x20);
+            byte value = (byte)((this._Write - 6) + 0x20);
             // The checksum covers the length byte, tag, id, the 5 separator and every data byte.
             // With no data, tag 0x20 and id 0x4A it is 0x24 + 0x20 + 0x4A + 5 = 0x93.
-            uint num2 = (uint)(((num + this._Tag) + id) + 5);
+            uint checksum = (uint)(((value + this._Tag) + id) + 5);
             this._Writer[0] = 1;
-            this._Writer[1] = num;
+            this._Writer[1] = value;
             this._Writer[2] = this._Tag;
             this._Writer[3] = id;
             this._Writer[this._Write - 6] = 5;
             this._Writer[this._Write - 1] = 3;
-            for (int i = 0; i < chArray.Length; i++)
+            for (int i = 0; i < chars.Length; i++)
             {
-                num = (byte)chArray[i];
-                this._Writer[i + 4] = num;
-                num2 += num;
+                value = (byte)chars[i];
+                this._Writer[i + 4] = value;
+                checksum += value;
             }
             // The sum always fits four hex digits, since 203 data bytes of 0xFF plus the header
             // stay under 0x10000. Letters get 7 subtracted, so each digit becomes 0x30 plus its
             // value: 0x93 is sent as 0x30 0x30 0x39 0x33, and 0x01AF as 0x30 0x31 0x3A 0x3F.
-            char[] chArray2 = num2.ToString("X4").ToCharArray();
+            char[] checksumDigits = checksum.ToString("X4").ToCharArray();
             for (int j = 0; j < 4; j++)
             {
-                char c = chArray2[j];
-                num = (byte)c;
+                char c = checksumDigits[j];
+                value = (byte)c;
                 if (char.IsLetter(c))
                 {
-                    num = (byte)(num - 7);
+                    value = (byte)(value - 7);
                 }
-                this._Writer[(this._Write - 5) + j] = num;
+                this._Writer[(this._Write - 5) + j] = value;
             }
             return this.Write(0x2af8);
         }
@@ -790,10 +789,10 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                    deposit.Status = decimal.Parse(strArray[1], Digits.Neutral) / 100M;
-                    deposit.In = decimal.Parse(strArray[2], Digits.Neutral) / 100M;
-                    deposit.Out = decimal.Parse(strArray[3], Digits.Neutral) / 100M;
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    deposit.Status = decimal.Parse(fields[1], Digits.Neutral) / 100M;
+                    deposit.In = decimal.Parse(fields[2], Digits.Neutral) / 100M;
+                    deposit.Out = decimal.Parse(fields[3], Digits.Neutral) / 100M;
                     return null;
                 }
                 catch
@@ -838,8 +837,8 @@ namespace Albeno.Pos.Devices
             // An empty payload from either command falls through to the status-based error.
             if (this._Parse > 0)
             {
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                detects.Owner = this.Maps(strArray[0]);
+                string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                detects.Owner = this.Maps(fields[0]);
                 for (int j = 0; j < 6; j++)
                 {
                     this._Flags[j] = 0;
@@ -860,11 +859,11 @@ namespace Albeno.Pos.Devices
                 {
                     try
                     {
-                        strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                        fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                         // Only the first six characters of field 0 form the version; a shorter
                         // field throws and returns 0x19.
-                        detects.Version = strArray[0].Substring(0, 6);
-                        detects.Serial = this.Maps(strArray[4]);
+                        detects.Version = fields[0].Substring(0, 6);
+                        detects.Serial = this.Maps(fields[4]);
                         return Fiscals.Version(detects.Version, 1.6M, "CG") ? null : new Errors(0x1c);
                     }
                     catch
@@ -1344,7 +1343,7 @@ namespace Albeno.Pos.Devices
             // SetTradeItem and CheckTradeItem apply the same test, so the values they compute come
             // from the same choice as the line sent here.
             IRegisterReceiptItemParametersBuilder registerReceiptItemParametersBuilder = RegisterReceiptItemParametersBuilderFactory.Create(this.useDiscount && !tradeItem.UsePriceAlways && tradeItem.DiscountPercent > 0M, this.fiscalItemDiscountDisplay);
-            string str = string.Empty;
+            string discountLine = string.Empty;
             if (quantity < 0M)
             {
                 if (!this.Writer(0x3a, "-" + registerReceiptItemParametersBuilder.Build(tradeItem, -quantity)))
@@ -1385,12 +1384,12 @@ namespace Albeno.Pos.Devices
                 // 1.50) × 3 = 25.50.
                 decimal d = tradeItem.OriginalPrice - (tradeItem.OriginalPrice * (tradeItem.DiscountPercent / 100M));
                 d *= quantity;
-                str = Albeno.Pos.UI.Strings.List[0x2d1];
-                str = str + ":";
+                discountLine = Albeno.Pos.UI.Strings.List[0x2d1];
+                discountLine = discountLine + ":";
                 // The label and colon are upper-cased and the amount is right-aligned so that
                 // together they fill 30 characters.
-                str = str.ToUpper() + decimal.Round(d, 2, MidpointRounding.AwayFromZero).ToString("N2", Digits.LocalFull).PadLeft(0x1e - str.Length);
-                if (!this.Writer(0x36, str))
+                discountLine = discountLine.ToUpper() + decimal.Round(d, 2, MidpointRounding.AwayFromZero).ToString("N2", Digits.LocalFull).PadLeft(0x1e - discountLine.Length);
+                if (!this.Writer(0x36, discountLine))
                 {
                     return new Errors(0x19);
                 }
@@ -1442,11 +1441,11 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                    state.Open = strArray[0][0] == '1';
-                    state.Records = int.Parse(strArray[1]);
-                    state.Amount = decimal.Parse(strArray[2], Digits.Neutral) / 100M;
-                    state.Tender = (strArray.Length > 3) ? (decimal.Parse(strArray[3], Digits.Neutral) / 100M) : 0M;
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    state.Open = fields[0][0] == '1';
+                    state.Records = int.Parse(fields[1]);
+                    state.Amount = decimal.Parse(fields[2], Digits.Neutral) / 100M;
+                    state.Tender = (fields.Length > 3) ? (decimal.Parse(fields[3], Digits.Neutral) / 100M) : 0M;
                     return null;
                 }
                 catch
@@ -1531,13 +1530,13 @@ namespace Albeno.Pos.Devices
                 }
                 try
                 {
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                     // SetTradeItem stores the name behind a six-character "00000 " number prefix,
                     // so the first six characters are dropped when the field is longer than that.
-                    tradeItem.Name = this.Maps((strArray[5].Length > 6) ? strArray[5].Substring(6, strArray[5].Length - 6) : strArray[5]);
+                    tradeItem.Name = this.Maps((fields[5].Length > 6) ? fields[5].Substring(6, fields[5].Length - 6) : fields[5]);
                     // This price is parsed as written, not in hundredths.
-                    tradeItem.Price = decimal.Parse(strArray[3], Digits.Neutral);
-                    tradeItem.Tariff = this.Tariffs(strArray[2][0]);
+                    tradeItem.Price = decimal.Parse(fields[3], Digits.Neutral);
+                    tradeItem.Tariff = this.Tariffs(fields[2][0]);
                     return null;
                 }
                 catch
@@ -1698,10 +1697,10 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
-                    tradeItems.Name = int.Parse(strArray[0], Digits.Neutral);
-                    tradeItems.Capacity = int.Parse(strArray[1], Digits.Neutral);
-                    tradeItems.Count = int.Parse(strArray[2], Digits.Neutral);
+                    string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                    tradeItems.Name = int.Parse(fields[0], Digits.Neutral);
+                    tradeItems.Capacity = int.Parse(fields[1], Digits.Neutral);
+                    tradeItems.Count = int.Parse(fields[2], Digits.Neutral);
                     return null;
                 }
                 catch
@@ -2030,12 +2029,12 @@ namespace Albeno.Pos.Devices
                 {
                     return new Errors(0x1f);
                 }
-                string[] strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                string[] fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 for (i = 0; i < 8; i++)
                 {
                     // Field 2 holds one '0' or '1' per tariff, and its first eight characters fill
                     // slots 0..7.
-                    tariffs.Used[i] = strArray[2][(int)i] == '1';
+                    tariffs.Used[i] = fields[2][(int)i] == '1';
                 }
 
                 // TariffLimit is 9 while the device reports eight tariffs, so slot 8 is always
@@ -2062,10 +2061,10 @@ namespace Albeno.Pos.Devices
                 {
                     return new Errors(0x1f);
                 }
-                strArray = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+                fields = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 for (i = 0; i < 8; i++)
                 {
-                    tariffs.Tariff[i] = decimal.Parse(strArray[i], Digits.Neutral);
+                    tariffs.Tariff[i] = decimal.Parse(fields[i], Digits.Neutral);
                 }
 
                 tariffs.Tariff[8] = 0M;
@@ -2170,11 +2169,11 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string str = new string(this._Parser, 0, (int)this._Parse);
+                    string reply = new string(this._Parser, 0, (int)this._Parse);
                     // Day is at 0, month at 3, the two-digit year at 6 plus 2000, hour at 9 and
                     // minute at 12. Seconds are read at 15 only when the text is longer than 16
                     // characters, otherwise they are 0.
-                    date = new DateTime(0x7d0 + int.Parse(str.Substring(6, 2)), int.Parse(str.Substring(3, 2)), int.Parse(str.Substring(0, 2)), int.Parse(str.Substring(9, 2)), int.Parse(str.Substring(12, 2)), (str.Length > 0x10) ? int.Parse(str.Substring(15, 2)) : 0);
+                    date = new DateTime(0x7d0 + int.Parse(reply.Substring(6, 2)), int.Parse(reply.Substring(3, 2)), int.Parse(reply.Substring(0, 2)), int.Parse(reply.Substring(9, 2)), int.Parse(reply.Substring(12, 2)), (reply.Length > 0x10) ? int.Parse(reply.Substring(15, 2)) : 0);
                     return null;
                 }
                 catch
