@@ -25,30 +25,30 @@ namespace Albeno.Pos.Devices
 			string result = string.Empty;
 			if (buffer != null && buffer.Length > 0)
 			{
-				int num = 0;
+				int code = 0;
                 string text = buffer;
                 for (int i = 0; i < text.Length; i++)
 				{
 					char c = text[i];
-					num = (int)c;
-					if (num >= 32 && num < 127)
+					code = c;
+					if (code >= 32 && code < 127)
 					{
 						result += c;
 					}
 					else
 					{
-						if (num >= 192 && num < 217 || num >= 224 && num < 249)
+						if (code >= 192 && code < 217 || code >= 224 && code < 249)
 						{
                             // 848 is added, so code 192 becomes 1040. Maps2 subtracts the same
                             // offset when sending.
-                            result += (char)(num + 688 + 160);
+                            result += (char)(code + 688 + 160);
 						}
 						else
 						{
                             // 138, 142, 154 and 158 become the letters whose codes the sending
                             // maps turn into these same bytes; for example, 352 goes out as 138
                             // and 138 comes back as 352.
-                            switch (num)
+                            switch (code)
                             {
                                 case 138:
                                     result += 'Š';
@@ -111,30 +111,29 @@ namespace Albeno.Pos.Devices
 				}
 				if (buffer.Length > 0)
 				{
-					int num = 0;
+					int code = 0;
                     string text = buffer;
                     for (int i = 0; i < text.Length; i++)
 					{
 						char c = text[i];
-						num = (int)c;
-						if (num >= 32 && num < 127)
+						code = c;
+						if (code >= 32 && code < 127)
 						{
 							result += c;
 						}
 						else
 						{
-							if (num >= 1040 && num < 1065 || num >= 1072 && num < 1097)
+							if (code >= 1040 && code < 1065 || code >= 1072 && code < 1097)
 							{
 								// Example: 1040 - 848 = 192 and 1096 - 848 = 248, so both ranges
 								// land within 192..248.
-								result += (char)(num - 848);
+								result += (char)(code - 848);
 							}
 							else
 							{
-                                int num2 = num;
-                                if (num2 <= 273)
+                                if (code <= 273)
                                 {
-                                    switch (num2)
+                                    switch (code)
                                     {
                                         case 268:
                                             result += 'È';
@@ -143,7 +142,7 @@ namespace Albeno.Pos.Devices
                                             result += 'è';
                                             continue;
                                         default:
-                                            switch (num2)
+                                            switch (code)
                                             {
                                                 case 262:
                                                     result += 'Æ';
@@ -168,7 +167,7 @@ namespace Albeno.Pos.Devices
                                 }
                                 else
                                 {
-                                    switch (num2)
+                                    switch (code)
                                     {
                                         case 352:
                                             result += '\u008a';
@@ -177,12 +176,12 @@ namespace Albeno.Pos.Devices
                                             result += '\u009a';
                                             continue;
                                         default:
-                                            if (num2 == 381)
+                                            if (code == 381)
                                             {
                                                 result += '\u008e';
                                                 continue;
                                             }
-                                            if (num2 == 382)
+                                            if (code == 382)
                                             {
                                                 result += '\u009e';
                                                 continue;
@@ -216,28 +215,27 @@ namespace Albeno.Pos.Devices
 			string result = string.Empty;
 			if (buffer != null && buffer.Length > 0)
 			{
-				int num = 0;
+				int code = 0;
                 string text = buffer;
                 for (int i = 0; i < text.Length; i++)
 				{
 					char c = text[i];
-					num = (int)c;
-					if (num >= 32 && num < 127)
+					code = c;
+					if (code >= 32 && code < 127)
 					{
 						result += c;
 					}
 					else
 					{
-						if (num >= 1040 && num < 1065 || num >= 1072 && num < 1097)
+						if (code >= 1040 && code < 1065 || code >= 1072 && code < 1097)
 						{
-							result += (char)(num - 848);
+							result += (char)(code - 848);
 						}
 						else
 						{
-                            int num2 = num;
-                            if (num2 <= 273)
+                            if (code <= 273)
                             {
-                                switch (num2)
+                                switch (code)
                                 {
                                     case 268:
                                         result += 'È';
@@ -246,7 +244,7 @@ namespace Albeno.Pos.Devices
                                         result += 'è';
                                         continue;
                                     default:
-                                        switch (num2)
+                                        switch (code)
                                         {
                                             case 262:
                                                 result += 'Æ';
@@ -271,7 +269,7 @@ namespace Albeno.Pos.Devices
                             }
                             else
                             {
-                                switch (num2)
+                                switch (code)
                                 {
                                     case 352:
                                         result += '\u008a';
@@ -280,12 +278,12 @@ namespace Albeno.Pos.Devices
                                         result += '\u009a';
                                         continue;
                                     default:
-                                        if (num2 == 381)
+                                        if (code == 381)
                                         {
                                             result += '\u008e';
                                             continue;
                                         }
-                                        if (num2 == 382)
+                                        if (code == 382)
                                         {
                                             result += '\u009e';
                                             continue;
@@ -346,17 +344,17 @@ namespace Albeno.Pos.Devices
 		/// </summary>
 		private bool Read(int wait)
 		{
-			uint num = 0U;
-			if (Serials.ReadFile(this._Port, this._Buffer, 1U, ref num, ref this._OverlappedRead))
+			uint bytesRead = 0U;
+			if (Serials.ReadFile(this._Port, this._Buffer, 1U, ref bytesRead, ref this._OverlappedRead))
 			{
-				return num == 1U;
+				return bytesRead == 1U;
 			}
 			var lastWin32Error = Marshal.GetLastWin32Error();
 			if (lastWin32Error == Serials.ERROR_IO_PENDING)
 			{
 				this._EventRead.WaitOne(wait, false);
-				Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref num, false);
-				return num == 1U;
+				Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref bytesRead, false);
+				return bytesRead == 1U;
 			}
 			return false;
 		}
@@ -524,17 +522,17 @@ namespace Albeno.Pos.Devices
 		/// </summary>
 		private bool Write(int wait)
 		{
-			uint num = 0U;
-			if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref num, ref this._OverlappedWrite))
+			uint bytesWritten = 0U;
+			if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref bytesWritten, ref this._OverlappedWrite))
 			{
-				return num == this._Write;
+				return bytesWritten == this._Write;
 			}
 			var lastWin32Error = Marshal.GetLastWin32Error();
 			if (lastWin32Error == Serials.ERROR_IO_PENDING)
 			{
 				this._EventWrite.WaitOne(wait, false);
-				Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref num, false);
-				return num == this._Write;
+				Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref bytesWritten, false);
+				return bytesWritten == this._Write;
 			}
 			return false;
 		}
@@ -547,8 +545,8 @@ namespace Albeno.Pos.Devices
 		/// </summary>
 		private bool Writer(byte id, string content)
 		{
-			char[] array = content.ToCharArray();
-			this._Write = 10U + (uint)array.Length;
+			char[] chars = content.ToCharArray();
+			this._Write = 10U + (uint)chars.Length;
 			// Frames of 214 bytes or more are refused. So content holds at most 203 chars, and the
 			// last index used is 212, within the 213-byte _Writer.
 			if (this._Write < 214U)
@@ -564,23 +562,23 @@ namespace Albeno.Pos.Devices
 				byte b = (byte)(this._Write - 6U + 32U);
 				// The checksum covers the length byte, tag, id, every content byte and the 5. Even
 				// the largest possible sum fits in four hex digits.
-				uint num = (uint)b + (uint)this._Tag + (uint)id + 5U;
+				uint checksum = (uint)b + (uint)this._Tag + (uint)id + 5U;
 				this._Writer[0] = 1;
 				this._Writer[1] = b;
 				this._Writer[2] = this._Tag;
 				this._Writer[3] = id;
 				this._Writer[this._Write - 6U] = 5;
 				this._Writer[this._Write - 1U] = 3;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < chars.Length; i++)
 				{
-					b = (byte)array[i];
+					b = (byte)chars[i];
 					this._Writer[i + 4] = b;
-					num += (uint)b;
+					checksum += (uint)b;
 				}
-				char[] array2 = num.ToString("X4").ToCharArray();
+				char[] checksumDigits = checksum.ToString("X4").ToCharArray();
 				for (int i = 0; i < 4; i++)
 				{
-					char value = array2[i];
+					char value = checksumDigits[i];
 					b = (byte)value;
 					// Hex letters are moved down by 7, so each digit goes out as 48 plus its
 					// nibble. 'A' (65) is sent as 58, so the sum 0x1A2F is sent as 49, 58, 50, 63.
@@ -878,10 +876,10 @@ namespace Albeno.Pos.Devices
 				try
 				{
 					var content = new string(this._Parser, 0, (int)this._Parse);
-					string[] array = content.Split(',');
-                    deposit.Status = decimal.Parse(array[1], Digits.Neutral) / 100m;
-                    deposit.In = decimal.Parse(array[2], Digits.Neutral) / 100m;
-                    deposit.Out = decimal.Parse(array[3], Digits.Neutral) / 100m;
+					string[] fields = content.Split(',');
+                    deposit.Status = decimal.Parse(fields[1], Digits.Neutral) / 100m;
+                    deposit.In = decimal.Parse(fields[2], Digits.Neutral) / 100m;
+                    deposit.Out = decimal.Parse(fields[3], Digits.Neutral) / 100m;
 					return null;
 				}
 				catch
@@ -944,10 +942,10 @@ namespace Albeno.Pos.Devices
 					try
 					{
 						var content = new string(this._Parser, 0, (int)this._Parse);
-						string[] array = content.Split(',');
+						string[] fields = content.Split(',');
 						// Field 1 must have at least 6 chars; a shorter one throws and ends as 25.
-						detects.Version = array[1].Substring(0, 6);
-						detects.Serial = this.Maps(array[4]);
+						detects.Version = fields[1].Substring(0, 6);
+						detects.Serial = this.Maps(fields[4]);
 						return Fiscals.Version(detects.Version, 1m, "CG") ? null : new Errors(28);
 					}
 					catch
@@ -1476,11 +1474,11 @@ namespace Albeno.Pos.Devices
 				try
 				{
 					var content = new string(this._Parser, 0, (int)this._Parse);
-					string[] array = content.Split(',');
-					state.Open = (array[0][0] == '1');
-					state.Records = int.Parse(array[1]);
-                    state.Amount = decimal.Parse(array[2], Digits.Neutral) / 100m;
-					state.Tender = ((array.Length > 3) ? (decimal.Parse(array[3], Digits.Neutral) / 100m) : 0m);
+					string[] fields = content.Split(',');
+					state.Open = (fields[0][0] == '1');
+					state.Records = int.Parse(fields[1]);
+                    state.Amount = decimal.Parse(fields[2], Digits.Neutral) / 100m;
+					state.Tender = ((fields.Length > 3) ? (decimal.Parse(fields[3], Digits.Neutral) / 100m) : 0m);
 					return null;
 				}
 				catch
@@ -1524,9 +1522,9 @@ namespace Albeno.Pos.Devices
 		
 		public Errors DeleteTradeItemAll()
 		{
-			int num = 1;
+			int first = 1;
 			// Deletes the range 1..80999 in one command.
-			int num2 = 80999;
+			int last = 80999;
 			if (this._Port == IntPtr.Zero)
 			{
 				return new Errors(0);
@@ -1535,7 +1533,7 @@ namespace Albeno.Pos.Devices
 			{
 				this._Flags[i] = 0;
 			}
-			if (!this.Writer((byte)'k', "D" + num.ToString() + "," + num2.ToString()))
+			if (!this.Writer((byte)'k', "D" + first.ToString() + "," + last.ToString()))
 			{
 				return new Errors(25);
 			}
@@ -1606,14 +1604,14 @@ namespace Albeno.Pos.Devices
 				try
 				{
 					var content = new string(this._Parser, 0, (int)this._Parse);
-					string[] array = content.Split(',');
+					string[] fields = content.Split(',');
 					// The name is field 4, with its first 6 chars dropped when it is longer than
 					// 6.
-					tradeItem.Name = this.Maps((array[4].Length > 6) ? array[4].Substring(6, array[4].Length - 6) : array[4]);
+					tradeItem.Name = this.Maps((fields[4].Length > 6) ? fields[4].Substring(6, fields[4].Length - 6) : fields[4]);
 					// Unlike the other amounts, the price field is taken as is and not divided by
 					// 100.
-					tradeItem.Price = decimal.Parse(array[2], Digits.Neutral);
-					tradeItem.Tariff = this.Tariffs(array[1][0]);
+					tradeItem.Price = decimal.Parse(fields[2], Digits.Neutral);
+					tradeItem.Tariff = this.Tariffs(fields[1][0]);
 					return null;
 				}
 				catch
@@ -1705,11 +1703,11 @@ namespace Albeno.Pos.Devices
 				try
 				{
 					var content2 = new string(this._Parser, 0, (int)this._Parse);
-					string[] array = content2.Split(',');
+					string[] fields = content2.Split(',');
 					records = new List<object>();
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < fields.Length; i++)
 					{
-						records.Add(array[i]);
+						records.Add(fields[i]);
 					}
 					return null;
 				}
@@ -1808,11 +1806,11 @@ namespace Albeno.Pos.Devices
 				try
 				{
 					var content = new string(this._Parser, 0, (int)this._Parse);
-					string[] array = content.Split(',');
+					string[] fields = content.Split(',');
                     // The field order is capacity, count, then the value stored as Name.
-                    tradeItems.Name = int.Parse(array[2], Digits.Neutral);
-                    tradeItems.Capacity = int.Parse(array[0], Digits.Neutral);
-                    tradeItems.Count = int.Parse(array[1], Digits.Neutral);
+                    tradeItems.Name = int.Parse(fields[2], Digits.Neutral);
+                    tradeItems.Capacity = int.Parse(fields[0], Digits.Neutral);
+                    tradeItems.Count = int.Parse(fields[1], Digits.Neutral);
 					return null;
 				}
 				catch
@@ -2132,10 +2130,10 @@ namespace Albeno.Pos.Devices
 					return new Errors(31);
 				}
                 var flags = new string(this._Parser, 0, (int)this._Parse);
-				string[] array = flags.Split(',');
+				string[] fields = flags.Split(',');
 				for (int i = 0; i < 8; i++)
 				{
-					tariffs.Used[i] = (array[2][i] == '1');
+					tariffs.Used[i] = (fields[2][i] == '1');
 				}
 				tariffs.Used[8] = false;
 				for (int i = 0; i < 6; i++)
@@ -2159,10 +2157,10 @@ namespace Albeno.Pos.Devices
 					return new Errors(31);
 				}
                 flags = new string(this._Parser, 0, (int)this._Parse);
-                array = flags.Split(',');
+                fields = flags.Split(',');
 				for (int i = 0; i < 8; i++)
 				{
-                    tariffs.Tariff[i] = decimal.Parse(array[i], Digits.Neutral);
+                    tariffs.Tariff[i] = decimal.Parse(fields[i], Digits.Neutral);
 				}
 				tariffs.Tariff[8] = 0m;
 				return null;
