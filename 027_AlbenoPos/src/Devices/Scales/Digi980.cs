@@ -56,7 +56,7 @@ namespace Albeno.Pos.Devices.Scales
                 {
                     return;
                 }
-                this._Port = Serials.CreateFile(string.Concat("\\\\.\\COM", this.configuration.Port), 3221225472u, (uint)0, IntPtr.Zero, (uint)3, (uint)1073741824, IntPtr.Zero);
+                this._Port = Serials.CreateFile(string.Concat("\\\\.\\COM", this.configuration.Port), Serials.GENERIC_READ | Serials.GENERIC_WRITE, Serials.NO_SHARE, IntPtr.Zero, Serials.OPEN_EXISTING, Serials.FILE_FLAG_OVERLAPPED, IntPtr.Zero);
                 // On any failure below, the handle is closed and the port reset, so a retry can
                 // call Start again.
                 if (this._Port.ToInt32() != -1)
@@ -82,7 +82,7 @@ namespace Albeno.Pos.Devices.Scales
                                 this._Worker.Start();
                                 Thread.Sleep(0);
                                 this._Lf = false;
-                                this._Read = (uint)0;
+                                this._Read = 0;
                                 this.started = true;
                                 // Until the first valid frame arrives, readers get -394, the same
                                 // code as a zero weight.
@@ -171,20 +171,20 @@ namespace Albeno.Pos.Devices.Scales
         {
             try
             {
-                Serials.PurgeComm(this._Port, 8);
+                Serials.PurgeComm(this._Port, Serials.PURGE_RXCLEAR);
                 while (true)
                 {
-                    uint num = (uint)0;
+                    uint bytesRead = 0;
                     this._Event.Reset();
-                    if (!Serials.ReadFile(this._Port, this._Buffer, (uint)1, ref num, ref this._Overlapped))
+                    if (!Serials.ReadFile(this._Port, this._Buffer, 1, ref bytesRead, ref this._Overlapped))
                     {
-                        if (Marshal.GetLastWin32Error() != 997)
+                        if (Marshal.GetLastWin32Error() != Serials.ERROR_IO_PENDING)
                         {
                             return;
                         }
-                        Serials.GetOverlappedResult(this._Port, ref this._Overlapped, ref num, true);
+                        Serials.GetOverlappedResult(this._Port, ref this._Overlapped, ref bytesRead, true);
                     }
-                    if (num == 1)
+                    if (bytesRead == 1)
                     {
                         if (this._Buffer[0] != 10)
                         {
@@ -192,32 +192,31 @@ namespace Albeno.Pos.Devices.Scales
                             {
                                 // A frame longer than the 128-byte buffer is discarded and
                                 // reported as -395.
-                                if ((long)this._Read >= (long)((int)this._Reader.Length))
+                                if (this._Read >= this._Reader.Length)
                                 {
                                     this._Lf = false;
-                                    this._Read = (uint)0;
-                                    Serials.PurgeComm(this._Port, 8);
+                                    this._Read = 0;
+                                    Serials.PurgeComm(this._Port, Serials.PURGE_RXCLEAR);
                                     this.Weight(new decimal(-395));
                                 }
                                 else
                                 {
-                                    byte[] numArray = this._Reader;
-                                    uint num1 = this._Read;
-                                    this._Read = num1 + 1;
-                                    numArray[num1] = this._Buffer[0];
+                                    uint position = this._Read;
+                                    this._Read = position + 1;
+                                    this._Reader[position] = this._Buffer[0];
                                 }
                             }
                         }
                         else if (!this._Lf)
                         {
                             this._Lf = true;
-                            this._Read = (uint)0;
+                            this._Read = 0;
                         }
                         else if (this._Read <= 17 || this._Reader[2] != 13 || this._Reader[3] != 48 || this._Reader[10] != 13)
                         {
                             this._Lf = false;
-                            this._Read = (uint)0;
-                            Serials.PurgeComm(this._Port, 8);
+                            this._Read = 0;
+                            Serials.PurgeComm(this._Port, Serials.PURGE_RXCLEAR);
                             this.Weight(new decimal(-395));
                         }
                         else
@@ -240,15 +239,15 @@ namespace Albeno.Pos.Devices.Scales
                             {
                                 // ASCII digits at offsets 4-5 give the whole part and 7-9 the
                                 // decimals. Example: "12", "345" gives 12.345.
-                                decimal num2 = (decimal)((this._Reader[4] - 48) * 10 + this._Reader[5] - 48) + (decimal)(this._Reader[7] - 48) * new decimal(1, 0, 0, false, 1) + (decimal)(this._Reader[8] - 48) * new decimal(1, 0, 0, false, 2) + (decimal)(this._Reader[9] - 48) * new decimal(1, 0, 0, false, 3);
+                                decimal weight = (decimal)((this._Reader[4] - 48) * 10 + this._Reader[5] - 48) + (decimal)(this._Reader[7] - 48) * new decimal(1, 0, 0, false, 1) + (decimal)(this._Reader[8] - 48) * new decimal(1, 0, 0, false, 2) + (decimal)(this._Reader[9] - 48) * new decimal(1, 0, 0, false, 3);
                                 // A zero weight is reported as -394, the same as "no weight yet".
-                                if (num2 <= 0)
+                                if (weight <= 0)
                                 {
                                     this.Weight(new decimal(-394));
                                 }
                                 else
                                 {
-                                    this.Weight(num2);
+                                    this.Weight(weight);
                                 }
                             }
                             else
@@ -257,7 +256,7 @@ namespace Albeno.Pos.Devices.Scales
                             }
                             // The line-feed flag stays set, so the ending line feed also opens the
                             // next frame.
-                            this._Read = (uint)0;
+                            this._Read = 0;
                         }
                     }
                 }
