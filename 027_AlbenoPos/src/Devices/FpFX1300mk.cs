@@ -85,10 +85,10 @@ namespace Albeno.Pos.Devices
 		    {
 		        return new Errors(0);
 		    }
-		    int num;
-		    for (num = 0; num < 6; num++)
+		    int index;
+		    for (index = 0; index < 6; index++)
 		    {
-		        this._Flags[num] = 0;
+		        this._Flags[index] = 0;
 		    }
 		    DateTime date = DateTime.Now;
 		    this.Time(ref date);
@@ -97,9 +97,9 @@ namespace Albeno.Pos.Devices
 		    result.FiscalDateTime = date;
 		    // The flags are cleared again because Time overwrote them while reading the printer
 		    // clock.
-		    for (int num2 = 0; num2 < 6; num2++)
+		    for (int i = 0; i < 6; i++)
 		    {
-		        this._Flags[num2] = 0;
+		        this._Flags[i] = 0;
 		    }
 		    if (!this.Writer(0x61, buffer))
 		    {
@@ -132,9 +132,9 @@ namespace Albeno.Pos.Devices
 		    {
 		        return this.ErrorOnCommand();
 		    }
-		    for (int num3 = 0; num3 < 6; num3++)
+		    for (int i = 0; i < 6; i++)
 		    {
-		        this._Flags[num3] = 0;
+		        this._Flags[i] = 0;
 		    }
 		    if (!this.Writer(0x45, "1"))
 		    {
@@ -154,15 +154,15 @@ namespace Albeno.Pos.Devices
 		    }
 		    if ((this._Flags[0] & 0x20) == 0)
 		    {
-		        string[] strArray2 = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
+		        string[] totals = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
 		        result.Total = 1;
 		        try
 		        {
 		            // The Z-report reply gives each per-rate total in hundredths, so 12345 becomes
 		            // 123.45. Field 0 is skipped.
-		            reportTaxRatesCollection.UpdateValue(1, (decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[1]) / 100M);
-		            reportTaxRatesCollection.UpdateValue(2, (decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[2]) / 100M);
-		            reportTaxRatesCollection.UpdateValue(3, (decimal)Albeno.Pos.SCO.Converter.Convert2Long(strArray2[3]) / 100M);
+		            reportTaxRatesCollection.UpdateValue(1, (decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[1]) / 100M);
+		            reportTaxRatesCollection.UpdateValue(2, (decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[2]) / 100M);
+		            reportTaxRatesCollection.UpdateValue(3, (decimal)Albeno.Pos.SCO.Converter.Convert2Long(totals[3]) / 100M);
 		            result.TotalTaxRate1 = reportTaxRatesCollection.GetReportFiscalTaxRatesByPtr((byte)1);
 		            result.TotalTaxRate2 = reportTaxRatesCollection.GetReportFiscalTaxRatesByPtr((byte)2);
 		            result.TotalTaxRate3 = reportTaxRatesCollection.GetReportFiscalTaxRatesByPtr((byte)3);
@@ -846,15 +846,15 @@ namespace Albeno.Pos.Devices
       {
         return new Errors(0);
       }
-      for (int num2 = 0; num2 < 6; num2++)
+      for (int i = 0; i < 6; i++)
       {
-        this._Flags[num2] = 0;
+        this._Flags[i] = 0;
       }
       string format = amount.ToString(Digits.Neutral);
       // An amount of zero sends empty content. The reply fields 1-3 are then parsed as status,
       // paid-in and paid-out.
-      string str2 = (amount == 0M) ? string.Empty : string.Format(format, new object[0]);
-      if (!this.Writer(70, str2))
+      string amountText = (amount == 0M) ? string.Empty : string.Format(format, new object[0]);
+      if (!this.Writer(70, amountText))
       {
         return new Errors(0x19);
       }
@@ -869,10 +869,10 @@ namespace Albeno.Pos.Devices
       try
       {
         string buffer = new string(this._Parser, 0, (int)this._Parse);
-        string[] strArray2 = buffer.Split(new char[] { ',' });
-        deposit.Status = decimal.Parse(strArray2[1], Digits.Neutral);
-        deposit.In = decimal.Parse(strArray2[2], Digits.Neutral);
-        deposit.Out = decimal.Parse(strArray2[3], Digits.Neutral);
+        string[] fields = buffer.Split(new char[] { ',' });
+        deposit.Status = decimal.Parse(fields[1], Digits.Neutral);
+        deposit.In = decimal.Parse(fields[2], Digits.Neutral);
+        deposit.Out = decimal.Parse(fields[3], Digits.Neutral);
         return null;
       }
       catch
@@ -937,9 +937,9 @@ namespace Albeno.Pos.Devices
       {
         return new Errors(0);
       }
-      for (int num2 = 0; num2 < 6; num2++)
+      for (int i = 0; i < 6; i++)
       {
-        this._Flags[num2] = 0;
+        this._Flags[i] = 0;
       }
       if (!this.Writer(0x2d, string.Empty))
       {
@@ -991,9 +991,9 @@ namespace Albeno.Pos.Devices
       {
         return new Errors(0);
       }
-      for (int num2 = 0; num2 < 6; num2++)
+      for (int i = 0; i < 6; i++)
       {
-        this._Flags[num2] = 0;
+        this._Flags[i] = 0;
       }
       string data = (buffer == null) ? string.Empty : this.Maps(buffer, 30, false);
       if (!this.Writer(0x2a, data))
@@ -1153,9 +1153,9 @@ namespace Albeno.Pos.Devices
       {
         return new Errors(0);
       }
-      for (int num2 = 0; num2 < 6; num2++)
+      for (int i = 0; i < 6; i++)
       {
-        this._Flags[num2] = 0;
+        this._Flags[i] = 0;
       }
       if (!this.Writer(0x35, string.Empty))
       {
@@ -1264,12 +1264,12 @@ namespace Albeno.Pos.Devices
       {
         return new Errors(0);
       }
-      for (int num2 = 0; num2 < 6; num2++)
+      for (int i = 0; i < 6; i++)
       {
-        this._Flags[num2] = 0;
+        this._Flags[i] = 0;
       }
-      string str = "";
-      string str2 = "";
+      string voucherText = "";
+      string terminalText = "";
       char ch = (char)LocalModelConverter(payment.Fiscal);
       string str3 = "";
       string tenderStr = amount.ToString(Digits.Neutral);
@@ -1280,14 +1280,14 @@ namespace Albeno.Pos.Devices
       if (additionalInfoNonFiscalTextList != null && additionalInfoNonFiscalTextList.Count > 0)
       {
         string voucherRecord = additionalInfoNonFiscalTextList[0];
-        str = Maps(voucherRecord, 30, true);
+        voucherText = Maps(voucherRecord, 30, true);
 
         string terminalRecord = additionalInfoNonFiscalTextList.Count > 2 ? additionalInfoNonFiscalTextList[2] : string.Empty;
-        str2 = Maps(terminalRecord, 30, true);
+        terminalText = Maps(terminalRecord, 30, true);
       }
       // Payment content is voucher text, a line feed, terminal text, a tab, the payment type
       // character and the amount.
-      var content = string.Format(str + c + str2 + c2 + ch + str3 + tenderStr, new object[0]);
+      var content = string.Format(voucherText + c + terminalText + c2 + ch + str3 + tenderStr, new object[0]);
       if (!Writer(0x35, content))
       {
         return new Errors(0x19);
@@ -1546,9 +1546,9 @@ namespace Albeno.Pos.Devices
       {
         return new Errors(0);
       }
-      for (int num2 = 0; num2 < 6; num2++)
+      for (int i = 0; i < 6; i++)
       {
-        this._Flags[num2] = 0;
+        this._Flags[i] = 0;
       }
       if (!this.Writer(0x6b, "I"))
       {
@@ -1567,10 +1567,10 @@ namespace Albeno.Pos.Devices
         try
         {
           string buffer = new string(this._Parser, 0, (int)this._Parse);
-          string[] strArray2 = buffer.Split(new char[] { ',' });
-          tradeItems.Name = int.Parse(strArray2[0], Digits.Neutral);
-          tradeItems.Capacity = int.Parse(strArray2[1], Digits.Neutral);
-          tradeItems.Count = int.Parse(strArray2[2], Digits.Neutral);
+          string[] fields = buffer.Split(new char[] { ',' });
+          tradeItems.Name = int.Parse(fields[0], Digits.Neutral);
+          tradeItems.Capacity = int.Parse(fields[1], Digits.Neutral);
+          tradeItems.Count = int.Parse(fields[2], Digits.Neutral);
           return null;
         }
         catch
@@ -2074,8 +2074,8 @@ namespace Albeno.Pos.Devices
     {
       if (!Started || name == null)
         return new Errors(0);
-      for (int num2 = 0; num2 < 6; num2++)
-        this._Flags[num2] = 0;
+      for (int i = 0; i < 6; i++)
+        this._Flags[i] = 0;
 
       if (!this.Writer(0x66, string.Format("{0},{1},{2}", this.User.Ptr, this.User.Password, this.Maps(name, 0x18, true))))
         return new Errors(0x19);
