@@ -80,21 +80,21 @@ namespace Albeno.Pos.Devices
 			string text = string.Empty;
 			if (buffer != null && buffer.Length > 0)
 			{
-				int num = 0;
+				int code = 0;
 				foreach (char c in buffer)
 				{
-					num = c;
-					if (num >= 32 && num < 127)
+					code = c;
+					if (code >= 32 && code < 127)
 					{
 						text += c;
 					}
-					else if ((num >= 192 && num < 217) || (num >= 224 && num < 249))
+					else if ((code >= 192 && code < 217) || (code >= 224 && code < 249))
 					{
-						text += (char) (num + 848);
+						text += (char) (code + 848);
 					}
 					else
 					{
-						switch (num)
+						switch (code)
 						{
 							case 220:
 								text += 'Ć';
@@ -191,21 +191,21 @@ namespace Albeno.Pos.Devices
 				}
 				if (buffer.Length > 0)
 				{
-					int num = 0;
+					int code = 0;
 					foreach (char c in buffer)
 					{
-						num = c;
-						if (num >= 32 && num < 127)
+						code = c;
+						if (code >= 32 && code < 127)
 						{
 							text += c;
 						}
-						else if ((num >= 1040 && num < 1065) || (num >= 1072 && num < 1097))
+						else if ((code >= 1040 && code < 1065) || (code >= 1072 && code < 1097))
 						{
-							text += (char) (num - 848);
+							text += (char) (code - 848);
 						}
 						else
 						{
-							switch (num)
+							switch (code)
 							{
 								case 262:
 									text += 'Ü';
@@ -297,21 +297,21 @@ namespace Albeno.Pos.Devices
 			string text = string.Empty;
 			if (buffer != null && buffer.Length > 0)
 			{
-				int num = 0;
+				int code = 0;
 				foreach (char c in buffer)
 				{
-					num = c;
-					if (num >= 32 && num < 127)
+					code = c;
+					if (code >= 32 && code < 127)
 					{
 						text += c;
 					}
-					else if ((num >= 1040 && num < 1065) || (num >= 1072 && num < 1097))
+					else if ((code >= 1040 && code < 1065) || (code >= 1072 && code < 1097))
 					{
-						text += (char) (num - 848);
+						text += (char) (code - 848);
 					}
 					else
 					{
-						switch (num)
+						switch (code)
 						{
 							case 262:
 								text += 'C';
@@ -555,8 +555,8 @@ namespace Albeno.Pos.Devices
 		/// </summary>
 		private bool Writer(byte id, string content)
 		{
-			char[] array = content.ToCharArray();
-			_Write = (uint) (10 + array.Length);
+			char[] chars = content.ToCharArray();
+			_Write = (uint) (10 + chars.Length);
 			if (_Write < 214)
 			{
 				// The sequence tag runs from 32 to 127 and then wraps to 32. Because it starts at
@@ -569,37 +569,37 @@ namespace Albeno.Pos.Devices
 				}
 				// The length byte counts from itself through the 0x05 marker, plus 32. An empty
 				// payload gives 4 + 32 = 36.
-				uint num = (byte) (_Write - 6 + 32);
+				uint value = (byte) (_Write - 6 + 32);
 				// The checksum is the plain sum of the length byte, tag, id, payload bytes and the
 				// 0x05 marker. With the 203-character limit it stays below 0x10000, so four hex
 				// digits always suffice.
-				uint num2 = num + _Tag + id + 5;
+				uint checksum = value + _Tag + id + 5;
 				_Writer[0] = 1;
-				_Writer[1] = (byte) num;
+				_Writer[1] = (byte) value;
 				_Writer[2] = _Tag;
 				_Writer[3] = id;
 				_Writer[_Write - 6] = 5;
 				_Writer[_Write - 1] = 3;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < chars.Length; i++)
 				{
 					// Only the low byte of each character is sent, so text must already be in the
 					// device's one-byte code page (see Maps).
-					num = (byte) array[i];
-					_Writer[i + 4] = (byte) num;
-					num2 += num;
+					value = (byte) chars[i];
+					_Writer[i + 4] = (byte) value;
+					checksum += value;
 				}
-				char[] array2 = num2.ToString("X4").ToCharArray();
+				char[] checksumDigits = checksum.ToString("X4").ToCharArray();
 				for (int j = 0; j < 4; j++)
 				{
-					char c = array2[j];
-					num = (byte) c;
+					char c = checksumDigits[j];
+					value = (byte) c;
 					// Each hex digit is sent as 0x30 plus its nibble value; subtracting 7 moves
 					// 'A'..'F' to 0x3A..0x3F. Example: sum 0x01AF goes out as 0x30 0x31 0x3A 0x3F.
 					if (char.IsLetter(c))
 					{
-						num -= 7;
+						value -= 7;
 					}
-					_Writer[_Write - 5u + j] = (byte) num;
+					_Writer[_Write - 5u + j] = (byte) value;
 				}
 				return Write(11000);
 			}
@@ -676,9 +676,9 @@ namespace Albeno.Pos.Devices
 				{
 					try
 					{
-						string[] array = new string(_Parser, 0, (int) _Parse).Split(',');
-						detects.Version = array[0].Substring(0, 6);
-						detects.Serial = Maps(array[4]);
+						string[] fields = new string(_Parser, 0, (int) _Parse).Split(',');
+						detects.Version = fields[0].Substring(0, 6);
+						detects.Serial = Maps(fields[4]);
 						// new decimal(10, 0, 0, false, 1) is 10 × 10^-1 = 1.0.
 						if (!Fiscals.Version(detects.Version, new decimal(10, 0, 0, false, 1), "ÁÕ"))
 						{
@@ -724,10 +724,10 @@ namespace Albeno.Pos.Devices
 			{
 				try
 				{
-					string[] array = new string(_Parser, 0, (int) _Parse).Split(',');
-					deposit.Status = decimal.Parse(array[1], Digits.Neutral) / 100;
-					deposit.In = decimal.Parse(array[2], Digits.Neutral) / 100;
-					deposit.Out = decimal.Parse(array[3], Digits.Neutral) / 100;
+					string[] fields = new string(_Parser, 0, (int) _Parse).Split(',');
+					deposit.Status = decimal.Parse(fields[1], Digits.Neutral) / 100;
+					deposit.In = decimal.Parse(fields[2], Digits.Neutral) / 100;
+					deposit.Out = decimal.Parse(fields[3], Digits.Neutral) / 100;
 					return null;
 				}
 				catch
@@ -1103,11 +1103,11 @@ namespace Albeno.Pos.Devices
 				{
 					// Field 0 is '1' when a receipt is open. The amount and tender are in
 					// hundredths, and a missing fourth field gives a tender of 0.
-					string[] array = new string(_Parser, 0, (int) _Parse).Split(',');
-					state.Open = array[0][0] == '1';
-					state.Records = int.Parse(array[1]);
-					state.Amount = decimal.Parse(array[2], Digits.Neutral) / 100;
-					state.Tender = ((array.Length <= 3) ? 0 : (decimal.Parse(array[3], Digits.Neutral) / 100));
+					string[] fields = new string(_Parser, 0, (int) _Parse).Split(',');
+					state.Open = fields[0][0] == '1';
+					state.Records = int.Parse(fields[1]);
+					state.Amount = decimal.Parse(fields[2], Digits.Neutral) / 100;
+					state.Tender = ((fields.Length <= 3) ? 0 : (decimal.Parse(fields[3], Digits.Neutral) / 100));
 					return null;
 				}
 				catch
@@ -1184,11 +1184,11 @@ namespace Albeno.Pos.Devices
 				}
 				try
 				{
-					string[] array = new string(_Parser, 0, (int) _Parse).Split(',');
-					tradeItem.Name = Maps(array[5]);
+					string[] fields = new string(_Parser, 0, (int) _Parse).Split(',');
+					tradeItem.Name = Maps(fields[5]);
 					// The price is taken as sent, unlike the hundredths amounts in other replies.
-					tradeItem.Price = decimal.Parse(array[3], Digits.Neutral);
-					tradeItem.Tariff = Tariffs(array[2][0]);
+					tradeItem.Price = decimal.Parse(fields[3], Digits.Neutral);
+					tradeItem.Tariff = Tariffs(fields[2][0]);
 					return null;
 				}
 				catch
@@ -1328,10 +1328,10 @@ namespace Albeno.Pos.Devices
 			{
 				try
 				{
-					string[] array = new string(_Parser, 0, (int) _Parse).Split(',');
-					tradeItems.Name = int.Parse(array[0], Digits.Neutral);
-					tradeItems.Capacity = int.Parse(array[1], Digits.Neutral);
-					tradeItems.Count = int.Parse(array[2], Digits.Neutral);
+					string[] fields = new string(_Parser, 0, (int) _Parse).Split(',');
+					tradeItems.Name = int.Parse(fields[0], Digits.Neutral);
+					tradeItems.Capacity = int.Parse(fields[1], Digits.Neutral);
+					tradeItems.Count = int.Parse(fields[2], Digits.Neutral);
 					return null;
 				}
 				catch
@@ -1624,11 +1624,11 @@ namespace Albeno.Pos.Devices
 			{
 				// Field 1 holds one '1' or '0' per tariff. Fields 2..5 hold the four rates. Too
 				// few fields returns 25.
-				string[] array = new string(_Parser, 0, (int) _Parse).Split(',');
+				string[] fields = new string(_Parser, 0, (int) _Parse).Split(',');
 				for (int j = 0; j < TariffLimit; j++)
 				{
-					tariffs.Used[j] = array[1][j] == '1';
-					tariffs.Tariff[j] = decimal.Parse(array[j + 2], Digits.Neutral);
+					tariffs.Used[j] = fields[1][j] == '1';
+					tariffs.Tariff[j] = decimal.Parse(fields[j + 2], Digits.Neutral);
 				}
 				return null;
 			}
