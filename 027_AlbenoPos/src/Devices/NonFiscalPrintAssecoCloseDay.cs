@@ -142,12 +142,12 @@ namespace Albeno.Pos.Devices
                     Logger.Log.Warn("GREŠKA (NoTotal) totalCloseDayHosts has no TOTAL in list.");
                     return "GREŠKA (NoTotal)";
                 }
-                Logger.Log.InfoFormat("ResponseTag on CloseDay: DebitTransactionAmount = {0}, DebitTransactionCount = {1}, RefundTransactionAmount = {2}, RefundTransactionCount = {3}", (object) totalV3.DebitTransactionAmount, (object) totalV3.DebitTransactionCount, (object) totalV3.SpdhHostTotals, (object) totalV3.SpdhTerminalTotals);
+                Logger.Log.InfoFormat("ResponseTag on CloseDay: DebitTransactionAmount = {0}, DebitTransactionCount = {1}, RefundTransactionAmount = {2}, RefundTransactionCount = {3}", totalV3.DebitTransactionAmount, totalV3.DebitTransactionCount, totalV3.SpdhHostTotals, totalV3.SpdhTerminalTotals);
                 return Converter.Convert2Decimal(totalV3.DebitTransactionAmount) != 0M || Converter.Convert2Int(totalV3.DebitTransactionCount) != 0 || (Converter.Convert2Decimal(totalV3.SpdhHostTotals) != 0M || Converter.Convert2Int(totalV3.SpdhTerminalTotals) != 0) ? "ODOBRENO" : "NEMA PROMETA";
             }
             catch (Exception ex)
             {
-                Logger.Log.Warn((object) "GREŠKA (#log) PosTerminalException has been caught and ignored while trying to close day on the POS terminal.", ex);
+                Logger.Log.Warn("GREŠKA (#log) PosTerminalException has been caught and ignored while trying to close day on the POS terminal.", ex);
                 return "GREŠKA (#log)";
             }
         }
@@ -165,7 +165,7 @@ namespace Albeno.Pos.Devices
                     document.Add(ThermalPrinterFormatUtil.BoldFont + total.AcquirerName + ThermalPrinterFormatUtil.ResetFontDefault);
                     // Amounts are in minor units, so 12345 prints as "123.45 RSD".
                     document.Add(string.Format("{0,-15}{1,15}", 
-                        (object)string.Format("PRODAJA: ({0})", total.DebitTransactionCount), 
+                        string.Format("PRODAJA: ({0})", total.DebitTransactionCount), 
                         (Converter.Convert2Decimal(total.AcquirerTransactionAmount) / 100M)
                             .ToString("0.00", Digits.Local) + " RSD"));
                     // The cash-back split is printed only when SpdhTerminalTotals is positive: the
