@@ -55,39 +55,39 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer)
         {
-            String signal = String.Empty;
+            String result = String.Empty;
             if (buffer != null && buffer.Length > 0)
             {
-                var number = 0;
+                var code = 0;
                 foreach (var character in buffer)
                 {
-                    number = character;
-                    if (number >= 32 && number < 127)
-                        signal += character;
-                    else if (number >= 192 && number < 217 || number >= 224 && number < 249)
-                        signal += (char)(number + 848);
+                    code = character;
+                    if (code >= 32 && code < 127)
+                        result += character;
+                    else if (code >= 192 && code < 217 || code >= 224 && code < 249)
+                        result += (char)(code + 848);
 
                     else
-                        switch (number)
+                        switch (code)
                         {
-                            case 138: signal += 'Š'; break;
-                            case 142: signal += 'Ž'; break;
-                            case 154: signal += 'š'; break;
-                            case 158: signal += 'ž'; break;
-                            case 198: signal += 'Ć'; break;
-                            case 200: signal += 'Č'; break;
-                            case 208: signal += 'Đ'; break;
-                            case 230: signal += 'ć'; break;
+                            case 138: result += 'Š'; break;
+                            case 142: result += 'Ž'; break;
+                            case 154: result += 'š'; break;
+                            case 158: result += 'ž'; break;
+                            case 198: result += 'Ć'; break;
+                            case 200: result += 'Č'; break;
+                            case 208: result += 'Đ'; break;
+                            case 230: result += 'ć'; break;
                             case 231:
-                            case 199: signal += '?'; break;
-                            case 232: signal += 'č'; break;
-                            case 240: signal += 'đ'; break;
+                            case 199: result += '?'; break;
+                            case 232: result += 'č'; break;
+                            case 240: result += 'đ'; break;
 
-                            default: signal += '?'; break;
+                            default: result += '?'; break;
                         }
                 }
             }
-            return signal;
+            return result;
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps(string buffer, int length, bool point)
         {
-            String signal = String.Empty;
+            String result = String.Empty;
             if (buffer != null)
             {
                 // The payloads that carry this text are comma-separated field lists. With point
@@ -111,41 +111,41 @@ namespace Albeno.Pos.Devices
                 buffer = buffer.Replace("  ", " ").Trim();
                 if (buffer.Length > 0)
                 {
-                    var number = 0;
+                    var code = 0;
                     foreach (var character in buffer)
                     {
-                        number = character;
-                        if (number >= 32 && number < 127)
-                            signal += character;
+                        code = character;
+                        if (code >= 32 && code < 127)
+                            result += character;
 
-                        else if (number >= 1040 && number < 1065 || number >= 1072 && number < 1097)
-                            signal += (char)(number - 848);
+                        else if (code >= 1040 && code < 1065 || code >= 1072 && code < 1097)
+                            result += (char)(code - 848);
 
                         else
-                            switch (number)
+                            switch (code)
                             {
-                                case 262: signal += 'Æ'; break;
-                                case 263: signal += 'æ'; break;
-                                case 268: signal += 'È'; break;
-                                case 269: signal += 'è'; break;
+                                case 262: result += 'Æ'; break;
+                                case 263: result += 'æ'; break;
+                                case 268: result += 'È'; break;
+                                case 269: result += 'è'; break;
                                 case 270:
-                                case 271: signal += '?'; break;
-                                case 272: signal += 'Ð'; break;
-                                case 273: signal += 'ð'; break;
-                                case 352: signal += '\x8A'; break;
-                                case 353: signal += '\x9A'; break;
-                                case 381: signal += '\x8E'; break;
-                                case 382: signal += '\x9E'; break;
+                                case 271: result += '?'; break;
+                                case 272: result += 'Ð'; break;
+                                case 273: result += 'ð'; break;
+                                case 352: result += '\x8A'; break;
+                                case 353: result += '\x9A'; break;
+                                case 381: result += '\x8E'; break;
+                                case 382: result += '\x9E'; break;
 
-                                default: signal += '?'; break;
+                                default: result += '?'; break;
                             }
                     }
                     // The limit applies after mapping, to the single-byte result.
-                    if (length > 0 && signal.Length > length)
-                        signal = signal.Substring(0, length);
+                    if (length > 0 && result.Length > length)
+                        result = result.Substring(0, length);
                 }
             }
-            return signal;
+            return result;
         }
 
         /// <summary>
@@ -154,43 +154,43 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private string Maps2(string buffer, int length)
         {
-            String signal = String.Empty;
+            String result = String.Empty;
             if (buffer != null && buffer.Length > 0)
             {
-                var number = 0;
+                var code = 0;
                 foreach (var character in buffer)
                 {
-                    number = character;
-                    if (number >= 32 && number < 127)
-                        signal += character;
+                    code = character;
+                    if (code >= 32 && code < 127)
+                        result += character;
 
-                    else if (number >= 1040 && number < 1065 || number >= 1072 && number < 1097)
-                        signal += (char)(number - 848);
+                    else if (code >= 1040 && code < 1065 || code >= 1072 && code < 1097)
+                        result += (char)(code - 848);
 
                     else
-                        switch (number)
+                        switch (code)
                         {
-                            case 262: signal += 'Æ'; break;
-                            case 263: signal += 'æ'; break;
-                            case 268: signal += 'È'; break;
-                            case 269: signal += 'è'; break;
+                            case 262: result += 'Æ'; break;
+                            case 263: result += 'æ'; break;
+                            case 268: result += 'È'; break;
+                            case 269: result += 'è'; break;
                             case 270:
-                            case 271: signal += '?'; break;
-                            case 272: signal += 'Ð'; break;
-                            case 273: signal += 'ð'; break;
-                            case 352: signal += '\x8A'; break;
-                            case 353: signal += '\x9A'; break;
-                            case 381: signal += '\x8E'; break;
-                            case 382: signal += '\x9E'; break;
+                            case 271: result += '?'; break;
+                            case 272: result += 'Ð'; break;
+                            case 273: result += 'ð'; break;
+                            case 352: result += '\x8A'; break;
+                            case 353: result += '\x9A'; break;
+                            case 381: result += '\x8E'; break;
+                            case 382: result += '\x9E'; break;
 
-                            default: signal += '?'; break;
+                            default: result += '?'; break;
                         }
                 }
-                if (length > 0 && signal.Length > length)
-                    signal = signal.Substring(0, length);
+                if (length > 0 && result.Length > length)
+                    result = result.Substring(0, length);
             }
 
-            return signal;
+            return result;
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Reader()
         {
-            var signal = default(byte);
+            var naks = default(byte);
             _Read = 0;
             while (Read(11000))
             {
@@ -263,8 +263,8 @@ namespace Albeno.Pos.Devices
                     // discards what was collected so far. Two resends are allowed. A third 21, or
                     // a resend that fails, ends the exchange with false.
                     case 21:
-                        signal++;
-                        if (signal < 3 && Write(11000))
+                        naks++;
+                        if (naks < 3 && Write(11000))
                             _Read = 0;
                         else 
                             return false;
@@ -335,9 +335,9 @@ namespace Albeno.Pos.Devices
             }
             // Status bytes are zeroed first so that a failed exchange leaves no status from the
             // previous reply. Fiscalized, HasDocument and HasReceipt then read false.
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // The clock is written as "dd-MM-yy HH:mm:ss", the layout that Time(ref DateTime)
             // parses back.
@@ -392,8 +392,8 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private bool Writer(byte id, String content)
         {
-            char[] cars = content.ToCharArray();
-            _Write = (uint)(10 + cars.Length);
+            char[] chars = content.ToCharArray();
+            _Write = (uint)(10 + chars.Length);
             // This limit keeps the frame inside the 213-byte _Writer. A 203-character payload
             // gives a 213-byte frame whose last byte is at index 212.
             if (_Write < 214)
@@ -406,41 +406,41 @@ namespace Albeno.Pos.Devices
 
                 // _Write - 6 is the number of bytes from the length byte through the byte 5
                 // marker, and 32 is added to it. An empty payload gives 10 - 6 + 32 = 36.
-                var number = (byte)(_Write - 6 + 32);
+                var value = (byte)(_Write - 6 + 32);
                 // The checksum is the sum of every byte after the leading 1, up to and including
                 // the 5 marker; the loop below adds the payload bytes. Even 203 payload bytes of
                 // 255 keep the sum near 52,535, below 65,536, so four hex digits always suffice.
-                var salida = number + _Tag + id + 5;
+                var checksum = value + _Tag + id + 5;
                 _Writer[0] = 1;
-                _Writer[1] = number;
+                _Writer[1] = value;
                 _Writer[2] = _Tag;
                 _Writer[3] = id;
                 _Writer[_Write - 6] = 5;
                 _Writer[_Write - 1] = 3;
-                int puerto;
+                int index;
 
-                for (puerto = 0; puerto < cars.Length; puerto++)
+                for (index = 0; index < chars.Length; index++)
                 {
                     // Each character is cast to a byte, which keeps only its low eight bits.
                     // Payload text therefore has to be mapped to single-byte codes first, as the
                     // Maps overloads do.
-                    number = (byte)cars[puerto];
-                    _Writer[puerto + 4] = number;
-                    salida += number;
+                    value = (byte)chars[index];
+                    _Writer[index + 4] = value;
+                    checksum += value;
                 }
                 // The four hex digits are sent as 0x30 plus the digit's value. Letters A-F lose 7,
                 // so they follow '9' as ':' through '?'. For example, a sum of 0x01AB is sent as
                 // the bytes 0x30, 0x31, 0x3A, 0x3B.
-                char[] buffer = salida.ToString("X4").ToCharArray();
-                int bytesLeidos;
-                for (bytesLeidos = 0; bytesLeidos < 4; bytesLeidos++)
+                char[] checksumDigits = checksum.ToString("X4").ToCharArray();
+                int position;
+                for (position = 0; position < 4; position++)
                 {
-                    char cars2 = buffer[bytesLeidos];
-                    number = (byte)cars2;
-                    if (char.IsLetter(cars2))
-                        number = (byte)(number - 7);
+                    char digit = checksumDigits[position];
+                    value = (byte)digit;
+                    if (char.IsLetter(digit))
+                        value = (byte)(value - 7);
 
-                    _Writer[_Write - 5 + bytesLeidos] = number;
+                    _Writer[_Write - 5 + position] = value;
                 }
 
                 return Write(11000);
@@ -469,9 +469,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(57, string.Empty))
             {
@@ -498,9 +498,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer((byte)70, (amount == 0M) ? string.Empty : amount.ToString(Digits.Neutral)))
             {
@@ -521,13 +521,13 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string[] array = new string(_Parser, 0, (int)_Parse).Split(new char[]
+                    string[] fields = new string(_Parser, 0, (int)_Parse).Split(new char[]
                     {
                         ','
                     });
-                    deposit.Status = decimal.Parse(array[1], Digits.Neutral) / 100M;
-                    deposit.In = decimal.Parse(array[2], Digits.Neutral) / 100M;
-                    deposit.Out = decimal.Parse(array[3], Digits.Neutral) / 100M;
+                    deposit.Status = decimal.Parse(fields[1], Digits.Neutral) / 100M;
+                    deposit.In = decimal.Parse(fields[2], Digits.Neutral) / 100M;
+                    deposit.Out = decimal.Parse(fields[3], Digits.Neutral) / 100M;
                     return null;
                 }
                 catch
@@ -544,9 +544,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(99, string.Empty))
             {
@@ -585,15 +585,15 @@ namespace Albeno.Pos.Devices
                 {
                     try
                     {
-                        string[] array = new string(_Parser, 0, (int)_Parse).Split(new char[]
+                        string[] fields = new string(_Parser, 0, (int)_Parse).Split(new char[]
                         {
                             ','
                         });
                         // Field 0 starts with a six-character version, and field 4 is the serial
                         // number. new decimal(20, 0, 0, false, 1) is 2.0, that is 20 with one
                         // decimal place. A failed Fiscals.Version check gives error 28.
-                        detects.Version = array[0].Substring(0, 6);
-                        detects.Serial = Maps(array[4]);
+                        detects.Version = fields[0].Substring(0, 6);
+                        detects.Serial = Maps(fields[4]);
                         return (Fiscals.Version(detects.Version, new decimal(20, 0, 0, false, 1), "CG")) ? null : new Errors(28);
                     }
                     catch
@@ -612,9 +612,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // Command 33 is sent first and must get a well-formed reply before the text is sent.
             // Its status bytes are not checked; only those of the text command are.
@@ -656,9 +656,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(45, string.Empty))
             {
@@ -682,9 +682,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(39, string.Empty))
             {
@@ -711,9 +711,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // Null text is sent as an empty line; other text is cut to 30 characters after
             // mapping.
@@ -742,9 +742,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(38, string.Empty))
             {
@@ -805,9 +805,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(106, string.Empty))
             {
@@ -834,9 +834,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(109, "1"))
             {
@@ -868,9 +868,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(43, header.ToString() + ((buffer == null) ? string.Empty : Maps(buffer, 36, false))))
             {
@@ -907,9 +907,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(56, string.Empty))
             {
@@ -940,9 +940,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // The payload is the user's Ptr, the user's password and a trailing 1. user.Password
             // must not be null.
@@ -973,9 +973,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // The payload is a tab, the payment's Fiscal value as one character, then the amount.
             // Amounts of zero or less are rejected with error 0.
@@ -1010,9 +1010,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // The discount-aware builder is used only when discounts are on, the item does not
             // force its price, and its discount percent is positive. CalculateItemAmount and
@@ -1055,9 +1055,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(76, "T"))
             {
@@ -1075,16 +1075,16 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string[] array = new string(_Parser, 0, (int)_Parse).Split(new char[]
+                    string[] fields = new string(_Parser, 0, (int)_Parse).Split(new char[]
                     {
                         ','
                     });
                     // The fields are an open flag ('1' means open), a record count, an amount in
                     // hundredths, and an optional tender in hundredths that defaults to 0.
-                    state.Open = (array[0][0] == '1');
-                    state.Records = int.Parse(array[1]);
-                    state.Amount = decimal.Parse(array[2], Digits.Neutral) / 100M;
-                    state.Tender = ((array.Length > 3) ? (decimal.Parse(array[3], Digits.Neutral) / 100M) : 0M);
+                    state.Open = (fields[0][0] == '1');
+                    state.Records = int.Parse(fields[1]);
+                    state.Amount = decimal.Parse(fields[2], Digits.Neutral) / 100M;
+                    state.Tender = ((fields.Length > 3) ? (decimal.Parse(fields[3], Digits.Neutral) / 100M) : 0M);
                     return null;
                 }
                 catch
@@ -1101,9 +1101,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(107, "D" + ptr.ToString()))
             {
@@ -1135,9 +1135,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(107, "R" + ptr.ToString()))
             {
@@ -1161,7 +1161,7 @@ namespace Albeno.Pos.Devices
                 }
                 try
                 {
-                    string[] array = new string(_Parser, 0, (int)_Parse).Split(new char[]
+                    string[] fields = new string(_Parser, 0, (int)_Parse).Split(new char[]
                     {
                         ','
                     });
@@ -1169,9 +1169,9 @@ namespace Albeno.Pos.Devices
                     // SetTradeItem removed; Ptr 42 stores "00042 Milk". Names of six characters or
                     // fewer are kept whole. Unlike the amounts in other replies, the price here is
                     // not divided by 100. Field 2 starts with the tariff letter.
-                    tradeItem.Name = Maps((array[5].Length > 6) ? array[5].Substring(6, array[5].Length - 6) : array[5]);
-                    tradeItem.Price = decimal.Parse(array[3], Digits.Neutral);
-                    tradeItem.Tariff = Tariffs(array[2][0]);
+                    tradeItem.Name = Maps((fields[5].Length > 6) ? fields[5].Substring(6, fields[5].Length - 6) : fields[5]);
+                    tradeItem.Price = decimal.Parse(fields[3], Digits.Neutral);
+                    tradeItem.Tariff = Tariffs(fields[2][0]);
                     return null;
                 }
                 catch
@@ -1188,10 +1188,10 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            int number;
-            for (number = 0; number < 6; number++)
+            int index;
+            for (index = 0; index < 6; index++)
             {
-                _Flags[number] = 0;
+                _Flags[index] = 0;
             }
             IRegisterReceiptItemParametersBuilder builder = RegisterReceiptItemParametersBuilderFactory.Create(this.useDiscount && !tradeItem.UsePriceAlways 
                 && tradeItem.DiscountPercent > 0, FiscalItemDiscountDisplay.Default);
@@ -1244,9 +1244,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // The price must be above zero. The payload is "C", the article number, a comma, and
             // the price with two decimals.
@@ -1302,9 +1302,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(107, "I"))
             {
@@ -1322,14 +1322,14 @@ namespace Albeno.Pos.Devices
             {
                 try
                 {
-                    string[] array = new string(_Parser, 0, (int)_Parse).Split(new char[]
+                    string[] fields = new string(_Parser, 0, (int)_Parse).Split(new char[]
                     {
                         ','
                     });
                     // The reply holds three integers in order: Name, Capacity, Count.
-                    tradeItems.Name = int.Parse(array[0], Digits.Neutral);
-                    tradeItems.Capacity = int.Parse(array[1], Digits.Neutral);
-                    tradeItems.Count = int.Parse(array[2], Digits.Neutral);
+                    tradeItems.Name = int.Parse(fields[0], Digits.Neutral);
+                    tradeItems.Capacity = int.Parse(fields[1], Digits.Neutral);
+                    tradeItems.Count = int.Parse(fields[2], Digits.Neutral);
                     return null;
                 }
                 catch
@@ -1346,9 +1346,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(71, string.Empty))
             {
@@ -1375,9 +1375,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(111, all ? "1" : "2"))
             {
@@ -1410,9 +1410,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(40);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(79, start.ToString("ddMMyy") + "," + stop.ToString("ddMMyy")))
             {
@@ -1439,9 +1439,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // Command 69 serves both reports. "2" and "3" select the X variants here, and "0a" in
             // PrintZReport selects the Z report.
@@ -1470,9 +1470,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(69, "0a"))
             {
@@ -1559,9 +1559,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(74, string.Empty))
             {
@@ -1618,9 +1618,9 @@ namespace Albeno.Pos.Devices
             }
             try
             {
-                for (int number = 0; number < 6; number++)
+                for (int i = 0; i < 6; i++)
                 {
-                    _Flags[number] = 0;
+                    _Flags[i] = 0;
                 }
                 if (!Writer(83, string.Empty))
                 {
@@ -1638,18 +1638,18 @@ namespace Albeno.Pos.Devices
                 {
                     return new Errors(31);
                 }
-                string[] array = new string(_Parser, 0, (int)_Parse).Split(new char[]
+                string[] fields = new string(_Parser, 0, (int)_Parse).Split(new char[]
                 {
                     ','
                 });
-                for (int number2 = 0; number2 < 8; number2++)
+                for (int i = 0; i < 8; i++)
                 {
-                    tariffs.Used[number2] = (array[2][number2] == '1');
+                    tariffs.Used[i] = (fields[2][i] == '1');
                 }
                 tariffs.Used[8] = false;
-                for (int number3 = 0; number3 < 6; number3++)
+                for (int i = 0; i < 6; i++)
                 {
-                    _Flags[number3] = 0;
+                    _Flags[i] = 0;
                 }
                 if (!Writer(97, string.Empty))
                 {
@@ -1667,13 +1667,13 @@ namespace Albeno.Pos.Devices
                 {
                     return new Errors(31);
                 }
-                array = new string(_Parser, 0, (int)_Parse).Split(new char[]
+                fields = new string(_Parser, 0, (int)_Parse).Split(new char[]
                 {
                     ','
                 });
-                for (int number4 = 0; number4 < 8; number4++)
+                for (int i = 0; i < 8; i++)
                 {
-                    tariffs.Tariff[number4] = decimal.Parse(array[number4], Digits.Neutral);
+                    tariffs.Tariff[i] = decimal.Parse(fields[i], Digits.Neutral);
                 }
                 tariffs.Tariff[8] = 0M;
                 return null;
@@ -1714,9 +1714,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             if (!Writer(62, string.Empty))
             {
@@ -1792,9 +1792,9 @@ namespace Albeno.Pos.Devices
             {
                 return new Errors(0);
             }
-            for (int number = 0; number < 6; number++)
+            for (int i = 0; i < 6; i++)
             {
-                _Flags[number] = 0;
+                _Flags[i] = 0;
             }
             // Sends the Ptr and password of this driver's own User, not of any user passed
             // elsewhere. The name is cut to 24 characters, and commas in it become dots. User.Name
