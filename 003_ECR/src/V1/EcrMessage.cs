@@ -272,17 +272,17 @@ namespace ECR.V1
 		internal static EcrMessage Parse(string s)
 		{
 			char[] sep = new char[] { Convert.ToChar(28) };
-			string[] strArray1 = s.Split(sep);
-			if (strArray1[strArray1.Length - 1] == "")
+			string[] fields = s.Split(sep);
+			if (fields[fields.Length - 1] == "")
 			{
-				System.Collections.ArrayList FieldList = new System.Collections.ArrayList(strArray1);
+				System.Collections.ArrayList FieldList = new System.Collections.ArrayList(fields);
 				FieldList.RemoveAt(FieldList.Count - 1);
-				strArray1 = (string[])FieldList.ToArray(typeof(string));
+				fields = (string[])FieldList.ToArray(typeof(string));
 			}
 			
 			var mess = new EcrMessage();
 			
-			switch (strArray1[0].Substring(0, 3))
+			switch (fields[0].Substring(0, 3))
 			{
 				case "PUR":
 					mess.FldTransactionType = TransactionType.PUR;
@@ -304,7 +304,7 @@ namespace ECR.V1
 					break;
 			}
 
-			switch (strArray1[0].Substring(3, 2))
+			switch (fields[0].Substring(3, 2))
 			{
 				case "10":
 					mess.FldMessageType = MessageType.InitiateTransaction;
@@ -323,38 +323,37 @@ namespace ECR.V1
 					break;
 			}
 
-			var num = 0;
+			var amount = 0;
 			if (mess.FldMessageType == MessageType.AuthorizationResult)
 			{
-				var text2 = strArray1[3];
-				int.TryParse(text2, out num);
-				mess.FldTransactionAmount1 = num;
+				int.TryParse(fields[3], out amount);
+				mess.FldTransactionAmount1 = amount;
 			}
 
 			if (mess.FldMessageType == MessageType.AuthorizationResult)
 			{
-				var code = strArray1[0].Substring(6, 2);
+				var code = fields[0].Substring(6, 2);
 				mess.FldRespCode = code;
 			}
 
 			if (mess.FldMessageType == MessageType.AuthorizationResult)
 			{
-				var pan = strArray1[5];
+				var pan = fields[5];
 				mess.FldPan = pan;
 			}
 
-			var text3 = "";
+			var expDate = "";
 			if (mess.FldMessageType == MessageType.AuthorizationResult)
 			{
 				try
 				{
-					text3 = strArray1[6].Substring(0, 4);
+					expDate = fields[6].Substring(0, 4);
 				}
 				catch
 				{
 				}
 
-				mess.FldExpDate = text3;
+				mess.FldExpDate = expDate;
 			}
 
 			var invoice = "";
@@ -362,7 +361,7 @@ namespace ECR.V1
 			{
                 try
 				{
-					invoice = strArray1[8].Substring(0, 6);
+					invoice = fields[8].Substring(0, 6);
 				}
 				catch
 				{
@@ -376,7 +375,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					appcode = strArray1[8].Substring(6, 6);
+					appcode = fields[8].Substring(6, 6);
 				}
 				catch
 				{
@@ -390,7 +389,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					TransactionDate = strArray1[8].Substring(12, 4);
+					TransactionDate = fields[8].Substring(12, 4);
 				}
 				catch
 				{
@@ -404,7 +403,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					TransactionTime = strArray1[8].Substring(16, 4);
+					TransactionTime = fields[8].Substring(16, 4);
 				}
 				catch
 				{
@@ -418,7 +417,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					IssuerName = strArray1[8].Substring(20, 10);
+					IssuerName = fields[8].Substring(20, 10);
 				}
 				catch
 				{
@@ -432,7 +431,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					TerminalNo = strArray1[10];
+					TerminalNo = fields[10];
 				}
 				catch
 				{
@@ -446,7 +445,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					BatchNumber = strArray1[12].Substring(0, 6);
+					BatchNumber = fields[12].Substring(0, 6);
 				}
 				catch
 				{
@@ -460,7 +459,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					TransactionCount = strArray1[12].Substring(6, 3);
+					TransactionCount = fields[12].Substring(6, 3);
 				}
 				catch
 				{
@@ -474,7 +473,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					TransactionTotal = strArray1[0xC].Substring(9, 12);
+					TransactionTotal = fields[12].Substring(9, 12);
 				}
 				catch
 				{
@@ -488,7 +487,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					RefundCount = strArray1[13].Substring(0, 3);
+					RefundCount = fields[13].Substring(0, 3);
 				}
 				catch
 				{
@@ -502,7 +501,7 @@ namespace ECR.V1
 			{
 				try
 				{
-					RefundTotal = strArray1[13].Substring(3, 12);
+					RefundTotal = fields[13].Substring(3, 12);
 				}
 				catch
 				{
@@ -511,14 +510,14 @@ namespace ECR.V1
 				mess.FldRefundTotal = RefundTotal;
 			}
 
-			var num2 = 0;
+			var installmentCount = 0;
 			if (mess.FldMessageType == MessageType.AuthorizationResult)
 			{
-				if (strArray1.Length > 14)
+				if (fields.Length > 14)
 				{
-					var Installments = strArray1[14];
-					int.TryParse(Installments, out num2);
-					mess.FldInstallments = num2;
+					var Installments = fields[14];
+					int.TryParse(Installments, out installmentCount);
+					mess.FldInstallments = installmentCount;
 				}
 			}
 
