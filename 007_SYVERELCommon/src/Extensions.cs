@@ -173,12 +173,12 @@ namespace SYVEREL.Common
         /// </summary>
         public static byte[] GetUnixBytes(this DateTime date)
         {
-            DateTime d1 = date.ToUniversalTime();
-            DateTimeOffset d2 = new DateTimeOffset(d1, TimeSpan.Zero);
-            long millis = d2.ToUnixTimeMilliseconds();
-            var y = BitConverter.GetBytes(millis);
-            Array.Reverse(y);
-            return (byte[])y;
+            DateTime utcDate = date.ToUniversalTime();
+            DateTimeOffset utcDateOffset = new DateTimeOffset(utcDate, TimeSpan.Zero);
+            long millis = utcDateOffset.ToUnixTimeMilliseconds();
+            var bytes = BitConverter.GetBytes(millis);
+            Array.Reverse(bytes);
+            return bytes;
         }
 
         /// <summary>
@@ -188,11 +188,9 @@ namespace SYVEREL.Common
         /// </summary>
         public static DateTime GetDateTimeFromUnixBytes(this byte[] unixBytes)
         {
-            var x = unixBytes;
-
-            Array.Reverse(x);
-            long r = BitConverter.ToInt64((byte[])x, 0);
-            return DateTimeOffset.FromUnixTimeMilliseconds(r).DateTime.ToLocalTime();
+            Array.Reverse(unixBytes);
+            long millis = BitConverter.ToInt64(unixBytes, 0);
+            return DateTimeOffset.FromUnixTimeMilliseconds(millis).DateTime.ToLocalTime();
         }
 
         /// <summary>
@@ -242,11 +240,11 @@ namespace SYVEREL.Common
         /// </summary>
         public static byte[] GetAmountRoundedSE(this decimal amount)
         {
-            decimal am1 = Math.Round(amount, 4);
-            long zchilada = (long)(am1 * 10000m);
-            var x = BitConverter.GetBytes(zchilada);
-            Array.Reverse(x);
-            return x;
+            decimal rounded = Math.Round(amount, 4);
+            long zchilada = (long)(rounded * 10000m);
+            var bytes = BitConverter.GetBytes(zchilada);
+            Array.Reverse(bytes);
+            return bytes;
         }
 
         /// <summary>
@@ -309,10 +307,10 @@ namespace SYVEREL.Common
         /// </summary>
         public static string GetHeader(this HttpRequestHeaders headers, string key)
         {
-            IEnumerable<string> xe = null;
-            if (!headers.TryGetValues(key, out xe))
+            IEnumerable<string> values = null;
+            if (!headers.TryGetValues(key, out values))
                 return null;
-            return xe.First();
+            return values.First();
         }
 
 
