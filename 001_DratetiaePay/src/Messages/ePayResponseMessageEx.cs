@@ -90,8 +90,8 @@ namespace Dratetia.ePay.Messages
                 ErrorMessage = rsp as ePayErrorMsg;
             else if (rsp is ePayTrConfirmRsp)
             {
-                var tmp = rsp as ePayTrConfirmRsp;
-                WasConfirmed = tmp.Confirmed;
+                var confirmRsp = rsp as ePayTrConfirmRsp;
+                WasConfirmed = confirmRsp.Confirmed;
             }
             else
             {
@@ -143,8 +143,8 @@ namespace Dratetia.ePay.Messages
                 ErrorMessage = rsp as ePayErrorMsg;
             else if (rsp is ePayTrConfirmRsp)
             {
-                var tmp = rsp as ePayTrConfirmRsp;
-                WasRejected = tmp.Confirmed;
+                var confirmRsp = rsp as ePayTrConfirmRsp;
+                WasRejected = confirmRsp.Confirmed;
             }
             else
             {

@@ -68,9 +68,9 @@ namespace Dratetia.ePay.Messages.Internal
 
             // Every mapped type needs a public parameterless constructor and must implement
             // IePayResponse, or the creation or the cast throws.
-            var obj = (IePayResponse) Activator.CreateInstance(type);
-            obj.Decode(msg);
-            return obj;
+            var response = (IePayResponse) Activator.CreateInstance(type);
+            response.Decode(msg);
+            return response;
         }
     }
 }
