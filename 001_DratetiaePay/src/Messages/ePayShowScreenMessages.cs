@@ -312,15 +312,15 @@ namespace Dratetia.ePay.Messages
         /// A null array is ignored. An empty array still creates an empty Commands list, which
         /// serialises as "commands":[].
         /// </summary>
-        public CustomScreenDefinition WithButtons(ButtonType[] array)
+        public CustomScreenDefinition WithButtons(ButtonType[] buttons)
         {
-            if (array == null)
+            if (buttons == null)
                 return this;
 
             if (Commands == null)
                 Commands = new List<Command>();
 
-            foreach (var btn in array)
+            foreach (var btn in buttons)
                 Commands.Add(new Command { Button = btn });
 
             return this;
@@ -472,15 +472,15 @@ namespace Dratetia.ePay.Messages
             Timeout = timeout;
         }
 
-        public InputScreenDefinition WithButtons(ButtonType[] array)
+        public InputScreenDefinition WithButtons(ButtonType[] buttons)
         {
-            if (array == null)
+            if (buttons == null)
                 return this;
 
             if (Commands == null)
                 Commands = new List<Command>();
 
-            foreach (var btn in array)
+            foreach (var btn in buttons)
                 Commands.Add(new Command { Button = btn });
 
             return this;
@@ -628,15 +628,15 @@ namespace Dratetia.ePay.Messages
         /// <summary>
         /// Internal, unlike the same builders on the other screens.
         /// </summary>
-        internal MenuScreenDefinition WithButtons(ButtonType[] array)
+        internal MenuScreenDefinition WithButtons(ButtonType[] buttons)
         {
-            if (array == null)
+            if (buttons == null)
                 return this;
 
             if (Commands == null)
                 Commands = new List<Command>();
 
-            foreach (var btn in array)
+            foreach (var btn in buttons)
                 Commands.Add(new Command { Button = btn });
 
             return this;
@@ -767,15 +767,15 @@ namespace Dratetia.ePay.Messages
             return this;
         }
 
-        public DesignedScreenDefinition WithButtons(ButtonType[] array)
+        public DesignedScreenDefinition WithButtons(ButtonType[] buttons)
         {
-            if (array == null)
+            if (buttons == null)
                 return this;
 
             if (Commands == null)
                 Commands = new List<Command>();
 
-            foreach (var btn in array)
+            foreach (var btn in buttons)
                 Commands.Add(new Command { Button = btn });
 
             return this;
