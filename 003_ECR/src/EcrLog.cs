@@ -347,8 +347,8 @@ namespace ECR
                 int i = Convert.ToInt32(c);
                 // Formats like CharToHexString but adds a trailing space after each byte. For
                 // example, "A\x02" becomes "41 02 ".
-                string s1 = String.Format("{0:X}", i);
-                t.Append(s1.PadLeft(2, '0')).Append(" ");
+                string hex = String.Format("{0:X}", i);
+                t.Append(hex.PadLeft(2, '0')).Append(" ");
             }
             return (t.ToString().ToUpper());
         }

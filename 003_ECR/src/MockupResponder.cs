@@ -54,9 +54,9 @@ namespace ECR
                         processLine(line, "V2_TransactionNumber", ref tp.TransactionNumber);
                         // The amount goes through a string so it can use the same string-based
                         // line parser, then is converted back. A non-numeric value throws.
-                        string t1 = tp.TransactionAmount1.ToString();
-                        processLine(line, "V2_TransactionAmount1", ref t1);
-                        tp.TransactionAmount1 = Convert.ToInt32(t1);
+                        string amountText = tp.TransactionAmount1.ToString();
+                        processLine(line, "V2_TransactionAmount1", ref amountText);
+                        tp.TransactionAmount1 = Convert.ToInt32(amountText);
                         processLine(line, "V2_AuthorizationCode", ref tp.AuthorizationCode);
                         processLine(line, "V2_Installments_Number", ref tp.InstallmentsNumber);
                         processLine(line, "V2_TransactionFlag", ref tp.TransactionFlag);

@@ -12,9 +12,9 @@ namespace ECR
             if (received[0] == COMChars.ACK && received.Length > 1)
             {
                 identifier = received[2].ToString() + received[3].ToString();
-                char[] temp = new char[received.Length - 1];
-                System.Array.Copy(received, 1, temp, 0, received.Length - 1);
-                received = temp;
+                char[] withoutAck = new char[received.Length - 1];
+                System.Array.Copy(received, 1, withoutAck, 0, received.Length - 1);
+                received = withoutAck;
             }
             else
             {

@@ -67,8 +67,7 @@ namespace ECR
 		private void fill(char[] received)
 		{
 			char[] sep = { COMChars.EOT, COMChars.ETX, COMChars.STX, COMChars.FS };
-			var str = new string(received);
-			var sFields = str.Split(sep);
+			var sFields = new string(received).Split(sep);
 
 			identifier = sFields[1].Substring(0, 2);
 			terminalId = sFields[1].Substring(2, 2);

@@ -22,13 +22,13 @@ namespace ECR
             message.receivedChars = received;
             char received_LRC = received[received.Length - 1];
 
-            char[] temp = new char[received.Length - 1];
+            char[] withoutLrc = new char[received.Length - 1];
 
             // From STX on: LRC.calculate cancels its first char, so the LRC covers the bytes after STX
             // through ETX.
-            System.Array.Copy(received, 0, temp, 0, received.Length - 1);
+            System.Array.Copy(received, 0, withoutLrc, 0, received.Length - 1);
 
-            char calculated_LRC = LRC.calculate(temp);
+            char calculated_LRC = LRC.calculate(withoutLrc);
             
             message.valid = (received_LRC == calculated_LRC);
             return message;
