@@ -32,98 +32,98 @@ namespace DallaNia
         {
             // At most one branch appends, so an unsupported language code returns the empty string
             // rather than a fallback caption.
-            string str = "";
+            string naslov = "";
             // jezik must not be null, because CompareTo is called on it. CompareTo uses the
             // current culture, so the match here is culture-sensitive, not ordinal.
             if (jezik.CompareTo(ListaJezika.PodrzaniJezici.serbianCir) == 0)
             {
-                str += "Упозорење";
+                naslov += "Упозорење";
             }
             else
                 if (jezik.CompareTo(ListaJezika.PodrzaniJezici.serbianLatin) == 0)
                 {
-                    str += "Upozorenje";
+                    naslov += "Upozorenje";
                 }
                 else
                     if (jezik.CompareTo(ListaJezika.PodrzaniJezici.engleskiUS) == 0)
                     {
                         // US and UK English get the same caption.
-                        str += "Warning"; // 7
+                        naslov += "Warning"; // 7
                     }
                     else
                         if (jezik.CompareTo(ListaJezika.PodrzaniJezici.engleskiUK) == 0)
                         {
-                            str += "Warning"; // 7
+                            naslov += "Warning"; // 7
                         }
                         else
                             if (jezik.CompareTo(ListaJezika.PodrzaniJezici.nemacki) == 0)
                             {
-                                str += "*D Upozorenje"; // 13
+                                naslov += "*D Upozorenje"; // 13
                             }
-            return str;
+            return naslov;
         }
         // info
         public string obavestenjeStr(string jezik)
         {
             // Same rules as upozorenjeStr: a null jezik throws and an unknown code gives "".
-            string str = "";
+            string naslov = "";
             if (jezik.CompareTo(ListaJezika.PodrzaniJezici.serbianCir) == 0)
             {
-                str += "Обавештење";
+                naslov += "Обавештење";
             }
             else
                 if (jezik.CompareTo(ListaJezika.PodrzaniJezici.serbianLatin) == 0)
                 {
-                    str += "Obaveštenje";
+                    naslov += "Obaveštenje";
                 }
                 else
                     if (jezik.CompareTo(ListaJezika.PodrzaniJezici.engleskiUS) == 0)
                     {
-                        str += "Information";
+                        naslov += "Information";
                     }
                     else
                         if (jezik.CompareTo(ListaJezika.PodrzaniJezici.engleskiUK) == 0)
                         {
-                            str += "Information";
+                            naslov += "Information";
                         }
                         else
                             if (jezik.CompareTo(ListaJezika.PodrzaniJezici.nemacki) == 0)
                             {
-                                str += "*D Obaveštenje"; // 14
+                                naslov += "*D Obaveštenje"; // 14
                             }
-            return str;
+            return naslov;
         }
         // greska 
         public string greskaStr(string jezik)
         {
             // Same rules again. The trailing numbers in these methods are each caption's length in
             // characters, for example "Greška" is 6 and "Warning" is 7.
-            string str = "";
+            string naslov = "";
             if (jezik.CompareTo(ListaJezika.PodrzaniJezici.serbianCir) == 0)
             {
-                str += "Грешка";
+                naslov += "Грешка";
             }
             else
                 if (jezik.CompareTo(ListaJezika.PodrzaniJezici.serbianLatin) == 0)
                 {
-                    str += "Greška"; // 6
+                    naslov += "Greška"; // 6
                 }
                 else
                     if (jezik.CompareTo(ListaJezika.PodrzaniJezici.engleskiUS) == 0)
                     {
-                        str += "Error"; // 5
+                        naslov += "Error"; // 5
                     }
                     else
                         if (jezik.CompareTo(ListaJezika.PodrzaniJezici.engleskiUK) == 0)
                         {
-                            str += "Error"; // 5
+                            naslov += "Error"; // 5
                         }
                         else
                             if (jezik.CompareTo(ListaJezika.PodrzaniJezici.nemacki) == 0)
                             {
-                                str += "*D Greška"; // 9
+                                naslov += "*D Greška"; // 9
                             }
-            return str;
+            return naslov;
         }
         #endregion
         #endregion
