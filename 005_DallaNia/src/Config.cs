@@ -285,18 +285,18 @@ namespace DallaNia
                         String password = prevediNullStrNaPrazanStr(xReader.GetAttribute("password"));
                         String till = prevediNullStrNaPrazanStr(xReader.GetAttribute("till"));
                         String oj = prevediNullStrNaPrazanStr(xReader.GetAttribute("orgUnit"));
-                        String abdejtujeSeBaza = prevediNullStrNaPrazanStr(xReader.GetAttribute("updateHubiePos"));
-                        bool abdejtujeSeBaza2;
+                        String abdejtujeSeBazaStr = prevediNullStrNaPrazanStr(xReader.GetAttribute("updateHubiePos"));
+                        bool abdejtujeSeBaza;
                         try
                         {
-                            abdejtujeSeBaza2 = Boolean.Parse(abdejtujeSeBaza.ToLower());
+                            abdejtujeSeBaza = Boolean.Parse(abdejtujeSeBazaStr.ToLower());
                         }
                         catch
                         {
-                            abdejtujeSeBaza2 = false;
+                            abdejtujeSeBaza = false;
                         }                        
 
-                        sqlLokal.postavi(instancebo, instance, user, password, oj, till, abdejtujeSeBaza2);
+                        sqlLokal.postavi(instancebo, instance, user, password, oj, till, abdejtujeSeBaza);
 
                         procitanSqlLokal = false;
                     }
@@ -306,14 +306,14 @@ namespace DallaNia
                         ArrayList redosledStr = new ArrayList();
                         // Splitting an empty or missing attribute gives one empty string, so the
                         // list then holds a single "" rather than nothing. "a|b" gives ["a", "b"].
-                        foreach (String str in prevediNullStrNaPrazanStr(xReader.GetAttribute("order")).Split('|'))
+                        foreach (String id in prevediNullStrNaPrazanStr(xReader.GetAttribute("order")).Split('|'))
                         {
-                            redosledStr.Add(str);
+                            redosledStr.Add(id);
                         }
                         ArrayList restartStr = new ArrayList();
-                        foreach (String str in prevediNullStrNaPrazanStr(xReader.GetAttribute("restart")).Split('|'))
+                        foreach (String id in prevediNullStrNaPrazanStr(xReader.GetAttribute("restart")).Split('|'))
                         {
-                            restartStr.Add(str);
+                            restartStr.Add(id);
                         }
                         String jalvaDexTipStartera = prevediNullStrNaPrazanStr(xReader.GetAttribute("newTypeParadigm"));
 

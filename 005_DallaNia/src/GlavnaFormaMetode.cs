@@ -168,11 +168,11 @@ namespace DallaNia
                     Environment.Exit(0);
                 }
 
-                bool nadjeniBaza2 = jb.nadjiJuzeraAdministratora(ref poruka);
+                bool nadjenAdministrator = jb.nadjiJuzeraAdministratora(ref poruka);
                
                 // When no administrator account is found, the POS program is still stopped before
                 // the failure is recorded and the process exits. It is not restarted on this path.
-                if (nadjeniBaza2 == false)
+                if (nadjenAdministrator == false)
                 {
                     linijaStatusa = logFajlUpisPrikaz.nadjiDatumIVreme();
                     linijaStatusa += poruka + prored;
@@ -224,11 +224,11 @@ namespace DallaNia
                 // and by the install threads.
                 config.prepakujSaPodacimaIzBaze(jb);
 
-                String juzer2 = jk.getJuzer();
+                String adminJuzer = jk.getJuzer();
                 String domen = jk.getDomen();
 
                 linijaStatusa = logFajlUpisPrikaz.nadjiDatumIVreme();
-                linijaStatusa += ea.porukaNadjenAdminNalog(imeJezika, juzer2, domen) + prored;
+                linijaStatusa += ea.porukaNadjenAdminNalog(imeJezika, adminJuzer, domen) + prored;
                 logFajlUpisPrikaz.upisivanjeULog(linijaStatusa, false, true);
             }
 
@@ -760,11 +760,11 @@ namespace DallaNia
             int ii = 1;
             for (int j = 0; j < redosled.Count; j++)
             {
-                String id1 = redosled[j].ToString();
+                String id = redosled[j].ToString();
                 
                 for (int k = 0; k < idIns.Count; k++)
                 {
-                    if (idIns[k].ToString().CompareTo(id1) == 0)
+                    if (idIns[k].ToString().CompareTo(id) == 0)
                     {
                         redosledNumber[k] = ii.ToString();
                         ii++;
@@ -803,12 +803,12 @@ namespace DallaNia
                 object eLua = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", "EnableLUA", 0);
                 object eCbb = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", "ConsentPromptBehaviorAdmin", 0);
                 object ePf = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", "PromptOnSecureDesktop", 0);
-                object cBb = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", "ConsentPromptBehaviorUser", 0);
+                object eCbbUser = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", "ConsentPromptBehaviorUser", 0);
 
                 int llua = (int)eLua;
                 cbb = (int)eCbb;
                 pf = (int)ePf;
-                int cbb1 = (int)cBb;
+                int cbbUser = (int)eCbbUser;
 
                 if (llua == 0 || cbb == 0)
                 {
@@ -941,10 +941,10 @@ namespace DallaNia
             ArrayList zaRestartovanje = config.getTipStartera().getZaRestartovanje();
             for (int i = 0; i < zaRestartovanje.Count; i++)
             {
-                string id13 = zaRestartovanje[i].ToString();
+                string id = zaRestartovanje[i].ToString();
                 for (int k = 0; k < apID.Count; k++)
                 {
-                    if (apID[k].ToString().CompareTo(id13) == 0)
+                    if (apID[k].ToString().CompareTo(id) == 0)
                     {
                         string putanjaAplikacije = aplikacijePutanje[k].ToString();
                         if (vrstaStartera == PriborStarter.TipStartera.POSSTANDARD)
@@ -1266,12 +1266,12 @@ namespace DallaNia
                 return;
             }
 
-            DataTable t1 = ds.Tables[0];
+            DataTable tabela = ds.Tables[0];
 
             int obradjenId = 0;
             // When several rows come back, the last non-null DODAT_ID wins. 0 means no id came
             // back, and no items are written.
-            foreach (DataRow row in t1.Rows)
+            foreach (DataRow row in tabela.Rows)
             {
                 if (row["DODAT_ID"] != DBNull.Value)
                 {

@@ -131,26 +131,26 @@ namespace DallaNia
             string datumStr = datumVremeStr.Substring(0, i);
             string vremeStr = datumVremeStr.Substring(i + 1);
             // proveri format strega
-            int d1 = datumStr.IndexOf(tacka);
-            int d2 = datumStr.LastIndexOf(tacka);
+            int prvaTacka = datumStr.IndexOf(tacka);
+            int poslednjaTacka = datumStr.LastIndexOf(tacka);
             // Fewer than two dots fails here. With more than two, the middle part, such as "2.3",
             // fails Int32.Parse below.
-            if (d1 < 0 || d2 < 0
-                 || d1 == d2)
+            if (prvaTacka < 0 || poslednjaTacka < 0
+                 || prvaTacka == poslednjaTacka)
             {
                 return null;
             }
-            int d3 = vremeStr.IndexOf(dvoTacka);
-            int d4 = vremeStr.LastIndexOf(dvoTacka);
-            if (d3 < 0 || d4 < 0 || d3 == d4)
+            int prvaDvoTacka = vremeStr.IndexOf(dvoTacka);
+            int poslednjaDvoTacka = vremeStr.LastIndexOf(dvoTacka);
+            if (prvaDvoTacka < 0 || poslednjaDvoTacka < 0 || prvaDvoTacka == poslednjaDvoTacka)
             {
                 return null;
             }
             // nadji delove datetime-a
             // datum
-            string godinaStr = datumStr.Substring(0, d1);
-            string mesecStr = datumStr.Substring(d1 + 1, d2 - d1 - 1);
-            string danStr = datumStr.Substring(d2 + 1);
+            string godinaStr = datumStr.Substring(0, prvaTacka);
+            string mesecStr = datumStr.Substring(prvaTacka + 1, poslednjaTacka - prvaTacka - 1);
+            string danStr = datumStr.Substring(poslednjaTacka + 1);
             // u int-ove
             int dan, mesec, godina;
             try
@@ -180,9 +180,9 @@ namespace DallaNia
                 return null;
             }
             // vreme
-            string casStr = vremeStr.Substring(0, d3);
-            string minutStr = vremeStr.Substring(d3 + 1, d4 - d3 - 1);
-            string sekundStr = vremeStr.Substring(d4 + 1);
+            string casStr = vremeStr.Substring(0, prvaDvoTacka);
+            string minutStr = vremeStr.Substring(prvaDvoTacka + 1, poslednjaDvoTacka - prvaDvoTacka - 1);
+            string sekundStr = vremeStr.Substring(poslednjaDvoTacka + 1);
             // u int-ove
             int cas, minut, sekunda;
             try
@@ -282,12 +282,12 @@ namespace DallaNia
             string tekst = "";
             // Splits at the first colon only, so "INFO: start: ok" gives prefix "INFO" and text
             // "start: ok".
-            int i1 = red.IndexOf(dvoTacka);
-            if (i1 >= 0)
+            int pozicijaDvoTacke = red.IndexOf(dvoTacka);
+            if (pozicijaDvoTacke >= 0)
             {
-                prefiks = red.Substring(0, i1);
+                prefiks = red.Substring(0, pozicijaDvoTacke);
                 prefiks = prefiks.Trim();
-                tekst = red.Substring(i1 + 1);
+                tekst = red.Substring(pozicijaDvoTacke + 1);
                 tekst = tekst.Trim();
             }
             else
