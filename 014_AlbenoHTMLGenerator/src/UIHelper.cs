@@ -416,9 +416,9 @@ namespace Albeno.HTMLGenerator
 			resultingHTML = resultingHTML.Replace("_EnteredPort_", GetHTMLletters(defaultPort.ToString()));
 
 			string ip_lista = "";
-			foreach (string str in adrese)
+			foreach (string adresa in adrese)
 			{
-				ip_lista = ip_lista + str + "<br/>";
+				ip_lista = ip_lista + adresa + "<br/>";
 			}
 			resultingHTML = resultingHTML.Replace("_adrese_", GetHTMLletters(ip_lista));
 
@@ -448,9 +448,9 @@ namespace Albeno.HTMLGenerator
 		{
 			string result = "";
 
-			foreach(string str in steps)
+			foreach(string step in steps)
 			{
-				result += "<p>" + str + "</p>";
+				result += "<p>" + step + "</p>";
 			}
 
 			return result;
