@@ -181,8 +181,7 @@ namespace Dratetia.ePay.Helpers
                 b.Append(",\"texts\":[");
                 foreach (var t in Texts)
                 {
-                    string ttt = t.ToJson();
-                    b.Append(ttt+",");
+                    b.Append(t.ToJson()+",");
                 }
                 // Drops the comma after the last field. An empty list gives
                 // {"intensity":255,"texts":[]}.
