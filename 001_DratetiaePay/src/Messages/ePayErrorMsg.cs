@@ -162,8 +162,8 @@ namespace Dratetia.ePay.Messages
             invoiceNumber = 0;
             // Uses the last occurrence, so for "x invoiceNr: 5 invoiceNr: 12" the result is 12;
             // trailing text after the digits makes TryParse fail.
-            var x = Message.LastIndexOf(INVOICENUMBERSTRINGSEARCH);
-            return x >= 0 && int.TryParse(Message.Substring(x + INVOICENUMBERSTRINGSEARCH.Length), out invoiceNumber);
+            var index = Message.LastIndexOf(INVOICENUMBERSTRINGSEARCH);
+            return index >= 0 && int.TryParse(Message.Substring(index + INVOICENUMBERSTRINGSEARCH.Length), out invoiceNumber);
         }
 
         public override string ToString()

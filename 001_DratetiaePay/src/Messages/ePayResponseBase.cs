@@ -47,11 +47,11 @@ namespace Dratetia.ePay.Messages
             ActualMessage = msg;
             // Fields are split on '|' with empty entries kept, so each field keeps its fixed
             // position even when blank.
-            string[] d = msg.Split(new char[] { '|' });
-            ActualMessageFields = new List<string>(d);
+            string[] msgParts = msg.Split(new char[] { '|' });
+            ActualMessageFields = new List<string>(msgParts);
             // Fields are stored before DecodeInternal runs, so GetFieldValue works even if
             // decoding throws.
-            DecodeInternal(d);
+            DecodeInternal(msgParts);
         }
 
         protected abstract void DecodeInternal(string[] msgParts);

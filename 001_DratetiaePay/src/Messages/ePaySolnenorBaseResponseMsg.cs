@@ -53,11 +53,11 @@ namespace Dratetia.ePay.Messages
             TerminalName = msgParts[1];
             if (msgParts.Length > 3)
                 Cuid = msgParts[3];
-            int x;
-            if (msgParts.Length > 4 && int.TryParse(msgParts[4], out x))
-                Balance = x;
-            if (msgParts.Length > 5 && int.TryParse(msgParts[5], out x))
-                EcrData = x;
+            int number;
+            if (msgParts.Length > 4 && int.TryParse(msgParts[4], out number))
+                Balance = number;
+            if (msgParts.Length > 5 && int.TryParse(msgParts[5], out number))
+                EcrData = number;
             if (msgParts.Length > 6)
                 RawLog = msgParts[6];
             // Log stays null for an absent or empty log; an empty entry between two semicolons is

@@ -254,10 +254,10 @@ namespace Dratetia.ePay.Messages
             PinBlock = msgParts[17];
             CardName = msgParts[18];
             HostLogicalId = msgParts[19];
-            int x;
+            int batchNumber;
             // Non-numeric batch numbers leave BatchNumber at 0 rather than failing the decode.
-            if (int.TryParse(msgParts[22], out x))
-                BatchNumber = x;
+            if (int.TryParse(msgParts[22], out batchNumber))
+                BatchNumber = batchNumber;
             AuthorizationSequence = msgParts[24];
             MID = msgParts[25];
             Merchant.Name = msgParts[26];
@@ -282,10 +282,10 @@ namespace Dratetia.ePay.Messages
             }
             // Field 35 is read for every transaction, chip or not, and codes 2 and 3 both map to
             // PinVerified.
-            int l = int.Parse(msgParts[35]);
-            if (l == 3) // 2 and 3 both mean PIN
-                l = 2;
-            VerificationMethod = (CardholderVerificationMethod)l;
+            int verificationCode = int.Parse(msgParts[35]);
+            if (verificationCode == 3) // 2 and 3 both mean PIN
+                verificationCode = 2;
+            VerificationMethod = (CardholderVerificationMethod)verificationCode;
             ContactlessDevice = false;
             // Fields from 43 on are optional and read only when the message is long enough, so
             // shorter replies still decode.
