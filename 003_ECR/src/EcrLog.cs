@@ -133,8 +133,8 @@ namespace ECR
                 // is the end of the string, so ETX is appended there and the lrc char follows it
                 // at strLen + 2. For example, with a 3-char payload, ETX lands at index 4 and lrc
                 // at index 5, giving a length of 6.
-                logMessage = logMessage.Insert(0, ((char)0x02).ToString());
-                logMessage = logMessage.Insert(strLen + 1, ((char)0x03).ToString());
+                logMessage = logMessage.Insert(0, COMChars.STX.ToString());
+                logMessage = logMessage.Insert(strLen + 1, COMChars.ETX.ToString());
                 // The (char) cast keeps only the low 16 bits of lrc, and the hex line prints the
                 // whole char value.
                 logMessage = logMessage.Insert(strLen + 2, ((char)lrc).ToString());
@@ -381,31 +381,31 @@ namespace ECR
                     }
                     else
                     {
-                        if (c == 0x02)
+                        if (c == COMChars.STX)
                         {
                             s.Append("<STX>");
                         }
-                        else if (c == 0x03)
+                        else if (c == COMChars.ETX)
                         {
                             s.Append("<ETX>");
                         }
-                        else if (c == 0x06)
+                        else if (c == COMChars.ACK)
                         {
                             s.Append("<ACK>");
                         }
-                        else if (c == 0x15)
+                        else if (c == COMChars.NAK)
                         {
                             s.Append("<NAK>");
                         }
-                        else if (c == 0x1C)
+                        else if (c == COMChars.FS)
                         {
                             s.Append("<FS>");
                         }
-                        else if (c == 0x0C)
+                        else if (c == COMChars.FF)
                         {
                             s.Append("<FF>");
                         }
-                        else if (c == 0x0D)
+                        else if (c == COMChars.CR)
                         {
                             s.Append("<CR>");
                         }

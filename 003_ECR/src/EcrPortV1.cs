@@ -121,7 +121,7 @@ namespace ECR
             SP.ReadTimeout = 500;
             // ETX (0x03) is the line terminator, so ReadLine returns the message body between STX
             // and ETX, and the LRC byte follows.
-            SP.NewLine = Convert.ToChar(3).ToString();
+            SP.NewLine = COMChars.ETX.ToString();
             SP.DataReceived += new SerialDataReceivedEventHandler(MessageReceived);
         }
 
@@ -500,8 +500,8 @@ namespace ECR
             // The LRC is taken over the unframed body, then STX goes in front and ETX plus LRC are
             // appended.
             int LRC = CalcLRC(MessageContents);
-            MessageContents = MessageContents.Insert(0, Convert.ToChar(0x02).ToString());
-            MessageContents = MessageContents.Insert(MessageContents.Length, Convert.ToChar(0x03).ToString());
+            MessageContents = MessageContents.Insert(0, COMChars.STX.ToString());
+            MessageContents = MessageContents.Insert(MessageContents.Length, COMChars.ETX.ToString());
             MessageContents = MessageContents.Insert(MessageContents.Length, Convert.ToChar(LRC).ToString());
 
             int work = ComPortWrite(MessageContents);
@@ -565,7 +565,7 @@ namespace ECR
         static string NumField(int val, int decPlc, bool feeldSep)
         {
             string workString = "";
-            if (feeldSep) workString = ((char)0x1C).ToString();
+            if (feeldSep) workString = COMChars.FS.ToString();
             if (val == -1) return workString;
 
             if (decPlc > 0)
@@ -587,7 +587,7 @@ namespace ECR
         static string AlphaField(string val, bool feeldSep)
         {
             string workString = "";
-            if (feeldSep) workString = ((char)0x1C).ToString();
+            if (feeldSep) workString = COMChars.FS.ToString();
             // Empty values still emit the separator so field positions stay fixed.
             if (val.Length == 0) return workString;
 

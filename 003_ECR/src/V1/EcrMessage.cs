@@ -271,7 +271,7 @@ namespace ECR.V1
 
 		internal static EcrMessage Parse(string s)
 		{
-			char[] sep = new char[] { Convert.ToChar(28) };
+			char[] sep = new char[] { COMChars.FS };
 			string[] fields = s.Split(sep);
 			if (fields[fields.Length - 1] == "")
 			{
