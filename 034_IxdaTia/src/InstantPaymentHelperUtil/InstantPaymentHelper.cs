@@ -49,7 +49,7 @@ namespace InstantPaymentHelperUtil
       // next call.
       using (HttpClient httpClient = new HttpClient())
       {
-        httpClient.Timeout = TimeSpan.FromMilliseconds((double) InstantPaymentHelper.Timeout);
+        httpClient.Timeout = TimeSpan.FromMilliseconds(InstantPaymentHelper.Timeout);
         httpClient.BaseAddress = new Uri(InstantPaymentHelper.BasePath);
         httpClient.DefaultRequestHeaders.Accept.Clear();
         httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
@@ -59,7 +59,7 @@ namespace InstantPaymentHelperUtil
         // Only the date part and the time of day are sent. "hh" on a TimeSpan gives hours 0 to 23,
         // so 14:05:09 is written as 14:05:09. The amount uses "n2" with no group separator, so
         // 1234.5 becomes "1234.50" and 1000000 becomes "1000000.00".
-        XDocument xdocument = new XDocument(new XDeclaration("1.0", "UTF-8", (string) null), (object) new XElement((XName) "instant_payment_req", (object) new XElement((XName) "type", (object) "AUTH"), (object) new XElement((XName) "tid", (object) TerminalID), (object) new XElement((XName) "mid", (object) MerchantID), (object) new XElement((XName) "ecr_id", (object) CashRegisterID), (object) new XElement((XName) "date", (object) TransactionDateTime.Date.ToString("yyyy-MM-dd")), (object) new XElement((XName) "time", (object) TransactionDateTime.TimeOfDay.ToString("hh\\:mm\\:ss")), (object) new XElement((XName) "tran_id", (object) TransactionID), (object) new XElement((XName) "amount", (object) TransactionAmount.ToString("n2", (IFormatProvider) numberFormatInfo)), (object) new XElement((XName) "qr_code", (object) QRCode)));
+        XDocument xdocument = new XDocument(new XDeclaration("1.0", "UTF-8", null), new XElement("instant_payment_req", new XElement("type", "AUTH"), new XElement("tid", TerminalID), new XElement("mid", MerchantID), new XElement("ecr_id", CashRegisterID), new XElement("date", TransactionDateTime.Date.ToString("yyyy-MM-dd")), new XElement("time", TransactionDateTime.TimeOfDay.ToString("hh\\:mm\\:ss")), new XElement("tran_id", TransactionID), new XElement("amount", TransactionAmount.ToString("n2", numberFormatInfo)), new XElement("qr_code", QRCode)));
         // XDocument.ToString leaves out the declaration, so it is prepended by hand to send the
         // XML header.
         StringContent stringContent = new StringContent(xdocument.Declaration.ToString() + xdocument.ToString(), Encoding.UTF8, "application/xml");
@@ -68,20 +68,20 @@ namespace InstantPaymentHelperUtil
         HttpStatusCode httpStatusCode = HttpStatusCode.Unused;
         try
         {
-          HttpResponseMessage result = httpClient.PostAsync(InstantPaymentHelper.RequestToPayPath, (HttpContent) stringContent).Result;
+          HttpResponseMessage result = httpClient.PostAsync(InstantPaymentHelper.RequestToPayPath, stringContent).Result;
           string xml = result.Content.ReadAsStringAsync().Result;
           // The status is captured before parsing, so the catch blocks can still report it if the
           // body is not valid XML.
           httpStatusCode = result.StatusCode;
           xdocument = XDocument.Parse(xml, LoadOptions.SetLineInfo);
-          InstantPaymentHelper.RequestPayResponse requestPayResponse = !result.IsSuccessStatusCode ? new InstantPaymentHelper.RequestPayResponse(xdocument.Descendants((XName) "type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "amount").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "error_message").FirstOrDefault<XElement>().GetValueOrDefault()) : new InstantPaymentHelper.RequestPayResponse(xdocument.Descendants((XName) "type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "amount").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "error_message").FirstOrDefault<XElement>().GetValueOrDefault());
+          InstantPaymentHelper.RequestPayResponse requestPayResponse = !result.IsSuccessStatusCode ? new InstantPaymentHelper.RequestPayResponse(xdocument.Descendants("type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("amount").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("error_message").FirstOrDefault<XElement>().GetValueOrDefault()) : new InstantPaymentHelper.RequestPayResponse(xdocument.Descendants("type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("amount").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("error_message").FirstOrDefault<XElement>().GetValueOrDefault());
           // The parsing constructor does not take a status, so it is set here. IsOK needs both 200
           // and response code "00".
           requestPayResponse.httpStatusCode = result.StatusCode;
           // A service reply whose error_message is SERVER_TIMEOUT queues the transaction identity
           // for retry under operation type 8. DeserializePayload reads type 8 back as
           // PaymentReturnRequest, so the type byte and payload class must change together.
-          if (requestPayResponse.ErrorMessage == "SERVER_TIMEOUT" && !InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject((object) new InstantPaymentHelper.PaymentReturnRequest()
+          if (requestPayResponse.ErrorMessage == "SERVER_TIMEOUT" && !InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject(new InstantPaymentHelper.PaymentReturnRequest()
             {
               CashRegisterID = CashRegisterID,
               MerchantID = MerchantID,
@@ -92,7 +92,7 @@ namespace InstantPaymentHelperUtil
             {
               DefaultValueHandling = DefaultValueHandling.Include,
               DateFormatHandling = DateFormatHandling.IsoDateFormat
-            }), (byte) 8))
+            }), 8))
             InstantPaymentHelper.SystemPaymentReturn(TerminalID, MerchantID, CashRegisterID, TransactionDateTime, TransactionID);
           // This response is returned whether or not the retry insert succeeded. A failed insert
           // is followed by a direct technical reversal.
@@ -118,7 +118,7 @@ namespace InstantPaymentHelperUtil
             // SERVER_TIMEOUT reply is.
             case "A task was canceled.":
               requestPayResponse.httpStatusCode = HttpStatusCode.RequestTimeout;
-              if (!InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject((object) new InstantPaymentHelper.PaymentReturnRequest()
+              if (!InstantPaymentHelper.InsertPayloadForRetry(JsonConvert.SerializeObject(new InstantPaymentHelper.PaymentReturnRequest()
               {
                 CashRegisterID = CashRegisterID,
                 MerchantID = MerchantID,
@@ -129,7 +129,7 @@ namespace InstantPaymentHelperUtil
               {
                 DefaultValueHandling = DefaultValueHandling.Include,
                 DateFormatHandling = DateFormatHandling.IsoDateFormat
-              }), (byte) 8))
+              }), 8))
                 InstantPaymentHelper.SystemPaymentReturn(TerminalID, MerchantID, CashRegisterID, TransactionDateTime, TransactionID);
               break;
           }
@@ -194,23 +194,23 @@ namespace InstantPaymentHelperUtil
         return new InstantPaymentHelper.PaymentReturnResponse("Putanja servisa nije popunjena", HttpStatusCode.Unused);
       using (HttpClient httpClient = new HttpClient())
       {
-        httpClient.Timeout = TimeSpan.FromMilliseconds((double) InstantPaymentHelper.Timeout);
+        httpClient.Timeout = TimeSpan.FromMilliseconds(InstantPaymentHelper.Timeout);
         httpClient.BaseAddress = new Uri(InstantPaymentHelper.BasePath);
         httpClient.DefaultRequestHeaders.Accept.Clear();
         httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
         NumberFormatInfo numberFormatInfo = new NumberFormatInfo();
         numberFormatInfo.NumberDecimalSeparator = ".";
         numberFormatInfo.NumberGroupSeparator = "";
-        XDocument xdocument = new XDocument(new XDeclaration("1.0", "UTF-8", (string) null), (object) new XElement((XName) "reversal_req", (object) new XElement((XName) "type", (object) ReturnType), (object) new XElement((XName) "tid", (object) TerminalID), (object) new XElement((XName) "mid", (object) MerchantID), (object) new XElement((XName) "ecr_id", (object) CashRegisterID), (object) new XElement((XName) "date", (object) TransactionDateTime.Date.ToString("yyyy-MM-dd")), (object) new XElement((XName) "time", (object) TransactionDateTime.TimeOfDay.ToString("hh\\:mm\\:ss")), (object) new XElement((XName) "tran_id", (object) TransactionID)));
+        XDocument xdocument = new XDocument(new XDeclaration("1.0", "UTF-8", null), new XElement("reversal_req", new XElement("type", ReturnType), new XElement("tid", TerminalID), new XElement("mid", MerchantID), new XElement("ecr_id", CashRegisterID), new XElement("date", TransactionDateTime.Date.ToString("yyyy-MM-dd")), new XElement("time", TransactionDateTime.TimeOfDay.ToString("hh\\:mm\\:ss")), new XElement("tran_id", TransactionID)));
         StringContent stringContent = new StringContent(xdocument.Declaration.ToString() + xdocument.ToString(), Encoding.UTF8, "application/xml");
         HttpStatusCode httpStatusCode = HttpStatusCode.Unused;
         try
         {
-          HttpResponseMessage result = httpClient.PostAsync(InstantPaymentHelper.PaymentReturnPath, (HttpContent) stringContent).Result;
+          HttpResponseMessage result = httpClient.PostAsync(InstantPaymentHelper.PaymentReturnPath, stringContent).Result;
           string xml = result.Content.ReadAsStringAsync().Result;
           httpStatusCode = result.StatusCode;
           xdocument = XDocument.Parse(xml, LoadOptions.SetLineInfo);
-          InstantPaymentHelper.PaymentReturnResponse paymentReturnResponse = !result.IsSuccessStatusCode ? new InstantPaymentHelper.PaymentReturnResponse(xdocument.Descendants((XName) "type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "error_message").FirstOrDefault<XElement>().GetValueOrDefault()) : new InstantPaymentHelper.PaymentReturnResponse(xdocument.Descendants((XName) "type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "error_message").FirstOrDefault<XElement>().GetValueOrDefault());
+          InstantPaymentHelper.PaymentReturnResponse paymentReturnResponse = !result.IsSuccessStatusCode ? new InstantPaymentHelper.PaymentReturnResponse(xdocument.Descendants("type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("error_message").FirstOrDefault<XElement>().GetValueOrDefault()) : new InstantPaymentHelper.PaymentReturnResponse(xdocument.Descendants("type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("error_message").FirstOrDefault<XElement>().GetValueOrDefault());
           paymentReturnResponse.httpStatusCode = result.StatusCode;
           return paymentReturnResponse;
         }
@@ -254,23 +254,23 @@ namespace InstantPaymentHelperUtil
         return new InstantPaymentHelper.CheckCreditTransferStatusResponse("Putanja servisa nije popunjena", HttpStatusCode.Unused);
       using (HttpClient httpClient = new HttpClient())
       {
-        httpClient.Timeout = TimeSpan.FromMilliseconds((double) InstantPaymentHelper.Timeout);
+        httpClient.Timeout = TimeSpan.FromMilliseconds(InstantPaymentHelper.Timeout);
         httpClient.BaseAddress = new Uri(InstantPaymentHelper.BasePath);
         httpClient.DefaultRequestHeaders.Accept.Clear();
         httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
         NumberFormatInfo numberFormatInfo = new NumberFormatInfo();
         numberFormatInfo.NumberDecimalSeparator = ".";
         numberFormatInfo.NumberGroupSeparator = "";
-        XDocument xdocument = new XDocument(new XDeclaration("1.0", "UTF-8", (string) null), (object) new XElement((XName) "status_check_req", (object) new XElement((XName) "type", (object) "STATUS_CHECK"), (object) new XElement((XName) "tid", (object) TerminalID), (object) new XElement((XName) "mid", (object) MerchantID), (object) new XElement((XName) "ecr_id", (object) CashRegisterID), (object) new XElement((XName) "date", (object) TransactionDateTime.Date.ToString("yyyy-MM-dd")), (object) new XElement((XName) "time", (object) TransactionDateTime.TimeOfDay.ToString("hh\\:mm\\:ss")), (object) new XElement((XName) "tran_id", (object) TransactionID)));
+        XDocument xdocument = new XDocument(new XDeclaration("1.0", "UTF-8", null), new XElement("status_check_req", new XElement("type", "STATUS_CHECK"), new XElement("tid", TerminalID), new XElement("mid", MerchantID), new XElement("ecr_id", CashRegisterID), new XElement("date", TransactionDateTime.Date.ToString("yyyy-MM-dd")), new XElement("time", TransactionDateTime.TimeOfDay.ToString("hh\\:mm\\:ss")), new XElement("tran_id", TransactionID)));
         StringContent stringContent = new StringContent(xdocument.Declaration.ToString() + xdocument.ToString(), Encoding.UTF8, "application/xml");
         HttpStatusCode httpStatusCode = HttpStatusCode.Unused;
         try
         {
-          HttpResponseMessage result = httpClient.PostAsync(InstantPaymentHelper.CheckCreditTransferStatusPath, (HttpContent) stringContent).Result;
+          HttpResponseMessage result = httpClient.PostAsync(InstantPaymentHelper.CheckCreditTransferStatusPath, stringContent).Result;
           string xml = result.Content.ReadAsStringAsync().Result;
           httpStatusCode = result.StatusCode;
           xdocument = XDocument.Parse(xml, LoadOptions.SetLineInfo);
-          InstantPaymentHelper.CheckCreditTransferStatusResponse transferStatusResponse = !result.IsSuccessStatusCode ? new InstantPaymentHelper.CheckCreditTransferStatusResponse(xdocument.Descendants((XName) "type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "error_message").FirstOrDefault<XElement>().GetValueOrDefault()) : new InstantPaymentHelper.CheckCreditTransferStatusResponse(xdocument.Descendants((XName) "type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants((XName) "error_message").FirstOrDefault<XElement>().GetValueOrDefault());
+          InstantPaymentHelper.CheckCreditTransferStatusResponse transferStatusResponse = !result.IsSuccessStatusCode ? new InstantPaymentHelper.CheckCreditTransferStatusResponse(xdocument.Descendants("type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("error_message").FirstOrDefault<XElement>().GetValueOrDefault()) : new InstantPaymentHelper.CheckCreditTransferStatusResponse(xdocument.Descendants("type").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("mid").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("ecr_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("date").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("time").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("tran_id").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("resp_code").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("creditTransferIdentificator").FirstOrDefault<XElement>().GetValueOrDefault(), xdocument.Descendants("error_message").FirstOrDefault<XElement>().GetValueOrDefault());
           transferStatusResponse.httpStatusCode = result.StatusCode;
           return transferStatusResponse;
         }
@@ -305,8 +305,8 @@ namespace InstantPaymentHelperUtil
     public static object DeserializePayload(string payload, byte tipOperacije)
     {
       // The serializer settings match those used when queueing, so the ISO dates round-trip.
-      if ((int) tipOperacije == 8)
-        return (object) JsonConvert.DeserializeObject<InstantPaymentHelper.PaymentReturnRequest>(payload, new JsonSerializerSettings()
+      if (tipOperacije == 8)
+        return JsonConvert.DeserializeObject<InstantPaymentHelper.PaymentReturnRequest>(payload, new JsonSerializerSettings()
         {
           DefaultValueHandling = DefaultValueHandling.Include,
           DateFormatHandling = DateFormatHandling.IsoDateFormat
@@ -334,15 +334,15 @@ namespace InstantPaymentHelperUtil
             connection.Open();
             sqlCommand.CommandType = System.Data.CommandType.StoredProcedure;
             // Size -1 maps the payload to nvarchar(max), so long JSON is not cut short.
-            sqlCommand.Parameters.Add("@Payload", System.Data.SqlDbType.NVarChar, -1).Value = (object) stringPayload;
-            sqlCommand.Parameters.Add("@TipOperacije", System.Data.SqlDbType.TinyInt).Value = (object) tipOperacije;
+            sqlCommand.Parameters.Add("@Payload", System.Data.SqlDbType.NVarChar, -1).Value = stringPayload;
+            sqlCommand.Parameters.Add("@TipOperacije", System.Data.SqlDbType.TinyInt).Value = tipOperacije;
             // A missing second payload is stored as DBNull rather than an empty string.
             if (stringPayload2 == null)
-              sqlCommand.Parameters.Add("@Payload2", System.Data.SqlDbType.NVarChar).Value = (object) DBNull.Value;
+              sqlCommand.Parameters.Add("@Payload2", System.Data.SqlDbType.NVarChar).Value = DBNull.Value;
             else
-              sqlCommand.Parameters.Add("@Payload2", System.Data.SqlDbType.NVarChar).Value = (object) stringPayload2;
-            sqlCommand.Parameters.Add("@RetryCount", System.Data.SqlDbType.Int).Value = (object) RetryCount;
-            sqlCommand.Parameters.Add("@Finished", System.Data.SqlDbType.Bit).Value = (object) Finished;
+              sqlCommand.Parameters.Add("@Payload2", System.Data.SqlDbType.NVarChar).Value = stringPayload2;
+            sqlCommand.Parameters.Add("@RetryCount", System.Data.SqlDbType.Int).Value = RetryCount;
+            sqlCommand.Parameters.Add("@Finished", System.Data.SqlDbType.Bit).Value = Finished;
             sqlCommand.ExecuteNonQuery();
             connection.Close();
             return true;
@@ -440,7 +440,7 @@ namespace InstantPaymentHelperUtil
         try
         {
           // On a parse failure the catch leaves TransactionDateTime at DateTime.MinValue.
-          this.TransactionDateTime = DateTime.Parse(TransactionDate + " " + TransactionTime, (IFormatProvider) this.dfi);
+          this.TransactionDateTime = DateTime.Parse(TransactionDate + " " + TransactionTime, this.dfi);
         }
         catch
         {
@@ -548,7 +548,7 @@ namespace InstantPaymentHelperUtil
         {
           // Parsed with "." as the decimal separator. A missing or malformed amount leaves
           // TransactionAmount at 0.
-          this.TransactionAmount = Decimal.Parse(TransactionAmount, (IFormatProvider) this.nfi);
+          this.TransactionAmount = Decimal.Parse(TransactionAmount, this.nfi);
         }
         catch
         {
