@@ -164,7 +164,7 @@ namespace VR_API.PDF
             Font fontBold = new Font(fontFamily, fSize, FontStyle.Bold);
 
             // Row step for 13pt: (int)(13*0.75)=9, plus 9, gives 18 points.
-            int pLength = (int)((double)fSize * 0.75) + 6 + 3;
+            int pLength = (int)(fSize * 0.75) + 6 + 3;
             StringFormat format = new StringFormat();
 
             string tonStr = string.Empty;
@@ -218,7 +218,7 @@ namespace VR_API.PDF
             Font fontBold = new Font("Tahoma", fSize, FontStyle.Bold);
 
             // 20pt gives (int)15 + 9 = 24 points for the total row.
-            int pLength = (int)((double)fSize * 0.75) + 6 + 3;
+            int pLength = (int)(fSize * 0.75) + 6 + 3;
             StringFormat format = new StringFormat();
 
             // Draw Total Name
@@ -257,7 +257,7 @@ namespace VR_API.PDF
             float fSize = 14f;
             Font fontRegular = new Font(fontFamily, fSize, FontStyle.Regular);
 
-            int pLength = (int)((double)fSize * 0.75) + 6 + 3;
+            int pLength = (int)(fSize * 0.75) + 6 + 3;
             // h adds up the height but is not read afterwards; only the pointer counts.
             int h = pLength;
             StringFormat format = new StringFormat();
@@ -296,7 +296,7 @@ namespace VR_API.PDF
             float fSize = 14f;
             Font fontRegular = new Font(fontFamily, fSize, FontStyle.Regular);
 
-            int pLength = (int)((double)fSize * 0.75) + 6 + 3;
+            int pLength = (int)(fSize * 0.75) + 6 + 3;
             int h = pLength;
             StringFormat format = new StringFormat();
 
@@ -340,7 +340,7 @@ namespace VR_API.PDF
             Font fontRegular = new Font(fontFamily, fSize, FontStyle.Regular);
 
             // Footer row step starts at 12pt: 9 + 9 = 18 and grows by one point after each line.
-            int pLength = (int)((double)fSize * 0.75) + 6 + 3;
+            int pLength = (int)(fSize * 0.75) + 6 + 3;
             StringFormat format = new StringFormat();
 
             format.Alignment = StringAlignment.Near;
@@ -372,7 +372,7 @@ namespace VR_API.PDF
             Font fontRegular = new Font(fontFamily, fSize, FontStyle.Regular);
 
             // Single centred line; step (int)9.75 + 2 = 11 points.
-            int pLength = (int)((double)fSize * 0.75) + 2;
+            int pLength = (int)(fSize * 0.75) + 2;
             StringFormat format = new StringFormat();
 
             format.Alignment = StringAlignment.Center;
@@ -401,7 +401,7 @@ namespace VR_API.PDF
 
             // FSIZE - Subheader
             float fSizeSubHeader = 11f;
-            int pLength = (int)((double)fSizeSubHeader * 0.75) + 6;
+            int pLength = (int)(fSizeSubHeader * 0.75) + 6;
 
             // FONT Regular - Subheader
             fontRegular = new Font(fontFamily, fSizeSubHeader, FontStyle.Regular);
@@ -434,7 +434,7 @@ namespace VR_API.PDF
             Font fontRegular = new Font(fontFamily, fSize, FontStyle.Regular);
 
             // 12pt gives 9 + 6 = 15 points per centred header line.
-            int pLength = (int)((double)fSize * 0.75) + 6;
+            int pLength = (int)(fSize * 0.75) + 6;
             int h = pLength;
             StringFormat format = new StringFormat();
 

@@ -150,7 +150,7 @@ namespace VR_API.PDF
             this.rect.Location = new PointF(5, this.pointer);
 
             // Uses the shared 13pt font size: 9 + 9 = 18 points per row.
-            int iblock = (int)((double)this.fontSize * 0.75) + 6 + 3;
+            int iblock = (int)(this.fontSize * 0.75) + 6 + 3;
 
             StringFormat format = new StringFormat();
 
@@ -196,7 +196,7 @@ namespace VR_API.PDF
 
             float fSize = 20f;
             // The font is fontBoldHeader at 22pt, but the step is computed for 20pt (24 points).
-            int iblock = (int)((double)fSize * 0.75) + 6 + 3;
+            int iblock = (int)(fSize * 0.75) + 6 + 3;
             StringFormat format = new StringFormat();
 
             // Draw Total Name
@@ -232,7 +232,7 @@ namespace VR_API.PDF
 
             float fSize = 14f;
 
-            int iblock = (int)((double)fSize * 0.75) + 6 + 3;
+            int iblock = (int)(fSize * 0.75) + 6 + 3;
 
             int h = iblock;
             StringFormat format = new StringFormat();
@@ -269,7 +269,7 @@ namespace VR_API.PDF
             this.rect.Location = new PointF(5, this.pointer);
 
             float fSize = 14f;
-            int iblock = (int)((double)fSize * 0.75) + 6 + 3;
+            int iblock = (int)(fSize * 0.75) + 6 + 3;
 
             int h = iblock;
             StringFormat format = new StringFormat();
@@ -310,7 +310,7 @@ namespace VR_API.PDF
             this.rect.Location = new PointF(5, this.pointer);
 
             float fSize = 12f;
-            int iblock = (int)((double)fSize * 0.75) + 6 + 3;
+            int iblock = (int)(fSize * 0.75) + 6 + 3;
 
             StringFormat format = new StringFormat();
 
@@ -341,7 +341,7 @@ namespace VR_API.PDF
             this.rect.Location = new PointF(5, this.pointer);
 
             float fSize = 13f;
-            int iblock = (int)((double)fSize * 0.75) + 2;
+            int iblock = (int)(fSize * 0.75) + 2;
 
             StringFormat format = new StringFormat();
 
@@ -372,7 +372,7 @@ namespace VR_API.PDF
             float fSizeSubHeader = 11f;
             // Spacing is computed for 11pt, but the subheadings are drawn with the 13pt shared
             // font.
-            int pLength = (int)((double)fSizeSubHeader * 0.75) + 6;
+            int pLength = (int)(fSizeSubHeader * 0.75) + 6;
 
             rc.Offset(0, 30);
             this.pointer += 30;
@@ -400,7 +400,7 @@ namespace VR_API.PDF
 
             float fSize = 12f;
 
-            int iblock = (int)((double)fSize * 0.75) + 6;
+            int iblock = (int)(fSize * 0.75) + 6;
             // b adds up the height but is not read afterwards.
             int b = iblock;
 
