@@ -344,12 +344,12 @@ namespace VR_API.PDF
             StringFormat format = new StringFormat();
 
             format.Alignment = StringAlignment.Near;
-            foreach (var str in footer)
+            foreach (var line in footer)
             {
                 this.rect.Offset(0, pLength);
                 if (draw)
                 {
-                    this.pdf.DrawString(str, fontRegular, Brushes.Black, this.rect, format);
+                    this.pdf.DrawString(line, fontRegular, Brushes.Black, this.rect, format);
                 }
 
                 // The step is increased before it is added to the pointer, so the pointer moves
@@ -439,14 +439,14 @@ namespace VR_API.PDF
             StringFormat format = new StringFormat();
 
             format.Alignment = StringAlignment.Center;
-            foreach (var str in header.HeaderSectionText)
+            foreach (var line in header.HeaderSectionText)
             {
                 h += pLength;
                 this.pointer += pLength;
                 this.rect.Offset(0, pLength);
                 if (draw)
                 {
-                    this.pdf.DrawString(str, fontRegular, Brushes.Black, this.rect, format);
+                    this.pdf.DrawString(line, fontRegular, Brushes.Black, this.rect, format);
                 }
             }
         }

@@ -315,12 +315,12 @@ namespace VR_API.PDF
             StringFormat format = new StringFormat();
 
             format.Alignment = StringAlignment.Near;
-            foreach (var str in footer)
+            foreach (var line in footer)
             {
                 this.rect.Offset(0, iblock);
                 if (draw)
                 {
-                    this.pdf.DrawString(str, this.font, Brushes.Black, this.rect, format);
+                    this.pdf.DrawString(line, this.font, Brushes.Black, this.rect, format);
                 }
 
                 // Grows by one each line, as in PDF_V3; the returned value becomes the bottom
@@ -407,14 +407,14 @@ namespace VR_API.PDF
             StringFormat format = new StringFormat();
 
             format.Alignment = StringAlignment.Center;
-            foreach (var str in header.HeaderSectionText)
+            foreach (var line in header.HeaderSectionText)
             {
                 b += iblock;
                 this.pointer += iblock;
                 this.rect.Offset(0, iblock);
                 if (draw)
                 {
-                    this.pdf.DrawString(str, this.font, Brushes.Black, this.rect, format);
+                    this.pdf.DrawString(line, this.font, Brushes.Black, this.rect, format);
                 }
             }
         }
