@@ -120,14 +120,14 @@ namespace PosEcrDll
             }
             return hex.ToString();
         }
-        private void Log(string str)
+        private void Log(string message)
         {
-            Trace.WriteLine("POSECRDLL:" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff") + ":" + str);
+            Trace.WriteLine("POSECRDLL:" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff") + ":" + message);
         }
 
-        private void Log(string str, byte[] binMsg, int length)
+        private void Log(string message, byte[] binMsg, int length)
         {            
-            Log(str + ByteArrayToString(binMsg, length));
+            Log(message + ByteArrayToString(binMsg, length));
         }
 
         /// <summary>
