@@ -61,17 +61,17 @@ namespace Albeno.Pos.Configuration
 
         public byte[] ToArray()
         {
-            byte[] array = new byte[Length];
+            byte[] result = new byte[Length];
 
             int position = 0;
 
             foreach (byte[] builder in appends)
             {
-                System.Array.Copy(builder, 0, array, position, builder.Length);
+                System.Array.Copy(builder, 0, result, position, builder.Length);
                 position += builder.Length;
             }
 
-            return array;
+            return result;
         }
     }
 }
