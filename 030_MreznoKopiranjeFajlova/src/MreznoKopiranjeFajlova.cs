@@ -424,16 +424,16 @@ namespace MreznoKopiranjeFajlova
         {
             string opisGreske = opisJedneGreskePriKopiranjuFajlova(greskaNaMrezi, porukeInstaliranjeNaMrezi, jezikPoruke);
             string poslatVreme = logFajlUpisPrikaz.nadjiDatumIVreme();
-            string poslatVreme1 = poslatVreme;
-            poslatVreme1 = poslatVreme1 + " " + opisGreske + "\r\n";
-            poslatVreme1 = poslatVreme1 + poslatVreme;
-            poslatVreme1 = poslatVreme1 + porukeInstaliranjeNaMrezi.porukaNijeUspeloKopiranjeNaMrezi(jezikPoruke, imeKompjutera);
-            logFajlUpisPrikaz.upisivanjeULog(poslatVreme1, false, true);
+            string porukaZaLog = poslatVreme;
+            porukaZaLog = porukaZaLog + " " + opisGreske + "\r\n";
+            porukaZaLog = porukaZaLog + poslatVreme;
+            porukaZaLog = porukaZaLog + porukeInstaliranjeNaMrezi.porukaNijeUspeloKopiranjeNaMrezi(jezikPoruke, imeKompjutera);
+            logFajlUpisPrikaz.upisivanjeULog(porukaZaLog, false, true);
             if (!vidljivGUI)
             {
                 if (zakacenaKonzola)
                 {
-                    Console.WriteLine(poslatVreme1);
+                    Console.WriteLine(porukaZaLog);
                 }
             }
         }
@@ -442,16 +442,16 @@ namespace MreznoKopiranjeFajlova
         {
             string opisGreske = opisJedneGreskePriKopiranjuFajlova(greskaNaMrezi, porukeInstaliranjeNaMrezi, jezikPoruke);
             string poslatVreme = logFajlUpisPrikaz.nadjiDatumIVreme();
-            string poslatVreme1 = poslatVreme;
-            poslatVreme1 = poslatVreme1 + " " + opisGreske + "\r\n";
-            poslatVreme1 = poslatVreme1 + poslatVreme;
-            poslatVreme1 = poslatVreme1 + porukeInstaliranjeNaMrezi.porukaNePostojiMrezniFolder(jezikPoruke, odredisniFolder);
-            logFajlUpisPrikaz.upisivanjeULog(poslatVreme1, false, true);
+            string porukaZaLog = poslatVreme;
+            porukaZaLog = porukaZaLog + " " + opisGreske + "\r\n";
+            porukaZaLog = porukaZaLog + poslatVreme;
+            porukaZaLog = porukaZaLog + porukeInstaliranjeNaMrezi.porukaNePostojiMrezniFolder(jezikPoruke, odredisniFolder);
+            logFajlUpisPrikaz.upisivanjeULog(porukaZaLog, false, true);
             if (!vidljivGUI)
             {
                 if (zakacenaKonzola)
                 {
-                    Console.WriteLine(poslatVreme1);
+                    Console.WriteLine(porukaZaLog);
                 }
             }
         }
