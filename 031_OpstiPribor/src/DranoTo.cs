@@ -23,15 +23,14 @@ namespace OpstiPribor
 
         public string VratiEnkriptovaniPodatak(string xText)
         {
-            string input = xText;
             string inputToSave = string.Empty;
             string oneChar = string.Empty;
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             int vrednost = 0;
-            for (int i = 0; i < input.Length; i++)
+            for (int i = 0; i < xText.Length; i++)
             {
                 // bacam prvi karakter
-                vrednost = Convert.ToChar(input[i].ToString());
+                vrednost = Convert.ToChar(xText[i].ToString());
                 // prvi karakter sa kojim se mnozi je 7
                 vrednost = vrednost * 7;
                 inputToSave = vrednost.ToString();
@@ -45,7 +44,7 @@ namespace OpstiPribor
 
                 sb.Append(oneChar);
                 // dodam to - za razdvajanje stvari da bi lakse skinuo stavku
-                if (i < input.Length - 1)
+                if (i < xText.Length - 1)
                     sb.Append("-");
             }
 
@@ -93,11 +92,9 @@ namespace OpstiPribor
 
             SecureString secureSifra = new SecureString();
 
-            string pom = sifra;
-
-            for (int i = 0; i < pom.Length; i++)
+            for (int i = 0; i < sifra.Length; i++)
             {
-                char slovo = pom[i];
+                char slovo = sifra[i];
                 secureSifra.AppendChar(slovo);
             }
 
