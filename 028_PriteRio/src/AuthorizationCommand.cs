@@ -197,16 +197,16 @@ namespace PriteRio
                     // still returns the rest of the reply.
                     try
                     {
-                        List<EodTotal> list = new List<EodTotal>();
+                        List<EodTotal> totals = new List<EodTotal>();
                         EodTotal total = new EodTotal();
-                        foreach (PosEcrDll.EodTotal current in ecrReply.EodTotals)
+                        foreach (PosEcrDll.EodTotal ecrTotal in ecrReply.EodTotals)
                         {
                             total = new EodTotal();
-                            total.CurrencyCode = current.CurrencyCode;
-                            total.Total = current.Total;                            
-                            list.Add(total);
+                            total.CurrencyCode = ecrTotal.CurrencyCode;
+                            total.Total = ecrTotal.Total;                            
+                            totals.Add(total);
                         }
-                        response.EodTotals = list;
+                        response.EodTotals = totals;
                     }
                     catch { }
 
