@@ -735,9 +735,9 @@ namespace OpstiPribor
             // Throws if the log file does not exist yet, so the log must already have been created
             // through upisivanjeULog with jesteZaLogFajl true before this is called. The noviLogl
             // flag is not read here.
-            string text = File.ReadAllText(putanjaLogFajl);
-            int pozicijaElevated = text.IndexOf("(UAC-ELEVATED-TO-");
-            int pozicijaCanceled = text.IndexOf("(UAC-CANCELED)");
+            string sadrzajLoga = File.ReadAllText(putanjaLogFajl);
+            int pozicijaElevated = sadrzajLoga.IndexOf("(UAC-ELEVATED-TO-");
+            int pozicijaCanceled = sadrzajLoga.IndexOf("(UAC-CANCELED)");
             // Appends only when the log text contains the marker "(UAC-ELEVATED-TO-" and does not
             // contain "(UAC-CANCELED)". The search is ordinal and case-sensitive, so the markers
             // must match exactly. The UAC messages in PorukeInstaliranjeNaMrezi write
