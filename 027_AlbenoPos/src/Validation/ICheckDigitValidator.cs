@@ -1,10 +1,15 @@
-using System;
-
-namespace Albeno.Pos.Validation {
-    interface ICheckDigitValidator {
+namespace Albeno.Pos.Validation
+{
+    /// <summary>
+    /// Takes the control digit as a byte and the weighted sum already calculated.
+    /// </summary>
+    interface ICheckDigitValidator
+    {
         /// <summary>
-        /// Parameter types match the ExtractControl result and the ISumCalculator.Calculate result.
+        /// Validates the specified check.
         /// </summary>
-        bool Validate(byte check, Int32 sum);
+        /// <param name="check">The check.</param>
+        /// <param name="sum">The sum.</param>
+        bool Validate(byte check, int sum);         
     }
 }

@@ -1,8 +1,14 @@
-namespace Albeno.Pos.Validation {
-    internal interface IDigitCalculator {
+namespace Albeno.Pos.Validation
+{
+    /// <summary>
+    /// Maps one digit byte to one byte, so results must fit 0 to 255.
+    /// </summary>
+    interface IDigitCalculator
+    {
         /// <summary>
-        /// Takes and returns a byte, so every result must fit 0 to 255.
+        /// Calculates the specified input.
         /// </summary>
-        byte Calculate(byte input);
+        /// <param name="input">The input.</param>
+        byte Calculate(byte input);      
     }
 }

@@ -1,13 +1,24 @@
-using System;
 using System.Collections.Generic;
 
-namespace Albeno.Pos.Validation {
-    interface IDigitsExtractor {
-        IList<byte> ExtractArray(String input);
+namespace Albeno.Pos.Validation
+{
+    /// <summary>
+    /// ExtractArray and ExtractControl both read the same input string: ExtractArray returns its
+    /// digits and ExtractControl its control digit.
+    /// </summary>
+    interface IDigitsExtractor
+    {
+        /// <summary>
+        /// Extracts the array.
+        /// </summary>
+        /// <param name="input">The input.</param>
+        IList<byte> ExtractArray(string input);
+
 
         /// <summary>
-        /// The control digit is returned apart from ExtractArray's list, as a single byte.
+        /// Extracts the control.
         /// </summary>
-        byte ExtractControl(String input);
+        /// <param name="input">The input.</param>
+        byte ExtractControl(string input);    
     }
 }

@@ -1,10 +1,10 @@
-using System;
-
-namespace Albeno.Pos.Validation {
-    interface IStringValidator {
-        /// <summary>
-        /// Handling of null or empty input is up to each implementation.
-        /// </summary>
-        Boolean Validate(String input);
+namespace Albeno.Pos.Validation
+{
+    /// <summary>
+    /// Returns a single pass or fail flag for the whole input string.
+    /// </summary>
+    interface IStringValidator
+    {
+        bool Validate(string input);
     }
 }

@@ -1,11 +1,12 @@
-using System;
 using System.Collections.Generic;
 
-namespace Albeno.Pos.Validation {
-    interface ISumCalculator {
-        /// <summary>
-        /// The Int32 result lets a sum of byte digits exceed 255 without narrowing.
-        /// </summary>
-        Int32 Calculate(IList<byte> input);
+namespace Albeno.Pos.Validation
+{
+    /// <summary>
+    /// Sums digit bytes into an int, so a long list cannot overflow a byte.
+    /// </summary>
+    interface ISumCalculator
+    {
+        int Calculate(IList<byte> input);
     }
 }
