@@ -1,12 +1,11 @@
-using System;
-
-namespace WebServiceBonitet {
+namespace WebServiceBonitet
+{
     /// <summary>
-    /// Get-only members, so callers cannot change Url or MethodName through this interface.
+    /// Url and MethodName are read-only here; implementers decide how they are built.
     /// </summary>
-    interface IHttpWebRequestParameter {
-        String Url { get; }
-
-        String MethodName { get; }
+    internal interface IHttpWebRequestParameter
+    {
+        string Url { get; }
+        string MethodName { get; }
     }
 }

@@ -1,13 +1,14 @@
-using System;
 using System.Collections.Generic;
 
-namespace WebServiceBonitet {
+namespace WebServiceBonitet
+{
     /// <summary>
-    /// Declares its own MethodName; it does not extend IHttpWebRequestParameter.
+    /// GetSoapStringParameter returns an ordered list of parameters, not a keyed map.
     /// </summary>
-    interface ISoapGenerator {
+    internal interface ISoapGenerator
+    {
         IList<SoapStringParameter> GetSoapStringParameter { get; }
 
-        String MethodName { get; }
+        string MethodName { get; }
     }
 }

@@ -1,11 +1,12 @@
-using System;
 using System.Collections.Generic;
 
-namespace WebServiceBonitet {
-    interface ISoapParameterGenerator: IHttpWebRequestParameter {
-        /// <summary>
-        /// Dictionary keys are unique, so each parameter name can appear only once.
-        /// </summary>
-        Dictionary<String, String> GetDictionary { get; }
+namespace WebServiceBonitet
+{
+    /// <summary>
+    /// GetDictionary keys must be unique, so duplicate parameter names cannot be expressed.
+    /// </summary>
+    internal interface ISoapParameterGenerator : IHttpWebRequestParameter
+    {
+        Dictionary<string, string> GetDictionary { get; }        
     }
 }
