@@ -1,15 +1,16 @@
-namespace Albeno.Pos.UI.Forms {
-    internal enum PosTerminalButtonChoiceType  {
-        /// <summary>
-        /// None is 0, so an unassigned field of this type reads as None.
-        /// </summary>
-        None,
-		
-		Sales,
-		Installments,
-		Gift,
-		VoidLast,
-		ConfirmTransaction,
-		CheckState,
+namespace Albeno.Pos.UI.Forms
+{
+    /// <summary>
+    /// Card terminal action chosen by button.
+    /// </summary>
+    internal enum PosTerminalButtonChoiceType
+    { 
+        None = 0,
+        Sales = 1,
+        Installments = 2,
+        Gift = 3,
+        VoidLast = 4,
+        ConfirmTransaction = 5,
+        CheckState = 6
     }
 }

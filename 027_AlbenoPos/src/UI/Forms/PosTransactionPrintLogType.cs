@@ -1,10 +1,10 @@
 namespace Albeno.Pos.UI.Forms
 {
-    enum PosTransactionPrintLogType
-    {
-        /// <summary>
-        /// Default = 0 is also the value of an unassigned field of this type.
-        /// </summary>
+    /// <summary>
+    /// TidDistinct prints the log with terminal identifiers kept distinct.
+    /// </summary>
+    internal enum PosTransactionPrintLogType
+    { 
         Default = 0,
         TidDistinct = 1
     }

@@ -1,9 +1,14 @@
-namespace Albeno.Pos.UI.Forms {
+using System;
+
+namespace Albeno.Pos.UI.Forms
+{
     /// <summary>
-    /// No member is 0, so an unassigned field matches none of these values.
+    /// Values are explicit codes, so renumbering or reordering members changes what gets stored or
+    /// sent.
     /// </summary>
-    internal enum ProcessAdvancesType {
-		Fiscalize = 915,
+    internal enum ProcessAdvancesType
+    {
+        Fiscalize = 915,
         Void = 909,
         VoidedAdvance = 9999
     }

@@ -1,9 +1,11 @@
-namespace Albeno.Pos.UI.Forms {
-    internal enum ThreeStateResultType {
-        /// <summary>
-        /// Cancel is 0, so an unset result reads as Cancel, not Ok.
-        /// </summary>
-        Cancel,
+namespace Albeno.Pos.UI.Forms
+{
+    /// <summary>
+    /// Special is a third outcome beside Ok and Cancel, for dialogs offering an extra choice.
+    /// </summary>
+    internal enum ThreeStateResultType
+    {
+        Cancel, 
         Ok,
         Special
     }

@@ -1,8 +1,10 @@
-namespace Albeno.Pos.UI.Forms {
-    internal enum VoucherLocalCheckStatus {
-        /// <summary>
-        /// StatusOk is 0, so an unassigned status reads as usable, not Blocked.
-        /// </summary>
+namespace Albeno.Pos.UI.Forms
+{
+    /// <summary>
+    /// StatusOk is the default value, so an unset status reads as Ok.
+    /// </summary>
+    internal enum VoucherLocalCheckStatus
+    {
         StatusOk,
         Blocked,
         Used

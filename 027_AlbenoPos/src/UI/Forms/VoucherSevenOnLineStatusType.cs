@@ -1,10 +1,10 @@
-namespace Albeno.Pos.UI.Forms {
-    internal enum VoucherSevenOnLineStatusType {
+namespace Albeno.Pos.UI.Forms
+{
+    internal enum VoucherSevenOnLineStatusType
+    {
         /// <summary>
-        /// An unassigned field reads as OnLineOK, not as one of the error states.
+        /// OnLineOkWithError is separate from OnLineOK and from OnLineServerError.
         /// </summary>
-        OnLineOK = 0,
-        OnLineServerError = 1,
-        OnLineOkWithError = 2
+        OnLineOK, OnLineServerError, OnLineOkWithError
     }
 }
