@@ -1,9 +1,10 @@
+using System;
+using Albeno.Pos.Hosts;
+using Albeno.Pos;
 namespace Albeno.Pos.Hosts
 {
-    using System;
-
     /// <summary>
-    /// Serializable so these till figures can be copied with .NET serialization.
+    /// Snapshot of cash and deposit balances, serializable so it can be stored or passed on.
     /// </summary>
     [Serializable]
     class CheckStatusCash

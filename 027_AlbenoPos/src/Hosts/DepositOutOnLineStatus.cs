@@ -1,14 +1,12 @@
 using System;
+using Albeno.Pos;
+using Albeno.Pos.Hosts;
 
 namespace Albeno.Pos.Hosts
 {
     internal class DepositOutOnLineStatus : IDepositOutOnLineStatus
     {
-        /// <summary>
-        /// Odgovornost ove metode je da se ne obavi depoziti out ispod dozvoljenoj satnici
-        /// FiscalizationDepozitOutHourAllowed u staticItems
-        /// </summary>
-        private Host host;
+        Host host;
 
         internal DepositOutOnLineStatus(Host host)
         {
@@ -16,24 +14,19 @@ namespace Albeno.Pos.Hosts
         }
 
         /// <summary>
-        /// Allows deposit-out only from the configured hour onward, by the local clock. Values
-        /// above 23 are capped at 23, and a negative value always allows it. With 18, 17:59 gives
-        /// false and 18:00 gives true.
+        /// Allows the withdrawal once the hour reaches the configured value. A negative value
+        /// allows it at any time, and values above 23 are capped at 23.
         /// </summary>
         public bool AllowInitialDepositWithDraw()
         {
-            var fiscalizationDepozitOutHourAllowed =
-                host.StaticItems.GetInteger(StaticItemType.FiscalizationDepozitOutHourAllowed);
-
-            if (fiscalizationDepozitOutHourAllowed > 23)
-                fiscalizationDepozitOutHourAllowed = 23;
-
-            var ts = DateTime.Now.TimeOfDay;
-            if (fiscalizationDepozitOutHourAllowed < 0 || ts.Hours >= fiscalizationDepozitOutHourAllowed)
+            int timeAllowed = host.StaticItems.GetInteger(StaticItemType.FiscalizationDepozitOutHourAllowed);
+            if (timeAllowed > 23)
+                timeAllowed = 23;
+            TimeSpan now = DateTime.Now.TimeOfDay;
+            if (timeAllowed < 0 || now.Hours >= timeAllowed)
             {
                 return true;
             }
-
             return false;
         }
     }

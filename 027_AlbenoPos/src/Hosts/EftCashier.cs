@@ -1,9 +1,9 @@
 namespace Albeno.Pos.Hosts
 {
     /// <summary>
-    /// Both credentials are fixed at construction and stay unchanged through the readonly fields.
+    /// Cashier credentials for the card terminal. They cannot be changed after creation.
     /// </summary>
-    class EftCashier
+    internal class EftCashier
     {
         readonly string cashierId;
         readonly string password;
@@ -11,17 +11,23 @@ namespace Albeno.Pos.Hosts
         public EftCashier(string cashierId, string password)
         {
             this.cashierId = cashierId;
-            this.password  = password;
+            this.password = password;
         }
 
         public string CashierId
         {
-            get { return cashierId; }
+            get
+            {
+                return this.cashierId;
+            }
         }
 
         public string Password
         {
-            get { return password; }
+            get
+            {
+                return this.password;
+            }
         }
     }
 }

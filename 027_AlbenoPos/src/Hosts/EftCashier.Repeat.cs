@@ -1,9 +1,9 @@
 namespace Albeno.Pos.Hosts
 {
     /// <summary>
-    /// Cashier credentials for the card terminal. They cannot be changed after creation.
+    /// Both credentials are fixed at construction and stay unchanged through the readonly fields.
     /// </summary>
-    internal class EftCashier
+    class EftCashier
     {
         readonly string cashierId;
         readonly string password;
@@ -11,23 +11,17 @@ namespace Albeno.Pos.Hosts
         public EftCashier(string cashierId, string password)
         {
             this.cashierId = cashierId;
-            this.password = password;
+            this.password  = password;
         }
 
         public string CashierId
         {
-            get
-            {
-                return this.cashierId;
-            }
+            get { return cashierId; }
         }
 
         public string Password
         {
-            get
-            {
-                return this.password;
-            }
+            get { return password; }
         }
     }
 }

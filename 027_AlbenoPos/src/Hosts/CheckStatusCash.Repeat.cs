@@ -1,10 +1,9 @@
-using System;
-using Albeno.Pos.Hosts;
-using Albeno.Pos;
 namespace Albeno.Pos.Hosts
 {
+    using System;
+
     /// <summary>
-    /// Snapshot of cash and deposit balances, serializable so it can be stored or passed on.
+    /// Serializable so these till figures can be copied with .NET serialization.
     /// </summary>
     [Serializable]
     class CheckStatusCash

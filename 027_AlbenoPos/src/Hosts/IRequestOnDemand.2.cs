@@ -1,8 +1,0 @@
-namespace Albeno.Pos.Hosts
-{
-    internal interface IRequestOnDemand
-    {
-        bool Request();
-        bool RequestSingle(byte id);
-    }
-}
