@@ -1,41 +1,30 @@
-using System.Data.SqlClient;
-using Albeno.Pos.Hosts;
-using Microsoft.Win32;
-
-namespace Albeno.Pos.Devices
-{
+namespace Albeno.Pos.Devices {
     /// <summary>
-    /// Daily debit and refund totals with their counts. All four start at zero and setters accept
-    /// any value.
+    /// Holds debit and refund totals and counts; nothing here checks or computes the values.
     /// </summary>
-    internal class DailyStatistics : IDailyStatistics
-    {
-		public decimal DebitTotal
-		{
-			get { return debitTotal;		}
-			set { debitTotal = value;	}
-		}
-		public int DebitCount
-		{
-			get { return debitCount;	}
-			set { debitCount = value; }
-		}
-		public decimal RefundTotal
-		{
-			get { return refundTotal;		}
-			set { refundTotal = value;	}
-		}
-		public int RefundCount
-		{
-			get { return refundCount;	}
-			set { refundCount = value;	}
-		}
-       
-		
-		decimal debitTotal = 0;
-		int debitCount = 0;
-		decimal refundTotal = 0;
-		int refundCount = 0;
+    class DailyStatistics : IDailyStatistics {
+        private decimal debitTotal = 0;
+        public decimal DebitTotal {
+            get { return debitTotal; }
+            set { debitTotal = value; }
+        }
 
+        private int debitCount = 0;
+        public int DebitCount {
+            get { return debitCount; }
+            set { debitCount = value; }
+        }
+
+        private decimal refundTotal = 0;
+        public decimal RefundTotal {
+            get { return refundTotal; }
+            set { refundTotal = value; }
+        }
+
+        private int refundCount = 0;
+        public int RefundCount {
+            get { return refundCount; }
+            set { refundCount = value; }
+        }
     }
 }

@@ -1,28 +1,22 @@
 using System.Collections.Specialized;
-using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Hosts;
-using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.Formats;
-using Albeno.StartLife;
 
-namespace Albeno.Pos.Devices
-{
+namespace Albeno.Pos.Devices {
     /// <summary>
-    /// Hands back a slip built elsewhere: the same collection on every call, whatever the slip
-    /// number.
+    /// Returns the same prepared lines for every slip number, so N slips print N identical copies.
     /// </summary>
-    internal class NonFiscalPrintInstant : INonFiscalPrintManager
-    {
-        private readonly StringCollection strings;
+    class NonFiscalPrintInstant : INonFiscalPrintManager {
+        readonly StringCollection strings = null;
 
-        internal NonFiscalPrintInstant(StringCollection strings)
-        {
+        internal NonFiscalPrintInstant(StringCollection strings) {
             this.strings = strings;
         }
 
-        public StringCollection PrintSlip(int brojSlipa)
-        {
+        #region INonFiscalPrintManager Members
+
+        public StringCollection PrintSlip(int brojSlipa) {
             return strings;
         }
+
+        #endregion
     }
 }

@@ -1,17 +1,17 @@
 using System.Collections.Specialized;
-using Albeno.Pos.Hosts;
-using Albeno.Pos.UI.Forms;
 
-namespace Albeno.Pos.Devices
-{
+namespace Albeno.Pos.Devices {
     /// <summary>
-    /// Used when no close-day slip should be printed; PrintSlip always returns null.
+    /// Day-end printer that has nothing to print. Its null makes NonFiscalSlip.Print skip the slip
+    /// and report success.
     /// </summary>
-    internal class NonFiscalPrintNullCloseDay : INonFiscalPrintManager
-    {
-        public StringCollection PrintSlip(int brojSlipa)
-        {
-            return (StringCollection)null;
+    class NonFiscalPrintNullCloseDay : INonFiscalPrintManager {
+        #region INonFiscalPrintManager Members
+
+        public StringCollection PrintSlip(int brojSlipa) {
+            return null;
         }
+
+        #endregion
     }
 }

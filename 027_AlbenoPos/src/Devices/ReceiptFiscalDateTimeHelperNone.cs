@@ -24,4 +24,5 @@ namespace Albeno.Pos.Devices
         }
         #endregion
     }
+
 }

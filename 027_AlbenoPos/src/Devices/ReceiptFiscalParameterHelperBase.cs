@@ -117,4 +117,5 @@ namespace Albeno.Pos.Devices
         }
         #endregion
     }
+
 }

@@ -21,4 +21,5 @@ namespace Albeno.Pos.Devices
         }
         #endregion
     }
+
 }

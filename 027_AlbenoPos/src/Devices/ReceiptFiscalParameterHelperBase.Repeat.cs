@@ -117,5 +117,4 @@ namespace Albeno.Pos.Devices
         }
         #endregion
     }
-
 }

@@ -21,5 +21,4 @@ namespace Albeno.Pos.Devices
         }
         #endregion
     }
-
 }

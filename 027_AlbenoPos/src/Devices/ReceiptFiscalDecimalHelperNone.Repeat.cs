@@ -24,5 +24,4 @@ namespace Albeno.Pos.Devices
         }
         #endregion
     }
-
 }
