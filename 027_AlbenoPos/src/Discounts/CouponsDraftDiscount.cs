@@ -1,9 +1,7 @@
-using Albeno.Pos.UI.Controls;
-
 namespace Albeno.Pos.Discounts
 {
     /// <summary>
-    /// CouponValue is the draft total that earns one coupon in CouponsDraftReceiptModifier.
+    /// Ovaj se model koristi za popuste koji stavljaju kuponske stavke u draft.
     /// </summary>
     public class CouponsDraftDiscount
     {
@@ -16,7 +14,14 @@ namespace Albeno.Pos.Discounts
             this.description = description;
         }
 
-        public decimal CouponValue { get { return couponValue; } }
-        public string Description { get { return description; } }
+        public decimal CouponValue
+        {
+            get { return couponValue; }
+        }
+
+        public string Description
+        {
+            get { return description; }
+        }
     }
 }

@@ -1,10 +1,9 @@
-using System.Collections.Generic;
-
 namespace Albeno.Pos.Discounts
 {
+    using System.Collections.Generic;
+
     /// <summary>
-    /// Each listed trade item carries its own per-unit CouponValue, used by
-    /// CouponsSingleTradeItemReceiptModifier.
+    /// Ovaj se model koristi za popuste koji daju kupone za vise trgovackih artikala.
     /// </summary>
     public class CouponsSingleTradeItemDiscount
     {
@@ -17,7 +16,14 @@ namespace Albeno.Pos.Discounts
             this.tradeItems = new List<TradeItem>();
         }
 
-        public IList<TradeItem> TradeItems { get { return tradeItems; } }
-        public string Description { get { return description; } }
+        public IList<TradeItem> TradeItems
+        {
+            get { return tradeItems; }
+        }
+
+        public string Description
+        {
+            get { return description; }
+        }
     }
 }

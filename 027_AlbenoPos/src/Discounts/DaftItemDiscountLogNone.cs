@@ -1,16 +1,10 @@
 namespace Albeno.Pos.Discounts
 {
-    /// <summary>
-    /// No-op log for callers that need only the answer.
-    /// </summary>
-    internal class DaftItemDiscountLogNone : IDaftItemDiscountLog
+    class DaftItemDiscountLogNone : IDaftItemDiscountLog
     {
-        #region IDaftItemDiscountLog Members
-
         public void Add()
         {
+            //do nothing
         }
-
-        #endregion
     }
 }

@@ -1,9 +1,10 @@
+using System.Collections.Generic;
+
 namespace Albeno.Pos.Discounts
 {
-    using System.Collections.Generic;
-
     /// <summary>
-    /// Ovaj se model koristi za popuste koji daju kupone za vise trgovackih artikala.
+    /// Each listed trade item carries its own per-unit CouponValue, used by
+    /// CouponsSingleTradeItemReceiptModifier.
     /// </summary>
     public class CouponsSingleTradeItemDiscount
     {
@@ -16,14 +17,7 @@ namespace Albeno.Pos.Discounts
             this.tradeItems = new List<TradeItem>();
         }
 
-        public IList<TradeItem> TradeItems
-        {
-            get { return tradeItems; }
-        }
-
-        public string Description
-        {
-            get { return description; }
-        }
+        public IList<TradeItem> TradeItems { get { return tradeItems; } }
+        public string Description { get { return description; } }
     }
 }

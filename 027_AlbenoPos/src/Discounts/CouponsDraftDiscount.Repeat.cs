@@ -1,7 +1,9 @@
+using Albeno.Pos.UI.Controls;
+
 namespace Albeno.Pos.Discounts
 {
     /// <summary>
-    /// Ovaj se model koristi za popuste koji stavljaju kuponske stavke u draft.
+    /// CouponValue is the draft total that earns one coupon in CouponsDraftReceiptModifier.
     /// </summary>
     public class CouponsDraftDiscount
     {
@@ -14,14 +16,7 @@ namespace Albeno.Pos.Discounts
             this.description = description;
         }
 
-        public decimal CouponValue
-        {
-            get { return couponValue; }
-        }
-
-        public string Description
-        {
-            get { return description; }
-        }
+        public decimal CouponValue { get { return couponValue; } }
+        public string Description { get { return description; } }
     }
 }

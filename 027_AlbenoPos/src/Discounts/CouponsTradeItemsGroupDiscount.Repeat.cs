@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+using Albeno.Pos.UI.Controls;
+
 namespace Albeno.Pos.Discounts
 {
-    using System.Collections.Generic;
-
     /// <summary>
-    /// Ovaj se model koristi za popuste koji daju kupone za grupu trgovackih artikala.
+    /// One coupon per whole CouponValue of the listed items' fiscal value, issued only when every
+    /// listed item is on the draft.
     /// </summary>
     public class CouponsTradeItemsGroupDiscount
     {
@@ -18,19 +20,9 @@ namespace Albeno.Pos.Discounts
             this.tradeItems = new List<TradeItem>();
         }
 
-        public decimal CouponValue
-        {
-            get { return couponValue; }
-        }
+        public decimal CouponValue { get { return couponValue; } }
+        public string Description { get { return description; } }
+        public IList<TradeItem> TradeItems { get { return tradeItems; } }
 
-        public string Description
-        {
-            get { return description; }
-        }
-
-        public IList<TradeItem> TradeItems
-        {
-            get { return tradeItems; }
-        }
     }
 }
