@@ -1,68 +1,65 @@
+using System;
 using System.Collections;
 
 namespace Albeno.Pos
 {
+    /// <summary>
+    /// A named product group bound to one quick-key number, with its own shortcut list.
+    /// </summary>
     public class Group
     {
-        #region Fields (3) 
-
         public string Name;
         public int Quick;
-        public ShortcutCollection Shortcuts = new ShortcutCollection();
-
-        #endregion Fields 
-
-        #region Constructors (1) 
+        public ShortcutCollection Shortcuts;
 
         public Group(string name, int quick)
         {
-            Name = name;
-            Quick = quick;
-        }
+            this.Shortcuts = new ShortcutCollection();
 
-        #endregion Constructors 
+            this.Name = name;
+            this.Quick = quick;
+        }
     }
 
     /// <summary>
-    /// Keeps groups in insertion order. Quicks maps each Quick key to that group's position in the
-    /// list.
+    /// Groups keyed by quick number. Quicks maps each quick number to the group's index in List.
     /// </summary>
-    public class GroupCollection : CollectionBase
+    public class GroupCollection : System.Collections.CollectionBase
     {
-        #region Fields (1) 
-
-        public SortedList Quicks = new SortedList();
-
-        #endregion Fields 
-
-        #region Methods (1) 
-
-        // Public Methods (1) 
-
         public void Add(Group item)
         {
-            // Null items and groups whose Quick is already used are dropped silently. Stored
-            // positions stay correct only while nothing is removed from the list.
-            if (item != null && !Quicks.Contains(item.Quick))
+            if (item != null)
             {
-                Quicks.Add(item.Quick, List.Count);
-                List.Add(item);
+                // A null item or a duplicate quick number is dropped silently, and the first group
+                // added for a number wins.
+                if (!Quicks.Contains(item.Quick))
+                {
+                    // The index is recorded before the add, so it equals the new item's position.
+                    Quicks.Add(item.Quick, List.Count);
+
+                    List.Add(item);
+                }
             }
         }
 
-        #endregion Methods 
-
-        #region Properties (1) 
-
+        /// <summary>
+        /// An out-of-range index returns null instead of throwing.
+        /// </summary>
         public Group this[int index]
         {
             get
             {
-                // An out-of-range index returns null instead of throwing.
-                return index <= -1 || index >= List.Count ? null : (Group)List[index];
+                if (index > -1 && index < List.Count)
+                {
+                    return (Group)List[index];
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
-        #endregion Properties 
+        public SortedList Quicks = new SortedList();
     }
 }

@@ -1,10 +1,11 @@
 using System;
+using System.Windows.Forms;
 
 namespace Albeno.Pos
 {
     /// <summary>
-    /// Signals IdleTimeout after a period of inactivity; CountDown exposes the configured countdown
-    /// value.
+    /// Raises IdleTimeout after inactivity between Start and Stop. CountDown exposes the remaining
+    /// count.
     /// </summary>
     public interface IIdleManager
     {

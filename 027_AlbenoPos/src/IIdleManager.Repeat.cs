@@ -1,11 +1,10 @@
 using System;
-using System.Windows.Forms;
 
 namespace Albeno.Pos
 {
     /// <summary>
-    /// Raises IdleTimeout after inactivity between Start and Stop. CountDown exposes the remaining
-    /// count.
+    /// Signals IdleTimeout after a period of inactivity; CountDown exposes the configured countdown
+    /// value.
     /// </summary>
     public interface IIdleManager
     {
