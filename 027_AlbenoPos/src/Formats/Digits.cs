@@ -71,12 +71,12 @@ namespace Albeno.Pos.Formats
         /// </summary>
         public static void Initialize(int languageId)
         {
-            if (languageId == 4 || languageId == 11)
+            if (languageId == (int)Languages.Serbian || languageId == (int)Languages.Macedonian)
             {
                 local = local4;
                 localFull = localFull4;
             }
-            else if (languageId == 1)
+            else if (languageId == (int)Languages.English)
             {
                 local = local1;
                 localFull = localFull1;
