@@ -24,7 +24,7 @@ namespace Albeno.Pos.Discounts {
                 return 0;
             }
 
-            if (item.OriginOff == 99)
+            if (item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice)
                 return 0;
 
             if (item.LoyaltyCardNumberDiscountApplied && !allowDiscountOnRegularDiscount) {
