@@ -165,13 +165,13 @@ namespace Albeno.Pos.Hosts
                     {
                         string itemTagFiscal = string.Empty;
                         string stampaTab = string.Empty;
-                        string text = string.Empty;
-                        int point2 = 0;
+                        string transactionCode = string.Empty;
+                        int pointLoyalty = 0;
                         int kasir_prodavac = 0;
                         string kasir_prodavac_naziv = string.Empty;
-                        string invoicenumber = string.Empty;
-                        bool flag = false;
-                        decimal total = 0m;
+                        string brojKartice = string.Empty;
+                        bool hasDeposit = false;
+                        decimal placenobonusBodovima = 0m;
                         decimal zbirFormula = 0m;
                         Guid guidReceiptHeader = Guid.Empty;
                         // Every header column is read in its own try so a missing column or a
@@ -291,8 +291,8 @@ namespace Albeno.Pos.Hosts
                                 (decimal)dataRow[5], (decimal)dataRow[7], (decimal)dataRow[6], (int)dataRow[8],
                                 (int)dataRow[2], (int)dataRow[3], (bool)dataRow[9], Converter.Convert2Decimal(dataRow["Poreska_Stopa"]),
                                 Converter.Convert2Int(dataRow["Tarifa_Fiskalna"]), dataRow["BarKod"].ToString(), dataRow["JME"].ToString(),
-                                Converter.Convert2Datum(dataRow["datumRacuna"].ToString()), invoicenumber, point2,
-                                text, flag, total, itemTagFiscal, stampaTab.ToString(), kasir_prodavac, kasir_prodavac_naziv,
+                                Converter.Convert2Datum(dataRow["datumRacuna"].ToString()), brojKartice, pointLoyalty,
+                                transactionCode, hasDeposit, placenobonusBodovima, itemTagFiscal, stampaTab.ToString(), kasir_prodavac, kasir_prodavac_naziv,
                                 zbirFormula, neaktivan_7893, new DraftItemNullFlags(), new DraftPropertyItem()));
                         }
                         // Payments are replaced, not merged, with the rows of the third result
@@ -301,8 +301,8 @@ namespace Albeno.Pos.Hosts
                         foreach (DataRow dataRow2 in dataSet.Tables[2].Rows)
                         {
                             int zbirnaSifra = (int)dataRow2["ZbirnaSifra"];
-                            int num = int.Parse(dataRow2["Sifra_VrstaPlacanja"].ToString());
-                            string num2 = dataRow2["Naziv_VrstaPlacanja"].ToString();
+                            int paymentCode = int.Parse(dataRow2["Sifra_VrstaPlacanja"].ToString());
+                            string paymentName = dataRow2["Naziv_VrstaPlacanja"].ToString();
                             PaymentType paymentType;
                             // Group code 1 is cash, 2 is cheque and every other value, including
                             // unknown ones, is treated as card.
@@ -321,7 +321,7 @@ namespace Albeno.Pos.Hosts
                             // Column 4 of the payment row is taken as the amount by position.
                             decimal amount = (decimal)dataRow2[4];
                             PaymentType type = paymentType;
-                            payments.Add(new PaymentInfo(new Payment(num, amount, type), num2));
+                            payments.Add(new PaymentInfo(new Payment(paymentCode, amount, type), paymentName));
                         }
                         // No mobile-app data is read from this document, so an empty response
                         // object is attached.
@@ -467,7 +467,7 @@ namespace Albeno.Pos.Hosts
                         string transactionCode = string.Empty;
                         // The deposit flag from the header; a missing column or non-bit value
                         // means no deposit on the receipt.
-                        bool flag = false;
+                        bool hasDeposit = false;
                         decimal placenobonusBodovima = new decimal(0);
                         try
                         {
@@ -487,11 +487,11 @@ namespace Albeno.Pos.Hosts
                         }
                         try
                         {
-                            flag = (bool)dataSet.Tables[1].Rows[0]["imamKaucijuNaRacunu"];
+                            hasDeposit = (bool)dataSet.Tables[1].Rows[0]["imamKaucijuNaRacunu"];
                         }
                         catch
                         {
-                            flag = false;
+                            hasDeposit = false;
                         }
                         try
                         {
@@ -678,7 +678,7 @@ namespace Albeno.Pos.Hosts
                                 (int)dataRow[2], (int)dataRow[3], (bool)dataRow[9], Converter.Convert2Decimal(dataRow["Poreska_Stopa"]),
                                 Converter.Convert2Int(dataRow["Tarifa_Fiskalna"]), dataRow["BarKod"].ToString(), dataRow["JME"].ToString(),
                                 Converter.Convert2Datum(dataRow["datumRacuna"].ToString()), brojKartice,
-                                pointLoyalty, transactionCode, flag, placenobonusBodovima, itemTagFiscal,
+                                pointLoyalty, transactionCode, hasDeposit, placenobonusBodovima, itemTagFiscal,
                                 stampaTab.ToString(), fk_KasirProdavac, kasirProdavac, zbirFormula,neaktivan_7893, draftItemFlags,draftPropertyItem));
                         }
                         // Unlike the document-based overloads, the mobile-app data is built from
@@ -1216,17 +1216,17 @@ namespace Albeno.Pos.Hosts
                     errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                     if (errors.Ptr == 0)
                     {
-                        long num1 = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
-                        int num2 = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
-                        int num3 = 0;
+                        long documentId = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
+                        int documentTypeId = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
+                        int itemsWritten = 0;
                         foreach (Basket.Item ib in basket.Items)
                         {
                             sqlCommand.CommandText = "sp_posVirmanKrajStavka";
                             // Parameters are rebuilt per item because the discount-log call below
                             // clears them for its own procedure.
                             sqlCommand.Parameters.Clear();
-                            sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
-                            sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = num2;
+                            sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
+                            sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = documentTypeId;
                             sqlCommand.Parameters.Add("@sifra_Preduzeca", SqlDbType.Int).Value = unit;
                             sqlCommand.Parameters.Add("@fk_PoslovnaGodina", SqlDbType.Int).Value = year;
                             sqlCommand.Parameters.Add("@fk_OrgJed", SqlDbType.Int).Value = sector;
@@ -1245,9 +1245,9 @@ namespace Albeno.Pos.Hosts
                             if (Logger.Log.IsDebugEnabled)
                             {
                                 Logger.Log.DebugFormat("Executing sp_posVirmanKrajStavka, @fk_Dokument = {0}, @fk_VrstaDokumenta = {1}, @fk_Artikal = {2}, @Kolicina = {3}, @CenaBezPopusta = {4}, @ProcenatPopusta = {5}, @ProdajnaCena = {6}, @Fk_PoreskaStopaDatum = {7}, @Fk_EanArtikla = {8}",
-                                num1, num2, ib.Ptr, ib.Count, ib.Price, ib.Off, ib.PriceOff, ib.Tariff, ib.Ean);
+                                documentId, documentTypeId, ib.Ptr, ib.Count, ib.Price, ib.Off, ib.PriceOff, ib.Tariff, ib.Ean);
                             }
-                            ++num3;
+                            ++itemsWritten;
                             sqlCommand.Parameters["@fk_Artikal"].Value = ib.Ptr;
                             sqlCommand.Parameters["@Kolicina"].Value = ib.Count;
                             sqlCommand.Parameters["@CenaBezPopusta"].Value = ib.Price;
@@ -1255,8 +1255,8 @@ namespace Albeno.Pos.Hosts
                             sqlCommand.Parameters["@ProdajnaCena"].Value = ib.PriceOff;
                             sqlCommand.Parameters["@Fk_PoreskaStopaDatum"].Value = ib.Tariff;
                             sqlCommand.Parameters["@Fk_EanArtikla"].Value = ib.Ean;
-                            // num3 counts items written so far, so only the last item sends true.
-                            sqlCommand.Parameters["@DaLiPoslednja"].Value = num3 == basket.Items.Count;
+                            // itemsWritten counts items written so far, so only the last item sends true.
+                            sqlCommand.Parameters["@DaLiPoslednja"].Value = itemsWritten == basket.Items.Count;
                             sqlCommand.ExecuteNonQuery();
                             if (long.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString()) != 0L)
                             {
@@ -1278,7 +1278,7 @@ namespace Albeno.Pos.Hosts
                                 {
                                     sqlCommand.CommandText = "sp_InsertZalihaStavkaDokLogAkcija";
                                     sqlCommand.Parameters.Clear();
-                                    sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
+                                    sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
                                     sqlCommand.Parameters.Add("@fk_ZalihaStavkaDokNova", SqlDbType.BigInt).Value = newRecordIdZaliha;
                                     sqlCommand.Parameters.Add("@fk_Artikal", SqlDbType.Int).Value = ib.Ptr;
                                     // The log rows are written with user id 1, not the cashier.
@@ -1312,7 +1312,7 @@ namespace Albeno.Pos.Hosts
                             }
                         }
                         // Set before commit; on failure the basket keeps its previous value.
-                        basket.DropServer = num1;
+                        basket.DropServer = documentId;
                         Logger.Log.Debug("Commiting server transaction. Closing server connection.");
                         sqlTransaction.Commit();
                         sqlConnection.Close();
@@ -1381,17 +1381,17 @@ namespace Albeno.Pos.Hosts
                     errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                     if (errors.Ptr == 0)
                     {
-                        var num1 = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
-                        var num2 = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
+                        var documentId = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
+                        var documentTypeId = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
                         // Assigned before the items are written, so after a rollback the basket
                         // still holds the id of the rolled-back header.
-                        basket.DropServer = num1;
+                        basket.DropServer = documentId;
                         foreach (var ib in basket.Items)
                         {
                             sqlCommand.CommandText = "sp_posProfakturaStavka";
                             sqlCommand.Parameters.Clear();
-                            sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
-                            sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = num2;
+                            sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
+                            sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = documentTypeId;
                             sqlCommand.Parameters.Add("@sifra_Preduzeca", SqlDbType.Int).Value = unit;
                             sqlCommand.Parameters.Add("@fk_PoslovnaGodina", SqlDbType.Int).Value = year;
                             sqlCommand.Parameters.Add("@fk_OrgJed", SqlDbType.Int).Value = sector;
@@ -1429,7 +1429,7 @@ namespace Albeno.Pos.Hosts
                                 {
                                     sqlCommand.CommandText = "sp_InsertZalihaStavkaDokLogAkcija";
                                     sqlCommand.Parameters.Clear();
-                                    sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
+                                    sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
                                     sqlCommand.Parameters.Add("@fk_ZalihaStavkaDokNova", SqlDbType.BigInt).Value = newRecordIdZaliha;
                                     sqlCommand.Parameters.Add("@fk_Artikal", SqlDbType.Int).Value = ib.Ptr;
                                     sqlCommand.Parameters.Add("@kor_id", SqlDbType.Int).Value = 1;
@@ -1529,17 +1529,17 @@ namespace Albeno.Pos.Hosts
                     errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                     if (errors.Ptr == 0)
                     {
-                        var num1 = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
-                        var num2 = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
+                        var documentId = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
+                        var documentTypeId = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
                         // Assigned before the items are written, so after a rollback the basket
                         // still holds the id of the rolled-back header.
-                        basket.DropServer = num1;
+                        basket.DropServer = documentId;
                         foreach (var ib in basket.Items)
                         {
                             sqlCommand.CommandText = storedprocedureDetails;
                             sqlCommand.Parameters.Clear();
-                            sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
-                            sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = num2;
+                            sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
+                            sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = documentTypeId;
                             sqlCommand.Parameters.Add("@sifra_Preduzeca", SqlDbType.Int).Value = unit;
                             sqlCommand.Parameters.Add("@fk_PoslovnaGodina", SqlDbType.Int).Value = year;
                             sqlCommand.Parameters.Add("@fk_OrgJed", SqlDbType.Int).Value = sector;
@@ -1582,7 +1582,7 @@ namespace Albeno.Pos.Hosts
                                 {
                                     sqlCommand.CommandText = "sp_InsertZalihaStavkaDokLogAkcija";
                                     sqlCommand.Parameters.Clear();
-                                    sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
+                                    sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
                                     sqlCommand.Parameters.Add("@fk_ZalihaStavkaDokNova", SqlDbType.BigInt).Value = newRecordIdZaliha;
                                     sqlCommand.Parameters.Add("@fk_Artikal", SqlDbType.Int).Value = ib.Ptr;
                                     sqlCommand.Parameters.Add("@kor_id", SqlDbType.Int).Value = 1;
@@ -1775,7 +1775,7 @@ namespace Albeno.Pos.Hosts
                         int fk_KasirProdavac = 0;
                         string kasirProdavac = string.Empty;
                         string transactionCode = string.Empty;
-                        bool flag = false;
+                        bool hasDeposit = false;
                         decimal placenobonusBodovima = new decimal(0);
                         decimal placenobonusBodovimaNoZone = new decimal(0);
                         try
@@ -1973,7 +1973,7 @@ namespace Albeno.Pos.Hosts
                                 (int)dataRow[2], (int)dataRow[3], (bool)dataRow[9], Converter.Convert2Decimal(dataRow["Poreska_Stopa"]),
                                 Converter.Convert2Int(dataRow["Tarifa_Fiskalna"]), dataRow["BarKod"].ToString(), dataRow["JME"].ToString(),
                                 Converter.Convert2Datum(dataRow["datumRacuna"].ToString()), brojKartice,
-                                pointLoyalty, transactionCode, flag, placenobonusBodovima, itemTagFiscal,
+                                pointLoyalty, transactionCode, hasDeposit, placenobonusBodovima, itemTagFiscal,
                                 stampaTab.ToString(), fk_KasirProdavac, kasirProdavac, placenobonusBodovimaNoZone, neaktivan_7893,
                                 new DraftItemNullFlags(), new DraftPropertyItem()));
                         }
@@ -1987,8 +1987,8 @@ namespace Albeno.Pos.Hosts
                         foreach (DataRow dataRow2 in dataSet.Tables[2].Rows)
                         {
                             int groupCode = (int)dataRow2["ZbirnaSifra"];
-                            int num = int.Parse(dataRow2["Sifra_VrstaPlacanja"].ToString());
-                            string num2 = dataRow2["Naziv_VrstaPlacanja"].ToString();
+                            int paymentCode = int.Parse(dataRow2["Sifra_VrstaPlacanja"].ToString());
+                            string paymentName = dataRow2["Naziv_VrstaPlacanja"].ToString();
                             PaymentType paymentType;
                             switch (groupCode)
                             {
@@ -2005,7 +2005,7 @@ namespace Albeno.Pos.Hosts
                             decimal amount = (decimal)dataRow2[4];
                             PaymentType type = paymentType;
 
-                            var paymant = new PaymentInfo(new Payment(num, amount, type), num2);
+                            var paymant = new PaymentInfo(new Payment(paymentCode, amount, type), paymentName);
                             if (hasTID && dataRow2["ID_Transakcije_IK"] != DBNull.Value)
                             {
                                 paymant.Transaction_ID = dataRow2["ID_Transakcije_IK"].ToString();
@@ -2221,17 +2221,17 @@ namespace Albeno.Pos.Hosts
                         // The date is shown as dd.MM.yyyy, followed by column 12 in brackets when
                         // it is not NULL.
                         var date = dateTime.ToString("dd.MM.yyyy") + (dataRow.IsNull(12) ? string.Empty : (" [" + dataRow[12].ToString() + "]"));
-                        object obj;
+                        string amountText;
                         if (!dataRow.IsNull(17))
                         {
-                            decimal num = decimal.Parse(dataRow[17].ToString());
-                            obj = num.ToString("N2", Formats.Digits.LocalFull);
+                            decimal amount = decimal.Parse(dataRow[17].ToString());
+                            amountText = amount.ToString("N2", Formats.Digits.LocalFull);
                         }
                         else
                         {
-                            obj = null;
+                            amountText = null;
                         }
-                        resultCollection.Add(new Search.Result(ptr, ptr2, date, (string)obj, new object[] { dataRow[5].ToString(), dataRow["MAX_DUPD"] }, (PartnerInfo)null));
+                        resultCollection.Add(new Search.Result(ptr, ptr2, date, amountText, new object[] { dataRow[5].ToString(), dataRow["MAX_DUPD"] }, (PartnerInfo)null));
                     }
                     return (results.Count > 0) ? null : new Errors(70);
                 }
@@ -2343,17 +2343,17 @@ namespace Albeno.Pos.Hosts
                         int ptr = int.Parse(dataRow[0].ToString());
                         int ptr2 = int.Parse(dataRow[1].ToString());
                         string description = dataRow[2].ToString();
-                        object obj;
+                        string amountText;
                         if (!dataRow.IsNull(3))
                         {
-                            decimal num = decimal.Parse(dataRow[3].ToString());
-                            obj = num.ToString("N2", Formats.Digits.LocalFull);
+                            decimal amount = decimal.Parse(dataRow[3].ToString());
+                            amountText = amount.ToString("N2", Formats.Digits.LocalFull);
                         }
                         else
                         {
-                            obj = null;
+                            amountText = null;
                         }                        
-                        resultCollection.Add(new Search.Result(ptr, ptr2, description, (string)obj, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
+                        resultCollection.Add(new Search.Result(ptr, ptr2, description, amountText, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
                     }
                     return (results.Count > 0) ? null : new Errors(70);
                 }
@@ -2452,17 +2452,17 @@ namespace Albeno.Pos.Hosts
                         int ptr = int.Parse(dataRow[0].ToString());
                         int ptr2 = int.Parse(dataRow[1].ToString());
                         string description = dataRow[2].ToString();
-                        object obj;
+                        string amountText;
                         if (!dataRow.IsNull(3))
                         {
-                            decimal num = decimal.Parse(dataRow[3].ToString());
-                            obj = num.ToString("N2", Formats.Digits.LocalFull);
+                            decimal amount = decimal.Parse(dataRow[3].ToString());
+                            amountText = amount.ToString("N2", Formats.Digits.LocalFull);
                         }
                         else
                         {
-                            obj = null;
+                            amountText = null;
                         }
-                        resultCollection.Add(new Search.Result(ptr, ptr2, description, (string)obj, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
+                        resultCollection.Add(new Search.Result(ptr, ptr2, description, amountText, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
                     }
                     return (results.Count > 0) ? null : new Errors(70);
                 }
@@ -2573,17 +2573,17 @@ namespace Albeno.Pos.Hosts
 
                     foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[1].Rows)
                     {
-                        Decimal num = Fiscals.CountSafe(decimal.Parse(dataRow[1].ToString()));
+                        Decimal quantity = Fiscals.CountSafe(decimal.Parse(dataRow[1].ToString()));
 
                         // For frozen documents a quantity whose text form is longer than five
                         // characters is rejected with message 205.
                         if (itemFrozen
-                            && Fiscals.Count(num).Length > 5)
+                            && Fiscals.Count(quantity).Length > 5)
                         {
                             return new Errors(Strings.List[205]);
                         }
                         // Prices are rounded to two decimals before the item is built.
-                        Basket.Item basketItem = new Basket.Item(int.Parse(dataRow[0].ToString()), num,
+                        Basket.Item basketItem = new Basket.Item(int.Parse(dataRow[0].ToString()), quantity,
                             Math.Round(decimal.Parse(dataRow[2].ToString()), 2), Math.Round(decimal.Parse(dataRow[3].ToString()), 2), 
                             Math.Round(decimal.Parse(dataRow[4].ToString()), 2), int.Parse(dataRow[5].ToString()), int.Parse(dataRow[6].ToString()));
 
@@ -2874,8 +2874,8 @@ namespace Albeno.Pos.Hosts
 						int ptr = Converter.Convert2Int(dataRow[0]);
 						int ptr2 = Converter.Convert2Int(dataRow[0]);
 						string description = dataRow[2].ToString();
-						decimal num = Converter.Convert2Decimal(dataRow[3]);
-						string total = num.ToString("0.00", Formats.Digits.Local);
+						decimal amount = Converter.Convert2Decimal(dataRow[3]);
+						string total = amount.ToString("0.00", Formats.Digits.Local);
 						// The extra array is read by position elsewhere, so its order must not
 						// change.
 						object[] optionals = new object[]
@@ -2984,8 +2984,8 @@ namespace Albeno.Pos.Hosts
 						int ptr = Converter.Convert2Int(dataRow[0]);
 						int ptr2 = Converter.Convert2Int(dataRow[0]);
 						string description = dataRow[2].ToString();
-						decimal num = Converter.Convert2Decimal(dataRow[3]);
-						string total = num.ToString("0.00", Formats.Digits.Local);
+						decimal amount = Converter.Convert2Decimal(dataRow[3]);
+						string total = amount.ToString("0.00", Formats.Digits.Local);
 						// Two more values than in the plain advance list; the order is positional.
 						object[] optionals = new object[]
 							{
@@ -3369,13 +3369,13 @@ namespace Albeno.Pos.Hosts
 					errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
 					if (errors.Ptr == 0)
 					{
-						long num1 = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
-						int num2 = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
-						basket.DropServer = num1;
+						long documentId = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
+						int documentTypeId = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
+						basket.DropServer = documentId;
 						sqlCommand.CommandText = storedprocedureDetails;
 						sqlCommand.Parameters.Clear();
-						sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
-						sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = num2;
+						sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
+						sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = documentTypeId;
 						sqlCommand.Parameters.Add("@sifra_Preduzeca", SqlDbType.Int).Value = unit;
 						sqlCommand.Parameters.Add("@fk_PoslovnaGodina", SqlDbType.Int).Value = year;
 						sqlCommand.Parameters.Add("@fk_OrgJed", SqlDbType.Int).Value = sector;
@@ -3583,13 +3583,13 @@ namespace Albeno.Pos.Hosts
 					errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                     if (errors.Ptr == 0)
 					{
-                        long num1 = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
-						int num2 = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
-						basket.DropServer = num1;
+                        long documentId = long.Parse(dataSet.Tables[0].Rows[0][0].ToString());
+						int documentTypeId = int.Parse(dataSet.Tables[0].Rows[0][1].ToString());
+						basket.DropServer = documentId;
 						sqlCommand.CommandText = "sp_posProfakturaStavka";
 						sqlCommand.Parameters.Clear();
-						sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = num1;
-						sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = num2;
+						sqlCommand.Parameters.Add("@fk_Dokument", SqlDbType.BigInt).Value = documentId;
+						sqlCommand.Parameters.Add("@fk_VrstaDokumenta", SqlDbType.Int).Value = documentTypeId;
 						sqlCommand.Parameters.Add("@sifra_Preduzeca", SqlDbType.Int).Value = unit;
 						sqlCommand.Parameters.Add("@fk_PoslovnaGodina", SqlDbType.Int).Value = year;
 						sqlCommand.Parameters.Add("@fk_OrgJed", SqlDbType.Int).Value = sector;
