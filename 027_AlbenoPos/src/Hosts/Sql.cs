@@ -320,8 +320,7 @@ namespace Albeno.Pos.Hosts
                             }
                             // Column 4 of the payment row is taken as the amount by position.
                             decimal amount = (decimal)dataRow2[4];
-                            PaymentType type = paymentType;
-                            payments.Add(new PaymentInfo(new Payment(paymentCode, amount, type), paymentName));
+                            payments.Add(new PaymentInfo(new Payment(paymentCode, amount, paymentType), paymentName));
                         }
                         // No mobile-app data is read from this document, so an empty response
                         // object is attached.
@@ -379,7 +378,7 @@ namespace Albeno.Pos.Hosts
                 sqlDataAdapter.Fill(dataSet);
                 errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                 if (errors.Ptr == 0)
-                    return (Errors)null;
+                    return null;
                 return errors;
             }
             catch (Exception ex)
@@ -415,7 +414,7 @@ namespace Albeno.Pos.Hosts
                 sqlDataAdapter.Fill(dataSet);
                 errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                 if (errors.Ptr == 0)
-                    return (Errors)null;
+                    return null;
                 return errors;
             }
             catch (Exception ex)
@@ -694,7 +693,7 @@ namespace Albeno.Pos.Hosts
                         backs.PIB = groupTaxId;
                         backs.BufferCodeStartLife = bufferCodeStartLife;
                         backs.PaymentBacksSpecial = paymentBacksSpecial;
-                        return (Errors)null;
+                        return null;
                     }
                     errors.Ptr = 126;
                 }
@@ -745,7 +744,7 @@ namespace Albeno.Pos.Hosts
                 errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                 if (errors.Ptr == 0)
                 {
-                    foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+                    foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                     {
                         // Rows with an empty TID are skipped so the list holds only usable ids.
                         if (!string.IsNullOrEmpty(dataRow["TID"].ToString()))
@@ -755,16 +754,16 @@ namespace Albeno.Pos.Hosts
                     // an empty list.
                     if (tidList.Count == 0)
                         return new Errors("Ne postoje zabeleženi TID u logovima za izabrani period.");
-                    return (Errors)null;
+                    return null;
                 }
                 // Any non-zero return code is replaced by 75 before logging, so the log shows 75
                 // and not the procedure's code.
                 errors = new Errors(75);
-                Logger.Log.Error((object)string.Format("GetPosTransactionTidLog() return value not zero {0}, error: {1}", (object)errors.Ptr, (object)errors));
+                Logger.Log.Error(string.Format("GetPosTransactionTidLog() return value not zero {0}, error: {1}", errors.Ptr, errors));
             }
             catch (Exception ex)
             {
-                Logger.Log.Error((object)"Sql.GetPosTransactionTidLog Exception.Error: ", ex);
+                Logger.Log.Error("Sql.GetPosTransactionTidLog Exception.Error: ", ex);
                 errors = new Errors(149);
             }
             return errors;
@@ -797,7 +796,7 @@ namespace Albeno.Pos.Hosts
                 if (errors.Ptr == 0)
                 {
                     AuthorizationReponse authorizationReponse = null;
-                    foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+                    foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                     {
                         authorizationReponse = new AuthorizationReponse();
                         authorizationReponse.AuthorizationCode = dataRow["AuthorizationCode"].ToString();
@@ -839,14 +838,14 @@ namespace Albeno.Pos.Hosts
                     }
                     if (reponses.Count == 0)
                         return new Errors("Ne postoje realizovane POS transakcije za izabrane uslove.");
-                    return (Errors)null;
+                    return null;
                 }
                 errors = new Errors(75);
-                Logger.Log.Error((object)string.Format("sp_GetPosTrTerminalTransakcijaLog() return value not zero {0}, error: {1}", (object)errors.Ptr, (object)errors));
+                Logger.Log.Error(string.Format("sp_GetPosTrTerminalTransakcijaLog() return value not zero {0}, error: {1}", errors.Ptr, errors));
             }
             catch (Exception ex)
             {
-                Logger.Log.Error((object)"Sql.sp_GetPosTrTerminalTransakcijaLog Exception.Error: ", ex);
+                Logger.Log.Error("Sql.sp_GetPosTrTerminalTransakcijaLog Exception.Error: ", ex);
                 errors = new Errors(149);
             }
             return errors;
@@ -876,7 +875,7 @@ namespace Albeno.Pos.Hosts
                 if (errors.Ptr == 0)
                 {
                     AuthorizationReponse authorizationReponse = null;
-                    foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+                    foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                     {
                         authorizationReponse = new AuthorizationReponse();
                         authorizationReponse.TID = dataRow["TID"].ToString();
@@ -894,14 +893,14 @@ namespace Albeno.Pos.Hosts
                     }
                     if (reponses.Count == 0)
                         return new Errors("Nema podataka o zaključku dana za izabrani datum i TID.");
-                    return (Errors)null;
+                    return null;
                 }
                 errors = new Errors(75);
-                Logger.Log.Error((object)string.Format("GetPosCloseDayHeaderLog() return value not zero {0}, error: {1}", (object)errors.Ptr, (object)errors));
+                Logger.Log.Error(string.Format("GetPosCloseDayHeaderLog() return value not zero {0}, error: {1}", errors.Ptr, errors));
             }
             catch (Exception ex)
             {
-                Logger.Log.Error((object)"Sql.sp_GetPosTrTerminalKrajDanaZaglavljeLog Exception.Error: ", ex);
+                Logger.Log.Error("Sql.sp_GetPosTrTerminalKrajDanaZaglavljeLog Exception.Error: ", ex);
                 errors = new Errors(149);
             }
             return errors;
@@ -930,7 +929,7 @@ namespace Albeno.Pos.Hosts
                 if (errors.Ptr == 0)
                 {
                     TotalV3 totalV3 = null;
-                    foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+                    foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                     {
                         totalV3 = new TotalV3();
                         totalV3.AcquirerName = dataRow["TipKartice"].ToString();
@@ -946,14 +945,14 @@ namespace Albeno.Pos.Hosts
                         reponses.TotalV3.Add(totalV3);
                     }
                     // Unlike the other log reads, an empty result still counts as success.
-                    return (Errors)null;
+                    return null;
                 }
                 errors = new Errors(75);
-                Logger.Log.Error((object)string.Format("GetPosCloseDayDetailsLog() return value not zero {0}, error: {1}", (object)errors.Ptr, (object)errors));
+                Logger.Log.Error(string.Format("GetPosCloseDayDetailsLog() return value not zero {0}, error: {1}", errors.Ptr, errors));
             }
             catch (Exception ex)
             {
-                Logger.Log.Error((object)"Sql.sp_GetPosTrTerminalKrajDanaStavkeLog Exception.Error: ", ex);
+                Logger.Log.Error("Sql.sp_GetPosTrTerminalKrajDanaStavkeLog Exception.Error: ", ex);
                 errors = new Errors(149);
             }
             return errors;
@@ -1015,14 +1014,14 @@ namespace Albeno.Pos.Hosts
                             backsVoidHelper.ProfitAppAmount = Converter.Convert2Decimal(dataRow["ProfitAppAmount"]);
                             backsVoidHelper.TransactionIdReference_ProfitApp = Converter.Convert2Long(dataRow["TransactionIdReference"]);
                         }
-                        return (Errors)null;
+                        return null;
                     }
                     errors.Ptr = 70;
                 }
             }
             catch (Exception ex)
             {
-                Logger.Log.Error((object)"Sql.GetRacunZaglavljeProfitAppOnBacks Exception.Error: ", ex);
+                Logger.Log.Error("Sql.GetRacunZaglavljeProfitAppOnBacks Exception.Error: ", ex);
                 errors = new Errors(149);
             }
             return errors;
@@ -1136,7 +1135,7 @@ namespace Albeno.Pos.Hosts
                         Logger.Log.Debug("Commiting server transaction. Closing server connection.");
                         transaction.Commit();
                         connection.Close();
-                        return (Errors)null;
+                        return null;
                     }
                     Logger.Log.Warn("DokumentRazduzenjeAmbasade creation failed.");
                 }
@@ -1316,7 +1315,7 @@ namespace Albeno.Pos.Hosts
                         Logger.Log.Debug("Commiting server transaction. Closing server connection.");
                         sqlTransaction.Commit();
                         sqlConnection.Close();
-                        return (Errors)null;
+                        return null;
                     }
                     Logger.Log.Warn("VirmanZaglavlje creation failed.");
                 }
@@ -1463,7 +1462,7 @@ namespace Albeno.Pos.Hosts
                         }
                         sqlTransaction.Commit();
                         sqlConnection.Close();
-                        return (Errors)null;
+                        return null;
                     }
                 }
                 catch
@@ -1616,7 +1615,7 @@ namespace Albeno.Pos.Hosts
                         }
                         sqlTransaction.Commit();
                         sqlConnection.Close();
-                        return (Errors)null;
+                        return null;
                     }
                 }
                 catch
@@ -2003,9 +2002,8 @@ namespace Albeno.Pos.Hosts
                                     break;
                             }
                             decimal amount = (decimal)dataRow2[4];
-                            PaymentType type = paymentType;
 
-                            var paymant = new PaymentInfo(new Payment(paymentCode, amount, type), paymentName);
+                            var paymant = new PaymentInfo(new Payment(paymentCode, amount, paymentType), paymentName);
                             if (hasTID && dataRow2["ID_Transakcije_IK"] != DBNull.Value)
                             {
                                 paymant.Transaction_ID = dataRow2["ID_Transakcije_IK"].ToString();
@@ -2059,7 +2057,7 @@ namespace Albeno.Pos.Hosts
                         backs.AmbasadePodatak3 = ambasadePodatak3;
                         backs.AmbasadePodatak4 = ambasadePodatak4;
                         backs.NazivPartnerAmbasada = naziv_PartnerAmbasada;
-                        return (Errors)null;
+                        return null;
                     }
                     errors.Ptr = 126;
                 }
@@ -2094,7 +2092,7 @@ namespace Albeno.Pos.Hosts
                 sqlDataAdapter.Fill(dataSet);
                 errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                 if (errors.Ptr == 0)
-                    return (Errors)null;
+                    return null;
                 return errors;
             }
             catch (Exception ex)
@@ -2173,7 +2171,7 @@ namespace Albeno.Pos.Hosts
                 if (errors.Ptr == 0)
                 {
                     basket.Ptr2 = long.Parse(dataSet.Tables[0].Rows[0]["DaniValutacijePartner"].ToString());
-                    return (Errors)null;
+                    return null;
                 }
             }
             catch (Exception ex)
@@ -2213,7 +2211,6 @@ namespace Albeno.Pos.Hosts
                     results.Clear();
                     foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                     {
-                        Search.ResultCollection resultCollection = results;
                         int ptr = int.Parse(dataRow[0].ToString());
                         int ptr2 = int.Parse(dataRow[7].ToString());
                         DateTime dateTime = Converter.Convert2Datum(dataRow[8]);
@@ -2231,7 +2228,7 @@ namespace Albeno.Pos.Hosts
                         {
                             amountText = null;
                         }
-                        resultCollection.Add(new Search.Result(ptr, ptr2, date, amountText, new object[] { dataRow[5].ToString(), dataRow["MAX_DUPD"] }, (PartnerInfo)null));
+                        results.Add(new Search.Result(ptr, ptr2, date, amountText, new object[] { dataRow[5].ToString(), dataRow["MAX_DUPD"] }, null));
                     }
                     return (results.Count > 0) ? null : new Errors(70);
                 }
@@ -2339,7 +2336,6 @@ namespace Albeno.Pos.Hosts
                     }
                     foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                     {
-                        Search.ResultCollection resultCollection = results;
                         int ptr = int.Parse(dataRow[0].ToString());
                         int ptr2 = int.Parse(dataRow[1].ToString());
                         string description = dataRow[2].ToString();
@@ -2353,7 +2349,7 @@ namespace Albeno.Pos.Hosts
                         {
                             amountText = null;
                         }                        
-                        resultCollection.Add(new Search.Result(ptr, ptr2, description, amountText, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
+                        results.Add(new Search.Result(ptr, ptr2, description, amountText, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
                     }
                     return (results.Count > 0) ? null : new Errors(70);
                 }
@@ -2448,7 +2444,6 @@ namespace Albeno.Pos.Hosts
                     }
                     foreach (DataRow dataRow in dataSet.Tables[0].Rows)
                     {
-                        Search.ResultCollection resultCollection = results;
                         int ptr = int.Parse(dataRow[0].ToString());
                         int ptr2 = int.Parse(dataRow[1].ToString());
                         string description = dataRow[2].ToString();
@@ -2462,7 +2457,7 @@ namespace Albeno.Pos.Hosts
                         {
                             amountText = null;
                         }
-                        resultCollection.Add(new Search.Result(ptr, ptr2, description, amountText, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
+                        results.Add(new Search.Result(ptr, ptr2, description, amountText, new object[] { dataRow[4].ToString(), int.Parse(dataRow[5].ToString()) }, partnerInfo));
                     }
                     return (results.Count > 0) ? null : new Errors(70);
                 }
@@ -2571,7 +2566,7 @@ namespace Albeno.Pos.Hosts
                         itemFrozen = true;
                     }
 
-                    foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[1].Rows)
+                    foreach (DataRow dataRow in dataSet.Tables[1].Rows)
                     {
                         Decimal quantity = Fiscals.CountSafe(decimal.Parse(dataRow[1].ToString()));
 
@@ -2626,7 +2621,7 @@ namespace Albeno.Pos.Hosts
 
                         basket.Items.Add(basketItem);
                     }
-                    return (Errors)null;
+                    return null;
                 }
             }
             catch
@@ -2706,7 +2701,7 @@ namespace Albeno.Pos.Hosts
                 errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                 if (errors.Ptr == 0)
                 {
-                    errors = (Errors)null;
+                    errors = null;
                 }
                 sqlTransaction.Commit();
                 sqlConnection.Close();
@@ -2772,7 +2767,7 @@ namespace Albeno.Pos.Hosts
                 errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                 if (errors.Ptr == 0)
                 {
-                    errors = (Errors)null;
+                    errors = null;
                 }
                 sqlTransaction.Commit();
                 sqlConnection.Close();
@@ -2826,7 +2821,7 @@ namespace Albeno.Pos.Hosts
 				if (errors.Ptr == 0)
 				{
 					advanceItemCollection.Clear();
-					foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+					foreach (DataRow dataRow in dataSet.Tables[0].Rows)
 					{
 						advanceItemCollection.Add(new Albeno.Pos.UI.Forms.AdvanceItem(Converter.Convert2Int(dataRow[1]),
 								 dataRow[2].ToString(), dataRow[3].ToString(), dataRow[4].ToString(), Converter.Convert2Decimal(dataRow[5]),
@@ -2867,9 +2862,8 @@ namespace Albeno.Pos.Hosts
 				if (errors.Ptr == 0)
 				{
 					results.Clear();
-					foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+					foreach (DataRow dataRow in dataSet.Tables[0].Rows)
 					{
-						Search.ResultCollection resultCollection = results;
 						// Both ids come from column 0.
 						int ptr = Converter.Convert2Int(dataRow[0]);
 						int ptr2 = Converter.Convert2Int(dataRow[0]);
@@ -2890,7 +2884,7 @@ namespace Albeno.Pos.Hosts
                                 string.Empty,
                                 dataRow[8].ToString()
 							};
-						resultCollection.Add(new Search.Result(ptr, ptr2, description, total, optionals));
+						results.Add(new Search.Result(ptr, ptr2, description, total, optionals));
 					}
 					return (results.Count > 0) ? null : new Errors(70);
 				}
@@ -2935,7 +2929,7 @@ namespace Albeno.Pos.Hosts
 				if (errors.Ptr == 0)
 				{
 					advanceItemCollection.Clear();
-					foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+					foreach (DataRow dataRow in dataSet.Tables[0].Rows)
 					{
 						advanceItemCollection.Add(new Albeno.Pos.UI.Forms.AdvanceItem(Converter.Convert2Int(dataRow[1]),
 								 dataRow[2].ToString(), dataRow[3].ToString(), dataRow[4].ToString(), Converter.Convert2Decimal(dataRow[5]),
@@ -2978,9 +2972,8 @@ namespace Albeno.Pos.Hosts
 				if (errors.Ptr == 0)
 				{
 					results.Clear();
-					foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+					foreach (DataRow dataRow in dataSet.Tables[0].Rows)
 					{
-						Search.ResultCollection resultCollection = results;
 						int ptr = Converter.Convert2Int(dataRow[0]);
 						int ptr2 = Converter.Convert2Int(dataRow[0]);
 						string description = dataRow[2].ToString();
@@ -3001,7 +2994,7 @@ namespace Albeno.Pos.Hosts
                                 dataRow[9],
                                 dataRow[11].ToString()
 							};
-						resultCollection.Add(new Search.Result(ptr, ptr2, description, total, optionals));
+						results.Add(new Search.Result(ptr, ptr2, description, total, optionals));
 					}
 					return (results.Count > 0) ? null : new Errors(70);
 				}
@@ -3101,7 +3094,7 @@ namespace Albeno.Pos.Hosts
                         Logger.Log.Debug("Commiting server transaction. Closing server connection.");
                         sqlTransaction.Commit();
                         sqlConnection.Close();
-                        return (Errors)null;
+                        return null;
                     }
                     else
                     {
@@ -3216,7 +3209,7 @@ namespace Albeno.Pos.Hosts
                         Logger.Log.Debug("Commiting server transaction. Closing server connection.");
                         sqlTransaction.Commit();
                         sqlConnection.Close();
-                        return (Errors)null;
+                        return null;
                     }
                     else
                     {
@@ -3268,7 +3261,7 @@ namespace Albeno.Pos.Hosts
 				if (errors.Ptr == 0)
 				{
 					results.Clear();
-					foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+					foreach (DataRow dataRow in dataSet.Tables[0].Rows)
 					{
 						int ptr;
 						try
@@ -3410,7 +3403,7 @@ namespace Albeno.Pos.Hosts
 						}
 						sqlTransaction.Commit();
 						sqlConnection.Close();
-						return (Errors)null;
+						return null;
 					}
 				}
 				catch
@@ -3454,7 +3447,7 @@ namespace Albeno.Pos.Hosts
                 var dataSet = new DataSet();
 
                 adapter.Fill(dataSet);
-                return (Errors)null;
+                return null;
             }
             catch (Exception ex)
             {
@@ -3618,7 +3611,7 @@ namespace Albeno.Pos.Hosts
 						}
 						sqlTransaction.Commit();
 						sqlConnection.Close();
-						return (Errors)null;
+						return null;
 					}
 				}
 				catch (Exception ex)
@@ -3673,7 +3666,7 @@ namespace Albeno.Pos.Hosts
 				if (errors.Ptr == 0)
 				{
 					results.Clear();
-					foreach (DataRow dataRow in (InternalDataCollectionBase)dataSet.Tables[0].Rows)
+					foreach (DataRow dataRow in dataSet.Tables[0].Rows)
 					{
 						// Keyed by article id, so a duplicate article in the rows throws and ends
 						// the call.
@@ -3824,7 +3817,7 @@ namespace Albeno.Pos.Hosts
 					ticket.Shift = (short)dataRow[4];
 					ticket.Time = (DateTime)dataRow[5];
 					ticket.User = (int)dataRow[2];
-					return (Errors)null;
+					return null;
                 } else {
                     // try login cashier on point with manually logged on back-office
                     if (unconditionalServerWorkRegistrationCheck
@@ -3917,7 +3910,7 @@ namespace Albeno.Pos.Hosts
                 errors.Ptr = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
                 if (errors.Ptr == 0)
                 {
-                    errors = (Errors)null;
+                    errors = null;
                 }
                 sqlTransaction.Commit();
                 sqlConnection.Close();
