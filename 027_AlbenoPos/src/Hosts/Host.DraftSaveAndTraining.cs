@@ -77,8 +77,8 @@ namespace Albeno.Pos.Hosts
         {
             SetBacksReturnedGoods setbackRg = null;
             Guid guid = Guid.Empty;
-            Guid guid2 = Guid.Empty;
-            short num = 0;
+            Guid backsReceiptGuid = Guid.Empty;
+            short backsFlag = 0;
 
             try
             {
@@ -88,15 +88,15 @@ namespace Albeno.Pos.Hosts
                 if (setbackRg.ReturnedGoods != null)
                 {
                     guid = draft.GuidHeaderReceipt;
-                    guid2 = setbackRg.ReturnedGoods.GuidReceiptBacksNew;
-                    num = (short)setbackRg.BacksFlag;
+                    backsReceiptGuid = setbackRg.ReturnedGoods.GuidReceiptBacksNew;
+                    backsFlag = (short)setbackRg.BacksFlag;
                 }
             }
             catch
             {
                 guid = Guid.Empty;
-                guid2 = Guid.Empty;
-                num = 0;
+                backsReceiptGuid = Guid.Empty;
+                backsFlag = 0;
             }
 
             if (guid == Guid.Empty)
@@ -106,26 +106,26 @@ namespace Albeno.Pos.Hosts
 
             if (Logger.Log.IsInfoEnabled)
             {
-                Logger.Log.InfoFormat("Inserting sp_posInsertRacunZaglavljePovratVeza Pk_GUID_Racun {0}, Pk_GUID_RacunGlavniZaPovratVeza {1} for draft {2}", guid, guid2, draft.Ptr);
+                Logger.Log.InfoFormat("Inserting sp_posInsertRacunZaglavljePovratVeza Pk_GUID_Racun {0}, Pk_GUID_RacunGlavniZaPovratVeza {1} for draft {2}", guid, backsReceiptGuid, draft.Ptr);
             }
             command.Parameters.Clear();
             command.CommandText = "sp_posInsertRacunZaglavljePovratVeza";
             command.Parameters.Add("@Pk_GUID_Racun", SqlDbType.UniqueIdentifier).Value = guid;
-            command.Parameters.Add("@Pk_GUID_RacunGlavniZaPovratVeza", SqlDbType.UniqueIdentifier).Value = guid2;
+            command.Parameters.Add("@Pk_GUID_RacunGlavniZaPovratVeza", SqlDbType.UniqueIdentifier).Value = backsReceiptGuid;
             // This flag is always sent as true for the link between a receipt and its return.
-            command.Parameters.Add("@ZamenaRobe", SqlDbType.Bit).Value = true; // 1 EOS-269
-            command.Parameters.Add("@NeaktivnostFlag", SqlDbType.SmallInt).Value = num; // EOS-275
+            command.Parameters.Add("@ZamenaRobe", SqlDbType.Bit).Value = true;
+            command.Parameters.Add("@NeaktivnostFlag", SqlDbType.SmallInt).Value = backsFlag;
             command.Parameters.Add("RETURN_VALUE", SqlDbType.BigInt).Direction = ParameterDirection.ReturnValue;
             command.ExecuteNonQuery();
 
-            long num2 = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
+            long returnValue = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
             // For this procedure a positive return value signals an error. That is the opposite of
             // the training inserts, where a positive value is the new id.
-            if (num2 > 0L)
+            if (returnValue > 0L)
             {
                 if (Logger.Log.IsInfoEnabled)
                 {
-                    Logger.Log.InfoFormat("Error while executing sp_posInsertRacunZaglavljePovratVeza: Pk_GUID_Racun {0}, Pk_GUID_RacunGlavniZaPovratVeza {1} for draft {2}", guid, guid2, draft.Ptr);
+                    Logger.Log.InfoFormat("Error while executing sp_posInsertRacunZaglavljePovratVeza: Pk_GUID_Racun {0}, Pk_GUID_RacunGlavniZaPovratVeza {1} for draft {2}", guid, backsReceiptGuid, draft.Ptr);
                 }
                 return new Errors("Error while executing sp_posInsertRacunZaglavljePovratVeza");
             }
@@ -141,7 +141,6 @@ namespace Albeno.Pos.Hosts
                 return null;
             }
 
-            //EOS-823
             // Insert ProfitApp request
             InsertProfitAppRequest(command, receiptHeader, cashBacks.PayLoad, cashBacks.AppRequestType);
 
@@ -206,23 +205,20 @@ namespace Albeno.Pos.Hosts
             {
                 command.Parameters.Add("@ProfitAppAmount", SqlDbType.Decimal).Value = cashBacks.RequestParameter.BaseAmount;
             }
-            // EOS-722
             if (cashBacks.AppRequestType == ProfitAppRequestType.Cancel)
             {
-                //EOS-979
                 command.Parameters.Add("@ProfitAppAmount", SqlDbType.Decimal).Value = -profitAppPaysCancel;
             }
-            //End EOS-722
 
             command.Parameters.Add("RETURN_VALUE", SqlDbType.BigInt).Direction = ParameterDirection.ReturnValue;
             command.ExecuteNonQuery();
 
-            long num2 = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
-            if (num2 > 0L)
+            long returnValue = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
+            if (returnValue > 0L)
             {
                 if (Logger.Log.IsInfoEnabled)
                 {
-                    Logger.Log.InfoFormat("Error while executing sp_posInsertRacunZaglavljeProfitApp: returnValue >> {0}", num2);
+                    Logger.Log.InfoFormat("Error while executing sp_posInsertRacunZaglavljeProfitApp: returnValue >> {0}", returnValue);
                 }
                 return new Errors("Error while executing sp_posInsertRacunZaglavljeProfitApp");
             }
@@ -241,7 +237,6 @@ namespace Albeno.Pos.Hosts
                 return null;
             }
 
-            //EOS-722
             return InsertRacunZaglavljeProfitApp(command, draft.Payments.PaymentsCashBack, draft.GuidHeaderReceipt, 0, 0.0M);
         }
 
@@ -262,13 +257,13 @@ namespace Albeno.Pos.Hosts
             command.Parameters.Add("RETURN_VALUE", SqlDbType.BigInt).Direction = ParameterDirection.ReturnValue;
             command.ExecuteNonQuery();
 
-            long num2 = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
-            if (num2 > 0L)
+            long returnValue = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
+            if (returnValue > 0L)
             {
                 if (Logger.Log.IsInfoEnabled)
                 {
                     Logger.Log.InfoFormat("Error while executing sp_posInsertProfitAppRequest: returnValue >> {0}, @Pk_GuidRacun = {1}, @Payload = {2}, @TipOperacije = {3}",
-                        num2, receiptHeader, payload, requestType);
+                        returnValue, receiptHeader, payload, requestType);
                 }
                 return new Errors("Error while executing sp_posInsertProfitAppRequest");
             }
@@ -315,7 +310,6 @@ namespace Albeno.Pos.Hosts
         }
 
 
-        //EOS-404
         public Errors SetDraftItemRoundDifference(SqlCommand command, Draft draft, DateTime created, decimal value)
         {
             int finTnsification = 0;
@@ -341,12 +335,11 @@ namespace Albeno.Pos.Hosts
             command.Parameters.Add("@DatumVreme", SqlDbType.DateTime).Value = created;
             command.Parameters.Add("RETURN_VALUE", SqlDbType.BigInt).Direction = ParameterDirection.ReturnValue; ;
             command.ExecuteNonQuery();
-            long num = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
+            long returnValue = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
             
             return null;
         }
 
-        //EOS-404
         private void DraftItemRoundDifference(SqlCommand command, Draft draft)
         {
             // A setting of 0 disables the rounding row entirely. Any other value is the financial
@@ -395,7 +388,6 @@ namespace Albeno.Pos.Hosts
 
         }
 
-        //EOS-404
         private Errors DraftTraining(Draft draft)
         {
             try
@@ -416,22 +408,22 @@ namespace Albeno.Pos.Hosts
                 command.CommandTimeout = 60;
                 try
                 {
-                    int num;
+                    int index;
                     DateTime created = DateTime.Now;
                     // The same timestamp is used for the header close time and every payment row.
                     draft.DateTimeReceiptFinalize = created;
 
                     DraftTraining(command, draft, created);
                     
-                    for (num = 0; num < draft.Items.Count; num++)
+                    for (index = 0; index < draft.Items.Count; index++)
                     {
-                        DraftTraining(command, draft, num);
+                        DraftTraining(command, draft, index);
                     }
                     if ((draft.Payments != null) && (draft.Payments.Count > 0))
                     {
-                        for (num = 0; num < draft.Payments.Count; num++)
+                        for (index = 0; index < draft.Payments.Count; index++)
                         {
-                            DraftTraining(command, draft, created, num);
+                            DraftTraining(command, draft, created, index);
                         }
 
                         decimal cdif = draft.Items.Total - draft.Payments.Total;
@@ -560,21 +552,20 @@ namespace Albeno.Pos.Hosts
                     InsertIssuedLoyaltyVouchers(command, draft);
                     InsertBillBarcodes(command, draft);
 
-                    //EOS-968
                     //Added for cancelBacks with ProfitApp
-                    for (int num = 0; num < draft.Items.Count; num++)
+                    for (int index = 0; index < draft.Items.Count; index++)
                     {
                         // A fresh helper is built for each item, over the same cancel helper and
                         // payments.
                         IDraftItemInsertHelper draftItemInsertHelper = new DraftItemInsertHelper(new DraftItemInsertProfitApp(profitAppOnBacksHelper, draft.Payments));
-                        Draft(command, draft, num, draftItemInsertHelper);
+                        Draft(command, draft, index, draftItemInsertHelper);
                     }
 
                     if ((draft.Payments != null) && (draft.Payments.Count > 0))
                     {
-                        for (int num = 0; num < draft.Payments.Count; num++)
+                        for (int index = 0; index < draft.Payments.Count; index++)
                         {
-                            Draft(command, draft, created, num);
+                            Draft(command, draft, created, index);
                         }
 
                         // A negative difference means the payments exceed the items. For example,
@@ -602,13 +593,12 @@ namespace Albeno.Pos.Hosts
                             InsertDraftLoyaltyPaymentMethod(command, draft, info, user.Point.Sector.LoyaltyCard);
                         }
 
-                        foreach (TradeItemLoyaltyInfo info2 in draft.Loyalty.TradeItems)
+                        foreach (TradeItemLoyaltyInfo tradeItemInfo in draft.Loyalty.TradeItems)
                         {
-                            InsertDraftLoyaltyTradeItem(command, draft, info2);
+                            InsertDraftLoyaltyTradeItem(command, draft, tradeItemInfo);
                         }
                     }
 
-                    //EOS-472
                     DraftItemGiftCard(command, draft);
 
                     //Added for return backs
@@ -663,9 +653,9 @@ namespace Albeno.Pos.Hosts
                 }
                 catch { }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                Logger.Log.Error("Albeno.Pos.Hosts.Host.Draft()", exception2);
+                Logger.Log.Error("Albeno.Pos.Hosts.Host.Draft()", exception);
             }
             // The card device is cancelled only on the failure path. A refusal already returned
             // above without reaching this.
@@ -684,13 +674,12 @@ namespace Albeno.Pos.Hosts
             return new Errors(83, needsStop);
         }
 
-        //EOS-394
         private void DraftTraining(SqlCommand command, Draft draft, int item)
         {
-            DraftItem item2 = draft.Items[item];
+            DraftItem draftItem = draft.Items[item];
             if (Logger.Log.IsInfoEnabled)
             {
-                Logger.Log.InfoFormat("Inserting DnevniRacunStavkaObuka fk_Artikal = {0}, Kolicina = {1} for draft fk_DnevniRacunZaglavlje = {2}.", new object[] { item2.Ptr, item2.Count, draft.Ptr });
+                Logger.Log.InfoFormat("Inserting DnevniRacunStavkaObuka fk_Artikal = {0}, Kolicina = {1} for draft fk_DnevniRacunZaglavlje = {2}.", new object[] { draftItem.Ptr, draftItem.Count, draft.Ptr });
             }
             command.Parameters.Clear();
             command.CommandText = "sp_posInsertDnevniRacunStavkaObuka";
@@ -701,7 +690,7 @@ namespace Albeno.Pos.Hosts
                 // This is the discount percentage implied by the prices. A price of 80 against an
                 // original of 100 gives 20.00. A zero base price makes the division throw, and the
                 // catch then falls back to 0.
-                off = decimal.Round(100 - (100 * item2.Fiscal.Price / (item2.ForcedDiscountApplied ? item2.ForcedReceiptParameters.CenaNominalnaForsiraniPopust : item2.OriginalPrice)), 2);
+                off = decimal.Round(100 - (100 * draftItem.Fiscal.Price / (draftItem.ForcedDiscountApplied ? draftItem.ForcedReceiptParameters.CenaNominalnaForsiraniPopust : draftItem.OriginalPrice)), 2);
             }
             catch
             {
@@ -710,53 +699,50 @@ namespace Albeno.Pos.Hosts
             // The stored Off is overwritten only when the computed value is positive and differs
             // by more than 0.03. This keeps small rounding noise from replacing the entered
             // discount.
-            if (off > 0 && off != item2.Off && Math.Abs(off - item2.Off) > 0.03M)
+            if (off > 0 && off != draftItem.Off && Math.Abs(off - draftItem.Off) > 0.03M)
             {
-                item2.Off = off;
+                draftItem.Off = off;
             }
 
             command.Parameters.Add("@fk_DnevniRacunZaglavlje", SqlDbType.BigInt).Value = draft.Ptr;
-            command.Parameters.Add("@fk_Artikal", SqlDbType.Int).Value = item2.Ptr;
-            command.Parameters.Add("@Fk_KasirStorno", SqlDbType.BigInt).Value = item2.User;
-            command.Parameters.Add("@Fk_EanArtikla", SqlDbType.BigInt).Value = item2.Ean;
-            command.Parameters.Add("@PLU", SqlDbType.Int).Value = item2.Fiscal.Ptr;
-            command.Parameters.Add("@Kolicina", SqlDbType.Decimal).Value = item2.Count;
-            command.Parameters.Add("@CenaBezPopusta", SqlDbType.Decimal).Value = item2.ForcedDiscountApplied ? item2.ForcedReceiptParameters.CenaNominalnaForsiraniPopust : item2.OriginalPrice;
-            command.Parameters.Add("@ProcenatPopusta", SqlDbType.Decimal).Value = item2.ForcedDiscountApplied ? item2.ForcedReceiptParameters.ProcenatForsiranogPopusta : item2.Off;
-            command.Parameters.Add("@ProdajnaCena", SqlDbType.Decimal).Value = item2.Fiscal.Price;
-            command.Parameters.Add("@Fk_PoreskaStopaDatum", SqlDbType.Int).Value = item2.Tariff;
-            command.Parameters.Add("@DaLiKaucija", SqlDbType.Bit).Value = (item2.Flags & 1L) == 1L;
+            command.Parameters.Add("@fk_Artikal", SqlDbType.Int).Value = draftItem.Ptr;
+            command.Parameters.Add("@Fk_KasirStorno", SqlDbType.BigInt).Value = draftItem.User;
+            command.Parameters.Add("@Fk_EanArtikla", SqlDbType.BigInt).Value = draftItem.Ean;
+            command.Parameters.Add("@PLU", SqlDbType.Int).Value = draftItem.Fiscal.Ptr;
+            command.Parameters.Add("@Kolicina", SqlDbType.Decimal).Value = draftItem.Count;
+            command.Parameters.Add("@CenaBezPopusta", SqlDbType.Decimal).Value = draftItem.ForcedDiscountApplied ? draftItem.ForcedReceiptParameters.CenaNominalnaForsiraniPopust : draftItem.OriginalPrice;
+            command.Parameters.Add("@ProcenatPopusta", SqlDbType.Decimal).Value = draftItem.ForcedDiscountApplied ? draftItem.ForcedReceiptParameters.ProcenatForsiranogPopusta : draftItem.Off;
+            command.Parameters.Add("@ProdajnaCena", SqlDbType.Decimal).Value = draftItem.Fiscal.Price;
+            command.Parameters.Add("@Fk_PoreskaStopaDatum", SqlDbType.Int).Value = draftItem.Tariff;
+            command.Parameters.Add("@DaLiKaucija", SqlDbType.Bit).Value = (draftItem.Flags & 1L) == 1L;
 
-            //EOS-789
-            command.Parameters.Add("@VremeUnosa", SqlDbType.DateTime).Value = item2.User > 0 ? item2.DateUser : item2.Date;
+            command.Parameters.Add("@VremeUnosa", SqlDbType.DateTime).Value = draftItem.User > 0 ? draftItem.DateUser : draftItem.Date;
 
             // The line number is one-based, in the order the items appear in the draft.
             command.Parameters.Add("@RedniBrojStavke", SqlDbType.Int).Value = (short)(item + 1);
             // A forced discount takes its origin from the forced parameters. A discount with no
             // recorded origin is stored as origin 5.
-            command.Parameters.Add("@PorekloPopusta", SqlDbType.Int).Value = item2.ForcedDiscountApplied ? item2.ForcedReceiptParameters.AcModel : (item2.Off > 0 && item2.OriginOff == 0) ? 5 : item2.OriginOff;
+            command.Parameters.Add("@PorekloPopusta", SqlDbType.Int).Value = draftItem.ForcedDiscountApplied ? draftItem.ForcedReceiptParameters.AcModel : (draftItem.Off > 0 && draftItem.OriginOff == 0) ? 5 : draftItem.OriginOff;
 
-            // EOS-269 / EOS-270
-            command.Parameters.Add("@DaLiKontrolnaTezina", SqlDbType.Bit).Value = item2.IsCheckoutCount;
-            command.Parameters.Add("@KolicinaNeprihvacena", SqlDbType.Decimal).Value = item2.CountNotAccepted;
+            command.Parameters.Add("@DaLiKontrolnaTezina", SqlDbType.Bit).Value = draftItem.IsCheckoutCount;
+            command.Parameters.Add("@KolicinaNeprihvacena", SqlDbType.Decimal).Value = draftItem.CountNotAccepted;
             // The selling clerk is written as NULL when no clerk is set or the clerk id is not
             // positive.
-            command.Parameters.Add("@Fk_KasirProdavac", SqlDbType.Int).Value = item2.Clerk != null && item2.Clerk.Ptr > 0
-                                                                              ? (object)item2.Clerk.Ptr : Convert.DBNull;
+            command.Parameters.Add("@Fk_KasirProdavac", SqlDbType.Int).Value = draftItem.Clerk != null && draftItem.Clerk.Ptr > 0
+                                                                              ? (object)draftItem.Clerk.Ptr : Convert.DBNull;
 
             command.Parameters.Add("RETURN_VALUE", SqlDbType.BigInt).Direction = ParameterDirection.ReturnValue;
             command.ExecuteNonQuery();
-            long num = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
+            long returnValue = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
             // For training item rows a positive return value means success. Anything else throws
             // and rolls back the whole training receipt.
-            if (num > 0L)
+            if (returnValue > 0L)
             {
                 return;
             }
             throw new Exception();
         }
 
-        //EOS-394
         private void DraftTraining(SqlCommand command, Draft draft, DateTime created)
         {
             if (Logger.Log.IsInfoEnabled)
@@ -797,7 +783,6 @@ namespace Albeno.Pos.Hosts
             throw new Exception();
         }
 
-        //EOS-394
         private long InsertDnevniRacunFinTransakcijaTraining(SqlCommand command, Payment payment, DateTime created, long ptr)
         {
             if (Logger.Log.IsInfoEnabled)
@@ -815,7 +800,6 @@ namespace Albeno.Pos.Hosts
             return long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
         }
 
-        //EOS-394
         private void DraftTraining(SqlCommand command, Draft draft, DateTime created, int paidIndex)
         {
             Payment payment = draft.Payments[paidIndex];
