@@ -718,7 +718,7 @@ namespace Albeno.Pos
                     transaction_item_array.Add(new IxdaTia.TelmeTec.TRANSACTION_ITEM_INPUT()
                     {
                         transactionItemCode = transactionItemCode + "_" + transaction_item_cd.ToString(),
-                        transactionItemTypeId = 22, //2024-02-16 metoda placanja 99 (COUPONN) vise ne postoji u loyalty tabeli -PABS-9876 
+                        transactionItemTypeId = 22, //2024-02-16 metoda placanja 99 (COUPONN) vise ne postoji u loyalty tabeli 
                         amount = counterItemVoucherNewCouponAmountSum,
                         currencyCode = configuration.CurrencyCode,
                         barcode = BarCodeCoupon,
@@ -756,7 +756,7 @@ namespace Albeno.Pos
                         transaction_item_array.Add(new IxdaTia.TelmeTec.TRANSACTION_ITEM_INPUT()
                         {
                             transactionItemCode = transactionItemCode + "_" + transaction_item_cd.ToString(),
-                            transactionItemTypeId = 22,//2024-02-16 metoda placanja 99 (COUPONN) vise ne postoji u loyalty tabeli -PABS-9876  
+                            transactionItemTypeId = 22,//2024-02-16 metoda placanja 99 (COUPONN) vise ne postoji u loyalty tabeli  
                             amount = counterItemVoucher31AmountSum,
                             currencyCode = configuration.CurrencyCode,
                             barcode = barcode31,
@@ -905,14 +905,13 @@ namespace Albeno.Pos
                 transaction_item_array.Add(new IxdaTia.TelmeTec.TRANSACTION_ITEM_INPUT()
                 {
                     transactionItemCode = transactionItemCode + "_" + transaction_item_cd.ToString(),
-                    transactionItemTypeId = 5, //PABS-9116 5-cena 
+                    transactionItemTypeId = 5, //5-cena 
                     amount = lpBarcodeTradeItemAmount,
                     currencyCode = configuration.CurrencyCode
                 });
             }
 
 
-            //DODAO 11.03.2024- PABS-9955
             if (draft != null && draft.DraftLoyaltyPayment != null)
             {
 
@@ -1290,14 +1289,13 @@ namespace Albeno.Pos
                 transaction_item_array.Add(new IxdaTia.TelmeTec.TRANSACTION_ITEM_INPUT()
                 {
                     transactionItemCode = transactionItemCode + "_" + transaction_item_cd.ToString(),
-                    //PABS-7926 id 11 ide 10 dodat ID 5
+                    //id 11 ide 10 dodat ID 5
                     transactionItemTypeId = 5,
                     amount = lpBarcodeTradeItemAmount,
                     currencyCode = configuration.CurrencyCode
                 });
             }
 
-            //DODAO 11.03.2024- PABS-9955
             if (draft != null && draft.DraftLoyaltyPayment != null)
             {
 

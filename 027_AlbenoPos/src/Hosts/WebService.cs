@@ -857,7 +857,6 @@ namespace Albeno.Pos.Hosts {
 
         }
 
-		//PT-23-108
 		public Errors GetAvailableSectorRefund(Search.ResultCollection results, int unit, int sector, int lang) {
 			// Starts as PARAMETERS, so an exception or a non-SUCCESS status keeps a failing
 			// result. results is left untouched on those paths.
@@ -898,7 +897,6 @@ namespace Albeno.Pos.Hosts {
 			return errors;
 		}
 
-		//PT-23-138
 		public Errors GetAvailableDocumentsRefund(Search.ResultCollection results, int unit, int sector, int lang) {
 			// Lists refund-instruction documents for the sector. The collection is replaced only
 			// on SUCCESS, and an empty list gives NO_MATCH_FOUND.
@@ -960,7 +958,6 @@ namespace Albeno.Pos.Hosts {
 			return errors;
 		}
 
-		//PT-23-145
 		public Errors GetDocumentRefund(BackCollection backs, IList<PaymentInfo> payments, int unit, int lang, long documentId) {
 			// Loads the refund instruction's items and payments into backs and payments through
 			// backOfficeDataAdapter. Returns null only when the first table has rows.
@@ -1016,7 +1013,6 @@ namespace Albeno.Pos.Hosts {
 			return errors; //errors
 		}
 
-		//PT-23-146
 		public Errors SetDocumentRefundFinish(long documentId, int unit, int lang, Guid backsGuid) {
             // Marks the refund instruction as carried out. Returns null on success.
             Errors errors = new Errors(Errors.SUCCESS);
@@ -1956,7 +1952,6 @@ namespace Albeno.Pos.Hosts {
             return errors; //errors
         }
 
-        //PT-20-027
         public Errors AdvanceItems(AdvanceItemCollection advanceItemCollection, int unit, int lang, long documentno) {
             // Reads the items of one advance-payment document. The collection is replaced only on
             // SUCCESS, and an empty one gives NO_MATCH_FOUND.
@@ -2003,7 +1998,6 @@ namespace Albeno.Pos.Hosts {
             return errors;
         }
 
-        //PT-20-047
         public Errors Advances(Search.ResultCollection results, int unit, int lang, int sector, int partner) {
             // Lists a partner's advance payments for the sector. An empty list gives
             // NO_MATCH_FOUND.
@@ -2074,7 +2068,6 @@ namespace Albeno.Pos.Hosts {
             return errors;
         }
 
-        //PT-20-127
         public Errors AdvanceFiscalsItems(AdvanceItemCollection advanceItemCollection, int unit, int lang, long documentno, DateTime maxDupd) {
             // Like AdvanceItems, but the user is taken from host.User.Ptr and MAX_DUPD is sent.
             Errors errors = new Errors(Errors.PARAMETERS);
@@ -2122,7 +2115,6 @@ namespace Albeno.Pos.Hosts {
             return errors;
         }
 
-        //PT-20-128
         public Errors AdvancesFiscals(Search.ResultCollection results, int unit, int lang, int sector, int partner, ProcessAdvancesType model) {
             // Lists advances available for fiscalisation. @DaliStorno is 1 only for
             // ProcessAdvancesType.Void and 0 for every other model.
@@ -2183,7 +2175,6 @@ namespace Albeno.Pos.Hosts {
             return errors;
         }
 
-        //PT-20-130
         public Errors AdvancesFiscalsFinish(IAdvancesFiscalsFinish fiscalsFinish) {
             // Sends the advance fiscalisation result as a header and one detail row. Returns null
             // only when the status is SUCCESS and both server texts are empty.
@@ -2426,7 +2417,6 @@ namespace Albeno.Pos.Hosts {
             return errors; //errors
         }
 
-        //PT-22-011 || PT-22-058
         public Errors Employee(Search.ResultCollection results, int unit, int lang, string parameterSearch, short searchType) {
             // Searches employees by text and search type. Each returned column is read in its own
             // try, so a bad value becomes 0 or "".
@@ -2475,7 +2465,6 @@ namespace Albeno.Pos.Hosts {
             return errors;
         }
 
-        /*PT-22-038*/
         public Errors Employee(Basket basket, int unit, int sector, int lang, int year, int user, int idemployee, string storedprocedureHeader,
             string storedprocedureDetails, string comment, IWposDocument2ReceiptLink documentLink) {
             // Sends an administrative-ban document for an employee. On success it sets
@@ -2636,7 +2625,6 @@ namespace Albeno.Pos.Hosts {
             }
         }
 
-        // DOX-2001
         public Errors BasketWpos(BasketWpos basket, int unit, int sector, int sector2, int year, int user) {            
             // Sends a retail-to-wholesale document. On success it stores the server key in
             // basket.Ptr2 and returns null. Any failure returns an Errors holding the exception or
@@ -3080,7 +3068,6 @@ namespace Albeno.Pos.Hosts {
 
         }
 
-        //PT-20-204
         public Errors ReceiptNext(int unit, int sector, int point, ref long next) {
             // Sets next to the number the procedure returns, unchanged. next is written only on
             // success.
