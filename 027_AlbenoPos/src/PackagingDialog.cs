@@ -13,8 +13,8 @@ namespace Albeno.Pos
     {
         private Hosts.Host host;
         private IWin32Window owner;
-        private int ID_852 = 856;
-        private int ID_856 = 860;
+        private int confirmPackagingStringId = 856;
+        private int secondaryPackagingStringId = 860;
 
         IDictionary<int, PackagingSecondary> dictionaryPairPackaging = new Dictionary<int, PackagingSecondary>();
         IDictionary<int, decimal> coversCount = new Dictionary<int, decimal>();
@@ -77,7 +77,7 @@ namespace Albeno.Pos
             if (coversCount.Count > 0)
             {
                 if ((UI.Forms.Permit.Show(this.owner,
-                           UI.Strings.List[ID_856].ToUpper(), string.Empty)))
+                           UI.Strings.List[secondaryPackagingStringId].ToUpper(), string.Empty)))
                 {
                     return L_coversItem;
                 }
