@@ -660,18 +660,18 @@ namespace Albeno.Pos.Hosts
                             // Item flags come from a factory that reads the row itself; the other
                             // overloads pass a null-flags object instead.
                             IDraftItemFlags draftItemFlags = (new DraftItemFlagsFactory()).Create(dataRow);
-                            bool is_startlife_14180;
+                            bool daLiStartLife;
                             try
                             {
-                                is_startlife_14180 = Converter.Convert2Bool(dataRow["DaLiStartLife"]);
+                                daLiStartLife = Converter.Convert2Bool(dataRow["DaLiStartLife"]);
                             }
                             catch
                             {
-                                is_startlife_14180 = false;
+                                daLiStartLife = false;
                             }
                             // Each item carries its own discount property flag, false when the
                             // column is missing.
-                            DraftPropertyItem draftPropertyItem = new DraftPropertyItem(DraftPropertyType.StartLifeDiscountItem, is_startlife_14180);
+                            DraftPropertyItem draftPropertyItem = new DraftPropertyItem(DraftPropertyType.StartLifeDiscountItem, daLiStartLife);
                             backs.Add(new Back((int)dataRow[0], dataRow[1].ToString(), (decimal)dataRow[4],
                                 (decimal)dataRow[5], (decimal)dataRow[7], (decimal)dataRow[6], (int)dataRow[8],
                                 (int)dataRow[2], (int)dataRow[3], (bool)dataRow[9], Converter.Convert2Decimal(dataRow["Poreska_Stopa"]),
