@@ -17,17 +17,17 @@ namespace Albeno.Pos.Formats
 
             // Ceiling division: 65 characters at length 30 gives 3 pieces of 30, 30 and 5. length
             // must be above zero.
-            int num2 = (remain + length - 1) / length;
-            string[] strArray = new string[num2];
+            int pieceCount = (remain + length - 1) / length;
+            string[] pieces = new string[pieceCount];
 
-            for (int i = 0; i < num2; i++)
+            for (int i = 0; i < pieceCount; i++)
             {
                 // The last piece takes only what remains, so Substring never reads past the end.
-                strArray[i] = value.Substring(i * length, Math.Min(length, remain));
+                pieces[i] = value.Substring(i * length, Math.Min(length, remain));
                 remain -= length;
             }
 
-            return strArray;
+            return pieces;
         }
 
         /*  Wrap
