@@ -46,28 +46,28 @@ namespace Albeno.Pos.Discounts
             {
                 return;
             }
-            foreach (TradeItem current in discount.TradeItems)
+            foreach (TradeItem tradeItem in discount.TradeItems)
             {
-                DraftItemCollection itemCollection = Find(draft, current.Id);
-                decimal num = 0m;
-                foreach (DraftItem current2 in itemCollection)
+                DraftItemCollection itemCollection = Find(draft, tradeItem.Id);
+                decimal quantity = 0m;
+                foreach (DraftItem draftItem in itemCollection)
                 {
-                    num += current2.Count;
+                    quantity += draftItem.Count;
                 }
-                decimal num2;
+                decimal points;
                 try
                 {
-                    num2 = Math.Floor(Math.Floor(num * current.Factor / current.Minimum) * current.CouponValue);
+                    points = Math.Floor(Math.Floor(quantity * tradeItem.Factor / tradeItem.Minimum) * tradeItem.CouponValue);
                 }
                 catch
                 {
                     // A zero Minimum, or an overflow, results in no award for that item rather
                     // than an exception.
-                    num2 = 0m;
+                    points = 0m;
                 }
-                if (num2 > 0m)
+                if (points > 0m)
                 {
-                    draft.Loyalty.Add(new TradeItemLoyaltyInfo(current.Id, num2));
+                    draft.Loyalty.Add(new TradeItemLoyaltyInfo(tradeItem.Id, points));
                 }
             }
         }
