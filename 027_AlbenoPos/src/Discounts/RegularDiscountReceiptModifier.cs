@@ -64,16 +64,16 @@ namespace Albeno.Pos.Discounts
 			{
 				return;
 			}
-			bool flag = true;
+			bool applyDiscount = true;
 
-			foreach (ReceiptItem current in receipt.Items)
+			foreach (ReceiptItem receiptItem in receipt.Items)
 			{
-				if (!ReceiptItemStatusManager.SkipReceiptItem(current) && !current.ForcedDiscountApplied && !current.LoyaltyCardNumberDiscountApplied && current.AcModel != 99)
+				if (!ReceiptItemStatusManager.SkipReceiptItem(receiptItem) && !receiptItem.ForcedDiscountApplied && !receiptItem.LoyaltyCardNumberDiscountApplied && receiptItem.AcModel != 99)
 				{
-					DiscountParameters loyaltyDiscount = GetLoyaltyDiscount(current);
+					DiscountParameters loyaltyDiscount = GetLoyaltyDiscount(receiptItem);
 					if (loyaltyDiscount != null)
 					{
-						flag = true;
+						applyDiscount = true;
 						// A discount that lists only club cards is not applied through the series
 						// path. An empty series list would otherwise match every identifier in
 						// CheckIdentifier.
@@ -81,75 +81,75 @@ namespace Albeno.Pos.Discounts
 						{
 							if (loyaltyDiscount.LoyaltyClubCards != null && loyaltyDiscount.LoyaltyClubCards.Count > 0)
 							{
-								flag = false;
+								applyDiscount = false;
 							}
 						}
 						if (loyaltyDiscount.Price > decimal.Zero && CheckIdentifier(loyaltyDiscount.LoyaltySeries))
 						{
-							if (flag)
+							if (applyDiscount)
 							{
-								current.Record.Price = loyaltyDiscount.Price;
-								current.Record.Fiscal.Price = loyaltyDiscount.Price;
-								current.Fiscal.Price = loyaltyDiscount.Price;
-								current.Record.AcModel = loyaltyDiscount.AcModel;
-								current.Record.DiscountId = loyaltyDiscount.Id;
-								current.Record.DiscountPercent = loyaltyDiscount.Percent;
-								current.Record.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
-								current.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
-								current.AcModel = loyaltyDiscount.AcModel;
-								current.AcModelOrigin = loyaltyDiscount.AcModel;
-								current.LoyaltyCardNumberDiscountApplied = true;
+								receiptItem.Record.Price = loyaltyDiscount.Price;
+								receiptItem.Record.Fiscal.Price = loyaltyDiscount.Price;
+								receiptItem.Fiscal.Price = loyaltyDiscount.Price;
+								receiptItem.Record.AcModel = loyaltyDiscount.AcModel;
+								receiptItem.Record.DiscountId = loyaltyDiscount.Id;
+								receiptItem.Record.DiscountPercent = loyaltyDiscount.Percent;
+								receiptItem.Record.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
+								receiptItem.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
+								receiptItem.AcModel = loyaltyDiscount.AcModel;
+								receiptItem.AcModelOrigin = loyaltyDiscount.AcModel;
+								receiptItem.LoyaltyCardNumberDiscountApplied = true;
 							}
 						}
 					}
-					loyaltyDiscount = GetLoyaltyDiscountClubCard(current);
+					loyaltyDiscount = GetLoyaltyDiscountClubCard(receiptItem);
 					if (loyaltyDiscount != null)
 					{
-						flag = true;
+						applyDiscount = true;
 						// The same guard in mirror form: a discount that lists only series is kept
 						// out of the club path, where an empty club list matches any member.
 						if (loyaltyDiscount.LoyaltyClubCards == null || loyaltyDiscount.LoyaltyClubCards.Count == 0)
 						{
 							if (loyaltyDiscount.LoyaltySeries != null && loyaltyDiscount.LoyaltySeries.Count > 0)
 							{
-								flag = false;
+								applyDiscount = false;
 							}
 						}
 						if (loyaltyDiscount.Price > decimal.Zero && CheckIdentifierClubCard(loyaltyDiscount.LoyaltyClubCards, loyaltyDiscount.Id))
 						{
-							if (flag)
+							if (applyDiscount)
 							{
-								current.Record.Price = loyaltyDiscount.Price;
-								current.Record.Fiscal.Price = loyaltyDiscount.Price;
-								current.Fiscal.Price = loyaltyDiscount.Price;
-								current.Record.AcModel = loyaltyDiscount.AcModel;
-								current.Record.DiscountId = loyaltyDiscount.Id;
-								current.Record.DiscountPercent = loyaltyDiscount.Percent;
-								current.Record.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
-								current.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
-								current.AcModel = loyaltyDiscount.AcModel;
-								current.AcModelOrigin = loyaltyDiscount.AcModel;
-								current.LoyaltyCardNumberDiscountApplied = true;
+								receiptItem.Record.Price = loyaltyDiscount.Price;
+								receiptItem.Record.Fiscal.Price = loyaltyDiscount.Price;
+								receiptItem.Fiscal.Price = loyaltyDiscount.Price;
+								receiptItem.Record.AcModel = loyaltyDiscount.AcModel;
+								receiptItem.Record.DiscountId = loyaltyDiscount.Id;
+								receiptItem.Record.DiscountPercent = loyaltyDiscount.Percent;
+								receiptItem.Record.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
+								receiptItem.Fiscal.DiscountPercent = loyaltyDiscount.Percent;
+								receiptItem.AcModel = loyaltyDiscount.AcModel;
+								receiptItem.AcModelOrigin = loyaltyDiscount.AcModel;
+								receiptItem.LoyaltyCardNumberDiscountApplied = true;
 							}
 						}
 					}
 					int iddiscountheader = 0;
 					// The promotion lookup also returns its header id through the ref parameter,
 					// and that id is stored as DiscountId instead of the parameters' own Id.
-					DiscountParameters loyaltyDiscount2 = GetLoyaltyCardDiscount(current,ref iddiscountheader);
-					if (loyaltyDiscount2 != null && loyaltyDiscount2.Price > decimal.Zero)
+					DiscountParameters loyaltyCardDiscount = GetLoyaltyCardDiscount(receiptItem,ref iddiscountheader);
+					if (loyaltyCardDiscount != null && loyaltyCardDiscount.Price > decimal.Zero)
 					{
-						current.Record.Price = loyaltyDiscount2.Price;
-						current.Record.Fiscal.Price = loyaltyDiscount2.Price;
-						current.Fiscal.Price = loyaltyDiscount2.Price;
-						current.Record.AcModel = loyaltyDiscount2.AcModel;
-						current.Record.DiscountId = iddiscountheader;
-						current.Record.DiscountPercent = loyaltyDiscount2.Percent;
-						current.Record.Fiscal.DiscountPercent = loyaltyDiscount2.Percent;
-						current.Fiscal.DiscountPercent = loyaltyDiscount2.Percent;
-						current.AcModel = loyaltyDiscount2.AcModel;
-						current.AcModelOrigin = loyaltyDiscount2.AcModel;
-						current.LoyaltyCardNumberDiscountApplied = true;
+						receiptItem.Record.Price = loyaltyCardDiscount.Price;
+						receiptItem.Record.Fiscal.Price = loyaltyCardDiscount.Price;
+						receiptItem.Fiscal.Price = loyaltyCardDiscount.Price;
+						receiptItem.Record.AcModel = loyaltyCardDiscount.AcModel;
+						receiptItem.Record.DiscountId = iddiscountheader;
+						receiptItem.Record.DiscountPercent = loyaltyCardDiscount.Percent;
+						receiptItem.Record.Fiscal.DiscountPercent = loyaltyCardDiscount.Percent;
+						receiptItem.Fiscal.DiscountPercent = loyaltyCardDiscount.Percent;
+						receiptItem.AcModel = loyaltyCardDiscount.AcModel;
+						receiptItem.AcModelOrigin = loyaltyCardDiscount.AcModel;
+						receiptItem.LoyaltyCardNumberDiscountApplied = true;
 					}
 				}
 			}
@@ -344,9 +344,9 @@ namespace Albeno.Pos.Discounts
 		public void ModifyDraft(BillClosingType billClosing, Draft draft)
 		{
 			decimal amount = new decimal(0);
-			decimal amount2 = new decimal(0);
-			decimal amount3 = new decimal(0);
-			decimal semicharge2 = new decimal(0);
+			decimal cardDiscountAmount = new decimal(0);
+			decimal otherDiscountAmount = new decimal(0);
+			decimal lineDiscount = new decimal(0);
 			foreach (DraftItem draftItem in draft.Items)
 			{
 				if (excludeFixedPriceDiscountNonfiscalPrint)
@@ -361,39 +361,39 @@ namespace Albeno.Pos.Discounts
 					}
 					if (draftItem.DateUser == DateTime.MinValue && draftItem.User == 0 && draftItem.OriginOff == 11 && originalPrice != draftItem.Fiscal.Price)
 					{
-						semicharge2 = Math.Round(originalPrice * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero) - Math.Round(draftItem.Fiscal.Price * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
+						lineDiscount = Math.Round(originalPrice * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero) - Math.Round(draftItem.Fiscal.Price * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
 						if (draftItem.LoyaltyCardNumberDiscountApplied)
 						{
-							amount2 += semicharge2;
+							cardDiscountAmount += lineDiscount;
 						}
 						else
 						{
-							amount3 += semicharge2;
+							otherDiscountAmount += lineDiscount;
 						}
 					}
 				}
 				else if (draftItem.DateUser == DateTime.MinValue && draftItem.User == 0 && draftItem.OriginOff == 11 && draftItem.OriginalPrice != draftItem.Fiscal.Price)
 				{
-					semicharge2 = Math.Round(draftItem.OriginalPrice * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero) - Math.Round(draftItem.Fiscal.Price * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
+					lineDiscount = Math.Round(draftItem.OriginalPrice * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero) - Math.Round(draftItem.Fiscal.Price * draftItem.Count, RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
 					if (draftItem.LoyaltyCardNumberDiscountApplied)
 					{
-						amount2 += semicharge2;
+						cardDiscountAmount += lineDiscount;
 					}
 					else
 					{
-						amount3 += semicharge2;
+						otherDiscountAmount += lineDiscount;
 					}
 				}
 			}
 			// Both analytics entries are always added, even when they are zero, and this happens
 			// before any check on the print settings.
-			draft.TotalAppliedDiscount.Add(new DraftTotalDiscountAppliedAnalytics(DiscountType.LoyaltyDiscount, amount2, true));
-			draft.TotalAppliedDiscount.Add(new DraftTotalDiscountAppliedAnalytics(DiscountType.LoyaltyDiscount, amount3, false));
+			draft.TotalAppliedDiscount.Add(new DraftTotalDiscountAppliedAnalytics(DiscountType.LoyaltyDiscount, cardDiscountAmount, true));
+			draft.TotalAppliedDiscount.Add(new DraftTotalDiscountAppliedAnalytics(DiscountType.LoyaltyDiscount, otherDiscountAmount, false));
 			if (!this.printNonFiscalReceipt || !this.configuration.PrintRegularDiscount)
 			{
 				return;
 			}
-			amount = amount2 + amount3;
+			amount = cardDiscountAmount + otherDiscountAmount;
 			// The printed block is skipped when there is no positive saving, or when a cumulative
 			// discount report is configured instead.
 			if (!(amount > new decimal(0)) || this.configuration.PrintReportCummulativeDiscount)
