@@ -69,30 +69,30 @@ namespace Albeno.Pos.Discounts
                 LoyaltyPaymentApplication application = GetApplication(readyForApplication, current.Code);
                 if (application != null)
                 {
-                    decimal num = application.Amount;
+                    decimal paidAmount = application.Amount;
                     if (current == methodForAmountProtectionCalculation)
                     {
                         // Only the selected method has its protected amount deducted before points
                         // are computed. A negative result is clamped to zero.
-                        num -= current.ProtectedAmount;
-                        if (num < decimal.Zero)
+                        paidAmount -= current.ProtectedAmount;
+                        if (paidAmount < decimal.Zero)
                         {
-                            num = decimal.Zero;
+                            paidAmount = decimal.Zero;
                         }
                     }
                     // Points round down. For example, 95 at a PointValue of 10 gives 9 points. A
                     // PointValue of zero throws.
-                    decimal points = Math.Floor(num / current.PointValue);
+                    decimal points = Math.Floor(paidAmount / current.PointValue);
                     draft.Loyalty.Add(new PaymentMethodLoyaltyInfo(current.Code, points));
                 }
             }
-            Payment payment86fix = this.Find(draft, "201");
-            if (payment86fix != null)
+            Payment payment201 = this.Find(draft, "201");
+            if (payment201 != null)
             {
 
                 PaymentMethodLoyaltyInfo pminfo = new PaymentMethodLoyaltyInfo("201", 0);
                 // Assumes payment 201 carries at least one tag.
-                pminfo.Tag = payment86fix.Tags[0].Buffer;
+                pminfo.Tag = payment201.Tags[0].Buffer;
                 draft.Loyalty.Add(pminfo);
             }
         }
@@ -138,23 +138,23 @@ namespace Albeno.Pos.Discounts
             IDictionary<string, LoyaltyPaymentApplication> dictionary = new Dictionary<string, LoyaltyPaymentApplication>();
             foreach (Payment current in draft.Payments)
             {
-                string text = current.Id.ToString(CultureInfo.InvariantCulture);
-                if (dictionary.ContainsKey(text))
+                string code = current.Id.ToString(CultureInfo.InvariantCulture);
+                if (dictionary.ContainsKey(code))
                 {
-                    dictionary[text].Amount += current.Total;
+                    dictionary[code].Amount += current.Total;
                 }
                 else
                 {
-                    decimal num;
+                    decimal maximalChange;
                     try
                     {
-                        num = host.User.Point.Sector.PaymentMethods[current.Id].Back;
+                        maximalChange = host.User.Point.Sector.PaymentMethods[current.Id].Back;
                     }
                     catch
                     {
-                        num = 0m;
+                        maximalChange = 0m;
                     }
-                    dictionary.Add(text, new LoyaltyPaymentApplication(text, current.Total, num));
+                    dictionary.Add(code, new LoyaltyPaymentApplication(code, current.Total, maximalChange));
                 }
             }
             List<LoyaltyPaymentApplication> list = new List<LoyaltyPaymentApplication>();
@@ -171,17 +171,17 @@ namespace Albeno.Pos.Discounts
             for (int i = applications.Count - 1; i >= 0; i--)
             {
                 LoyaltyPaymentApplication loyaltyPaymentApplication = applications[i];
-                decimal num;
+                decimal changeTaken;
                 if (loyaltyPaymentApplication.Code == "1")
                 {
-                    num = change;
+                    changeTaken = change;
                 }
                 else
                 {
-                    num = Math.Min(change, loyaltyPaymentApplication.MaximalChange);
+                    changeTaken = Math.Min(change, loyaltyPaymentApplication.MaximalChange);
                 }
-                loyaltyPaymentApplication.Amount -= num;
-                change -= num;
+                loyaltyPaymentApplication.Amount -= changeTaken;
+                change -= changeTaken;
             }
         }
 
