@@ -75,10 +75,10 @@ namespace Albeno.Pos.Discounts
         /// </summary>
         private string Format(int points)
         {
-            int num = maxLength - points.ToString(CultureInfo.InvariantCulture).Length - 2;
-            if (message.Length > num)
+            int maxMessageLength = maxLength - points.ToString(CultureInfo.InvariantCulture).Length - 2;
+            if (message.Length > maxMessageLength)
             {
-                return string.Format("{0}: {1}", message.Substring(0, num), points);
+                return string.Format("{0}: {1}", message.Substring(0, maxMessageLength), points);
             }
             return string.Format("{0}: {1}", message, points.ToString(CultureInfo.InvariantCulture).PadLeft(maxLength - message.Length - 2, ' '));
         }
