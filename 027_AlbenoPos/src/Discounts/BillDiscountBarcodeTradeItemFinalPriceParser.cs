@@ -39,9 +39,9 @@ namespace Albeno.Pos.Discounts
 				// Format and overflow errors are turned into a rejection with the same code 433.
 				throw new IdentifierRejectedException("Parsing error", ex, 433);
 			}
-			catch (OverflowException ex2)
+			catch (OverflowException ex)
 			{
-				throw new IdentifierRejectedException("Parsing error", ex2, 433);
+				throw new IdentifierRejectedException("Parsing error", ex, 433);
 			}
 			return barcode;
 		}

@@ -106,9 +106,9 @@ namespace Albeno.Pos.ProfitApp
                         }
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error cardSetTransactionResponce.TransactionItems is NULL", ex2);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error cardSetTransactionResponce.TransactionItems is NULL", ex);
                 }
 
                 decimal amountPaymentRedemption = 0.00M;
@@ -144,9 +144,9 @@ namespace Albeno.Pos.ProfitApp
                         }
                     }
                 }
-                catch (Exception ex3)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error IxdaTia.TelmeTec.TRANSACTION_ITEM is NULL", ex3);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error IxdaTia.TelmeTec.TRANSACTION_ITEM is NULL", ex);
                 }
 
                 try
@@ -180,9 +180,9 @@ namespace Albeno.Pos.ProfitApp
                         }
                     }
                 }
-                catch (Exception ex4)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error check is NULL (100)", ex4);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error check is NULL (100)", ex);
                 }
 
                 // line 07
@@ -195,9 +195,9 @@ namespace Albeno.Pos.ProfitApp
                         resultSc.Add(this.formatLiner.Center("* SERVIS TRENUTNO NEDOSTUPAN *"));
                     }
                 }
-                catch (Exception ex5)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error Bodovi po računu", ex5);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error Bodovi po računu", ex);
                 }
 
                 // line 08
@@ -209,9 +209,9 @@ namespace Albeno.Pos.ProfitApp
                         resultSc.Add(this.formatLiner.Center("NA VAŠU KARTICU"));
                     }
                 }
-                catch (Exception ex6)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error KUPNO SAKUPLJENI BODOVI:", ex6);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error KUPNO SAKUPLJENI BODOVI:", ex);
                 }
 
                 // Line 09
@@ -232,9 +232,9 @@ namespace Albeno.Pos.ProfitApp
                         }
                     }
                 }
-                catch (Exception ex7)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error cardResponce.AccountPeriod.validFrom null exception", ex7);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error cardResponce.AccountPeriod.validFrom null exception", ex);
                 }
 
                 try
@@ -247,9 +247,9 @@ namespace Albeno.Pos.ProfitApp
                         }
                     }
                 }
-                catch (Exception ex8)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error cardResponce.AccountPeriod.validTo null exception", ex8);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error cardResponce.AccountPeriod.validTo null exception", ex);
                 }
 
                 // LINE 11
@@ -279,9 +279,9 @@ namespace Albeno.Pos.ProfitApp
                         }
                     }
                 }
-                catch (Exception ex9)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error on loyaltySuperCardPayment", ex9);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error on loyaltySuperCardPayment", ex);
                 }
 
                 // AMOUNT PAYMENT REDEMPTION 11.1, 11.2
@@ -317,9 +317,9 @@ namespace Albeno.Pos.ProfitApp
                         }
                     }
                 }
-                catch (Exception ex10)
+                catch (Exception ex)
                 {
-                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error on klubPartneraBenefit", ex10);
+                    OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error on klubPartneraBenefit", ex);
                     klubPartneraUsteda = string.Empty;
                 }
 
@@ -335,11 +335,11 @@ namespace Albeno.Pos.ProfitApp
                 // Slip content
                 resultSc.Add(new string('*', this.papertWidth));
             }
-            catch (Exception ex11)
+            catch (Exception ex)
             {
                 // Any exception that escapes makes the whole slip null; this variant logs the
                 // exception itself but has no progress markers.
-                OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error_general: ", ex11);
+                OnLogger.OnErrorLog("PrintSetTransactionSuperCard_error_general: ", ex);
                 resultSc = null;
             }
 
