@@ -247,14 +247,14 @@ namespace Albeno.Pos.SCO
         /// </summary>
         public static string GetStringPart(this string value, int startposition, int lenposition)
         {
-            var str = value; 
+            var part = value; 
             try
             {
-                 str = value.Substring(startposition, lenposition > (value.Length - startposition) ? (value.Length - startposition) : lenposition);
+                 part = value.Substring(startposition, lenposition > (value.Length - startposition) ? (value.Length - startposition) : lenposition);
             }
             catch { }
 
-            return str;
+            return part;
         }
     }
 }
