@@ -503,8 +503,8 @@ namespace Albeno.Pos.Hosts
 								}
 								if (SCO.Configuration.JE_SCO)
 								{
-									PaymentSubmethod temp = new PaymentSubmethod(i, row["naziv"].ToString());
-									user.Point.Sector.Cards.PaymentSubethods.Add(temp);
+									PaymentSubmethod paymentSubmethod = new PaymentSubmethod(i, row["naziv"].ToString());
+									user.Point.Sector.Cards.PaymentSubethods.Add(paymentSubmethod);
 								}
 								break;
 							case 651:
@@ -750,11 +750,11 @@ namespace Albeno.Pos.Hosts
 
             foreach (DataRow dr in ds.Tables[12].Rows)
             {
-                short flag = 0;
+                short webShopFlag = 0;
                 // The flag column may be missing or of another type; it then counts as 0.
-                try { flag = (short)dr["flag"]; } catch { flag = 0; }
+                try { webShopFlag = (short)dr["flag"]; } catch { webShopFlag = 0; }
                 user.Point.Sector.ImportDocumentAlphaCodes.Add((string)dr["alfaSifraDok"]);
-                if (flag == 1)
+                if (webShopFlag == 1)
                 {
                     user.Point.Sector.ImportDocumentAlphaCodesWebShop.Add((string)dr["alfaSifraDok"]);
                 }
@@ -763,13 +763,13 @@ namespace Albeno.Pos.Hosts
             StaticItemsCollection tempStaticItems = new StaticItemsCollection();
             foreach (DataRow dr in ds.Tables[13].Rows)
             {
-                StaticItem tmp = new StaticItem(
+                StaticItem staticItem = new StaticItem(
                 (StaticItemType)dr["Fk_StaticneStavke"],
                 (StaticItemDataType)dr["TipPodatka"], (string)dr["Parametar"]);
 
                 // Static items are added by type; the collection decides what happens with
                 // duplicates.
-                tempStaticItems.Add(tmp.ItemType, tmp);
+                tempStaticItems.Add(staticItem.ItemType, staticItem);
             }
 			user.Point.StaticItems = tempStaticItems;
 
@@ -827,16 +827,16 @@ namespace Albeno.Pos.Hosts
 							paymentMethod.Stop = decimal.Parse(row["LimitIznosa"].ToString());
 							break;
 						default:
-							PaymentSubmethod temp = new PaymentSubmethod(i, row["naziv"].ToString());
+							PaymentSubmethod paymentSubmethod = new PaymentSubmethod(i, row["naziv"].ToString());
 							switch (p)
 							{
 								case 1:
 								case 2:
 								case 3:
-								user.Point.Sector.WebCredits.PaymentSubethods.Add(temp);
+								user.Point.Sector.WebCredits.PaymentSubethods.Add(paymentSubmethod);
 								break;
 							}
-							temp.LoyaltyConditioned = false;
+							paymentSubmethod.LoyaltyConditioned = false;
 							break;
 					}
 				}
@@ -922,16 +922,16 @@ namespace Albeno.Pos.Hosts
 								paymentMethod.Stop = decimal.Parse(row["LimitIznosa"].ToString());
 								break;
 							default:
-								PaymentSubmethod temp = new PaymentSubmethod(i, row["naziv"].ToString());
+								PaymentSubmethod paymentSubmethod = new PaymentSubmethod(i, row["naziv"].ToString());
 								switch (p)
 								{
 									case 1:
 									case 2:
 									case 3:
-									paymentMethod.PaymentSubethods.Add(temp);
+									paymentMethod.PaymentSubethods.Add(paymentSubmethod);
 									break;
 								}
-								temp.LoyaltyConditioned = false;
+								paymentSubmethod.LoyaltyConditioned = false;
 								break;
 						}
 						break2 = true;
