@@ -172,12 +172,12 @@ namespace Albeno.Pos.Hosts
                     var itemsPromotions = ds.Tables[1].DefaultView;
                     foreach (DataRow productPromotion in ds.Tables[0].Rows)
                     {
-                        short num = Converter.Convert2Short(productPromotion["RedniBrojStavke"]);
+                        short redniBrojStavke = Converter.Convert2Short(productPromotion["RedniBrojStavke"]);
                         product = new IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_INPUT();
                         product.price = Converter.Convert2Decimal(productPromotion["ProdajnaCena"]);
                         product.productCode = productPromotion["StaraSifraArtikla"].ToString();
                         List<IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_PROMOTION_INPUT> promotionCodes = new List<IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_PROMOTION_INPUT>();
-                        itemsPromotions.RowFilter = String.Format("{0} = {1}", "RedniBrojStavke", num);
+                        itemsPromotions.RowFilter = String.Format("{0} = {1}", "RedniBrojStavke", redniBrojStavke);
                         foreach (DataRowView promotion in itemsPromotions)
                         {
                             promotionCodes.Add(new IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_PROMOTION_INPUT()
@@ -561,18 +561,18 @@ namespace Albeno.Pos.Hosts
                         record.Count = 1;
                     // Only percentages strictly between 0 and 100 become discounts. For example 15
                     // is added, while 0 and 100 are skipped. The item discount uses key -1.
-                    decimal num = (decimal)dataRow["procPopusta"];
-                    if (num > 0 && num < 100)
-                        record.Discounts.Add(new ReceiptRecord.DiscountItem(-1, num));
+                    decimal discountPercent = (decimal)dataRow["procPopusta"];
+                    if (discountPercent > 0 && discountPercent < 100)
+                        record.Discounts.Add(new ReceiptRecord.DiscountItem(-1, discountPercent));
 
                     foreach (DataRow dataRow2 in ds.Tables[1].Rows)
                     {
                         // In the second result set, column 0 is the discount key and column 1 is
                         // the percent, read by position and not by name.
-                        num = (decimal)dataRow2[1];
+                        discountPercent = (decimal)dataRow2[1];
 
-                        if (num > 0 && num < 100)
-                            record.Discounts.Add(new ReceiptRecord.DiscountItem((decimal)dataRow2[0], num));
+                        if (discountPercent > 0 && discountPercent < 100)
+                            record.Discounts.Add(new ReceiptRecord.DiscountItem((decimal)dataRow2[0], discountPercent));
                     }
 
                     var loyaltyDict = new Dictionary<int, DiscountParameters>();
@@ -731,8 +731,8 @@ namespace Albeno.Pos.Hosts
                 SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(sqlCommand);
                 DataSet ds = new DataSet();
                 sqlDataAdapter.Fill(ds);
-                int num = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
-                if (num == 0)
+                int returnValue = int.Parse(sqlCommand.Parameters["RETURN_VALUE"].Value.ToString());
+                if (returnValue == 0)
                 {
                     documentReceiptHeader.Pk_Id = (long)ds.Tables[0].Rows[0]["Pk_Id"];
                     documentReceiptHeader.BrojRacuna = (long)ds.Tables[0].Rows[0]["BrojRacuna"];
