@@ -63,7 +63,7 @@ namespace Albeno.Pos.Hosts
                 // Returns true when no update is configured, allowed or needed, or when the
                 // prerequisite check fails, so the till keeps running its current version.
                 string commandExec = string.Empty;
-                object obj;
+                object queryResult;
 
                 SqlConnectionStringBuilder sqlConnectionStringBuilder = new SqlConnectionStringBuilder();
                 sqlConnectionStringBuilder.ConnectionString = host.ConnectionString;
@@ -73,7 +73,7 @@ namespace Albeno.Pos.Hosts
                 if (!System.Diagnostics.Debugger.IsAttached)
                     {
                         commandExec = "select hubie.[dbo].[fn_GetOrgJedinicaPodatak] (1, " + departmentId.ToString() + ", 4138)";
-                        obj = Sql.VratiPodatakExecuteText(commandExec, posConfiguration.Server);
+                        queryResult = Sql.VratiPodatakExecuteText(commandExec, posConfiguration.Server);
                         Albeno.Pos.Logger.Log.Info("Getting info for department configuration (regarding automatic update).");
 
                         string autoUpdateSourceFolder = host.StaticItems[StaticItemType.AutomaticUpdateSourceFolder].Value;
@@ -95,11 +95,11 @@ namespace Albeno.Pos.Hosts
                             {
                                 // A null result or any value other than "1" or "2" leaves the type
                                 // as None, so no update happens.
-                                if (obj.ToString().Trim() == "1")
+                                if (queryResult.ToString().Trim() == "1")
                                     {
                                         automaticUpdateType = Albeno.Pos.SCO.Configuration.AutomaticUpdateType.FullUpdate;
                                     }
-                                else if (obj.ToString().Trim() == "2")
+                                else if (queryResult.ToString().Trim() == "2")
                                     {
                                         automaticUpdateType = Albeno.Pos.SCO.Configuration.AutomaticUpdateType.PosVersionUpdateOnly;
                                     }
@@ -114,12 +114,12 @@ namespace Albeno.Pos.Hosts
                         try
                         {
                             commandExec = "select Vrednost from hubie_pos.dbo.pos_SistemskaKonfiguracija where Tip = 1 and Naziv = 'pos.starter'";
-                            obj = Sql.VratiPodatakExecuteText(commandExec, sqlConnectionStringBuilder.DataSource.ToString(), "sql");
+                            queryResult = Sql.VratiPodatakExecuteText(commandExec, sqlConnectionStringBuilder.DataSource.ToString(), "sql");
                             Albeno.Pos.Logger.Log.Info("Getting info for POS configuration - pos.starter parameter (if automatic update is repeated after unsuccessful upgrade).");
 
                             // An update is allowed only when the stored value is exactly "1". If
                             // the read fails, the update is allowed.
-                            allowAutomaticUpdate = (obj.ToString().Trim() == "1");
+                            allowAutomaticUpdate = (queryResult.ToString().Trim() == "1");
                         }
                         catch
                         {
@@ -345,7 +345,7 @@ namespace Albeno.Pos.Hosts
                     // pos.starter is set back to 1 only on paths that reach this point; every
                     // early return above leaves it unchanged.
                     commandExec = "exec sp_posSetSistemskaKonfiguracija 1,'pos.starter', 1";
-                    obj = Sql.VratiPodatakExecuteText(commandExec, sqlConnectionStringBuilder.DataSource.ToString(), "sql");
+                    queryResult = Sql.VratiPodatakExecuteText(commandExec, sqlConnectionStringBuilder.DataSource.ToString(), "sql");
                     Albeno.Pos.Logger.Log.Info("Setting POS configuration pos.starter parameter (allowing automatic update if configurated).");
                 }
                 catch
