@@ -109,24 +109,24 @@ namespace Albeno.Pos.SCO
         {
             try
             {
-                PaymentSlipBuilderUtil obj = new PaymentSlipBuilderUtil(ds.Tables[0]);
+                PaymentSlipBuilderUtil slipBuilderUtil = new PaymentSlipBuilderUtil(ds.Tables[0]);
                 IPayeePaymentSlipBuilder payeePaymentSlipBuilderTelenor = new NullPayeePaymentSlipBuilder();
-                obj.Populate(payeePaymentSlipBuilderTelenor, PayeePaymentSlipBarCodeType.TELENOR);
+                slipBuilderUtil.Populate(payeePaymentSlipBuilderTelenor, PayeePaymentSlipBarCodeType.TELENOR);
 
                 IPayeePaymentSlipBuilder payeePaymentSlipBuilderInfostan = new NullPayeePaymentSlipBuilder();
-                obj.Populate(payeePaymentSlipBuilderInfostan, PayeePaymentSlipBarCodeType.INFOSTAN);
+                slipBuilderUtil.Populate(payeePaymentSlipBuilderInfostan, PayeePaymentSlipBarCodeType.INFOSTAN);
 
                 IPayeePaymentSlipBuilder payeePaymentSlipBuilderEps = new NullPayeePaymentSlipBuilder();
-                obj.Populate(payeePaymentSlipBuilderEps, PayeePaymentSlipBarCodeType.EPS);
+                slipBuilderUtil.Populate(payeePaymentSlipBuilderEps, PayeePaymentSlipBarCodeType.EPS);
 
                 IPayeePaymentSlipBuilder payeePaymentSlipBuilderPostaNet = new NullPayeePaymentSlipBuilder();
-                obj.Populate(payeePaymentSlipBuilderPostaNet, PayeePaymentSlipBarCodeType.POSTA_NET);
+                slipBuilderUtil.Populate(payeePaymentSlipBuilderPostaNet, PayeePaymentSlipBarCodeType.POSTA_NET);
 
                 IPayeePaymentSlipBuilder payeePaymentSlipBuilderOrionTelekom = new NullPayeePaymentSlipBuilder();
-                obj.Populate(payeePaymentSlipBuilderOrionTelekom, PayeePaymentSlipBarCodeType.ORION_TELEKOM);
+                slipBuilderUtil.Populate(payeePaymentSlipBuilderOrionTelekom, PayeePaymentSlipBarCodeType.ORION_TELEKOM);
 
                 IPayeePaymentSlipBuilder payeePaymentSlipBuilderJkpInformatik = new NullPayeePaymentSlipBuilder();
-                obj.Populate(payeePaymentSlipBuilderJkpInformatik, PayeePaymentSlipBarCodeType.JKP_INFORMATIKA);
+                slipBuilderUtil.Populate(payeePaymentSlipBuilderJkpInformatik, PayeePaymentSlipBarCodeType.JKP_INFORMATIKA);
 
                 // Mappings are appended, so a second Prepare duplicates them. Lookups still use
                 // the first match.
@@ -281,14 +281,14 @@ namespace Albeno.Pos.SCO
         {
             // Falls back to the local clock when the query returns null or a date whose year is
             // 2000 or earlier.
-            object obj = Sql.VratiPodatakExecuteText("select GETDATE()");
+            object serverTime = Sql.VratiPodatakExecuteText("select GETDATE()");
             DateTime dt = DateTime.Now;
-            if (obj != null)
+            if (serverTime != null)
             {
-                DateTime dtNow = Converter.Convert2Datum(obj);
+                DateTime dtNow = Converter.Convert2Datum(serverTime);
                 if (dtNow.Date.Year > 2000)
                 {
-                    dt = Converter.Convert2Datum(obj);
+                    dt = Converter.Convert2Datum(serverTime);
                 }
             }
             return dt;
