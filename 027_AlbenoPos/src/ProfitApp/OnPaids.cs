@@ -86,7 +86,7 @@ namespace Albeno.Pos.ProfitApp
 
             // Loop counter: above zero means the cashier chose to retry. It resets to zero on
             // success or when the cashier declines.
-            var flag = 0;
+            var retryCount = 0;
             // Starts as EmptyStatus, so the first pass always asks for a code.
             ProfitAppPaymentResponceError profitBackResponce = new ProfitAppPaymentResponceError(new Errors(""), ProfitApp.ProfitAppStatusType.EmptyStatus);
             string code = string.Empty;
@@ -140,7 +140,7 @@ namespace Albeno.Pos.ProfitApp
                 {
                     // Success ends the loop, even when Responce is null and no cash-back is
                     // stored.
-                    flag = 0;
+                    retryCount = 0;
 
                     var result = profitBackResponce.Responce;
 
@@ -183,17 +183,17 @@ namespace Albeno.Pos.ProfitApp
 
                     if (trdMessage == ThreeStateResultType.Cancel)
                     {
-                        Logger.Log.InfoFormat("Generating ProfitApps in Paids.SetCashBacks....aborted after => " + flag);
-                        flag = 0;
+                        Logger.Log.InfoFormat("Generating ProfitApps in Paids.SetCashBacks....aborted after => " + retryCount);
+                        retryCount = 0;
                     }
 
                     if (trdMessage == ThreeStateResultType.Ok)
                     {
-                        flag += 1;
-                        Logger.Log.InfoFormat("Generating ProfitApps in Paids.SetCashBacks....repeated call => " + flag);
+                        retryCount += 1;
+                        Logger.Log.InfoFormat("Generating ProfitApps in Paids.SetCashBacks....repeated call => " + retryCount);
                     }
                 }
-            } while (flag > 0);
+            } while (retryCount > 0);
         }
 
         public DialogResult ShowDialog(IWin32Window owner)
