@@ -8,16 +8,16 @@ namespace Albeno.Pos.StartLife
         /// <summary>
         /// Setting key under which the API key string is kept.
         /// </summary>
-        private const string flag = "StartLife.ApiKey";
+        private const string settingKey = "StartLife.ApiKey";
         public string Read()
         {
-            return Setup.Get(flag, string.Empty);
+            return Setup.Get(settingKey, string.Empty);
         }
 
         public void Write(string buffer)
         {
             // Written through SetValueCustom with type 1, while Read uses the string getter.
-            Setup.SetValueCustom(flag, buffer, 1);
+            Setup.SetValueCustom(settingKey, buffer, 1);
         }
     }
 }
