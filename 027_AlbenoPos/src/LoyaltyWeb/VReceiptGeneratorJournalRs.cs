@@ -170,15 +170,15 @@ namespace Albeno.Pos.LoyaltyWeb
         /// </summary>
         private VRConfigurationClassObject ConfigurationConverter()
         {
-            VRConfigurationClassObject obj = new VRObjectClient();
-            obj.PrimaryURL = configuration.PrimaryURL;
-            obj.SecondaryURL = configuration.SecondaryURL;
-            obj.TimeOutMillisec = configuration.TimeOutMillisec;
-            obj.Token = configuration.Token;
-            obj.StorageType = configuration.StorageType;
-            obj.ConnectionString = configuration.ConnectionString;
-            obj.PathHDD = configuration.PathHDD;
-            return obj;
+            VRConfigurationClassObject vrConfiguration = new VRObjectClient();
+            vrConfiguration.PrimaryURL = configuration.PrimaryURL;
+            vrConfiguration.SecondaryURL = configuration.SecondaryURL;
+            vrConfiguration.TimeOutMillisec = configuration.TimeOutMillisec;
+            vrConfiguration.Token = configuration.Token;
+            vrConfiguration.StorageType = configuration.StorageType;
+            vrConfiguration.ConnectionString = configuration.ConnectionString;
+            vrConfiguration.PathHDD = configuration.PathHDD;
+            return vrConfiguration;
         }
     }
 }

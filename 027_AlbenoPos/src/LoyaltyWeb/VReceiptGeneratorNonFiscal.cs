@@ -103,8 +103,8 @@ namespace Albeno.Pos.LoyaltyWeb
                     }
                     // Long values are wrapped to the paper width, so one database row can become
                     // several lines.
-                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
-                    foreach (String item in array)
+                    var lines = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
+                    foreach (String item in lines)
                     {
                         collection.Add(item);
                     }
@@ -126,8 +126,8 @@ namespace Albeno.Pos.LoyaltyWeb
                     {
                         continue;
                     }
-                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
-                    foreach (String item in array)
+                    var lines = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
+                    foreach (String item in lines)
                     {
                         collection.Add(item);
                     }
@@ -152,8 +152,8 @@ namespace Albeno.Pos.LoyaltyWeb
                     {
                         continue;
                     }
-                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
-                    foreach (String item in array)
+                    var lines = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
+                    foreach (String item in lines)
                     {
                         collection.Add(item);
                     }
@@ -213,8 +213,8 @@ namespace Albeno.Pos.LoyaltyWeb
                     {
                         continue;
                     }
-                    var array = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
-                    foreach (String item in array)
+                    var lines = WordWrapper.TextSplitter(data, ((FiscalBase)fiscal).PaperWidth);
+                    foreach (String item in lines)
                     {
                         collection.Add(item);
                     }
