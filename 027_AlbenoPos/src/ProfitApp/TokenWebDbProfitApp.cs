@@ -100,11 +100,11 @@ namespace Albeno.Pos.ProfitApp
         {
             // The query runs before the try, so a failure in the query itself reaches the caller.
             // Only a failed conversion of the result is caught.
-            object obj = sql.VratiPodatakExecuteText(xSql);
+            object queryResult = sql.VratiPodatakExecuteText(xSql);
 
             try
             {
-                int result = Convert.ToInt32(obj);
+                int result = Convert.ToInt32(queryResult);
                 Logger.Log.InfoFormat("ResetDB /TokenWebDbProfitApp/ OK: {0}", result);
                 // An empty string means success. Anything else is the raw result returned as the
                 // error text.
@@ -113,8 +113,8 @@ namespace Albeno.Pos.ProfitApp
             catch(Exception ex)
             {
                 Logger.Log.Error("ERROR on ResetDB /TokenWebDbProfitApp/ {0}", ex);
-                Logger.Log.InfoFormat("ERROR on ResetDB /TokenWebDbProfitApp/ obj:{0}", obj);
-                return obj.ToString();
+                Logger.Log.InfoFormat("ERROR on ResetDB /TokenWebDbProfitApp/ obj:{0}", queryResult);
+                return queryResult.ToString();
             }
         }
 

@@ -501,12 +501,12 @@ namespace Albeno.Pos.SCO
         /// </summary>
         public static object[] ElementCollectionProveraPojedinacniSend(XmlObjecterCollection xmlObjecterCollection)
         {
-            object[] obj = new object[0];
+            object[] elements = new object[0];
             foreach (XmlObjecter xmlObjecterDataConfig in xmlObjecterCollection)
             {
-                ElementObjectAdd(ref obj, new XElement(xmlObjecterDataConfig.Name, xmlObjecterDataConfig.Value));
+                ElementObjectAdd(ref elements, new XElement(xmlObjecterDataConfig.Name, xmlObjecterDataConfig.Value));
             }
-            return obj;
+            return elements;
         }
 
         private static XElement ElementObject(string name, string value)
@@ -517,10 +517,10 @@ namespace Albeno.Pos.SCO
         /// <summary>
         /// Grows the array by one and appends, so insertion order is kept.
         /// </summary>
-        private static void ElementObjectAdd(ref object[] obj, XElement xelem)
+        private static void ElementObjectAdd(ref object[] elements, XElement xelem)
         {
-            Array.Resize(ref obj, obj.Length + 1);
-            obj[obj.Length - 1] = xelem;
+            Array.Resize(ref elements, elements.Length + 1);
+            elements[elements.Length - 1] = xelem;
         }
 
         /// <summary>
