@@ -431,8 +431,8 @@ namespace Albeno.Pos.Hosts
                         dataSet.Tables.Clear();
                     }
                     adapter.Fill(dataSet);
-                    int num = int.Parse(selectCommand.Parameters["RETURN_VALUE"].Value.ToString());
-                    if (num != 0)
+                    int returnValue = int.Parse(selectCommand.Parameters["RETURN_VALUE"].Value.ToString());
+                    if (returnValue != 0)
                     {
                         Stop();
                         return new Errors(0xe5);
@@ -448,7 +448,7 @@ namespace Albeno.Pos.Hosts
                     }
                     item.PriceOff = decimal.Round(item.PriceOff, 2);
                     basket.Total += item.Total;
-                    string str = Albeno.Pos.Devices.TradeItem.TradeItemNameFormat(row, User.Point.StaticItems.GetInteger(StaticItemType.DisplayItemNameOnFiscalPrinterFormat));
+                    string nameFiscalPrinter = Albeno.Pos.Devices.TradeItem.TradeItemNameFormat(row, User.Point.StaticItems.GetInteger(StaticItemType.DisplayItemNameOnFiscalPrinterFormat));
                     string tagFiscal = string.Empty;
                     try
                     {
@@ -478,7 +478,7 @@ namespace Albeno.Pos.Hosts
                     {
                         barcode = string.Empty;
                     }
-                    item.Fiscal = new Albeno.Pos.Devices.TradeItem(Math.Abs((int) row["plu"]), row["nazivArt"].ToString(), item.PriceOff, item.Price, (byte)(int) row["Tarifa_Fiskalna"], str, (row.Table.Columns.Contains("MpcFixedPriceDiscount") ? row["MpcFixedPriceDiscount"].Convert2Decimal() : 0), tagFiscal, row["Stara_Sifra"].ToString(), uOM, barcode);
+                    item.Fiscal = new Albeno.Pos.Devices.TradeItem(Math.Abs((int) row["plu"]), row["nazivArt"].ToString(), item.PriceOff, item.Price, (byte)(int) row["Tarifa_Fiskalna"], nameFiscalPrinter, (row.Table.Columns.Contains("MpcFixedPriceDiscount") ? row["MpcFixedPriceDiscount"].Convert2Decimal() : 0), tagFiscal, row["Stara_Sifra"].ToString(), uOM, barcode);
                     item.Fiscal.DiscountPercent = item.Off;
                     item.Fiscal.DisplayQuantityAlways = Convert.ToInt32(row["ZaVagu"]) == 1;
                     item.Tariff = (int) row["fk_PoreskaStopaDatum"];
@@ -557,8 +557,8 @@ namespace Albeno.Pos.Hosts
                         dataSet.Tables.Clear();
                     }
                     adapter.Fill(dataSet);
-                    int num = int.Parse(selectCommand.Parameters["RETURN_VALUE"].Value.ToString());
-                    if (num != 0)
+                    int returnValue = int.Parse(selectCommand.Parameters["RETURN_VALUE"].Value.ToString());
+                    if (returnValue != 0)
                     {
                         Stop();
                         return new Errors(0xe5);
@@ -574,7 +574,7 @@ namespace Albeno.Pos.Hosts
                     }
                     item.PriceOff = decimal.Round(item.PriceOff, 2);
                     basket.Total += item.Total;
-                    string str = Albeno.Pos.Devices.TradeItem.TradeItemNameFormat(row, User.Point.StaticItems.GetInteger(StaticItemType.DisplayItemNameOnFiscalPrinterFormat));
+                    string nameFiscalPrinter = Albeno.Pos.Devices.TradeItem.TradeItemNameFormat(row, User.Point.StaticItems.GetInteger(StaticItemType.DisplayItemNameOnFiscalPrinterFormat));
                     string tagFiscal = string.Empty;
                     try
                     {
@@ -588,7 +588,7 @@ namespace Albeno.Pos.Hosts
                     // them.
                     item.Fiscal = new Albeno.Pos.Devices.TradeItem(Math.Abs((int)row["plu"]), row["nazivArt"].ToString(), item.PriceOff, item.Price,
                         (byte)(int)row["Tarifa_Fiskalna"]
-                        , str,
+                        , nameFiscalPrinter,
                         (row.Table.Columns.Contains("MpcFixedPriceDiscount") ? row["MpcFixedPriceDiscount"].Convert2Decimal() : 0),
                         tagFiscal, row["Stara_Sifra"].ToString(),
                         string.Empty, string.Empty);
