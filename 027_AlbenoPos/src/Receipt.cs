@@ -75,7 +75,7 @@ namespace Albeno.Pos {
         {
             get {
                 decimal total = 0.0M;
-                bool flag = false;
+                bool roundTotal = false;
 
                 if (items.Count > 0)
                 {
@@ -91,12 +91,12 @@ namespace Albeno.Pos {
                             
                             // Taken from the last counted item, so the printer of the final item
                             // decides rounding.
-                            flag = item.FiscalPrinterRoundTotalOnPayment;
+                            roundTotal = item.FiscalPrinterRoundTotalOnPayment;
                         }
                     }
                 }
                                 
-                if (flag)
+                if (roundTotal)
                     return Decimal.Round(total, 0, MidpointRounding.AwayFromZero);   //hr fiskalizacija
 
                 return total;            
