@@ -12,13 +12,13 @@ namespace Albeno.Pos.Validation
 		public IList<byte> ExtractArray(string input)
 		{
 			IList<byte> list = new List<byte>();
-			int num = 0;
+			int index = 0;
 			// The loop stops one short of Length, so the check digit is excluded here and read
 			// separately by ExtractControl.
-			while (num < input.Length - 1)
+			while (index < input.Length - 1)
 			{
-				list.Add(Convert.ToByte(input[num].ToString(System.Globalization.CultureInfo.InvariantCulture)));
-				num++;
+				list.Add(Convert.ToByte(input[index].ToString(System.Globalization.CultureInfo.InvariantCulture)));
+				index++;
 			}
 			return list;
 		}

@@ -7,12 +7,12 @@ namespace Albeno.Pos.Validation
 		public int Calculate(IList<byte> input)
 		{
 			// Accumulates in int, so summing many bytes does not wrap at 255.
-			int num = 0;
+			int sum = 0;
 			foreach (byte b in input)
 			{
-				num += (int)b;
+				sum += b;
 			}
-			return num;
+			return sum;
 		}
 	}
 }
