@@ -60,7 +60,7 @@ namespace Albeno.Pos.Hosts
 			// Each procedure parameter is a two-element array of name and value. The positions in
 			// the argument array (catalog first, procedure name fifth) must match the remote
 			// method's signature.
-			object obj = WsProxy.CallWebService(service, epSignalProxy, milesIzvrsiScalarFunction, new object[] { Catalog, procedureParameters.ToArray(), null, null, procedure, string.Empty, null, false });
+			object serviceResult = WsProxy.CallWebService(service, epSignalProxy, milesIzvrsiScalarFunction, new object[] { Catalog, procedureParameters.ToArray(), null, null, procedure, string.Empty, null, false });
 			int retVal = -1;
 			string txtResult = string.Empty;
 			string proc_txtTraceError = string.Empty;
@@ -69,7 +69,7 @@ namespace Albeno.Pos.Hosts
 				// A null reply casts to null and comes back as error text in txtResult rather than
 				// as an exception. A reply that is not a byte array throws InvalidCastException at
 				// the cast.
-				proxyHelper.Decompress_DataSet((Byte[])obj, ref txtResult, ref proc_txtTraceError, ref retVal);
+				proxyHelper.Decompress_DataSet((Byte[])serviceResult, ref txtResult, ref proc_txtTraceError, ref retVal);
 		}
 	}
 }

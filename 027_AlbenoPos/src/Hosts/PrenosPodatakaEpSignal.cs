@@ -55,7 +55,7 @@ namespace Albeno.Pos.Hosts
             string milesIzvrsiScalarFunction = prenosPodatakaEpSignalConfiguration.SignalAgentWeb_InicirajSlanje_Forsirano;
 
             // Poziv EpSignalAgent web servisa
-            object obj = WsProxy.CallWebService(service, epSignalProxy, milesIzvrsiScalarFunction, new object[] { 
+            object serviceResult = WsProxy.CallWebService(service, epSignalProxy, milesIzvrsiScalarFunction, new object[] { 
 				departmentCode, 
 				podsistem, 
 				Guid.NewGuid(), 
@@ -64,7 +64,7 @@ namespace Albeno.Pos.Hosts
 			string errorMessage = string.Empty;
 			try
 			{
-				errorMessage = obj.ToString();
+				errorMessage = serviceResult.ToString();
 			}
 			catch
 			{
