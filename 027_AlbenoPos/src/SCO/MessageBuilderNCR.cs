@@ -73,10 +73,9 @@ namespace Albeno.Pos.SCO
             decimal cnvtoDec = Albeno.Pos.SCO.Converter.Convert2Decimal(weigth);
             if (cnvtoDec > decimal.Zero)
             {
-                decimal num = cnvtoDec;
                 // The cast truncates toward zero, so 1.9 is sent as 1; the value is expected to
                 // already be in whole units.
-                message.IntegerField("Weight", ((int)num).ToString());
+                message.IntegerField("Weight", ((int)cnvtoDec).ToString());
                 message.IntegerField("ExtendedPrice", extendedPrice);
             }
             // Fixed codes that tell the terminal to skip its bagging and substitution checks for
