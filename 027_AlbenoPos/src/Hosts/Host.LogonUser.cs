@@ -873,12 +873,12 @@ namespace Albeno.Pos.Hosts
 			{
 				if (ds.Tables[18].Rows.Count > 0)
 				{
-					// Only the first row of table 18 is processed; break2 stops the loop on the
+					// Only the first row of table 18 is processed; firstRowDone stops the loop on the
 					// second pass.
-					bool break2 = false;
+					bool firstRowDone = false;
 					foreach (DataRow row in ds.Tables[18].Rows)
 					{
-						if (break2)
+						if (firstRowDone)
 						{
 							break;
 						}
@@ -934,7 +934,7 @@ namespace Albeno.Pos.Hosts
 								paymentSubmethod.LoyaltyConditioned = false;
 								break;
 						}
-						break2 = true;
+						firstRowDone = true;
 					}
 				}
 			}
