@@ -2027,7 +2027,7 @@ namespace Albeno.Pos
 
             this.logOnPos.ActionLog("[START GENERISANJE VIRTUELNOG RACUNA]", 70, ILogOnPosType.MLP_GENERATE_VRECEIPT_PDF_START);
 
-            Wait w2 = Wait.Show("GENERISANJE VIRTUELNOG RAČUNA U TOKU...");
+            Wait wait = Wait.Show("GENERISANJE VIRTUELNOG RAČUNA U TOKU...");
             IxdaTia.TelmeTec.ResponseSetVirtualReceiptBill Responce = null;
             try
             {
@@ -2132,8 +2132,8 @@ namespace Albeno.Pos
             }
             finally
             {
-                w2.Hide();
-                w2.Close();
+                wait.Hide();
+                wait.Close();
             }
 
             // Only the service's OK flag is returned, or false when there is no response. The PDF
