@@ -64,13 +64,13 @@ namespace Albeno.Pos.Formats
         /// placeholder so that later positions stay aligned.
         /// </summary>
         static int[][] boards = { lettersENG,
-                                  new int[]{(int)1040, (int)1041, (int)1062, (int)1044, (int)1045, (int)1060
-                                    , (int)1043, (int)1061, (int)1048, (int)1032, (int)1050, (int)1051
-                                    , (int)1052, (int)1053, (int)1054, (int)1055, (int)1033, (int)1056
-                                    , (int)1057, (int)1058, (int)1059, (int)1042, (int)1034, (int)1039
+                                  new int[]{1040, 1041, 1062, 1044, 1045, 1060
+                                    , 1043, 1061, 1048, 1032, 1050, 1051
+                                    , 1052, 1053, 1054, 1055, 1033, 1056
+                                    , 1057, 1058, 1059, 1042, 1034, 1039
                                     , 0 // prazan placeholder
-                                    , (int)1047, (int)1063, (int)1035, (int)1026, (int)1064
-                                    , (int)1046} 
+                                    , 1047, 1063, 1035, 1026, 1064
+                                    , 1046} 
                                };
 
         /// <summary>

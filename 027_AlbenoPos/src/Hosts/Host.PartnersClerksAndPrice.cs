@@ -87,7 +87,7 @@ namespace Albeno.Pos.Hosts
         /// </summary>
         public Errors GetBillClosingMapConfiguration(IList<BillClosingMapper> configuratedList)
         {
-            Errors errors = new Errors((int)0);
+            Errors errors = new Errors(0);
             if (Logger.Log.IsInfoEnabled)
             {
                 Logger.Log.InfoFormat("Getting GetBillClosingMapConfiguration...");
@@ -146,7 +146,7 @@ namespace Albeno.Pos.Hosts
         /// </summary>
         public Errors GetTransactionItemProductInput(Guid ReceiptId, List<IxdaTia.TelmeTec.TRANSACTION_ITEM_PRODUCT_INPUT> transactionItemProductInput)
         {
-            Errors errors = new Errors((int)0);
+            Errors errors = new Errors(0);
             try
             {
                 if (connection == null)
@@ -216,7 +216,7 @@ namespace Albeno.Pos.Hosts
         /// </summary>
         public Errors Partners(Search search, bool filterVat)
         {
-            Errors errors = new Errors((int)0);
+            Errors errors = new Errors(0);
             try
             {
                 if (connection == null)
@@ -343,7 +343,7 @@ namespace Albeno.Pos.Hosts
         public int GetClerks(IList<IClerk> clerks)
         {
             int rValue = 0;
-            Errors errors = new Errors((int)0);
+            Errors errors = new Errors(0);
             try
             {
                 if (connection == null)
@@ -453,7 +453,7 @@ namespace Albeno.Pos.Hosts
         /// </summary>
         public Errors Price(ReceiptRecord record, int records, int unit, int lang, int year, string buffer, int id, int pricer, int fkOrgUnit, int enableLoyaltyPriceCheck, ref ILoyaltySeriesComparator loyaltyComparatorPrice, ref LoyaltyCardType loyaltyCardType)
         {
-            Errors errors = new Errors((int)0);
+            Errors errors = new Errors(0);
             try
             {
                 if (connection == null)
@@ -713,7 +713,7 @@ namespace Albeno.Pos.Hosts
         /// </summary>
         public Errors ReceiptHeaderAndItems(long idReceipt, DocumentReceiptHeader documentReceiptHeader, IList<DocumentReceiptItem> documentReceiptItems)
         {
-            Errors errors = new Errors((int)0);
+            Errors errors = new Errors(0);
             try
             {
                 if (connection == null)

@@ -9,7 +9,7 @@ namespace Albeno.Pos.Validation
 			if (check == 0)
 				check = 10;
 			// Example: a sum of 67 gives 10 - 7 = 3, so only a check digit of 3 passes.
-			return check == ((int)10 - sum % 10);
+			return check == (10 - sum % 10);
 		}
 	}
 }
