@@ -31,7 +31,7 @@ namespace Albeno.Pos.Hosts
 
             // Length counts every cell, so a [3,2] array gives 6 / 2 = 3 parameters; an array with
             // more than two columns gives the wrong count.
-            int pms = (int)vrednost.Length / 2;
+            int pms = vrednost.Length / 2;
 
             try
             {
