@@ -36,15 +36,15 @@ namespace Albeno.Pos.UI.Forms
       }
       // A form-sized panel covers the screen. It is brought to the front again after each dialog
       // closes and removed by RemoveControl on every exit.
-      Panel panel1 = new Panel();
-      this.Controls.Add((Control) panel1);
-      panel1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-      panel1.Location = new Point(0, 0);
-      panel1.Name = "xPane";
-      panel1.Size = this.Size;
-      panel1.TabIndex = 0;
-      panel1.TabStop = false;
-      panel1.BringToFront();
+      Panel coverPanel = new Panel();
+      this.Controls.Add((Control) coverPanel);
+      coverPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+      coverPanel.Location = new Point(0, 0);
+      coverPanel.Name = "xPane";
+      coverPanel.Size = this.Size;
+      coverPanel.TabIndex = 0;
+      coverPanel.TabStop = false;
+      coverPanel.BringToFront();
       // The list is shown only with two or more configurations; with one, the first is used
       // without asking. A null from the list ends the flow as cancelled.
       if (this.discountForcedParametersCollection != null && this.discountForcedParametersCollection.Count > 1)
@@ -52,112 +52,112 @@ namespace Albeno.Pos.UI.Forms
         using (ForcedDiscountList forcedDiscountList = new ForcedDiscountList(this.discountForcedParametersCollection, Strings.List[689], Strings.List[690]))
         {
           forcedDiscountList.ShowDialog((IWin32Window) this);
-          panel1.BringToFront();
+          coverPanel.BringToFront();
           discountForcedConfiguration = forcedDiscountList.DiscountForcedConfiguration;
         }
       }
       if (discountForcedConfiguration == null)
       {
-        this.RemoveControl((Control) panel1, formPosition);
+        this.RemoveControl((Control) coverPanel, formPosition);
         this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
       }
       else
       {
         // Authorisation is asked only when DaLiAutorizacija is set; otherwise 1 lets the flow go
         // on. Zero or less from RightsUser ends it.
-        int num1 = !discountForcedConfiguration.DaLiAutorizacija ? 1 : this.RightsUser(26, discountForcedConfiguration.RazlogNaziv);
-        if (num1 <= 0)
+        int rightsResult = !discountForcedConfiguration.DaLiAutorizacija ? 1 : this.RightsUser(26, discountForcedConfiguration.RazlogNaziv);
+        if (rightsResult <= 0)
         {
-          this.RemoveControl((Control) panel1, formPosition);
+          this.RemoveControl((Control) coverPanel, formPosition);
           this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
         }
         else
         {
-          Decimal num4 = new Decimal(0);
-          Decimal num7 = new Decimal(0);
-          Decimal num8 = new Decimal(0);
-          int num9 = -1;
+          Decimal itemCount = new Decimal(0);
+          Decimal discountedCount = new Decimal(0);
+          Decimal discountPercentage = new Decimal(0);
+          int itemIndex = -1;
           using (ForcedDiscount forcedDiscount = new ForcedDiscount(this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (int) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
           {
             forcedDiscount.ShowDialog((IWin32Window) this);
-            panel1.BringToFront();
+            coverPanel.BringToFront();
             // A negative CurrentId means cancelled; otherwise it indexes Receipt.Items.
-            num9 = forcedDiscount.CurrentId;
+            itemIndex = forcedDiscount.CurrentId;
           }
-          if (num9 < 0)
+          if (itemIndex < 0)
           {
             this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
-            this.RemoveControl((Control) panel1, formPosition);
+            this.RemoveControl((Control) coverPanel, formPosition);
           }
           else
           {
-            ReceiptRecord record = this.receiptsMaster.Receipt.Items[num9].Record;
-            ReceiptItem receiptItem = this.receiptsMaster.Receipt.Items[num9];
+            ReceiptRecord record = this.receiptsMaster.Receipt.Items[itemIndex].Record;
+            ReceiptItem receiptItem = this.receiptsMaster.Receipt.Items[itemIndex];
             Decimal originalPrice = receiptItem.Fiscal.OriginalPrice;
-            Decimal num10 = receiptItem.Fiscal.Price;
+            Decimal itemPrice = receiptItem.Fiscal.Price;
             Decimal percent = receiptItem.Fiscal.DiscountPercent;
             // The discount base is the original price, unless the configuration applies to the
             // promotional price, in which case it is the current price.
-            Decimal num11 = originalPrice;
+            Decimal discountBase = originalPrice;
             if (discountForcedConfiguration.VaziZaAkcijskuCenu)
-              num11 = num10;
+              discountBase = itemPrice;
             try
             {
               // Defaults to the first configured percentage. An empty list gives 0, which cancels
               // below.
-              num8 = discountForcedConfiguration.ProcentiPopusta[0].ProcenatPopusta;
+              discountPercentage = discountForcedConfiguration.ProcentiPopusta[0].ProcenatPopusta;
             }
             catch
             {
-              num8 = new Decimal(0);
+              discountPercentage = new Decimal(0);
             }
             // The percentage prompt appears only with two or more choices.
             if (discountForcedConfiguration.ProcentiPopusta != null && discountForcedConfiguration.ProcentiPopusta.Count > 1)
             {
-              using (ForcedDiscountPercentage discountPercentage1 = new ForcedDiscountPercentage((IEnumerable<DiscountForcedPercentageConfiguration>) discountForcedConfiguration.ProcentiPopusta, Strings.List[620] + " (" + discountForcedConfiguration.RazlogNaziv + ")", receiptItem.Fiscal.NameItemScreenDisplay))
+              using (ForcedDiscountPercentage percentageDialog = new ForcedDiscountPercentage((IEnumerable<DiscountForcedPercentageConfiguration>) discountForcedConfiguration.ProcentiPopusta, Strings.List[620] + " (" + discountForcedConfiguration.RazlogNaziv + ")", receiptItem.Fiscal.NameItemScreenDisplay))
               {
-                discountPercentage1.ShowDialog((IWin32Window) this);
-                panel1.BringToFront();
-                num8 = discountPercentage1.DiscountPercentage;
+                percentageDialog.ShowDialog((IWin32Window) this);
+                coverPanel.BringToFront();
+                discountPercentage = percentageDialog.DiscountPercentage;
               }
             }
-            if (num8 <= new Decimal(0))
+            if (discountPercentage <= new Decimal(0))
             {
               this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
-              this.RemoveControl((Control) panel1, formPosition);
+              this.RemoveControl((Control) coverPanel, formPosition);
             }
             else
             {
-              bool flag1;
-              int num12;
+              bool fractionalCount;
+              int recordResult;
               // Repeats only when RecordForced returned 1, more than one percentage is configured,
               // the item does not always show its quantity, and the line is not a single piece.
               // The chosen percentage is kept; the count is read again and the quantity prompt is
               // shown again.
               do
               {
-                num4 = num7 = receiptItem.Count;
+                itemCount = discountedCount = receiptItem.Count;
                 // True for a fractional count such as 1.250. Fractional lines and lines of exactly
                 // 1 skip the quantity prompt, so the whole line is discounted.
-                flag1 = num4 != (Decimal) (int) num4;
-                if (num4 == new Decimal(0))
+                fractionalCount = itemCount != (Decimal) (int) itemCount;
+                if (itemCount == new Decimal(0))
                 {
                   System.Windows.Forms.MessageBox.Show(Strings.List[81]);
-                  this.RemoveControl((Control) panel1, formPosition);
+                  this.RemoveControl((Control) coverPanel, formPosition);
                   this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
                   return;
                 }
-                if (!flag1 && num4 != new Decimal(1))
+                if (!fractionalCount && itemCount != new Decimal(1))
                 {
-                  using (ForcedDiscountQuantity discountQuantity1 = new ForcedDiscountQuantity(num4, receiptItem.Fiscal.NameItemScreenDisplay + " (" + discountForcedConfiguration.RazlogNaziv + ")"))
+                  using (ForcedDiscountQuantity quantityDialog = new ForcedDiscountQuantity(itemCount, receiptItem.Fiscal.NameItemScreenDisplay + " (" + discountForcedConfiguration.RazlogNaziv + ")"))
                   {
-                    discountQuantity1.ShowDialog((IWin32Window) this);
-                    panel1.BringToFront();
-                    num7 = discountQuantity1.Kolicina;
+                    quantityDialog.ShowDialog((IWin32Window) this);
+                    coverPanel.BringToFront();
+                    discountedCount = quantityDialog.Kolicina;
                   }
-                  if (num7 <= new Decimal(0))
+                  if (discountedCount <= new Decimal(0))
                   {
-                    this.RemoveControl((Control) panel1, formPosition);
+                    this.RemoveControl((Control) coverPanel, formPosition);
                     this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
                     return;
                   }
@@ -165,22 +165,13 @@ namespace Albeno.Pos.UI.Forms
                 // Set only around the RecordForced call and cleared after both branches.
                 Albeno.Pos.SCO.Configuration.DisableReceiptRecoveryManualy = true;
                 // Partial quantity: count is what stays undiscounted. For example, a line of 5
-                // with 2 chosen passes num7 = 2 and count = 3. This overload gets no record or
+                // with 2 chosen passes discountedCount = 2 and count = 3. This overload gets no record or
                 // item, so nothing is restored afterwards.
-                if (num4 != num7)
+                if (itemCount != discountedCount)
                 {
-                  Decimal discount = num11;
-                  Decimal discountPercent = num8;
-                  int id = num9;
-                  Decimal count = num4 - num7;
-                  Decimal originalPrice1 = originalPrice;
-                  Decimal currentPrice = num10;
-                  Decimal num13 = percent;
-                  int? nullable = discountForcedConfiguration.Pk_Id;
-                  int DeclarationId = nullable.Value;
-                  num12 = this.RecordForced(3, record.Ean, (string) null, num7, discount, discountPercent, id, count, num13, originalPrice1, currentPrice, DeclarationId, discountForcedConfiguration);
+                  recordResult = this.RecordForced(3, record.Ean, (string) null, discountedCount, discountBase, discountPercentage, itemIndex, itemCount - discountedCount, percent, originalPrice, itemPrice, discountForcedConfiguration.Pk_Id, discountForcedConfiguration);
                   // Only result 0 is logged as applied.
-                  if (num12 == 0)
+                  if (recordResult == 0)
                     this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST]", (byte) 61, ILogOnPosType.MLP_FORCED_DISCOUNT);
                 }
                 else
@@ -188,29 +179,20 @@ namespace Albeno.Pos.UI.Forms
                   // Snapshot taken before the whole-line overload of RecordForced, which receives
                   // record and receiptItem and can change them. A non-zero result restores the
                   // prices, discount percent, AcModel and count from this snapshot.
-                  Decimal originalPrice1 = receiptItem.Fiscal.OriginalPrice;
+                  Decimal oldOriginalPrice = receiptItem.Fiscal.OriginalPrice;
                   Decimal price = receiptItem.Fiscal.Price;
                   Decimal discountPercent = receiptItem.Fiscal.DiscountPercent;
                   int acModel = receiptItem.AcModel;
-                  Decimal num13 = receiptItem.Count;
-                  Decimal discount = num11;
-                  Decimal num14 = num8;
-                  int id = num9;
-                  Decimal count = num4 - num7;
-                  Decimal originalPrice2 = originalPrice;
-                  Decimal currentPrice = num10;
-                  Decimal oldDiscountPercent = percent;
-                  int? nullable = discountForcedConfiguration.Pk_Id;
-                  int DeclarationId = nullable.Value;
-                  num12 = this.RecordForced(3, record.Ean, (string) null, num7, discount, num14, id, count, oldDiscountPercent, originalPrice2, currentPrice, DeclarationId, record, receiptItem, discountForcedConfiguration);
-                  if (num12 != 0)
+                  Decimal oldCount = receiptItem.Count;
+                  recordResult = this.RecordForced(3, record.Ean, (string) null, discountedCount, discountBase, discountPercentage, itemIndex, itemCount - discountedCount, percent, originalPrice, itemPrice, discountForcedConfiguration.Pk_Id, record, receiptItem, discountForcedConfiguration);
+                  if (recordResult != 0)
                   {
                     // Order matters here. Record and its Fiscal and Discount parts are reset
                     // first, and only then is receiptItem.Fiscal replaced by a copy of the
                     // restored Record.Fiscal. That way item and record match again before the
                     // count and screen are restored.
-                    receiptItem.Record.OriginalPrice = originalPrice1;
-                    receiptItem.Record.Fiscal.OriginalPrice = originalPrice1;
+                    receiptItem.Record.OriginalPrice = oldOriginalPrice;
+                    receiptItem.Record.Fiscal.OriginalPrice = oldOriginalPrice;
                     receiptItem.Record.Price = price;
                     receiptItem.Record.Fiscal.Price = price;
                     receiptItem.Record.Discount.Price = price;
@@ -220,16 +202,16 @@ namespace Albeno.Pos.UI.Forms
                     receiptItem.AcModel = acModel;
                     receiptItem.Record.Discount.AcModel = acModel;
                     receiptItem.Fiscal = receiptItem.Record.Fiscal.Copy();
-                    receiptItem.Count = num13;
+                    receiptItem.Count = oldCount;
                     this.receiptsMaster.Refresh();
                   }
-                  if (num12 == 0)
+                  if (recordResult == 0)
                     this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST]", (byte) 61, ILogOnPosType.MLP_FORCED_DISCOUNT);
                 }
                 Albeno.Pos.SCO.Configuration.DisableReceiptRecoveryManualy = false;
               }
-              while (num12 == 1 && discountForcedConfiguration.ProcentiPopusta.Count > 1 && (!receiptItem.Record.Fiscal.DisplayQuantityAlways && num4 != new Decimal(1)));
-              this.RemoveControl((Control) panel1, formPosition);
+              while (recordResult == 1 && discountForcedConfiguration.ProcentiPopusta.Count > 1 && (!receiptItem.Record.Fiscal.DisplayQuantityAlways && itemCount != new Decimal(1)));
+              this.RemoveControl((Control) coverPanel, formPosition);
               this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
             }
           }
@@ -269,7 +251,7 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     private string CoverSCO()
     {
-      string str = string.Empty;
+      string message = string.Empty;
       SortedList sortedList = new SortedList();
       // First pass: the allowance per packaging Ptr is item count times Cover.Count, summed over
       // items. For example, 3 items with Cover.Count 2 plus 1 item with Cover.Count 1 allow 7.
@@ -301,7 +283,7 @@ namespace Albeno.Pos.UI.Forms
             if (cover.Count < new Decimal(0))
             {
               Logger.Log.Warn((object) "Packaging check failed.");
-              str = Strings.List[232] + "-" + record.Fiscal.Name;
+              message = Strings.List[232] + "-" + record.Fiscal.Name;
               break;
             }
           }
@@ -309,13 +291,13 @@ namespace Albeno.Pos.UI.Forms
           {
             // Packaging that no item points to fails at once.
             Logger.Log.Warn((object) "Packaging check failed.");
-            str = Strings.List[232] + "-" + record.Fiscal.Name;
+            message = Strings.List[232] + "-" + record.Fiscal.Name;
             break;
           }
         }
       }
       sortedList.Clear();
-      return str;
+      return message;
     }
 
     /// <summary>
@@ -324,9 +306,9 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     private string OnCoverCheckSCO(ReceiptRecord xReceiptRecord, decimal xCount)
     {
-      string str = string.Empty;
-      Decimal num1 = new Decimal(0);
-      Decimal num2 = new Decimal(0);
+      string message = string.Empty;
+      Decimal packagingCount = new Decimal(0);
+      Decimal allowedCount = new Decimal(0);
       if ((xReceiptRecord.Flags & 1L) == 1L && (xReceiptRecord.Flags & 16L) == 0L && xCount > new Decimal(0))
       {
         foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
@@ -334,18 +316,17 @@ namespace Albeno.Pos.UI.Forms
           if (Logger.Log.IsDebugEnabled)
             Logger.Log.DebugFormat("Checking packaging for record {0}", (object) xReceiptRecord.Ptr);
           if (record.Cover != null && record.Cover.Ptr == xReceiptRecord.Ptr)
-            num2 += record.Count * record.Cover.Count;
+            allowedCount += record.Count * record.Cover.Count;
           if (record.Ptr == xReceiptRecord.Ptr)
-            num1 += record.Count;
+            packagingCount += record.Count;
         }
         // Packaging already on the receipt plus the new count must not exceed the packaging units
         // (count times Cover.Count) of records whose Cover points to this Ptr. For example, 3
         // covering items of 1 unit each, 2 packaging present and 2 added gives 4 > 3, which fails.
-        Decimal num3 = num1 + xCount;
-        if (num3 > num2)
-          str = Strings.List[232] + "-" + xReceiptRecord.Fiscal.Name;
+        if (packagingCount + xCount > allowedCount)
+          message = Strings.List[232] + "-" + xReceiptRecord.Fiscal.Name;
       }
-      return str;
+      return message;
     }
 
     /// <summary>
@@ -355,7 +336,7 @@ namespace Albeno.Pos.UI.Forms
     /// </summary>
     private int OnRecord_SCO(ReceiptRecord record, ReceiptItem receiptItem, decimal count, bool canAccumulate)
     {
-      int num = 80;
+      int result = 80;
       try
       {
         if (record.Price > new Decimal(0) && Fiscals.CountFiscalsCheck(this.fiscal, record.Price, 10))
@@ -365,7 +346,7 @@ namespace Albeno.Pos.UI.Forms
           {
             // When the point's Tariffs flag is set, OnRecordTariffs is skipped. Otherwise it must
             // return 80 to go on, and any other result it gives is returned unchanged.
-            if (this.host.User.Point.Tariffs || (num = this.OnRecordTariffs(receiptItem)) == 80)
+            if (this.host.User.Point.Tariffs || (result = this.OnRecordTariffs(receiptItem)) == 80)
             {
               // A count of 0 means multiplying the item's count by the prompt count, rounded to 3
               // decimals away from zero: 1.5 × 3 = 4.5 and 0.3335 × 1 = 0.334. Any other count
@@ -379,7 +360,7 @@ namespace Albeno.Pos.UI.Forms
               // price above.
               if (Fiscals.CountFiscalsCheck(this.fiscal, record.Price * receiptItem.Count, 11))
               {
-                num = 78;
+                result = 78;
                 // A negative Ptr on record and item is made positive before the range check, which
                 // requires 0 < Ptr < fiscal.Capacity.
                 if ((int) record.Fiscal.Ptr < 0)
@@ -412,18 +393,18 @@ namespace Albeno.Pos.UI.Forms
                     this.Refresh();
                     return 0;
                   }
-                  ReceiptRecord record1 = this.receiptsMaster.GetRecord(record.Ptr, record.CanChangePrice, record.Fiscal.Price);
-                  if (record1 != null && record1.CountKpos2Locked)
+                  ReceiptRecord existingRecord = this.receiptsMaster.GetRecord(record.Ptr, record.CanChangePrice, record.Fiscal.Price);
+                  if (existingRecord != null && existingRecord.CountKpos2Locked)
                   {
                     // The added count plus CountKpos2 must stay within the line count. With Count
                     // 5 and CountKpos2 3, adding 2 is accepted but adding 3 is not.
-                    if (receiptItem.Count + record1.CountKpos2 <= record1.Count)
+                    if (receiptItem.Count + existingRecord.CountKpos2 <= existingRecord.Count)
                     {
                       this.receiptsMaster.AddKpos2Locked(record, receiptItem);
                       this.Refresh();
                       return 0;
                     }
-                    num = 368;
+                    result = 368;
                   }
                   else
                   {
@@ -435,25 +416,25 @@ namespace Albeno.Pos.UI.Forms
                       this.Refresh();
                       return 0;
                     }
-                    num = 372;
+                    result = 372;
                   }
                 }
               }
               else
-                num = 121;
+                result = 121;
             }
           }
           else
-            num = 77;
+            result = 77;
         }
         else
-          num = 76;
+          result = 76;
       }
       catch (Exception ex)
       {
         System.Windows.Forms.MessageBox.Show(ex.Message);
       }
-      return num;
+      return result;
     }
 
 #if DUPLICATE // CheckUnusedBarcodesSCO is built from Master.ScoUnusedBarcodesCheck.cs
@@ -536,8 +517,8 @@ namespace Albeno.Pos.UI.Forms
       // the server returns more than 1.
       if (this.host.Server != null && this.host.User.Point.Receipt == 1L)
       {
-        long num1 = 0L;
-        xerror = this.host.Server.ReceiptNext((int) this.host.User.Point.Sector.Unit.Ptr, (int) this.host.User.Point.Sector.Ptr, this.host.PosNumber, ref num1);
+        long nextReceipt = 0L;
+        xerror = this.host.Server.ReceiptNext((int) this.host.User.Point.Sector.Unit.Ptr, (int) this.host.User.Point.Sector.Ptr, this.host.PosNumber, ref nextReceipt);
         if (xerror != null)
         {
           Message.Show((IWin32Window) this, Strings.List[0], Strings.List[374], xerror.Message, this.textInputStart.Location);
@@ -545,8 +526,8 @@ namespace Albeno.Pos.UI.Forms
             this.holderStart.Visible = this.digitsStart.Visible = true;
           return Strings.List[374];
         }
-        if (num1 > 1L)
-          this.host.User.Point.Receipt = num1;
+        if (nextReceipt > 1L)
+          this.host.User.Point.Receipt = nextReceipt;
       }
       if (this.fiscal.PaidPartner && this.host.User.Point.Sector.Partner != null)
         this.host.User.Point.Sector.Partner.Fiscal = PaymentType.Partner;
@@ -573,13 +554,13 @@ namespace Albeno.Pos.UI.Forms
       this.logOnPos = (ILogOnPos) new LogOnPosNone();
       this.fiscalWriterManager = new FiscalWriterManagerFactory().Create(FiscalWriterType.PrintBarCodeExitOnSco, this.fiscal, this.host, this.posConfiguration);
       this.oldSessionCheck = (IOldSessionCheck) new OldSessionCheck(this.host);
-      Errors errors1 = this.oldSessionCheck.Validate();
-      if (errors1 != null)
+      Errors errors = this.oldSessionCheck.Validate();
+      if (errors != null)
       {
-        MessageAlert.Show((IWin32Window) this, errors1.Message);
+        MessageAlert.Show((IWin32Window) this, errors.Message);
         // When the error does not reset, the session is ended through the end-session handler if
         // that button is enabled. Either way the logon fails.
-        if (!errors1.Reset)
+        if (!errors.Reset)
         {
           if (Base.Touch)
             this.holderStart.Visible = this.digitsStart.Visible = true;
