@@ -259,10 +259,10 @@ namespace Albeno.Pos.UI.Forms
       {
         if (record.Cover != null)
         {
-          if (sortedList.Contains((object) record.Cover.Ptr))
-            ((Receipt.Cover) sortedList[(object) record.Cover.Ptr]).Count += record.Count * record.Cover.Count;
+          if (sortedList.Contains(record.Cover.Ptr))
+            ((Receipt.Cover) sortedList[record.Cover.Ptr]).Count += record.Count * record.Cover.Count;
           else
-            sortedList.Add((object) record.Cover.Ptr, (object) new Receipt.Cover(record.Cover.Ptr, record.Count * record.Cover.Count));
+            sortedList.Add(record.Cover.Ptr, new Receipt.Cover(record.Cover.Ptr, record.Count * record.Cover.Count));
         }
       }
       foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
@@ -272,17 +272,17 @@ namespace Albeno.Pos.UI.Forms
         if ((record.Flags & 1L) == 1L && (record.Flags & 16L) == 0L && record.Count > new Decimal(0))
         {
           if (Logger.Log.IsDebugEnabled)
-            Logger.Log.DebugFormat("Checking packaging for record {0}", (object) record.Ptr);
-          if (sortedList.Contains((object) record.Ptr))
+            Logger.Log.DebugFormat("Checking packaging for record {0}", record.Ptr);
+          if (sortedList.Contains(record.Ptr))
           {
             // The cover object stays in the list, so the subtraction persists and several
             // packaging records with the same Ptr draw on one allowance. With 7 allowed, lines of
             // 4 and 4 fail on the second.
-            Receipt.Cover cover = (Receipt.Cover) sortedList[(object) record.Ptr];
+            Receipt.Cover cover = (Receipt.Cover) sortedList[record.Ptr];
             cover.Count -= record.Count;
             if (cover.Count < new Decimal(0))
             {
-              Logger.Log.Warn((object) "Packaging check failed.");
+              Logger.Log.Warn("Packaging check failed.");
               message = Strings.List[232] + "-" + record.Fiscal.Name;
               break;
             }
@@ -290,7 +290,7 @@ namespace Albeno.Pos.UI.Forms
           else
           {
             // Packaging that no item points to fails at once.
-            Logger.Log.Warn((object) "Packaging check failed.");
+            Logger.Log.Warn("Packaging check failed.");
             message = Strings.List[232] + "-" + record.Fiscal.Name;
             break;
           }
@@ -314,7 +314,7 @@ namespace Albeno.Pos.UI.Forms
         foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
         {
           if (Logger.Log.IsDebugEnabled)
-            Logger.Log.DebugFormat("Checking packaging for record {0}", (object) xReceiptRecord.Ptr);
+            Logger.Log.DebugFormat("Checking packaging for record {0}", xReceiptRecord.Ptr);
           if (record.Cover != null && record.Cover.Ptr == xReceiptRecord.Ptr)
             allowedCount += record.Count * record.Cover.Count;
           if (record.Ptr == xReceiptRecord.Ptr)
@@ -597,10 +597,10 @@ namespace Albeno.Pos.UI.Forms
       Push backButton = this.buttonsController.GetButton(AdditionalButtonType.Back);
       backButton.Visible = backVisible;
       // Tag keeps the visibility decided here alongside Visible.
-      backButton.Tag = (object) backVisible;
+      backButton.Tag = backVisible;
       Push backSplitButton = this.buttonsController.GetButton(AdditionalButtonType.BackSplit);
       backSplitButton.Visible = backSplitVisible;
-      backSplitButton.Tag = (object) backSplitVisible;
+      backSplitButton.Tag = backSplitVisible;
       // Partner and Invoice are set only without Kpos2; with Kpos2 they keep their previous state.
       if (this.host.Kpos2 == null)
         this.partner = this.buttonsController.GetButton(AdditionalButtonType.Partner).Visible = this.buttonsController.GetButton(AdditionalButtonType.Invoice).Visible = this.host.User.Point.Sector.Partner != null && this.host.Server != null && this.host.User.Rights.Contains(20);
