@@ -21,17 +21,17 @@ namespace Albeno.Pos.UI.Forms
 		{
 			try
 			{
-				string str1 = message;
-				string str2 = string.Empty;
+				string json = message;
+				string response = string.Empty;
 				// Anything before the first '{' is dropped, for example a length prefix such as
 				// "57\n{...}". If the message holds no '{', IndexOf returns -1, Substring throws
 				// and the catch logs it with no reply.
-				int startIndex = str1.IndexOf('{');
-				str1 = str1.Substring(startIndex, str1.Length - startIndex);
+				int startIndex = json.IndexOf('{');
+				json = json.Substring(startIndex, json.Length - startIndex);
                 transactionCollectionSCO.setcallBacksAllowed(true);
-                dynamic a = Newtonsoft.Json.JsonConvert.DeserializeObject(str1);
+                dynamic request = Newtonsoft.Json.JsonConvert.DeserializeObject(json);
 				string requestName;
-				requestName = a["Request"].ToString();
+				requestName = request["Request"].ToString();
 				Logger.Log.InfoFormat("sco protocol >> ({0}) invocation.", requestName);
                 // Both resets run for every request name before dispatch, including names that
                 // match no branch below.
@@ -44,16 +44,16 @@ namespace Albeno.Pos.UI.Forms
                     // While ErrorAfterZreport is "IFC_ERROR_OTHER", every request except signon is
                     // answered by its error variant instead of the normal handler.
                     if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_getstatusError(str1);
+						response = JSON_getstatusError(json);
 					else
-                       str2 = JSON_getstatus(str1);
+                       response = JSON_getstatus(json);
 				}
 				else if (requestName.ToLower() == "signon")
                 {
                     // The printer command is cleared before the handler. A sign-on therefore never
                     // sees a "pz" or "z" command left from earlier.
                     transactionCollectionSCO.setprinterCommand(string.Empty);
-					str2 = JSON_signon(str1);
+					response = JSON_signon(json);
 				}
 				else if (requestName.ToLower() == "starttransaction")
 				{
@@ -88,115 +88,115 @@ namespace Albeno.Pos.UI.Forms
                     paidsSCO = null;
                     openTransactionLoyalty = new Albeno.Pos.SCO.Transaction();
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_starttransactionError(str1);
+						response = JSON_starttransactionError(json);
 					else
-                       str2 = JSON_starttransaction(str1);
+                       response = JSON_starttransaction(json);
 				}
 				else if (requestName.ToLower() == "getItemDetails".ToLower())
 				{
-                    string temprespp = string.Empty;
+                    string itemDetailsResponse = string.Empty;
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						temprespp = JSON_getItemDetailsError(str1);
+						itemDetailsResponse = JSON_getItemDetailsError(json);
 					else
-						temprespp = JSON_getItemDetails(str1);
-					bytesSent = Encoding.UTF8.GetBytes(temprespp.Trim());
+						itemDetailsResponse = JSON_getItemDetails(json);
+					bytesSent = Encoding.UTF8.GetBytes(itemDetailsResponse.Trim());
                 }
 				else if (requestName.ToLower() == "addItem".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_addItemError(str1);
+						response = JSON_addItemError(json);
 					else
-						str2 = JSON_addItem(str1);
+						response = JSON_addItem(json);
 				}
 				else if (requestName.ToLower() == "preparePayment".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_preparePaymentError(str1);
+						response = JSON_preparePaymentError(json);
 					else
-						str2 = JSON_preparePayment(str1);
+						response = JSON_preparePayment(json);
 				}
 				else if (requestName.ToLower() == "unpreparePayment".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_unpreparePaymentError(str1);
+						response = JSON_unpreparePaymentError(json);
 					else
-						str2 = JSON_unpreparePayment(str1);
+						response = JSON_unpreparePayment(json);
 				}
 				else if (requestName.ToLower() == "addTender".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_addTenderError(str1);
+						response = JSON_addTenderError(json);
 					else
-						str2 = JSON_addTender(str1);
+						response = JSON_addTender(json);
 				}
 				else if (requestName.ToLower() == "performPayment".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_performPaymentError(str1);
+						response = JSON_performPaymentError(json);
 					else
-						str2 = JSON_performPayment(str1);
+						response = JSON_performPayment(json);
 				}
 				else if (requestName.ToLower() == "transactionFinished".ToLower())
 				{					
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_transactionFinishedError(str1);
+						response = JSON_transactionFinishedError(json);
 					else
-						str2 = JSON_transactionFinished(str1);
+						response = JSON_transactionFinished(json);
 				}
 				else if (requestName.ToLower() == "signOff".ToLower())
 				{
                     transactionCollectionSCO.setprinterCommand(string.Empty);
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_signOffError(str1);
+						response = JSON_signOffError(json);
 					else
-						str2 = JSON_signOff(str1);
+						response = JSON_signOff(json);
 				}
 				else if (requestName.ToLower() == "voidTransaction".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_voidTransactionError(str1);
+						response = JSON_voidTransactionError(json);
 					else
-						str2 = JSON_voidTransaction(str1);
+						response = JSON_voidTransaction(json);
 				}
 				else if (requestName.ToLower() == "processCustomerCard".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_processCustomerCardError(str1);
+						response = JSON_processCustomerCardError(json);
 					else
-                        str2 = JSON_processCustomerCard(str1);
+                        response = JSON_processCustomerCard(json);
 				}
 				else if (requestName.ToLower() == "addSimpleCoupon".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_addSimpleCouponError(str1);
+						response = JSON_addSimpleCouponError(json);
 					else
-						str2 = JSON_addSimpleCoupon(str1);
+						response = JSON_addSimpleCoupon(json);
 				}
 				else if (requestName.ToLower() == "voidEntry".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_voidEntryError(str1);
+						response = JSON_voidEntryError(json);
 					else
-                        str2 = JSON_voidEntry(str1);
+                        response = JSON_voidEntry(json);
 				}
 				else if (requestName.ToLower() == "sendFiskalAuth".ToLower())
 				{
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_sendFiskalAuthError(str1);
+						response = JSON_sendFiskalAuthError(json);
 					else
-                        str2 = JSON_sendFiskalAuth(str1);
+                        response = JSON_sendFiskalAuth(json);
 				}
 				else if (requestName.ToLower() == "sendFiskalCommand".ToLower())
 				{					
 					if (transactionCollectionSCO.ErrorAfterZreport == "IFC_ERROR_OTHER")
-						str2 = JSON_sendFiskalCommandError(str1);
+						response = JSON_sendFiskalCommandError(json);
 					else
-						str2 = JSON_sendFiskalCommand(str1);
+						response = JSON_sendFiskalCommand(json);
 				}
-				// Every other request, including an unrecognised one, is encoded from str2. An
-				// unknown request name leaves str2 empty, so a zero-length reply is written.
+				// Every other request, including an unrecognised one, is encoded from response. An
+				// unknown request name leaves response empty, so a zero-length reply is written.
 				if (requestName.ToLower() != "getItemDetails".ToLower())
-				    bytesSent = Encoding.UTF8.GetBytes(str2.Trim());
+				    bytesSent = Encoding.UTF8.GetBytes(response.Trim());
 				Logger.Log.InfoFormat("###CALLBACKS### >> ({0}) invocation.", "stram.CanWrite = " + stream.CanWrite.ToString());
 				if (stream.CanWrite)
 				{
@@ -216,12 +216,12 @@ namespace Albeno.Pos.UI.Forms
                             messageOk.translatableTextKey = "Button Ok";
                             messageOk.translatableTextParams = emptystringJSON;
                             messageOk.untranslatableText = string.Empty;
-                            Albeno.Pos.SCO.ConfirmationOption confirmationOptions1 = new Albeno.Pos.SCO.ConfirmationOption();
-                            confirmationOptions1.label = messageOk;
-                            confirmationOptions1.option = "Button Ok";
+                            Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
+                            confirmationOptions.label = messageOk;
+                            confirmationOptions.option = "Button Ok";
                             Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
                             {
-                                confirmationOptions1
+                                confirmationOptions
                             };
                             string theMessage = string.Empty;
 							try
@@ -234,32 +234,32 @@ namespace Albeno.Pos.UI.Forms
 							{
                                theMessage = string.Empty;
 							}
-                            Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
-                            message1.translatableTextKey = theMessage;
-                            message1.translatableTextParams = emptystringJSON;
-                            message1.untranslatableText = string.Empty;
-                            Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor1 = new Albeno.Pos.SCO.ConfirmationDescriptor();
-                            confirmationDescriptor1.TimeOut = 0;
-                            confirmationDescriptor1.confirmationOptions = confirmationOptionArray;
-                            confirmationDescriptor1.id = "PISLarge";
-                            confirmationDescriptor1.message = message1;                            
-                            Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest1 = new Albeno.Pos.SCO.AttendantConfirmationRequest();
-                            confirmationRequest1.confirmationDescriptor = confirmationDescriptor1;
-                            Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent1 = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
-                            confirmationRequestPosEvent1.MsgData = msgData;
+                            Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
+                            promptMessage.translatableTextKey = theMessage;
+                            promptMessage.translatableTextParams = emptystringJSON;
+                            promptMessage.untranslatableText = string.Empty;
+                            Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
+                            confirmationDescriptor.TimeOut = 0;
+                            confirmationDescriptor.confirmationOptions = confirmationOptionArray;
+                            confirmationDescriptor.id = "PISLarge";
+                            confirmationDescriptor.message = promptMessage;                            
+                            Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
+                            confirmationRequest.confirmationDescriptor = confirmationDescriptor;
+                            Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
+                            confirmationRequestPosEvent.MsgData = msgData;
                             // The event text uses the form "attendantConfirmationRequest|<text>|".
                             // The blocks below follow the same pattern, with the barcode or a
                             // fixed text between the pipes.
-                            confirmationRequestPosEvent1.MsgText = "attendantConfirmationRequest|" + theMessage + "|";
-                            confirmationRequestPosEvent1.MsgType = "Message";
-                            confirmationRequestPosEvent1.attendantConfirmationRequest = confirmationRequest1;
-                            string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent1);
+                            confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest|" + theMessage + "|";
+                            confirmationRequestPosEvent.MsgType = "Message";
+                            confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
+                            string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
 							// The event channel frames each message as its character count, a
 							// newline, then the JSON. For example, a 42-character payload goes out
 							// as "42\n" followed by the 42 characters. The same framing is used
 							// for every prompt below.
-							sss = (object)sss.Length + "\n" + sss;
-                            ExecuteSecure((System.Action)(( ) => this.processJSONPosEventPort(this.nwStream[2], sss , this.TcpClientListenerPOSEVENTS)));
+							eventText = eventText.Length + "\n" + eventText;
+                            ExecuteSecure((System.Action)(( ) => this.processJSONPosEventPort(this.nwStream[2], eventText , this.TcpClientListenerPOSEVENTS)));
                         }
 						// The sign-off prompt is not raised for signOff, signOn or
 						// sendFiskalCommand, so the terminal can still sign off or send a fiscal
@@ -283,32 +283,32 @@ namespace Albeno.Pos.UI.Forms
                                 messageOk.translatableTextKey = "Button Ok";
                                 messageOk.translatableTextParams = emptystringJSON;
                                 messageOk.untranslatableText = string.Empty;
-                                Albeno.Pos.SCO.ConfirmationOption confirmationOptions1 = new Albeno.Pos.SCO.ConfirmationOption();
-                                confirmationOptions1.label = messageOk;
-                                confirmationOptions1.option = "Button Ok";
+                                Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
+                                confirmationOptions.label = messageOk;
+                                confirmationOptions.option = "Button Ok";
                                 Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
                                 {
-                                                                    confirmationOptions1
+                                                                    confirmationOptions
                                 };
-                                Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
-                                message1.translatableTextKey = "Morate se odjaviti na SCO kasi!|";
-                                message1.translatableTextParams = emptystringJSON;
-                                message1.untranslatableText = string.Empty;
-                                Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor1 = new Albeno.Pos.SCO.ConfirmationDescriptor();
-                                confirmationDescriptor1.TimeOut = 0;
-                                confirmationDescriptor1.confirmationOptions = confirmationOptionArray;
-                                confirmationDescriptor1.id = "PISLarge";
-                                confirmationDescriptor1.message = message1;
-                                Albeno.Pos.SCO.CustomerConfirmationRequest confirmationRequest1 = new Albeno.Pos.SCO.CustomerConfirmationRequest();
-                                confirmationRequest1.confirmationDescriptor = confirmationDescriptor1;
-                                Albeno.Pos.SCO.customerConfirmationRequestPosEvent confirmationRequestPosEvent1 = new Albeno.Pos.SCO.customerConfirmationRequestPosEvent();
-                                confirmationRequestPosEvent1.MsgData = msgData;
-                                confirmationRequestPosEvent1.MsgText = "customerConfirmationRequest|Morate se odjaviti na SCO kasi!|";
-                                confirmationRequestPosEvent1.MsgType = "Message";
-                                confirmationRequestPosEvent1.customerConfirmationRequest = confirmationRequest1;
-                                string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent1);
-                                sss = (object)sss.Length + "\n" + sss;
-                                ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+                                Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
+                                promptMessage.translatableTextKey = "Morate se odjaviti na SCO kasi!|";
+                                promptMessage.translatableTextParams = emptystringJSON;
+                                promptMessage.untranslatableText = string.Empty;
+                                Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
+                                confirmationDescriptor.TimeOut = 0;
+                                confirmationDescriptor.confirmationOptions = confirmationOptionArray;
+                                confirmationDescriptor.id = "PISLarge";
+                                confirmationDescriptor.message = promptMessage;
+                                Albeno.Pos.SCO.CustomerConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.CustomerConfirmationRequest();
+                                confirmationRequest.confirmationDescriptor = confirmationDescriptor;
+                                Albeno.Pos.SCO.customerConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.customerConfirmationRequestPosEvent();
+                                confirmationRequestPosEvent.MsgData = msgData;
+                                confirmationRequestPosEvent.MsgText = "customerConfirmationRequest|Morate se odjaviti na SCO kasi!|";
+                                confirmationRequestPosEvent.MsgType = "Message";
+                                confirmationRequestPosEvent.customerConfirmationRequest = confirmationRequest;
+                                string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+                                eventText = eventText.Length + "\n" + eventText;
+                                ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
                             }
                         }
 						
@@ -326,13 +326,13 @@ namespace Albeno.Pos.UI.Forms
 								posEventActivate.Data = posEventActivateData;
 								posEventActivate.POSEvent = "activate";
 								posEventActivate.Request = "POSEvent";
-								string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)posEventActivate);
-								sss = (object)sss.Length + "\n" + sss;
+								string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(posEventActivate);
+								eventText = eventText.Length + "\n" + eventText;
                                 string msgArt = string.Empty;
                                 // msgArt is read right after this call. That relies on
                                 // ExecuteSecure having run the action, and stored the event port's
                                 // reply, by the time it returns.
-                                ExecuteSecure((System.Action)(() => msgArt = this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+                                ExecuteSecure((System.Action)(() => msgArt = this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
 								// If the event port's reply holds no '{', IndexOf gives -1 and
 								// Substring throws. The main reply for getItemDetails is then not
 								// sent.
@@ -354,15 +354,15 @@ namespace Albeno.Pos.UI.Forms
 									Albeno.Pos.SCO.MessageCallBackJSON messageOk = new Albeno.Pos.SCO.MessageCallBackJSON();
 									messageOk.translatableTextParams = emptystringJSON;
 									messageOk.untranslatableText = "OK";
-									Albeno.Pos.SCO.MessageCallBackJSON message1 = new Albeno.Pos.SCO.MessageCallBackJSON();
-									message1.translatableTextParams = emptystringJSON;
-									message1.untranslatableText = Strings.List[646];
+									Albeno.Pos.SCO.MessageCallBackJSON promptMessage = new Albeno.Pos.SCO.MessageCallBackJSON();
+									promptMessage.translatableTextParams = emptystringJSON;
+									promptMessage.untranslatableText = Strings.List[646];
 									Albeno.Pos.SCO.NbAttConfDescriptor nbAttConfDescriptor = new Albeno.Pos.SCO.NbAttConfDescriptor();
 									nbAttConfDescriptor.blockOnExpiry = false;
 									nbAttConfDescriptor.expiresWhen = "atTransactionEnd";
 									nbAttConfDescriptor.groupId = "THEFT_TAG";
 									nbAttConfDescriptor.label = messageOk;
-									nbAttConfDescriptor.message = message1;
+									nbAttConfDescriptor.message = promptMessage;
 									Albeno.Pos.SCO.nbAttConfRequest nbAttConfRequest = new Albeno.Pos.SCO.nbAttConfRequest();
 									nbAttConfRequest.nbAttConfDescriptor = nbAttConfDescriptor;
 									Albeno.Pos.SCO.nbAttConfResponce nbAttConfResponce = new Albeno.Pos.SCO.nbAttConfResponce();
@@ -372,10 +372,10 @@ namespace Albeno.Pos.UI.Forms
 									nbAttConfResponce.MsgText = "nbAttConfRequest|" + transactionCollectionSCO.BarCodeItemDetails + "|";
 									nbAttConfResponce.MsgType = "Message";
 									nbAttConfResponce.nbAttConfRequest = nbAttConfRequest;
-									sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)nbAttConfResponce);
-									sss = (object)sss.Length + "\n" + sss; 
+									eventText = Newtonsoft.Json.JsonConvert.SerializeObject(nbAttConfResponce);
+									eventText = eventText.Length + "\n" + eventText; 
 									if (ExecuteM == null)
-										ExecuteM = (System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS));
+										ExecuteM = (System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS));
 									ExecuteSecure(ExecuteM);
 								}
 							}
@@ -392,14 +392,14 @@ namespace Albeno.Pos.UI.Forms
                             msgData.MsgDefButton = 0;
                             msgData.MsgDialogType = 0;
                             msgData.MsgMode = 0;
-                            Albeno.Pos.SCO.MessageJSON message2 = new Albeno.Pos.SCO.MessageJSON();
-                            message2.translatableTextKey = "Button Ok";
-                            message2.translatableTextParams = emptystringJSON;
-                            message2.untranslatableText = string.Empty;
+                            Albeno.Pos.SCO.MessageJSON messageOk = new Albeno.Pos.SCO.MessageJSON();
+                            messageOk.translatableTextKey = "Button Ok";
+                            messageOk.translatableTextParams = emptystringJSON;
+                            messageOk.untranslatableText = string.Empty;
                             Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
-                            confirmationOptions.label = message2;
+                            confirmationOptions.label = messageOk;
                             confirmationOptions.option = "Button Ok";
-                            Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray1 = new Albeno.Pos.SCO.ConfirmationOption[1]
+                            Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
                             {
                             confirmationOptions
                             };
@@ -422,16 +422,16 @@ namespace Albeno.Pos.UI.Forms
 								theMessage = errorCoverSCO;
                                 errorCoverSCO = string.Empty;
 							}
-                            Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
+                            Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
 							// An empty text falls back to the generic entry in Strings.List.
-							message1.translatableTextKey = theMessage.Length > 0 ? theMessage : Strings.List[75];
-                            message1.translatableTextParams = emptystringJSON;
-                            message1.untranslatableText = string.Empty;
+							promptMessage.translatableTextKey = theMessage.Length > 0 ? theMessage : Strings.List[75];
+                            promptMessage.translatableTextParams = emptystringJSON;
+                            promptMessage.untranslatableText = string.Empty;
                             Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
                             confirmationDescriptor.TimeOut = 0;
-                            confirmationDescriptor.confirmationOptions = confirmationOptionArray1;
+                            confirmationDescriptor.confirmationOptions = confirmationOptionArray;
                             confirmationDescriptor.id = "PISLarge";
-                            confirmationDescriptor.message = message1;
+                            confirmationDescriptor.message = promptMessage;
                             Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
                             confirmationRequest.confirmationDescriptor = confirmationDescriptor;
                             Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
@@ -439,9 +439,9 @@ namespace Albeno.Pos.UI.Forms
                             confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest|" + transactionCollectionSCO.BarCodeItemDetails + "|";
                             confirmationRequestPosEvent.MsgType = "Message";
                             confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
-							 string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent);
-							 sss = (object)sss.Length + "\n" + sss;
-                            ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2],sss, this.TcpClientListenerPOSEVENTS)));
+							 string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+							 eventText = eventText.Length + "\n" + eventText;
+                            ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2],eventText, this.TcpClientListenerPOSEVENTS)));
 						}
 
 
@@ -455,14 +455,14 @@ namespace Albeno.Pos.UI.Forms
 							msgData.MsgDefButton = 0;
 							msgData.MsgDialogType = 0;
 							msgData.MsgMode = 0;
-							Albeno.Pos.SCO.MessageJSON message2 = new Albeno.Pos.SCO.MessageJSON();
-							message2.translatableTextKey = "Button Ok";
-							message2.translatableTextParams = emptystringJSON;
-							message2.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON messageOk = new Albeno.Pos.SCO.MessageJSON();
+							messageOk.translatableTextKey = "Button Ok";
+							messageOk.translatableTextParams = emptystringJSON;
+							messageOk.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
-							confirmationOptions.label = message2;
+							confirmationOptions.label = messageOk;
 							confirmationOptions.option = "Button Ok";
-							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray1 = new Albeno.Pos.SCO.ConfirmationOption[1]
+							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
 							{
 				              confirmationOptions
 							};
@@ -477,15 +477,15 @@ namespace Albeno.Pos.UI.Forms
 							{
 								theMessage = string.Empty;
 							}
-							Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
-							message1.translatableTextKey = theMessage;
-							message1.translatableTextParams = emptystringJSON;
-							message1.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
+							promptMessage.translatableTextKey = theMessage;
+							promptMessage.translatableTextParams = emptystringJSON;
+							promptMessage.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
 							confirmationDescriptor.TimeOut = 0;
-							confirmationDescriptor.confirmationOptions = confirmationOptionArray1;
+							confirmationDescriptor.confirmationOptions = confirmationOptionArray;
 							confirmationDescriptor.id = "PISLarge";
-							confirmationDescriptor.message = message1;
+							confirmationDescriptor.message = promptMessage;
 							Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
 							confirmationRequest.confirmationDescriptor = confirmationDescriptor;
 							Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
@@ -493,9 +493,9 @@ namespace Albeno.Pos.UI.Forms
 							confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest| (VAUCER) " + transactionCollectionSCO.BarCodeVoucherCallBackCheck + "|";
 							confirmationRequestPosEvent.MsgType = "Message";
 							confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
-							string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent);
-							sss = (object)sss.Length + "\n" + sss;
-							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+							string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+							eventText = eventText.Length + "\n" + eventText;
+							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
 						}
 
 						// Any text left in ReturnValueAddItems after addItem raises a quantity or
@@ -507,14 +507,14 @@ namespace Albeno.Pos.UI.Forms
 							msgData.MsgDefButton = 0;
 							msgData.MsgDialogType = 0;
 							msgData.MsgMode = 0;
-							Albeno.Pos.SCO.MessageJSON message2 = new Albeno.Pos.SCO.MessageJSON();
-							message2.translatableTextKey = "Button Ok";
-							message2.translatableTextParams = emptystringJSON;
-							message2.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON messageOk = new Albeno.Pos.SCO.MessageJSON();
+							messageOk.translatableTextKey = "Button Ok";
+							messageOk.translatableTextParams = emptystringJSON;
+							messageOk.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
-							confirmationOptions.label = message2;
+							confirmationOptions.label = messageOk;
 							confirmationOptions.option = "Button Ok";
-							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray1 = new Albeno.Pos.SCO.ConfirmationOption[1]
+							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
 							{
 				              confirmationOptions
 							};
@@ -527,17 +527,17 @@ namespace Albeno.Pos.UI.Forms
 							{
 								theMessage = string.Empty;
 							}
-							Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
+							Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
 						    // theMessage is a non-empty literal, so the Strings.List fallback is
 						    // not reached here.
-						    message1.translatableTextKey = theMessage.Length > 0 ? theMessage : Strings.List[75];
-							message1.translatableTextParams = emptystringJSON;
-							message1.untranslatableText = string.Empty;
+						    promptMessage.translatableTextKey = theMessage.Length > 0 ? theMessage : Strings.List[75];
+							promptMessage.translatableTextParams = emptystringJSON;
+							promptMessage.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
 							confirmationDescriptor.TimeOut = 0;
-							confirmationDescriptor.confirmationOptions = confirmationOptionArray1;
+							confirmationDescriptor.confirmationOptions = confirmationOptionArray;
 							confirmationDescriptor.id = "PISLarge";
-							confirmationDescriptor.message = message1;
+							confirmationDescriptor.message = promptMessage;
 							Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
 							confirmationRequest.confirmationDescriptor = confirmationDescriptor;
 							Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
@@ -545,9 +545,9 @@ namespace Albeno.Pos.UI.Forms
 							confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest|" + transactionCollectionSCO.BarCodeItemDetails + "|";
 							confirmationRequestPosEvent.MsgType = "Message";
 							confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
-							string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent);
-							sss = (object)sss.Length + "\n" + sss;
-                            ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+							string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+							eventText = eventText.Length + "\n" + eventText;
+                            ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
 						}
 
 						// A loyalty card that was not applied raises a prompt with the text the
@@ -559,26 +559,26 @@ namespace Albeno.Pos.UI.Forms
 							msgData.MsgDefButton = 0;
 							msgData.MsgDialogType = 0;
 							msgData.MsgMode = 0;
-							Albeno.Pos.SCO.MessageJSON message2 = new Albeno.Pos.SCO.MessageJSON();
-							message2.translatableTextKey = "Button Ok";
-							message2.translatableTextParams = emptystringJSON;
-							message2.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON messageOk = new Albeno.Pos.SCO.MessageJSON();
+							messageOk.translatableTextKey = "Button Ok";
+							messageOk.translatableTextParams = emptystringJSON;
+							messageOk.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
-							confirmationOptions.label = message2;
+							confirmationOptions.label = messageOk;
 							confirmationOptions.option = "Button Ok";
-							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray1 = new Albeno.Pos.SCO.ConfirmationOption[1]
+							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
 							{
 				              confirmationOptions
 							};
-							Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
-							message1.translatableTextKey = error_loyalty_ZA_CALLBACK;
-							message1.translatableTextParams = emptystringJSON;
-							message1.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
+							promptMessage.translatableTextKey = error_loyalty_ZA_CALLBACK;
+							promptMessage.translatableTextParams = emptystringJSON;
+							promptMessage.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
 							confirmationDescriptor.TimeOut = 0;
-							confirmationDescriptor.confirmationOptions = confirmationOptionArray1;
+							confirmationDescriptor.confirmationOptions = confirmationOptionArray;
 							confirmationDescriptor.id = "PISLarge";
-							confirmationDescriptor.message = message1;
+							confirmationDescriptor.message = promptMessage;
 							Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
 							confirmationRequest.confirmationDescriptor = confirmationDescriptor;
 							Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
@@ -586,9 +586,9 @@ namespace Albeno.Pos.UI.Forms
 							confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest|" + transactionCollectionSCO.BarCodeItemDetails + "|";
 							confirmationRequestPosEvent.MsgType = "Message";
 							confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
-							string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent);
-							sss = (object)sss.Length + "\n" + sss;
-							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+							string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+							eventText = eventText.Length + "\n" + eventText;
+							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
 
 						}
 
@@ -601,26 +601,26 @@ namespace Albeno.Pos.UI.Forms
 							msgData.MsgDefButton = 0;
 							msgData.MsgDialogType = 0;
 							msgData.MsgMode = 0;
-							Albeno.Pos.SCO.MessageJSON message2 = new Albeno.Pos.SCO.MessageJSON();
-							message2.translatableTextKey = "Button Ok";
-							message2.translatableTextParams = emptystringJSON;
-							message2.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON messageOk = new Albeno.Pos.SCO.MessageJSON();
+							messageOk.translatableTextKey = "Button Ok";
+							messageOk.translatableTextParams = emptystringJSON;
+							messageOk.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
-							confirmationOptions.label = message2;
+							confirmationOptions.label = messageOk;
 							confirmationOptions.option = "Button Ok";
-							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray1 = new Albeno.Pos.SCO.ConfirmationOption[1]
+							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
 							{
 				              confirmationOptions
 							};
-							Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
-							message1.translatableTextKey = error_loyalty_ZA_CALLBACK;
-							message1.translatableTextParams = emptystringJSON;
-							message1.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
+							promptMessage.translatableTextKey = error_loyalty_ZA_CALLBACK;
+							promptMessage.translatableTextParams = emptystringJSON;
+							promptMessage.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
 							confirmationDescriptor.TimeOut = 0;
-							confirmationDescriptor.confirmationOptions = confirmationOptionArray1;
+							confirmationDescriptor.confirmationOptions = confirmationOptionArray;
 							confirmationDescriptor.id = "PISLarge";
-							confirmationDescriptor.message = message1;
+							confirmationDescriptor.message = promptMessage;
 							Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
 							confirmationRequest.confirmationDescriptor = confirmationDescriptor;
 							Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
@@ -628,13 +628,13 @@ namespace Albeno.Pos.UI.Forms
 							confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest|" + transactionCollectionSCO.BarCodeItemDetails + "|";
 							confirmationRequestPosEvent.MsgType = "Message";
 							confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
-							string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent);
-							sss = (object)sss.Length + "\n" + sss;
-							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+							string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+							eventText = eventText.Length + "\n" + eventText;
+							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
 
 						}
                         // Voucher errors from finishing the transaction are shown once. The field
-                        // is cleared after its text is copied into message1.
+                        // is cleared after its text is copied into promptMessage.
                         if (requestName.ToLower() == "transactionFinished".ToLower() && ERROR_FINISHED_TRANSACTION_VAUCHERS.Length > 0)
 						{
 							Albeno.Pos.SCO.MsgData msgData = new Albeno.Pos.SCO.MsgData();
@@ -642,29 +642,29 @@ namespace Albeno.Pos.UI.Forms
 							msgData.MsgDefButton = 0;
 							msgData.MsgDialogType = 0;
 							msgData.MsgMode = 0;
-							Albeno.Pos.SCO.MessageJSON message2 = new Albeno.Pos.SCO.MessageJSON();
-							message2.translatableTextKey = "Button Ok";
-							message2.translatableTextParams = emptystringJSON;
-							message2.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON messageOk = new Albeno.Pos.SCO.MessageJSON();
+							messageOk.translatableTextKey = "Button Ok";
+							messageOk.translatableTextParams = emptystringJSON;
+							messageOk.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
-							confirmationOptions.label = message2;
+							confirmationOptions.label = messageOk;
 							confirmationOptions.option = "Button Ok";
-							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray1 = new Albeno.Pos.SCO.ConfirmationOption[1]
+							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
 							{
 				              confirmationOptions
 							};
-							Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
-							message1.translatableTextKey = ERROR_FINISHED_TRANSACTION_VAUCHERS;
-							message1.translatableTextParams = emptystringJSON;
-							message1.untranslatableText = string.Empty;
-							// The text is already in message1. Clearing the field here stops the
+							Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
+							promptMessage.translatableTextKey = ERROR_FINISHED_TRANSACTION_VAUCHERS;
+							promptMessage.translatableTextParams = emptystringJSON;
+							promptMessage.untranslatableText = string.Empty;
+							// The text is already in promptMessage. Clearing the field here stops the
 							// prompt from being raised again on a later transactionFinished.
 							ERROR_FINISHED_TRANSACTION_VAUCHERS = string.Empty;
 							Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
 							confirmationDescriptor.TimeOut = 0;
-							confirmationDescriptor.confirmationOptions = confirmationOptionArray1;
+							confirmationDescriptor.confirmationOptions = confirmationOptionArray;
 							confirmationDescriptor.id = "PISLarge";
-							confirmationDescriptor.message = message1;
+							confirmationDescriptor.message = promptMessage;
 							Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
 							confirmationRequest.confirmationDescriptor = confirmationDescriptor;
 							Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
@@ -672,9 +672,9 @@ namespace Albeno.Pos.UI.Forms
 							confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest|" + ERROR_FINISHED_TRANSACTION_VAUCHERS + "|";
 							confirmationRequestPosEvent.MsgType = "Message";
 							confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
-							string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent);
-							sss = (object)sss.Length + "\n" + sss;
-							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+							string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+							eventText = eventText.Length + "\n" + eventText;
+							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
 
 						}
 						// This block can also run in the same call as the one above. It uses a
@@ -687,27 +687,27 @@ namespace Albeno.Pos.UI.Forms
 							msgData.MsgDefButton = 0;
 							msgData.MsgDialogType = 0;
 							msgData.MsgMode = 0;
-							Albeno.Pos.SCO.MessageJSON message2 = new Albeno.Pos.SCO.MessageJSON();
-							message2.translatableTextKey = "Button Ok";
-							message2.translatableTextParams = emptystringJSON;
-							message2.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON messageOk = new Albeno.Pos.SCO.MessageJSON();
+							messageOk.translatableTextKey = "Button Ok";
+							messageOk.translatableTextParams = emptystringJSON;
+							messageOk.untranslatableText = string.Empty;
 							Albeno.Pos.SCO.ConfirmationOption confirmationOptions = new Albeno.Pos.SCO.ConfirmationOption();
-							confirmationOptions.label = message2;
+							confirmationOptions.label = messageOk;
 							confirmationOptions.option = "Button Ok";
-							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray1 = new Albeno.Pos.SCO.ConfirmationOption[1]
+							Albeno.Pos.SCO.ConfirmationOption[] confirmationOptionArray = new Albeno.Pos.SCO.ConfirmationOption[1]
 							{
 				              confirmationOptions
 							};
-							Albeno.Pos.SCO.MessageJSON message1 = new Albeno.Pos.SCO.MessageJSON();
-							message1.translatableTextKey = ERROR_FINISHED_TRANSACTION_VAUCHERS;
-							message1.translatableTextParams = emptystringJSON;
-							message1.untranslatableText = string.Empty;
+							Albeno.Pos.SCO.MessageJSON promptMessage = new Albeno.Pos.SCO.MessageJSON();
+							promptMessage.translatableTextKey = ERROR_FINISHED_TRANSACTION_VAUCHERS;
+							promptMessage.translatableTextParams = emptystringJSON;
+							promptMessage.untranslatableText = string.Empty;
 							ERROR_FINISHED_TRANSACTION_VAUCHERS = string.Empty;
 							Albeno.Pos.SCO.ConfirmationDescriptor confirmationDescriptor = new Albeno.Pos.SCO.ConfirmationDescriptor();
 							confirmationDescriptor.TimeOut = 0;
-							confirmationDescriptor.confirmationOptions = confirmationOptionArray1;
+							confirmationDescriptor.confirmationOptions = confirmationOptionArray;
 							confirmationDescriptor.id = "PISLarge";
-							confirmationDescriptor.message = message1;
+							confirmationDescriptor.message = promptMessage;
 							Albeno.Pos.SCO.AttendantConfirmationRequest confirmationRequest = new Albeno.Pos.SCO.AttendantConfirmationRequest();
 							confirmationRequest.confirmationDescriptor = confirmationDescriptor;
 							Albeno.Pos.SCO.attendantConfirmationRequestPosEvent confirmationRequestPosEvent = new Albeno.Pos.SCO.attendantConfirmationRequestPosEvent();
@@ -715,9 +715,9 @@ namespace Albeno.Pos.UI.Forms
 							confirmationRequestPosEvent.MsgText = "attendantConfirmationRequest|" + "NEUSPEO ZAVRSETAK RACUNA !!!" + "|";
 							confirmationRequestPosEvent.MsgType = "Message";
 							confirmationRequestPosEvent.attendantConfirmationRequest = confirmationRequest;
-							string sss = Newtonsoft.Json.JsonConvert.SerializeObject((object)confirmationRequestPosEvent);
-							sss = (object)sss.Length + "\n" + sss;
-							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], sss, this.TcpClientListenerPOSEVENTS)));
+							string eventText = Newtonsoft.Json.JsonConvert.SerializeObject(confirmationRequestPosEvent);
+							eventText = eventText.Length + "\n" + eventText;
+							ExecuteSecure((System.Action)(() => this.processJSONPosEventPort(this.nwStream[2], eventText, this.TcpClientListenerPOSEVENTS)));
 
 						}
 
