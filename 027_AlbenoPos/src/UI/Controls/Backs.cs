@@ -94,15 +94,15 @@ namespace Albeno.Pos.UI.Controls
 
             try
             {
-                BackCollection backCollection1 = new BackCollection();
-                decimal num = 0;
+                BackCollection newBacks = new BackCollection();
+                decimal total = 0;
                 // Works on a deep copy, so setting Count below leaves the counts in _List
                 // untouched.
-                BackCollection backCollection2 = BackCollection.DeepClone<BackCollection>(this._List);
+                BackCollection backsCopy = BackCollection.DeepClone<BackCollection>(this._List);
 
-                if (backCollection2 != null && backCollection2.Total > new decimal(0))
+                if (backsCopy != null && backsCopy.Total > new decimal(0))
                 {
-                    foreach (Back back in backCollection2)
+                    foreach (Back back in backsCopy)
                     {
                         // A deactivated item is skipped only when CurrentDeactivated has a
                         // handler. Otherwise it falls through to the remainder check.
@@ -112,25 +112,24 @@ namespace Albeno.Pos.UI.Controls
                         {
                             // The quantity that stays is the limit minus the returned count: limit
                             // 5 with 2 returned leaves 3.
-                            decimal num1 = back.Limit - back.Count;
-                            Back CurrentBack = back;
-                            CurrentBack.Count = num1;
-                            backCollection1.Add(CurrentBack);
+                            decimal remainingCount = back.Limit - back.Count;
+                            back.Count = remainingCount;
+                            newBacks.Add(back);
 
                             // Each line is rounded to the configured decimals before summing. With
                             // two decimals, 3 × 1.335 = 4.005 adds 4.01.
-                            num += decimal.Round(num1 * CurrentBack.PriceOff, (int)RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
+                            total += decimal.Round(remainingCount * back.PriceOff, (int)RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
                         }
                     }
 
                     // Whole-unit rounding is applied once to the sum, not per line.
                     if (roundInt)
-                        num = decimal.Round(num, 0, MidpointRounding.AwayFromZero);
+                        total = decimal.Round(total, 0, MidpointRounding.AwayFromZero);
 
-                    backCollection1.Total = num;
+                    newBacks.Total = total;
                 }
 
-                backCollection = BackCollection.DeepClone<BackCollection>(backCollection1);
+                backCollection = BackCollection.DeepClone<BackCollection>(newBacks);
             }
             catch
             {
@@ -151,15 +150,15 @@ namespace Albeno.Pos.UI.Controls
 
             DraftItem draftItem;
             Albeno.Pos.Devices.TradeItem tradeItem;
-            decimal num = 0;
+            decimal total = 0;
 
             if (backsNew != null && backsNew.Total > 0)
             {
                 foreach (Back back in backsNew)
                 {
-                    decimal num1 = back.Count;
+                    decimal count = back.Count;
 
-                    if (num1 > 0)
+                    if (count > 0)
                     {
                         ReceiptRecord receiptRecord = ReceiptObjectsFactory.Instance.CreateRecord();
 
@@ -182,7 +181,7 @@ namespace Albeno.Pos.UI.Controls
                         tradeItem.OriginalPrice = back.Price;
                         tradeItem.Price = back.PriceOff;
 
-                        draftItem = new DraftItem(back.Ptr, tradeItem, num1, false, 0.0M, back.Price, 0.0M, back.Ean, back.Tariff, 0L, DateTime.Now, 0, DateTime.MinValue, 0, 0, 0L);
+                        draftItem = new DraftItem(back.Ptr, tradeItem, count, false, 0.0M, back.Price, 0.0M, back.Ean, back.Tariff, 0L, DateTime.Now, 0, DateTime.MinValue, 0, 0, 0L);
 
                         draftItem.TaxPercentage = receiptRecord.TaxPercentage;
                         draftItem.DraftItemFlags = new DraftItemFlagsFactory().Create(receiptRecord.IzuzetakProfitAppCashBack, receiptRecord.GrupePopustaProfitAppCashBack);
@@ -192,20 +191,20 @@ namespace Albeno.Pos.UI.Controls
 
                         // Rounded per line and then, if asked, to whole units, in the same way as
                         // BackCollectionNewReceipt.
-                        num += decimal.Round(num1 * back.PriceOff, (int)RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
+                        total += decimal.Round(count * back.PriceOff, (int)RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
                     }
                 }
 
                 if (roundInt)
                 {
-                    num = decimal.Round(num, 0, MidpointRounding.AwayFromZero);
+                    total = decimal.Round(total, 0, MidpointRounding.AwayFromZero);
                 }
 
-                draft.Items.Total = num;
+                draft.Items.Total = total;
 
                 // Payments are only requested when the total is positive, and onBacksProfitApp
                 // must be set then.
-                draft.Payments = onBacksProfitApp.GetPaymentCollection(num);
+                draft.Payments = onBacksProfitApp.GetPaymentCollection(total);
             }
             return draft;
         }
@@ -230,9 +229,9 @@ namespace Albeno.Pos.UI.Controls
                     }
                     else
                     {
-                        decimal total1 = back.Total(back.Count);
+                        decimal oldTotal = back.Total(back.Count);
                         back.Count = limit;
-                        this._List.Total += back.Total(back.Count) - total1;
+                        this._List.Total += back.Total(back.Count) - oldTotal;
                         if (this.TotalChanged != null)
                         {
                             this.TotalChanged(this, new EventArgs());
@@ -355,10 +354,10 @@ namespace Albeno.Pos.UI.Controls
             if (this._List != null)
             {
                 Back back = this._List[this._Current];
-                int num = this._Buffer.IndexOf(Albeno.Pos.Formats.Digits.Local.NumberDecimalSeparator);
+                int separatorIndex = this._Buffer.IndexOf(Albeno.Pos.Formats.Digits.Local.NumberDecimalSeparator);
                 // Allows at most five characters and at most three digits after the separator.
                 // With a point separator, "1.25" may still take a digit and "1.253" may not.
-                if (this._Buffer.Length < 5 && (num == -1 || this._Buffer.Length - num < 4))
+                if (this._Buffer.Length < 5 && (separatorIndex == -1 || this._Buffer.Length - separatorIndex < 4))
                 {
                     // Deactivated items refuse digits only when a handler is attached. Without one
                     // they are edited like any other.
@@ -368,32 +367,31 @@ namespace Albeno.Pos.UI.Controls
                         return false;
                     }
 
-                    string str = this._Buffer + digit;
                     // The buffer plus the new digit is checked as if already entered. The count
                     // itself only changes in OnEnter.
-                    decimal num1 = decimal.Parse(str, (IFormatProvider)Albeno.Pos.Formats.Digits.Local);
+                    decimal newCount = decimal.Parse(this._Buffer + digit, (IFormatProvider)Albeno.Pos.Formats.Digits.Local);
 
                     // A quantity above the item's returnable limit is refused, and the buffer
                     // stays as it was.
-                    if (num1 > back.Limit)
+                    if (newCount > back.Limit)
                     {
                         if (this.LimitCount != null)
-                            this.LimitCount((object)this, new EventArgs());
+                            this.LimitCount(this, new EventArgs());
 
                         return false;
                     }
 
-                    decimal total1 = back.Total(num1) - back.Total(back.Count);
-                    decimal num2 = this._List.Total + total1;
+                    decimal totalChange = back.Total(newCount) - back.Total(back.Count);
+                    decimal newTotal = this._List.Total + totalChange;
                     // With rounding on, the cap is checked against the whole-unit total plus the
                     // change rounded up. For example, a total of 10.40 and a change of 2.30 give
                     // 10 + 3 = 13, which is compared with Deposit.
                     if (this.RoundTotalOnPaymentDisplayed)
-                        num2 = decimal.Round(this._List.Total, 0, MidpointRounding.AwayFromZero) + decimal.Ceiling(total1);
-                    if (num2 > this._Deposit)
+                        newTotal = decimal.Round(this._List.Total, 0, MidpointRounding.AwayFromZero) + decimal.Ceiling(totalChange);
+                    if (newTotal > this._Deposit)
                     {
                         if (this.LimitDeposit != null)
-                            this.LimitDeposit(this, new EventArgsValue(num2.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
+                            this.LimitDeposit(this, new EventArgsValue(newTotal.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
 
                         return false;
                     }
@@ -424,12 +422,12 @@ namespace Albeno.Pos.UI.Controls
                 
                 if (result != back.Count)
                 {
-                    decimal total1 = back.Total(back.Count);
+                    decimal oldTotal = back.Total(back.Count);
                     back.Count = result;
 
                     // The total moves by the difference between the old and new line amounts, so
                     // the other lines are not re-added.
-                    this._List.Total += back.Total(back.Count) - total1;
+                    this._List.Total += back.Total(back.Count) - oldTotal;
 
                     if (this.TotalChanged != null)
                     {
@@ -468,7 +466,7 @@ namespace Albeno.Pos.UI.Controls
                 back.Count = 0;
                 if (this.TotalChanged != null)
                 {
-                    this.TotalChanged((object)this, new EventArgs());
+                    this.TotalChanged(this, new EventArgs());
                 }
             }
 
@@ -572,7 +570,7 @@ namespace Albeno.Pos.UI.Controls
         {
             if (this._Leader != -1)
             {
-                int num = Math.Min(this._Rows, this._List.Count - this._Leader);
+                int visibleRows = Math.Min(this._Rows, this._List.Count - this._Leader);
                 // The top band pages back, the bottom band pages forward, and a tap between them
                 // selects the row under it.
                 if ((float)e.Y < 42f)
@@ -588,16 +586,16 @@ namespace Albeno.Pos.UI.Controls
                     // Row under the tap: Y 130 with rows of 43.4 gives (130 - 42) / 43.4 = row 2
                     // of the page.
                     int x = (int)(((float)e.Y - 42f) / this._Height);
-                    int num1 = x + this._Leader;
+                    int row = x + this._Leader;
                     // Blank space below the last row of a short page is ignored.
-                    if (this._Current != num1 && x < num)
+                    if (this._Current != row && x < visibleRows)
                     {
-                        this._Current = num1;
+                        this._Current = row;
                         this.Invalidate();
                         this.OnCurrentChanged(this._Current);
                     }
                 }
-                else if (this._Leader != -1 && this._List.Count - this._Leader - num > 0)
+                else if (this._Leader != -1 && this._List.Count - this._Leader - visibleRows > 0)
                 {
                     this._Leader += this._Rows;
                     this.Invalidate();
@@ -613,58 +611,58 @@ namespace Albeno.Pos.UI.Controls
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            float single = (float)(this.Width - 1);
-            float single1 = this._Height - 1f;
+            float width = (float)(this.Width - 1);
+            float rowHeight = this._Height - 1f;
 
             e.Graphics.Clear(Colors.Gray);
 
             // The header and footer bands are drawn darker when an earlier or later page exists.
             Brush brush = this._Leader > 0 ? Brushes.Green : Brushes.GreenLight;
-            e.Graphics.FillRectangle(brush, 1f, 1f, single, 40f);
+            e.Graphics.FillRectangle(brush, 1f, 1f, width, 40f);
             // The deposit is only shown while View is set.
-            e.Graphics.DrawString(this._View ? this._Deposit.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull) : "...", Fonts.Bold18, Brushes.White, new RectangleF(1f, 1f, single, 40f), Formats.Center);
+            e.Graphics.DrawString(this._View ? this._Deposit.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull) : "...", Fonts.Bold18, Brushes.White, new RectangleF(1f, 1f, width, 40f), Formats.Center);
 
             if (this._List != null)
             {
-                int num = Math.Min(this._Rows, (int)(this._List.Count - this._Leader));
-                for (int i = 0; i < num; i++)
+                int visibleRows = Math.Min(this._Rows, (int)(this._List.Count - this._Leader));
+                for (int i = 0; i < visibleRows; i++)
                 {
-                    int num1 = this._Leader + i;
-                    Back item = this._List[num1];
-                    float single2 = 42f + (this._Height * (float)i);
+                    int index = this._Leader + i;
+                    Back item = this._List[index];
+                    float rowTop = 42f + (this._Height * (float)i);
 
-                    Brush brushNameUp = this._Current == num1 ? Brushes.Orange : Brushes.Khaki;
-                    e.Graphics.FillRectangle(brushNameUp, 1f, single2, single, single1);
+                    Brush brushNameUp = this._Current == index ? Brushes.Orange : Brushes.Khaki;
+                    e.Graphics.FillRectangle(brushNameUp, 1f, rowTop, width, rowHeight);
 
-                    e.Graphics.DrawString(item.Name, Fonts.Bold8, (item.Deactivated ? Brushes.GrayLight : Brushes.Black), new RectangleF(6f, single2, single - 220f, 40f), Formats.LeftEllipsisWrap);
+                    e.Graphics.DrawString(item.Name, Fonts.Bold8, (item.Deactivated ? Brushes.GrayLight : Brushes.Black), new RectangleF(6f, rowTop, width - 220f, 40f), Formats.LeftEllipsisWrap);
                     if (!string.IsNullOrEmpty(item.NameClerk))
                     {
-                        e.Graphics.DrawString(item.NameClerk, Fonts.Regular8, (item.Deactivated ? Brushes.GrayLight : Brushes.Black), new RectangleF(6f, single2 + 12f, single - 220f, 40f), Formats.Right);
+                        e.Graphics.DrawString(item.NameClerk, Fonts.Regular8, (item.Deactivated ? Brushes.GrayLight : Brushes.Black), new RectangleF(6f, rowTop + 12f, width - 220f, 40f), Formats.Right);
                     }
 
-                    e.Graphics.FillRectangle(Brushes.White, single - 200f, single2, 200f, single1);
+                    e.Graphics.FillRectangle(Brushes.White, width - 200f, rowTop, 200f, rowHeight);
                     // The right box shows the quantity being typed on the current row, else the
                     // returned count, else the limit in small gray.
-                    if (this._Buffer.Length > 0 && this._Current == num1)
+                    if (this._Buffer.Length > 0 && this._Current == index)
                     {
-                        e.Graphics.DrawString(this._Buffer, Fonts.Bold18, item.Deactivated ? Brushes.GrayLight : Brushes.Red, new RectangleF(single - 190f, single2 + 2f, 180f, single1 - 4f), Formats.LeftEllipsisWrap);
+                        e.Graphics.DrawString(this._Buffer, Fonts.Bold18, item.Deactivated ? Brushes.GrayLight : Brushes.Red, new RectangleF(width - 190f, rowTop + 2f, 180f, rowHeight - 4f), Formats.LeftEllipsisWrap);
                     }
                     else if (item.Count > 0)
                     {
-                        e.Graphics.DrawString(item.Count.ToString(Albeno.Pos.Formats.Digits.Local), Fonts.Bold18, item.Deactivated ? Brushes.GrayLight : Brushes.Red, new RectangleF(single - 190f, single2 + 2f, 180f, single1 - 4f), Formats.LeftEllipsisWrap);
+                        e.Graphics.DrawString(item.Count.ToString(Albeno.Pos.Formats.Digits.Local), Fonts.Bold18, item.Deactivated ? Brushes.GrayLight : Brushes.Red, new RectangleF(width - 190f, rowTop + 2f, 180f, rowHeight - 4f), Formats.LeftEllipsisWrap);
                     }
                     else
                     {
-                        e.Graphics.DrawString(item.Limit.ToString(Albeno.Pos.Formats.Digits.Local), Fonts.Bold8, Brushes.Gray, new RectangleF(single - 190f, single2 + 2f, 180f, single1 - 4f), Formats.Right);
+                        e.Graphics.DrawString(item.Limit.ToString(Albeno.Pos.Formats.Digits.Local), Fonts.Bold8, Brushes.Gray, new RectangleF(width - 190f, rowTop + 2f, 180f, rowHeight - 4f), Formats.Right);
                     }
                 }
             }
 
             brush = ((this._List == null || this._Leader + this._Rows >= this._List.Count) ? Brushes.GreenLight : Brushes.Green);
-            e.Graphics.FillRectangle(brush, 1f, (float)(this.Height - 41), single, 40f);
+            e.Graphics.FillRectangle(brush, 1f, (float)(this.Height - 41), width, 40f);
             if (this._List != null)
             {
-                e.Graphics.DrawString(this._List.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(1f, (float)(this.Height - 41), single, 40f), Formats.Center);
+                e.Graphics.DrawString(this._List.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(1f, (float)(this.Height - 41), width, 40f), Formats.Center);
             }
 
             e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, this.Width - 1, this.Height - 1);
@@ -693,7 +691,7 @@ namespace Albeno.Pos.UI.Controls
                 this._Buffer = item.Count > 0 ? this._List[this._Current].Count.ToString(Albeno.Pos.Formats.Digits.Local) : string.Empty;
             }
             if (this.CurrentChanged != null)
-                this.CurrentChanged((object)this, new EventArgs());
+                this.CurrentChanged(this, new EventArgs());
 
         }// OnCurrentChanged
 
