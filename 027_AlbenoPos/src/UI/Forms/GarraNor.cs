@@ -226,8 +226,8 @@ namespace Albeno.Pos.UI.Forms
 			// the measured width of the label.
 			float measureTextWidth = this.GetWidthMeasurestring(Strings.List[810] + " ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[810] + " ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(padding + 2 + padding + 4, 55 + 25, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
-			string temp = CardStatus;
-			e.Graphics.DrawString(temp, Fonts.Bold10, Brushes.Green, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 55 + 25, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
+			string value = CardStatus;
+			e.Graphics.DrawString(value, Fonts.Bold10, Brushes.Green, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 55 + 25, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
 
 			// Strip2
 			e.Graphics.FillRectangle(Brushes.White, border + 0, 23 + 32 + 50 + 2, Width - border - 3, 80 + 30 + 40);
@@ -238,22 +238,22 @@ namespace Albeno.Pos.UI.Forms
 			e.Graphics.FillRectangle(Brushes.Khaki, border + 0, 23 + 32 + 50 + 2 + 150 + 4, splitSize, 120);
 			measureTextWidth = this.GetWidthMeasurestring(Strings.List[809] + "   ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[809] + " ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(padding + 2 + padding + 4, 270, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
-			temp = CustomerPhone;
+			value = CustomerPhone;
 			// Only the masked form of the phone number is ever drawn.
-			temp = temp.GetMaskedNumber(3, '*', Converter.GetMaskedNumerType.VisibeFromRight);
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 270, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
+			value = value.GetMaskedNumber(3, '*', Converter.GetMaskedNumerType.VisibeFromRight);
+			e.Graphics.DrawString(value, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 270, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(CardStatusText + " ", Fonts.Regular8);
 			e.Graphics.DrawString(CardStatusText + " ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(padding + 2 + padding + 4, 295, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
-			temp = CardPCStatMainAvailable;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 295, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
+			value = CardPCStatMainAvailable;
+			e.Graphics.DrawString(value, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 295, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(CardPCStatMainAvailableText + " ", Fonts.Regular8);
 			e.Graphics.DrawString(CardPCStatMainAvailableText + " ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(padding + 2 + padding + 4, 320, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
-			temp = CardPCStatMainUsed;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 320, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
+			value = CardPCStatMainUsed;
+			e.Graphics.DrawString(value, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 320, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(CardPCStatMainUsedText + " ", Fonts.Regular8);
 			e.Graphics.DrawString(CardPCStatMainUsedText + " ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(padding + 2 + padding + 4, 345, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
-			temp = CardPCStatMainLoaded;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 345, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
+			value = CardPCStatMainLoaded;
+			e.Graphics.DrawString(value, Fonts.Bold8, Brushes.Black, new RectangleF(padding + 2 + padding + 2 + measureTextWidth + 2, 345, Width - padding * 2 - 0, 20), Formats.LeftEllipsisWrap);
 
 
 
@@ -262,16 +262,16 @@ namespace Albeno.Pos.UI.Forms
 			e.Graphics.DrawString(Strings.List[811], Fonts.Regular8, Brushes.GrayDarker, new RectangleF(splitSize + 8 + 2, 265, splitSize - padding * 2, 20), Formats.CenterEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(Strings.List[812] + " ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[812] + "   ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(splitSize + 8 + 2, 295, splitSize - padding * 2, 20), Formats.LeftEllipsisWrap);
-			temp = CardVSAvailableForIssue;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 295, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
+			value = CardVSAvailableForIssue;
+			e.Graphics.DrawString(value, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 295, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(Strings.List[813] + "   ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[813] + "   ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(splitSize + 8 + 2, 320, splitSize - padding * 2, 20), Formats.LeftEllipsisWrap);
-			temp = CardVSIssued;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 320, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
+			value = CardVSIssued;
+			e.Graphics.DrawString(value, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 320, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
 			measureTextWidth = this.GetWidthMeasurestring(Strings.List[814] + "    ", Fonts.Regular8);
 			e.Graphics.DrawString(Strings.List[814] + "    ", Fonts.Regular8, Brushes.GrayDarker, new RectangleF(splitSize + 8 + 2, 345, splitSize - padding * 2, 20), Formats.LeftEllipsisWrap);
-			temp = CardCardVSUsed;
-			e.Graphics.DrawString(temp, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 345, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
+			value = CardCardVSUsed;
+			e.Graphics.DrawString(value, Fonts.Bold8, Brushes.Black, new RectangleF(splitSize + 8 + measureTextWidth + 2, 345, splitSize - measureTextWidth - padding * 2, 20), Formats.LeftEllipsisWrap);
 
 			// Footer bar
 			e.Graphics.FillRectangle(Brushes.GrayLight, 0, Height - 58, Width, 58);
@@ -491,10 +491,10 @@ namespace Albeno.Pos.UI.Forms
 			}
 			if (document.Count > 0)
 			{
-				bool flag = false;
+				bool printed = false;
 				// Retries until the printer reports no errors. Only a Cancel answer from the
 				// prompt ends the loop, so any other answer prints again.
-				while (!flag)
+				while (!printed)
 				{
 					Errors errors = fiscal.PrintNonFiscalReceipt(null, document);
 					if (errors == null)
