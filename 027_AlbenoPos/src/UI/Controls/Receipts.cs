@@ -1228,9 +1228,9 @@ namespace Albeno.Pos.UI.Controls
                                     {
                                         origin = 3;
                                     }
-                                    TradeItem temp = item.Fiscal.Copy();
-                                    temp.Price = priceWithDiscount;
-                                    Box.Item itemT = new Box.Item(record.Ptr, temp, record.CountKpos2, record.Price, off, item.Ean, record.Tariff, record.Flags, item.Date, 0, item.DateUser, origin);
+                                    TradeItem discountedFiscal = item.Fiscal.Copy();
+                                    discountedFiscal.Price = priceWithDiscount;
+                                    Box.Item itemT = new Box.Item(record.Ptr, discountedFiscal, record.CountKpos2, record.Price, off, item.Ean, record.Tariff, record.Flags, item.Date, 0, item.DateUser, origin);
                                     box.Items.Add(itemT);
                                     if (item.User > 0)
                                     {
@@ -1276,9 +1276,9 @@ namespace Albeno.Pos.UI.Controls
                             {
                                 origin = 3;
                             }
-                            TradeItem temp = item.Fiscal.Copy();
-                            temp.Price = priceWithDiscount;
-                            Box.Item itemT = new Box.Item(record.Ptr, temp, item.Count, record.Price, off, item.Ean, record.Tariff, record.Flags, item.Date, 0, item.DateUser, origin);
+                            TradeItem discountedFiscal = item.Fiscal.Copy();
+                            discountedFiscal.Price = priceWithDiscount;
+                            Box.Item itemT = new Box.Item(record.Ptr, discountedFiscal, item.Count, record.Price, off, item.Ean, record.Tariff, record.Flags, item.Date, 0, item.DateUser, origin);
                             box.Items.Add(itemT);
                             if (item.User > 0)
                             {
@@ -1322,9 +1322,9 @@ namespace Albeno.Pos.UI.Controls
                     if (record.DiscountBlockType != -2 && record.Off == 0)
                     {
                         priceWithDiscount = decimal.Round(record.Price * (1M - off / 100M), 2);
-                        TradeItem temp = record.Fiscal.Copy();
-                        temp.Price = priceWithDiscount;
-                        box.Records.Add(temp);
+                        TradeItem discountedFiscal = record.Fiscal.Copy();
+                        discountedFiscal.Price = priceWithDiscount;
+                        box.Records.Add(discountedFiscal);
                     }
                     else
                     {
@@ -1385,9 +1385,9 @@ namespace Albeno.Pos.UI.Controls
                                 origin = 3;
                             }
                             priceWithDiscount = itemOff == 0 ? record.Price : decimal.Round(record.Price * (1M - itemOff / 100M), 2);
-                            TradeItem temp = item.Fiscal.Copy();
-                            temp.Price = priceWithDiscount;
-                            Box.Item itemT = new Box.Item(record.Ptr, temp, item.Count, record.Price, itemOff, item.Ean, record.Tariff, record.Flags, item.Date, 0, item.DateUser, origin);
+                            TradeItem discountedFiscal = item.Fiscal.Copy();
+                            discountedFiscal.Price = priceWithDiscount;
+                            Box.Item itemT = new Box.Item(record.Ptr, discountedFiscal, item.Count, record.Price, itemOff, item.Ean, record.Tariff, record.Flags, item.Date, 0, item.DateUser, origin);
                             box.Items.Add(itemT);
                             if (item.User > 0)
                             {
@@ -1441,9 +1441,9 @@ namespace Albeno.Pos.UI.Controls
                             itemOff = offmax;
                         }
                         priceWithDiscount = decimal.Round(record.Price * (1M - itemOff / 100M), 2);
-                        TradeItem temp = record.Fiscal.Copy();
-                        temp.Price = priceWithDiscount;
-                        box.Records.Add(temp);
+                        TradeItem discountedFiscal = record.Fiscal.Copy();
+                        discountedFiscal.Price = priceWithDiscount;
+                        box.Records.Add(discountedFiscal);
                     }
                     else
                     {
