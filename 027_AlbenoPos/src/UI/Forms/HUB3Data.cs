@@ -251,12 +251,12 @@ namespace Albeno.Pos.UI.Forms
                 }
                 if (part.StartsWith("N:"))
                 {
-                    string temp = part.Replace("N:", "");
-                    temp = temp.Replace("\r", "");
+                    string payeeText = part.Replace("N:", "");
+                    payeeText = payeeText.Replace("\r", "");
                      // Line breaks are first collapsed into ", ", so all three payee fields hold
                      // the whole text, cut to 25, 25 and 27 characters. This is only a fallback
                      // for single-line text.
-                     naziv_primalac = temp.Replace("\n", ", ");
+                     naziv_primalac = payeeText.Replace("\n", ", ");
                     ulica_i_broj_primalac = naziv_primalac;
                     ptt_i_mesto_primalac = naziv_primalac;
                     if (naziv_primalac.Length > 25)
@@ -274,27 +274,27 @@ namespace Albeno.Pos.UI.Forms
                     // Carriage returns were already removed, so in practice this splits on '\n'.
                     // Non-blank lines fill name, then street, then place, and a missing third line
                     // leaves the street repeated as the place. These lines are not truncated.
-                    string[] stringArrayTemp = temp.Split(new char[] {'\n', '\r'});
-                    if (stringArrayTemp.Length >= 2)
+                    string[] payeeLines = payeeText.Split(new char[] {'\n', '\r'});
+                    if (payeeLines.Length >= 2)
                     {
                         int counter = 0;
-                        foreach (string str in stringArrayTemp)
+                        foreach (string line in payeeLines)
                         {
                             try
                             {
-                                if (str.Trim() == string.Empty) continue;
+                                if (line.Trim() == string.Empty) continue;
                                 counter++;
                                 if (counter == 1)
                                 {
-                                    naziv_primalac = str;
+                                    naziv_primalac = line;
                                 }
                                 if (counter == 2)
                                 {
-                                    ulica_i_broj_primalac = str; ptt_i_mesto_primalac = str;
+                                    ulica_i_broj_primalac = line; ptt_i_mesto_primalac = line;
                                 }
                                 if (counter == 3)
                                 {
-                                    ptt_i_mesto_primalac = str;
+                                    ptt_i_mesto_primalac = line;
                                 }
                             }
                             catch
@@ -303,27 +303,27 @@ namespace Albeno.Pos.UI.Forms
                     }
                     // The same rule applies again to ';'-separated text and runs after the newline
                     // split, so it wins when both separators are present.
-                    stringArrayTemp = temp.Split(new char[] { ';' });
-                    if (stringArrayTemp.Length >= 2)
+                    payeeLines = payeeText.Split(new char[] { ';' });
+                    if (payeeLines.Length >= 2)
                     {
                         int counter = 0;
-                        foreach (string str in stringArrayTemp)
+                        foreach (string line in payeeLines)
                         {
                             try
                             {
-                                if (str.Trim() == string.Empty) continue;
+                                if (line.Trim() == string.Empty) continue;
                                 counter++;
                                 if (counter == 1)
                                 {
-                                    naziv_primalac = str;
+                                    naziv_primalac = line;
                                 }
                                 if (counter == 2)
                                 {
-                                    ulica_i_broj_primalac = str; ptt_i_mesto_primalac = str;
+                                    ulica_i_broj_primalac = line; ptt_i_mesto_primalac = line;
                                 }
                                 if (counter == 3)
                                 {
-                                    ptt_i_mesto_primalac = str;
+                                    ptt_i_mesto_primalac = line;
                                 }
                             }
                             catch
@@ -563,9 +563,9 @@ namespace Albeno.Pos.UI.Forms
                 }
                 if (part.StartsWith("N:"))
                 {
-                    string temp = part.Replace("N:", "");
-                    temp = temp.Replace("\r", "");
-                    naziv_primalac = temp.Replace("\n", ", ");
+                    string payeeText = part.Replace("N:", "");
+                    payeeText = payeeText.Replace("\r", "");
+                    naziv_primalac = payeeText.Replace("\n", ", ");
                     // Here the payee street and place fallbacks get "ad., " and "me., " prefixes
                     // before being truncated to 25 and 27 characters. This differs from
                     // SetValuesQRAll.
@@ -583,54 +583,54 @@ namespace Albeno.Pos.UI.Forms
                     {
                         ptt_i_mesto_primalac = ptt_i_mesto_primalac.Substring(0, 27);
                     }
-                    string[] stringArrayTemp = temp.Split(new char[] {'\n', '\r'});
-                    if (stringArrayTemp.Length >= 2)
+                    string[] payeeLines = payeeText.Split(new char[] {'\n', '\r'});
+                    if (payeeLines.Length >= 2)
                     {
                         int counter = 0;
-                        foreach (string str in stringArrayTemp)
+                        foreach (string line in payeeLines)
                         {
                             try
                             {
-                                if (str.Trim() == string.Empty) continue;
+                                if (line.Trim() == string.Empty) continue;
                                 counter++;
                                 if (counter == 1)
                                 {
-                                    naziv_primalac = str;
+                                    naziv_primalac = line;
                                 }
                                 if (counter == 2)
                                 {
-                                    ulica_i_broj_primalac = str; ptt_i_mesto_primalac = str;
+                                    ulica_i_broj_primalac = line; ptt_i_mesto_primalac = line;
                                 }
                                 if (counter == 3)
                                 {
-                                    ptt_i_mesto_primalac = str;
+                                    ptt_i_mesto_primalac = line;
                                 }
                             }
                             catch
                             { }
                         }
                     }
-                    stringArrayTemp = temp.Split(new char[] { ';' });
-                    if (stringArrayTemp.Length >= 2)
+                    payeeLines = payeeText.Split(new char[] { ';' });
+                    if (payeeLines.Length >= 2)
                     {
                         int counter = 0;
-                        foreach (string str in stringArrayTemp)
+                        foreach (string line in payeeLines)
                         {
                             try
                             {
-                                if (str.Trim() == string.Empty) continue;
+                                if (line.Trim() == string.Empty) continue;
                                 counter++;
                                 if (counter == 1)
                                 {
-                                    naziv_primalac = str;
+                                    naziv_primalac = line;
                                 }
                                 if (counter == 2)
                                 {
-                                    ulica_i_broj_primalac = str; ptt_i_mesto_primalac = str;
+                                    ulica_i_broj_primalac = line; ptt_i_mesto_primalac = line;
                                 }
                                 if (counter == 3)
                                 {
-                                    ptt_i_mesto_primalac = str;
+                                    ptt_i_mesto_primalac = line;
                                 }
                             }
                             catch
