@@ -1051,12 +1051,12 @@ namespace Albeno.Pos.UI.Forms
 			}
 			else
 			{
-				bool flag=true;
+				bool deleting=true;
 				int oldVal=0;
 				Decimal total=(Decimal)tis.Count;
 				Decimal progress=0;
 
-				while (flag)
+				while (deleting)
 				{
 
 					// The loop ends on the first printer error, or once the item position is not
@@ -1082,14 +1082,14 @@ namespace Albeno.Pos.UI.Forms
 						}
 						else
 						{
-							flag=false;
+							deleting=false;
 						}
 
 					}
 					else
 					{
 
-						flag=false;
+						deleting=false;
 						if (eT.Ptr !=23)
 						{
 							car.Add("fiscal error "+eT.Ptr.ToString());
@@ -1167,12 +1167,12 @@ namespace Albeno.Pos.UI.Forms
 			car.Add("detected: "+tis.Count.ToString());
 			car.Add("start: "+DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"));
 
-			bool flag=true;
+			bool deleting=true;
 			int oldVal=0;
 			Decimal total=(Decimal)tis.Count;
 			Decimal progress=0;
 
-			while (flag)
+			while (deleting)
 			{
 
 				eT=fiscal.SetTradeItem(to);
@@ -1192,14 +1192,14 @@ namespace Albeno.Pos.UI.Forms
 					}
 					else
 					{
-						flag=false;
+						deleting=false;
 					}
 
 				}
 				else
 				{
 
-					flag=false;
+					deleting=false;
 					if (eT.Ptr !=23)
 					{
 						car.Add("fiscal error "+eT.Ptr.ToString());
