@@ -1066,8 +1066,8 @@ namespace Albeno.Pos.UI.Forms
                 string aux = buffer + ptr.ToString();
 
                 char[] aux_chars = aux.ToCharArray();
-                int nol = 0, num = 0;
-                bool flag = false;
+                int sum = 0, digitValue = 0;
+                bool doubled = false;
 
                 // The walk starts at the rightmost character. The appended candidate is never
                 // doubled, and every second digit to its left is.
@@ -1075,15 +1075,15 @@ namespace Albeno.Pos.UI.Forms
                 {
                     // Subtracting 0x30 turns an ASCII digit into its value, so the buffer must
                     // hold only digits.
-                    num = (aux_chars[index - 1] - 0x30) * (flag ? 2 : 1);
+                    digitValue = (aux_chars[index - 1] - 0x30) * (doubled ? 2 : 1);
                     // Adding tens and units sums the digits of a doubled value: 8 doubled is 16,
                     // which counts as 1 + 6 = 7.
-                    nol += (num / 10) + (num % 10);
+                    sum += (digitValue / 10) + (digitValue % 10);
 
-                    flag = !flag;
+                    doubled = !doubled;
                 }
 
-                if (nol % 10 == 0)
+                if (sum % 10 == 0)
                 {
                     return ptr;
                 }
