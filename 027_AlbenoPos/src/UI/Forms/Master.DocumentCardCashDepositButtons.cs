@@ -650,8 +650,8 @@ namespace Albeno.Pos.UI.Forms
                         {
                             stop = new decimal(-1, -1, -1, false, 0);
                         }
-                        bool flag = receiptsMaster.Receipt.Total >= start && receiptsMaster.Receipt.Total <= stop;
-                        if (!flag)
+                        bool totalInRange = receiptsMaster.Receipt.Total >= start && receiptsMaster.Receipt.Total <= stop;
+                        if (!totalInRange)
                         {
                             MessageAlert.Show(
                                 this,
@@ -898,10 +898,10 @@ namespace Albeno.Pos.UI.Forms
             {
                 // A valid Pair index means the line has a partner, and two free line slots are
                 // needed instead of one.
-                int num = (receiptItem.Pair <= -1 || receiptItem.Pair >= this.receiptsMaster.Receipt.Items.Count ? 1 : 2);
+                int linesNeeded = (receiptItem.Pair <= -1 || receiptItem.Pair >= this.receiptsMaster.Receipt.Items.Count ? 1 : 2);
                 // When the remaining free slots are too few, the only offer is voiding the whole
                 // receipt under right 18.
-                if (receiptsMaster.AddsFree < num)
+                if (receiptsMaster.AddsFree < linesNeeded)
                 {
                     if (Permit.Show(this, Strings.List[82], Strings.List[236]) && RightsUser(18, Strings.List[194]) > 0)
                     {
@@ -919,7 +919,7 @@ namespace Albeno.Pos.UI.Forms
                     // Deleting the last entered, unpaired line needs right 4 held as true by the
                     // current user; otherwise a user granting right 1 is asked. Any other line
                     // always prompts for right 4.
-                    if (receiptsMaster.Current == receiptsMaster.LastCurrent && num == 1)
+                    if (receiptsMaster.Current == receiptsMaster.LastCurrent && linesNeeded == 1)
                     {
                         if (host.User.Rights.Contains(4) && (bool)host.User.Rights[4])
                         {
@@ -966,12 +966,12 @@ namespace Albeno.Pos.UI.Forms
                 return;
             }
 
-            int num = 0;
-            // num receives the user who granted right 13, and the deposit is recorded under that
+            int user = 0;
+            // user receives whoever granted right 13, and the deposit is recorded under that
             // user.
-            if ((num = this.RightsUser(13, Strings.List[111])) > 0)
+            if ((user = this.RightsUser(13, Strings.List[111])) > 0)
             {
-                Deposits deposit = new Deposits(this.host, this.fiscal, num);
+                Deposits deposit = new Deposits(this.host, this.fiscal, user);
                 Errors errors = deposit.Start();
                 // The deposit dialog opens only when Start succeeds; otherwise the error is shown
                 // and nothing is entered.
