@@ -74,9 +74,9 @@ namespace Albeno.Pos.UI.Forms
             if (results[resultsSearch.Current].Ptr > 0)
             {
                 // Tags[0] must be a Boolean; any other row layout throws the cast here.
-                Boolean temp = (Boolean)results[resultsSearch.Current].Tags[0];
-                lettersWhats.Visible = temp;
-                whatSearch.Visible = temp;
+                Boolean needsInput = (Boolean)results[resultsSearch.Current].Tags[0];
+                lettersWhats.Visible = needsInput;
+                whatSearch.Visible = needsInput;
             }
         }
 
@@ -294,10 +294,10 @@ namespace Albeno.Pos.UI.Forms
                 return;
             }
 
-            Boolean temp = (Boolean)results[resultsSearch.Current].Tags[0];
+            Boolean needsInput = (Boolean)results[resultsSearch.Current].Tags[0];
             // Rows needing extra input refuse to close on an empty field; rows without it close
             // with BuyerIdHelper left null.
-            if (temp)
+            if (needsInput)
             {
                 if (String.IsNullOrEmpty(whatSearch.Buffer))
                 {
