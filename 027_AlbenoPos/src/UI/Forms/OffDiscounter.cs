@@ -231,26 +231,26 @@ namespace Albeno.Pos.UI.Forms
         {
             get
             {
-                long num = 0L;
+                long mask = 0L;
                 int index = this._Buffer.IndexOf(Digits.Local.NumberDecimalSeparator);
                 int length = this._Buffer.Length;
                 // Bit 1 mirrors the acceptance rule in OnDecimal.
                 if (((length > 0) && (length < 3)) && ((this._Buffer != "99") && (-1 == index)))
                 {
-                    num |= 1L;
+                    mask |= 1L;
                 }
                 // Bit 4 mirrors the limits in OnDigit.
                 if (((-1 == index) && (length < 2)) || ((-1 != index) && (length < 5)))
                 {
-                    num |= 4L;
+                    mask |= 4L;
                 }
                 if (this._Buffer.Length > 0)
                 {
                     // Ten is binary 1010, so this sets bits 2 and 8 together. Both mean the buffer
                     // is non-empty, which Delete and Enter require.
-                    num |= 10L;
+                    mask |= 10L;
                 }
-                return num;
+                return mask;
             }
         }
     }
