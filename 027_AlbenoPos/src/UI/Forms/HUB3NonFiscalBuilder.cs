@@ -31,15 +31,15 @@ namespace Albeno.Pos.UI.Forms
             collection.Add("Primerna ulica 1");
             collection.Add("00000 Primerovo");
             collection.Add(string.Empty);
-            int num = 0;
-            string str = string.Empty;
+            int accountCount = 0;
+            string currency = string.Empty;
             // Session and date details are printed once, from the first account, including voided
             // ones. The currency for the total also comes from that account. If the session has no
             // accounts the currency stays empty.
             foreach (HUB3Account account in hub3Session.HUB3AccountCollection)
             {
-                num++;
-                if (num == 1)
+                accountCount++;
+                if (accountCount == 1)
                 {
                     collection.Add("datum uplate: " + account.DateTransation.ToString("dd.MM.yyyy HH:mm"));
                     collection.Add("==============================");
@@ -55,7 +55,7 @@ namespace Albeno.Pos.UI.Forms
                     collection.Add(hub3Session.HUB3FooterPrintNonFiscal.ReferentMarker);
                     collection.Add("Koliko naloga: " + hub3Session.HUB3FooterPrintNonFiscal.BrojKomada);
                     collection.Add("==============================");
-                    str = account.HUB3Data.VALUTA;
+                    currency = account.HUB3Data.VALUTA;
                 }
                 // Voided orders count toward the header but get no detail block.
                 if (account.HUB3AccountStatus != HUB3AccountStatus.Void)
@@ -89,7 +89,7 @@ namespace Albeno.Pos.UI.Forms
             }
             // Total and paid both equal the session amount plus the fee total. This is the same
             // figure, printed twice.
-            collection.Add(this.FormatLine("UKUPNO: (" + str + ")", (hub3Session.AmountReimbursementTotal + hub3Session.AmountTotal).ToString("N2", Digits.LocalFull)));
+            collection.Add(this.FormatLine("UKUPNO: (" + currency + ")", (hub3Session.AmountReimbursementTotal + hub3Session.AmountTotal).ToString("N2", Digits.LocalFull)));
             collection.Add(string.Empty);
             collection.Add(this.FormatLine("PLAĆENO: (Gotovina)", (hub3Session.AmountReimbursementTotal + hub3Session.AmountTotal).ToString("N2", Digits.LocalFull)));
             collection.Add(string.Empty);
