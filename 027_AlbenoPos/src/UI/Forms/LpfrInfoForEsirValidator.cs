@@ -55,17 +55,17 @@ namespace Albeno.Pos.UI.Forms
 
 		private bool EarliestFiscalisationDateOfUnsentDocumentsChecker()
 		{
-			double temp;
+			double daysUnsent;
 			bool check;
 			try
 			{
 				if (ESIR_API.Configuration.GetLPFRInfo.EarliestFiscalisationDateOfUnsentDocuments != null)
 				{
-					temp = (DateTime.Now - ESIR_API.Configuration.GetLPFRInfo.EarliestFiscalisationDateOfUnsentDocuments.Value).TotalDays;
-					Albeno.Pos.SCO.OnLogger.OnWarnLog(string.Format("GetLPFRInfo.EarliestFiscalisationDateOfUnsentDocuments has value: {0}. Total days difference equals: {1}", ESIR_API.Configuration.GetLPFRInfo.EarliestFiscalisationDateOfUnsentDocuments, temp));
+					daysUnsent = (DateTime.Now - ESIR_API.Configuration.GetLPFRInfo.EarliestFiscalisationDateOfUnsentDocuments.Value).TotalDays;
+					Albeno.Pos.SCO.OnLogger.OnWarnLog(string.Format("GetLPFRInfo.EarliestFiscalisationDateOfUnsentDocuments has value: {0}. Total days difference equals: {1}", ESIR_API.Configuration.GetLPFRInfo.EarliestFiscalisationDateOfUnsentDocuments, daysUnsent));
 					// The limit is strictly more than one day. At 25 hours the difference is 1.04
 					// and passes; at exactly 24 hours it is 1.0 and does not.
-					if (temp > 1)
+					if (daysUnsent > 1)
 					{
 						check = true;
 					}
