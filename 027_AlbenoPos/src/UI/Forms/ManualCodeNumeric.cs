@@ -192,10 +192,10 @@ namespace Albeno.Pos.UI.Forms
                         char c;
                         // The QR path types the trimmed buffer, while the plain reader types
                         // Buffer as received.
-                        string str = e.BufferTrim;
-                        for (int i = 0; i < str.Length; i++)
+                        string buffer = e.BufferTrim;
+                        for (int i = 0; i < buffer.Length; i++)
                         {
-                            c = str[i];
+                            c = buffer[i];
                             this.OnDigit(c);
                         }
                         // Submits only if the scan left something in the buffer.
@@ -221,10 +221,10 @@ namespace Albeno.Pos.UI.Forms
                 if (active)
                 {
                     char c;
-                    string str = e.Buffer;
-                    for (int i = 0; i < str.Length; i++)
+                    string buffer = e.Buffer;
+                    for (int i = 0; i < buffer.Length; i++)
                     {
-                        c = str[i];
+                        c = buffer[i];
                         OnDigit(c);
                     }
                     this.OnEnter();
