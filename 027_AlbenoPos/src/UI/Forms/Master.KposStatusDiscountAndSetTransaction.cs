@@ -133,8 +133,8 @@ namespace Albeno.Pos.UI.Forms
 
         private void buttonDiscount_Clicked(object sender, EventArgs e)
         {
-            int flag = RightsUser(15, Strings.List[142]); // "Popust"
-            if (flag > 0)
+            int user = RightsUser(15, Strings.List[142]); // "Popust"
+            if (user > 0)
             {
                 // An item discount needs the document screen and a selected item. Otherwise,
                 // including Ptr 2 with no selection, the whole receipt is discounted.
