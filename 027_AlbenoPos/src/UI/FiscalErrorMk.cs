@@ -15,10 +15,10 @@ namespace Albeno.Pos.UI
                 // The byte is promoted to int before subtracting, so values below 128 become
                 // negative and never wrap. Example: 0x81 (129) gives 1 and the sale-overflow
                 // message; 0x05 gives -123 and falls through to default.
-                int num = (int)(flags - 128);
+                int errorCode = (int)(flags - 128);
                 // Case labels are the offset from 128, not the raw byte. Each label must match the
                 // numeric suffix of the field it returns, so keep both in step when adding codes.
-                switch (num)
+                switch (errorCode)
                 {
                     case 1:
                         result = FiscalErrorMK.ERR_SALE_OVERFLOW_1;
