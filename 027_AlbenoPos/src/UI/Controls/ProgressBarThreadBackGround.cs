@@ -111,7 +111,7 @@ namespace Albeno.Pos.UI.Controls
             {
                 // Previous value, truncated to int, is kept so only the strip between old and new
                 // fill widths is invalidated.
-                int temp = (int)precentage;
+                int oldValue = (int)precentage;
 
                 if (value < minValue)
                     precentage = minValue;
@@ -129,7 +129,7 @@ namespace Albeno.Pos.UI.Controls
                 // previous one. Example: width 263, range 0..30, value 15 gives 131 pixels.
                 percentage = (float)(precentage - minValue) / (float)(maxValue - minValue);
                 oldUpdateRect.Width = (int)(oldUpdateRect.Width * percentage);
-                percentage = (float)(temp - minValue) / (float)(maxValue - minValue);
+                percentage = (float)(oldValue - minValue) / (float)(maxValue - minValue);
 
                 newUpdateRect.Width = (int)(newUpdateRect.Width * percentage);
 
