@@ -19,9 +19,9 @@ namespace Albeno.Pos.UI.Forms
             return null;
         }
 
-        private bool IsDigitsOnly(string str)
+        private bool IsDigitsOnly(string text)
         {
-            foreach (char c in str)
+            foreach (char c in text)
             {
                 if (c < '0' || c > '9')
                 {
