@@ -17,14 +17,13 @@ namespace Albeno.Pos.UI.Forms
         // Methods
         internal HUB3ZID()
         {
-            string str;
-            // Chained assignment that sets all six fields to the empty string.
-            this.zid = str = string.Empty;
-            this.redniBrojSesije = str = str;
-            this.datumTransakcije = str = str;
-            this.oznakaKase = str = str;
-            this.oznakaLokacije = str = str;
-            this.oznakaFirme = str;
+            // Sets all six fields to the empty string.
+            this.zid = string.Empty;
+            this.redniBrojSesije = string.Empty;
+            this.datumTransakcije = string.Empty;
+            this.oznakaKase = string.Empty;
+            this.oznakaLokacije = string.Empty;
+            this.oznakaFirme = string.Empty;
         }
 
         internal HUB3ZID(string _oznakaFirme, string _oznakaLokacije, string _oznakaKase, string _datumTransakcije, string _redniBrojSesije, string _ZID)
