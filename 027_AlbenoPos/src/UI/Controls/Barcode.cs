@@ -68,7 +68,7 @@ namespace Albeno.Pos.UI.Controls
                 return false;
             // The buffer is not cleared here, so handlers read the code through Buffer.
             if (this.EditsEnter != null)
-                this.EditsEnter((object)this, new EventArgs());
+                this.EditsEnter(this, new EventArgs());
 
             return true;
         }
