@@ -122,19 +122,19 @@ namespace Albeno.Pos.UI.Forms
                 addItem.itemAmount = receiptItem.Count.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull);
                 addItem.itemDescription = record.Fiscal.Name;
                 addItem.itemId = record.Ptr.ToString();
-                decimal d = (record.Price) * 100;
-                decimal dd = (decimal.Round(record.Price * dCounter, 2, MidpointRounding.AwayFromZero)) * 100;
-                addItem.itemPrice = (int)dd;
+                decimal unitCents = (record.Price) * 100;
+                decimal itemCents = (decimal.Round(record.Price * dCounter, 2, MidpointRounding.AwayFromZero)) * 100;
+                addItem.itemPrice = (int)itemCents;
                 addItem.optionalAmountInfo = "KG";
-                addItem.referencePricePerUnit = (int)d;
+                addItem.referencePricePerUnit = (int)unitCents;
                 addItem.referenceUnit = record.Flags == 1 ? "KG" : "KO";
-                decimal ddd1 = dd / 100;
-                ddd1 = decimal.Round(ddd1, 2) * 100;
-                addItem.itemPrice = (int)(ddd1);
+                decimal roundedCents = itemCents / 100;
+                roundedCents = decimal.Round(roundedCents, 2) * 100;
+                addItem.itemPrice = (int)(roundedCents);
 
-                ddd1 = d / 100;
-                ddd1 = decimal.Round(ddd1, 2) * 100;
-                addItem.referencePricePerUnit = (int)ddd1;
+                roundedCents = unitCents / 100;
+                roundedCents = decimal.Round(roundedCents, 2) * 100;
+                addItem.referencePricePerUnit = (int)roundedCents;
 
 
                 if (record.IsMeasurable == true)
@@ -689,19 +689,19 @@ namespace Albeno.Pos.UI.Forms
                             vi.itemAmount = draft.Items[i].Count.ToString();
                             vi.itemDescription = draft.Items[i].Fiscal.Name;
                             vi.itemId = draft.Items[i].Ptr.ToString();
-                            decimal d = (draft.Items[i].Fiscal.Price) * 100;
-                            decimal dd = (decimal.Round(draft.Items[i].Fiscal.Price * draft.Items[i].Count, 2, MidpointRounding.AwayFromZero)) * 100;
-                            vi.itemPrice = (int)dd;
-                            vi.referencePricePerUnit = (int)d;
+                            decimal voidedUnitCents = (draft.Items[i].Fiscal.Price) * 100;
+                            decimal voidedItemCents = (decimal.Round(draft.Items[i].Fiscal.Price * draft.Items[i].Count, 2, MidpointRounding.AwayFromZero)) * 100;
+                            vi.itemPrice = (int)voidedItemCents;
+                            vi.referencePricePerUnit = (int)voidedUnitCents;
                             vi.referenceUnit = draft.Items[i].Flags == 1 ? "KG" : "KO";
                             vi.isVoidable = true;
-                            decimal ddd1 = dd / 100;
-                            ddd1 = decimal.Round(ddd1, 2) * 100;
-                            vi.itemPrice = (int)(ddd1);
+                            decimal voidedRoundedCents = voidedItemCents / 100;
+                            voidedRoundedCents = decimal.Round(voidedRoundedCents, 2) * 100;
+                            vi.itemPrice = (int)(voidedRoundedCents);
 
-                            ddd1 = d / 100;
-                            ddd1 = decimal.Round(ddd1, 2) * 100;
-                            vi.referencePricePerUnit = (int)ddd1;
+                            voidedRoundedCents = voidedUnitCents / 100;
+                            voidedRoundedCents = decimal.Round(voidedRoundedCents, 2) * 100;
+                            vi.referencePricePerUnit = (int)voidedRoundedCents;
 
                             //ukupan iznos racuna za neobradjene artikle
                             totalOriginal = totalOriginal + decimal.Round(draft.Items[i].Count * draft.Items[i].Fiscal.Price, Albeno.Pos.Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
@@ -718,19 +718,19 @@ namespace Albeno.Pos.UI.Forms
                     ie.itemAmount = draft.Items[i].Count.ToString();
                     ie.itemDescription = draft.Items[i].Fiscal.Name;
                     ie.itemId = draft.Items[i].Ptr.ToString();
-                    decimal d1 = (draft.Items[i].Fiscal.Price) * 100;
-                    decimal dd1 = (decimal.Round(draft.Items[i].Fiscal.Price * draft.Items[i].Count, 2, MidpointRounding.AwayFromZero)) * 100;
-                    ie.itemPrice = (int)dd1;
-                    ie.referencePricePerUnit = (int)d1;
+                    decimal unitCents = (draft.Items[i].Fiscal.Price) * 100;
+                    decimal itemCents = (decimal.Round(draft.Items[i].Fiscal.Price * draft.Items[i].Count, 2, MidpointRounding.AwayFromZero)) * 100;
+                    ie.itemPrice = (int)itemCents;
+                    ie.referencePricePerUnit = (int)unitCents;
                     ie.referenceUnit = draft.Items[i].Flags == 1 ? "KG" : "KO";
                     ie.isVoidable = true;
-                    decimal ddd = dd1 / 100;
-                    ddd = decimal.Round(ddd, 2) * 100;
-                    ie.itemPrice = (int)(ddd);
+                    decimal roundedCents = itemCents / 100;
+                    roundedCents = decimal.Round(roundedCents, 2) * 100;
+                    ie.itemPrice = (int)(roundedCents);
 
-                    ddd = d1 / 100;
-                    ddd = decimal.Round(ddd, 2) * 100;
-                    ie.referencePricePerUnit = (int)ddd;
+                    roundedCents = unitCents / 100;
+                    roundedCents = decimal.Round(roundedCents, 2) * 100;
+                    ie.referencePricePerUnit = (int)roundedCents;
 
 
                     if (draft.Items[i].Count < 0)
