@@ -316,14 +316,14 @@ namespace Albeno.Pos.UI.Forms
             else
             {
 
-                int change1 = change % 100;
-                int change2 = change / 100;
+                int remainder = change % 100;
+                int hundreds = change / 100;
 
-                if (change1 >= 50)
+                if (remainder >= 50)
                 {
-                    change2 = change2 + 1;
+                    hundreds = hundreds + 1;
                 }
-                change = change2 * 100;
+                change = hundreds * 100;
             }
 
             Transaction openTransaction = new Transaction();
@@ -720,13 +720,13 @@ namespace Albeno.Pos.UI.Forms
                     else
                     {
 
-                        int change1 = change % 100;
-                        int change2 = change / 100;
-                        if (change1 >= 50)
+                        int remainder = change % 100;
+                        int hundreds = change / 100;
+                        if (remainder >= 50)
                         {
-                            change2 = change2 + 1;
+                            hundreds = hundreds + 1;
                         }
-                        change = change2 * 100;
+                        change = hundreds * 100;
                     }
 
                     try
