@@ -269,7 +269,7 @@ namespace Albeno.Pos.UI.Forms
       {
         // Only records with flag 1 set, flag 16 clear and a positive count are checked as
         // packaging.
-        if ((record.Flags & 1L) == 1L && (record.Flags & 16L) == 0L && record.Count > new Decimal(0))
+        if ((record.Flags & (long) ReceiptRecordFlag.HasPackage) == (long) ReceiptRecordFlag.HasPackage && (record.Flags & (long) ReceiptRecordFlag.IsItemWeighted) == 0L && record.Count > new Decimal(0))
         {
           if (Logger.Log.IsDebugEnabled)
             Logger.Log.DebugFormat("Checking packaging for record {0}", record.Ptr);
@@ -309,7 +309,7 @@ namespace Albeno.Pos.UI.Forms
       string message = string.Empty;
       Decimal packagingCount = new Decimal(0);
       Decimal allowedCount = new Decimal(0);
-      if ((xReceiptRecord.Flags & 1L) == 1L && (xReceiptRecord.Flags & 16L) == 0L && xCount > new Decimal(0))
+      if ((xReceiptRecord.Flags & (long) ReceiptRecordFlag.HasPackage) == (long) ReceiptRecordFlag.HasPackage && (xReceiptRecord.Flags & (long) ReceiptRecordFlag.IsItemWeighted) == 0L && xCount > new Decimal(0))
       {
         foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
         {
