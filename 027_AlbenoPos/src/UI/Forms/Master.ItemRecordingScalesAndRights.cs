@@ -171,13 +171,13 @@ namespace Albeno.Pos.UI.Forms
 						// the item is not added at all.
 						if (receiptsMaster.Capacity > 1)
 						{
-							ReceiptItem item2 = item.Copy();
+							ReceiptItem fractionItem = item.Copy();
 							// Pair values are taken before either half is added. With 5 lines
 							// present, the first half gets 6 and the second gets 5.
 							item.Pair = receiptsMaster.Receipt.Items.Count + 1;
-							item2.Pair = receiptsMaster.Receipt.Items.Count;
+							fractionItem.Pair = receiptsMaster.Receipt.Items.Count;
 							OnRecord(record, item, wi, false);
-							OnRecord(record, item2, count - wi, false);
+							OnRecord(record, fractionItem, count - wi, false);
 						}
 						else
 						{
@@ -258,11 +258,11 @@ namespace Albeno.Pos.UI.Forms
 					{
 						if (receiptsMaster.Capacity > 1)
 						{
-							ReceiptItem item2 = item.Copy();
+							ReceiptItem fractionItem = item.Copy();
 							item.Pair = receiptsMaster.Receipt.Items.Count + 1;
-							item2.Pair = receiptsMaster.Receipt.Items.Count;
+							fractionItem.Pair = receiptsMaster.Receipt.Items.Count;
 							OnRecord(record, item, wi, false);
-							OnRecord(record, item2, count - wi, false);
+							OnRecord(record, fractionItem, count - wi, false);
 						}
 						else
 						{
@@ -552,11 +552,11 @@ namespace Albeno.Pos.UI.Forms
 								{
 									if (receiptsMaster.Capacity > 1)
 									{
-										ReceiptItem item2 = item.Copy();
+										ReceiptItem fractionItem = item.Copy();
 										item.Pair = receiptsMaster.Receipt.Items.Count + 1;
-										item2.Pair = receiptsMaster.Receipt.Items.Count;
+										fractionItem.Pair = receiptsMaster.Receipt.Items.Count;
 										OnRecord(record, item, amount, false);
-										OnRecord(record, item2, fraction, false);
+										OnRecord(record, fractionItem, fraction, false);
 									}
 									else
 									{
@@ -665,11 +665,11 @@ namespace Albeno.Pos.UI.Forms
 								{
 									if (receiptsMaster.Capacity > 1)
 									{
-										ReceiptItem item2 = item.Copy();
+										ReceiptItem fractionItem = item.Copy();
 										item.Pair = receiptsMaster.Receipt.Items.Count + 1;
-										item2.Pair = receiptsMaster.Receipt.Items.Count;
+										fractionItem.Pair = receiptsMaster.Receipt.Items.Count;
 										OnRecord(record, item, wi, false);
-										OnRecord(record, item2, count - wi, false);
+										OnRecord(record, fractionItem, count - wi, false);
 									}
 									else
 									{
