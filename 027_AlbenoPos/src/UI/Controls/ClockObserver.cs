@@ -29,29 +29,29 @@ namespace Albeno.Pos.UI.Controls
             add
             {
                 EventHandler<DisplayClockEventArgs> original;
-                EventHandler<DisplayClockEventArgs> value2;
+                EventHandler<DisplayClockEventArgs> updated;
 
                 // Lock-free add: retry until no other thread has replaced the handler list between
                 // the read and the swap, so no concurrent subscription is lost.
                 do
                 {
                     original = observer;
-                    value2 = (EventHandler<DisplayClockEventArgs>)Delegate.Combine(original, value);
+                    updated = (EventHandler<DisplayClockEventArgs>)Delegate.Combine(original, value);
                 }
-                while (System.Threading.Interlocked.CompareExchange<EventHandler<DisplayClockEventArgs>>(ref observer, value2, original) != original);
+                while (System.Threading.Interlocked.CompareExchange<EventHandler<DisplayClockEventArgs>>(ref observer, updated, original) != original);
             }
             remove
             {
                 EventHandler<DisplayClockEventArgs> original;
-                EventHandler<DisplayClockEventArgs> value2;
+                EventHandler<DisplayClockEventArgs> updated;
 
                 // Same retry loop as add, so a concurrent add or remove is never overwritten.
                 do
                 {
                     original = observer;
-                    value2 = (EventHandler<DisplayClockEventArgs>)Delegate.Remove(original, value);
+                    updated = (EventHandler<DisplayClockEventArgs>)Delegate.Remove(original, value);
                 }
-                while (System.Threading.Interlocked.CompareExchange<EventHandler<DisplayClockEventArgs>>(ref observer, value2, original) != original);
+                while (System.Threading.Interlocked.CompareExchange<EventHandler<DisplayClockEventArgs>>(ref observer, updated, original) != original);
             }
         }
 
