@@ -532,7 +532,7 @@ namespace Albeno.Pos.UI.Forms
 		{
 			string exception = string.Empty;
 
-			//#29033 promena formata ulaza - pretvaranje u ispravan format
+			//promena formata ulaza - pretvaranje u ispravan format
 			DateTime dateStart;
 
 			try
