@@ -40,7 +40,7 @@ namespace Albeno.Pos.UI.Forms
             transactionCollectionSCO.setbarcodeItemDetails(resultObject.Data.ItemDetailsInfo.itemCode);
 
             //start Coverification
-            string s1 = String.Empty;
+            string errorResult = String.Empty;
             // Reset on every call so a cover error from an earlier scan cannot carry over into
             // this reply.
             errorCoverSCO=string.Empty;
@@ -51,9 +51,9 @@ namespace Albeno.Pos.UI.Forms
                && resultObject.Data.ItemDetailsInfo.itemCode.Length == 28)
                || ((resultObject.Data.ItemDetailsInfo.itemCode.Length == 13) && resultObject.Data.ItemDetailsInfo.itemCode.StartsWith("29")))
             {
-                // Any non-empty s1 skips the item lookup and the loyalty check, and becomes the
+                // Any non-empty errorResult skips the item lookup and the loyalty check, and becomes the
                 // reply's Result unchanged.
-                s1 = "IFC_ERROR_IS_COUPON";
+                errorResult = "IFC_ERROR_IS_COUPON";
             }
 
             //end coverification
@@ -62,7 +62,7 @@ namespace Albeno.Pos.UI.Forms
 
             // This holds only for goods codes. For a coupon, returnValue, ItemDetails and
             // getItemsDetailsResponceData keep whatever the previous request left in them.
-            if (s1.Length == 0) {
+            if (errorResult.Length == 0) {
                 Logger.Log.InfoFormat("###SCO### >> ({0}) invocation.", "entering AddItemSCO...");
 
                 // AddItemSCO fills the record and receipt item that JSON_addItem later inserts, so
@@ -81,11 +81,11 @@ namespace Albeno.Pos.UI.Forms
             // The message's seqNr follows every item and text entry already sent for the sale. For
             // example, 3 items and 2 texts give seqNr 6.
             int i = 0;
-            int i2 = 0;
+            int existingCount = 0;
 
-            // i2 counts only the existing text entries; it sizes the array built below.
+            // existingCount counts only the existing text entries; it sizes the array built below.
             if (itemEntryAddItems != null) { i = i + itemEntryAddItems.Length; }
-            if (textEntryAddItems != null) { i = i + textEntryAddItems.Length; i2 = textEntryAddItems.Length; }
+            if (textEntryAddItems != null) { i = i + textEntryAddItems.Length; existingCount = textEntryAddItems.Length; }
 
             // The new message comes one position after the last existing entry.
             i = i + 1;
@@ -112,7 +112,7 @@ namespace Albeno.Pos.UI.Forms
 
             // One slot per existing text entry plus one for this message. For example, 2 texts
             // give a length of 3, with the new message at index 2.
-            TextEntry[] textEntryAddItemsloc = new TextEntry[i2 + 1];
+            TextEntry[] textEntryAddItemsloc = new TextEntry[existingCount + 1];
 
             // Starting at -1 makes the first pre-increment land on index 0.
             i = -1;
@@ -184,7 +184,7 @@ namespace Albeno.Pos.UI.Forms
 
             string statusLStatus = "";
             bool promtLoyaltyInvoked = false;
-            if (s1.Length == 0)
+            if (errorResult.Length == 0)
             {
                 // A null ItemDetails or itemId means the lookup did not find goods, so the code is
                 // tried as a loyalty card instead.
@@ -217,7 +217,7 @@ namespace Albeno.Pos.UI.Forms
             // Default for paths that fall through. Each branch below overwrites it.
             getItemsDetailsResponceData.Result = "IFC_ERROR_ITEM_UNKNOWN";
 
-            if (s1.Length == 0)
+            if (errorResult.Length == 0)
             {
                 if (returnValue.Length > 0)
                  {
@@ -245,7 +245,7 @@ namespace Albeno.Pos.UI.Forms
                 }
             } else
             {
-                getItemsDetailsResponceData.Result = s1;
+                getItemsDetailsResponceData.Result = errorResult;
             }
 
             Logger.Log.InfoFormat("###SCO### >> ({0}) invocation.", "RESULT.... = " + getItemsDetailsResponceData.Result);
@@ -434,18 +434,18 @@ namespace Albeno.Pos.UI.Forms
 
             transactionCollectionSCO.setbarcodeItemDetails(resultObject.Data.ItemInfo.itemCode);
 
-            string s1=string.Empty;
+            string errorResult=string.Empty;
             //start Coverification
             if (((resultObject.Data.ItemInfo.itemCode.StartsWith("9") || (resultObject.Data.ItemInfo.itemCode.StartsWith("6")))
                && resultObject.Data.ItemInfo.itemCode.Length == 28)
                || ((resultObject.Data.ItemInfo.itemCode.Length == 13) && resultObject.Data.ItemInfo.itemCode.StartsWith("29")))
             {
-                s1 = "IFC_ERROR_IS_COUPON";
+                errorResult = "IFC_ERROR_IS_COUPON";
             }
             //end coverification
 
 
-            if (s1.Length == 0)
+            if (errorResult.Length == 0)
             {
                 // A quantity of zero means the quantity found at lookup is used. decimal.Parse
                 // uses the current culture and throws on empty or non-numeric text. A lookup that
@@ -484,31 +484,31 @@ namespace Albeno.Pos.UI.Forms
             // is non-empty.
             textEntryitemDetails.seqNr = returnValue.Length > 0 ? (i) : 0;
 
-            int i2 = i;
+            int entryIndex = i;
 
             if (returnValue.Length > 0)
             {
 
 
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 // The text array is rebuilt one slot larger each time a message is appended: first
                 // the item message, then the loyalty message, then the coupon message.
                 TextEntry[] textEntryAddItemsloc = new TextEntry[textEntryAddItems == null ? 1 : textEntryAddItems.Length + 1];
 
-                i2 = -1;
+                entryIndex = -1;
 
                 if (textEntryAddItems != null)
                 {
                     foreach (TextEntry textEntryAdd in textEntryAddItems)
                     {
-                        i2 = i2 + 1;
-                        textEntryAddItemsloc[i2] = textEntryAdd;
+                        entryIndex = entryIndex + 1;
+                        textEntryAddItemsloc[entryIndex] = textEntryAdd;
                     }
                 }
 
-                i2 = i2 + 1;
-                textEntryAddItemsloc[i2] = textEntryitemDetails;
+                entryIndex = entryIndex + 1;
+                textEntryAddItemsloc[entryIndex] = textEntryitemDetails;
 
                 textEntryAddItems = textEntryAddItemsloc;
 
@@ -519,22 +519,22 @@ namespace Albeno.Pos.UI.Forms
             // set, not only on the scan that produced them.
             if ((messageLoyalty != null) && (messageLoyalty.untranslatableText != null) && (messageLoyalty.untranslatableText.Length > 0))
             {
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 TextEntry[] textEntryAddItemsloc = new TextEntry[textEntryAddItems == null ? 1 : textEntryAddItems.Length + 1];
 
-                i2 = -1;
+                entryIndex = -1;
 
                 if (textEntryAddItems != null)
                 {
                     foreach (TextEntry textEntryAdd in textEntryAddItems)
                     {
-                        i2 = i2 + 1;
-                        textEntryAddItemsloc[i2] = textEntryAdd;
+                        entryIndex = entryIndex + 1;
+                        textEntryAddItemsloc[entryIndex] = textEntryAdd;
                     }
                 }
 
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 try
                 {
@@ -550,29 +550,29 @@ namespace Albeno.Pos.UI.Forms
 
                 }
 
-                textEntryAddItemsloc[i2] = _TextEntryLoyalty;
+                textEntryAddItemsloc[entryIndex] = _TextEntryLoyalty;
                 textEntryAddItems = textEntryAddItemsloc;
 
             }
             if ((messageCoupon != null) && (messageCoupon.untranslatableText != null) && (messageCoupon.untranslatableText.Length > 0))
 
             {
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 TextEntry[] textEntryAddItemsloc = new TextEntry[textEntryAddItems == null ? 1 : textEntryAddItems.Length + 1];
 
-                i2 = -1;
+                entryIndex = -1;
 
                 if (textEntryAddItems != null)
                 {
                     foreach (TextEntry textEntryAdd in textEntryAddItems)
                     {
-                        i2 = i2 + 1;
-                        textEntryAddItemsloc[i2] = textEntryAdd;
+                        entryIndex = entryIndex + 1;
+                        textEntryAddItemsloc[entryIndex] = textEntryAdd;
                     }
                 }
 
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 try
                 {
@@ -585,7 +585,7 @@ namespace Albeno.Pos.UI.Forms
 
                 }
 
-                textEntryAddItemsloc[i2] = _TextEntryCoupon;
+                textEntryAddItemsloc[entryIndex] = _TextEntryCoupon;
                 textEntryAddItems = textEntryAddItemsloc;
 
             }
@@ -661,7 +661,7 @@ namespace Albeno.Pos.UI.Forms
             // if no item was found, check whether the code is a loyalty card
 
             string loyaltyStatus = "";
-            if (s1.Length == 0)
+            if (errorResult.Length == 0)
             {
                 // Loyalty registration runs after the insert, so an unknown code is still tried as
                 // a card even though the message for it has already been built.
@@ -689,7 +689,7 @@ namespace Albeno.Pos.UI.Forms
 
             outputJsonDataAddItem.POSStatus = POSStatusAddItem;
 
-            if (s1.Length == 0)
+            if (errorResult.Length == 0)
             {
                 // Result is IFC_OK with no message. Otherwise it is a customer card when the
                 // loyalty check succeeded and no item was matched, and an unknown item in every
@@ -697,7 +697,7 @@ namespace Albeno.Pos.UI.Forms
                 outputJsonDataAddItem.Result = returnValue.Length == 0 ? "IFC_OK" : ((loyaltyStatus.Length == 0) && !logicalAND) ? "IFC_ERROR_IS_CUSTOMERCARD" : "IFC_ERROR_ITEM_UNKNOWN";
             } else
             {
-                outputJsonDataAddItem.Result = s1;
+                outputJsonDataAddItem.Result = errorResult;
             }
 
             ResponceAddItem jsonStringResponse = new ResponceAddItem();
@@ -715,9 +715,9 @@ namespace Albeno.Pos.UI.Forms
 
             }
 
-            string jsonStringResponse0 = JsonConvert.SerializeObject(jsonStringResponse);
+            string responseJson = JsonConvert.SerializeObject(jsonStringResponse);
 
-            return (jsonStringResponse0.Length).ToString() + "\n" + jsonStringResponse0;
+            return (responseJson.Length).ToString() + "\n" + responseJson;
 
         }
 
@@ -749,29 +749,29 @@ namespace Albeno.Pos.UI.Forms
 
             textEntryitemDetails.seqNr = returnValue.Length > 0 ? (i) : 0;
 
-            int i2 = i;
+            int entryIndex = i;
 
             if (returnValue.Length > 0)
             {
 
 
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 TextEntry[] textEntryAddItemsloc = new TextEntry[textEntryAddItems == null ? 1 : textEntryAddItems.Length + 1];
 
-                i2 = -1;
+                entryIndex = -1;
 
                 if (textEntryAddItems != null)
                 {
                     foreach (TextEntry textEntryAdd in textEntryAddItems)
                     {
-                        i2 = i2 + 1;
-                        textEntryAddItemsloc[i2] = textEntryAdd;
+                        entryIndex = entryIndex + 1;
+                        textEntryAddItemsloc[entryIndex] = textEntryAdd;
                     }
                 }
 
-                i2 = i2 + 1;
-                textEntryAddItemsloc[i2] = textEntryitemDetails;
+                entryIndex = entryIndex + 1;
+                textEntryAddItemsloc[entryIndex] = textEntryitemDetails;
 
                 textEntryAddItems = textEntryAddItemsloc;
 
@@ -780,22 +780,22 @@ namespace Albeno.Pos.UI.Forms
 
             if ((messageLoyalty != null) && (messageLoyalty.untranslatableText != null) && (messageLoyalty.untranslatableText.Length > 0))
             {
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 TextEntry[] textEntryAddItemsloc = new TextEntry[textEntryAddItems == null ? 1 : textEntryAddItems.Length + 1];
 
-                i2 = -1;
+                entryIndex = -1;
 
                 if (textEntryAddItems != null)
                 {
                     foreach (TextEntry textEntryAdd in textEntryAddItems)
                     {
-                        i2 = i2 + 1;
-                        textEntryAddItemsloc[i2] = textEntryAdd;
+                        entryIndex = entryIndex + 1;
+                        textEntryAddItemsloc[entryIndex] = textEntryAdd;
                     }
                 }
 
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 try
                 {
@@ -808,7 +808,7 @@ namespace Albeno.Pos.UI.Forms
 
                 }
 
-                textEntryAddItemsloc[i2] = _TextEntryLoyalty;
+                textEntryAddItemsloc[entryIndex] = _TextEntryLoyalty;
                 textEntryAddItems = textEntryAddItemsloc;
 
             }
@@ -818,22 +818,22 @@ namespace Albeno.Pos.UI.Forms
             if ((messageCoupon != null) && (messageCoupon.untranslatableText != null) && (messageCoupon.untranslatableText.Length > 0))
 
             {
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 TextEntry[] textEntryAddItemsloc = new TextEntry[textEntryAddItems == null ? 1 : textEntryAddItems.Length + 1];
 
-                i2 = -1;
+                entryIndex = -1;
 
                 if (textEntryAddItems != null)
                 {
                     foreach (TextEntry textEntryAdd in textEntryAddItems)
                     {
-                        i2 = i2 + 1;
-                        textEntryAddItemsloc[i2] = textEntryAdd;
+                        entryIndex = entryIndex + 1;
+                        textEntryAddItemsloc[entryIndex] = textEntryAdd;
                     }
                 }
 
-                i2 = i2 + 1;
+                entryIndex = entryIndex + 1;
 
                 try
                 {
@@ -846,7 +846,7 @@ namespace Albeno.Pos.UI.Forms
 
                 }
 
-                textEntryAddItemsloc[i2] = _TextEntryCoupon;
+                textEntryAddItemsloc[entryIndex] = _TextEntryCoupon;
                 textEntryAddItems = textEntryAddItemsloc;
 
             }
