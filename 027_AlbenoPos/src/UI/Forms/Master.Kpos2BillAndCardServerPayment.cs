@@ -219,21 +219,21 @@ namespace Albeno.Pos.UI.Forms
                       this.host.ReflectKpos2(scommand, draft, box.TargetMSDE);
                     }
 
-                    int i1;
-                    for (i1 = 0; i1 < box.Items.Count; ++i1)
+                    int index;
+                    for (index = 0; index < box.Items.Count; ++index)
                     {
-                      Box.Item i = box.Items[i1];
+                      Box.Item i = box.Items[index];
                       // Draft lines are numbered from 1.
-                      host.Draft2(scommand, draft, i1 + 1, i);
+                      host.Draft2(scommand, draft, index + 1, i);
                       if ((tags != null) && (i.Tag != null))
                       {
                         tags.Add(i.Tag);
                       }
                     }
 
-                    for (i1 = 0; i1 < payments.Count; ++i1)
+                    for (index = 0; index < payments.Count; ++index)
                     {
-                      Payment p = payments[i1];
+                      Payment p = payments[index];
                       host.Draft2(scommand, draft, date, p);
                     }
 
@@ -610,8 +610,8 @@ namespace Albeno.Pos.UI.Forms
           Logger.Log.DebugFormat("Available card amount is not enough to pay the whole bill. The difference is {0}.", cardValues.Leftover);
         }
         Albeno.Pos.Devices.Deposit deposit = new Albeno.Pos.Devices.Deposit();
-        Errors errors2 = fiscal.Deposit(deposit, 0);
-        if (errors2 == null)
+        Errors depositErrors = fiscal.Deposit(deposit, 0);
+        if (depositErrors == null)
         {
           if (Logger.Log.IsDebugEnabled)
           {
@@ -667,13 +667,13 @@ namespace Albeno.Pos.UI.Forms
         {
           if (Logger.Log.IsErrorEnabled)
           {
-            Logger.Log.ErrorFormat("Deposit check has failed. Error message is {0}.", errors2.Message);
+            Logger.Log.ErrorFormat("Deposit check has failed. Error message is {0}.", depositErrors.Message);
           }
 
           unusedBarcodesChecked = false;
           receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
 
-          Message.Show(this, Strings.List[0], Strings.List[32], errors2.Message);
+          Message.Show(this, Strings.List[0], Strings.List[32], depositErrors.Message);
           return;
         }
 
