@@ -97,20 +97,20 @@ namespace Albeno.Pos.UI.Forms
 
                         // Choosing No cancels. Choosing Special still activates the card but skips
                         // the identify step below, so the method returns false after activation.
-                        ThreeStateResultType result2;
+                        ThreeStateResultType choice;
                         Permit method = new Permit(Strings.List[652], string.Empty, true);
                         method.EnableSpecial(648);
                         method.CustomButtonText(130, 649);
                         method.StartPosition = FormStartPosition.CenterScreen;
                         method.ShowDialog((IWin32Window)owner);
-                        result2 = method.Result;
-                        if (result2 == ThreeStateResultType.Cancel)
+                        choice = method.Result;
+                        if (choice == ThreeStateResultType.Cancel)
                         {
                             owner.Buffer = owner;
                             Logger.Log.InfoFormat("Internal card activation canceled. name {0}, id {1}", card.User.Name, card.Ptr);
                             return false;
                         }
-                        if (result2 == ThreeStateResultType.Special)
+                        if (choice == ThreeStateResultType.Special)
                         {
                             identifyMsg = false;
                         }
