@@ -89,8 +89,8 @@ namespace Albeno.Pos.UI.Forms
                 // toward the exempt tax.
                 if (ditem.DateUser.Year <= (int)this.dateYearType)
                 {
-                    List<TaxRatesValue> f1 = taxRateValue.Where(item => item.tarrif == ditem.Tariff).ToList();
-                    if (f1.Count == 0)
+                    List<TaxRatesValue> tariffRates = taxRateValue.Where(item => item.tarrif == ditem.Tariff).ToList();
+                    if (tariffRates.Count == 0)
                     {
                         // One accumulator per tariff; the first item of a tariff fixes the tax
                         // percentage used for all later items of that tariff.
