@@ -65,23 +65,23 @@ namespace Albeno.Pos.UI.Forms
 
                             if (pointErrorsOpenDeposit == null)
                             {
-                                Draft preDraft1 = this.receiptsMaster.Draft();
-                                Errors checkPrice1 = this.ModifyDraft(preDraft1, BillClosingType.Normal);
+                                Draft preDraft = this.receiptsMaster.Draft();
+                                Errors checkPrice = this.ModifyDraft(preDraft, BillClosingType.Normal);
 
-                                OnLogger.OnDebugLog("#DEBUG# ModifyDraft method finished. Result >> " + (checkPrice1 == null ? "no error" : Strings.List[894] + ": " + checkPrice1.Message));
+                                OnLogger.OnDebugLog("#DEBUG# ModifyDraft method finished. Result >> " + (checkPrice == null ? "no error" : Strings.List[894] + ": " + checkPrice.Message));
 
-                                if (checkPrice1 != null)
+                                if (checkPrice != null)
                                 {
                                     receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                     // Code 207 keeps its own message and gets the "#MSG207#"
                                     // marker. Every other code gets the Strings.List[894] prefix.
-                                    if (checkPrice1.Ptr != 207) return Strings.List[894] + ": " + checkPrice1.Message;
-                                    return checkPrice1.Message + "#MSG207#";
+                                    if (checkPrice.Ptr != 207) return Strings.List[894] + ": " + checkPrice.Message;
+                                    return checkPrice.Message + "#MSG207#";
                                 }
 
                                 // Unused barcodes stop the combined payment. The flag is cleared
                                 // and Strings.List[547] is returned before any payment form opens.
-                                if (!this.CheckUnusedBarcodesSCO(preDraft1))
+                                if (!this.CheckUnusedBarcodesSCO(preDraft))
                                 {
                                     this.unusedBarcodesChecked = false;
                                     OnLogger.OnDebugLog("#DEBUG# After CheckUnusedBarcodesSCO method result is FALSE with message >> " + Strings.List[547]);
@@ -92,10 +92,10 @@ namespace Albeno.Pos.UI.Forms
                                 // characters, then the draft total with two decimals
                                 // right-justified in 10 characters. For example, 5 items with 1
                                 // deleted show as "4" followed by nine spaces.
-                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
+                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
 
-                                OnLogger.OnDebugLog(string.Format("#DEBUG# Calling Paids for finalizing payments... preDraft.Items.Total :{0} ... receiptModifiersManager.IsActive = {1}, IS_MANUAL = {2}", preDraft1.Items.Total, receiptModifiersManager.IsActive, IS_MANUAL_PERFORM_PAYMENT));
-                                Paids paids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive, paymenttype, IS_MANUAL_PERFORM_PAYMENT);
+                                OnLogger.OnDebugLog(string.Format("#DEBUG# Calling Paids for finalizing payments... preDraft.Items.Total :{0} ... receiptModifiersManager.IsActive = {1}, IS_MANUAL = {2}", preDraft.Items.Total, receiptModifiersManager.IsActive, IS_MANUAL_PERFORM_PAYMENT));
+                                Paids paids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive, paymenttype, IS_MANUAL_PERFORM_PAYMENT);
 
                                 // Paids reports setup problems in ERROR_SCO right after
                                 // construction, and that text is returned unchanged.
@@ -135,16 +135,16 @@ namespace Albeno.Pos.UI.Forms
                                     }
                                 }
 
-                                PaymentCollection result1 = paids.Result;
+                                PaymentCollection payments = paids.Result;
 
                                 OnLogger.OnDebugLog("#DEBUG# PaymentCollection result = paids.Result");
-                                if (result1 != null)
+                                if (payments != null)
                                 {
                                     // A fresh draft is taken after payment, so the payments attach
                                     // to the current receipt state and pass ModifyDraft again
                                     // before closing.
                                     Draft draft = this.receiptsMaster.Draft();
-                                    draft.Payments = result1;
+                                    draft.Payments = payments;
                                     OnLogger.OnDebugLog("#DEBUG# (result != null)");
 
                                     Errors errors = this.ModifyDraft(draft, BillClosingType.Normal);
@@ -301,27 +301,27 @@ namespace Albeno.Pos.UI.Forms
                             Errors pointErrorsOpenDeposit = this.fiscal.Deposit(deposit, 0);
                             if (pointErrorsOpenDeposit == null)
                             {
-                                Draft preDraft1 = this.receiptsMaster.Draft();
-                                Errors checkPrice1 = this.ModifyDraft(preDraft1, BillClosingType.Normal);
-                                if (checkPrice1 != null)
+                                Draft preDraft = this.receiptsMaster.Draft();
+                                Errors checkPrice = this.ModifyDraft(preDraft, BillClosingType.Normal);
+                                if (checkPrice != null)
                                 {
-                                    if (checkPrice1.Ptr != 207)
-                                        pPaids.ERROR_SCO = Strings.List[894] + ": " + checkPrice1.Message;
+                                    if (checkPrice.Ptr != 207)
+                                        pPaids.ERROR_SCO = Strings.List[894] + ": " + checkPrice.Message;
                                     else
-                                        pPaids.ERROR_SCO = checkPrice1.Message + "#MSG207#";
+                                        pPaids.ERROR_SCO = checkPrice.Message + "#MSG207#";
                                     receiptModifiersManager.ReverseReceipt(receiptsMaster.Receipt);
                                     return pPaids;
                                 }
 
                                 // Unused barcodes do not stop a card payment. The flag is cleared
                                 // and payment continues.
-                                if (!this.CheckUnusedBarcodesSCO(preDraft1))
+                                if (!this.CheckUnusedBarcodesSCO(preDraft))
                                 {
                                     this.unusedBarcodesChecked = false;
                                 }
-                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
+                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
 
-                                pPaids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader,
+                                pPaids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader,
                                     this.receiptModifiersManager.IsActive, paymenttype, ManualEntry, 0);
 
                                 // The EFT slip is printed as soon as Paids is constructed, before
@@ -371,25 +371,25 @@ namespace Albeno.Pos.UI.Forms
                             Albeno.Pos.Errors pointErrorsOpenDeposit = this.fiscal.Deposit(deposit, 0);
                             if (pointErrorsOpenDeposit == null)
                             {
-                                Draft preDraft1 = this.receiptsMaster.Draft();
-                                Errors checkPrice1 = this.ModifyDraft(preDraft1, BillClosingType.Normal);
-                                if (checkPrice1 != null)
+                                Draft preDraft = this.receiptsMaster.Draft();
+                                Errors checkPrice = this.ModifyDraft(preDraft, BillClosingType.Normal);
+                                if (checkPrice != null)
                                 {
-                                    if (checkPrice1.Ptr != 207)
-                                        pPaids.ERROR_SCO = Strings.List[894] + ": " + checkPrice1.Message;
+                                    if (checkPrice.Ptr != 207)
+                                        pPaids.ERROR_SCO = Strings.List[894] + ": " + checkPrice.Message;
                                     else
-                                        pPaids.ERROR_SCO = checkPrice1.Message + "#MSG207#";
+                                        pPaids.ERROR_SCO = checkPrice.Message + "#MSG207#";
                                     return pPaids;
                                 }
                                 // As on the card path, unused barcodes only clear the flag and do
                                 // not stop the cheque payment.
-                                if (!this.CheckUnusedBarcodesSCO(preDraft1))
+                                if (!this.CheckUnusedBarcodesSCO(preDraft))
                                 {
                                     this.unusedBarcodesChecked = false;
                                 }
-                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
+                                this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
 
-                                pPaids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive, paymenttype,301,ean);
+                                pPaids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive, paymenttype,301,ean);
                             }
                             else
                             {
@@ -428,20 +428,20 @@ namespace Albeno.Pos.UI.Forms
                         Errors pointErrorsOpenDeposit = this.fiscal.Deposit(deposit, 0);
                         if (pointErrorsOpenDeposit == null)
                         {
-                            Draft preDraft1 = this.receiptsMaster.Draft();
-                            Errors checkPrice1 = this.ModifyDraft(preDraft1, BillClosingType.Normal);
-                            if (checkPrice1 != null)
+                            Draft preDraft = this.receiptsMaster.Draft();
+                            Errors checkPrice = this.ModifyDraft(preDraft, BillClosingType.Normal);
+                            if (checkPrice != null)
                             {
-                                if (checkPrice1.Ptr != 207) return Strings.List[894] + ": " + checkPrice1.Message;
-                                return checkPrice1.Message + "#MSG207#";
+                                if (checkPrice.Ptr != 207) return Strings.List[894] + ": " + checkPrice.Message;
+                                return checkPrice.Message + "#MSG207#";
                             }
-                            if (!this.CheckUnusedBarcodesSCO(preDraft1))
+                            if (!this.CheckUnusedBarcodesSCO(preDraft))
                             {
                                 this.unusedBarcodesChecked = false;
                                 return Strings.List[547];
                             }
-                            this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft1.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
-                            Paids paids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft1.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive,paymenttype);
+                            this.fiscal.Display(string.Format("{0}{1,-10}{2,10}", Strings.List[118], (this.receiptsMaster.Receipt.Items.Count - this.receiptsMaster.Receipt.Deleted).ToString(Albeno.Pos.Formats.Digits.Local), preDraft.Items.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
+                            Paids paids = new Paids(this.host, this.posTerminal, this.fiscal, preDraft.Items.Total, deposit, this.fiscal.PaidBorder, this.fiscal.PaidHeader, this.receiptModifiersManager.IsActive,paymenttype);
                             if (paids.ERROR_SCO.Length > 0)
                             {
                                 return paids.ERROR_SCO;
@@ -451,11 +451,11 @@ namespace Albeno.Pos.UI.Forms
                             paids.ShowSco(this);
                             this.buffer = this;
                             this.Refresh();
-                            PaymentCollection result1 = paids.Result;
-                            if (result1 != null)
+                            PaymentCollection payments = paids.Result;
+                            if (payments != null)
                             {
                                 Draft draft = this.receiptsMaster.Draft();
-                                draft.Payments = result1;
+                                draft.Payments = payments;
                                 // The EFT slip is printed before ModifyDraft checks the draft, so
                                 // it is printed even when that check then fails.
                                 EftPaymentPrintSlip.Print(draft.Payments, this.fiscal, 2);
