@@ -369,7 +369,7 @@ namespace Albeno.Pos.UI.Controls
 
                     // The buffer plus the new digit is checked as if already entered. The count
                     // itself only changes in OnEnter.
-                    decimal newCount = decimal.Parse(this._Buffer + digit, (IFormatProvider)Albeno.Pos.Formats.Digits.Local);
+                    decimal newCount = decimal.Parse(this._Buffer + digit, Albeno.Pos.Formats.Digits.Local);
 
                     // A quantity above the item's returnable limit is refused, and the buffer
                     // stays as it was.
@@ -391,7 +391,7 @@ namespace Albeno.Pos.UI.Controls
                     if (newTotal > this._Deposit)
                     {
                         if (this.LimitDeposit != null)
-                            this.LimitDeposit(this, new EventArgsValue(newTotal.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull)));
+                            this.LimitDeposit(this, new EventArgsValue(newTotal.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull)));
 
                         return false;
                     }
@@ -620,7 +620,7 @@ namespace Albeno.Pos.UI.Controls
             Brush brush = this._Leader > 0 ? Brushes.Green : Brushes.GreenLight;
             e.Graphics.FillRectangle(brush, 1f, 1f, width, 40f);
             // The deposit is only shown while View is set.
-            e.Graphics.DrawString(this._View ? this._Deposit.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull) : "...", Fonts.Bold18, Brushes.White, new RectangleF(1f, 1f, width, 40f), Formats.Center);
+            e.Graphics.DrawString(this._View ? this._Deposit.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull) : "...", Fonts.Bold18, Brushes.White, new RectangleF(1f, 1f, width, 40f), Formats.Center);
 
             if (this._List != null)
             {
@@ -662,7 +662,7 @@ namespace Albeno.Pos.UI.Controls
             e.Graphics.FillRectangle(brush, 1f, (float)(this.Height - 41), width, 40f);
             if (this._List != null)
             {
-                e.Graphics.DrawString(this._List.Total.ToString("N2", (IFormatProvider)Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(1f, (float)(this.Height - 41), width, 40f), Formats.Center);
+                e.Graphics.DrawString(this._List.Total.ToString("N2", Albeno.Pos.Formats.Digits.LocalFull), Fonts.Bold18, Brushes.White, new RectangleF(1f, (float)(this.Height - 41), width, 40f), Formats.Center);
             }
 
             e.Graphics.DrawRectangle(Pens.GrayDark, 0, 0, this.Width - 1, this.Height - 1);
