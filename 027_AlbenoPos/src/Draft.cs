@@ -1,971 +1,371 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Data.SqlClient;
-using System.Windows.Forms;
-using System.Linq;
-using System.Transactions;
-using Albeno.Pos.Devices;
-using Albeno.IngenicoBull;
-using Albeno.Pos.LoyaltyWeb;
-using Albeno.Pos.ProfitApp;
-using Albeno.Pos.UI.Forms;
-using Albeno.Pos.Hosts;
+namespace Albeno.Pos {
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
+    using System.Linq;
+    using Albeno.Fiscal.Common;
+    using Albeno.Pos.Devices;
+    using Albeno.Pos.Discounts;
+    using Albeno.Pos.Formats;
+    using Albeno.Pos.Hosts;
+    using Albeno.Pos.LoyaltyWeb;
+    using Albeno.Pos.UI.Forms;
+    internal class Draft {
+        private int deleted;
+        private long fiscal;
+        private bool gratis;
+        private bool giftFree;
+        private long ptr;
+        private readonly CouponsDisplayItemCollection couponsDisplayItems;
+        private readonly LoyaltyInfo loyalty;
+        private string externalLoyaltyIdentifier;
+        private bool applyPayments;
+        private string line1;
+        private readonly IList<string> showCouponMessages;
+        private string voucherIssueText;
+        private bool multipleVouchers;
+        private IList<LoyaltyVoucher > issuedVouchers;
+        private BillDiscountBarcode usedBarcode;
+        private readonly IList<string> usedBarcodes;
+        private decimal barcodeAppliedAmount;
+        private readonly IList<UnusedBarcode> unusedBarcodes;
+        private readonly IList<DraftMessage> displayMessages;
+        private IList<PointItem> pointItems;
+        private int totalPoints;
+        private bool isSelfScaned;
+        private IList<BarCodeItemsDiscount> barCodeItemsDiscounts;
+        private IList<TotalPointsByCouponDiscount> totalPointsByCouponDiscount;
+        private SetBacksReturnedGoods setBacksReturnedGoods;
+        private PartnerInfo partnerInfoOnDocument;
 
-namespace Albeno.Pos
-{
-    /// <summary>
-    /// One line of an open sale. It carries its quantity, its prices and its discount state, and
-    /// keeps a log of copies taken at each discount change.
-    /// </summary>
-    internal class DraftItem
-    {
-        private decimal count;
-        private readonly bool isCheckoutCount;
-        private readonly decimal countNotAccepted;
-        private DateTime date;
-        private readonly DateTime dateUser;
-        private decimal off;
-        private readonly int ean;
-        private readonly long flags;
-        private int originOff;
-        private int discountBlockType;
-        private long noDiscountBaseFlag;
-        private bool persistDiscount;
-        private int discountId;
-        private readonly decimal price;
-        private decimal originalPrice;
-        private decimal discountPercent;
-        private readonly int ptr;
-        private readonly TradeItem fiscal;
-        private readonly int user;
-        private int tariff;
-        private string additionalData;
-        private bool forcedDiscountApplied;
-        private DiscountForcedReceiptParameters forcedReceiptParameters;
-        private bool loyaltyCardNumberDiscountApplied;
-        private bool protectedPrice;
-        private IDraftItemFlags draftItemFlags = new DraftItemFrofitAppFlags();
-        private DraftPropertyItemCollection draftItemProperty = new DraftPropertyItemCollection();
-        private decimal taxPercentage;
-        private IList<IDiscountValues> redemptionValues = new List<IDiscountValues>();
-        private IList<DraftItem> draftItemDiscountLog = new List<DraftItem>();
+        /// <summary>
+        /// collection for posting API requests at the end of the sale
+        /// </summary>
+        private readonly DraftApiRequestCollection apiRequestJsonList;
 
-        public DraftItem(int ptr, TradeItem fiscal, decimal count, decimal price, decimal off, int ean, int tariff, long flags, DateTime date, int user, DateTime dateUser)
-        {
-            this.count = count;
-            this.date = date;
-            this.dateUser = dateUser;
-            this.off = off;
-            this.ean = ean;
-            this.flags = flags;
-            this.fiscal = fiscal;
-            this.price = price;
-            this.ptr = ptr;
-            this.tariff = tariff;
-            this.user = user;
-            // OriginalPrice starts as the trade item's original price, not as the price argument.
-            this.originalPrice = fiscal.OriginalPrice;
-        }
+        /// <summary>
+        /// Property Collection for transport to Hubie from Wpos
+        /// </summary>
+        private readonly DraftPropertyItemCollection draftPropertyItemCollection;
 
-        public DraftItem(int ptr, TradeItem fiscal, decimal count, decimal price, decimal off, int ean, int tariff, long flags,
-                                                                                                                DateTime date, int user, DateTime dateUser,
-                                                                                                                DiscountParameters discount)
-        : this(ptr, fiscal, count, price, off, ean, tariff, flags, date, user, dateUser)
-        {
-            originOff = discount.AcModel;
-            discountId = discount.Id;
+        private readonly DraftItemCollection items = new DraftItemCollection();
+        private PaymentCollection payments = new PaymentCollection();
+        private readonly IList<Albeno.Pos.Devices.TradeItem> records = new List<Albeno.Pos.Devices.TradeItem>();
+        private readonly IList<StringCollection> documents = new List<StringCollection>();
+        private DraftTotalDiscountAppliedAnalyticsCollection totalAppliedDiscount = new DraftTotalDiscountAppliedAnalyticsCollection();
+        private Guid guidHeaderReceipt = Guid.Empty;
 
-            // A positive discount model marks the discount to persist. Zero or negative leaves it
-            // unset.
-            if (originOff > 0)
-                persistDiscount = true;
-        }
-
-        public DraftItem(int ptr, TradeItem fiscal, decimal count, decimal price, decimal off, int ean, int tariff, long flags,
-                                                                                                                DateTime date, int user, DateTime dateUser,
-                                                                                                                int originOff, int discountBlockType,
-                                                                                                                long noDiscountBaseFlag)
-        : this(ptr, fiscal, count, price, off, ean, tariff, flags, date, user, dateUser)
-        {
-            this.originOff = originOff;
-            this.discountBlockType = discountBlockType;
-            this.noDiscountBaseFlag = noDiscountBaseFlag;
+        public Draft() {
+            // Documents always starts with one empty collection, so index 0 exists before any
+            // section is added.
+            Documents.Add(new StringCollection());
+            couponsDisplayItems = new CouponsDisplayItemCollection();
+            showCouponMessages = new List<string>();
+            issuedVouchers = new List<LoyaltyVoucher>();
+            loyalty = new LoyaltyInfo();
+            unusedBarcodes = new List<UnusedBarcode>();
+            usedBarcodes = new List<string>();
+            displayMessages = new List<DraftMessage>();
+            pointItems = new List<PointItem>();
+            barCodeItemsDiscounts = new List<BarCodeItemsDiscount>();
+            totalPointsByCouponDiscount = new List<TotalPointsByCouponDiscount>();
+            // MaxValue means no time has been set; SetDateTimeReceiptCreated falls back to it on
+            // any error.
+            DateTimeReceiptCreated = DateTime.MaxValue;
+            DateTimeReceiptFinalize = DateTime.MaxValue;
+            setBacksReturnedGoods = new SetBacksReturnedGoods();
+            apiRequestJsonList = new DraftApiRequestCollection();
+            draftPropertyItemCollection = new DraftPropertyItemCollection();
         }
 
         /// <summary>
-        /// The checkout count fields are readonly, so only this constructor can set them.
+        /// Arhive purpouse
         /// </summary>
-        public DraftItem(int ptr, TradeItem fiscal, decimal count, bool isCheckoutCount, decimal countNotAccepted, decimal price, decimal off, int ean, int tariff, long flags,
-                                                                                                                DateTime date, int user, DateTime dateUser,
-                                                                                                                int originOff, int discountBlockType,
-                                                                                                                long noDiscountBaseFlag)
-        : this(ptr, fiscal, count, price, off, ean, tariff, flags, date, user, dateUser, originOff, discountBlockType, noDiscountBaseFlag)
-        {
-            this.isCheckoutCount = isCheckoutCount;
-            this.countNotAccepted = countNotAccepted;
-        }
+        /// <param name="couponDiscount"></param>
+        /// <param name="totalPoints"></param>
+        public void AddTotalPointsByCouponDiscount(CouponDiscount couponDiscount, int totalPoints) {
+            // Compares by reference; the first points value stored for a coupon discount wins and
+            // later calls are ignored.
+            bool isExist = totalPointsByCouponDiscount.Any(item => item.CouponDiscount == couponDiscount);
+            if (isExist) {
 
-        public decimal Count
-        {
-            get
-            {
-                return count;
-            }
-            set
-            {
-                count = value;
-            }
-        }
-
-        public bool IsCheckoutCount
-        {
-            get
-            {
-                return isCheckoutCount;
-            }
-        }
-
-        public decimal CountNotAccepted
-        {
-            get
-            {
-                return countNotAccepted;
-            }
-        }
-        public DateTime Date
-        {
-            get
-            {
-                return date;
-            }
-        }
-
-        public void SetDateItem(DateTime dt)
-        {
-            date = dt;
-        }
-
-        public DateTime DateUser
-        {
-            get
-            {
-                return dateUser;
-            }
-        }
-
-        public decimal Off
-        {
-            get
-            {
-                return off;
-            }
-            set
-            {
-                off = value;
-            }
-        }
-
-        public int Ean
-        {
-            get
-            {
-                return ean;
-            }
-        }
-
-        public long Flags
-        {
-            get
-            {
-                return flags;
-            }
-        }
-
-        public int OriginOff
-        {
-            get
-            {
-                return originOff;
-            }
-            set
-            {
-                originOff = value;
-            }
-        }
-
-        public int DiscountBlockType
-        {
-            get
-            {
-                return discountBlockType;
-            }
-            set
-            {
-                discountBlockType = value;
-            }
-        }
-
-        public long NoDiscountBaseFlag
-        {
-            get
-            {
-                return noDiscountBaseFlag;
-            }
-            set
-            {
-                noDiscountBaseFlag = value;
-            }
-        }
-
-        public bool PersistDiscount
-        {
-            get
-            {
-                return persistDiscount;
-            }
-            set
-            {
-                persistDiscount = value;
-            }
-        }
-
-        public int DiscountId
-        {
-            get
-            {
-                return discountId;
-            }
-            set
-            {
-                discountId = value;
-            }
-        }
-
-        public decimal Price
-        {
-            get
-            {
-                return price;
-            }
-        }
-
-        public decimal OriginalPrice
-        {
-            get
-            {
-                return originalPrice;
-            }
-            set
-            {
-                originalPrice = value;
-            }
-        }
-
-        public decimal DiscountPercent
-        {
-            get
-            {
-                return discountPercent;
-            }
-            set
-            {
-                discountPercent = value;
-            }
-        }
-
-        public IDraftItemFlags DraftItemFlags
-        {
-            get
-            {
-                return draftItemFlags;
-            }
-            set
-            {
-                draftItemFlags = value;
-            }
-        }
-
-        public DraftPropertyItemCollection PropertyItemCollection
-        {
-            get
-            {
-                return draftItemProperty;
-            }
-            set
-            {
-                draftItemProperty = value;
-            }
-        }
-
-        public int Ptr
-        {
-            get
-            {
-                return ptr;
-            }
-        }
-
-        public TradeItem Fiscal
-        {
-            get
-            {
-                return fiscal;
-            }
-        }
-
-        public int User
-        {
-            get
-            {
-                return user;
-            }
-        }
-
-        public int Tariff
-        {
-            get
-            {
-                return tariff;
-            }
-            set
-            {
-                tariff = value;
-            }
-        }
-
-        public string AdditionalData
-        {
-            get
-            {
-                return additionalData;
-            }
-            set
-            {
-                additionalData = value;
-            }
-        }
-
-        public bool FiscalPrinterRoundTotalOnPayment { get; set; }
-
-        public bool IsGuidIdReference { get; set; }
-
-        public Guid GuidIdReference { get; set; }
-
-        public string BarcodeOriginal { get; set; }
-
-        public decimal CenaPreTip4 { get; set; }
-
-        public decimal ProcPopustaPreTip4 { get; set; }
-
-        public long FkAkcijaModel11_PreTip4 { get; set; }
-
-        public bool ForcedDiscountApplied
-        {
-            get { return forcedDiscountApplied; }
-            set { forcedDiscountApplied = value; }
-        }
-
-        public bool LoyaltyCardNumberDiscountApplied
-        {
-            get { return loyaltyCardNumberDiscountApplied; }
-            set { loyaltyCardNumberDiscountApplied = value; }
-        }
-
-        public DiscountForcedReceiptParameters ForcedReceiptParameters
-        {
-            get { return forcedReceiptParameters; }
-            set { forcedReceiptParameters = value; }
-        }
-
-        public bool ProtectedPrice
-        {
-            get { return protectedPrice; }
-            set { protectedPrice = value; }
-        }
-
-        public decimal TaxPercentage
-        {
-            get { return taxPercentage; }
-            set { taxPercentage = value; }
-        }
-
-        public ReceiptItem OnReceiptItem { get; set; }
-
-        public void RedemptionValuesAdd(IDiscountValues redemptionValue)
-        {
-            redemptionValues.Add(redemptionValue);
-        }
-
-        public IList<IDiscountValues> RedemptionValuesCollection
-        {
-            get { return redemptionValues; }
-        }
-
-        public IRedemptionValuesTester RedemptionValuesTester { get; set; }
-
-        public decimal DiscountRedemptionRoundDifference { get; set; }
-
-        public decimal DiscountBonusRedemptionRoundDifference { get; set; }
-
-        public bool AllowDiscountOnExternalItem { get; set; }
-
-        public IAdditionalDataOnReceiptItem AdditionalDataOnReceiptItem { get; set; }
-
-        public IClerk Clerk { get; set; }
-
-        public IList<DraftItem> DraftItemDiscountLog
-        {
-            get { return draftItemDiscountLog; }
-        }
-
-        public void AddDaftItemDiscountLog(DraftItem item, decimal originalPrice, string additionalData)
-        {
-            // The log stores a copy, so later changes to this item or to the source item do not
-            // alter the entries already logged.
-            DraftItem newItem = item.Copy();
-            newItem.OriginalPrice = originalPrice;
-            // The copy's Fiscal is its own Fiscal.Copy(), so setting its OriginalPrice does not
-            // touch the source item.
-            newItem.fiscal.OriginalPrice = originalPrice;
-
-            // An empty or null additionalData keeps whatever AdditionalData was copied.
-            if (!string.IsNullOrEmpty(additionalData))
-                newItem.AdditionalData = additionalData;
-
-            // Duplicate snapshots are not logged, so repeated calls with an unchanged state add
-            // nothing.
-            if (AllowInput(newItem))
-                draftItemDiscountLog.Add(newItem);
-        }
-
-        /// <summary>
-        /// Returns false when an existing log entry matches on all tracked fields. The check
-        /// compares the logged OriginalPrice with the candidate's Fiscal.OriginalPrice.
-        /// </summary>
-        private bool AllowInput(DraftItem draftItem)
-        {
-            foreach (var itemDiscountLog in draftItemDiscountLog)
-            {
-                if (itemDiscountLog.Ptr == draftItem.Ptr
-                    && itemDiscountLog.Count == draftItem.Count
-                    && itemDiscountLog.OriginalPrice == draftItem.Fiscal.OriginalPrice
-                    && itemDiscountLog.DiscountPercent == draftItem.DiscountPercent
-                    && itemDiscountLog.Fiscal.Price == draftItem.Fiscal.Price
-                    && itemDiscountLog.Tariff == draftItem.Tariff
-                    && itemDiscountLog.DateUser == draftItem.DateUser
-                    && itemDiscountLog.Date == draftItem.Date
-                    && itemDiscountLog.OriginOff == draftItem.OriginOff
-                    && itemDiscountLog.DiscountId == draftItem.DiscountId
-                    && itemDiscountLog.AdditionalData == draftItem.AdditionalData)
-                    return false;
-
-                // Also rejects a candidate with discount model 11 whose price equals its original
-                // price, when it matches an entry on every field except AdditionalData.
-                if (itemDiscountLog.Ptr == draftItem.Ptr
-                   && itemDiscountLog.Count == draftItem.Count
-                   && itemDiscountLog.OriginalPrice == draftItem.Fiscal.OriginalPrice
-                   && itemDiscountLog.DiscountPercent == draftItem.DiscountPercent
-                   && itemDiscountLog.Fiscal.Price == draftItem.Fiscal.Price
-                   && itemDiscountLog.Tariff == draftItem.Tariff
-                   && itemDiscountLog.DateUser == draftItem.DateUser
-                   && itemDiscountLog.Date == draftItem.Date
-                   && itemDiscountLog.OriginOff == draftItem.OriginOff
-                   && itemDiscountLog.DiscountId == draftItem.DiscountId
-                   && draftItem.Fiscal.Price == draftItem.Fiscal.OriginalPrice
-                   && draftItem.OriginOff == 11)
-                    return false;
+                return;
             }
 
-            return true;
+            totalPointsByCouponDiscount.Add(new TotalPointsByCouponDiscount { CouponDiscount = couponDiscount, TotalPoints = totalPoints });
         }
 
-        public DraftItem Copy()
-        {
-            // The copy takes every field below, but not the flags, properties, redemption values,
-            // the discount log, tax percentage, protected price or the auto-properties.
-            return new DraftItem(Ptr, Fiscal.Copy(), Count, IsCheckoutCount, CountNotAccepted, Price, Off, Ean, Tariff, Flags, Date, User, DateUser, OriginOff, DiscountBlockType, NoDiscountBaseFlag)
-            {
-                DiscountId = DiscountId,
-                DiscountPercent = DiscountPercent,
-                OriginalPrice = OriginalPrice,
-                PersistDiscount = PersistDiscount,
-                AdditionalData = AdditionalData,
-                ForcedDiscountApplied = ForcedDiscountApplied,
-                ForcedReceiptParameters = ForcedReceiptParameters
-            };
+        public IList<TotalPointsByCouponDiscount> TotalPointsByCouponDiscount {
+            get { return totalPointsByCouponDiscount; }
         }
 
-        public override string ToString()
-        {
-            return string.Format("DraftItem [Count = {0}, IsCheckoutCount = {1}, CountNotAccepted = {2}, Date = {3}, DateUser = {4}, Off = {5}, Ean = {6}, Flags = {7}, OriginOff = {8}, DiscountBlockType = {9}, PersistDiscount = {10}, DiscountId = {11}, Price = {12}, OriginalPrice = {13}, DiscountPercent = {14}, Ptr = {15}, Fiscal = {16}, User = {17}, Tariff = {18}, AdditionalData = {19}, Count = {20}, IsCheckoutCount = {21}, CountNotAccepted = {22}, Date = {23}, DateUser = {24}, Off = {25}, Ean = {26}, Flags = {27}, OriginOff = {28}, DiscountBlockType = {29}, PersistDiscount = {30}, DiscountId = {31}, Price = {32}, OriginalPrice = {33}, DiscountPercent = {34}, Ptr = {35}, Fiscal = {36}, User = {37}, Tariff = {38}, AdditionalData = {39}, NoDiscountBaseFlag = {40}]",
-                count, isCheckoutCount, countNotAccepted, date, dateUser, off, ean, flags, originOff, discountBlockType, persistDiscount, discountId, price, originalPrice, discountPercent, ptr, fiscal, user, tariff, additionalData, Count, IsCheckoutCount, CountNotAccepted, Date, DateUser, Off, Ean, Flags, OriginOff, DiscountBlockType, PersistDiscount, DiscountId, Price, OriginalPrice, DiscountPercent, Ptr, this.Fiscal, User, Tariff, AdditionalData, NoDiscountBaseFlag);
-        }
-    }
-
-    internal class DraftItemDiscount
-    {
-        private long draftID;
-        private IList<DraftItemDiscounts> draftItemDiscounts;
-
-        internal DraftItemDiscount(long draftID)
-        {
-            this.draftID = draftID;
-            draftItemDiscounts = new List<DraftItemDiscounts>();
+        public void AddCouponDisplayItem(CouponsDisplayItem item) {
+            couponsDisplayItems.Add(item);
         }
 
-        /// <summary>
-        /// Adds the discount only when no stored entry matches on all fields. Returns true if it
-        /// was added and false for a duplicate.
-        /// </summary>
-        internal bool AllowInput(DraftItemDiscounts diDiscount)
-        {
-            bool dataExists = true;
-
-            foreach (var itemDiscount in draftItemDiscounts)
-            {
-                if (itemDiscount.ItemID == diDiscount.ItemID
-                    && itemDiscount.Count == diDiscount.Count
-                    && itemDiscount.OriginalPrice == diDiscount.OriginalPrice
-                    && itemDiscount.DiscountPercent == diDiscount.DiscountPercent
-                    && itemDiscount.Price == diDiscount.Price
-                    && itemDiscount.Tariff == diDiscount.Tariff
-                    && itemDiscount.DateTimeInput == diDiscount.DateTimeInput
-                    && itemDiscount.ACModel == diDiscount.ACModel
-                    && itemDiscount.DiscountID == diDiscount.DiscountID
-                    && itemDiscount.AdditionalData == diDiscount.AdditionalData
-                    )
-                {
-                    dataExists = false;
-                    break;
-                }
-            }
-
-            if (dataExists)
-            {
-                draftItemDiscounts.Add(diDiscount);
-            }
-
-            return dataExists;
+        public void AddBarCodeItemsDiscountItem(BarCodeItemsDiscount item) {
+            barCodeItemsDiscounts.Add(item);
         }
 
-        internal long DraftID
-        {
-            get { return draftID; }
+        public IList<BarCodeItemsDiscount> BarCodeItemsDiscounts {
+            get { return barCodeItemsDiscounts; }
         }
 
-        internal IList<DraftItemDiscounts> DraftItemDiscounts
-        {
-            get { return draftItemDiscounts; }
-        }
-    }
+        public void SetDateTimeReceiptCreated(ILoyaltyCardValidator loyaltyCardValidator) {
+            try {
+                // Takes the loyalty service's response time as the receipt creation time; any
+                // exception while reading it resets the value to MaxValue.
+                if (loyaltyCardValidator != null && loyaltyCardValidator.LoyaltyCardInfoResponse != null) {
+                    DateTimeReceiptCreated = loyaltyCardValidator.LoyaltyCardInfoResponse.DateTimeResponce;
 
-    internal class DraftItemDiscounts
-    {
-        internal int ItemID
-        {
-            get;
-            set;
-        }
-
-        internal decimal Count
-        {
-            get;
-            set;
-        }
-
-        internal decimal OriginalPrice
-        {
-            get;
-            set;
-        }
-
-        internal decimal DiscountPercent
-        {
-            get;
-            set;
-        }
-
-        internal decimal Price
-        {
-            get;
-            set;
-        }
-
-        internal int Tariff
-        {
-            get;
-            set;
-        }
-
-        internal DateTime DateTimeInput
-        {
-            get;
-            set;
-        }
-
-        internal int ACModel
-        {
-            get;
-            set;
-        }
-
-        internal int DiscountID
-        {
-            get;
-            set;
-        }
-
-        internal string AdditionalData
-        {
-            get;
-            set;
-        }
-    }
-
-    /// <summary>
-    /// Adds the extra receipt-line parameters for cashback: the group, the no-cashback bit, and the
-    /// static item link.
-    /// </summary>
-    internal class RacunStavkaDodatnoProfitApp : IRacunStavkaDodatnoSetParameters
-    {
-        private readonly SqlCommand command;
-        private readonly DraftItem draftItem;
-        private readonly Guid guidHeaderReceipt;
-
-        internal RacunStavkaDodatnoProfitApp(SqlCommand command, DraftItem draftItem, Guid receiptId)
-        {
-            this.command = command;
-            this.draftItem = draftItem;
-            guidHeaderReceipt = receiptId;
-        }
-
-        public void SetParameters()
-        {
-            // The static item is the ProfitApp URL only when the flags are the ProfitApp kind. Any
-            // other kind of flags sends 0.
-            SetParameters(draftItem.DraftItemFlags.CashBackGroup,draftItem.DraftItemFlags.NoCashBack,
-                          draftItem.DraftItemFlags is DraftItemFrofitAppFlags ? (int)StaticItemType.ProfitAppUrl : 0);
-        }
-
-        private void SetParameters(string flagString, bool flagBit, int fkStaticnaStavka)
-        {
-            command.Parameters.Add("@FlagString", System.Data.SqlDbType.NVarChar, 30).Value = flagString;
-            command.Parameters.Add("@FlagBit", System.Data.SqlDbType.Bit).Value = flagBit;
-            command.Parameters.Add("@Fk_StaticnaStavka", SqlDbType.Int).Value = fkStaticnaStavka;
-            command.Parameters.Add("@GUID_Racun", System.Data.SqlDbType.UniqueIdentifier).Value = guidHeaderReceipt;
-
-            if (Logger.Log.IsDebugEnabled)
-            {
-                Logger.Log.DebugFormat("Adding parameters via RacunStavkaDodatnoProfitApp (sp_posInsertDnevniRacunStavka) @FlagString {0}, @FlagBit = {1}, @Fk_StaticnaStavka = {2}, @GUID_Racun = {3}",
-                                        flagString, flagBit, (int)fkStaticnaStavka, guidHeaderReceipt);
-            }
-        }
-    }
-
-    internal class RacunStavkaDodatnoStartLife : IRacunStavkaDodatnoSetParameters
-    {
-        private readonly SqlCommand command;
-        private readonly Guid guidHeaderReceipt;
-
-        internal RacunStavkaDodatnoStartLife(SqlCommand command, Guid receiptId)
-        {
-            this.command = command;
-            guidHeaderReceipt = receiptId;
-        }
-
-        public void SetParameters()
-        {
-            command.Parameters.Add("@Fk_StaticnaStavka", SqlDbType.Int).Value = (int)StaticItemType.StartLifeUrl;
-            command.Parameters.Add("@GUID_Racun", System.Data.SqlDbType.UniqueIdentifier).Value = guidHeaderReceipt;
-
-            if (Logger.Log.IsDebugEnabled)
-            {
-                Logger.Log.DebugFormat("Adding parameters via RacunStavkaDodatnoStartLife (sp_posInsertDnevniRacunStavka) @Fk_StaticnaStavka (StaticItemType) = {0}, @GUID_Racun = {1}",
-                                        StaticItemType.StartLifeUrl, guidHeaderReceipt);
-            }
-        }
-    }
-
-    internal class RacunStavkaDodatnoNull : IRacunStavkaDodatnoSetParameters
-    {
-        /// <summary>
-        /// Adds no parameters. It is used when a line belongs to neither the ProfitApp programme
-        /// nor the StartLife programme.
-        /// </summary>
-        public void SetParameters() { } //null object pattern
-    }
-
-    internal class RacunStavkaDodatnoBacksProfitApp : IRacunStavkaDodatnoSetParameters
-    {
-        private readonly SqlCommand command;
-        private readonly Back item;
-        private readonly Guid guidHeaderReceipt;
-
-        internal RacunStavkaDodatnoBacksProfitApp(SqlCommand command, Back item, Guid receiptId)
-        {
-            this.command = command;
-            this.item = item;
-            guidHeaderReceipt = receiptId;
-        }
-
-        public void SetParameters()
-        {
-            SetParameters(item.DraftItemFlags.CashBackGroup, item.DraftItemFlags.NoCashBack,
-                          item.DraftItemFlags is DraftItemFrofitAppFlags ? (int)StaticItemType.ProfitAppUrl : 0);
-        }
-
-        private void SetParameters(string flagString, bool flagBit, int fkStaticnaStavka)
-        {
-            // The parameter values are read again from the item. The arguments are used only in
-            // the log message.
-            command.Parameters.Add("@FlagString", System.Data.SqlDbType.NVarChar, 30).Value = item.DraftItemFlags.CashBackGroup;
-            command.Parameters.Add("@FlagBit", System.Data.SqlDbType.Bit).Value = item.DraftItemFlags.NoCashBack;
-            command.Parameters.Add("@Fk_StaticnaStavka", SqlDbType.Int).Value = item.DraftItemFlags is DraftItemFrofitAppFlags ? (int)StaticItemType.ProfitAppUrl : 0;
-            command.Parameters.Add("@GUID_Racun", System.Data.SqlDbType.UniqueIdentifier).Value = guidHeaderReceipt;
-
-            if (Logger.Log.IsDebugEnabled)
-            {
-                Logger.Log.DebugFormat("Adding parameters via RacunStavkaDodatnoBacksProfitApp (sp_posInsertDnevniRacunStavka) @FlagString {0}, @FlagBit = {1}, @Fk_StaticnaStavka = {2}, @GUID_Racun = {3}",
-                                        flagString, flagBit, fkStaticnaStavka, guidHeaderReceipt);
-            }
-        }
-    }
-    internal class RacunStavkaDodatnoDraftItem
-    {
-        private readonly SqlCommand command;
-        private readonly DraftItem draftItem;
-        private readonly bool profitApp;
-
-        internal RacunStavkaDodatnoDraftItem(SqlCommand command, DraftItem draftItem, bool profitApp)
-        {
-            this.command = command;
-            this.draftItem = draftItem;
-            this.profitApp = profitApp;
-        }
-
-        /// <summary>
-        /// ProfitApp takes precedence. The StartLife parameters are added only when the profitApp
-        /// flag is off and the StartLife property is present and true.
-        /// </summary>
-        internal void SetParameters(Guid receiptId)
-        {
-            if (profitApp)
-            {
-                if (Logger.Log.IsDebugEnabled)
-                {
-                    Logger.Log.DebugFormat("Adding parameters via RacunStavkaDodatnoDraftItem for profitApp: item = {0}", draftItem.Fiscal.Name);
+                } else {
+                    DateTimeReceiptCreated = DateTime.MaxValue;//reset if error
                 }
 
-                new RacunStavkaDodatnoProfitApp(command, draftItem, receiptId).SetParameters();
+            } catch {
+                DateTimeReceiptCreated = DateTime.MaxValue;
             }
-            else
-            {
-                // The key is checked before GetBoolean, so an item that lacks the property falls
-                // through to the null handler.
-                if (draftItem.PropertyItemCollection.ContainsKey(DraftPropertyType.StartLifeDiscountItem)
-                    && draftItem.PropertyItemCollection.GetBoolean(DraftPropertyType.StartLifeDiscountItem))
-                {
-                    if (Logger.Log.IsDebugEnabled)
-                    {
-                        Logger.Log.DebugFormat("Adding parameters via RacunStavkaDodatnoDraftItem for StartLifeDiscountItem: item = {0}", draftItem.Fiscal.Name);
+        }
+
+        public DateTime DateTimeReceiptCreated { get; private set; }
+        public DateTime DateTimeReceiptFinalize { get; set; }
+
+        public CouponsDisplayItemCollection CouponsDisplayItems {
+            get { return couponsDisplayItems; }
+        }
+
+        public int TotalCoupons {
+            get { return couponsDisplayItems.TotalCoupons; }
+        }
+
+        public LoyaltyInfo Loyalty {
+            get { return loyalty; }
+        }
+
+        public string ExternalLoyaltyIdentifier {
+            get { return externalLoyaltyIdentifier; }
+            set { externalLoyaltyIdentifier = value; }
+        }
+
+        public int Deleted {
+            get { return deleted; }
+            set { deleted = value; }
+        }
+
+        public long Fiscal {
+            get { return fiscal; }
+            set { fiscal = value; }
+        }
+
+        public bool Gratis {
+            get { return gratis; }
+            set { gratis = value; }
+        }
+
+        public bool GiftFree {
+            get { return giftFree; }
+            set { giftFree = value; }
+        }
+
+        public string Line1 {
+            get { return line1; }
+            set { line1 = value; }
+        }
+
+        public DraftPropertyItemCollection PropertyItemCollection {
+            get { return draftPropertyItemCollection; }
+        }
+
+        public DraftItemCollection Items {
+            get { return items; }
+        }
+
+        public SetBacksReturnedGoods BacksReturnedGoods {
+            get { return setBacksReturnedGoods; }
+            set { setBacksReturnedGoods = value; }
+        }
+
+        public PartnerInfo PartnerInfoOnDocument {
+            get { return partnerInfoOnDocument; }
+            set { partnerInfoOnDocument = value; }
+        }
+
+        public PaymentCollection Payments {
+            get { return payments; }
+            set { payments = value; }
+        }
+
+        public string PaymentsInfo {
+            get {
+
+                string paymentsInfo = String.Empty;
+
+                try {
+                    // Builds "name = amount..." for each payment, e.g. "Cash = 1,250.00..." in the
+                    // local number format; a null name uses string 90. Any failure yields an empty
+                    // string.
+                    if (payments != null && payments.Count > 0) {
+                        foreach (Payment payment in payments) {
+                            paymentsInfo += String.Format("{0} = {1}...", (payment.Name ?? UI.Strings.List[90]), ((payment.Total)).ToString("N2", Digits.LocalFull));
+                        }
+
                     }
 
-                    new RacunStavkaDodatnoStartLife(command, receiptId).SetParameters();
-                }
-                else
-                {
-                    new RacunStavkaDodatnoNull().SetParameters();
-                }
-            }
-        }
-    }
-
-    internal class RacunStavkaDodatnoBacksItem
-    {
-        private readonly SqlCommand command;
-        private readonly Back item;
-        private readonly bool profitApp;
-
-        internal RacunStavkaDodatnoBacksItem(SqlCommand command, Back item, bool profitApp)
-        {
-            this.command = command;
-            this.item = item;
-            this.profitApp = profitApp;
-        }
-
-        /// <summary>
-        /// This follows the same choice as for draft items, but it reads the StartLife state from
-        /// the item's single BackProperty.
-        /// </summary>
-        internal void SetParameters(Guid receiptId)
-        {
-            if (profitApp)
-            {
-                if (Logger.Log.IsDebugEnabled)
-                {
-                    Logger.Log.DebugFormat("Adding parameters via RacunStavkaDodatnoBacksItem for profitApp: item = {0}", item.Name);
-                }
-
-                new RacunStavkaDodatnoBacksProfitApp(command, item, receiptId).SetParameters();
-            }
-            else
-            {
-                if (item.BackProperty.ItemType == DraftPropertyType.StartLifeDiscountItem && item.BackProperty.ValueBool)
-                {
-                    if (Logger.Log.IsDebugEnabled)
-                    {
-                        Logger.Log.DebugFormat("Adding parameters via RacunStavkaDodatnoBacksItem for StartLifeDiscountItem: item = {0}", item.Name);
+                    // A newline is added only when at least one payment was written.
+                    if (paymentsInfo.Length > 0) {
+                        paymentsInfo += Environment.NewLine;
                     }
 
-                    new RacunStavkaDodatnoStartLife(command, receiptId).SetParameters();
+                } catch {
+                    paymentsInfo = String.Empty;
                 }
-                else
-                {
-                    new RacunStavkaDodatnoNull().SetParameters();
-                }
+
+                return paymentsInfo;
             }
         }
-    }
 
-    internal class DraftItemCollection : CollectionBase
-    {
+        public long Ptr {
+            get { return ptr; }
+            set { ptr = value; }
+        }
+
+        public IList<Albeno.Pos.Devices.TradeItem> Records {
+            get { return records; }
+        }
+
+        public IList<StringCollection> Documents {
+            get { return documents; }
+        }
+
+        public bool ApplyPayments {
+            get { return applyPayments; }
+            set { applyPayments = value; }
+        }
+
+        public string VoucherIssueText {
+            get { return voucherIssueText; }
+            set { voucherIssueText = value; }
+        }
+
+        public IList<string> ShowCouponMessages {
+            get { return showCouponMessages; }
+        }
+
+        public bool MultipleVouchers {
+            get { return multipleVouchers; }
+            set { multipleVouchers = value; }
+        }
+
+        public IList<LoyaltyVoucher> IssuedVouchers {
+            get { return issuedVouchers; }
+            set { issuedVouchers = value; }
+        }
+
+        public BillDiscountBarcode UsedBarcode {
+            get { return usedBarcode; }
+            set { usedBarcode = value; }
+        }
+
+        public IList<string> UsedBarcodes {
+            get { return usedBarcodes; }
+        }
+
+        public decimal BarcodeAppliedAmount {
+            get { return barcodeAppliedAmount; }
+            set { barcodeAppliedAmount = value; }
+        }
+
+        public DraftApiRequestCollection ApiRequestJsonList {
+            get { return apiRequestJsonList; }
+        }
+
+        public IList<UnusedBarcode> UnusedBarcodes {
+            get { return unusedBarcodes; }
+        }
+
+        public IList<DraftMessage> DisplayMessages {
+            get { return displayMessages; }
+        }
+
+        public IList<PointItem> PointItems {
+            get { return pointItems; }
+            set { pointItems = value; }
+
+        }
+
+        public int TotalPoints {
+            get { return totalPoints; }
+            set { totalPoints = value; }
+        }
+
         /// <summary>
-        /// The items typed, so a foreach over the collection reads them as DraftItem.
+        /// Returns the discount amount for one item rounded per line, e.g. price 10.005 times 1
+        /// against fiscal 8.004 at 2 decimals gives 10.01 - 8.00 = 2.01.
         /// </summary>
-        public new IEnumerator<DraftItem> GetEnumerator()
-        {
-            foreach (DraftItem item in InnerList)
-                yield return item;
-        }
+        public decimal GetAppliedAmountRaw(DraftItem draftItem, DiscountType discountType, int idDiscount) {
 
-        private decimal total;
-
-        public decimal Total
-        {
-            get
-            {
-                // The total is rounded to 2 places with halves away from zero. TotalNoRound gives
-                // the stored value exactly, so 10.125 reads as 10.13 here and as 10.125 there.
-                return decimal.Round(total, 2, MidpointRounding.AwayFromZero);
+            decimal appliedAmount = 0;
+            decimal appliedAmountTotal = 0;
+            appliedAmount = 0;
+            if (draftItem.OriginOff == (int)discountType && draftItem.DiscountId == idDiscount) {
+                appliedAmount = Decimal.Round(draftItem.OriginalPrice * draftItem.Count, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero)
+                                            - Decimal.Round(draftItem.Fiscal.Price * draftItem.Count, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
             }
-            set
-            {
-                total = value;
-            }
-        }
 
-        public decimal TotalNoRound
-        {
-            get { return total; }
-            set
-            {
-                total = value;
-            }
-        }
-        public void Add(DraftItem draftItem)
-        {
-            if (draftItem != null)
-                List.Add(draftItem);
-        }
-
-        public void Remove(DraftItem item)
-        {
-            List.Remove(item);
-        }
-
-        /// <summary>
-        /// Sets the tariff on every item whose Fiscal.Ptr matches plu. Items matched by
-        /// DraftItem.Ptr are not affected.
-        /// </summary>
-        public void Tariff(int plu, int tariff)
-        {
-            foreach (DraftItem ditem in List)
-            {
-                if (ditem.Fiscal.Ptr == plu)
-                {
-                    ditem.Tariff = tariff;
+            foreach (var item in draftItem.DraftItemDiscountLog) {
+                // The log loop checks DiscountId on each log entry. A matching entry holds the
+                // price before this discount, so it replaces the item's cumulative amount.
+                if (item.OriginOff == (int)discountType && item.DiscountId == idDiscount) {
+                    appliedAmount = Decimal.Round(item.OriginalPrice * item.Count, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero)
+                                        - Decimal.Round(item.Fiscal.Price * item.Count, Devices.ThermalPrinter.RoundDecimalsConfiguration.NumberOfDecimals, MidpointRounding.AwayFromZero);
                 }
             }
+            appliedAmountTotal += appliedAmount;
+            return appliedAmountTotal;
         }
 
-        public DraftItem this[int index]
-        {
-            get
-            {
-                // An index out of range returns null instead of throwing.
-                if (index > -1 && index < List.Count)
-                {
-                    return (DraftItem) List[index];
-                }
-                return null;
-            }
-        }
-    }
-
-    internal class ErrorsValidation : Errors
-    {
-        private bool isValid;
-
-        public ErrorsValidation(string message, bool valid) : base(message)
-        {
-            isValid = valid;
+        public DraftTotalDiscountAppliedAnalyticsCollection TotalAppliedDiscount {
+            get { return totalAppliedDiscount; }
+            set { totalAppliedDiscount = value; }
         }
 
-        public ErrorsValidation(int ptr, bool valid) : base(ptr)
-        {
-            isValid = valid;
+        public bool IsSelfScaned {
+            get { return isSelfScaned; }
+            set { isSelfScaned = value; }
         }
 
-        public bool IsValid
-        {
-            get{return isValid;}
-            set{isValid = value;}
+        public DraftItemsTaxRate TaxRateDraftItems {
+            // A new wrapper over the items is built on every read.
+            get { return new DraftItemsTaxRate(items); }
         }
-    }
 
-    /// <summary>
-    /// Holds the fiscal entries and the sessions for a closing.
-    /// </summary>
-    public class Finish
-    {
-        public class SessionCollection : CollectionBase
-        {
-            public void Add(Session item)
-            {
-                // Null sessions are skipped.
-                if (item != null)
-                    List.Add(item);
-            }
+        public DraftLoyaltyPayment DraftLoyaltyPayment { get; set; }
 
-            public Session this[int index]
-            {
-                get
-                {
-                    if (index > -1 && index < List.Count)
-                    {
-                        return (Session)List[index];
+
+        public decimal DiscountRedemptionRoundDifferenceTotal {
+            get {
+                decimal discountRedemptionRoundDifferenceTotal = 0;
+                try {
+                    // Sums both rounding differences for all items; any exception returns 0
+                    // instead of a partial sum.
+                    foreach (var draftItem in Items) {
+                        discountRedemptionRoundDifferenceTotal += draftItem.DiscountRedemptionRoundDifference + draftItem.DiscountBonusRedemptionRoundDifference;
                     }
-                    return null;
+                } catch {
+                    discountRedemptionRoundDifferenceTotal = 0;
                 }
+
+                return discountRedemptionRoundDifferenceTotal;
             }
+
         }
 
-        public class Session
-        {
-            public DateTime Opened;
-            public long Ptr;
-            public String User;
-
-            public Session(long ptr, String user, DateTime opened)
-            {
-                Opened = opened;
-                Ptr = ptr;
-                User = user;
-            }
+        public Guid GuidHeaderReceipt {
+            get { return guidHeaderReceipt; }
+            set { guidHeaderReceipt = value; }
         }
-        public ArrayList Fiscals = new ArrayList();
-        public SessionCollection Sessions = new SessionCollection();
+
+        public IRacunZaglavljePodatak RacunZaglavljePodatak { get; set; }
     }
 }

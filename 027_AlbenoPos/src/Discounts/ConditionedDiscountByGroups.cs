@@ -2,66 +2,92 @@ using System.Collections.Generic;
 
 namespace Albeno.Pos.Discounts
 {
-	/// <summary>
-	/// A group of trade items with a whole-number quantity shared by its members.
-	/// </summary>
-	internal class ConditionedDiscountGroup
-	{
-		private int id;
-		private int quantity;
-		private readonly IList<ConditionedDiscountTradeItem> tradeItems;
+    /// <summary>
+    /// Settings for a discount conditioned on groups of trade items; the lists are created once and
+    /// exposed read-only, so callers fill them in place.
+    /// </summary>
+    internal class ConditionedDiscountByGroups
+  {
+    private int id;
+    private decimal minimalAmount;
+    private bool loyaltyConditioned;
+    private readonly IList<string> loyaltySeries;
+    private readonly IList<string> loyaltyClubCards;
+    private decimal percent;
+        private ConditionedDiscountByGroupsApplicationType application;
+    private readonly IList<ConditionedDiscountGroup> conditions;
+    /// <summary>
+    /// Quantity ranges with their percent, used by the scalable application type.
+    /// </summary>
+    private readonly IList<ConditionedDiscountScaleItem> scale;
+    private readonly IList<ConditionedDiscountApplicationGroup> applications;
 
-		public ConditionedDiscountGroup()
-		{
-			tradeItems = new List<ConditionedDiscountTradeItem>();
-		}
+    public ConditionedDiscountByGroups()
+    {
+      this.loyaltySeries = new List<string>();
+      this.loyaltyClubCards = new List<string>();
 
-		public int Id
-		{
-			get { return id; }
-			set { id = value; }
-		}
+      this.conditions = new List<ConditionedDiscountGroup>();
+      this.scale = new List<ConditionedDiscountScaleItem>();
+      this.applications = new List<ConditionedDiscountApplicationGroup>();
+    }
 
-		public int Quantity
-		{
-			get { return quantity; }
-			set { quantity = value; }
-		}
+    public decimal MinimalAmount
+    {
+      get { return this.minimalAmount; }
+      set { this.minimalAmount = value; }
+    }
 
-		public decimal AmountFromQuantityHelper
-		{
-			get
-			{
-				// The quantity is read as hundredths. For example, 250 gives 2.50.
-				return quantity / 100m;
-			}
-		}
+    public bool LoyaltyConditioned
+    {
+      get { return this.loyaltyConditioned; }
+      set { this.loyaltyConditioned = value; }
+    }
 
-		public IList<ConditionedDiscountTradeItem> TradeItems
-		{
-			get { return tradeItems; }
-		}
-	}
+    public IList<string> LoyaltySeries
+    {
+      get { return this.loyaltySeries; }
+    }
 
-	/// <summary>
-	/// An application group adds the value type, which selects the applicator, and the value that
-	/// applicator uses.
-	/// </summary>
-	internal class ConditionedDiscountApplicationGroup : ConditionedDiscountGroup
-	{
-		private ValueApplicationType valueApplication;
-		private decimal discountValue;
+    public IList<string> LoyaltyClubCards
+    {
+      get { return this.loyaltyClubCards; }
+    }
 
-		public ValueApplicationType ValueApplication
-		{
-			get { return valueApplication; }
-			set { valueApplication = value; }
-		}
+    /// <summary>
+    /// Percent used by the percent-on-condition application.
+    /// </summary>
+    public decimal Percent
+    {
+      get { return percent; }
+      set { percent = value; }
+    }
 
-		public decimal DiscountValue
-		{
-			get { return discountValue; }
-			set { discountValue = value; }
-		}
-	}
+        public ConditionedDiscountByGroupsApplicationType Application
+    {
+      get { return application; }
+      set { application = value; }
+    }
+
+    public IList<ConditionedDiscountGroup> Conditions
+    {
+      get { return this.conditions; }
+    }
+
+    public IList<ConditionedDiscountScaleItem> Scale
+    {
+      get { return this.scale; }
+    }
+
+    public IList<ConditionedDiscountApplicationGroup> Applications
+    {
+      get { return this.applications; }
+    }
+
+    public int Id
+    {
+      get { return id; }
+      set { id = value; }
+    }
+  }
 }
