@@ -16,7 +16,7 @@ namespace Albeno.Pos.Discounts {
     using global::WebServiceBonitet;
     using Albeno.Fiscal.Common;
 
-    // The partner days (payment deferral) of a credit sale, apart from Albeno.Pos.Discounts.v10.9.7.1.cs:
+    // The partner days (payment deferral) of a credit sale, apart from DiscountAmountDiscountApplicator.cs:
     // they ask the Bonitet service and the cashier through the Rights, Bonitet, Wait and MessageAlert
     // dialogs (UI layer), so they join the build with them.
     internal class PartnerDaysManagerPartnerService : IPartnerDaysManager {
