@@ -40,7 +40,7 @@ namespace Albeno.Pos.Configuration
                     Logger.Log.DebugFormat("{0} entries have been found at source location.", entries.Count);
                 }
 
-                // KP-7773 klasifikovanje agenta i poa parametara konfiguracije
+                // klasifikovanje agenta i poa parametara konfiguracije
                 if (domain == ConfigurationDomainType.Agent)
                 {
                     this.destinationProvider.Save(entries, "005", "0");

@@ -12,7 +12,7 @@ namespace Albeno.Pos.UI.Forms
     using Point = System.Drawing.Point;
 
     /// <summary>
-    /// BEG-31659 = INSTANT PLAĆANJE = 
+    /// INSTANT PLAĆANJE
     /// </summary>
     internal class InstantPayment : Base
     {
@@ -72,7 +72,7 @@ namespace Albeno.Pos.UI.Forms
         private readonly bool registeredLoyalty;
 
         /*
-         * BEGINING: BEG-31659 INSTANT PLAĆANJE
+         * BEGINING: INSTANT PLAĆANJE
         */
         private int paperWidth = 30;
         /// <summary>
@@ -89,7 +89,7 @@ namespace Albeno.Pos.UI.Forms
         /// </summary>
         private List<char> _barcode = new List<char>(256);
         /*
-         * ENDING: BEG-31659 INSTANT PLAĆANJE
+         * ENDING: INSTANT PLAĆANJE
         */
 
         private Albeno.Pos.Devices.IFiscal fiscal;
@@ -152,7 +152,7 @@ namespace Albeno.Pos.UI.Forms
             this.textAmount.TextChanged += new System.EventHandler(TextAmountOnTextChanged);
 
             /*
-             * BEG-31659 INSTANT PLAĆANJE			
+             * INSTANT PLAĆANJE			
              */
             try
             {
@@ -695,7 +695,7 @@ namespace Albeno.Pos.UI.Forms
             if (response.IsOK == false)
             {
                 /*
-                 * BEG-31659 INSTANT PLAĆANJE
+                 * INSTANT PLAĆANJE
                  * Debug
                  */
                 if (Logger.Log.IsInfoEnabled == true)
@@ -794,7 +794,7 @@ namespace Albeno.Pos.UI.Forms
                         case 827:
                             item.Buffer = RPTag_read;
                             break;
-                        case 3486://BEG-31663 = INSTANT PLAĆANJE = TEID to T3486 TAB
+                        case 3486://INSTANT PLAĆANJE = TEID to T3486 TAB
                             item.Buffer = terminalID;
                             break;
                     }
@@ -845,7 +845,7 @@ namespace Albeno.Pos.UI.Forms
 
                     this.instantPayment.Name = "=== [ INSTANT PLAĆANJE ] ===";
                     /*
-                     * BEG-31659 INSTANT PLAĆANJE
+                     * INSTANT PLAĆANJE
                      * 
                      * NonFiscalPrintInstant
                      * set slip receipt to payment
@@ -854,7 +854,7 @@ namespace Albeno.Pos.UI.Forms
                     this.instantPayment.SlipReceiptPrintManager =
                         nonFiscalPrintInstant;
                     /*
-                     * BEG-31659 INSTANT PLAĆANJE
+                     * INSTANT PLAĆANJE
                      * Debug
                      * 
                      * info o novoj vrsti placanja
@@ -958,7 +958,7 @@ namespace Albeno.Pos.UI.Forms
         }
         
         /// <summary>
-        /// BEG-31659 = INSTANT PLAĆANJE = 
+        /// INSTANT PLAĆANJE
         /// </summary>        
         private ErrorStringCollection PrintSlipInstantPayment(
             InstantPaymentResponse response, decimal amount, string TBDatumVreme,

@@ -475,7 +475,6 @@ namespace Albeno.Pos.UI.Forms
 
                 // Ako je reset vratio da je sve OK i skip je uspjesan, vratiti cemo pull
                 // test da se ponove svi procesi spremanja bilance od strane korisnika.
-                // POSBO-61 i ERP-87 5. koraci scenarija
                 return 86;
             }
 
@@ -737,7 +736,6 @@ namespace Albeno.Pos.UI.Forms
 
 				// Ako je reset vratio da je sve OK i skip je uspjesan, vratiti cemo pull
 				// test da se ponove svi procesi spremanja bilance od strane korisnika.
-				// POSBO-61 i ERP-87 5. koraci scenarija
 				return 86;
 			}
 
