@@ -80,27 +80,27 @@ namespace Albeno.Pos.Devices.ThermalPrinter
         {
             add
             {
-                CancelEventHandler handler2;
+                CancelEventHandler original;
                 CancelEventHandler loopEvent = this.loopEvent;
                 do
                 {
-                    handler2 = loopEvent;
-                    CancelEventHandler handler3 = (CancelEventHandler) Delegate.Combine(handler2, value);
-                    loopEvent = Interlocked.CompareExchange(ref this.loopEvent, handler3, handler2);
+                    original = loopEvent;
+                    CancelEventHandler updated = (CancelEventHandler) Delegate.Combine(original, value);
+                    loopEvent = Interlocked.CompareExchange(ref this.loopEvent, updated, original);
                 }
-                while (loopEvent != handler2);
+                while (loopEvent != original);
             }
             remove
             {
-                CancelEventHandler handler2;
+                CancelEventHandler original;
                 CancelEventHandler loopEvent = this.loopEvent;
                 do
                 {
-                    handler2 = loopEvent;
-                    CancelEventHandler handler3 = (CancelEventHandler) Delegate.Remove(handler2, value);
-                    loopEvent = Interlocked.CompareExchange(ref this.loopEvent, handler3, handler2);
+                    original = loopEvent;
+                    CancelEventHandler updated = (CancelEventHandler) Delegate.Remove(original, value);
+                    loopEvent = Interlocked.CompareExchange(ref this.loopEvent, updated, original);
                 }
-                while (loopEvent != handler2);
+                while (loopEvent != original);
             }
         }
 
@@ -108,27 +108,27 @@ namespace Albeno.Pos.Devices.ThermalPrinter
         {
             add
             {
-                CancelEventHandler handler2;
+                CancelEventHandler original;
                 CancelEventHandler waitChangedEvent = this.waitChangedEvent;
                 do
                 {
-                    handler2 = waitChangedEvent;
-                    CancelEventHandler handler3 = (CancelEventHandler) Delegate.Combine(handler2, value);
-                    waitChangedEvent = Interlocked.CompareExchange(ref this.waitChangedEvent, handler3, handler2);
+                    original = waitChangedEvent;
+                    CancelEventHandler updated = (CancelEventHandler) Delegate.Combine(original, value);
+                    waitChangedEvent = Interlocked.CompareExchange(ref this.waitChangedEvent, updated, original);
                 }
-                while (waitChangedEvent != handler2);
+                while (waitChangedEvent != original);
             }
             remove
             {
-                CancelEventHandler handler2;
+                CancelEventHandler original;
                 CancelEventHandler waitChangedEvent = this.waitChangedEvent;
                 do
                 {
-                    handler2 = waitChangedEvent;
-                    CancelEventHandler handler3 = (CancelEventHandler) Delegate.Remove(handler2, value);
-                    waitChangedEvent = Interlocked.CompareExchange(ref this.waitChangedEvent, handler3, handler2);
+                    original = waitChangedEvent;
+                    CancelEventHandler updated = (CancelEventHandler) Delegate.Remove(original, value);
+                    waitChangedEvent = Interlocked.CompareExchange(ref this.waitChangedEvent, updated, original);
                 }
-                while (waitChangedEvent != handler2);
+                while (waitChangedEvent != original);
             }
         }
 
