@@ -581,8 +581,8 @@ namespace Albeno.Pos.Devices.ThermalPrinter
             // its price, and the item actually has a discount (a percentage, or a price different
             // from the original).
             bool newFormatFlag = useDiscount && !(tradeItem.UsePriceAlways) && (tradeItem.DiscountPercent > 0 || tradeItem.OriginalPrice != tradeItem.Price);
-            TradeItem tradeItem2 = fiscalReceiptManager.GetCopyOnTradeItem(tradeItem, quantity, newFormatFlag, taxRates);
-            this.builder.Append(this.receiptFormatter.FormatReceiptItemDiscount(tradeItem2, quantity, newFormatFlag, this.fiscalItemDiscountDisplay));
+            TradeItem tradeItemCopy = fiscalReceiptManager.GetCopyOnTradeItem(tradeItem, quantity, newFormatFlag, taxRates);
+            this.builder.Append(this.receiptFormatter.FormatReceiptItemDiscount(tradeItemCopy, quantity, newFormatFlag, this.fiscalItemDiscountDisplay));
 
 			Albeno.Pos.Logger.Log.Debug(string.Format("{0},{1}", logTag, "RegisterReceiptItem"));
             stateManager.Transition(ReceiptStateType.ItemsRegistration);
@@ -605,8 +605,8 @@ namespace Albeno.Pos.Devices.ThermalPrinter
             tradeItem.Jme = this.Convert(tradeItem.Jme);
             tradeItem.NameItemScreenDisplay = this.Convert(tradeItem.NameItemScreenDisplay);
             bool newFormatFlag = this.useDiscount && !(tradeItem.UsePriceAlways) && (tradeItem.DiscountPercent > 0 || tradeItem.OriginalPrice != tradeItem.Price);
-            TradeItem tradeItem2 = this.fiscalReceiptManager.GetCopyOnTradeItem(tradeItem, 1m, newFormatFlag, this.taxRates);
-            this.builder.Append(this.receiptFormatter.FormatReceiptItemDiscount(tradeItem2, 1m, newFormatFlag, this.fiscalItemDiscountDisplay));
+            TradeItem tradeItemCopy = this.fiscalReceiptManager.GetCopyOnTradeItem(tradeItem, 1m, newFormatFlag, this.taxRates);
+            this.builder.Append(this.receiptFormatter.FormatReceiptItemDiscount(tradeItemCopy, 1m, newFormatFlag, this.fiscalItemDiscountDisplay));
             this.stateManager.Transition(ReceiptStateType.ItemsRegistration);
 
 			Albeno.Pos.Logger.Log.Debug(string.Format("{0},{1}", logTag, "RegisterReceiptItem"));
@@ -769,12 +769,12 @@ namespace Albeno.Pos.Devices.ThermalPrinter
             decimal payments = fiscalReceiptManager.GetTotalPayments();
             decimal total = fiscalReceiptManager.GetTotal();
 
-			FiscalReceipt fr = fiscalReceiptManager.GetFiscalReceipt(true);
+			FiscalReceipt fiscalReceipt = fiscalReceiptManager.GetFiscalReceipt(true);
 
 			// The receipt is sent to the tax service before the footer is built. The IKOF, JIKR
 			// and QR data appended below come from fiscalize, so those appends depend on this send
 			// having run first.
-			opens.ERROR = fiscalize.SendReceipt(fr, opens);
+			opens.ERROR = fiscalize.SendReceipt(fiscalReceipt, opens);
 
 			// Change is payments minus total. For example, 200.00 paid on 185.50 prints 14.50.
 			EndOfFiscalReceipt footer = new EndOfFiscalReceipt(Convert(Strings.List[524]), payments, Convert(Strings.List[893]), payments - total, opens.ReceiptCreated, user);
@@ -814,9 +814,9 @@ namespace Albeno.Pos.Devices.ThermalPrinter
 
             IEndOfReceiptFooterText endOfReceiptFooterText = new EndOfReceiptFooterTaxFree().Create(new EndOfReceiptFooterTextParamWrapper(opens.PartnerInfoOnDocument), formatter, paperwidth);
             StringCollection customText = endOfReceiptFooterText.CustomText();
-            foreach (string ret in customText)
+            foreach (string line in customText)
             {
-                this.builder.Append(ret);
+                this.builder.Append(line);
             }
 
 			// When SendReceipt returned an error, everything built above is replaced with a fresh
