@@ -56,10 +56,8 @@ namespace Albeno.Pos.Fiscal.Hubie
                 formatString = 30;
             }
 
-            string pom = String.Format("{0} {1}:", smallLetter.ToUpper(), precentsString).PadRight(formatString) +
+            return String.Format("{0} {1}:", smallLetter.ToUpper(), precentsString).PadRight(formatString) +
                 discountAmout.ToString("N2", Albeno.Pos.Formats.Digits.Local).PadLeft(shortString);
-
-            return pom;
         }
         #endregion
     }
