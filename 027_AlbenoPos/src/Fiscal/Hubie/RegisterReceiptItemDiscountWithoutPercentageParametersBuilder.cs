@@ -38,26 +38,26 @@ namespace Albeno.Pos.Fiscal.Hubie
 
         public string SetFreeText(TradeItem tradeItem, decimal quantity, IFiscal fiscal)
         {
-            // Despite the name, this is the discounted line total (price × quantity), rounded
+            // This is the discounted line total (price × quantity), rounded
             // below to 2 decimals with banker's rounding.
-            decimal discountAmout = tradeItem.Price * quantity;
+            decimal discountedAmount = tradeItem.Price * quantity;
 
-            string smallLetter = "IZNOS UZ POPUST";
-            string precentsString = String.Empty;
-            discountAmout = Decimal.Round(discountAmout, 2);
-            precentsString = tradeItem.DiscountPercent.ToString("N2",Formats.Digits.LocalFull) + "%";
-            int shortString = 7;
-            int formatString = 23;
+            string freeTextTitle = "IZNOS UZ POPUST";
+            string percentString = String.Empty;
+            discountedAmount = Decimal.Round(discountedAmount, 2);
+            percentString = tradeItem.DiscountPercent.ToString("N2",Formats.Digits.LocalFull) + "%";
+            int amountWidth = 7;
+            int labelWidth = 23;
             // A paper width of 45 selects wider label and amount columns (30 and 15) than the
             // default (23 and 7).
             if (((FiscalBase)fiscal).PaperWidth == 45)
             {
-                shortString = 15;
-                formatString = 30;
+                amountWidth = 15;
+                labelWidth = 30;
             }
 
-            return String.Format("{0} {1}:", smallLetter.ToUpper(), precentsString).PadRight(formatString) +
-                discountAmout.ToString("N2", Albeno.Pos.Formats.Digits.Local).PadLeft(shortString);
+            return String.Format("{0} {1}:", freeTextTitle.ToUpper(), percentString).PadRight(labelWidth) +
+                discountedAmount.ToString("N2", Albeno.Pos.Formats.Digits.Local).PadLeft(amountWidth);
         }
         #endregion
     }
