@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Text;
 using Albeno.Pos.Devices;
 using Albeno.Pos.Formats;
-using Albeno.Pos.Devices;
 
 namespace Albeno.Pos.Fiscal.Hubie
 {
