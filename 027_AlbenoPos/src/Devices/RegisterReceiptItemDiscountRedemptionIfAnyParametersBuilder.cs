@@ -66,7 +66,7 @@ namespace Albeno.Pos.Devices
 
             var amount = (tradeItem.Price * quantity);
             var freeTextTitle = "IZNOS UZ POPUST";
-            var discountPrice = string.Empty;
+            var percentString = string.Empty;
             amount = decimal.Round(amount, 2);
             // The percentage is taken against the fixed price discount when one is set, otherwise
             // against the original price. A zero original price with no fixed discount throws
@@ -76,7 +76,7 @@ namespace Albeno.Pos.Devices
                 : tradeItem.OriginalPrice;
             // Example: price 8 against 10 gives 100 - 80 = 20.00%.
             decimal discountPercentage = (100 - (tradeItem.Price * 100 / originalPriceDiscountCalc));
-            discountPrice = discountPercentage.ToString("N2", Formats.Digits.LocalFull) + "%";
+            percentString = discountPercentage.ToString("N2", Formats.Digits.LocalFull) + "%";
             int padLeftPosition = 7;
             int padRightPosition = 23;
             // On 45-wide paper the longer title and wider columns are used, otherwise a 30-column
@@ -87,7 +87,7 @@ namespace Albeno.Pos.Devices
                 padLeftPosition = 15;
                 padRightPosition = 30;
             }
-            return string.Format("{0} {1}:", freeTextTitle.ToUpper(), discountPrice).PadRight(padRightPosition) + amount.ToString("N2", Formats.Digits.Local).PadLeft(padLeftPosition);
+            return string.Format("{0} {1}:", freeTextTitle.ToUpper(), percentString).PadRight(padRightPosition) + amount.ToString("N2", Formats.Digits.Local).PadLeft(padLeftPosition);
         }
     }
 }
