@@ -387,11 +387,10 @@ namespace Albeno.Pos.Configurator.UI.Forms
             if (PathExeption.Length == 0) return;
             // An empty path returns before this point with no message at all, so a blank setting
             // is treated as valid.
-            String PathEx = PathExeption;
             // Takes the drive root: "D:\Data\Local" gives "D:\". A relative path such as
             // "Data\Local" gives an empty root, which matches no drive and ends in the "Partition
             // does not exist" error below.
-            String PathDisk = Path.GetPathRoot(PathEx);
+            String PathDisk = Path.GetPathRoot(PathExeption);
             bool DiskExtest = false;
             bool NoExeptions = true;
 
@@ -410,7 +409,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
                         // exists.
                         DiskExtest = true;
                         //first check if the directory exists
-                        if (System.IO.Directory.Exists(PathEx))
+                        if (System.IO.Directory.Exists(PathExeption))
                         {
                             //path exists
                         }
@@ -436,14 +435,14 @@ namespace Albeno.Pos.Configurator.UI.Forms
                                     // CreateDirectory also creates any missing parent folders.
                                     // Access-denied and invalid-name errors land in the catch
                                     // below.
-                                    Directory.CreateDirectory(PathEx);
+                                    Directory.CreateDirectory(PathExeption);
                                 }
                             }
                             catch (Exception ex)
                             {
                                 // The failing path is included in the message so the operator can
                                 // see exactly which folder could not be created.
-                                MessageBox.Show(this, "Not able to create folder:\n" + PathEx + "\n" + ex.Message, "Checking local path exeption...", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                MessageBox.Show(this, "Not able to create folder:\n" + PathExeption + "\n" + ex.Message, "Checking local path exeption...", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 textLocalPathExeption.Text = String.Empty;
                                 NoExeptions = false;
                             }
