@@ -975,9 +975,9 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
                     // A false result stops the save before anything is written, so the user can
                     // correct the listed fields.
-                    Boolean b = CheckEpSignalOnSave();
+                    Boolean epSignalValid = CheckEpSignalOnSave();
 
-                    if (b == false)
+                    if (epSignalValid == false)
                         return false;
                 }
 
@@ -1063,11 +1063,11 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
             if (OnStart() == true)
             {
-                string str = posSystemConfigurationManager.GetString("fp.serial");
+                string printerSerial = posSystemConfigurationManager.GetString("fp.serial");
 
-                if (str != null)
+                if (printerSerial != null)
                 {
-                    this.textPrinterSerial.Text = str;
+                    this.textPrinterSerial.Text = printerSerial;
                 }
 
                 this.checkServer.Enabled = this.albeno;
