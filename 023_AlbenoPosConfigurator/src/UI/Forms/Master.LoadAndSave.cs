@@ -811,7 +811,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
             
             // The company code must fit the numeric control's range, or assigning it to the
             // control would throw.
-            if (posConfiguration.Server.CompanyCode < 0 || (decimal)posConfiguration.Server.CompanyCode > numericServerCompanyCode.Maximum)
+            if (posConfiguration.Server.CompanyCode < 0 || posConfiguration.Server.CompanyCode > numericServerCompanyCode.Maximum)
             {
                 throw new Exception();
             }
@@ -848,43 +848,43 @@ namespace Albeno.Pos.Configurator.UI.Forms
                     {
                         case 1:
                             {
-                                numericAgent1.Value = (decimal)period;
+                                numericAgent1.Value = period;
                                 checkAgent1.Checked = true;
                                 break;
                             }
                         case 3:
                             {
-                                numericAgent3.Value = (decimal)period;
+                                numericAgent3.Value = period;
                                 checkAgent3.Checked = true;
                                 break;
                             }
                         case 4:
                             {
-                                numericAgent4.Value = (decimal)period;
+                                numericAgent4.Value = period;
                                 checkAgent4.Checked = true;
                                 break;
                             }
                         case 5:
                             {
-                                numericAgent5.Value = (decimal)period;
+                                numericAgent5.Value = period;
                                 checkAgent5.Checked = true;
                                 break;
                             }
                         case 6:
                             {
-                                numericAgent6.Value = (decimal)period;
+                                numericAgent6.Value = period;
                                 checkAgent6.Checked = true;
                                 break;
                             }
                         case 7:
                             {
-                                numericAgent7.Value = (decimal)period;
+                                numericAgent7.Value = period;
                                 checkAgent7.Checked = true;
                                 break;
                             }
                         case 9:
                             {
-                                numericAgent9.Value = (decimal)period;
+                                numericAgent9.Value = period;
                                 checkAgent9.Checked = true;
                                 break;
                             }
