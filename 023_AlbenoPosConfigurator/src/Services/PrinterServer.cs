@@ -97,10 +97,10 @@ namespace Albeno.Pos.Configurator.Services
 		/// <summary>
 		/// Two bytes per UTF-16 unit in machine order, so "AB" gives 4 bytes.
 		/// </summary>
-		private static byte[] GetBytes(string str)
+		private static byte[] GetBytes(string text)
 		{
-			byte[] bytes = new byte[str.Length * sizeof(char)];
-			System.Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
+			byte[] bytes = new byte[text.Length * sizeof(char)];
+			System.Buffer.BlockCopy(text.ToCharArray(), 0, bytes, 0, bytes.Length);
 			return bytes;
 		}
 
@@ -110,28 +110,28 @@ namespace Albeno.Pos.Configurator.Services
 		/// </summary>
 		private static int WriteInteger(byte[] buffer, int offset, int value)
 		{
-			byte[] b = System.BitConverter.GetBytes((int)(value));
+			byte[] bytes = System.BitConverter.GetBytes(value);
 
-			buffer[offset + 0] = b[3];
-			buffer[offset + 1] = b[2];
-			buffer[offset + 2] = b[1];
-			buffer[offset + 3] = b[0];
+			buffer[offset + 0] = bytes[3];
+			buffer[offset + 1] = bytes[2];
+			buffer[offset + 2] = bytes[1];
+			buffer[offset + 3] = bytes[0];
 
 			return 4;
 		}
 
 		private static int WritetLong(byte[] buffer, int offset, long value)
 		{
-			byte[] b = System.BitConverter.GetBytes((long)(value));
+			byte[] bytes = System.BitConverter.GetBytes(value);
 
-			buffer[offset + 0] = b[7];
-			buffer[offset + 1] = b[6];
-			buffer[offset + 2] = b[5];
-			buffer[offset + 3] = b[4];
-			buffer[offset + 4] = b[3];
-			buffer[offset + 5] = b[2];
-			buffer[offset + 6] = b[1];
-			buffer[offset + 7] = b[0];
+			buffer[offset + 0] = bytes[7];
+			buffer[offset + 1] = bytes[6];
+			buffer[offset + 2] = bytes[5];
+			buffer[offset + 3] = bytes[4];
+			buffer[offset + 4] = bytes[3];
+			buffer[offset + 5] = bytes[2];
+			buffer[offset + 6] = bytes[1];
+			buffer[offset + 7] = bytes[0];
 
 			return 8;
 		}
