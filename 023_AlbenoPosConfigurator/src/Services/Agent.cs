@@ -39,10 +39,10 @@ namespace Albeno.Pos.Configurator.Services
 			// Steps run in this fixed order and each must answer 0. && stops at the first other
 			// answer, and the socket is closed either way.
 			bool result = Start()				//socket'i baglamaya calis, open socket connection
-				&& Request(5, wait) == 0
-				&& Request(7, wait) == 0
-				&& Request(6, wait) == 0
-				&& Request(8, wait) == 0;
+				&& Request(5, wait) == Errors.NONE
+				&& Request(7, wait) == Errors.NONE
+				&& Request(6, wait) == Errors.NONE
+				&& Request(8, wait) == Errors.NONE;
 
 			// Socketi kapat
 			Stop();
