@@ -41,9 +41,9 @@ namespace Albeno.Pos.Configurator.UI.Forms
                     {
                         // The service state is read once. Only Running and Stopped lead to a
                         // prompt; any other state skips the service step without a message.
-                        Scm.Gets running = Scm.Get(Agent.Service);
-                        if (((running == Scm.Gets.Running) && (DialogResult.Yes == MessageBox.Show(this, "Restart Replicator Agent Service?", "Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question)))
-                         || ((running == Scm.Gets.Stopped) && (DialogResult.Yes == MessageBox.Show(this, "Start Replicator Agent Service?", "Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question)))
+                        Scm.Gets serviceState = Scm.Get(Agent.Service);
+                        if (((serviceState == Scm.Gets.Running) && (DialogResult.Yes == MessageBox.Show(this, "Restart Replicator Agent Service?", "Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question)))
+                         || ((serviceState == Scm.Gets.Stopped) && (DialogResult.Yes == MessageBox.Show(this, "Start Replicator Agent Service?", "Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question)))
                             )
                         {
                             // Restart is used for both the start and the restart answers. A
