@@ -29,12 +29,12 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// </summary>
         public static IList<EftModelBindableItem> List()
         {
-            IList<EftModelBindableItem> type = new List<EftModelBindableItem>();
-            type.Add(new EftModelBindableItem("Bull ECR API", "bull"));
-            type.Add(new EftModelBindableItem("Asseco ECR API", "asseco"));
-            type.Add(new EftModelBindableItem("BankSoft ECR API", "banksoft"));
-            type.Add(new EftModelBindableItem("Dratetia ECR API", "dratetia"));
-            return type;
+            IList<EftModelBindableItem> list = new List<EftModelBindableItem>();
+            list.Add(new EftModelBindableItem("Bull ECR API", "bull"));
+            list.Add(new EftModelBindableItem("Asseco ECR API", "asseco"));
+            list.Add(new EftModelBindableItem("BankSoft ECR API", "banksoft"));
+            list.Add(new EftModelBindableItem("Dratetia ECR API", "dratetia"));
+            return list;
         }
     }
 }

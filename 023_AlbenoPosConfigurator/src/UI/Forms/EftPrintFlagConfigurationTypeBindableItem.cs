@@ -31,11 +31,11 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// </summary>
         public static IList<EftPrintFlagConfigurationTypeBindableItem> List()
         {
-            IList<EftPrintFlagConfigurationTypeBindableItem> type = new List<EftPrintFlagConfigurationTypeBindableItem>();
-            type.Add(new EftPrintFlagConfigurationTypeBindableItem("Print via printer (fiscal)", "0"));
-            type.Add(new EftPrintFlagConfigurationTypeBindableItem("Print via EFT (terminal)", "1"));
+            IList<EftPrintFlagConfigurationTypeBindableItem> list = new List<EftPrintFlagConfigurationTypeBindableItem>();
+            list.Add(new EftPrintFlagConfigurationTypeBindableItem("Print via printer (fiscal)", "0"));
+            list.Add(new EftPrintFlagConfigurationTypeBindableItem("Print via EFT (terminal)", "1"));
 
-            return type;
+            return list;
         }
     }
 }

@@ -30,20 +30,20 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// </summary>
         public static IList<FiscalBaudRatetBindableItem> List(string fiscalName)
         {
-            IList<FiscalBaudRatetBindableItem> type = new List<FiscalBaudRatetBindableItem>();
+            IList<FiscalBaudRatetBindableItem> list = new List<FiscalBaudRatetBindableItem>();
 
             if (fiscalName.ToLower() == "fp600")
             {
-                type.Add(new FiscalBaudRatetBindableItem("57600", 57600));
-                type.Add(new FiscalBaudRatetBindableItem("19200", 19200));
+                list.Add(new FiscalBaudRatetBindableItem("57600", 57600));
+                list.Add(new FiscalBaudRatetBindableItem("19200", 19200));
             }
             else
             {
-                type.Add(new FiscalBaudRatetBindableItem("19200", 19200));
-                type.Add(new FiscalBaudRatetBindableItem("38400", 38400));
+                list.Add(new FiscalBaudRatetBindableItem("19200", 19200));
+                list.Add(new FiscalBaudRatetBindableItem("38400", 38400));
             }
 
-            return type;
+            return list;
         }
     }
 

@@ -28,7 +28,7 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
         public static IList<LocalIpAddressBindableItem> List()
         {
-            IList<LocalIpAddressBindableItem> type = new List<LocalIpAddressBindableItem>();
+            IList<LocalIpAddressBindableItem> list = new List<LocalIpAddressBindableItem>();
             // Removes a trailing IPv6 scope suffix, for example "fe80::1%12" becomes "fe80::1".
             // IPv4 addresses do not match and pass through unchanged.
             Regex rx = new Regex(@"\%\d*$");
@@ -39,10 +39,10 @@ namespace Albeno.Pos.Configurator.UI.Forms
             foreach (var ip in Dns.GetHostAddresses(Dns.GetHostName()))
             {
                 name = rx.Replace(ip.ToString(), String.Empty);
-                type.Add(new LocalIpAddressBindableItem(name, name));
+                list.Add(new LocalIpAddressBindableItem(name, name));
             }
 
-            return type;
+            return list;
         }
     }
 }

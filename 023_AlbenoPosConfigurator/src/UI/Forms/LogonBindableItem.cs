@@ -31,12 +31,12 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// </summary>
         public static IList<LogonBindableItem> List()
         {
-            IList<LogonBindableItem> type = new List<LogonBindableItem>();
-            type.Add(new LogonBindableItem("Local", LogonType.Local));
-            type.Add(new LogonBindableItem("Server Exclusive", LogonType.ServerExclusive));
-            type.Add(new LogonBindableItem("Server", LogonType.Server));
+            IList<LogonBindableItem> list = new List<LogonBindableItem>();
+            list.Add(new LogonBindableItem("Local", LogonType.Local));
+            list.Add(new LogonBindableItem("Server Exclusive", LogonType.ServerExclusive));
+            list.Add(new LogonBindableItem("Server", LogonType.Server));
  
-            return type;
+            return list;
         }
     }
 }

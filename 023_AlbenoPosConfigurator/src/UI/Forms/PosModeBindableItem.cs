@@ -37,10 +37,10 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// </summary>
         public static IList<PosModeBindableItem> List()
         {
-            IList<PosModeBindableItem> portsBindableItem = new List<PosModeBindableItem>();
-            portsBindableItem.Add(new PosModeBindableItem("Touch Screen", PosModeType.TouchScreen));
-            portsBindableItem.Add(new PosModeBindableItem("Keyboard", PosModeType.Keyboard));
-            return portsBindableItem;
+            IList<PosModeBindableItem> list = new List<PosModeBindableItem>();
+            list.Add(new PosModeBindableItem("Touch Screen", PosModeType.TouchScreen));
+            list.Add(new PosModeBindableItem("Keyboard", PosModeType.Keyboard));
+            return list;
         }
     }
 }

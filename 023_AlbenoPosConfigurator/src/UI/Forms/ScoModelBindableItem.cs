@@ -35,10 +35,10 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// </summary>
         public static IList<ScoModelBindableItem> List()
         {
-            IList<ScoModelBindableItem> portsBindableItem = new List<ScoModelBindableItem>();
-            portsBindableItem.Add(new ScoModelBindableItem("TOSHIBA", "TOSHIBA"));
-            portsBindableItem.Add(new ScoModelBindableItem("NCR", "NCR"));
-            return portsBindableItem;
+            IList<ScoModelBindableItem> list = new List<ScoModelBindableItem>();
+            list.Add(new ScoModelBindableItem("TOSHIBA", "TOSHIBA"));
+            list.Add(new ScoModelBindableItem("NCR", "NCR"));
+            return list;
         }
     }
 }

@@ -31,11 +31,11 @@ namespace Albeno.Pos.Configurator.UI.Forms
         /// </summary>
         public static IList<ServerConfigurationTypeBindableItem> List()
         {
-            IList<ServerConfigurationTypeBindableItem> type = new List<ServerConfigurationTypeBindableItem>();
-            type.Add(new ServerConfigurationTypeBindableItem("SQL server", "sql"));
-            type.Add(new ServerConfigurationTypeBindableItem("Ep signal - web servis", "webservice"));
+            IList<ServerConfigurationTypeBindableItem> list = new List<ServerConfigurationTypeBindableItem>();
+            list.Add(new ServerConfigurationTypeBindableItem("SQL server", "sql"));
+            list.Add(new ServerConfigurationTypeBindableItem("Ep signal - web servis", "webservice"));
 
-            return type;
+            return list;
         }
     }
 }
