@@ -315,28 +315,28 @@ namespace Albeno.Pos.Devices
             {
                 // Lock-free subscribe. The compare-exchange is retried until no other thread has
                 // changed the delegate in between.
-                OnDisplayMessageHandler handler2;
+                OnDisplayMessageHandler original;
                 OnDisplayMessageHandler onDisplayMessageHandler = this.onDisplayMessageHandler;
                 do
                 {
-                    handler2 = onDisplayMessageHandler;
-                    OnDisplayMessageHandler handler3 = (OnDisplayMessageHandler)System.Delegate.Combine(handler2, value);
-                    onDisplayMessageHandler = Interlocked.CompareExchange<OnDisplayMessageHandler>(ref this.onDisplayMessageHandler, handler3, handler2);
+                    original = onDisplayMessageHandler;
+                    OnDisplayMessageHandler updated = (OnDisplayMessageHandler)System.Delegate.Combine(original, value);
+                    onDisplayMessageHandler = Interlocked.CompareExchange<OnDisplayMessageHandler>(ref this.onDisplayMessageHandler, updated, original);
                 }
-                while (onDisplayMessageHandler != handler2);
+                while (onDisplayMessageHandler != original);
             }
             remove
             {
                 // Lock-free unsubscribe. It uses the same compare-exchange retry as add.
-                OnDisplayMessageHandler handler2;
+                OnDisplayMessageHandler original;
                 OnDisplayMessageHandler onDisplayMessageHandler = this.onDisplayMessageHandler;
                 do
                 {
-                    handler2 = onDisplayMessageHandler;
-                    OnDisplayMessageHandler handler3 = (OnDisplayMessageHandler)System.Delegate.Remove(handler2, value);
-                    onDisplayMessageHandler = Interlocked.CompareExchange<OnDisplayMessageHandler>(ref this.onDisplayMessageHandler, handler3, handler2);
+                    original = onDisplayMessageHandler;
+                    OnDisplayMessageHandler updated = (OnDisplayMessageHandler)System.Delegate.Remove(original, value);
+                    onDisplayMessageHandler = Interlocked.CompareExchange<OnDisplayMessageHandler>(ref this.onDisplayMessageHandler, updated, original);
                 }
-                while (onDisplayMessageHandler != handler2);
+                while (onDisplayMessageHandler != original);
             }
         }
 

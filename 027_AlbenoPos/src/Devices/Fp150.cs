@@ -2611,8 +2611,8 @@ namespace Albeno.Pos.Devices
                 do
                 {
                     handler = current;
-                    CancelEventHandler handler3 = (CancelEventHandler)Delegate.Combine(handler, value);
-                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.loopEvent, handler3, handler);
+                    CancelEventHandler updated = (CancelEventHandler)Delegate.Combine(handler, value);
+                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.loopEvent, updated, handler);
                 }
                 while (current != handler);
             }
@@ -2624,8 +2624,8 @@ namespace Albeno.Pos.Devices
                 do
                 {
                     handler = current;
-                    CancelEventHandler handler3 = (CancelEventHandler)Delegate.Remove(handler, value);
-                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.loopEvent, handler3, handler);
+                    CancelEventHandler updated = (CancelEventHandler)Delegate.Remove(handler, value);
+                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.loopEvent, updated, handler);
                 }
                 while (current != handler);
             }
@@ -2947,8 +2947,8 @@ namespace Albeno.Pos.Devices
                 do
                 {
                     handler = current;
-                    CancelEventHandler handler3 = (CancelEventHandler)Delegate.Combine(handler, value);
-                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.waitChanged, handler3, handler);
+                    CancelEventHandler updated = (CancelEventHandler)Delegate.Combine(handler, value);
+                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.waitChanged, updated, handler);
                 }
                 while (current != handler);
             }
@@ -2959,8 +2959,8 @@ namespace Albeno.Pos.Devices
                 do
                 {
                     handler = current;
-                    CancelEventHandler handler3 = (CancelEventHandler)Delegate.Remove(handler, value);
-                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.waitChanged, handler3, handler);
+                    CancelEventHandler updated = (CancelEventHandler)Delegate.Remove(handler, value);
+                    current = Interlocked.CompareExchange<CancelEventHandler>(ref this.waitChanged, updated, handler);
                 }
                 while (current != handler);
             }
@@ -3143,8 +3143,8 @@ namespace Albeno.Pos.Devices
                 do
                 {
                     handler = current;
-                    OnMessageReceivedHandler handler3 = (OnMessageReceivedHandler)Delegate.Combine(handler, value);
-                    current = Interlocked.CompareExchange<OnMessageReceivedHandler>(ref this.messageReceived, handler3, handler);
+                    OnMessageReceivedHandler updated = (OnMessageReceivedHandler)Delegate.Combine(handler, value);
+                    current = Interlocked.CompareExchange<OnMessageReceivedHandler>(ref this.messageReceived, updated, handler);
                 }
                 while (current != handler);
             }
@@ -3155,8 +3155,8 @@ namespace Albeno.Pos.Devices
                 do
                 {
                     handler = current;
-                    OnMessageReceivedHandler handler3 = (OnMessageReceivedHandler)Delegate.Remove(handler, value);
-                    current = Interlocked.CompareExchange<OnMessageReceivedHandler>(ref this.messageReceived, handler3, handler);
+                    OnMessageReceivedHandler updated = (OnMessageReceivedHandler)Delegate.Remove(handler, value);
+                    current = Interlocked.CompareExchange<OnMessageReceivedHandler>(ref this.messageReceived, updated, handler);
                 }
                 while (current != handler);
             }
