@@ -37,7 +37,7 @@ namespace Albeno.Pos.UI.Forms
       // A form-sized panel covers the screen. It is brought to the front again after each dialog
       // closes and removed by RemoveControl on every exit.
       Panel coverPanel = new Panel();
-      this.Controls.Add((Control) coverPanel);
+      this.Controls.Add(coverPanel);
       coverPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
       coverPanel.Location = new Point(0, 0);
       coverPanel.Name = "xPane";
@@ -51,14 +51,14 @@ namespace Albeno.Pos.UI.Forms
       {
         using (ForcedDiscountList forcedDiscountList = new ForcedDiscountList(this.discountForcedParametersCollection, Strings.List[689], Strings.List[690]))
         {
-          forcedDiscountList.ShowDialog((IWin32Window) this);
+          forcedDiscountList.ShowDialog(this);
           coverPanel.BringToFront();
           discountForcedConfiguration = forcedDiscountList.DiscountForcedConfiguration;
         }
       }
       if (discountForcedConfiguration == null)
       {
-        this.RemoveControl((Control) coverPanel, formPosition);
+        this.RemoveControl(coverPanel, formPosition);
         this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
       }
       else
@@ -68,7 +68,7 @@ namespace Albeno.Pos.UI.Forms
         int rightsResult = !discountForcedConfiguration.DaLiAutorizacija ? 1 : this.RightsUser(26, discountForcedConfiguration.RazlogNaziv);
         if (rightsResult <= 0)
         {
-          this.RemoveControl((Control) coverPanel, formPosition);
+          this.RemoveControl(coverPanel, formPosition);
           this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
         }
         else
@@ -79,7 +79,7 @@ namespace Albeno.Pos.UI.Forms
           int itemIndex = -1;
           using (ForcedDiscount forcedDiscount = new ForcedDiscount(this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (int) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
           {
-            forcedDiscount.ShowDialog((IWin32Window) this);
+            forcedDiscount.ShowDialog(this);
             coverPanel.BringToFront();
             // A negative CurrentId means cancelled; otherwise it indexes Receipt.Items.
             itemIndex = forcedDiscount.CurrentId;
@@ -87,7 +87,7 @@ namespace Albeno.Pos.UI.Forms
           if (itemIndex < 0)
           {
             this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
-            this.RemoveControl((Control) coverPanel, formPosition);
+            this.RemoveControl(coverPanel, formPosition);
           }
           else
           {
@@ -116,7 +116,7 @@ namespace Albeno.Pos.UI.Forms
             {
               using (ForcedDiscountPercentage percentageDialog = new ForcedDiscountPercentage((IEnumerable<DiscountForcedPercentageConfiguration>) discountForcedConfiguration.ProcentiPopusta, Strings.List[620] + " (" + discountForcedConfiguration.RazlogNaziv + ")", receiptItem.Fiscal.NameItemScreenDisplay))
               {
-                percentageDialog.ShowDialog((IWin32Window) this);
+                percentageDialog.ShowDialog(this);
                 coverPanel.BringToFront();
                 discountPercentage = percentageDialog.DiscountPercentage;
               }
@@ -124,7 +124,7 @@ namespace Albeno.Pos.UI.Forms
             if (discountPercentage <= new Decimal(0))
             {
               this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
-              this.RemoveControl((Control) coverPanel, formPosition);
+              this.RemoveControl(coverPanel, formPosition);
             }
             else
             {
@@ -143,7 +143,7 @@ namespace Albeno.Pos.UI.Forms
                 if (itemCount == new Decimal(0))
                 {
                   System.Windows.Forms.MessageBox.Show(Strings.List[81]);
-                  this.RemoveControl((Control) coverPanel, formPosition);
+                  this.RemoveControl(coverPanel, formPosition);
                   this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
                   return;
                 }
@@ -151,13 +151,13 @@ namespace Albeno.Pos.UI.Forms
                 {
                   using (ForcedDiscountQuantity quantityDialog = new ForcedDiscountQuantity(itemCount, receiptItem.Fiscal.NameItemScreenDisplay + " (" + discountForcedConfiguration.RazlogNaziv + ")"))
                   {
-                    quantityDialog.ShowDialog((IWin32Window) this);
+                    quantityDialog.ShowDialog(this);
                     coverPanel.BringToFront();
                     discountedCount = quantityDialog.Kolicina;
                   }
                   if (discountedCount <= new Decimal(0))
                   {
-                    this.RemoveControl((Control) coverPanel, formPosition);
+                    this.RemoveControl(coverPanel, formPosition);
                     this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
                     return;
                   }
@@ -169,7 +169,7 @@ namespace Albeno.Pos.UI.Forms
                 // item, so nothing is restored afterwards.
                 if (itemCount != discountedCount)
                 {
-                  recordResult = this.RecordForced(3, record.Ean, (string) null, discountedCount, discountBase, discountPercentage, itemIndex, itemCount - discountedCount, percent, originalPrice, itemPrice, discountForcedConfiguration.Pk_Id, discountForcedConfiguration);
+                  recordResult = this.RecordForced(3, record.Ean, null, discountedCount, discountBase, discountPercentage, itemIndex, itemCount - discountedCount, percent, originalPrice, itemPrice, discountForcedConfiguration.Pk_Id, discountForcedConfiguration);
                   // Only result 0 is logged as applied.
                   if (recordResult == 0)
                     this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST]", (byte) 61, ILogOnPosType.MLP_FORCED_DISCOUNT);
@@ -184,7 +184,7 @@ namespace Albeno.Pos.UI.Forms
                   Decimal discountPercent = receiptItem.Fiscal.DiscountPercent;
                   int acModel = receiptItem.AcModel;
                   Decimal oldCount = receiptItem.Count;
-                  recordResult = this.RecordForced(3, record.Ean, (string) null, discountedCount, discountBase, discountPercentage, itemIndex, itemCount - discountedCount, percent, originalPrice, itemPrice, discountForcedConfiguration.Pk_Id, record, receiptItem, discountForcedConfiguration);
+                  recordResult = this.RecordForced(3, record.Ean, null, discountedCount, discountBase, discountPercentage, itemIndex, itemCount - discountedCount, percent, originalPrice, itemPrice, discountForcedConfiguration.Pk_Id, record, receiptItem, discountForcedConfiguration);
                   if (recordResult != 0)
                   {
                     // Order matters here. Record and its Fiscal and Discount parts are reset
@@ -211,7 +211,7 @@ namespace Albeno.Pos.UI.Forms
                 Albeno.Pos.SCO.Configuration.DisableReceiptRecoveryManualy = false;
               }
               while (recordResult == 1 && discountForcedConfiguration.ProcentiPopusta.Count > 1 && (!receiptItem.Record.Fiscal.DisplayQuantityAlways && itemCount != new Decimal(1)));
-              this.RemoveControl((Control) coverPanel, formPosition);
+              this.RemoveControl(coverPanel, formPosition);
               this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
             }
           }
@@ -479,14 +479,14 @@ namespace Albeno.Pos.UI.Forms
       {
         if (this.host.User.EftCashier == null)
         {
-          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[484], (string) null, this.textInputStart.Location);
+          Message.Show(this, Strings.List[0], Strings.List[484], null, this.textInputStart.Location);
           if (Base.Touch)
             this.holderStart.Visible = this.digitsStart.Visible = true;
           return Strings.List[484];
         }
         if (this.host.User.Point.Sector.EftPayment.Tags.Find(827) == null || this.host.User.Point.Sector.EftPayment.Tags.Find(3486) == null)
         {
-          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[487], (string) null, this.textInputStart.Location);
+          Message.Show(this, Strings.List[0], Strings.List[487], null, this.textInputStart.Location);
           if (Base.Touch)
             this.holderStart.Visible = this.digitsStart.Visible = true;
           return Strings.List[487];
@@ -502,17 +502,17 @@ namespace Albeno.Pos.UI.Forms
         {
           // A failed terminal login does not stop the logon. The terminal is disconnected and set
           // to null, so the rest of the session runs without it.
-          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[469], Strings.List[485], this.textInputStart.Location);
+          Message.Show(this, Strings.List[0], Strings.List[469], Strings.List[485], this.textInputStart.Location);
           this.posTerminal.Disconnect();
           this.posTerminal = (IPosTerminal) null;
         }
       }
       // The validator is created before the redeem offer, which takes it as an argument.
-      this.loyaltyCardValidator = new LoyaltyCardValidatorFactory(this, this.host, this.posConfiguration.Printer, this.fiscal.OnLineFiscalization, (IMasterShortCutsDisplayLoyalty) this.shortcutsMaster).Create(this.host.User.Point.Sector.LoyaltyCard);
+      this.loyaltyCardValidator = new LoyaltyCardValidatorFactory(this, this.host, this.posConfiguration.Printer, this.fiscal.OnLineFiscalization, this.shortcutsMaster).Create(this.host.User.Point.Sector.LoyaltyCard);
       this.cardsServerResult = (ICardsServerResult) null;
       this.receiptModifiersManager.Deactivate();
       this.loyaltyCardValidator.DeactivateLoyaltyCardResponse();
-      this.ILoyaltySuperCardRedeemOffer = LoyaltyRedeemOfferFactory.Create(this.host.User.Point.Sector.LoyaltyCard, (Form) this, this.host, this.loyaltyCardValidator);
+      this.ILoyaltySuperCardRedeemOffer = LoyaltyRedeemOfferFactory.Create(this.host.User.Point.Sector.LoyaltyCard, this, this.host, this.loyaltyCardValidator);
       // The next receipt number is fetched only while the local number is 1, and taken only when
       // the server returns more than 1.
       if (this.host.Server != null && this.host.User.Point.Receipt == 1L)
@@ -521,7 +521,7 @@ namespace Albeno.Pos.UI.Forms
         xerror = this.host.Server.ReceiptNext((int) this.host.User.Point.Sector.Unit.Ptr, (int) this.host.User.Point.Sector.Ptr, this.host.PosNumber, ref nextReceipt);
         if (xerror != null)
         {
-          Message.Show((IWin32Window) this, Strings.List[0], Strings.List[374], xerror.Message, this.textInputStart.Location);
+          Message.Show(this, Strings.List[0], Strings.List[374], xerror.Message, this.textInputStart.Location);
           if (Base.Touch)
             this.holderStart.Visible = this.digitsStart.Visible = true;
           return Strings.List[374];
@@ -549,7 +549,7 @@ namespace Albeno.Pos.UI.Forms
       this.specials = new PromptOnSpecialFactory().Create(new PromptOnSpecialList(this.host.User.Point.StaticItems.GetString(StaticItemType.SpecialCharactersOnPrompt)), this.digitsMaster);
       this.promptMaster.MaximalLength = this.specials.MaximalLength;
       this.AllowLetterLowerCase = this.specials.AllowLetterLowerCase;
-      this.VReceiptConfiguration = VReceiptConfigurationFactory.Create(this.host, this.posConfiguration, (Form) this);
+      this.VReceiptConfiguration = VReceiptConfigurationFactory.Create(this.host, this.posConfiguration, this);
       this.packaging = (IPackaging) new PackagingNone();
       this.logOnPos = (ILogOnPos) new LogOnPosNone();
       this.fiscalWriterManager = new FiscalWriterManagerFactory().Create(FiscalWriterType.PrintBarCodeExitOnSco, this.fiscal, this.host, this.posConfiguration);
@@ -557,7 +557,7 @@ namespace Albeno.Pos.UI.Forms
       Errors errors = this.oldSessionCheck.Validate();
       if (errors != null)
       {
-        MessageAlert.Show((IWin32Window) this, errors.Message);
+        MessageAlert.Show(this, errors.Message);
         // When the error does not reset, the session is ended through the end-session handler if
         // that button is enabled. Either way the logon fails.
         if (!errors.Reset)
@@ -565,11 +565,11 @@ namespace Albeno.Pos.UI.Forms
           if (Base.Touch)
             this.holderStart.Visible = this.digitsStart.Visible = true;
           if (this.buttonsController.GetButton(AdditionalButtonType.EndSession).Enabled)
-            this.buttonSessoff_Clicked((object) null, (EventArgs) null);
+            this.buttonSessoff_Clicked(null, null);
         }
         return "error OldSessionCheck";
       }
-      if (!InitializeDepozitInFactory.Allow(this.host, this.fiscal, (IWin32Window) this))
+      if (!InitializeDepozitInFactory.Allow(this.host, this.fiscal, this))
       {
         if (Base.Touch)
           this.holderStart.Visible = this.digitsStart.Visible = true;
@@ -608,7 +608,7 @@ namespace Albeno.Pos.UI.Forms
       this.buttonsController.GetButton(AdditionalButtonType.CashAccount).Visible = this.printViaServiceConfiguration.VisibleCashAccountButton(this.flagCashAccount);
       // Only a warning; the logon continues without a service host.
       if ((this.host.User.Point.StaticItems.GetString(StaticItemType.EnableDocumentPrintingViaWindowsService) == "1" || this.host.User.Point.StaticItems.GetString(StaticItemType.EnableDocumentPrintingViaWindowsService) == "2") && (this.posConfiguration.Winservice == null || this.posConfiguration.Winservice.Iphost == ""))
-        Message.Show((IWin32Window) this, Strings.List[0], Strings.List[2], Strings.List[582], this.textInputStart.Location);
+        Message.Show(this, Strings.List[0], Strings.List[2], Strings.List[582], this.textInputStart.Location);
       // Assignment inside the condition: the Card button shows only when Carder and UserCards are
       // set, and only then is the caller context filled.
       if (this.buttonsController.GetButton(AdditionalButtonType.Card).Visible = this.host.Carder != null && this.host.User.Point.Sector.UserCards != null)
@@ -636,7 +636,7 @@ namespace Albeno.Pos.UI.Forms
     }
 
     public void MESSAGE_SHOW(string xmessage){
-        Message.Show((IWin32Window) this, "HEADER SCO", xmessage, string.Empty);
+        Message.Show(this, "HEADER SCO", xmessage, string.Empty);
     }
   }
 }
