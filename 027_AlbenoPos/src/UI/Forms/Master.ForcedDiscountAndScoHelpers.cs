@@ -73,9 +73,9 @@ namespace Albeno.Pos.UI.Forms
         }
         else
         {
-          Decimal itemCount = new Decimal(0);
-          Decimal discountedCount = new Decimal(0);
-          Decimal discountPercentage = new Decimal(0);
+          Decimal itemCount = 0M;
+          Decimal discountedCount = 0M;
+          Decimal discountPercentage = 0M;
           int itemIndex = -1;
           using (ForcedDiscount forcedDiscount = new ForcedDiscount(this.receiptsMaster.Receipt.Items, Strings.List[622] + " (" + discountForcedConfiguration.RazlogNaziv + ")", discountForcedConfiguration.VaziZaArtikleNaAkciji, this.host.User.Point.Sector.Unit.UseDiscountBlockType, this.receiptsMaster.Current, discountForcedConfiguration.RazlogNaziv, (int) this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt)))
           {
@@ -109,7 +109,7 @@ namespace Albeno.Pos.UI.Forms
             }
             catch
             {
-              discountPercentage = new Decimal(0);
+              discountPercentage = 0M;
             }
             // The percentage prompt appears only with two or more choices.
             if (discountForcedConfiguration.ProcentiPopusta != null && discountForcedConfiguration.ProcentiPopusta.Count > 1)
@@ -121,7 +121,7 @@ namespace Albeno.Pos.UI.Forms
                 discountPercentage = percentageDialog.DiscountPercentage;
               }
             }
-            if (discountPercentage <= new Decimal(0))
+            if (discountPercentage <= 0M)
             {
               this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
               this.RemoveControl(coverPanel, formPosition);
@@ -140,14 +140,14 @@ namespace Albeno.Pos.UI.Forms
                 // True for a fractional count such as 1.250. Fractional lines and lines of exactly
                 // 1 skip the quantity prompt, so the whole line is discounted.
                 fractionalCount = itemCount != (Decimal) (int) itemCount;
-                if (itemCount == new Decimal(0))
+                if (itemCount == 0M)
                 {
                   System.Windows.Forms.MessageBox.Show(Strings.List[81]);
                   this.RemoveControl(coverPanel, formPosition);
                   this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
                   return;
                 }
-                if (!fractionalCount && itemCount != new Decimal(1))
+                if (!fractionalCount && itemCount != 1M)
                 {
                   using (ForcedDiscountQuantity quantityDialog = new ForcedDiscountQuantity(itemCount, receiptItem.Fiscal.NameItemScreenDisplay + " (" + discountForcedConfiguration.RazlogNaziv + ")"))
                   {
@@ -155,7 +155,7 @@ namespace Albeno.Pos.UI.Forms
                     coverPanel.BringToFront();
                     discountedCount = quantityDialog.Kolicina;
                   }
-                  if (discountedCount <= new Decimal(0))
+                  if (discountedCount <= 0M)
                   {
                     this.RemoveControl(coverPanel, formPosition);
                     this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - ODUSTAO]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
@@ -210,7 +210,7 @@ namespace Albeno.Pos.UI.Forms
                 }
                 Albeno.Pos.SCO.Configuration.DisableReceiptRecoveryManualy = false;
               }
-              while (recordResult == 1 && discountForcedConfiguration.ProcentiPopusta.Count > 1 && (!receiptItem.Record.Fiscal.DisplayQuantityAlways && itemCount != new Decimal(1)));
+              while (recordResult == 1 && discountForcedConfiguration.ProcentiPopusta.Count > 1 && (!receiptItem.Record.Fiscal.DisplayQuantityAlways && itemCount != 1M));
               this.RemoveControl(coverPanel, formPosition);
               this.logOnPos.ActionLog("[INFO] [FORSIRANI POPUST - IZLAZ]", (byte) 62, ILogOnPosType.MLP_FORCED_DISCOUNT_STOP);
             }
@@ -269,7 +269,7 @@ namespace Albeno.Pos.UI.Forms
       {
         // Only records with flag 1 set, flag 16 clear and a positive count are checked as
         // packaging.
-        if ((record.Flags & (long) ReceiptRecordFlag.HasPackage) == (long) ReceiptRecordFlag.HasPackage && (record.Flags & (long) ReceiptRecordFlag.IsItemWeighted) == 0L && record.Count > new Decimal(0))
+        if ((record.Flags & (long) ReceiptRecordFlag.HasPackage) == (long) ReceiptRecordFlag.HasPackage && (record.Flags & (long) ReceiptRecordFlag.IsItemWeighted) == 0L && record.Count > 0M)
         {
           if (Logger.Log.IsDebugEnabled)
             Logger.Log.DebugFormat("Checking packaging for record {0}", record.Ptr);
@@ -280,7 +280,7 @@ namespace Albeno.Pos.UI.Forms
             // 4 and 4 fail on the second.
             Receipt.Cover cover = (Receipt.Cover) sortedList[record.Ptr];
             cover.Count -= record.Count;
-            if (cover.Count < new Decimal(0))
+            if (cover.Count < 0M)
             {
               Logger.Log.Warn("Packaging check failed.");
               message = Strings.List[232] + "-" + record.Fiscal.Name;
@@ -307,9 +307,9 @@ namespace Albeno.Pos.UI.Forms
     private string OnCoverCheckSCO(ReceiptRecord xReceiptRecord, decimal xCount)
     {
       string message = string.Empty;
-      Decimal packagingCount = new Decimal(0);
-      Decimal allowedCount = new Decimal(0);
-      if ((xReceiptRecord.Flags & (long) ReceiptRecordFlag.HasPackage) == (long) ReceiptRecordFlag.HasPackage && (xReceiptRecord.Flags & (long) ReceiptRecordFlag.IsItemWeighted) == 0L && xCount > new Decimal(0))
+      Decimal packagingCount = 0M;
+      Decimal allowedCount = 0M;
+      if ((xReceiptRecord.Flags & (long) ReceiptRecordFlag.HasPackage) == (long) ReceiptRecordFlag.HasPackage && (xReceiptRecord.Flags & (long) ReceiptRecordFlag.IsItemWeighted) == 0L && xCount > 0M)
       {
         foreach (ReceiptRecord record in this.receiptsMaster.Receipt.Records)
         {
@@ -339,7 +339,7 @@ namespace Albeno.Pos.UI.Forms
       int result = 80;
       try
       {
-        if (record.Price > new Decimal(0) && Fiscals.CountFiscalsCheck(this.fiscal, record.Price, 10))
+        if (record.Price > 0M && Fiscals.CountFiscalsCheck(this.fiscal, record.Price, 10))
         {
           // Tariff is a 1-based index into tariffs.Used, so tariff 0 is rejected.
           if ((int) record.Fiscal.Tariff > 0 && this.tariffs.Used[(int) record.Fiscal.Tariff - 1])
@@ -351,8 +351,8 @@ namespace Albeno.Pos.UI.Forms
               // A count of 0 means multiplying the item's count by the prompt count, rounded to 3
               // decimals away from zero: 1.5 × 3 = 4.5 and 0.3335 × 1 = 0.334. Any other count
               // replaces it.
-              receiptItem.Count = count == new Decimal(0) ? Decimal.Round(receiptItem.Count * this.promptMaster.Count, 3, MidpointRounding.AwayFromZero) : count;
-              if (receiptItem.Count <= new Decimal(0))
+              receiptItem.Count = count == 0M ? Decimal.Round(receiptItem.Count * this.promptMaster.Count, 3, MidpointRounding.AwayFromZero) : count;
+              if (receiptItem.Count <= 0M)
                 return 81;
               if (Fiscals.Count(receiptItem.Count).Length >= 6 && this.posConfiguration.Split == SplitType.Split)
                 return 81;
@@ -374,7 +374,7 @@ namespace Albeno.Pos.UI.Forms
                     Errors errors;
                     // Accumulation into an existing line happens only for whole counts, and only
                     // when both the caller and the sector allow it.
-                    if (canAccumulate && this.host.User.Point.Sector.AccumulateItems && receiptItem.Count - (Decimal) (int) receiptItem.Count == new Decimal(0))
+                    if (canAccumulate && this.host.User.Point.Sector.AccumulateItems && receiptItem.Count - (Decimal) (int) receiptItem.Count == 0M)
                       errors = this.receiptsMaster.AddAccumulated(record, receiptItem, this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt), this.giftCardExceptionalItemsOnReceipt);
                     else
                       errors = this.receiptsMaster.Add(record, receiptItem, this.host.User.Point.StaticItems.GetInteger(StaticItemType.DifferentItemTypesOnReceipt), this.giftCardExceptionalItemsOnReceipt);
