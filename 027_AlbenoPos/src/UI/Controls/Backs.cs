@@ -166,10 +166,10 @@ namespace Albeno.Pos.UI.Controls
 
                         // The first error from the host shows an alert and returns an empty draft.
                         // Items recorded before it are dropped.
-                        Errors errors = host.Record(receiptRecord, receiptItem, 11, back.Ptr, (string)null, 0);
+                        Errors errors = host.Record(receiptRecord, receiptItem, 11, back.Ptr, null, 0);
                         if (errors != null)
                         {
-                            MessageAlert.Show((IWin32Window)this, errors.Message);
+                            MessageAlert.Show(this, errors.Message);
                             return new Draft();
                         }
 
