@@ -540,7 +540,7 @@ namespace Albeno.Pos.UI.Forms
                     }
 					else
                     {
-						Record(1, search.Result.Ptr, (string)null);
+						Record(1, search.Result.Ptr, null);
                         ReceiptDraftBuilder(BillClosingType.NormalPreview);
                     }
 					OnInitializeBillPromoMessage(PromoMessageOnScreenType.BeginningOfBill);
@@ -582,7 +582,7 @@ namespace Albeno.Pos.UI.Forms
                             }
                             buttonsController.GetButton(AdditionalButtonType.KposImport).Enabled = true;
                         }
-                        Record(1, search.Result.Ptr, (string)null);
+                        Record(1, search.Result.Ptr, null);
                         ReceiptDraftBuilder(BillClosingType.NormalPreview);
                         OnInitializeBillPromoMessage(PromoMessageOnScreenType.BeginningOfBill);
                     }

@@ -264,7 +264,7 @@ namespace Albeno.Pos.UI.Forms
             }
             else
             {
-                Record(1, shortcut.Ptr, (string)null);
+                Record(1, shortcut.Ptr, null);
                 ReceiptDraftBuilder(BillClosingType.NormalPreview);
             }
             digitsMaster.OnReset();
