@@ -102,7 +102,7 @@ namespace Albeno.Pos.UI.Forms
                         method.EnableSpecial(648);
                         method.CustomButtonText(130, 649);
                         method.StartPosition = FormStartPosition.CenterScreen;
-                        method.ShowDialog((IWin32Window)owner);
+                        method.ShowDialog(owner);
                         choice = method.Result;
                         if (choice == ThreeStateResultType.Cancel)
                         {
@@ -132,11 +132,11 @@ namespace Albeno.Pos.UI.Forms
                             {
                                 // Codes above 100 are used directly as indexes into Strings.List.
                                 // Lower codes get a generic message.
-                                Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[statusCode]);
+                                Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[statusCode]);
                             }
                             else
                             {
-                                Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[650]);
+                                Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[650]);
                             }
                             owner.Buffer = owner;
                             Logger.Log.InfoFormat("Internal card activation canceled. error no {0}", statusCode);
@@ -148,11 +148,11 @@ namespace Albeno.Pos.UI.Forms
                         wait.Close();
                         if (msgStatus > 100)
                         {
-                            Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[msgStatus]);
+                            Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[msgStatus]);
                         }
                         else
                         {
-                            Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[179]);
+                            Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[179]);
                         }
                         owner.Buffer = owner;
                         Logger.Log.InfoFormat("Internal card activation canceled. error no {0}", msgStatus);
@@ -193,7 +193,7 @@ namespace Albeno.Pos.UI.Forms
                     }
                     else
                     {
-                        Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], error);
+                        Message.Show(owner, Strings.List[2], Strings.List[423], error);
                     }
                 }
             }
@@ -264,11 +264,11 @@ namespace Albeno.Pos.UI.Forms
                         {
                             if (statusCode > 100)
                             {
-                                Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[statusCode]);
+                                Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[statusCode]);
                             }
                             else
                             {
-                                Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[650]);
+                                Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[650]);
                             }
                             owner.Buffer = owner;
                             Logger.Log.InfoFormat("Internal card activation canceled. error no {0}", statusCode);
@@ -280,11 +280,11 @@ namespace Albeno.Pos.UI.Forms
                         wait.Close();
                         if (msgStatus > 100)
                         {
-                            Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[msgStatus]);
+                            Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[msgStatus]);
                         }
                         else
                         {
-                            Message.Show((IWin32Window)owner, Strings.List[2], Strings.List[423], Strings.List[179]);
+                            Message.Show(owner, Strings.List[2], Strings.List[423], Strings.List[179]);
                         }
                         owner.Buffer = owner;
                         Logger.Log.InfoFormat("Internal card activation canceled. error no {0}", msgStatus);
