@@ -1789,7 +1789,7 @@ namespace Albeno.Pos.Devices
 
 		public int Capacity => 65023;
 
-        public decimal FaultLimit => new decimal(5);
+        public decimal FaultLimit => 5M;
 
         public bool FinishAll => false;
 

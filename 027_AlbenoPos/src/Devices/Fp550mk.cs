@@ -167,15 +167,15 @@ namespace Albeno.Pos.Devices
                 string[] totals = new string(this._Parser, 0, (int)this._Parse).Split(new char[] { ',' });
                 // Amounts arrive in hundredths, so field 1 of "x,12345,..." gives a total of
                 // 123.45.
-                result.Total = ((decimal)Converter.Convert2Long(totals[1])) / new decimal(100);
+                result.Total = ((decimal)Converter.Convert2Long(totals[1])) / 100M;
 
                 // A parse or lookup failure here is swallowed. Total may already be set while the
                 // per-rate totals are not, and the method still returns null.
                 try
                 {
-                    fiscalTaxRatesCollection.UpdateValue(1, ((decimal)Converter.Convert2Long(totals[2])) / new decimal(100));
-                    fiscalTaxRatesCollection.UpdateValue(2, ((decimal)Converter.Convert2Long(totals[3])) / new decimal(100));
-                    fiscalTaxRatesCollection.UpdateValue(3, ((decimal)Converter.Convert2Long(totals[4])) / new decimal(100));
+                    fiscalTaxRatesCollection.UpdateValue(1, ((decimal)Converter.Convert2Long(totals[2])) / 100M);
+                    fiscalTaxRatesCollection.UpdateValue(2, ((decimal)Converter.Convert2Long(totals[3])) / 100M);
+                    fiscalTaxRatesCollection.UpdateValue(3, ((decimal)Converter.Convert2Long(totals[4])) / 100M);
 
                     result.TotalTaxRate1 = fiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(1);
                     result.TotalTaxRate2 = fiscalTaxRatesCollection.GetReportFiscalTaxRatesByPtr(2);
