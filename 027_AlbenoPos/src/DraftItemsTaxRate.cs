@@ -47,7 +47,7 @@ namespace Albeno.Pos
         internal decimal TotalTaxer
         {
             get {
-                decimal total = new decimal(0);
+                decimal total = 0M;
                 total = taxRates.Sum(x => x.ValueTax);
                 // A negative sum is reported as zero. Otherwise the sum is rounded to 2 places
                 // with halves away from zero, so 1.005 becomes 1.01.
@@ -57,7 +57,7 @@ namespace Albeno.Pos
                 }
                 else
                 {
-                    total = new decimal(0);
+                    total = 0M;
                 }
                 return total;
             }

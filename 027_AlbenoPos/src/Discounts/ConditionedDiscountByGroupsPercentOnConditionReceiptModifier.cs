@@ -23,13 +23,13 @@ namespace Albeno.Pos.Discounts
 
     protected override decimal Apply(Draft draft, DiscountType discountType)
     {
-      decimal result = new decimal(0);
+      decimal result = 0M;
 
       int count = GetConditionApplicationCount(draft);
 
       foreach (ConditionedDiscountGroup condition in discount.Conditions)
       {
-        decimal discountValue = new decimal(0);
+        decimal discountValue = 0M;
         // Quantity to discount in this group, e.g. 2 qualifying applications times a condition
         // quantity of 3 gives 6 units.
         int quantityTotal = count * condition.Quantity;

@@ -61,7 +61,7 @@ namespace Albeno.Pos.Discounts
 
     private decimal Apply(Draft draft, int tradeItemId, decimal percent)
     {
-      decimal result = new decimal(0);
+      decimal result = 0M;
 
       foreach (DraftItem draftItem in draft.Items)
       {

@@ -343,10 +343,10 @@ namespace Albeno.Pos.Discounts
 		/// </summary>
 		public void ModifyDraft(BillClosingType billClosing, Draft draft)
 		{
-			decimal amount = new decimal(0);
-			decimal cardDiscountAmount = new decimal(0);
-			decimal otherDiscountAmount = new decimal(0);
-			decimal lineDiscount = new decimal(0);
+			decimal amount = 0M;
+			decimal cardDiscountAmount = 0M;
+			decimal otherDiscountAmount = 0M;
+			decimal lineDiscount = 0M;
 			foreach (DraftItem draftItem in draft.Items)
 			{
 				if (excludeFixedPriceDiscountNonfiscalPrint)
@@ -396,7 +396,7 @@ namespace Albeno.Pos.Discounts
 			amount = cardDiscountAmount + otherDiscountAmount;
 			// The printed block is skipped when there is no positive saving, or when a cumulative
 			// discount report is configured instead.
-			if (!(amount > new decimal(0)) || this.configuration.PrintReportCummulativeDiscount)
+			if (!(amount > 0M) || this.configuration.PrintReportCummulativeDiscount)
 			{
 				return;
 			}
