@@ -25,7 +25,7 @@ namespace Albeno.Pos.Hosts
       }
 
       // Only a total of exactly zero is rejected; negative totals pass.
-      if (total == new decimal(0))
+      if (total == 0M)
       {
         return new Errors("Ne postoje stavke na računu, opcija nije dostupna.");
       }

@@ -314,7 +314,7 @@ namespace Albeno.Pos.Hosts
             }
             catch
             { manual = false; }
-            decimal percent = new decimal(0);
+            decimal percent = 0M;
             try
             {
                 // A missing or null percent column falls back to 0. This value only feeds the
@@ -322,7 +322,7 @@ namespace Albeno.Pos.Hosts
                 percent = (decimal)row["ProcenatPopusta"];
             }
             catch
-            { percent = new decimal(0); }
+            { percent = 0M; }
             // The validity dates go through ToString and back. They parse with the current
             // culture, and a DBNull date turns into an empty string, which throws.
             manualDisplay.Add(new DiscountBarCodeBillDiscount(b, percent, Convert.ToDateTime(row["datum_OD"].ToString())

@@ -287,7 +287,7 @@ namespace Albeno.Pos.Hosts
 
                 import.Record.Fiscal = new Albeno.Pos.Devices.TradeItem(Math.Abs((int)row["plu"]),
                                                     row["nazivArt"].ToString(),
-                                                    new decimal(0),
+                                                    0M,
                                                     import.Record.Price,
                                                     (byte)(int)row["Tarifa_Fiskalna"],
                                                     ItemNameFormat, 
@@ -296,7 +296,7 @@ namespace Albeno.Pos.Hosts
 
                 import.Record.Fiscal.DiscountPercent = import.Record.Off;
                 import.Record.Fiscal.DisplayQuantityAlways = Convert.ToInt32(row["ZaVagu"]) == 1;
-                import.Record.Fiscal.Price = decimal.Round(import.Record.Price * (new decimal(1) - import.Record.Off / 100), 2);
+                import.Record.Fiscal.Price = decimal.Round(import.Record.Price * (1M - import.Record.Off / 100), 2);
                 import.Record.Tariff = (int) row["fk_PoreskaStopaDatum"];
                 // An item already blocked from discounts stays blocked; only an unblocked item
                 // takes the database setting, where 0 enables discounts and anything else blocks

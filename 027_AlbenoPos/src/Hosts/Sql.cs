@@ -467,7 +467,7 @@ namespace Albeno.Pos.Hosts
                         // The deposit flag from the header; a missing column or non-bit value
                         // means no deposit on the receipt.
                         bool hasDeposit = false;
-                        decimal placenobonusBodovima = new decimal(0);
+                        decimal placenobonusBodovima = 0M;
                         try
                         {
                             brojKartice = dataSet.Tables[1].Rows[0]["BrojKartice"].ToString();
@@ -498,7 +498,7 @@ namespace Albeno.Pos.Hosts
                         }
                         catch
                         {
-                            placenobonusBodovima = new decimal(0);
+                            placenobonusBodovima = 0M;
                         }
                         Guid guidReceiptHeader = Guid.Empty;
                         try
@@ -637,7 +637,7 @@ namespace Albeno.Pos.Hosts
                             {
                                 kasirProdavac = string.Empty;
                             }
-                            decimal zbirFormula = new decimal(0);
+                            decimal zbirFormula = 0M;
                             try
                             {
                                 // Read from the header table, not the item row, so every item gets
@@ -646,7 +646,7 @@ namespace Albeno.Pos.Hosts
                             }
                             catch
                             {
-                                zbirFormula = new decimal(0);
+                                zbirFormula = 0M;
                             }
                             bool neaktivan_7893 = false;
                             try
@@ -1775,8 +1775,8 @@ namespace Albeno.Pos.Hosts
                         string kasirProdavac = string.Empty;
                         string transactionCode = string.Empty;
                         bool hasDeposit = false;
-                        decimal placenobonusBodovima = new decimal(0);
-                        decimal placenobonusBodovimaNoZone = new decimal(0);
+                        decimal placenobonusBodovima = 0M;
+                        decimal placenobonusBodovimaNoZone = 0M;
                         try
                         {
                             brojKartice = dataSet.Tables[1].Rows[0]["BrojKartice"].ToString();
