@@ -100,7 +100,7 @@ namespace Albeno.Pos.UI.Controls
                 // untouched.
                 BackCollection backsCopy = BackCollection.DeepClone<BackCollection>(this._List);
 
-                if (backsCopy != null && backsCopy.Total > new decimal(0))
+                if (backsCopy != null && backsCopy.Total > 0M)
                 {
                     foreach (Back back in backsCopy)
                     {

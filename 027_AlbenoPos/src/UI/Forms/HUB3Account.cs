@@ -150,11 +150,11 @@ namespace Albeno.Pos.UI.Forms
                 try
                 {
                     // Missing response data, or a failure reading the fee, gives a fee of zero.
-                    amountReimbursementCash = (this.hub3AccountReceived == null) ? new decimal(0) : this.hub3AccountReceived.AmountReimbursementCash;
+                    amountReimbursementCash = (this.hub3AccountReceived == null) ? 0M : this.hub3AccountReceived.AmountReimbursementCash;
                 }
                 catch
                 {
-                    amountReimbursementCash = new decimal(0);
+                    amountReimbursementCash = 0M;
                 }
                 return amountReimbursementCash;
             }

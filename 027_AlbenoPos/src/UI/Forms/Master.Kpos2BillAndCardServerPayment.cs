@@ -81,12 +81,12 @@ namespace Albeno.Pos.UI.Forms
       // less returns 0.
       if (getCountDiscountParameters.IsMade == false)
       {
-        decimal p = new Decimal(0);
+        decimal p = 0M;
          using (StartLifePayment sl = new StartLifePayment(buffer, totalReceipt))
           {
               sl.ShowDialog(this);
               p = sl.TotalAmount;
-            getCountDiscountParameters.Count = new Decimal(0);
+            getCountDiscountParameters.Count = 0M;
             if (sl.DialogResult != DialogResult.OK)
             {
               if (Logger.Log.IsInfoEnabled)

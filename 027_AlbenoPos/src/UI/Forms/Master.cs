@@ -371,7 +371,7 @@ namespace Albeno.Pos.UI.Forms {
 
             // The card identifier goes into receipt recovery; DeactivateLoyalty writes an empty
             // identifier in its place.
-            Host.ReceiptRecover(host.User.Point.Receipt, identifier, string.Empty, string.Empty, new decimal(0), 11, host.ConnectionString, -1);
+            Host.ReceiptRecover(host.User.Point.Receipt, identifier, string.Empty, string.Empty, 0M, 11, host.ConnectionString, -1);
         }
         /// <summary>
         /// Clears the card from every holder: coupons, modifiers, cards-server result, carder,
@@ -388,7 +388,7 @@ namespace Albeno.Pos.UI.Forms {
             receiptsMaster.LoyaltyCustomerIdentifier = null;
             loyaltyCardValidator.DeactivateLoyaltyCardResponse();
 
-            Host.ReceiptRecover(host.User.Point.Receipt, string.Empty, string.Empty, string.Empty, new decimal(0), 11, host.ConnectionString, -1);
+            Host.ReceiptRecover(host.User.Point.Receipt, string.Empty, string.Empty, string.Empty, 0M, 11, host.ConnectionString, -1);
             receiptsMaster.Invalidate();
         }
         /// <summary>
@@ -685,7 +685,7 @@ namespace Albeno.Pos.UI.Forms {
             ResetBillDiscountChoice();
             EmbassyNonFiscalReset();
             documentOnReceipt = new DocumentOnReceiptNone();
-            Host.ReceiptRecover(host.User.Point.Receipt, "", string.Empty, string.Empty, new decimal(0), 27, host.ConnectionString, -1);
+            Host.ReceiptRecover(host.User.Point.Receipt, "", string.Empty, string.Empty, 0M, 27, host.ConnectionString, -1);
             buttonDiscount.Enabled = false;
             // Receipt modifiers are refreshed only when RefreshOnDiscounts is exactly 1.
             if(host.User.Point.StaticItems.GetInteger(StaticItemType.RefreshOnDiscounts) == 1) {

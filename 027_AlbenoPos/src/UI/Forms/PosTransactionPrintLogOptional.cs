@@ -432,7 +432,7 @@ namespace Albeno.Pos.UI.Forms
                 return;
             }
 
-            decimal amount = new decimal(0);
+            decimal amount = 0M;
             string asd = OnCardTypeSelection();
 
             try
@@ -444,7 +444,7 @@ namespace Albeno.Pos.UI.Forms
             }
             catch
             {
-                amount = new decimal(0);
+                amount = 0M;
             }
 
             PosTransactionPrintLogParameters p = new PosTransactionPrintLogParameters(tid,

@@ -21,7 +21,7 @@ namespace Albeno.Pos.UI.Forms
     {
         private readonly LoyaltyCardInfoResponceVoucher voucher;        
         
-        private decimal amountToCheck = new decimal(500);
+        private decimal amountToCheck = 500M;
         private string message = Strings.List[874];
         internal VoucerValueDialogBriteRa(LoyaltyCardInfoResponceVoucher voucher)
         {
