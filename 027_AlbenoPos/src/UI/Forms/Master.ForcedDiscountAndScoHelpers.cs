@@ -32,7 +32,7 @@ namespace Albeno.Pos.UI.Forms
       }
       catch
       {
-        discountForcedConfiguration = (DiscountForcedConfiguration) null;
+        discountForcedConfiguration = null;
       }
       // A form-sized panel covers the screen. It is brought to the front again after each dialog
       // closes and removed by RemoveControl on every exit.
@@ -114,7 +114,7 @@ namespace Albeno.Pos.UI.Forms
             // The percentage prompt appears only with two or more choices.
             if (discountForcedConfiguration.ProcentiPopusta != null && discountForcedConfiguration.ProcentiPopusta.Count > 1)
             {
-              using (ForcedDiscountPercentage percentageDialog = new ForcedDiscountPercentage((IEnumerable<DiscountForcedPercentageConfiguration>) discountForcedConfiguration.ProcentiPopusta, Strings.List[620] + " (" + discountForcedConfiguration.RazlogNaziv + ")", receiptItem.Fiscal.NameItemScreenDisplay))
+              using (ForcedDiscountPercentage percentageDialog = new ForcedDiscountPercentage(discountForcedConfiguration.ProcentiPopusta, Strings.List[620] + " (" + discountForcedConfiguration.RazlogNaziv + ")", receiptItem.Fiscal.NameItemScreenDisplay))
               {
                 percentageDialog.ShowDialog(this);
                 coverPanel.BringToFront();
@@ -453,7 +453,7 @@ namespace Albeno.Pos.UI.Forms
           this.ILoyaltySuperCardRedeemOffer.Deactivate(true);
         return this.unusedBarcodeChoice;
       }
-      IUnusedBarcodesPolicy unusedBarcodesPolicy = (IUnusedBarcodesPolicy) new AutoApproveUnusedBarcodesPolicy();
+      IUnusedBarcodesPolicy unusedBarcodesPolicy = new AutoApproveUnusedBarcodesPolicy();
       this.unusedBarcodesChecked = true;
       this.unusedBarcodeChoice = unusedBarcodesPolicy.UnusedBarcodeChoice(new List<UnusedBarcode>());
       return this.unusedBarcodeChoice;
@@ -504,12 +504,12 @@ namespace Albeno.Pos.UI.Forms
           // to null, so the rest of the session runs without it.
           Message.Show(this, Strings.List[0], Strings.List[469], Strings.List[485], this.textInputStart.Location);
           this.posTerminal.Disconnect();
-          this.posTerminal = (IPosTerminal) null;
+          this.posTerminal = null;
         }
       }
       // The validator is created before the redeem offer, which takes it as an argument.
       this.loyaltyCardValidator = new LoyaltyCardValidatorFactory(this, this.host, this.posConfiguration.Printer, this.fiscal.OnLineFiscalization, this.shortcutsMaster).Create(this.host.User.Point.Sector.LoyaltyCard);
-      this.cardsServerResult = (ICardsServerResult) null;
+      this.cardsServerResult = null;
       this.receiptModifiersManager.Deactivate();
       this.loyaltyCardValidator.DeactivateLoyaltyCardResponse();
       this.ILoyaltySuperCardRedeemOffer = LoyaltyRedeemOfferFactory.Create(this.host.User.Point.Sector.LoyaltyCard, this, this.host, this.loyaltyCardValidator);
@@ -550,10 +550,10 @@ namespace Albeno.Pos.UI.Forms
       this.promptMaster.MaximalLength = this.specials.MaximalLength;
       this.AllowLetterLowerCase = this.specials.AllowLetterLowerCase;
       this.VReceiptConfiguration = VReceiptConfigurationFactory.Create(this.host, this.posConfiguration, this);
-      this.packaging = (IPackaging) new PackagingNone();
-      this.logOnPos = (ILogOnPos) new LogOnPosNone();
+      this.packaging = new PackagingNone();
+      this.logOnPos = new LogOnPosNone();
       this.fiscalWriterManager = new FiscalWriterManagerFactory().Create(FiscalWriterType.PrintBarCodeExitOnSco, this.fiscal, this.host, this.posConfiguration);
-      this.oldSessionCheck = (IOldSessionCheck) new OldSessionCheck(this.host);
+      this.oldSessionCheck = new OldSessionCheck(this.host);
       Errors errors = this.oldSessionCheck.Validate();
       if (errors != null)
       {
@@ -626,7 +626,7 @@ namespace Albeno.Pos.UI.Forms
       this.pageStart.SendToBack();
       this.ResetGlobalReceiptModifiers();
       this.ResetReceiptModifiers();
-      this.loyaltyButtonChoiceModifier = (ILoyaltyButtonChoiceModifier) new LoyaltyButtonChoiceModifier(this.host);
+      this.loyaltyButtonChoiceModifier = new LoyaltyButtonChoiceModifier(this.host);
       this.buttonLoyalty.Visible = this.loyaltyButtonChoiceModifier.ButtonVisible;
       this.buttonLoyalty.Enabled = this.loyaltyButtonChoiceModifier.ButtonVisible;
       this.cardInfoStartLife = Albeno.Pos.StartLife.StartLifeManageFactory.Create(this.host, this.shortcutsMaster);
