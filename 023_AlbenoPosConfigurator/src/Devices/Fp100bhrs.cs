@@ -364,17 +364,17 @@ namespace Albeno.Pos.Configurator.Devices
 
 		public Errors SetBytes (byte[] bytes)
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors SetTime ()
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Time (ref DateTime date)
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Detects (Fiscals.Detects detects)
@@ -428,7 +428,7 @@ namespace Albeno.Pos.Configurator.Devices
 						// The last two characters of the version are replaced by a fixed suffix
 						// after the version check has passed.
 						detects.Version = detects.Version.Substring (0, detects.Version.Length - 2) + "БХ";
-						return (Errors)null;
+						return null;
 					} catch {
 					}
 					return new Errors ((ushort)25u);
@@ -441,22 +441,22 @@ namespace Albeno.Pos.Configurator.Devices
 
 		public Errors Document ()
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Document (string buffer)
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Document (Fiscals.Opens opens)
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Document (Fiscals.Opens opens, StringCollection buffer)
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Record (int ptr)
@@ -479,7 +479,7 @@ namespace Albeno.Pos.Configurator.Devices
 			if ((_Flags[0] & 0x20) != 0) {
 				return new Errors ((ushort)((_Flags[2] & 0x01) != 0 ? 30u : 31u));
 			}
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Record (int start, int end)
@@ -512,7 +512,7 @@ namespace Albeno.Pos.Configurator.Devices
 			if ((_Flags[0] & 0x20) != 0) {
 				return new Errors ((ushort)((_Flags[2] & 0x01) != 0 ? 30u : 31u));
 			}
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Record (Fiscals.Record record)
@@ -547,7 +547,7 @@ namespace Albeno.Pos.Configurator.Devices
 					record.Name = Maps (values[5]);
 					record.Price = decimal.Parse (values[3], Formats.Digits.Neutral);
 					record.Tariff = Tariffs (values[2][0]);
-					return (Errors)null;
+					return null;
 				} catch {
 				}
 				return new Errors ((ushort)25u);
@@ -582,7 +582,7 @@ namespace Albeno.Pos.Configurator.Devices
 					records.Name = int.Parse (values[0], Formats.Digits.Neutral);
 					records.Capacity = int.Parse (values[1], Formats.Digits.Neutral);
 					records.Count = int.Parse (values[2], Formats.Digits.Neutral);
-					return (Errors)null;
+					return null;
 				} catch {
 				}
 				return new Errors ((ushort)25u);
@@ -592,7 +592,7 @@ namespace Albeno.Pos.Configurator.Devices
 
 		public Errors Record (ref List<object> records, byte id, string content)
 		{
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Report (bool all)
@@ -616,7 +616,7 @@ namespace Albeno.Pos.Configurator.Devices
 			if ((_Flags[0] & 0x20) != 0) {
 				return new Errors ((ushort)((_Flags[2] & 0x01) != 0 ? 30u : 31u));
 			}
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors ReportX (bool partial)
@@ -640,7 +640,7 @@ namespace Albeno.Pos.Configurator.Devices
 			if ((_Flags[0] & 0x20) != 0) {
 				return new Errors ((ushort)((_Flags[2] & 0x01) != 0 ? 30u : 31u));
 			}
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors ReportZ ()
@@ -665,7 +665,7 @@ namespace Albeno.Pos.Configurator.Devices
 			if ((_Flags[0] & 0x20) != 0) {
 				return new Errors ((ushort)((_Flags[2] & 0x01) != 0 ? 30u : 31u));
 			}
-			return (Errors)null;
+			return null;
 		}
 
 		public Errors Start (Serials.Port port)
@@ -706,7 +706,7 @@ namespace Albeno.Pos.Configurator.Devices
 							timeouts.WriteTotalTimeoutMultiplier = 100;
 							timeouts.WriteTotalTimeoutConstant = 10000;
 							if (Serials.SetCommTimeouts (_Port, ref timeouts)) {
-								return (Errors)null;
+								return null;
 							}
 						}
 					}
@@ -739,7 +739,7 @@ namespace Albeno.Pos.Configurator.Devices
 			if ((_Flags[0] & 0x20) != 0) {
 				return new Errors ((ushort)((_Flags[2] & 0x01) != 0 ? 30u : 31u));
 			}
-			return (Errors)null;
+			return null;
 		}
 
 		public void Stop ()
@@ -780,7 +780,7 @@ namespace Albeno.Pos.Configurator.Devices
 					tariffs.Used[i] = values[1][i] == '1';
 					tariffs.Tariff[i] = decimal.Parse (values[i + 2], Formats.Digits.Neutral);
 				}
-				return (Errors)null;
+				return null;
 			} catch {
 			}
 			return new Errors ((ushort)25u);
