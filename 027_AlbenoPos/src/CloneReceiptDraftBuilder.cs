@@ -4,6 +4,7 @@ using Albeno.Pos.Formats;
 using Albeno.Pos.ProfitApp;
 
 using Albeno.Commons.Binary;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos {
     /// <summary>
@@ -106,14 +107,14 @@ namespace Albeno.Pos {
                         item.OriginalPrice = receiptItem.Fiscal.OriginalPrice;
                         item.DiscountPercent = record.DiscountPercent != 0 ? record.DiscountPercent : receiptItem.DiscountPercent;
                         // AC model 99 is used to create sale
-                        if (record.AcModel == 99) {
+                        if (record.AcModel == (int)FiscalRecordModifierType.OnlinePrice) {
                             // Works the percent back from the prices; e.g. original 200 and price
                             // 150 gives 100 - 150*100/200 = 25. An original price of zero would
                             // divide by zero.
                             item.DiscountPercent = 100 - receiptItem.Fiscal.Price * 100 / receiptItem.Fiscal.OriginalPrice;
                         }
                         // Rabata za pakete
-                        if (item.OriginOff == 99) {
+                        if (item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice) {
                             item.PersistDiscount = true;
                             item.DiscountId = 0;
                             item.DiscountPercent = receiptItem.DiscountPercent;

@@ -5,6 +5,7 @@ using Albeno.Pos.Configuration;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.Discounts
 {
@@ -141,7 +142,7 @@ namespace Albeno.Pos.Discounts
 			int value = 0;
 			foreach (DraftItem draftItem in draft.Items)
 			{
-				if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != 99 && !draftItem.LoyaltyCardNumberDiscountApplied && draftItem.Ptr == tradeItemId && draftItem.DateUser==DateTime.MinValue)
+				if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !draftItem.LoyaltyCardNumberDiscountApplied && draftItem.Ptr == tradeItemId && draftItem.DateUser==DateTime.MinValue)
 				{
 					if (draftItem.OriginOff == 0 || IsAllowedDiscountOnRegulaDiscount(draftItem, false))
 					{
@@ -193,7 +194,7 @@ namespace Albeno.Pos.Discounts
 					{
 						if (draftItem.OriginOff == 0 || IsAllowedDiscountOnRegulaDiscount(draftItem, true))
 						{
-							if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != 99 && !draftItem.LoyaltyCardNumberDiscountApplied)
+							if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !draftItem.LoyaltyCardNumberDiscountApplied)
 							{
 								// The block type only excludes lines when the unit enables it.
 								if (!host.User.Point.Sector.Unit.UseDiscountBlockType || draftItem.DiscountBlockType == 0)

@@ -2,6 +2,7 @@ using System.Collections.Specialized;
 using System.Collections.Generic;
 using System;
 using Albeno.Pos.Hosts;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.Discounts
 {
@@ -227,7 +228,7 @@ namespace Albeno.Pos.Discounts
                         // receive the discount.
                         if (draftItem.OriginOff == 0 || DiscountExceptionManager.AllowDiscountOnRegularDiscountZeroPercent(draftItem))
                         {
-                            if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != 99 && !draftItem.LoyaltyCardNumberDiscountApplied)
+                            if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !draftItem.LoyaltyCardNumberDiscountApplied)
                             {
                                 if (!host.User.Point.Sector.Unit.UseDiscountBlockType || draftItem.DiscountBlockType == 0)
                                 {

@@ -6,6 +6,7 @@ using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.Discounts
 {
@@ -191,7 +192,7 @@ namespace Albeno.Pos.Discounts
                 // Items with a forced discount, origin 99, another loyalty discount (unless
                 // stacking is allowed), this same discount already, or a user date are skipped, so
                 // a coupon cannot land twice on one line.
-                if (!item.ForcedDiscountApplied && item.OriginOff != 99)
+                if (!item.ForcedDiscountApplied && item.OriginOff != (int)FiscalRecordModifierType.OnlinePrice)
                 {
                     if (!item.LoyaltyCardNumberDiscountApplied || this.discount.AllowDiscountOnRegularDiscount)
                     {

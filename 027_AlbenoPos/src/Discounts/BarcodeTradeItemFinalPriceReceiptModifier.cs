@@ -195,7 +195,7 @@ namespace Albeno.Pos.Discounts
 
             foreach (DraftItem item in draft.Items)
             {                
-                    if (item.ForcedDiscountApplied || item.OriginOff == 99)
+                    if (item.ForcedDiscountApplied || item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice)
                     {
                         continue;
                     }
@@ -292,7 +292,7 @@ namespace Albeno.Pos.Discounts
 
                 // These filters mirror Validate, so an item is changed here only if it would have
                 // passed there.
-                if (item.ForcedDiscountApplied || item.OriginOff == 99)
+                if (item.ForcedDiscountApplied || item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice)
                 {
                     continue;
                 }

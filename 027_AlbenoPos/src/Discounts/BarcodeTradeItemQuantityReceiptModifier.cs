@@ -5,6 +5,7 @@ using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.UI;
 using log4net;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.Discounts
 {
@@ -140,7 +141,7 @@ namespace Albeno.Pos.Discounts
 					{
 						if (((draftItem.OriginOff == 0) && (draftItem.DiscountBlockType == 0)) || IsAllowedDiscountOnRegulaDiscount(draftItem))
 						{
-							if (discountItem.Quantity > 0 && draftItem.ForcedDiscountApplied != true && draftItem.OriginOff != 99)
+							if (discountItem.Quantity > 0 && draftItem.ForcedDiscountApplied != true && draftItem.OriginOff != (int)FiscalRecordModifierType.OnlinePrice)
 							{
 								if (draftItem.LoyaltyCardNumberDiscountApplied == false || discount.AllowDiscountOnRegularDiscount)
 								{
@@ -214,7 +215,7 @@ namespace Albeno.Pos.Discounts
 				{
 					continue;
 				}
-				if (!(discountItem.Quantity > 0 && draftItem.ForcedDiscountApplied != true && draftItem.OriginOff != 99))
+				if (!(discountItem.Quantity > 0 && draftItem.ForcedDiscountApplied != true && draftItem.OriginOff != (int)FiscalRecordModifierType.OnlinePrice))
 				{
 					continue;
 				}

@@ -5,6 +5,7 @@ using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.LoyaltyWeb;
 using Albeno.Pos.UI;
+using Albeno.Pos.Devices.ThermalPrinter;
 using Logger = Albeno.Pos.Logger;
 
 namespace Albeno.Pos.Discounts
@@ -157,7 +158,7 @@ namespace Albeno.Pos.Discounts
                 if (item.ForcedDiscountApplied) continue;
                 // Lines with OriginOff 99 are always skipped, even when discounts on regular
                 // discounts are allowed.
-                if (item.OriginOff == 99) continue;
+                if (item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice) continue;
                 if (item.LoyaltyCardNumberDiscountApplied && !discount.AllowDiscountOnRegularDiscount)
                     continue;
 

@@ -39,7 +39,7 @@ namespace Albeno.Pos.Discounts
                 {
                     // Items with a forced discount, an origin discount of 99 or a loyalty card
                     // number discount are skipped and use up none of the quota.
-                    if (!item.ForcedDiscountApplied && item.OriginOff != 99 && !item.LoyaltyCardNumberDiscountApplied)
+                    if (!item.ForcedDiscountApplied && item.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !item.LoyaltyCardNumberDiscountApplied)
                     {
                         decimal currectOriginalPrice = 0, off = 0;
 

@@ -42,7 +42,7 @@ namespace Albeno.Pos.Discounts
         foreach (DraftItem item in items)
         {
           // ne diramo artikle na koje je vec primijenjen popust
-          if (item.ForcedDiscountApplied || item.OriginOff == 99 || item.LoyaltyCardNumberDiscountApplied)
+          if (item.ForcedDiscountApplied || item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice || item.LoyaltyCardNumberDiscountApplied)
             continue;
 
           // A line bigger than the remaining quantity is split so only the needed units get the

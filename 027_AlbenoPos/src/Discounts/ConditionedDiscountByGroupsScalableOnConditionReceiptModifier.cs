@@ -3,6 +3,7 @@ using System;
 namespace Albeno.Pos.Discounts
 {
   using Albeno.Pos.Hosts;
+  using Albeno.Pos.Devices.ThermalPrinter;
 
   /// <summary>
   /// Applies one percent from a quantity scale to every matching line, picked by the total
@@ -76,7 +77,7 @@ namespace Albeno.Pos.Discounts
           continue;
 
         // ne diramo artikle na koje je vec primijenjen popust
-        if (draftItem.ForcedDiscountApplied || draftItem.OriginOff == 99 || draftItem.LoyaltyCardNumberDiscountApplied)
+        if (draftItem.ForcedDiscountApplied || draftItem.OriginOff == (int)FiscalRecordModifierType.OnlinePrice || draftItem.LoyaltyCardNumberDiscountApplied)
           continue;
 
         // When the unit uses discount blocking, any line with a nonzero block type is excluded.

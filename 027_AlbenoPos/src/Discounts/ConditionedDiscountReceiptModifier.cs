@@ -95,7 +95,7 @@ namespace Albeno.Pos.Discounts
     {
       decimal quantity = 0;
       foreach (DraftItem item in draft.Items)
-        if (!item.ForcedDiscountApplied && item.OriginOff != 99 && !item.LoyaltyCardNumberDiscountApplied
+        if (!item.ForcedDiscountApplied && item.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !item.LoyaltyCardNumberDiscountApplied
           && item.Ptr == tradeItemId && ((item.Count - (int)item.Count) == 0))
         {
           quantity += (int)item.Count;
@@ -115,7 +115,7 @@ namespace Albeno.Pos.Discounts
 
       foreach (DraftItem item in draft.Items)
       {
-        if (item.ForcedDiscountApplied || item.OriginOff == 99 || item.LoyaltyCardNumberDiscountApplied)
+        if (item.ForcedDiscountApplied || item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice || item.LoyaltyCardNumberDiscountApplied)
           continue;
 
         // Applications limited both by the condition count and by how many discount-quantity sets

@@ -2,6 +2,7 @@ using System;
 using Albeno.Pos.Discounts;
 using Albeno.Pos.Hosts;
 using Albeno.Pos.UI;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.Discounts
 {
@@ -97,7 +98,7 @@ namespace Albeno.Pos.Discounts
                     // These filters must stay the same as the ones in CalculateTotalDiscount, or
                     // the amount taken off the total would not match the prices written on the
                     // lines.
-                    if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != 99 && !draftItem.LoyaltyCardNumberDiscountApplied
+                    if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !draftItem.LoyaltyCardNumberDiscountApplied
                         && draftItem.Ptr == item.Id && draftItem.Count > 0 && draftItem.DateUser == DateTime.MinValue)
                     {
                         if (draftItem.OriginOff == 0 || DiscountExceptionManager.AllowDiscountOnRegularDiscountZeroPercent(draftItem))
@@ -228,7 +229,7 @@ namespace Albeno.Pos.Discounts
             {
                 foreach (TradeItem item in discount.TradeItems)
                 {
-                    if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != 99 && !draftItem.LoyaltyCardNumberDiscountApplied
+                    if (!draftItem.ForcedDiscountApplied && draftItem.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !draftItem.LoyaltyCardNumberDiscountApplied
                         && draftItem.Ptr == item.Id)
                     {
                         total += draftItem.Price * draftItem.Count;

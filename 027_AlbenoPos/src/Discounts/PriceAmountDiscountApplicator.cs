@@ -1,3 +1,5 @@
+using Albeno.Pos.Devices.ThermalPrinter;
+
 namespace Albeno.Pos.Discounts
 {
 	internal class PriceAmountDiscountApplicator : IDiscountApplicator
@@ -13,7 +15,7 @@ namespace Albeno.Pos.Discounts
 			{
 				return 0;
 			}
-			if (item.OriginOff == 99)
+			if (item.OriginOff == (int)FiscalRecordModifierType.OnlinePrice)
 			{
 				return 0;
 			}

@@ -68,7 +68,7 @@ namespace Albeno.Pos.Discounts
 
 			foreach (ReceiptItem receiptItem in receipt.Items)
 			{
-				if (!ReceiptItemStatusManager.SkipReceiptItem(receiptItem) && !receiptItem.ForcedDiscountApplied && !receiptItem.LoyaltyCardNumberDiscountApplied && receiptItem.AcModel != 99)
+				if (!ReceiptItemStatusManager.SkipReceiptItem(receiptItem) && !receiptItem.ForcedDiscountApplied && !receiptItem.LoyaltyCardNumberDiscountApplied && receiptItem.AcModel != (int)FiscalRecordModifierType.OnlinePrice)
 				{
 					DiscountParameters loyaltyDiscount = GetLoyaltyDiscount(receiptItem);
 					if (loyaltyDiscount != null)
@@ -314,7 +314,7 @@ namespace Albeno.Pos.Discounts
 				{
 					if (current.DiscountOrigin != 1)
 					{
-						if (current.AcModel != 99)
+						if (current.AcModel != (int)FiscalRecordModifierType.OnlinePrice)
 						{
 							if (current.Fiscal.Price != current.Record.Discount.Price || current.Record.DiscountId != current.Record.Discount.Id)
 							{

@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using Albeno.Pos.Formats;
 using Albeno.Pos.Hosts;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.Discounts
 {
@@ -125,7 +126,7 @@ namespace Albeno.Pos.Discounts
                     {
                         if ((resultQuantity > 0)
                             && !item.ForcedDiscountApplied
-                            && item.OriginOff != 99
+                            && item.OriginOff != (int)FiscalRecordModifierType.OnlinePrice
                             && (!item.LoyaltyCardNumberDiscountApplied || discount.AllowDiscountOnRegularDiscount)
                             )
                         {
@@ -201,7 +202,7 @@ namespace Albeno.Pos.Discounts
                     {
                         if ((resultQuantity > 0)
                             && !item.ForcedDiscountApplied
-                            && item.OriginOff != 99
+                            && item.OriginOff != (int)FiscalRecordModifierType.OnlinePrice
                             && (!item.LoyaltyCardNumberDiscountApplied || discount.AllowDiscountOnRegularDiscount)
                             )
                         {

@@ -14,6 +14,7 @@ using System.Drawing;
 using Point = System.Drawing.Point;
 using System.Net;
 using System.Windows.Forms;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.LoyaltyWeb {
     /// <summary>
@@ -333,7 +334,7 @@ namespace Albeno.Pos.LoyaltyWeb {
                 // Items are sent only when the user date year is 2000 or earlier and the item has
                 // no forced discount, no origin 99 and no protected price; all are sent with zero
                 // points.
-                if (item.DateUser.Year <= 2000 && !item.ForcedDiscountApplied && item.OriginOff != 99 && !item.ProtectedPrice) {
+                if (item.DateUser.Year <= 2000 && !item.ForcedDiscountApplied && item.OriginOff != (int)FiscalRecordModifierType.OnlinePrice && !item.ProtectedPrice) {
                     StavkeRacuna.Add(new StavkeRacuna() { Price = item.Fiscal.Price, Bodovi = 0, FlagZaPopustSaKase = item.ForcedDiscountApplied, IdArtikal = item.Ptr, Quantity = item.Count });
                 }
             }

@@ -20,6 +20,7 @@ using System.Linq;
 using Albeno.Pos.ProfitApp;
 using log4net;
 using Newtonsoft.Json;
+using Albeno.Pos.Devices.ThermalPrinter;
 
 namespace Albeno.Pos.UI.Controls
 {
@@ -764,7 +765,7 @@ namespace Albeno.Pos.UI.Controls
                             receiptItem.Record = _record;
                             // Lines with AcModelOrigin 99 are never marked for accumulation, so
                             // later scans of them always create new lines.
-                            receiptItem.Accumulate = receiptItem.AcModelOrigin != 99;
+                            receiptItem.Accumulate = receiptItem.AcModelOrigin != (int)FiscalRecordModifierType.OnlinePrice;
                             this.receipt.Items.Add(receiptItem);
                             if (manual)
                             {
@@ -1783,14 +1784,14 @@ namespace Albeno.Pos.UI.Controls
                             itemD.DiscountId = record.DiscountId;
                             itemD.OriginalPrice = receiptItem.Fiscal.OriginalPrice;
                             itemD.DiscountPercent = record.DiscountPercent != 0 ? record.DiscountPercent : receiptItem.DiscountPercent;
-                            if (record.AcModel == 99)
+                            if (record.AcModel == (int)FiscalRecordModifierType.OnlinePrice)
                             {
                                 // For action 99 the percentage is derived from the prices.
                                 // Example: original 20.00, price 15.00 gives 25%. An OriginalPrice
                                 // of 0 throws.
                                 itemD.DiscountPercent = 100m - ((receiptItem.Fiscal.Price * 100m) / receiptItem.Fiscal.OriginalPrice);
                             }
-                            if (itemD.OriginOff == 99)
+                            if (itemD.OriginOff == (int)FiscalRecordModifierType.OnlinePrice)
                             {
                                 itemD.PersistDiscount = true;
                                 itemD.DiscountId = 0; 
@@ -2088,7 +2089,7 @@ namespace Albeno.Pos.UI.Controls
             bool apply = false;
             if (IS_Enabled)
             {
-                if (current != -1 && ReceiptItemStatusManager.CheckReceiptItemStatusType(receipt.Items[current], ReceiptItemStatusType.Item) && !receipt.Items[current].ForcedDiscountApplied && receipt.Items[current].AcModelOrigin != 99 
+                if (current != -1 && ReceiptItemStatusManager.CheckReceiptItemStatusType(receipt.Items[current], ReceiptItemStatusType.Item) && !receipt.Items[current].ForcedDiscountApplied && receipt.Items[current].AcModelOrigin != (int)FiscalRecordModifierType.OnlinePrice 
                     && receipt.Items[current].Record.DiscountBlockType == 0)
                 {
                     apply = ApplyDiscount(off, receipt.Items[current]);
@@ -2108,7 +2109,7 @@ namespace Albeno.Pos.UI.Controls
                 receipt.OffUser = off;
                 foreach (ReceiptItem item in receipt.Items)
                 {
-                    if (ReceiptItemStatusManager.CheckReceiptItemStatusType(item, ReceiptItemStatusType.Item) && !item.ForcedDiscountApplied && item.AcModelOrigin != 99 && item.Record.DiscountBlockType == 0 && ApplyDiscount(off, item))
+                    if (ReceiptItemStatusManager.CheckReceiptItemStatusType(item, ReceiptItemStatusType.Item) && !item.ForcedDiscountApplied && item.AcModelOrigin != (int)FiscalRecordModifierType.OnlinePrice && item.Record.DiscountBlockType == 0 && ApplyDiscount(off, item))
                     {
                         apply = true;
                     }
@@ -2528,7 +2529,7 @@ namespace Albeno.Pos.UI.Controls
                 {
                     prefix = "◊  ";
                 }
-                if (receiptItem.AcModelOrigin == 99)
+                if (receiptItem.AcModelOrigin == (int)FiscalRecordModifierType.OnlinePrice)
                 {
                     prefix = "✤  ";
                 }

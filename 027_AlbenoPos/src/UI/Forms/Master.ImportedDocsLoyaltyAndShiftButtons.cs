@@ -17,6 +17,7 @@ using Albeno.Pos.StartLife;
 using Albeno.Pos.UtilityBillPayment;
 using Albeno.Pos.UI;
 using Albeno.Pos.UI.Controls;
+using Albeno.Pos.Devices.ThermalPrinter;
 using Point = System.Drawing.Point;
 
 namespace Albeno.Pos.UI.Forms
@@ -586,7 +587,7 @@ namespace Albeno.Pos.UI.Forms
                     // restored only for items whose discount came from the loyalty card and whose
                     // price differs from the base discount.
                     if (!item.ForcedDiscountApplied)
-                    if (item.AcModelOrigin != 99)
+                    if (item.AcModelOrigin != (int)FiscalRecordModifierType.OnlinePrice)
                     if (item.LoyaltyCardNumberDiscountApplied)
                     if (item.Fiscal.Price != item.Record.Discount.Price)
                     {
