@@ -3269,11 +3269,11 @@ namespace Albeno.Pos.UI
         {
             // The ids are checked one by one in this order. Only these three values ever change
             // the table.
-            if( languageId == 4 )
+            if( languageId == (int)Formats.Languages.Serbian )
                 list = list4;
-            else if( languageId == 1 )
+            else if( languageId == (int)Formats.Languages.English )
                 list = list1;
-            else if( languageId == 11 )
+            else if( languageId == (int)Formats.Languages.Macedonian )
                 list = list_MK;
 
         }
