@@ -27,7 +27,7 @@ namespace Albeno.Fiscal.Srb
         /// none.
         /// </summary>
         [JsonIgnore]
-        public bool IsOK
+        public override bool IsOK
         {
             get
             {

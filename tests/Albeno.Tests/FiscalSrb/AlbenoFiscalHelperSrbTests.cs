@@ -43,6 +43,8 @@ namespace Albeno.Tests.FiscalSrb
                 var signed = AlbenoFiscalHelperSrb.SignInvoice(sale, requestId, "sr-Cyrl-RS", Guid.NewGuid());
 
                 Assert.True(signed.IsOK, signed.errorMessage);
+                // Read through a BaseResponse reference, as shared response handling does, IsOK is the response's own.
+                Assert.True(((BaseResponse)signed).IsOK);
                 Assert.Equal(320.99m, signed.totalAmount);
                 Assert.Equal(11.9091m, signed.taxItems.Find(t => t.label == "Е").amount);
                 Assert.Equal(31.665m, signed.taxItems.Find(t => t.label == "Ђ").amount);
