@@ -412,9 +412,9 @@ namespace Albeno.Pos.Agent {
 							}
 						}
 
-						// The new time is saved locally before the server commit.
-						Last2(id, dtLast);
+						// The new time is saved locally only after the server commit.
 						if (trans != null) trans.Commit();
+						Last2(id, dtLast);
 						ret = 0;
 					} catch (Exception e)	{
                         Logger.Log.Warn(string.Format("Cannot perform TaskMSList(). {0}", e.Message), e);
@@ -582,12 +582,12 @@ namespace Albeno.Pos.Agent {
                                     Logger.Log.Debug("First stored procedure has already found the entity designated for transfer.");
                                 }
 
-                                if(Logger.Log.IsDebugEnabled) Logger.Log.DebugFormat("Setting last trasnferred ptr for task id = {0} to {1}", id, last);
-                                // The pointer is saved before the commit, so the next call starts
-                                // after this record.
-                                LastPtr2(id, last);
 								Logger.Log.Debug("Commiting transaction.");
 								if (trans != null) trans.Commit();
+                                if(Logger.Log.IsDebugEnabled) Logger.Log.DebugFormat("Setting last trasnferred ptr for task id = {0} to {1}", id, last);
+                                // The pointer is saved after the commit, so the next call starts
+                                // after this record only once the server holds it.
+                                LastPtr2(id, last);
 								
 								count--;
 							} else {

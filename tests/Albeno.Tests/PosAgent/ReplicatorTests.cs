@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -65,9 +66,9 @@ namespace Albeno.Tests.PosAgent
             return host;
         }
 
-        private static string Live() => Path.Combine(Path.GetTempPath(), "agent-test-" + Guid.NewGuid().ToString("N") + ".json");
+        internal static string Live() => Path.Combine(Path.GetTempPath(), "agent-test-" + Guid.NewGuid().ToString("N") + ".json");
 
-        private static StandIns.SqlServer.SqlServer StandIn(int port, string live)
+        internal static StandIns.SqlServer.SqlServer StandIn(int port, string live)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             return new StandIns.SqlServer.SqlServer(port, Path.Combine(dir, "SqlServerData.json"), Path.Combine(dir, "SqlServerProcedures.map"), live);
@@ -231,6 +232,66 @@ namespace Albeno.Tests.PosAgent
 
             Assert.Equal("Prijava kasira", (string)Assert.Single(Central("LogPosTimeline"))[2]);
             Assert.Empty(Local("pos_LogPosTimeline"));
+        }
+
+        [Fact]
+        public void Job8SendsTheTimelineAgainWhenTheConnectionDropsAtTheCommit()
+        {
+            Assert.Null(agent.Host.LogPosTimeline(1, "Odjava kasira", "LOGOFF", "0", DateTime.Now, null, null, -1));
+            // The agent keeps its time to the second: the push comes in a later second than the row.
+            Thread.Sleep(1000);
+            string central = agent.Replicator.ServerDatabaseServerName;
+            // Centrals of their own, so that the fixture's central keeps only what the other jobs send.
+            string dropped = AgentFixture.Live(), reached = AgentFixture.Live();
+            var first = AgentFixture.StandIn(0, dropped);
+            var second = AgentFixture.StandIn(0, reached);
+            var relay = new TcpListener(IPAddress.Loopback, 0);
+            relay.Start();
+            // The central's connection is cut when the agent asks it to commit (a TDS transaction manager request, type 7).
+            new Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient till = relay.AcceptTcpClient(), server = new TcpClient("127.0.0.1", first.Port))
+                    {
+                        new Thread(() => { try { server.GetStream().CopyTo(till.GetStream()); } catch (Exception) { } }) { IsBackground = true }.Start();
+                        var header = new byte[8];
+                        while (Read(till.GetStream(), header))
+                        {
+                            var body = new byte[(header[2] << 8 | header[3]) - 8];
+                            if (!Read(till.GetStream(), body) || header[0] == 0x0E && BitConverter.ToUInt16(body, BitConverter.ToInt32(body, 0)) == 7) break;
+                            server.GetStream().Write(header, 0, 8);
+                            server.GetStream().Write(body, 0, body.Length);
+                        }
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                agent.Replicator.ServerDatabaseServerName = "127.0.0.1," + ((IPEndPoint)relay.LocalEndpoint).Port;
+                Assert.Equal(new byte[] { 8, 4 }, AgentFixture.Ask(8, 1));
+
+                agent.Replicator.ServerDatabaseServerName = "127.0.0.1," + second.Port;
+                Assert.Equal(new byte[] { 8, 0 }, AgentFixture.Ask(8, 1));
+                Assert.Equal("Odjava kasira", (string)Assert.Single(AgentFixture.Rows(reached, "LogPosTimeline"))[2]);
+            }
+            finally
+            {
+                agent.Replicator.ServerDatabaseServerName = central;
+                relay.Stop();
+                first.Stop();
+                second.Stop();
+                File.Delete(dropped);
+                File.Delete(reached);
+            }
+        }
+
+        private static bool Read(Stream stream, byte[] bytes)
+        {
+            for (int read = 0, n; read < bytes.Length; read += n)
+                if ((n = stream.Read(bytes, read, bytes.Length - read)) <= 0) return false;
+            return true;
         }
 
         [Fact]
