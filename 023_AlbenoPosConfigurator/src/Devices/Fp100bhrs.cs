@@ -17,7 +17,7 @@ namespace Albeno.Pos.Configurator.Devices
 		byte[] _Buffer = new byte[1];
 		AutoResetEvent _EventRead = new AutoResetEvent (false), _EventWrite = new AutoResetEvent (false);
 		byte[] _Flags = new byte[6];
-		Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED (), _OverlappedWrite = new Serials.OVERLAPPED ();
+		Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1], _OverlappedWrite = new Serials.OVERLAPPED[1];
 		char[] _Parser = new char[198];
 		IntPtr _Port = IntPtr.Zero;
 		byte[] _Reader = new byte[215];
@@ -27,8 +27,9 @@ namespace Albeno.Pos.Configurator.Devices
 
 		public Fp100bhrs ()
 		{
-			_OverlappedRead.hEvent = _EventRead.Handle;
-			_OverlappedWrite.hEvent = _EventWrite.Handle;
+			_OverlappedRead[0].hEvent = _EventRead.Handle;
+			_OverlappedWrite[0].hEvent = _EventWrite.Handle;
+			Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
 		}
 
 		/// <summary>
@@ -215,13 +216,13 @@ namespace Albeno.Pos.Configurator.Devices
 		bool Read (int wait)
 		{
 			uint read = 0u;
-			if (Serials.ReadFile (_Port, _Buffer, 1u, ref read, ref _OverlappedRead)) {
+			if (Serials.ReadFile (_Port, _Buffer, 1u, ref read, ref _OverlappedRead[0])) {
 				return read == 1u;
 			}
 			int ec = Marshal.GetLastWin32Error ();
 			if (ec == 0x000003e5) {
 				_EventRead.WaitOne (wait, false);
-				Serials.GetOverlappedResult (_Port, ref _OverlappedRead, ref read, false);
+				Serials.GetOverlappedResult (_Port, ref _OverlappedRead[0], ref read, false);
 				return read == 1u;
 			}
 			return false;
@@ -296,13 +297,13 @@ namespace Albeno.Pos.Configurator.Devices
 		bool Write (int wait)
 		{
 			uint write = 0u;
-			if (Serials.WriteFile (_Port, _Writer, _Write, ref write, ref _OverlappedWrite)) {
+			if (Serials.WriteFile (_Port, _Writer, _Write, ref write, ref _OverlappedWrite[0])) {
 				return write == _Write;
 			}
 			int ec = Marshal.GetLastWin32Error ();
 			if (ec == 0x000003e5) {
 				_EventWrite.WaitOne (wait, false);
-				Serials.GetOverlappedResult (_Port, ref _OverlappedWrite, ref write, false);
+				Serials.GetOverlappedResult (_Port, ref _OverlappedWrite[0], ref write, false);
 				return write == _Write;
 			}
 			return false;

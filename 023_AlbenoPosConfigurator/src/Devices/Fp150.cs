@@ -15,8 +15,8 @@ internal class Fp150 : IFiscal {
     private AutoResetEvent _EventRead = new AutoResetEvent(false);
     private AutoResetEvent _EventWrite = new AutoResetEvent(false);
     private Byte[] _Flags = new Byte[6];
-    private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-    private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+    private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+    private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
     private Char[] _Parser = new Char[198];
     private IntPtr _Port = IntPtr.Zero;
     private Byte[] _Reader = new Byte[215];
@@ -25,8 +25,9 @@ internal class Fp150 : IFiscal {
     public Byte[] _Writer = new Byte[213];
 
     public Fp150() {
-      _OverlappedRead.hEvent = _EventRead.Handle;
-      _OverlappedWrite.hEvent = _EventWrite.Handle;
+      _OverlappedRead[0].hEvent = _EventRead.Handle;
+      _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+      Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
     } // ctor
 
     #region Methods
@@ -186,13 +187,13 @@ internal class Fp150 : IFiscal {
     /// </summary>
     private Boolean Read(Int32 wait) {
       UInt32 read = 0;
-      if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead)) return (read == 1);
+      if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead[0])) return (read == 1);
       Int32 error = Marshal.GetLastWin32Error();
       if (error == Serials.ERROR_IO_PENDING) {
         _EventRead.WaitOne(wait, false);
         // The result is taken without waiting, so a timed-out read reports fewer than one byte and
         // returns false.
-        Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref read, false);
+        Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref read, false);
         return (read == 1);
       } // if
       return false;
@@ -262,12 +263,12 @@ internal class Fp150 : IFiscal {
 
     private Boolean Write(Int32 wait) {
       UInt32 write = 0;
-      if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite)) return (write == _Write);
+      if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite[0])) return (write == _Write);
       Int32 error = Marshal.GetLastWin32Error();
       if (error == Serials.ERROR_IO_PENDING) {
         _EventWrite.WaitOne(wait, false);
         // As in Read, a write that has not finished within the wait counts as failed.
-        Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref write, false);
+        Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref write, false);
         return (write == _Write);
       } // if
       return false;

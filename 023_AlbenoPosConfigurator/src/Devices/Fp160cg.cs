@@ -15,8 +15,8 @@ namespace Albeno.Pos.Configurator.Devices
         AutoResetEvent _EventRead = new AutoResetEvent(false);
         AutoResetEvent _EventWrite = new AutoResetEvent(false);
         byte[] _Flags = new byte[6];
-        Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         char[] _Parser = new char[198];
         IntPtr _Port = IntPtr.Zero;
         byte[] _Reader = new byte[215];
@@ -266,7 +266,7 @@ namespace Albeno.Pos.Configurator.Devices
         {
             uint read = 0;
 
-            if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead))
+            if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead[0]))
                 return (read == 1);
 
             int lastError = Marshal.GetLastWin32Error();
@@ -279,7 +279,7 @@ namespace Albeno.Pos.Configurator.Devices
                 // failure.
                 _EventRead.WaitOne(wait, false);
 
-                Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref read, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref read, false);
 
                 return (read == 1);
             }
@@ -433,7 +433,7 @@ namespace Albeno.Pos.Configurator.Devices
         {
             uint write = 0;
 
-            if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite))
+            if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite[0]))
                 return (write == _Write);
 
             int lastError = Marshal.GetLastWin32Error();
@@ -444,7 +444,7 @@ namespace Albeno.Pos.Configurator.Devices
                 // byte was written.
                 _EventWrite.WaitOne(wait, false);
 
-                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref write, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref write, false);
 
                 return (write == _Write);
             }
@@ -519,8 +519,9 @@ namespace Albeno.Pos.Configurator.Devices
         {
             // Overlapped I/O signals completion through these events, so they must be bound before
             // any Read or Write.
-            _OverlappedRead.hEvent = _EventRead.Handle;
-            _OverlappedWrite.hEvent = _EventWrite.Handle;
+            _OverlappedRead[0].hEvent = _EventRead.Handle;
+            _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+            Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
         }
 
         public Errors SetBytes(byte[] bytes)

@@ -30,8 +30,8 @@ namespace Albeno.Pos.Configurator.Devices
         /// reply's state.
         /// </summary>
         private Byte[] _Flags = new Byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         /// <summary>
         /// Data part of the last reply, one char per byte; _Parse holds how many are valid.
         /// </summary>
@@ -54,8 +54,9 @@ namespace Albeno.Pos.Configurator.Devices
         public Fp200()
         {
             // The overlapped structures signal these events, which Read and Write wait on.
-            _OverlappedRead.hEvent = _EventRead.Handle;
-            _OverlappedWrite.hEvent = _EventWrite.Handle;
+            _OverlappedRead[0].hEvent = _EventRead.Handle;
+            _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+            Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
         }
 
         /// <summary>
@@ -268,7 +269,7 @@ namespace Albeno.Pos.Configurator.Devices
         {
             UInt32 read = 0;
 
-            if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead)) return read == 1;
+            if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead[0])) return read == 1;
             else
             {
                 Int32 lastError = Marshal.GetLastWin32Error();
@@ -277,7 +278,7 @@ namespace Albeno.Pos.Configurator.Devices
                 {
                     _EventRead.WaitOne(wait, false);
 
-                    Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref read, false);
+                    Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref read, false);
 
                     return read == 1;
                 }
@@ -373,7 +374,7 @@ namespace Albeno.Pos.Configurator.Devices
         {
             UInt32 write = 0;
 
-            if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite)) return write == _Write;
+            if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite[0])) return write == _Write;
             else
             {
                 Int32 lastError = Marshal.GetLastWin32Error();
@@ -382,7 +383,7 @@ namespace Albeno.Pos.Configurator.Devices
                 {
                     _EventWrite.WaitOne(wait, false);
 
-                    Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref write, false);
+                    Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref write, false);
 
                     return write == _Write;
                 }

@@ -332,7 +332,7 @@ namespace Albeno.Pos.Configurator.Devices
         {
             uint rd = 0;
 
-            if (Serials.ReadFile(_Port, _Buffer, 1, ref rd, ref _OverlappedRead))
+            if (Serials.ReadFile(_Port, _Buffer, 1, ref rd, ref _OverlappedRead[0]))
             {
                 return rd == 1;
             }
@@ -347,7 +347,7 @@ namespace Albeno.Pos.Configurator.Devices
                 
                 // bWait is false, so if the wait timed out with nothing received, rd stays 0 and
                 // the read fails.
-                Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref rd, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref rd, false);
                 
                 return rd == 1;
             }
@@ -462,7 +462,7 @@ namespace Albeno.Pos.Configurator.Devices
         {
             uint wr = 0;
 
-            if (Serials.WriteFile(_Port, _Writer, _Write, ref wr, ref _OverlappedWrite))
+            if (Serials.WriteFile(_Port, _Writer, _Write, ref wr, ref _OverlappedWrite[0]))
             {
                 return wr == _Write;
             }
@@ -475,7 +475,7 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 _EventWrite.WaitOne(wait, false);
                 
-                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref wr, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref wr, false);
                 
                 return wr == _Write;
             }
@@ -567,8 +567,8 @@ namespace Albeno.Pos.Configurator.Devices
         private AutoResetEvent _EventRead = new AutoResetEvent(false);
         private AutoResetEvent _EventWrite = new AutoResetEvent(false);
         private byte[] _Flags = new byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         private char[] _Parser = new char[198];
         private IntPtr _Port = IntPtr.Zero;
         /// <summary>
@@ -592,8 +592,9 @@ namespace Albeno.Pos.Configurator.Devices
         {
             // Each overlapped structure signals its own event, which lets Read and Write wait on
             // the matching one.
-            _OverlappedRead.hEvent = _EventRead.Handle;
-            _OverlappedWrite.hEvent = _EventWrite.Handle;
+            _OverlappedRead[0].hEvent = _EventRead.Handle;
+            _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+            Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
         }
 
         #region IFiscal

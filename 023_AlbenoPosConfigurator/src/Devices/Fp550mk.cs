@@ -20,8 +20,8 @@ namespace Albeno.Pos.Configurator.Devices
         private AutoResetEvent _EventRead = new AutoResetEvent(false);
         private AutoResetEvent _EventWrite = new AutoResetEvent(false);
         private byte[] _Flags = new byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         private Char[] _Parser = new Char[198];
         private IntPtr _Port = IntPtr.Zero;
         private Byte[] _Reader = new Byte[215];
@@ -71,8 +71,9 @@ namespace Albeno.Pos.Configurator.Devices
         {
             // Binding each OVERLAPPED to its own event lets Read and Write wait on completion
             // independently.
-            this._OverlappedRead.hEvent = this._EventRead.Handle;
-            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+            this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+            this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+            Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
         }
 
         /// <summary>
@@ -421,7 +422,7 @@ namespace Albeno.Pos.Configurator.Devices
             UInt32 count = 0;
             // This reads one byte at a time with an overlapped request. A synchronous completion
             // returns right away.
-            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref count, ref this._OverlappedRead))
+            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref count, ref this._OverlappedRead[0]))
             {
                 return (count == 1);
             }
@@ -431,7 +432,7 @@ namespace Albeno.Pos.Configurator.Devices
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref count, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref count, false);
                 return (count == 1);
             }
             return false;
@@ -566,7 +567,7 @@ namespace Albeno.Pos.Configurator.Devices
         private Boolean Write(Int32 wait)
         {
             UInt32 count = 0;
-            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref count, ref this._OverlappedWrite))
+            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref count, ref this._OverlappedWrite[0]))
             {
                 return (count == this._Write);
             }
@@ -575,7 +576,7 @@ namespace Albeno.Pos.Configurator.Devices
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref count, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref count, false);
                 return (count == this._Write);
             }
             return false;

@@ -21,8 +21,8 @@ namespace Albeno.Pos.Configurator.Devices
       private AutoResetEvent _EventRead = new AutoResetEvent(false);
       private AutoResetEvent _EventWrite = new AutoResetEvent(false);
       private byte[] _Flags = new byte[6];
-      private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-      private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+      private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+      private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
       private char[] _Parser = new char[198];
       private IntPtr _Port = IntPtr.Zero;
       private byte[] _Reader = new byte[215];
@@ -40,8 +40,9 @@ namespace Albeno.Pos.Configurator.Devices
       /// </summary>
       public Fp600()
       {
-         _OverlappedRead.hEvent = _EventRead.Handle;
-         _OverlappedWrite.hEvent = _EventWrite.Handle;
+         _OverlappedRead[0].hEvent = _EventRead.Handle;
+         _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+         Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
       }
 
       #endregion
@@ -490,7 +491,7 @@ namespace Albeno.Pos.Configurator.Devices
       private bool Read(int wait)
       {
          uint wrote = 0;
-         if (Serials.ReadFile(_Port, _Buffer, 1, ref wrote, ref _OverlappedRead))
+         if (Serials.ReadFile(_Port, _Buffer, 1, ref wrote, ref _OverlappedRead[0]))
             return wrote == 1;
 
          int error = Marshal.GetLastWin32Error();
@@ -500,7 +501,7 @@ namespace Albeno.Pos.Configurator.Devices
          if (error == Serials.ERROR_IO_PENDING)
          {
             _EventRead.WaitOne(wait, false);
-            Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref wrote, false);
+            Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref wrote, false);
             return wrote == 1;
          }
 
@@ -643,7 +644,7 @@ namespace Albeno.Pos.Configurator.Devices
       private bool Write(int wait)
       {
          uint wrote = 0;
-         if (Serials.WriteFile(_Port, _Writer, _Write, ref wrote, ref _OverlappedWrite))
+         if (Serials.WriteFile(_Port, _Writer, _Write, ref wrote, ref _OverlappedWrite[0]))
             return wrote == _Write;
 
          int error = Marshal.GetLastWin32Error();
@@ -652,7 +653,7 @@ namespace Albeno.Pos.Configurator.Devices
          if (error == Serials.ERROR_IO_PENDING)
          {
             _EventWrite.WaitOne(wait, false);
-            Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref wrote, false);
+            Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref wrote, false);
             return wrote == _Write;
          }
 

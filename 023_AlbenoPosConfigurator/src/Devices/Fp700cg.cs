@@ -20,9 +20,9 @@ namespace Albeno.Pos.Configurator.Devices
 
 		private byte[] _Flags = new byte[6];
 
-		private Serials.OVERLAPPED _OverlappedRead = default(Serials.OVERLAPPED);
+		private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
 
-		private Serials.OVERLAPPED _OverlappedWrite = default(Serials.OVERLAPPED);
+		private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
 
 		private char[] _Parser = new char[198];
 
@@ -44,8 +44,9 @@ namespace Albeno.Pos.Configurator.Devices
 
 		public Fp700cg()
 		{
-			_OverlappedRead.hEvent = _EventRead.Handle;
-			_OverlappedWrite.hEvent = _EventWrite.Handle;
+			_OverlappedRead[0].hEvent = _EventRead.Handle;
+			_OverlappedWrite[0].hEvent = _EventWrite.Handle;
+			Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
 		}
 
 		public bool Bit3 { get { return (_Flags[0] & 8) != 0; } }
@@ -326,7 +327,7 @@ namespace Albeno.Pos.Configurator.Devices
 		private bool Read(int wait)
 		{
 			uint info_read = 0U;
-			if (Serials.ReadFile(_Port, _Buffer, 1U, ref info_read, ref _OverlappedRead))
+			if (Serials.ReadFile(_Port, _Buffer, 1U, ref info_read, ref _OverlappedRead[0]))
 			{
 				return info_read == 1U;
 			}
@@ -336,7 +337,7 @@ namespace Albeno.Pos.Configurator.Devices
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventRead.WaitOne(wait, false);
-				Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref info_read, false);
+				Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref info_read, false);
 				return info_read == 1U;
 			}
 			return false;
@@ -447,14 +448,14 @@ namespace Albeno.Pos.Configurator.Devices
 		private bool Write(int wait)
 		{
 			uint info_write = 0U;
-			if (Serials.WriteFile(_Port, _Writer, _Write, ref info_write, ref _OverlappedWrite))
+			if (Serials.WriteFile(_Port, _Writer, _Write, ref info_write, ref _OverlappedWrite[0]))
 			{
 				return info_write == _Write;
 			}
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventWrite.WaitOne(wait, false);
-				Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref info_write, false);
+				Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref info_write, false);
 				return info_write == _Write;
 			}
 			return false;

@@ -21,8 +21,8 @@ namespace Albeno.Pos.Configurator.Devices
         private UInt32 _Read;
         private byte[] _Reader = new byte[215];
         private IntPtr _Port = IntPtr.Zero;
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         private byte _Tag = (byte)127;
         private User _User = new User((UInt32)4, String.Empty, "0000");
         private UInt32 _Write;
@@ -32,8 +32,9 @@ namespace Albeno.Pos.Configurator.Devices
         {
             // The overlapped structures signal these events, and Read and Write wait on them. The
             // handles must be set before any ReadFile or WriteFile call.
-            this._OverlappedRead.hEvent = this._EventRead.Handle;
-            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+            this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+            this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+            Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
         }
 
         /// <summary>
@@ -625,7 +626,7 @@ namespace Albeno.Pos.Configurator.Devices
         private bool Read(int wait)
         {
             uint dword = 0;
-            if (!Serials.ReadFile(this._Port, _Buffer, 1, ref dword, ref this._OverlappedRead))
+            if (!Serials.ReadFile(this._Port, _Buffer, 1, ref dword, ref this._OverlappedRead[0]))
             {
                 int lastWin32Error = Marshal.GetLastWin32Error();
                 // Error 997 means the overlapped read is still pending. If the wait runs out,
@@ -634,7 +635,7 @@ namespace Albeno.Pos.Configurator.Devices
                 if (lastWin32Error == Serials.ERROR_IO_PENDING)
                 {
                     this._EventRead.WaitOne(wait, false);
-                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref dword, false);
+                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref dword, false);
                     // Only exactly one byte counts as success.
                     return dword == 1;
                 }
@@ -794,7 +795,7 @@ namespace Albeno.Pos.Configurator.Devices
         private bool Write(int wait)
         {
             uint dword = 0;
-            if (!Serials.WriteFile(this._Port, _Writer, this._Write, ref dword, ref this._OverlappedWrite))
+            if (!Serials.WriteFile(this._Port, _Writer, this._Write, ref dword, ref this._OverlappedWrite[0]))
             {
                 int lastWin32Error = Marshal.GetLastWin32Error();
                 if (lastWin32Error == Serials.ERROR_IO_PENDING)
@@ -802,7 +803,7 @@ namespace Albeno.Pos.Configurator.Devices
                     // A pending write is given the same bounded wait as a read. Success requires
                     // that all _Write bytes went out.
                     this._EventWrite.WaitOne(wait, false);
-                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref dword, false);
+                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref dword, false);
                     return dword == this._Write;
                 }
                 return false;

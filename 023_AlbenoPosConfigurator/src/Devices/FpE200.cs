@@ -144,14 +144,14 @@ namespace Albeno.Pos.Configurator.Devices
         private bool Read(int wait)
         {
             uint bytes = 0;
-            if (Serials.ReadFile(_Port, _Buffer, 1, ref bytes, ref _OverlappedRead)) return (bytes == 1);
+            if (Serials.ReadFile(_Port, _Buffer, 1, ref bytes, ref _OverlappedRead[0])) return (bytes == 1);
             // Error 997 means the overlapped I/O is still pending, so the code waits on the event
             // and then takes however many bytes moved. After a timeout that count stays short and
             // the call fails.
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 _EventRead.WaitOne(wait, false);
-                Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref bytes, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref bytes, false);
                 return (bytes == 1);
             }
             return false;
@@ -218,11 +218,11 @@ namespace Albeno.Pos.Configurator.Devices
             uint bytes = 0;
             // An immediate return with success reports the whole frame only if every byte was
             // written.
-            if (Serials.WriteFile(_Port, _Writer, _Write, ref bytes, ref _OverlappedWrite)) return (bytes == _Write);
+            if (Serials.WriteFile(_Port, _Writer, _Write, ref bytes, ref _OverlappedWrite[0])) return (bytes == _Write);
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 _EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref bytes, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref bytes, false);
                 return (bytes == _Write);
             }
             return false;
@@ -280,8 +280,8 @@ namespace Albeno.Pos.Configurator.Devices
         private AutoResetEvent _EventRead = new AutoResetEvent(false);
         private AutoResetEvent _EventWrite = new AutoResetEvent(false);
         private byte[] _Flags = new byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         private char[] _Parser = new char[198];
         private IntPtr _Port = IntPtr.Zero;
         private byte[] _Reader = new byte[0xd7];
@@ -292,8 +292,9 @@ namespace Albeno.Pos.Configurator.Devices
         {
             // Each overlapped structure is tied to its own event so that the waits for reads and
             // writes stay separate.
-            _OverlappedRead.hEvent = _EventRead.Handle;
-            _OverlappedWrite.hEvent = _EventWrite.Handle;
+            _OverlappedRead[0].hEvent = _EventRead.Handle;
+            _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+            Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
         }
         public Errors SetBytes(byte[] bytes)
         {

@@ -19,8 +19,8 @@ namespace Albeno.Pos.Configurator.Devices
         private AutoResetEvent _EventRead = new AutoResetEvent(false);
         private AutoResetEvent _EventWrite = new AutoResetEvent(false);
         private byte[] _Flags = new byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         private char[] _Parser = new char[198];
         private IntPtr _Port = IntPtr.Zero;
         private byte[] _Reader = new byte[215];
@@ -32,8 +32,9 @@ namespace Albeno.Pos.Configurator.Devices
         #region contructor
         public FpFX1300mk()
         {
-            this._OverlappedRead.hEvent = this._EventRead.Handle;
-            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+            this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+            this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+            Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
             return;
         }
         #endregion
@@ -467,7 +468,7 @@ Read(int wait)
 
     // The port is opened for overlapped I/O, so ReadFile usually returns false with error 997
     // (pending). That case waits on the event instead of failing.
-    if (Serials.ReadFile(this._Port, this._Buffer, 1, ref read, ref this._OverlappedRead))
+    if (Serials.ReadFile(this._Port, this._Buffer, 1, ref read, ref this._OverlappedRead[0]))
     {
         return read == 1;
     }
@@ -477,7 +478,7 @@ Read(int wait)
         // pending leaves read at 0 and counts as failure.
         this._EventRead.WaitOne(wait, false);
 
-        Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref read, false);
+        Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref read, false);
 
         return read == 1;
     }
@@ -590,7 +591,7 @@ Write(int wait)
 {
     uint write = 0;
 
-    if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref write, ref this._OverlappedWrite))
+    if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref write, ref this._OverlappedWrite[0]))
     {
         return write == this._Write;
     }
@@ -598,7 +599,7 @@ Write(int wait)
     {
         this._EventWrite.WaitOne(wait, false);
 
-        Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref write, false);
+        Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref write, false);
 
         return write == this._Write;
     }

@@ -19,8 +19,8 @@ namespace Albeno.Pos.Configurator.Devices
         private AutoResetEvent _EventRead = new AutoResetEvent(false);
         private AutoResetEvent _EventWrite = new AutoResetEvent(false);
         private byte[] _Flags = new byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         private char[] _Parser = new char[198];
         private IntPtr _Port = IntPtr.Zero;
         private byte[] _Reader = new byte[215];
@@ -33,8 +33,9 @@ namespace Albeno.Pos.Configurator.Devices
 
         public Fp550cg()
         {
-            this._OverlappedRead.hEvent = this._EventRead.Handle;
-            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+            this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+            this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+            Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
         }
 
         /// <summary>
@@ -319,7 +320,7 @@ namespace Albeno.Pos.Configurator.Devices
         private bool Read(int wait)
         {
             uint lpNumberOfBytesRead = 0;
-            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref lpNumberOfBytesRead, ref this._OverlappedRead))
+            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref lpNumberOfBytesRead, ref this._OverlappedRead[0]))
             {
                 return (lpNumberOfBytesRead == 1);
             }
@@ -329,7 +330,7 @@ namespace Albeno.Pos.Configurator.Devices
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref lpNumberOfBytesRead, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref lpNumberOfBytesRead, false);
                 return (lpNumberOfBytesRead == 1);
             }
             return false;
@@ -458,7 +459,7 @@ namespace Albeno.Pos.Configurator.Devices
         private bool Write(int wait)
         {
             uint lpNumberOfBytesWritten = 0;
-            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref lpNumberOfBytesWritten, ref this._OverlappedWrite))
+            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref lpNumberOfBytesWritten, ref this._OverlappedWrite[0]))
             {
                 return (lpNumberOfBytesWritten == this._Write);
             }
@@ -466,7 +467,7 @@ namespace Albeno.Pos.Configurator.Devices
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref lpNumberOfBytesWritten, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref lpNumberOfBytesWritten, false);
                 return (lpNumberOfBytesWritten == this._Write);
             }
             return false;

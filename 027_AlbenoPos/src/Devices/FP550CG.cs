@@ -57,12 +57,12 @@ namespace Albeno.Pos.Devices
     /// <summary>
     /// The value of s v_ overlapped read.
     /// </summary>
-    private Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedRead = new Albeno.Pos.Devices.Serials.OVERLAPPED();
+    private Albeno.Pos.Devices.Serials.OVERLAPPED[] _OverlappedRead = new Albeno.Pos.Devices.Serials.OVERLAPPED[1];
 
     /// <summary>
     /// The value of s v_ overlapped write.
     /// </summary>
-    private Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedWrite = new Albeno.Pos.Devices.Serials.OVERLAPPED();
+    private Albeno.Pos.Devices.Serials.OVERLAPPED[] _OverlappedWrite = new Albeno.Pos.Devices.Serials.OVERLAPPED[1];
 
     /// <summary>
     /// The value of s v_ parser.
@@ -109,8 +109,9 @@ namespace Albeno.Pos.Devices
 
       // Each overlapped structure signals its own event, and Read and Write wait on those events.
       // This keeps reads and writes on separate signals.
-      this._OverlappedRead.hEvent = this._EventRead.Handle;
-      this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+      this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+      this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+      Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
 
     }
 
@@ -2217,14 +2218,14 @@ namespace Albeno.Pos.Devices
       uint count = 0;
       // _Buffer holds one byte, so replies are read byte by byte. An immediate completion needs no
       // wait.
-      if (Serials.ReadFile(this._Port, this._Buffer, 1, ref count, ref this._OverlappedRead))
+      if (Serials.ReadFile(this._Port, this._Buffer, 1, ref count, ref this._OverlappedRead[0]))
         return count == 1;
       if (System.Runtime.InteropServices.Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING) // ERROR_IO_PENDING
       {
         // The wait result is ignored. GetOverlappedResult is asked not to block, so a read still
         // pending after the timeout leaves count at 0 and returns false.
         this._EventRead.WaitOne(wait, false);
-        Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref count, false);
+        Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref count, false);
         return count == 1;
       }
       return false;
@@ -2322,14 +2323,14 @@ namespace Albeno.Pos.Devices
     private bool Write(int wait)
     {
       uint count = 0;
-      if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref count, ref this._OverlappedWrite))
+      if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref count, ref this._OverlappedWrite[0]))
         return count == this._Write;
       if (System.Runtime.InteropServices.Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING) // ERROR_IO_PENDING
       {
         // As in Read, a write still pending after the wait returns false, because count stays
         // below _Write.
         this._EventWrite.WaitOne(wait, false);
-        Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref count, false);
+        Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref count, false);
         return count == this._Write;
       }
       return false;

@@ -33,9 +33,9 @@ namespace Albeno.Pos.Devices
 		/// </summary>
 		private byte[] _Flags = new byte[6];
 
-		private Serials.OVERLAPPED _OverlappedRead = default(Serials.OVERLAPPED);
+		private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
 
-		private Serials.OVERLAPPED _OverlappedWrite = default(Serials.OVERLAPPED);
+		private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
 
 		/// <summary>
 		/// 198 = 215 - 17, the largest data part that a reply fitting in _Reader can carry.
@@ -66,8 +66,9 @@ namespace Albeno.Pos.Devices
         /// </summary>
         public Fp100bhrs()
 		{
-			_OverlappedRead.hEvent = _EventRead.Handle;
-			_OverlappedWrite.hEvent = _EventWrite.Handle;
+			_OverlappedRead[0].hEvent = _EventRead.Handle;
+			_OverlappedWrite[0].hEvent = _EventWrite.Handle;
+			Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
 		}
 
 		/// <summary>
@@ -430,14 +431,14 @@ namespace Albeno.Pos.Devices
 		private bool Read(int wait)
 		{
 			uint NumberOfBytesRead = 0u;
-			if (Serials.ReadFile(_Port, _Buffer, 1u, ref NumberOfBytesRead, ref _OverlappedRead))
+			if (Serials.ReadFile(_Port, _Buffer, 1u, ref NumberOfBytesRead, ref _OverlappedRead[0]))
 			{
 				return NumberOfBytesRead == 1;
 			}
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventRead.WaitOne(wait, false);
-				Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref NumberOfBytesRead, false);
+				Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref NumberOfBytesRead, false);
 				return NumberOfBytesRead == 1;
 			}
 			return false;
@@ -535,14 +536,14 @@ namespace Albeno.Pos.Devices
 		private bool Write(int wait)
 		{
 			uint NumberOfBytesWritten = 0u;
-			if (Serials.WriteFile(_Port, _Writer, _Write, ref NumberOfBytesWritten, ref _OverlappedWrite))
+			if (Serials.WriteFile(_Port, _Writer, _Write, ref NumberOfBytesWritten, ref _OverlappedWrite[0]))
 			{
 				return NumberOfBytesWritten == _Write;
 			}
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventWrite.WaitOne(wait, false);
-				Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref NumberOfBytesWritten, false);
+				Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref NumberOfBytesWritten, false);
 				return NumberOfBytesWritten == _Write;
 			}
 			return false;

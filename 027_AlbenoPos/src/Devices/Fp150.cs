@@ -28,8 +28,8 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private byte[] _Flags = new byte[6];
         private uint _Read;
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         /// <summary>
         /// 198 chars: the longest reply of 215 bytes minus its 17 framing bytes.
         /// </summary>
@@ -66,8 +66,9 @@ namespace Albeno.Pos.Devices
         {
             // The events must be attached to the OVERLAPPED structures before the first Read or
             // Write, because both wait on them for queued I/O.
-            this._OverlappedRead.hEvent = this._EventRead.Handle;
-            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+            this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+            this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+            Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
             // This replaces the PrinterErrorFlagNull default. A null argument makes
             // OpenFiscalReceipt and Status throw when they ask it for messages.
             _flagCheck = flagCheck;
@@ -673,7 +674,7 @@ namespace Albeno.Pos.Devices
         {
             uint nNumberOfBytesRead = 0;
 
-            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref nNumberOfBytesRead, ref this._OverlappedRead))
+            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref nNumberOfBytesRead, ref this._OverlappedRead[0]))
             {
                 return (nNumberOfBytesRead == 1);
             }
@@ -686,7 +687,7 @@ namespace Albeno.Pos.Devices
                 if (lastError == Serials.ERROR_IO_PENDING)
                 {
                     this._EventRead.WaitOne(wait, false);
-                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref nNumberOfBytesRead, false);
+                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref nNumberOfBytesRead, false);
                     return (nNumberOfBytesRead == 1);
                 }
                 return false;
@@ -810,7 +811,7 @@ namespace Albeno.Pos.Devices
         private bool Write(int wait)
         {
             uint nNumberOfBytesWritten = 0;
-            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref nNumberOfBytesWritten, ref this._OverlappedWrite))
+            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref nNumberOfBytesWritten, ref this._OverlappedWrite[0]))
             {
                 return (nNumberOfBytesWritten == this._Write);
             }
@@ -822,7 +823,7 @@ namespace Albeno.Pos.Devices
                 if (lastError == Serials.ERROR_IO_PENDING)
                 {
                     this._EventWrite.WaitOne(wait, false);
-                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref nNumberOfBytesWritten, false);
+                    Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref nNumberOfBytesWritten, false);
                     return (nNumberOfBytesWritten == this._Write);
                 }
                 return false;

@@ -454,14 +454,14 @@ namespace Albeno.Pos.Devices
         private bool Read(int wait)
         {
             uint bytesRead = 0;
-            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref bytesRead, ref this._OverlappedRead))
+            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref bytesRead, ref this._OverlappedRead[0]))
             {
                 return bytesRead == 1;
             }
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventRead.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref bytesRead, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref bytesRead, false);
                 return (bytesRead == 1);
             }
 
@@ -629,14 +629,14 @@ namespace Albeno.Pos.Devices
         private bool Write(int wait)
         {
             uint bytesWritten = 0;
-            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref bytesWritten, ref this._OverlappedWrite))
+            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref bytesWritten, ref this._OverlappedWrite[0]))
             {
                 return (bytesWritten == this._Write);
             }
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref bytesWritten, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref bytesWritten, false);
                 return (bytesWritten == this._Write);
             }
 
@@ -709,8 +709,9 @@ namespace Albeno.Pos.Devices
         /// </summary>
         public Fp160cg()
         {
-            this._OverlappedRead.hEvent = this._EventRead.Handle;
-            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+            this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+            this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+            Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
         }
 
         public string ReceiptNoLabeler()
@@ -2258,8 +2259,8 @@ namespace Albeno.Pos.Devices
         private AutoResetEvent _EventRead = new AutoResetEvent(false);
         private AutoResetEvent _EventWrite = new AutoResetEvent(false);
         private byte[] _Flags = new byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         /// <summary>
         /// 198 characters: the 215-byte maximum reply less 17 framing bytes.
         /// </summary>

@@ -232,14 +232,14 @@ namespace Albeno.Pos.Devices
         private bool Read(int wait)
         {
             var read = 0u;
-            if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead))
+            if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead[0]))
                 return (read == 1);
 
             var lastError = Marshal.GetLastWin32Error();
             if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventRead.WaitOne(wait, false);
-                Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref read, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref read, false);
                 return (read == 1);
             }
             return false;
@@ -370,14 +370,14 @@ namespace Albeno.Pos.Devices
         private bool Write(int wait)
         {
             var write = 0u;
-            if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite))
+            if (Serials.WriteFile(_Port, _Writer, _Write, ref write, ref _OverlappedWrite[0]))
                 return (write == _Write);
 
             var lastError = Marshal.GetLastWin32Error();
             if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref write, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref write, false);
                 return (write == _Write);
             }
             return false;
@@ -454,8 +454,9 @@ namespace Albeno.Pos.Devices
         /// </summary>
         public Fp200cg()
         {
-            _OverlappedRead.hEvent = _EventRead.Handle;
-            _OverlappedWrite.hEvent = _EventWrite.Handle;
+            _OverlappedRead[0].hEvent = _EventRead.Handle;
+            _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+            Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
         }
 
         public string ReceiptNoLabeler()
@@ -1862,8 +1863,8 @@ namespace Albeno.Pos.Devices
             }
         }
 
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
 
         private byte[] _Buffer = new byte[1];
         private System.Threading.AutoResetEvent _EventRead = new AutoResetEvent(false);

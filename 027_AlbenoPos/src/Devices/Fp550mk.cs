@@ -54,8 +54,8 @@ namespace Albeno.Pos.Devices
         /// stale state.
         /// </summary>
         private byte[] _Flags = new byte[6];
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
         /// <summary>
         /// Holds 198 chars, the largest data section a 215-byte reply can carry (215 - 17).
         /// </summary>
@@ -84,8 +84,9 @@ namespace Albeno.Pos.Devices
             // Binding the events into the OVERLAPPED structures lets Read and Write wait for
             // pending I/O with a timeout. The structures are reused, so only one read and one
             // write can be outstanding at a time.
-            this._OverlappedRead.hEvent = this._EventRead.Handle;
-            this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+            this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+            this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+            Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
         }
 
         /// <summary>
@@ -689,7 +690,7 @@ namespace Albeno.Pos.Devices
         private bool Read(int wait)
         {
             uint lpNumberOfBytesRead = 0;
-            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref lpNumberOfBytesRead, ref this._OverlappedRead))
+            if (Serials.ReadFile(this._Port, this._Buffer, 1, ref lpNumberOfBytesRead, ref this._OverlappedRead[0]))
             {
                 return (lpNumberOfBytesRead == 1);
             }
@@ -699,7 +700,7 @@ namespace Albeno.Pos.Devices
                 this._EventRead.WaitOne(wait, false);
                 // bWait is false, so a read still pending after the timeout leaves the count at 0
                 // and returns false.
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref lpNumberOfBytesRead, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref lpNumberOfBytesRead, false);
                 return (lpNumberOfBytesRead == 1);
             }
             return false;
@@ -829,7 +830,7 @@ namespace Albeno.Pos.Devices
         private bool Write(int wait)
         {
             uint lpNumberOfBytesWritten = 0;
-            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref lpNumberOfBytesWritten, ref this._OverlappedWrite))
+            if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref lpNumberOfBytesWritten, ref this._OverlappedWrite[0]))
             {
                 return (lpNumberOfBytesWritten == this._Write);
             }
@@ -838,7 +839,7 @@ namespace Albeno.Pos.Devices
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
                 this._EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref lpNumberOfBytesWritten, false);
+                Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref lpNumberOfBytesWritten, false);
                 return (lpNumberOfBytesWritten == this._Write);
             }
             return false;

@@ -55,9 +55,9 @@ namespace Albeno.Pos.Devices
         /// </summary>
         private byte[] _Flags = new byte[6];
 
-        private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
 
-        private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
 
         /// <summary>
         /// 198 = 215 - 17, the largest data part Parser can copy.
@@ -105,8 +105,9 @@ namespace Albeno.Pos.Devices
         /// </summary>
         public Fp600(IPrinterErrorFlagCheck flagCheck)
         {
-            _OverlappedRead.hEvent = _EventRead.Handle;
-            _OverlappedWrite.hEvent = _EventWrite.Handle;
+            _OverlappedRead[0].hEvent = _EventRead.Handle;
+            _OverlappedWrite[0].hEvent = _EventWrite.Handle;
+            Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
             _flagCheck = flagCheck;
         }
 
@@ -613,7 +614,7 @@ namespace Albeno.Pos.Devices
         private bool Read(int wait)
         {
             uint done = 0u;
-            if (Serials.ReadFile(_Port, _Buffer, 1, ref done, ref _OverlappedRead))
+            if (Serials.ReadFile(_Port, _Buffer, 1, ref done, ref _OverlappedRead[0]))
             {
                 return done == 1u;
             }
@@ -627,7 +628,7 @@ namespace Albeno.Pos.Devices
                     // The 11 s that Reader passes outlasts the 10 s read timeout set in Start, so
                     // normally the port timeout ends an idle read first.
                     _EventRead.WaitOne(wait, false);
-                    Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref done, false);
+                    Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref done, false);
                     return done == 1u;
                 }
             }
@@ -752,7 +753,7 @@ namespace Albeno.Pos.Devices
         private bool Write(int wait)
         {
             uint done = 0u;
-            if (Serials.WriteFile(_Port, _Writer, _Write, ref done, ref _OverlappedWrite))
+            if (Serials.WriteFile(_Port, _Writer, _Write, ref done, ref _OverlappedWrite[0]))
             {
                 return done == _Write;
             }
@@ -762,7 +763,7 @@ namespace Albeno.Pos.Devices
                 if (error == Serials.ERROR_IO_PENDING)
                 {
                     _EventWrite.WaitOne(wait, false);
-                    Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref done, false);
+                    Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref done, false);
                     return done == _Write;
                 }
             }

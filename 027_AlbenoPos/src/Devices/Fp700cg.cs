@@ -345,7 +345,7 @@ namespace Albeno.Pos.Devices
 		private bool Read(int wait)
 		{
 			uint bytesRead = 0U;
-			if (Serials.ReadFile(this._Port, this._Buffer, 1U, ref bytesRead, ref this._OverlappedRead))
+			if (Serials.ReadFile(this._Port, this._Buffer, 1U, ref bytesRead, ref this._OverlappedRead[0]))
 			{
 				return bytesRead == 1U;
 			}
@@ -353,7 +353,7 @@ namespace Albeno.Pos.Devices
 			if (lastWin32Error == Serials.ERROR_IO_PENDING)
 			{
 				this._EventRead.WaitOne(wait, false);
-				Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead, ref bytesRead, false);
+				Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref bytesRead, false);
 				return bytesRead == 1U;
 			}
 			return false;
@@ -523,7 +523,7 @@ namespace Albeno.Pos.Devices
 		private bool Write(int wait)
 		{
 			uint bytesWritten = 0U;
-			if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref bytesWritten, ref this._OverlappedWrite))
+			if (Serials.WriteFile(this._Port, this._Writer, this._Write, ref bytesWritten, ref this._OverlappedWrite[0]))
 			{
 				return bytesWritten == this._Write;
 			}
@@ -531,7 +531,7 @@ namespace Albeno.Pos.Devices
 			if (lastWin32Error == Serials.ERROR_IO_PENDING)
 			{
 				this._EventWrite.WaitOne(wait, false);
-				Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite, ref bytesWritten, false);
+				Serials.GetOverlappedResult(this._Port, ref this._OverlappedWrite[0], ref bytesWritten, false);
 				return bytesWritten == this._Write;
 			}
 			return false;
@@ -610,9 +610,9 @@ namespace Albeno.Pos.Devices
 
 		private byte[] _Flags = new byte[6];
 
-		private Serials.OVERLAPPED _OverlappedRead = default(Serials.OVERLAPPED);
+		private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
 
-		private Serials.OVERLAPPED _OverlappedWrite = default(Serials.OVERLAPPED);
+		private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
 
 		/// <summary>
 		/// 198 = 215 - 17, the largest data part Parser can copy.
@@ -654,8 +654,9 @@ namespace Albeno.Pos.Devices
 		/// </summary>
 		public Fp700cg()
 		{
-			this._OverlappedRead.hEvent = this._EventRead.Handle;
-			this._OverlappedWrite.hEvent = this._EventWrite.Handle;
+			this._OverlappedRead[0].hEvent = this._EventRead.Handle;
+			this._OverlappedWrite[0].hEvent = this._EventWrite.Handle;
+			Serials.Pin(this._Buffer, this._Writer, this._OverlappedRead, this._OverlappedWrite);
 		}
 
 		/// <summary>

@@ -31,8 +31,9 @@ namespace Albeno.Pos.Devices
 		public Fp700mk()
 			: base()
 		{
-			_OverlappedRead.hEvent = _EventRead.Handle;
-			_OverlappedWrite.hEvent = _EventWrite.Handle;
+			_OverlappedRead[0].hEvent = _EventRead.Handle;
+			_OverlappedWrite[0].hEvent = _EventWrite.Handle;
+			Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
 		}
 
 		/// <summary>
@@ -566,7 +567,7 @@ namespace Albeno.Pos.Devices
         private bool Read(int wait)
         {
             uint Read = 0;
-            if (Serials.ReadFile(_Port, _Buffer, 1, ref Read, ref _OverlappedRead))
+            if (Serials.ReadFile(_Port, _Buffer, 1, ref Read, ref _OverlappedRead[0]))
             {
                 return (Read == 1);
             }
@@ -578,7 +579,7 @@ namespace Albeno.Pos.Devices
             if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventRead.WaitOne(wait, false);
-                Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref Read, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref Read, false);
                 return (Read == 1);
             }
 
@@ -718,7 +719,7 @@ namespace Albeno.Pos.Devices
         private bool Write(int wait)
         {
             uint Written = 0;
-            if (Serials.WriteFile(_Port, _Writer, _Write, ref Written, ref _OverlappedWrite))
+            if (Serials.WriteFile(_Port, _Writer, _Write, ref Written, ref _OverlappedWrite[0]))
             {
                 return (Written == _Write);
             }
@@ -728,7 +729,7 @@ namespace Albeno.Pos.Devices
             if (lastError == Serials.ERROR_IO_PENDING)
             {
                 _EventWrite.WaitOne(wait, false);
-                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref Written, false);
+                Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref Written, false);
                 return (Written == _Write);
             }
             return false;
@@ -2713,8 +2714,8 @@ namespace Albeno.Pos.Devices
         AutoResetEvent _EventWrite = new AutoResetEvent(false);
 
         byte[] _Flags = new byte[6];
-        Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedRead = new Albeno.Pos.Devices.Serials.OVERLAPPED();
-        Albeno.Pos.Devices.Serials.OVERLAPPED _OverlappedWrite = new Albeno.Pos.Devices.Serials.OVERLAPPED();
+        Albeno.Pos.Devices.Serials.OVERLAPPED[] _OverlappedRead = new Albeno.Pos.Devices.Serials.OVERLAPPED[1];
+        Albeno.Pos.Devices.Serials.OVERLAPPED[] _OverlappedWrite = new Albeno.Pos.Devices.Serials.OVERLAPPED[1];
 
         /// <summary>
         /// 198 is the longest reply Reader accepts (215) less the 17 framing bytes.

@@ -25,8 +25,9 @@ namespace Albeno.Pos.Devices
 		public FpE200()
 		{
 			// Read and Write wait on these events to learn when pending I/O completes.
-			_OverlappedRead.hEvent = _EventRead.Handle;
-			_OverlappedWrite.hEvent = _EventWrite.Handle;
+			_OverlappedRead[0].hEvent = _EventRead.Handle;
+			_OverlappedWrite[0].hEvent = _EventWrite.Handle;
+			Serials.Pin(_Buffer, _Writer, _OverlappedRead, _OverlappedWrite);
 		}
 
 		#region -- Private functions --
@@ -263,14 +264,14 @@ namespace Albeno.Pos.Devices
 		private bool Read(int wait)
 		{
 			uint _NumberCharactersRead = 0;
-			if (Albeno.Pos.Devices.Serials.ReadFile(_Port, _Buffer, 1, ref _NumberCharactersRead, ref _OverlappedRead))
+			if (Albeno.Pos.Devices.Serials.ReadFile(_Port, _Buffer, 1, ref _NumberCharactersRead, ref _OverlappedRead[0]))
 			{
 				return _NumberCharactersRead == 1;
 			}
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventRead.WaitOne(wait, false);
-				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedRead, ref _NumberCharactersRead, false);
+				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref _NumberCharactersRead, false);
 				return _NumberCharactersRead == 1;
 			}
 			return false;
@@ -367,14 +368,14 @@ namespace Albeno.Pos.Devices
 		private bool Write(int wait)
 		{
 			uint _NumberCharactersWrite = 0;
-			if (Albeno.Pos.Devices.Serials.WriteFile(_Port, _Writer, _Write, ref _NumberCharactersWrite, ref _OverlappedWrite))
+			if (Albeno.Pos.Devices.Serials.WriteFile(_Port, _Writer, _Write, ref _NumberCharactersWrite, ref _OverlappedWrite[0]))
 			{
 				return _NumberCharactersWrite == _Write;
 			}
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
 				_EventWrite.WaitOne(wait, false);
-				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedWrite, ref _NumberCharactersWrite, false);
+				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedWrite[0], ref _NumberCharactersWrite, false);
 				return _NumberCharactersWrite == _Write;
 			}
 			return false;
@@ -1480,8 +1481,8 @@ namespace Albeno.Pos.Devices
 		private AutoResetEvent _EventRead = new AutoResetEvent(false);
 		private AutoResetEvent _EventWrite = new AutoResetEvent(false);
 		private byte[] _Flags = new byte[6];
-		private Serials.OVERLAPPED _OverlappedRead = new Serials.OVERLAPPED();
-		private Serials.OVERLAPPED _OverlappedWrite = new Serials.OVERLAPPED();
+		private Serials.OVERLAPPED[] _OverlappedRead = new Serials.OVERLAPPED[1];
+		private Serials.OVERLAPPED[] _OverlappedWrite = new Serials.OVERLAPPED[1];
 		/// <summary>
 		/// 198 is 215 minus the 17 fixed reply bytes counted by Parser.
 		/// </summary>

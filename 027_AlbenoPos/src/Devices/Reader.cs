@@ -16,7 +16,7 @@ namespace Albeno.Pos.Devices
         private byte[] _Buffer = new byte[1];
         private uint _Read = 0;
         private ManualResetEvent _Event = new ManualResetEvent(false);
-        private Serials.OVERLAPPED _Overlapped = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _Overlapped = new Serials.OVERLAPPED[1];
         private IntPtr _Port = IntPtr.Zero;
 
         // Communication
@@ -27,7 +27,8 @@ namespace Albeno.Pos.Devices
         public Reader()
         {
             // Set the overlapped event
-            _Overlapped.hEvent = _Event.Handle;
+            _Overlapped[0].hEvent = _Event.Handle;
+            Serials.Pin(_Buffer, _Overlapped);
         }
 
 
@@ -180,11 +181,11 @@ namespace Albeno.Pos.Devices
 					// The overlapped event must be reset before each read so that
 					// GetOverlappedResult waits for this read and not an earlier one.
 					_Event.Reset();
-					if (!Serials.ReadFile(_Port,_Buffer,1,ref read,ref _Overlapped))
+					if (!Serials.ReadFile(_Port,_Buffer,1,ref read,ref _Overlapped[0]))
 					{
 						if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 						{
-							Serials.GetOverlappedResult(_Port,ref _Overlapped,ref read,true);
+							Serials.GetOverlappedResult(_Port,ref _Overlapped[0],ref read,true);
 						}
 						else
 						{

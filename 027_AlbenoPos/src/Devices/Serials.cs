@@ -80,6 +80,15 @@ namespace Albeno.Pos.Devices
 
 		public const uint PURGE_RXCLEAR = 8u;
 
+		/// <summary>
+		/// A pending read or write ends after its call has returned, and the kernel then writes into its
+		/// buffer and OVERLAPPED, so a driver pins them for its life and they stay where the call found them.
+		/// </summary>
+		public static void Pin(params object[] targets)
+		{
+			foreach (object target in targets) GCHandle.Alloc(target, GCHandleType.Pinned);
+		}
+
 		[DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
 		public static extern bool CancelIo(IntPtr hFile);
 

@@ -11,7 +11,7 @@ namespace Albeno.Pos.Devices.Scales
     /// </summary>
     internal class Digi980 : Scale
     {
-        private Serials.OVERLAPPED _Overlapped = new Serials.OVERLAPPED();
+        private Serials.OVERLAPPED[] _Overlapped = new Serials.OVERLAPPED[1];
 
         private byte[] _Buffer = new byte[1];
 
@@ -43,7 +43,8 @@ namespace Albeno.Pos.Devices.Scales
         /// </summary>
         public Digi980(IScaleConfiguration configuration) : base(configuration)
         {
-            this._Overlapped.hEvent = this._Event.Handle;
+            this._Overlapped[0].hEvent = this._Event.Handle;
+            Serials.Pin(this._Buffer, this._Overlapped);
         }
 
         public override void Start()
@@ -176,13 +177,13 @@ namespace Albeno.Pos.Devices.Scales
                 {
                     uint bytesRead = 0;
                     this._Event.Reset();
-                    if (!Serials.ReadFile(this._Port, this._Buffer, 1, ref bytesRead, ref this._Overlapped))
+                    if (!Serials.ReadFile(this._Port, this._Buffer, 1, ref bytesRead, ref this._Overlapped[0]))
                     {
                         if (Marshal.GetLastWin32Error() != Serials.ERROR_IO_PENDING)
                         {
                             return;
                         }
-                        Serials.GetOverlappedResult(this._Port, ref this._Overlapped, ref bytesRead, true);
+                        Serials.GetOverlappedResult(this._Port, ref this._Overlapped[0], ref bytesRead, true);
                     }
                     if (bytesRead == 1)
                     {
