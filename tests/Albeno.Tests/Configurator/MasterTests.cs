@@ -73,11 +73,11 @@ namespace Albeno.Tests.Configurator
             if (Probe != SetupFile) File.Delete(Probe);
         }
 
-        private bool Start(bool started = true)
+        private bool Start(bool started = true, bool albeno = true)
         {
             var type = typeof(Albeno.Pos.Configurator.UI.Forms.Wait).Assembly.GetType("Albeno.Pos.Configurator.UI.Forms.Master");
             master = (Form)Activator.CreateInstance(type);
-            bool result = (bool)type.GetMethod("Start").Invoke(master, new object[] { true });
+            bool result = (bool)type.GetMethod("Start").Invoke(master, new object[] { albeno });
             Assert.True(started == result, string.Join("\n", shown));
             if (result) master.Show();
             return result;
@@ -106,6 +106,17 @@ namespace Albeno.Tests.Configurator
             var root = XDocument.Load(SetupFile).Root;
             Assert.Equal("7", root.Attribute("ptr").Value);
             Assert.Equal("TMSRB", root.Element("fiscal").Attribute("ptr").Value);
+        }
+
+        [Fact]
+        public void StartWithoutTheAlbenoSwitchLeavesThePrinterModelAndServerLogonLocked()
+        {
+            // Program passes true only for the first argument "/albeno".
+            Start(albeno: false);
+
+            Assert.False(Control<ComboBox>("comboPrinterModel").Enabled);
+            Assert.False(Control<CheckBox>("checkServer").Enabled);
+            Assert.False(Control<ComboBox>("comboServerLogon").Enabled);
         }
 
         [Fact]

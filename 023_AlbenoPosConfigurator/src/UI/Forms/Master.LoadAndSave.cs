@@ -1055,11 +1055,11 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
         /// <summary>
         /// Runs startup and then fills the printer serial from the System domain. Controls gated on
-        /// albeno are enabled from the field set here, not from the argument.
+        /// albeno are enabled only when the argument is true.
         /// </summary>
         public bool Start(bool albeno)
         {
-            this.albeno = true;
+            this.albeno = albeno;
 
             if (OnStart() == true)
             {
