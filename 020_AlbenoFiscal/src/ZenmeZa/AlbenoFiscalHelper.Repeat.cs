@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Security;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
@@ -22,8 +23,8 @@ namespace ZenmeZa
     /// <summary>
     /// Static helper that holds a single shared configuration: connection, binding, endpoint, codes
     /// and certificates. Initialize must be called before any operation. The Hubie entry points
-    /// overwrite shared fields per call, so concurrent calls with different units or operators
-    /// affect each other.
+    /// overwrite shared fields per call and run one at a time, so concurrent calls with different
+    /// units or operators do not affect each other.
     /// </summary>
     public class AlbenoFiscalHelper
     {
@@ -388,6 +389,7 @@ namespace ZenmeZa
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterENU RegisterENUHubie(Guid ID_RacunaIliSesije,
             string TCRIntID,
             DateTime SendDateTime,
@@ -525,6 +527,7 @@ namespace ZenmeZa
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterDeposit RegisterCashDepositHubie(Guid ID_RacunaIliSesije, DateTime SendDateTime, decimal CashAmount,
            System.DateTime ChangeDateTime, Albeno.Fiscal.Common.FiscalServiceCG.CashDepositOperationSType Operation, Albeno.Fiscal.Common.FiscalServiceCG.SubseqDelivTypeSType? SubseqDelivType,
            string tcrCode)
@@ -916,6 +919,7 @@ namespace ZenmeZa
         /// non-cash certificate. Tax period, approvals, amount to pay, bank account and note are
         /// passed through as well.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterInvoice RegisterInvoiceHubie(string businessUnitCode, string operatorCode, string tcrCode, int fk_OJ, DateTime radniDan, Guid ID_RacunaIliSesije, DateTime SendDateTime, InvoiceSType TypeOfInvoice, DateTime IssueDateTime,
           int InvoiceOrderNumber, decimal? TaxFreeAmount, decimal? MarkupAmount, decimal TotalPriceWithoutVAT, decimal? GoodsExportAmount, decimal? TotalVATAmount, decimal TotalPrice,
           InvoiceItemType[] Items, PayMethodType[] PayMethods, SameTaxType[] SameTaxes, bool IsIssuerInVAT, BuyerType Buyer, bool IsReverseCharge,
@@ -1216,6 +1220,7 @@ namespace ZenmeZa
         /// Sends an already built payload with the worker's non-cash certificate. The result is
         /// neither stored for retry nor recorded as a success.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterInvoice RegisterInvoiceFromPayloadHubie(string payload, string CertificateSNNonCashRadnik)
         {
 
@@ -1441,6 +1446,7 @@ namespace ZenmeZa
         /// Builds the invoice request exactly like RegisterInvoiceHubie but calls the relay's
         /// export preparation. There is no size check, QR code, retry row or success row.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterInvoice PrepareExportInvoice(string businessUnitCode, string operatorCode, string tcrCode, int fk_OJ, DateTime radniDan, Guid ID_RacunaIliSesije, DateTime SendDateTime, InvoiceSType TypeOfInvoice, DateTime IssueDateTime,
            int InvoiceOrderNumber, decimal? TaxFreeAmount, decimal? MarkupAmount, decimal TotalPriceWithoutVAT, decimal? GoodsExportAmount, decimal? TotalVATAmount, decimal TotalPrice,
            InvoiceItemType[] Items, PayMethodType[] PayMethods, SameTaxType[] SameTaxes, bool IsIssuerInVAT, BuyerType Buyer, bool IsReverseCharge,

@@ -13,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Security;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
@@ -23,7 +24,8 @@ namespace ZenmeZa
     /// <summary>
     /// All settings are static and shared by every caller. The Hubie methods overwrite
     /// BusinessUnitCode, OperatorCode, TCRCode, FK_OJ, RadniDan and CertificateSNNonCash on each
-    /// call, so a call can pick up values set by another call that runs at the same time.
+    /// call; they run one at a time, so a call never picks up values set by another Hubie call
+    /// that runs at the same time.
     /// </summary>
     public class AlbenoFiscalHelper
     {
@@ -381,6 +383,7 @@ namespace ZenmeZa
         /// <summary>
         /// for external application use
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterENU RegisterENUHubie(Guid ID_RacunaIliSesije, string TCRIntID, DateTime SendDateTime, DateTime? ValidFrom, DateTime? ValidTo, TCRSType TypeOfDevice, string businessUnitCode)
         {
             // This overwrites the shared business unit code, which later non-Hubie calls will also
@@ -526,6 +529,7 @@ namespace ZenmeZa
         /// <summary>
         /// for external application use
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterDeposit RegisterCashDepositHubie(Guid ID_RacunaIliSesije, DateTime SendDateTime, decimal CashAmount, DateTime ChangeDateTime, CashDepositOperationSType Operation, SubseqDelivTypeSType? SubseqDelivType, string tcrCode)
         {
             // This overwrites the shared TCR code, which later non-Hubie calls will also use.
@@ -911,6 +915,7 @@ namespace ZenmeZa
         /// TCR, FK_OJ, RadniDan and non-cash certificate with the given values. BrojKase is not
         /// overwritten.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterInvoice RegisterInvoiceHubie(string businessUnitCode, string operatorCode, string tcrCode, int fk_OJ, DateTime radniDan, Guid ID_RacunaIliSesije, DateTime SendDateTime, InvoiceSType TypeOfInvoice, DateTime IssueDateTime,
             int InvoiceOrderNumber,
             decimal? TaxFreeAmount,
@@ -1237,6 +1242,7 @@ namespace ZenmeZa
         /// Sends a ready-made payload with the non-cash certificate, which is also saved as the
         /// shared one. There is no validation, size check, retry queue or success row.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterInvoice RegisterInvoiceFromPayloadHubie(string payload, string CertificateSNNonCashRadnik)
         {
             CertificateSNNonCash = CertificateSNNonCashRadnik;
@@ -1444,6 +1450,7 @@ namespace ZenmeZa
         /// values. It asks the service only to prepare the export data, with no size check, QR
         /// code, retry queue or success row.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static OperationResultRegisterInvoice PrepareExportInvoice(string businessUnitCode, string operatorCode, string tcrCode, int fk_OJ, DateTime radniDan, Guid ID_RacunaIliSesije, DateTime SendDateTime, InvoiceSType TypeOfInvoice, DateTime IssueDateTime,
             int InvoiceOrderNumber,
             decimal? TaxFreeAmount,

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Net;
+using System.Threading;
+using Albeno.Fiscal;
 using Albeno.Fiscal.Common.FiscalServiceCG;
 using StandIns.Services;
 using Xunit;
@@ -78,6 +80,45 @@ namespace Albeno.Tests.FiscalMne
                 Assert.Contains("&ord=17&bu=bu123bu123&cr=tc123tc123&sw=sw123sw123&prc=4.60", invoice.Url);
                 Assert.NotNull(invoice.QR);
                 Assert.Contains(invoice.IKOF, File.ReadAllText(live));
+            }
+        }
+
+        // Two callers register invoices for different units at the same time: each invoice keeps its own unit and TCR.
+        [Fact]
+        public void HubieInvoicesOfTwoUnitsAtOnceKeepTheirOwnCodes()
+        {
+            using (var service = new FiscalServiceMne(Ports.Free()))
+            {
+                Initialize(service.Port);
+                string[] units = { "bu111bu111", "bu222bu222" }, tcrs = { "tc111tc111", "tc222tc222" };
+                foreach (string tcr in tcrs)
+                    Assert.True(AlbenoFiscalHelper.RegisterCashDepositHubie(Guid.NewGuid(), DateTime.Now, 100m, DateTime.Now, CashDepositOperationSType.DEP, SubseqDelivTypeSType.Item4, tcr).IsOK);
+
+                var items = new[] { Item("8600000000017", "Hleb", 2, 1.10m, 21m) };
+                var taxes = new[] { new SameTaxType { NumOfItems = 1, PriceBefVAT = items[0].PB, VATRate = 21m, VATRateSpecified = true, VATAmt = items[0].VA, VATAmtSpecified = true } };
+                var pay = new[] { new PayMethodType { Type = PaymentMethodTypeSType.BANKNOTE, Amt = 2.20m } };
+                var invoices = new OperationResultRegisterInvoice[2];
+                var start = new Barrier(2);
+                var threads = new Thread[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    int unit = i;
+                    threads[i] = new Thread(() =>
+                    {
+                        start.SignalAndWait();
+                        invoices[unit] = AlbenoFiscalHelper.RegisterInvoiceHubie(units[unit], "op123op123", tcrs[unit], unit + 1, DateTime.Today, Guid.NewGuid(), DateTime.Now, InvoiceSType.Item0, DateTime.Now, 21 + unit, null, null, taxes[0].PriceBefVAT, null, taxes[0].VATAmt, 2.20m,
+                            items, pay, taxes, true, null, false, null, null, null, null, null, null, null, null, null, null, false, null, null, null, InvoiceTSType.INVOICE, null, null, null);
+                    });
+                    threads[i].Start();
+                }
+                foreach (var thread in threads)
+                    thread.Join();
+
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.True(invoices[i].IsOK, invoices[i].ErrorMessage);
+                    Assert.Contains("&ord=" + (21 + i) + "&bu=" + units[i] + "&cr=" + tcrs[i] + "&", invoices[i].Url);
+                }
             }
         }
 
