@@ -29,7 +29,7 @@ namespace Albeno.Ixnenor.Cs300.Core
             getStatusInformationCommand = new GetStatusInformationCommand(this.manager);
             errorMapper = new ErrorMapper();
 
-            getScaleDataCheckingCommand = new GetScaleDataCheckingCommand(getScaleDataCommand, checksumSequenceCommand, getStatusInformationCommand, errorMapper, configuration.Checksum);
+            getScaleDataCheckingCommand = new GetScaleDataCheckingCommand(getScaleDataCommand, new SendChecksumCommand(this.manager), getStatusInformationCommand, errorMapper, configuration.Checksum);
             // MeasurementTimeout is in seconds and the repeatable command counts milliseconds. For
             // example, the default 5 gives 5000 ms.
             getScaleDataRepeatableCommand = new GetScaleDataRepeatableCommand(getScaleDataCheckingCommand, configuration.MeasurementTimeout * 1000);
