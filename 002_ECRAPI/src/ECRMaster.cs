@@ -68,13 +68,22 @@ namespace ECR_API
         #region Public interface
         /// <summary>
         /// Decomposer state is reset before connecting so leftovers from a previous session are not
-        /// joined to new data; the executor starts last.
+        /// joined to new data; the executor starts first, so a message the terminal sends as soon as
+        /// the transport connects is queued, and stops again when the transport cannot connect.
         /// </summary>
         public virtual void Connect()
         {
             Decomposer.Reset();
-            comm.Connect();
             EventExecutor.Start();
+            try
+            {
+                comm.Connect();
+            }
+            catch
+            {
+                EventExecutor.Stop();
+                throw;
+            }
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using Albeno.IngenicoBull;
 using StandIns.Devices;
 using Xunit;
@@ -106,6 +108,33 @@ namespace Albeno.Tests.IngenicoBull
                 manager.Disconnect();
 
                 Assert.IsType<CommunicationTimeoutException>(sale.InnerException);
+            }
+        }
+
+        [Fact]
+        public void StatusTheTerminalSendsAsTheTillConnectsIsShown()
+        {
+            // The pad's status event (82, authorisation started) is on the line when the port opens; it
+            // races the start of the till's event thread, so the till connects twenty times.
+            for (int i = 0; i < 20; i++)
+            {
+                using (var pad = new SocatPty("COM81"))
+                {
+                    byte[] message = Encoding.ASCII.GetBytes("820001000102\x03");
+                    pad.Write(new byte[] { 0x02 }.Concat(message).Concat(new[] { message.Aggregate((byte)0, (x, y) => (byte)(x ^ y)) }).ToArray());
+                    var configuration = new TerminalConfiguration
+                    {
+                        Port = 81, LoginRepeat = 1, AuthorizationTimeout = 5, AmountExponent = 2, AmountCurrency = 941
+                    };
+                    ITerminalManager manager = new TerminalManagerFactory().Create(configuration, new SequencePersister());
+                    var shown = new ManualResetEvent(false);
+                    manager.OnDisplayMessageHandler += (sender, text) => { if (text == "OBRADA U TOKU...") shown.Set(); };
+                    manager.Connect();
+                    bool wasShown = shown.WaitOne(2000);
+                    manager.Disconnect();
+
+                    Assert.True(wasShown);
+                }
             }
         }
     }
