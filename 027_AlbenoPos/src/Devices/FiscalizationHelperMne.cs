@@ -288,7 +288,7 @@ namespace Albeno.Pos.Devices
                 List<VoucherType> PaymentVoucherList = null;
                 var paysMethod = new List<PayMethodType>();
 
-                foreach (var payment in onLineFiscalizationPayments)
+                foreach (var payment in onLineFiscalizationPayments.OrderBy(x => x.PaymentType == PaymentType.Cash && !(stat.CorrectiveReceipt != null && stat.CorrectiveReceipt.Type == CorrectiveInvTypeSType.DEF_QTY_AMT)))
                 {
                     if (payment.GetPayment.Id != 652)
                     {
@@ -297,9 +297,10 @@ namespace Albeno.Pos.Devices
 
                         // A cash payment, or any payment on a DEF_QTY_AMT corrective receipt,
                         // takes whatever total is still open instead of its own amount, and zeroes
-                        // it. Other payments only reduce the open total. The cash amount therefore
-                        // depends on the order of the payments. Example: total 100 with a card
-                        // payment of 60 first gives cash 40.
+                        // it. Other payments only reduce the open total. Cash payments are taken
+                        // after the others, whatever their order (on a DEF_QTY_AMT receipt the
+                        // order stays as given). Example: total 100 with a card
+                        // payment of 60 gives cash 40.
                         if (payment.PaymentType == PaymentType.Cash || (stat.CorrectiveReceipt != null && stat.CorrectiveReceipt.Type == CorrectiveInvTypeSType.DEF_QTY_AMT))
                         {
                             payMount = totalSum;

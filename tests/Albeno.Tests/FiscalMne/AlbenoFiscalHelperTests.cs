@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using Albeno.Fiscal;
@@ -49,7 +50,7 @@ namespace Albeno.Tests.FiscalMne
         {
             Assert.Null(AlbenoFiscalHelper.Initialize("Data Source=127.0.0.1," + sql.Port + ";Initial Catalog=hubie_pos;User ID=sa;Password=pos", 1, 1,
                 "http://127.0.0.1:" + port + "/IISService.svc", "bu123bu123", "op123op123", "tc123tc123", 1, DateTime.Today, 1,
-                AlbenoFiscalHelper.OperationOrigin.Other, new Dictionary<int, string> { { 1, "BANKNOTE" } }));
+                AlbenoFiscalHelper.OperationOrigin.Other, new Dictionary<int, string> { { 1, "BANKNOTE" }, { 2, "CARD" } }));
         }
 
         static InvoiceItemType Item(string code, string name, double quantity, decimal unitPrice, decimal rate)
@@ -120,6 +121,25 @@ namespace Albeno.Tests.FiscalMne
                     Assert.Contains("&ord=" + (21 + i) + "&bu=" + units[i] + "&cr=" + tcrs[i] + "&", invoices[i].Url);
                 }
             }
+        }
+
+        // The till's helper (027 FiscalizationHelperMne) splits the receipt's total among its payments as OnLineFiscalize
+        // asks it: cash paid before the card still gets only what the card leaves open.
+        [Fact]
+        public void CashPaidBeforeTheCardTakesOnlyWhatTheCardLeavesOpen()
+        {
+            Initialize(Ports.Free());
+            var helper = new Albeno.Pos.Devices.FiscalizationHelperMne(new[] { new Albeno.Pos.Devices.ThermalPrinter.TaxRate(1, "A", 21m) }, null, null);
+            helper.AddItems(new[] { new Albeno.Pos.Devices.ThermalPrinter.FiscalReceiptItem("Hleb", 100m, 1, 1m, 100m, 0m, "kom", "8600000000017", 0m) });
+            helper.AddPayments(new[]
+            {
+                new Albeno.Pos.Devices.ThermalPrinter.FiscalReceiptPayment(new Albeno.Pos.Payment(1, 50m, Albeno.Pos.Devices.PaymentType.Cash), 50m),
+                new Albeno.Pos.Devices.ThermalPrinter.FiscalReceiptPayment(new Albeno.Pos.Payment(2, 60m, Albeno.Pos.Devices.PaymentType.Card), 60m)
+            }, new Albeno.Pos.ReceiptsStatistics());
+
+            var pay = (List<PayMethodType>)typeof(Albeno.Pos.Devices.FiscalizationHelperMne).GetField("payments", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(helper);
+            Assert.Equal(40m, pay.Single(p => p.Type == PaymentMethodTypeSType.BANKNOTE).Amt);
+            Assert.Equal(60m, pay.Single(p => p.Type == PaymentMethodTypeSType.CARD).Amt);
         }
 
         [Fact]
