@@ -864,9 +864,8 @@ namespace Albeno.Pos.Configurator.Devices
             if (this._Port == IntPtr.Zero) return new Errors(0);
             for (Int32 i = 0; i < 6; i++) this._Flags[i] = 0x00;
 
-            // Partial sends "1" and full sends "2". ReportZ sends the same command id with "1", so
-            // it produces the same frame as ReportX(true).
-            if (!this.Writer(0x45, partial ? "1" : "2")) return new Errors(25);
+            // Partial sends "2" and full sends "3". ReportZ sends the same command id with "1".
+            if (!this.Writer(0x45, partial ? "2" : "3")) return new Errors(25);
             if (!this.Reader()) return new Errors(27);
             if (!this.Parser()) return new Errors(25);
             return ((this._Flags[0] & 32) != 0) ? new Errors((this._Flags[2] & 1) != 0 ? 30 : 31) : null;

@@ -1273,8 +1273,8 @@ namespace Albeno.Pos.Configurator.Devices
             {
                 this._Flags[i] = 0;
             }
-            // "1" is sent for partial and "2" otherwise. ReportZ sends the same command with "1".
-            if (!this.Writer(0x45, partial ? "1" : "2"))
+            // "2" is sent for partial and "3" otherwise. ReportZ sends the same command with "1".
+            if (!this.Writer(0x45, partial ? "2" : "3"))
             {
                 return new Errors(0x19);
             }

@@ -1913,8 +1913,8 @@ namespace Albeno.Pos.Devices
             {
                 this._Flags[i] = 0;
             }
-            // partial sends "1" and a full report sends "2".
-            if (!this.Writer(0x45, partial ? "1" : "2"))
+            // partial sends "2" and a full report sends "3".
+            if (!this.Writer(0x45, partial ? "2" : "3"))
             {
                 return new Errors(0x19);
             }

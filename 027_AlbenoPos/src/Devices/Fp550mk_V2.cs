@@ -1597,7 +1597,7 @@ namespace Albeno.Pos.Devices
         }
 
         /// <summary>
-        /// X report using command 0x45. The flag is "1" when partial is set and "2" otherwise.
+        /// X report using command 0x45. The flag is "2" when partial is set and "3" otherwise.
         /// </summary>
         public Errors PrintXReport(Boolean partial)
         {
@@ -1609,7 +1609,7 @@ namespace Albeno.Pos.Devices
             /*
              * -----------------------------------------------------------------------------------------
              */
-            if (!Writer(0x45, partial ? "1" : "2")) return new Errors(iErrors.ErrorTransmitting);
+            if (!Writer(0x45, partial ? "2" : "3")) return new Errors(iErrors.ErrorTransmitting);
             if (!Reader()) return new Errors(iErrors.ErrorReading);
             if (!Parser()) return new Errors(iErrors.ErrorTransmitting);
             /*
@@ -1621,8 +1621,7 @@ namespace Albeno.Pos.Devices
         }
 
         /// <summary>
-        /// Z report using command 0x45 "1", the same frame as a partial X report. It reads no
-        /// figures back, unlike PrintZReportLogged.
+        /// Z report using command 0x45 "1". It reads no figures back, unlike PrintZReportLogged.
         /// </summary>
         public Errors PrintZReport()
         {

@@ -1908,8 +1908,8 @@ namespace Albeno.Pos.Devices
                 _Flags[i] = 0;
             }
 
-            // partial sends option "1", otherwise "2".
-            if (!Writer((byte)69, partial ? "1" : "2"))
+            // partial sends option "2", otherwise "3".
+            if (!Writer((byte)69, partial ? "2" : "3"))
             {
                 return new Errors(CheckResult.MessagingError);
             }

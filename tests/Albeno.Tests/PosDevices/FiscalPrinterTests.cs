@@ -75,6 +75,26 @@ namespace Albeno.Tests.PosDevices
             }
         }
 
+        /// <summary>A partial X report on the Macedonian Fp700mk is an X report: the day is not closed by a Z.</summary>
+        [Fact]
+        public void Fp700mkPrintsAPartialXReportWithoutClosingTheDay()
+        {
+            using (var printer = new FiscalPrinter(Path.Combine(Directory.GetCurrentDirectory(), "COM10"), "MK000002", "MK"))
+            {
+                IFiscal fiscal = new Fp700mk();
+                Assert.Null(fiscal.Start(new Serials.Port(10, 9600)));
+                try
+                {
+                    Assert.Null(fiscal.PrintXReport(true));
+                    Assert.Equal(new[] { "X report" }, printer.Printed);
+                }
+                finally
+                {
+                    fiscal.Stop();
+                }
+            }
+        }
+
         /// <summary>A printer that never answers: the command ends with an error instead of sending again for ever.</summary>
         [Fact]
         public void Fp550mkV2AnswersAnErrorWhenThePrinterDoesNotReply()
