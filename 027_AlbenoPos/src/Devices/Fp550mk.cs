@@ -1255,11 +1255,6 @@ namespace Albeno.Pos.Devices
 
         public Errors CloseFiscalReceipt(ReceiptsStatistics opens)
         {
-            // A void receipt returns success here before any I/O.
-            if (opens.VoidReceipt)
-            {
-                return null;
-            }
             Logger.Log.Info(opens.VoidReceipt ? "Closing fiscal receipt [void]." : "Closing fiscal receipt.");
             if ((this._Port == IntPtr.Zero) || (opens == null))
             {

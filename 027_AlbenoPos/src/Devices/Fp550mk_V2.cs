@@ -1143,13 +1143,11 @@ namespace Albeno.Pos.Devices
 
         #region CLOSE_RECEIPT
         /// <summary>
-        /// Ends the receipt with command 0x38 and reads the receipt counters. Void receipts return
-        /// at once, so the 0x56 branch is never taken here.
+        /// Ends the receipt with command 0x38 (0x56 for a void receipt) and reads the receipt
+        /// counters.
         /// </summary>
         public Errors CloseFiscalReceipt(ReceiptsStatistics opens)
         {
-            if (opens.VoidReceipt) return null;
-
             Logger.Log.Info(opens.VoidReceipt ? "Closing fiscal receipt [void]." : "Closing fiscal receipt.");
 
             if (!Started || opens == null) return new Errors(iErrors.ConnectionNotSetupOrDisconnected);

@@ -1163,10 +1163,6 @@ namespace Albeno.Pos.Devices
 
         public Errors CloseFiscalReceipt(ReceiptsStatistics opens)
         {
-            if (opens.VoidReceipt)
-            {
-                return null;
-            }
             Logger.Log.Info(opens.VoidReceipt ? "Closing fiscal receipt [void]." : "Closing fiscal receipt.");
             if ((_Port == IntPtr.Zero) || (opens == null))
             {

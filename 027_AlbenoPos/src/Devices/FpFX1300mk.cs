@@ -1185,8 +1185,6 @@ namespace Albeno.Pos.Devices
     public Errors CloseFiscalReceipt(ReceiptsStatistics opens)
     {
       // This is read before the null check below, so a null opens throws here.
-      if (opens.VoidReceipt)
-        return null;
       Logger.Log.Info(opens.VoidReceipt ? "Closing fiscal receipt [void]." : "Closing fiscal receipt.");
       if (!Started || opens == null)
       {

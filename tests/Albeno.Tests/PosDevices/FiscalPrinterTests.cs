@@ -75,6 +75,31 @@ namespace Albeno.Tests.PosDevices
             }
         }
 
+        /// <summary>
+        /// The Reports screen's forced close (OnForceCloseReceipt) of an unpaid receipt on the FX1300mk: the printer refuses the
+        /// close, and the void close tried next tells so too instead of success with the receipt still open.
+        /// </summary>
+        [Fact]
+        public void FpFX1300mkForcedCloseOfAnUnpaidReceiptTellsTheRefusal()
+        {
+            using (var printer = new FiscalPrinter(Path.Combine(Directory.GetCurrentDirectory(), "COM12"), "MK000003"))
+            {
+                IFiscal fiscal = new FpFX1300mk();
+                Assert.Null(fiscal.Start(new Serials.Port(12, 9600)));
+                try
+                {
+                    Assert.Null(fiscal.OpenFiscalReceipt(new ReceiptsStatistics(), new Albeno.Pos.Devices.User(1, "KASIR", "0000"), 1));
+                    Assert.Null(fiscal.RegisterReceiptItem(new TradeItem(1, "HLEB", 100m, 100m, 1, "HLEB", 0m, "", "1", "kom", ""), 100m, 0m));
+                    Assert.NotNull(fiscal.CloseFiscalReceipt(new ReceiptsStatistics(false)));
+                    Assert.NotNull(fiscal.CloseFiscalReceipt(new ReceiptsStatistics(true)));
+                }
+                finally
+                {
+                    fiscal.Stop();
+                }
+            }
+        }
+
         /// <summary>A partial X report on the Macedonian Fp700mk is an X report: the day is not closed by a Z.</summary>
         [Fact]
         public void Fp700mkPrintsAPartialXReportWithoutClosingTheDay()
