@@ -25,11 +25,12 @@ namespace Albeno.Ixnenor.Cs300.Core
 
             getScaleDataCommand = new GetScaleDataCommand(this.manager);
             setUnitDataCommand = new SetUnitDataCommand(this.manager);
-            checksumSequenceCommand = new ChecksumSequenceCommand(new SendChecksumCommand(this.manager), getScaleDataCommand);
+            SendChecksumCommand sendChecksumCommand = new SendChecksumCommand(this.manager);
+            checksumSequenceCommand = new ChecksumSequenceCommand(sendChecksumCommand, getScaleDataCommand);
             getStatusInformationCommand = new GetStatusInformationCommand(this.manager);
             errorMapper = new ErrorMapper();
 
-            getScaleDataCheckingCommand = new GetScaleDataCheckingCommand(getScaleDataCommand, new SendChecksumCommand(this.manager), getStatusInformationCommand, errorMapper, configuration.Checksum);
+            getScaleDataCheckingCommand = new GetScaleDataCheckingCommand(getScaleDataCommand, sendChecksumCommand, getStatusInformationCommand, errorMapper, configuration.Checksum);
             // MeasurementTimeout is in seconds and the repeatable command counts milliseconds. For
             // example, the default 5 gives 5000 ms.
             getScaleDataRepeatableCommand = new GetScaleDataRepeatableCommand(getScaleDataCheckingCommand, configuration.MeasurementTimeout * 1000);

@@ -287,8 +287,9 @@ namespace Albeno.Pos.Devices
                 totalSum = Math.Round(totalSum, 2, MidpointRounding.AwayFromZero);
                 List<VoucherType> PaymentVoucherList = null;
                 var paysMethod = new List<PayMethodType>();
+                bool takesOpenTotal = stat.CorrectiveReceipt != null && stat.CorrectiveReceipt.Type == CorrectiveInvTypeSType.DEF_QTY_AMT;
 
-                foreach (var payment in onLineFiscalizationPayments.OrderBy(x => x.PaymentType == PaymentType.Cash && !(stat.CorrectiveReceipt != null && stat.CorrectiveReceipt.Type == CorrectiveInvTypeSType.DEF_QTY_AMT)))
+                foreach (var payment in onLineFiscalizationPayments.OrderBy(x => x.PaymentType == PaymentType.Cash && !takesOpenTotal))
                 {
                     if (payment.GetPayment.Id != 652)
                     {
@@ -299,9 +300,9 @@ namespace Albeno.Pos.Devices
                         // takes whatever total is still open instead of its own amount, and zeroes
                         // it. Other payments only reduce the open total. Cash payments are taken
                         // after the others, whatever their order (on a DEF_QTY_AMT receipt the
-                        // order stays as given). Example: total 100 with a card
-                        // payment of 60 gives cash 40.
-                        if (payment.PaymentType == PaymentType.Cash || (stat.CorrectiveReceipt != null && stat.CorrectiveReceipt.Type == CorrectiveInvTypeSType.DEF_QTY_AMT))
+                        // order stays as given). Example: total 100 with a card payment of 60
+                        // gives cash 40.
+                        if (payment.PaymentType == PaymentType.Cash || takesOpenTotal)
                         {
                             payMount = totalSum;
                             totalSum = 0;
