@@ -362,9 +362,9 @@ using Albeno.Pos.UI.Forms;
                 command.ExecuteNonQuery();
                 long id = long.Parse(command.Parameters["RETURN_VALUE"].Value.ToString());
                 if (id > 0) {
-                    return 1;
+                    return 0;
                 }
-                return 0;
+                return 1;
             }
             catch {
                 return 1;
