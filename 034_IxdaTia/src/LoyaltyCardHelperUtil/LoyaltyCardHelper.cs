@@ -184,8 +184,8 @@ namespace LoyaltyCardHelperUtil
                         }
                         else
                         {
-                            // Lite retries keep the store, register and cashier here, but the
-                            // exception path below passes nulls for them.
+                            // Lite retries keep the store, register and cashier, here and on the
+                            // exception path below.
                             InsertPayloadForRetry(voucher, 3, voucherStatus, null, fk_oj, brojkase, fk_kasir, null, revertToActive);
                         }
                         retVal.httpStatusCode = HttpStatusCode.ServiceUnavailable;
@@ -203,7 +203,7 @@ namespace LoyaltyCardHelperUtil
                     }
                     else
                     {
-                        InsertPayloadForRetry(voucher, 3, voucherStatus, null, null, null, null, null, revertToActive);
+                        InsertPayloadForRetry(voucher, 3, voucherStatus, null, fk_oj, brojkase, fk_kasir, null, revertToActive);
                     }
                 }
                 retVal.ErrorMessage = ex.Message;

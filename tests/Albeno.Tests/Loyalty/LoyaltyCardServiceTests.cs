@@ -72,5 +72,18 @@ namespace Albeno.Tests.Loyalty
             Assert.Equal("R-77", (string)database.Rows("LoyaltyTransakcija").Single()[2]);
             Assert.Equal("R-78", (string)database.Rows("LoyaltyCardTransactionForRetry").Single()[10]);
         }
+
+        [Fact]
+        public void InternalCardVoucherReservationIsQueuedWithItsStoreRegisterAndCashierWhenTheServiceIsDown()
+        {
+            LoyaltyCardHelper.InitializeInternalCardOnly(@"Data Source=dbserver\LOYALTY;Initial Catalog=hubie_pos;User ID=sa;Password=pos", 30000, 1, 1, "http://127.0.0.1:" + Ports.Free() + "/LoyaltyCardService.svc");
+            VoucherStatusInfo failed = LoyaltyCardHelper.GetSetVoucherInfo("2000000000017", VoucherStatusType.Reserved, null, 7, 3, 12);
+            Assert.Equal(-1, failed.ResultCode);
+
+            var row = database.Rows("LoyaltyCardTransactionForRetry").Single();
+            Assert.Equal(3, (int)row[1]);
+            Assert.Equal("2000000000017", (string)row[10]);
+            Assert.Equal(new int?[] { 7, 3, 12 }, new[] { (int?)row[7], (int?)row[8], (int?)row[14] });
+        }
     }
 }
