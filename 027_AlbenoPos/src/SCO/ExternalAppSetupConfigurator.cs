@@ -71,10 +71,13 @@ namespace Albeno.Pos.SCO
                 // the catch below.
                 app.WaitForInputIdle();
 
-                // Polls every 100 ms with no limit, so a process that never shows a main window
-                // blocks here.
+                // Polls every 100 ms for up to 30 s; a process that ends or shows no main window by
+                // then is reported as a start error.
+                int polls = 0;
                 while (app.MainWindowHandle == IntPtr.Zero)
                 {
+                    if (app.HasExited || ++polls > 300)
+                    { throw new TimeoutException(externalAppSetup.ProcessStartingError); }
                     Thread.Sleep(100);
                     app.Refresh();
                 }

@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
+using Albeno.Pos.Hosts;
 using Xunit;
 
 namespace Albeno.Tests.PosTill
@@ -132,6 +134,21 @@ namespace Albeno.Tests.PosTill
             Assert.Equal(logged + 1, log.Count);
             Assert.Equal(1, (int)log.Last()[2]);
             Assert.True(fixture.Printer.Received.Length > sent);
+        }
+
+        /// <summary>The sector's external program (static item 8522) ends without showing a window: its button (string 948)
+        /// says it did not start, and the window goes on.</summary>
+        [Fact]
+        public void AnExternalProgramThatShowsNoWindowIsReportedAndTheTillGoesOn()
+        {
+            var run = Task.Run(() => (string)fixture.Run((till, port) =>
+            {
+                till.Answer("MessageAlert", "Close");
+                Additional(till, 948);
+                return string.Join("\n", till.Seen());
+            }, (StaticItemType.EnableExternalAppInvoke, StaticItemDataType.String, "/bin/true")));
+            Assert.True(run.Wait(TimeSpan.FromSeconds(90)), "the till still waits for the program's window");
+            Assert.Contains("MessageAlert:", run.Result);
         }
 
         [Fact]
