@@ -148,13 +148,9 @@ namespace Albeno.Pos.SCO
                 itemDetails = _itemdetails;
             }
         }
-        /// <summary>
-        /// The argument is ignored. Calling this only resets itemDetails, and
-        /// SignoOnErrorDetailsData keeps whatever value it had.
-        /// </summary>
         public void setErrorDetailsData(ErrorDetailsData _errorDetailsData)
         {
-            itemDetails = new ItemDetails();
+            errorDetailsData = _errorDetailsData;
         }
 
         /// <summary>
