@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace Albeno.Pos.Agent
 {
@@ -49,21 +50,21 @@ namespace Albeno.Pos.Agent
 
 		/// <summary>
 		/// Closes the socket and sets it to null; a null Socket marks the session for removal by
-		/// the server. Calling again does nothing.
+		/// the server. Calling again, or from another thread at the same time, does nothing.
 		/// </summary>
 		public void Stop()
 		{
-			if (this.socket != null)
+			Socket socket = Interlocked.Exchange(ref this.socket, null);
+			if (socket != null)
 			{
 				try
 				{
-					this.socket.Shutdown(SocketShutdown.Both);
+					socket.Shutdown(SocketShutdown.Both);
 				}
 				catch
 				{
 				}
-				this.socket.Close();
-				this.socket = null;
+				socket.Close();
 			}
 		}
 	}

@@ -317,5 +317,32 @@ namespace Albeno.Tests.PosAgent
             Assert.Equal(new byte[] { 2, 0, 2, 3 }, AgentFixture.Ask(2, 0, 2, 0));
             Assert.True(agent.Replicator.Events[2].WaitOne(30000));
         }
+
+        [Fact]
+        public void ASessionStoppedByTheServerAndByItsLeavingClientAtOnceIsClosedOnce()
+        {
+            // Server.Stop and OnReceive (the client closed) stop the same session on two threads.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int failed = 0;
+            for (int i = 0; i < 200; i++)
+                using (var client = new TcpClient())
+                {
+                    client.Connect((IPEndPoint)listener.LocalEndpoint);
+                    var session = new Albeno.Pos.Agent.Session(listener.AcceptSocket());
+                    var go = new ManualResetEvent(false);
+                    var stops = Enumerable.Range(0, 2).Select(_ => new Thread(() =>
+                    {
+                        go.WaitOne();
+                        try { session.Stop(); } catch (NullReferenceException) { Interlocked.Increment(ref failed); }
+                    })).ToList();
+                    stops.ForEach(t => t.Start());
+                    go.Set();
+                    stops.ForEach(t => t.Join());
+                    Assert.Null(session.Socket);
+                }
+            listener.Stop();
+            Assert.Equal(0, failed);
+        }
     }
 }
