@@ -86,7 +86,16 @@ namespace ECR_API.Communication
                 }
                 byte[] data = new byte[count];
                 Array.Copy(buffer, data, count);
-                RaiseDataReceived(data);
+                try
+                {
+                    RaiseDataReceived(data);
+                }
+                catch (Exception) when (!connected)
+                {
+                    // Disconnect came after the read: the master's executor is stopped and the
+                    // port closed, so handling these bytes throws; they are dropped.
+                    return;
+                }
             }
         }
     }
