@@ -77,7 +77,9 @@ namespace Albeno.Pos.SCO
                 while (app.MainWindowHandle == IntPtr.Zero)
                 {
                     if (app.HasExited || ++polls > 300)
-                    { throw new TimeoutException(externalAppSetup.ProcessStartingError); }
+                    {
+                        throw new TimeoutException(externalAppSetup.ProcessStartingError);
+                    }
                     Thread.Sleep(100);
                     app.Refresh();
                 }
