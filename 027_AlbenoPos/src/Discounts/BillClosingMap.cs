@@ -101,8 +101,7 @@ namespace Albeno.Pos.Discounts
         }
 
         /// <summary>
-        /// Throws inside, and logs, when disabling for a closing type that has no entry, because
-        /// the dictionary lookup fails; no entry is created.
+        /// Disabling for a closing type that has no entry creates its entry.
         /// </summary>
         public void EnableDisabled(BillClosingType closing, DiscountType discount, bool enable)
         {
@@ -121,6 +120,7 @@ namespace Albeno.Pos.Discounts
                     bool isPresent = (this.disabled.ContainsKey(closing) && this.disabled[closing].Contains(discount));
                     if (!isPresent)
                     {
+                        if (!this.disabled.ContainsKey(closing)) this.disabled.Add(closing, new List<DiscountType>());
                         this.disabled[closing].Add(discount);
                     }
                 }

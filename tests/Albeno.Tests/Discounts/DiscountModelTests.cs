@@ -225,6 +225,17 @@ namespace Albeno.Tests.Discounts
         }
 
         [Fact]
+        public void CouponsAreDisabledForOneCallOnAClosingThatTheConfigurationLetsTakeEveryDiscount()
+        {
+            // As the administrative ban disables coupons around its ModifyDraft; Invoice is marked Null (every discount).
+            var map = new BillClosingMap(new[] { new BillClosingMapper("Invoice", "") });
+            map.EnableDisabled(BillClosingType.Invoice, DiscountType.Coupon, false);
+            Assert.False(map.IsEnabled(BillClosingType.Invoice, DiscountType.Coupon));
+            map.EnableDisabled(BillClosingType.Invoice, DiscountType.Coupon, true);
+            Assert.True(map.IsEnabled(BillClosingType.Invoice, DiscountType.Coupon));
+        }
+
+        [Fact]
         public void GratisNoticeTellsTheListenerTheTillNumber()
         {
             host.User.Point.Sector.GratisHost = "127.0.0.1";
