@@ -92,22 +92,24 @@ namespace ECR
         {
             if (File.Exists(cfgFileName))
             {
+                // A missing node keeps its default, as in readConfig.
+                string value;
                 prodKey = readDataFromXML(cfgFileName, "/Configuration/ProductKey/Prod_keyE");
                 prodKeyE = readDataFromXML(cfgFileName, "/Configuration/ProductKey/Prod_keyE");
                 prodKeyW = readDataFromXML(cfgFileName, "/Configuration/ProductKey/Prod_keyW");
                 amountCurrency = readDataFromXML(cfgFileName, "/Configuration/InputV2/Amount_currency");
                 portName = readDataFromXML(cfgFileName, "/Configuration/COMport/Port_name");
-                baudRate = int.Parse(readDataFromXML(cfgFileName, "/Configuration/COMport/Baud_rate"));
-                dataBits = int.Parse(readDataFromXML(cfgFileName, "/Configuration/COMport/Data_bits"));
-                stopBits = int.Parse(readDataFromXML(cfgFileName, "/Configuration/COMport/Stop_bits"));
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/COMport/Baud_rate")).Length > 0) baudRate = int.Parse(value);
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/COMport/Data_bits")).Length > 0) dataBits = int.Parse(value);
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/COMport/Stop_bits")).Length > 0) stopBits = int.Parse(value);
                 parity = readDataFromXML(cfgFileName, "/Configuration/COMport/Parity");
                 ipaddress = readDataFromXML(cfgFileName, "/Configuration/LAN/POS_IP_address");
-                retryTimeout = int.Parse(readDataFromXML(cfgFileName, "/Configuration/TimeOut/Retry_timeout"));
-                waitForAckTimeout = int.Parse(readDataFromXML(cfgFileName, "/Configuration/TimeOut/WaitForAckTimeout"));
-                functionTimeout = int.Parse(readDataFromXML(cfgFileName, "/Configuration/TimeOut/Function_timeout"));
-                enableLogging = bool.Parse(readDataFromXML(cfgFileName, "/Configuration/Log/Enable_logging"));
-                detailedLogging = bool.Parse(readDataFromXML(cfgFileName, "/Configuration/Log/Detailed_logging"));
-                sendRespMessage13 = bool.Parse(readDataFromXML(cfgFileName, "/Configuration/ProtocolV1/Send_RespMessage13"));
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/TimeOut/Retry_timeout")).Length > 0) retryTimeout = int.Parse(value);
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/TimeOut/WaitForAckTimeout")).Length > 0) waitForAckTimeout = int.Parse(value);
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/TimeOut/Function_timeout")).Length > 0) functionTimeout = int.Parse(value);
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/Log/Enable_logging")).Length > 0) enableLogging = bool.Parse(value);
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/Log/Detailed_logging")).Length > 0) detailedLogging = bool.Parse(value);
+                if ((value = readDataFromXML(cfgFileName, "/Configuration/ProtocolV1/Send_RespMessage13")).Length > 0) sendRespMessage13 = bool.Parse(value);
                 posMessageEncoding = readDataFromXML(cfgFileName, "/Configuration/Encoding/Pos_Message_Encoding");
                 return true;
             }

@@ -89,5 +89,29 @@ namespace Albeno.Tests.Asseco
             Assert.Equal("0000", next.TOTALV3s.Single(t => t.AcquirerName.Trim() == "TOTAL").DebitTransactionCount);
             Assert.Equal(int.Parse(close.BatchNumber) + 1, int.Parse(next.BatchNumber));
         }
+
+        [Fact]
+        public void ASettingLeftOutOfTheXmlFileKeepsItsDefault()
+        {
+            // The shipped ecrcfg.xml less its WaitForAckTimeout, read as Configuration's static constructor reads it.
+            string file = Path.Combine(Path.GetTempPath(), "ecrcfg-" + Guid.NewGuid().ToString("N") + ".xml");
+            var xml = System.Xml.Linq.XDocument.Load(Path.Combine(Path.GetDirectoryName(typeof(ECR.Configuration).Assembly.Location), "ecrcfg.xml"));
+            xml.Descendants("WaitForAckTimeout").Single().Remove();
+            xml.Save(file);
+            string port = ECR.Configuration.portName, address = ECR.Configuration.ipaddress;
+            try
+            {
+                var read = typeof(ECR.Configuration).GetMethod("readXmlConfiguration", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                Assert.True((bool)read.Invoke(null, new object[] { file }));
+                Assert.Equal(3000, ECR.Configuration.waitForAckTimeout);
+                Assert.Equal(90000, ECR.Configuration.functionTimeout);
+            }
+            finally
+            {
+                ECR.Configuration.portName = port;
+                ECR.Configuration.ipaddress = address;
+                File.Delete(file);
+            }
+        }
     }
 }
