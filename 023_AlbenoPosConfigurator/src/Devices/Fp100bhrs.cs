@@ -221,7 +221,7 @@ namespace Albeno.Pos.Configurator.Devices
 			}
 			int ec = Marshal.GetLastWin32Error ();
 			if (ec == 0x000003e5) {
-				_EventRead.WaitOne (wait, false);
+				if (!_EventRead.WaitOne (wait, false)) Serials.CancelIo (_Port);
 				Serials.GetOverlappedResult (_Port, ref _OverlappedRead[0], ref read, false);
 				return read == 1u;
 			}

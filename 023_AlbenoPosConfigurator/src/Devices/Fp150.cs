@@ -190,7 +190,7 @@ internal class Fp150 : IFiscal {
       if (Serials.ReadFile(_Port, _Buffer, 1, ref read, ref _OverlappedRead[0])) return (read == 1);
       Int32 error = Marshal.GetLastWin32Error();
       if (error == Serials.ERROR_IO_PENDING) {
-        _EventRead.WaitOne(wait, false);
+        if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
         // The result is taken without waiting, so a timed-out read reports fewer than one byte and
         // returns false.
         Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref read, false);

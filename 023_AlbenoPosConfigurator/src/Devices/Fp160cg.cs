@@ -275,9 +275,8 @@ namespace Albeno.Pos.Configurator.Devices
             // and then collect the byte count without blocking again.
             if (lastError == Serials.ERROR_IO_PENDING)
             {
-                // The wait result is ignored; a timed-out read leaves read at 0, which reports
-                // failure.
-                _EventRead.WaitOne(wait, false);
+                // A timed-out read is cancelled and leaves read at 0, which reports failure.
+                if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
 
                 Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref read, false);
 

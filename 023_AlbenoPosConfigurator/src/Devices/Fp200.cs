@@ -276,7 +276,7 @@ namespace Albeno.Pos.Configurator.Devices
 
                 if (lastError == Serials.ERROR_IO_PENDING)
                 {
-                    _EventRead.WaitOne(wait, false);
+                    if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
 
                     Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref read, false);
 

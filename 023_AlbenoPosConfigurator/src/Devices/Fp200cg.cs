@@ -343,7 +343,7 @@ namespace Albeno.Pos.Configurator.Devices
             
             if (error == Serials.ERROR_IO_PENDING)
             {
-                _EventRead.WaitOne(wait, false);
+                if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
                 
                 // bWait is false, so if the wait timed out with nothing received, rd stays 0 and
                 // the read fails.

@@ -431,7 +431,7 @@ namespace Albeno.Pos.Configurator.Devices
             // failure.
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
-                this._EventRead.WaitOne(wait, false);
+                if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref count, false);
                 return (count == 1);
             }

@@ -500,7 +500,7 @@ namespace Albeno.Pos.Configurator.Devices
          // and returns false.
          if (error == Serials.ERROR_IO_PENDING)
          {
-            _EventRead.WaitOne(wait, false);
+            if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
             Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref wrote, false);
             return wrote == 1;
          }

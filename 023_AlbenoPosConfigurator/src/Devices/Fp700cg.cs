@@ -336,7 +336,7 @@ namespace Albeno.Pos.Configurator.Devices
 			// false.
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
-				_EventRead.WaitOne(wait, false);
+				if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
 				Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref info_read, false);
 				return info_read == 1U;
 			}

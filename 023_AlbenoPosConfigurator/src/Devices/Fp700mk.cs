@@ -634,7 +634,7 @@ namespace Albeno.Pos.Configurator.Devices
                 // failed.
                 if (lastWin32Error == Serials.ERROR_IO_PENDING)
                 {
-                    this._EventRead.WaitOne(wait, false);
+                    if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
                     Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref dword, false);
                     // Only exactly one byte counts as success.
                     return dword == 1;

@@ -150,7 +150,7 @@ namespace Albeno.Pos.Configurator.Devices
             // the call fails.
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
-                _EventRead.WaitOne(wait, false);
+                if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref bytes, false);
                 return (bytes == 1);
             }

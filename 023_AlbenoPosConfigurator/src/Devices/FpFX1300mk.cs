@@ -474,9 +474,9 @@ Read(int wait)
     }
     else if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
     {
-        // After the wait times out the result is read without blocking, so a read that is still
-        // pending leaves read at 0 and counts as failure.
-        this._EventRead.WaitOne(wait, false);
+        // A read still pending when the wait times out is cancelled, so it takes no byte of a later
+        // reply; its result, read without blocking, leaves read at 0 and counts as failure.
+        if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
 
         Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref read, false);
 

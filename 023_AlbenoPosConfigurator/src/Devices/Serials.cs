@@ -40,6 +40,9 @@ namespace Albeno.Pos.Configurator.Devices {
             foreach (object target in targets) GCHandle.Alloc(target, GCHandleType.Pinned);
         }
 
+        [DllImport("Kernel32.dll", CharSet = CharSet.Auto)]
+        public static extern bool CancelIo(IntPtr hFile);
+
         [DllImport("Kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern bool CloseHandle(IntPtr hObject);
 

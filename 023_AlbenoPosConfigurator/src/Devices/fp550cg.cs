@@ -329,7 +329,7 @@ namespace Albeno.Pos.Configurator.Devices
             // returns false.
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
-                this._EventRead.WaitOne(wait, false);
+                if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref lpNumberOfBytesRead, false);
                 return (lpNumberOfBytesRead == 1);
             }

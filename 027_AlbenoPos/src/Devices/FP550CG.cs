@@ -2222,9 +2222,9 @@ namespace Albeno.Pos.Devices
         return count == 1;
       if (System.Runtime.InteropServices.Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING) // ERROR_IO_PENDING
       {
-        // The wait result is ignored. GetOverlappedResult is asked not to block, so a read still
-        // pending after the timeout leaves count at 0 and returns false.
-        this._EventRead.WaitOne(wait, false);
+        // A read still pending after the timeout is cancelled. GetOverlappedResult is asked not to
+        // block, so it leaves count at 0 and returns false.
+        if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
         Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref count, false);
         return count == 1;
       }

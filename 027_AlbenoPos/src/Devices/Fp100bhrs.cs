@@ -437,7 +437,7 @@ namespace Albeno.Pos.Devices
 			}
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
-				_EventRead.WaitOne(wait, false);
+				if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
 				Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref NumberOfBytesRead, false);
 				return NumberOfBytesRead == 1;
 			}

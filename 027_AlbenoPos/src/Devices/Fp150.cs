@@ -686,7 +686,7 @@ namespace Albeno.Pos.Devices
                 // not finished reports 0 bytes and counts as a failure.
                 if (lastError == Serials.ERROR_IO_PENDING)
                 {
-                    this._EventRead.WaitOne(wait, false);
+                    if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
                     Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref nNumberOfBytesRead, false);
                     return (nNumberOfBytesRead == 1);
                 }

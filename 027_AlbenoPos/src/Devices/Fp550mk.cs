@@ -697,7 +697,7 @@ namespace Albeno.Pos.Devices
             // 0x3e5 is ERROR_IO_PENDING. Any other failure counts as no byte.
             if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
             {
-                this._EventRead.WaitOne(wait, false);
+                if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
                 // bWait is false, so a read still pending after the timeout leaves the count at 0
                 // and returns false.
                 Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref lpNumberOfBytesRead, false);

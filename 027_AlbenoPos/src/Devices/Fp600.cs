@@ -627,7 +627,7 @@ namespace Albeno.Pos.Devices
                 {
                     // The 11 s that Reader passes outlasts the 10 s read timeout set in Start, so
                     // normally the port timeout ends an idle read first.
-                    _EventRead.WaitOne(wait, false);
+                    if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
                     Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref done, false);
                     return done == 1u;
                 }

@@ -352,7 +352,7 @@ namespace Albeno.Pos.Devices
 			var lastWin32Error = Marshal.GetLastWin32Error();
 			if (lastWin32Error == Serials.ERROR_IO_PENDING)
 			{
-				this._EventRead.WaitOne(wait, false);
+				if (!this._EventRead.WaitOne(wait, false)) Serials.CancelIo(this._Port);
 				Serials.GetOverlappedResult(this._Port, ref this._OverlappedRead[0], ref bytesRead, false);
 				return bytesRead == 1U;
 			}

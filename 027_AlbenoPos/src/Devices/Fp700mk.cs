@@ -578,7 +578,7 @@ namespace Albeno.Pos.Devices
             // by then, Read stays 0 and the call fails.
             if (lastError == Serials.ERROR_IO_PENDING)
             {
-                _EventRead.WaitOne(wait, false);
+                if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
                 Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref Read, false);
                 return (Read == 1);
             }

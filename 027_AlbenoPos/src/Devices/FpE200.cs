@@ -270,7 +270,7 @@ namespace Albeno.Pos.Devices
 			}
 			if (Marshal.GetLastWin32Error() == Serials.ERROR_IO_PENDING)
 			{
-				_EventRead.WaitOne(wait, false);
+				if (!_EventRead.WaitOne(wait, false)) Serials.CancelIo(_Port);
 				Albeno.Pos.Devices.Serials.GetOverlappedResult(_Port, ref _OverlappedRead[0], ref _NumberCharactersRead, false);
 				return _NumberCharactersRead == 1;
 			}
