@@ -109,6 +109,20 @@ namespace Albeno.Tests.Configurator
         }
 
         [Fact]
+        public void ASaveWithAnInvalidScoPortIsRefusedBeforeTheSetupIsWritten()
+        {
+            Start();
+            Control<NumericUpDown>("numericPtr").Value = 7;
+            Control<CheckBox>("checkSCO").Checked = true;
+            Control<TextBox>("tbPortScoMain").Text = "70000";
+            master.Close();
+
+            Assert.Contains(shown, s => s.Contains("Invalid port configuration (SCO)"));
+            Assert.True(master.Visible);
+            Assert.Equal("1", XDocument.Load(SetupFile).Root.Attribute("ptr").Value);
+        }
+
+        [Fact]
         public void StartWithoutTheAlbenoSwitchLeavesThePrinterModelAndServerLogonLocked()
         {
             // Program passes true only for the first argument "/albeno".

@@ -983,21 +983,21 @@ namespace Albeno.Pos.Configurator.UI.Forms
 
                 LocalPathExeptionOnSave();
 
-                // The setup file is saved first, then both database domains are initialized. The
-                // SCO and EFT checks below run only after that. If they throw, the catch logs the
-                // error and returns false, but what was already written stays written.
+                //ADDED FOR SCO
+                CheckScoOnSave();
+
+                //ADDED FOR EFT
+                CheckEftProtocolConfiguration();
+
+                // The SCO and EFT checks above run before anything is written. If they throw, the
+                // catch logs the error and returns false. Then the setup file is saved, and both
+                // database domains are initialized.
                 posConfigurationManager.Save(posConfiguration);
 
                 // Each initializer gets the connection string from the Express check box at save
                 // time, not the one chosen at startup.
                 new ConfigurationManagerFactory(GetConnectionString()).CreateInitializer(ConfigurationDomainType.Pos, GetConnectionString()).Initialize();
                 new ConfigurationManagerFactory(GetConnectionString()).CreateInitializer(ConfigurationDomainType.Agent, GetConnectionString()).Initialize();
-
-                //ADDED FOR SCO
-                CheckScoOnSave();
-
-                //ADDED FOR EFT
-                CheckEftProtocolConfiguration();
                 
                 return true;
             }
