@@ -73,7 +73,7 @@ namespace Albeno.Tests.PosScreens
             using (var master = new Master(new PosConfigurationManagerFactory().Create().Create()))
             {
                 // The gift card sale (Master.16), and the cash deposit (Master.10) after its start read the printer's deposit.
-                var gift = new GiftCard(host, terminal, master, false, fiscal);
+                var gift = new GiftCard(host, terminal, master, false, fiscal, false);
                 Show(gift, f => Key(f, Keys.Escape));
                 Assert.Null(gift.Result);
             }

@@ -123,5 +123,50 @@ namespace Albeno.Tests.PosTill
                 Assert.Equal(200000ul, pad.GiftCards["0000123"]);
             }
         }
+
+        /// <summary>The till's loyalty customers sign in (TillFixture.LoyaltySignIn), and the sector's card payment
+        /// (pos_NaciniPlacanja 251) asks for their card (LoyaltyKarticaObavezna).</summary>
+        void LoyaltyConditioned(bool conditioned) => fixture.ChangeData(false, tables =>
+        {
+            TillFixture.LoyaltySignIn(tables, conditioned);
+            TillFixture.Table(tables, "pos_NaciniPlacanja")["rows"].First(r => (int)r[0] == 251)[7] = conditioned;
+        });
+
+        [Fact]
+        public void AGiftCardIsSoldWithTheLoyaltyCardThatTheCardPaymentAsksFor()
+        {
+            LoyaltyConditioned(true);
+            try
+            {
+                using (var pad = new BullPinPad(Path.Combine(Directory.GetCurrentDirectory(), "COM3")))
+                {
+                    Window till = fixture.LogOn(true, setup: "Bull");
+                    // Loyalty, its first choice, the card typed in the card dialog: signed in on the receipt.
+                    till.Answer("LoyaltyButtonChoice", "OnEnter");
+                    till.Answer("CardDialog", "=1000009", "OnEnter");
+                    till.Press("buttonLoyalty_Clicked");
+                    TillFixture.Quiet(till.Unexpected());
+                    Assert.Equal("True", till.Read("receiptModifiersManager.IsActive"));
+
+                    till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
+                    till.Answer("GiftCard", "buttonSales_Clicked");
+                    till.Press("buttonGiftCard_Clicked");
+                    TillFixture.Quiet(till.Unexpected());
+                    TillFixture.Quiet(till.Thrown());
+                    Assert.Equal(200000ul, pad.GiftCards["0000123"]);
+                    Assert.Equal("1", till.Read("receiptsMaster.Receipt.Items.Count"));
+
+                    till.Answer("Paids", "#90", "=2000", "OnEnter", "buttonOk_Clicked");
+                    till.Press("buttonPaids_Clicked");
+                    TillFixture.Quiet(till.Unexpected());
+                    TillFixture.Quiet(till.Thrown());
+                    Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
+                }
+            }
+            finally
+            {
+                LoyaltyConditioned(false);
+            }
+        }
     }
 }

@@ -62,15 +62,8 @@ namespace Albeno.Tests.PosTill
             Assert.Single(fixture.Rows("pos_GratisArtikalIzdat"));
         }
 
-        /// <summary>The back office's setting of the loyalty customer's sign-in for the till (pos_KasaPodaci.DaLiSeKoristiLoyaltyPrijavaKupca),
-        /// which shows the promo coupon button.</summary>
-        void LoyaltySignIn(bool used) => fixture.ChangeData(false, tables =>
-        {
-            JToken till = TillFixture.Table(tables, "pos_KasaPodaci");
-            int column = till["columns"].Select(c => ((string)c).Split(' ')[0]).ToList().IndexOf("DaLiSeKoristiLoyaltyPrijavaKupca");
-            foreach (JToken row in till["rows"])
-                if (row is JObject) row["DaLiSeKoristiLoyaltyPrijavaKupca"] = used; else row[column] = used;
-        });
+        /// <summary>The loyalty customer's sign-in (TillFixture.LoyaltySignIn), which shows the promo coupon button.</summary>
+        void LoyaltySignIn(bool used) => fixture.ChangeData(false, tables => TillFixture.LoyaltySignIn(tables, used));
 
         [Fact]
         public void APromoCouponIsKeptForTheLoyaltyCardSignedIn()

@@ -137,6 +137,15 @@ namespace Albeno.Tests.PosTill
 
         internal static JToken Table(JObject tables, string name) => tables.Descendants().OfType<JProperty>().First(p => p.Name == name).Value;
 
+        /// <summary>The back office's setting of the loyalty customer's sign-in for the till (pos_KasaPodaci.DaLiSeKoristiLoyaltyPrijavaKupca).</summary>
+        internal static void LoyaltySignIn(JObject tables, bool used)
+        {
+            JToken till = Table(tables, "pos_KasaPodaci");
+            int column = till["columns"].Select(c => ((string)c).Split(' ')[0]).ToList().IndexOf("DaLiSeKoristiLoyaltyPrijavaKupca");
+            foreach (JToken row in till["rows"])
+                if (row is JObject) row["DaLiSeKoristiLoyaltyPrijavaKupca"] = used; else row[column] = used;
+        }
+
         /// <summary>The data of the local (or the central) stand-in changed, with the till ended: the stand-in starts again on what
         /// its live file holds, changed, and the next till reads it.</summary>
         public void ChangeData(bool central, Action<JObject> change)

@@ -69,9 +69,10 @@ namespace Albeno.Pos.UI.Forms
         private Albeno.Pos.UI.Controls.Digits digits;
         private Albeno.Pos.UI.Controls.Button buttonSales;
 
-        public GiftCard(Host host, IPosTerminal posTerminal, Master owner,bool hasBarCodeInput, IFiscal fiscal)
+        public GiftCard(Host host, IPosTerminal posTerminal, Master owner,bool hasBarCodeInput, IFiscal fiscal, bool registeredLoyalty)
         {
             this.host = host;
+            this.registeredLoyalty = registeredLoyalty;
             this.posTerminal = posTerminal;
             this.owner = owner;
             this.HasBarCodeInput = hasBarCodeInput;

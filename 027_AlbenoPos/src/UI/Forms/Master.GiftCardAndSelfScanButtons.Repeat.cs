@@ -57,7 +57,7 @@ namespace Albeno.Pos.UI.Forms
                     return;
                 }
 
-                using (GiftCard gc = new GiftCard(host, posTerminal, this,giftCardExceptionalItemsOnReceipt.HasBarCodeMask, fiscal))
+                using (GiftCard gc = new GiftCard(host, posTerminal, this,giftCardExceptionalItemsOnReceipt.HasBarCodeMask, fiscal, receiptModifiersManager.IsActive))
                 {
                     gc.ShowDialog();
                     // The reject slip manager is read before the result check so a cancelled or

@@ -46,9 +46,9 @@ namespace Albeno.Pos.UI.Forms
                     return;
                 }
 
-                // The barcode-mask flag and the fiscal device are passed in. The print manager
-                // read after the dialog may be null.
-                using (GiftCard giftCard = new GiftCard(host, posTerminal, this, giftCardExceptionalItemsOnReceipt.HasBarCodeMask, fiscal))
+                // The barcode-mask flag, the fiscal device and the loyalty state are passed in. The
+                // print manager read after the dialog may be null.
+                using (GiftCard giftCard = new GiftCard(host, posTerminal, this, giftCardExceptionalItemsOnReceipt.HasBarCodeMask, fiscal, receiptModifiersManager.IsActive))
                 {
                     giftCard.ShowDialog();
                     var printerGiftCard = giftCard.NonFiscalPrintManagerReject;
