@@ -83,6 +83,27 @@ namespace Albeno.Tests.PosTill
             }
         }
 
+        /// <summary>The first amount (2000) sold on the card of the bar code read (number 0000123), which the terminal activates.</summary>
+        static void SellAGiftCard(Window till, BullPinPad pad)
+        {
+            till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
+            till.Answer("GiftCard", "buttonSales_Clicked");
+            till.Press("buttonGiftCard_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+            Assert.Equal(200000ul, pad.GiftCards["0000123"]);
+            Assert.Equal("1", till.Read("receiptsMaster.Receipt.Items.Count"));
+        }
+
+        /// <summary>The gift card's bill paid in cash (2000).</summary>
+        static void PayInCash(Window till)
+        {
+            till.Answer("Paids", "#90", "=2000", "OnEnter", "buttonOk_Clicked");
+            till.Press("buttonPaids_Clicked");
+            TillFixture.Quiet(till.Unexpected());
+            TillFixture.Quiet(till.Thrown());
+        }
+
         [Fact]
         public void AGiftCardIsActivatedOnTheTerminalAndSoldOnTheReceipt()
         {
@@ -93,19 +114,10 @@ namespace Albeno.Tests.PosTill
                 // The first amount (2000) sold: the card's bar code (serial, number 0000123, valid from 12/26) read, the card
                 // activated on the terminal until 12/31; the gift card item (static item 5626: 9001) on the receipt for 2000, which
                 // the bill's discount (10 % from 1000) leaves out.
-                till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
-                till.Answer("GiftCard", "buttonSales_Clicked");
-                till.Press("buttonGiftCard_Clicked");
-                TillFixture.Quiet(till.Unexpected());
-                TillFixture.Quiet(till.Thrown());
-                Assert.Equal(200000ul, pad.GiftCards["0000123"]);
-                Assert.Equal("1", till.Read("receiptsMaster.Receipt.Items.Count"));
+                SellAGiftCard(till, pad);
                 Assert.Equal("2000.00", till.Read("receiptsMaster.Receipt.Total"));
 
-                till.Answer("Paids", "#90", "=2000", "OnEnter", "buttonOk_Clicked");
-                till.Press("buttonPaids_Clicked");
-                TillFixture.Quiet(till.Unexpected());
-                TillFixture.Quiet(till.Thrown());
+                PayInCash(till);
                 Assert.Equal(saved + 1, fixture.Rows("pos_DnevniRacunZaglavlje").Count);
                 Assert.Equal(2000m, (decimal)fixture.Rows("pos_DnevniRacunZaglavlje").Last()[7]);
                 Assert.Contains(fixture.Rows("pos_DnevniRacunStavka"), r => (int)r[3] == 9001 && (decimal)r[13] == 2000m);
@@ -148,18 +160,8 @@ namespace Albeno.Tests.PosTill
                     TillFixture.Quiet(till.Unexpected());
                     Assert.Equal("True", till.Read("receiptModifiersManager.IsActive"));
 
-                    till.Answer("TextDialog", "=6087435000012312267", "OnEnter");
-                    till.Answer("GiftCard", "buttonSales_Clicked");
-                    till.Press("buttonGiftCard_Clicked");
-                    TillFixture.Quiet(till.Unexpected());
-                    TillFixture.Quiet(till.Thrown());
-                    Assert.Equal(200000ul, pad.GiftCards["0000123"]);
-                    Assert.Equal("1", till.Read("receiptsMaster.Receipt.Items.Count"));
-
-                    till.Answer("Paids", "#90", "=2000", "OnEnter", "buttonOk_Clicked");
-                    till.Press("buttonPaids_Clicked");
-                    TillFixture.Quiet(till.Unexpected());
-                    TillFixture.Quiet(till.Thrown());
+                    SellAGiftCard(till, pad);
+                    PayInCash(till);
                     Assert.Equal("0", till.Read("receiptsMaster.Receipt.Items.Count"));
                 }
             }
