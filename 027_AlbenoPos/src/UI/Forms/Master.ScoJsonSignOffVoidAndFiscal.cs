@@ -908,9 +908,9 @@ namespace Albeno.Pos.UI.Forms
                         bytesPOSEVENTS = new byte[tcpClient.ReceiveBufferSize];
 
 
-                        // One Read returns whatever has arrived so far, up to ReceiveBufferSize. A
-                        // reply split across several TCP segments is returned only in part.
-                        var bytesRead = nwStream[2].Read(bytesPOSEVENTS, 0, bytesPOSEVENTS.Length);
+                        // A reply split across several TCP segments is read on to the length its
+                        // prefix gives, and returned whole.
+                        var bytesRead = ReadRestOfMessage(nwStream[2], ref bytesPOSEVENTS, nwStream[2].Read(bytesPOSEVENTS, 0, bytesPOSEVENTS.Length));
                         response = System.Text.Encoding.UTF8.GetString(bytesPOSEVENTS, 0, bytesRead);
                         // The loop always ends after one pass: after one read, after closing an
                         // unreadable stream, or after logging an exception. An exception leaves

@@ -154,10 +154,11 @@ namespace Albeno.Pos.UI.Forms
                         {
                             Array.Clear(buffer, 0, buffer.Length);
                         }
-                        // A fresh buffer of ReceiveBufferSize is allocated for every read, so a
-                        // single read returns at most that many bytes of a message.
+                        // A fresh buffer of ReceiveBufferSize is allocated for every message. A
+                        // message split over several reads is read on to the length its prefix
+                        // gives.
                         buffer = new Byte[TcpClientListener.ReceiveBufferSize];
-                        int bytesRead = nwStream.Read(buffer, 0, (int)TcpClientListener.ReceiveBufferSize);
+                        int bytesRead = ReadRestOfMessage(nwStream, ref buffer, nwStream.Read(buffer, 0, (int)TcpClientListener.ReceiveBufferSize));
                         // Read returns 0 once the peer has closed the connection, which leaves
                         // returndata empty and ends the loop below.
                         returndata = Encoding.UTF8.GetString(buffer, 0, bytesRead);

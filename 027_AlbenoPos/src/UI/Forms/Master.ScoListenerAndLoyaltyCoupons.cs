@@ -138,6 +138,40 @@ namespace Albeno.Pos.UI.Forms
             a();
         }
         /// <summary>
+        /// A message is its JSON's length in characters, a newline and the JSON ("57\n{...}"), as
+        /// the till frames its own. After a first read of bytesRead bytes into buffer, this reads
+        /// on until the JSON has that many characters, so a message split over several TCP
+        /// segments is whole. Text without such a prefix is left as the first read gave it.
+        /// Returns the count of bytes in buffer.
+        /// </summary>
+        private static int ReadRestOfMessage(System.Net.Sockets.NetworkStream stream, ref byte[] buffer, int bytesRead)
+        {
+            int newline = Array.IndexOf(buffer, (byte)'\n', 0, bytesRead);
+            int length;
+            if (newline < 0 || !int.TryParse(System.Text.Encoding.ASCII.GetString(buffer, 0, newline), out length))
+            {
+                return bytesRead;
+            }
+            // Each missing character is at least one byte, so reading that many bytes never takes
+            // bytes of the next message.
+            int missing;
+            while ((missing = length - System.Text.Encoding.UTF8.GetCharCount(buffer, newline + 1, bytesRead - newline - 1)) > 0)
+            {
+                if (buffer.Length < bytesRead + missing)
+                {
+                    Array.Resize(ref buffer, bytesRead + missing);
+                }
+                int read = stream.Read(buffer, bytesRead, missing);
+                if (read == 0)
+                {
+                    break;
+                }
+                bytesRead += read;
+            }
+            return bytesRead;
+        }
+
+        /// <summary>
         /// Serves one client per listener. It reads until the peer closes, a read fails or the
         /// stream can't be read, then stops the listener and, outside the debugger, restarts the
         /// whole application.
@@ -161,9 +195,9 @@ namespace Albeno.Pos.UI.Forms
                                 Array.Clear(buffer, 0, buffer.Length);
                             }
                             buffer = new byte[TcpClientListener.ReceiveBufferSize];
-                            // Read blocks until bytes arrive and returns whatever has arrived, at
-                            // most ReceiveBufferSize. That text is handed on as one message.
-                            var bytesRead = nwStream.Read(buffer, 0, TcpClientListener.ReceiveBufferSize);
+                            // Read blocks until bytes arrive. A message split over several reads
+                            // is read on to the length its prefix gives, and handed on whole.
+                            var bytesRead = ReadRestOfMessage(nwStream, ref buffer, nwStream.Read(buffer, 0, TcpClientListener.ReceiveBufferSize));
                             returndata = System.Text.Encoding.UTF8.GetString(buffer, 0, bytesRead);
                         }
                         else
